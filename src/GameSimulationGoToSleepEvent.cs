@@ -1,0 +1,32 @@
+using System;
+
+public class GameSimulationGoToSleepEvent : GameSimulationEventBase
+{
+    public int sleepingCharacterID;
+
+    public GameSimulationGoToSleepEvent(DateTime eventTime, int characterID)
+    {
+        this.dateTime = eventTime;
+        this.sleepingCharacterID = characterID;
+    }
+
+    /// <summary>
+    /// Characters who are missing or no longer in town are skipped silently, so stale events are
+    /// harmless.
+    /// </summary>
+    public override void ProcessEvent(GameState gameState)
+    {
+        Character characterByID = gameState.GetCharacterByID(this.sleepingCharacterID);
+        if (characterByID != null && gameState.DoesCharacterLiveInTown(this.sleepingCharacterID))
+        {
+            // The sleep status is always posted with a neutral score of zero.
+            int score = 0;
+            SocialMediaPostingCriteria socialMediaPostingCriteria = new SocialMediaPostingCriteria();
+            socialMediaPostingCriteria.Add("before");
+            GameTools.socialMediaPosting.PostSleepStatus(characterByID, this.dateTime, socialMediaPostingCriteria, score);
+            // Recording the post time lets later logic tell that this bedtime was already
+            // announced.
+            characterByID.State.timelineTracking.lastSleepPostTime = this.dateTime;
+        }
+    }
+}

@@ -1,0 +1,127 @@
+public class GameSimulationInteractionActivityEvent : GameSimulationSoloActivityEvent
+{
+    public int otherCharacterID;
+
+    public bool bothCharactersShouldJudge;
+
+    private GameSimulationActivityBaseEvent.ActivityResults activityResults = new GameSimulationActivityBaseEvent.ActivityResults();
+
+    /// <summary>
+    /// Both characters must exist and live in town for a full interaction; if only one is in town,
+    /// the event falls back to a solo activity for that one.
+    /// </summary>
+    public override void ProcessEvent(GameState gameState)
+    {
+        this.activityResults.character1.character = gameState.GetCharacterByID(this.characterID);
+        this.activityResults.character2.character = gameState.GetCharacterByID(this.otherCharacterID);
+        if (this.activityResults.character1.character != null && this.activityResults.character2.character != null)
+        {
+            bool flag = gameState.DoesCharacterLiveInTown(this.characterID);
+            bool flag2 = gameState.DoesCharacterLiveInTown(this.otherCharacterID);
+            if (flag && flag2)
+            {
+                // Partner status is captured before any scoring so that later steps use the
+                // relationship as it stood at the start of the hour.
+                bool flag3 = this.activityResults.character1.character.Relationships.partnerID == this.activityResults.character2.character.GetCharacterID();
+                this.activityResults.character1.activity = this.activityResults.character1.character.schedule.Today.GetScheduleActivityForHour(this.dateTime.Hour);
+                this.activityResults.character2.activity = this.activityResults.character2.character.schedule.Today.GetScheduleActivityForHour(this.dateTime.Hour);
+                // Love scores taken before the interaction are the baselines that
+                // HandleLoveScoreUpdate compares against at the end.
+                int loveScore = this.activityResults.character1.character.Relationships.loveScore;
+                int loveScore2 = this.activityResults.character2.character.Relationships.loveScore;
+                this.DoInteraction(gameState, this.activityResults.character1, this.activityResults.character2);
+                // Between non-partners at relationship level 0, only character1 judges; this
+                // overrides whatever the caller set in bothCharactersShouldJudge.
+                if (!flag3 && this.activityResults.character1.character.Relationships.GetRelationshipWithCharacter(this.activityResults.character2.character.GetCharacterID()).level == 0)
+                {
+                    this.bothCharactersShouldJudge = false;
+                }
+                if (this.bothCharactersShouldJudge)
+                {
+                    this.DoInteraction(gameState, this.activityResults.character2, this.activityResults.character1);
+                }
+                this.HandleSoloActivity(this.activityResults.character1);
+                this.HandleSoloActivity(this.activityResults.character2);
+                if (!flag3)
+                {
+                    this.LookToMakeFriends(gameState, this.activityResults.character1.character, this.activityResults.character2.character);
+                }
+                // Stays 0 unless the pair are partners after the interaction, so threshold checks
+                // for non-partners get a zero love score.
+                int num = 0;
+                int num2 = 0;
+                if (this.activityResults.character1.character.Relationships.partnerID == this.activityResults.character2.character.GetCharacterID())
+                {
+                    num = this.activityResults.character1.character.Relationships.loveScore;
+                    num2 = this.activityResults.character2.character.Relationships.loveScore;
+                }
+                this.HandlePostInteraction(this.activityResults.character1, this.activityResults.character2, true);
+                this.HandlePostInteraction(this.activityResults.character2, this.activityResults.character1, true);
+                if (this.activityResults.character1.character.schedule.Today.IsLastHourOfCurrentActivity(this.dateTime.Hour))
+                {
+                    GameSimulationScoring.SoloActivityUpdate(this.activityResults.character1.character, this.activityResults.character1.activity, this.dateTime);
+                }
+                if (this.activityResults.character2.character.schedule.Today.IsLastHourOfCurrentActivity(this.dateTime.Hour))
+                {
+                    GameSimulationScoring.SoloActivityUpdate(this.activityResults.character2.character, this.activityResults.character2.activity, this.dateTime);
+                }
+                base.CheckRelationshipThresholds(gameState, this.activityResults.character1.character, num);
+                base.CheckRelationshipThresholds(gameState, this.activityResults.character2.character, num2);
+                // The affair check runs only for non-partners who are at level 1 after the
+                // friendship and threshold updates above.
+                if (!flag3 && this.activityResults.character1.character.Relationships.GetRelationshipWithCharacter(this.activityResults.character2.character.GetCharacterID()).level == 1)
+                {
+                    this.CheckForNewAffair(this.activityResults.character1.character, this.activityResults.character2.character, gameState);
+                }
+                this.HandleLoveScoreUpdate(gameState, this.activityResults.character1, loveScore);
+                this.HandleLoveScoreUpdate(gameState, this.activityResults.character2, loveScore2);
+                this.DoRegularSocialTimelineUpdate(gameState, this.activityResults.character1, null, false);
+                this.DoRegularSocialTimelineUpdate(gameState, this.activityResults.character2, null, false);
+                // Once the partner has judged, character2's last appearance change is cleared so
+                // it is not noticed again.
+                if (this.activityResults.character1.character.Relationships.partnerID == this.activityResults.character2.character.GetCharacterID() && this.activityResults.character2.character.Appearance.lastChangedAppearanceStyle != AppearanceStyle.None && this.activityResults.character1.interaction.characterJudgement.infoCategory != CharacterInfoCategory.None)
+                {
+                    this.activityResults.character2.character.Appearance.lastChangedAppearanceStyle = AppearanceStyle.None;
+                }
+                SimulationDebug.WriteInteractionResultsForHour(this.activityResults, this.dateTime.Hour);
+            }
+            else if (flag || flag2)
+            {
+                // Exactly one of the two lives in town here; the solo event is built and run at
+                // once for that character.
+                GameSimulationEventBase gameSimulationEventBase = new GameSimulationSoloActivityEvent();
+                (gameSimulationEventBase as GameSimulationSoloActivityEvent).characterID = ((!flag) ? this.activityResults.character2.character.GetCharacterID() : this.activityResults.character1.character.GetCharacterID());
+                gameSimulationEventBase.dateTime = this.dateTime;
+                gameSimulationEventBase.ProcessEvent(gameState);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Order matters: the judgement comes first, partners then score the shared activity, and last
+    /// the subject is logged as met this activity.
+    /// </summary>
+    private void DoInteraction(GameState gameState, GameSimulationActivityBaseEvent.ActivityCharacterInfo judgeCharacter, GameSimulationActivityBaseEvent.ActivityCharacterInfo subjectCharacter)
+    {
+        this.MakeJudgement(gameState, judgeCharacter, subjectCharacter);
+        if (judgeCharacter.character.Relationships.partnerID == subjectCharacter.character.GetCharacterID())
+        {
+            this.ScoreInteractionActivity(judgeCharacter, subjectCharacter);
+        }
+        judgeCharacter.character.State.currentActivityTracking.interactedCharacterIDList.Add(subjectCharacter.character.GetCharacterID());
+    }
+
+    /// <summary>
+    /// Only acquaintance-type relationships are passed on; any other type leaves the relationship
+    /// untouched.
+    /// </summary>
+    private void LookToMakeFriends(GameState gameState, Character character1, Character character2)
+    {
+        CharacterRelationship relationshipWithCharacter = character1.Relationships.GetRelationshipWithCharacter(character2.GetCharacterID());
+        if (relationshipWithCharacter.relationshipType == RelationshipType.Acquaintance)
+        {
+            CharacterRelationshipUpdater characterRelationshipUpdater = new CharacterRelationshipUpdater();
+            characterRelationshipUpdater.MakeAcquaintances(gameState, character1, character2, this.dateTime, ActivityHelper.characterScoring);
+        }
+    }
+}

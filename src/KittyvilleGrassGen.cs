@@ -1,0 +1,506 @@
+using UnityEngine;
+using System.Collections.Generic;
+using IsoTools;
+using GameWorld;
+
+public class KittyvilleGrassGen : MonoBehaviour
+{
+	public GameObject grassParent;
+	public GameObject detailParent;
+	public IsoObject grassPrefab;
+
+	public IsoWorld isoWorld;
+
+	public GameObject[] avoidObjectParents;
+	public Sprite defaultGrassSprite;
+	public Sprite[] alternateGrassSprites;
+	public Sprite[] groundSprites;
+	public IsoObject[] obstaclePrefabs;
+
+	public int minX;
+	public int maxX;
+	public int minY;
+	public int maxY;
+
+	public int outerRegionMinX;
+	public int outerRegionMinY;
+	public int outerRegionMaxX;
+	public int outerRegionMaxY;
+
+	public int hollowMiddleX = 10;
+	public int hollowMiddleY = 10;
+
+	private BetterList<IsoObject> obstacles = new BetterList<IsoObject>();
+	private BetterList<IsoObject> newObstacleList = new BetterList<IsoObject>();
+
+	private SpriteRenderer[] detailRenderers;
+	private BetterList<IntVector2> validDetailPositions = new BetterList<IntVector2>();
+	private bool updatedOOBGroundRenderers;
+
+	public BetterList<IntVector2> ValidDetailsPositions
+	{
+		get { return validDetailPositions; }
+	}
+
+	void Awake()
+	{
+		SetupDetailPositions();
+		// Fence templates are hidden because they serve only as pool prefabs for the pieces placed
+		// in MapSizeChanged.
+		SceneToolbox.SetActive(fenceSW, false);
+		SceneToolbox.SetActive(fenceSE, false);
+		SceneToolbox.SetActive(fenceNW, false);
+		SceneToolbox.SetActive(fenceNE, false);
+	}
+
+	void OnEnable()
+	{
+		GameState.map.onMapSizeChanged += new System.Action(this.MapSizeChanged);
+		GameState.map.onMapChanged += new System.Action(this.MapChanged);
+	}
+
+	void OnDisable()
+	{
+		GameState.map.onMapSizeChanged -= new System.Action(this.MapSizeChanged);
+		GameState.map.onMapChanged -= new System.Action(this.MapChanged);
+	}
+
+	void Start()
+	{
+		this.MapSizeChanged();
+	}
+	
+	GameObject GetObstacle(IntVector2 pos)
+	{
+		for (int i = 0; i < this.obstacles.size; i++)
+		{
+			// Obstacles are matched by rounded grid position, so each tile reuses at most the
+			// first existing obstacle found there.
+			if (Mathf.Approximately(this.obstacles[i].position.x, (float)pos.x) && Mathf.Approximately((float)this.obstacles[i].position.y, (float)pos.y))
+			{
+				return this.obstacles[i].gameObject;
+			}
+		}
+
+		return null;
+	}
+
+	/// <summary>
+	/// Detail positions are gathered once; later calls do nothing while detailRenderers is set.
+	/// </summary>
+	public void SetupDetailPositions()
+	{
+		if (this.detailRenderers == null)
+		{
+			this.detailRenderers = this.detailParent.GetComponentsInChildren<SpriteRenderer>();
+			this.validDetailPositions.Clear();
+
+			for(int i = 0; i < this.detailRenderers.Length; i++)
+			{
+				IsoObject obj = this.detailRenderers[i].GetComponent<IsoObject>();
+				this.validDetailPositions.Add(new IntVector2(obj.positionX, obj.positionY));
+			}
+		}
+	}
+
+	/// <summary>
+	/// Rebuilds fences along all four edges of the map bounds, regenerates the grass overlay, then
+	/// refreshes per-tile state through MapChanged.
+	/// </summary>
+	public void MapSizeChanged()
+	{
+		// Reset fence objects.
+		ObjectPool.ResetPool(this.fenceSW);
+		ObjectPool.ResetPool(this.fenceNW);
+		ObjectPool.ResetPool(this.fenceSE);
+		ObjectPool.ResetPool(this.fenceNE);
+		GameMap map = GameState.map;
+		this.fencePieces.Clear();
+		Bounds mapBounds = map.GetBounds();
+		IntVector2 min = new IntVector2(mapBounds.min.x, mapBounds.min.y);
+		IntVector2 max = new IntVector2(mapBounds.max.x, mapBounds.max.y);
+		for (int ix = min.x; ix <= max.x; ix++)
+		{
+			for (int jx = min.y; jx <= max.y; jx++)
+			{
+				float fenceHeight = 0.65f;
+				IsoObject isoObjectFence = null;
+				// Sprite variant 0 to 2 chosen from the tile coordinates, so the same tile always
+				// gets the same variant on rebuild.
+				int randomIndex = Mathf.Abs((int)(ix ^ jx) % 3);
+				Sprite[] sprites = this.fenceSESprite;
+				if (ix == min.x)
+				{
+					isoObjectFence = ObjectPool.Instantiate(this.fenceSW, base.transform).GetComponent<IsoObject>();
+					// Each edge piece is offset a quarter tile outward, with the height sign
+					// flipped on the far edges.
+					isoObjectFence.tilePosition = new Vector3((float)ix - 0.25f, (float)jx, fenceHeight);
+					this.fencePieces.Add(new KeyValuePair<IntVector2, IsoObject>(new IntVector2(ix, jx), isoObjectFence));
+					sprites = this.fenceSWSprite;
+					isoObjectFence.GetComponentInChildren<SpriteRenderer>().sprite = sprites[randomIndex];
+				}
+				// Corner tiles match two edges and get two fence pieces, both keyed by the same
+				// tile.
+				if (ix == max.x)
+				{
+					isoObjectFence = ObjectPool.Instantiate(this.fenceNE, base.transform).GetComponent<IsoObject>();
+					isoObjectFence.tilePosition = new Vector3((float)ix + 0.25f, (float)jx, -fenceHeight);
+					this.fencePieces.Add(new KeyValuePair<IntVector2, IsoObject>(new IntVector2(ix, jx), isoObjectFence));
+					sprites = this.fenceSWSprite;
+					isoObjectFence.GetComponentInChildren<SpriteRenderer>().sprite = sprites[randomIndex];
+				}
+				if (jx == min.y)
+				{
+					isoObjectFence = ObjectPool.Instantiate(this.fenceSE, base.transform).GetComponent<IsoObject>();
+					isoObjectFence.tilePosition = new Vector3((float)ix, (float)jx - 0.25f, fenceHeight);
+					this.fencePieces.Add(new KeyValuePair<IntVector2, IsoObject>(new IntVector2(ix, jx), isoObjectFence));
+					sprites = this.fenceSESprite;
+					isoObjectFence.GetComponentInChildren<SpriteRenderer>().sprite = sprites[randomIndex];
+				}
+				if (jx == max.y)
+				{
+					isoObjectFence = ObjectPool.Instantiate(this.fenceNW, base.transform).GetComponent<IsoObject>();
+
+					isoObjectFence.tilePosition = new Vector3((float)ix, (float)jx + 0.25f, -fenceHeight);
+					this.fencePieces.Add(new KeyValuePair<IntVector2, IsoObject>(new IntVector2(ix, jx), isoObjectFence));
+					sprites = this.fenceSESprite;
+					isoObjectFence.GetComponentInChildren<SpriteRenderer>().sprite = sprites[randomIndex];
+				}
+			}
+		}
+		KittyvilleGrassOverlay kittyvilleGrassOverlay = this.GetComponentInChildren<KittyvilleGrassOverlay>();
+		kittyvilleGrassOverlay.Generate();
+		this.MapChanged();
+	}
+
+	public void MapChanged()
+	{
+		KittyvilleSceneRoot sceneRoot = Top.Instance.sceneRoot as KittyvilleSceneRoot;
+		IsoWorld isoWorld = sceneRoot.isoWorld;
+		GameMap map = GameState.map;
+		Bounds mapBounds = map.GetBounds();
+		IntVector2 min = new IntVector2(mapBounds.min.x, mapBounds.min.y);
+		IntVector2 max = new IntVector2(mapBounds.max.x, mapBounds.max.y);
+
+		for(int i = min.x; i <= max.x; i++)
+		{
+			for(int j = min.y; j <= max.y; j++)
+			{
+				// Fences are hidden next to houses and on road tiles one step from the out-of-town
+				// building.
+				bool buildingFencesDisplaying = true;
+
+				if(map.IsBuildingTile(new IntVector2(i,j)))
+				{
+					int tempBuildingID = map.mapNodes[new IntVector2(i, j)].buildingId;
+					Building tempBuilding = null;
+
+					if(tempBuildingID != -1)
+					{
+						tempBuilding = map.GetBuildingByID(tempBuildingID);
+					}
+
+					if(tempBuilding != null && LocationHelper.IsLocationAHouse(tempBuilding.townKey))
+					{
+						buildingFencesDisplaying = false;
+					}
+				}
+				
+				if(map.IsRoadTile(new IntVector2(i,j)))
+				{
+					Building travelDoor = map.GetBuilding(LocationHelper.outOfTownLocationKey);
+					
+					if(Mathf.Abs(travelDoor.gridPositionX - i) == 1 && travelDoor.gridPositionY == j)
+					{
+						buildingFencesDisplaying = false;
+					}
+					else if(Mathf.Abs(travelDoor.gridPositionY - j) == 1 && travelDoor.gridPositionX == i)
+					{
+						buildingFencesDisplaying = false;
+					}
+				}
+
+				for(int k = 0; k < this.fencePieces.size; k++)
+				{
+					KeyValuePair<IntVector2, IsoObject> fencePiece = this.fencePieces[k];
+					if(fencePiece.Key == new IntVector2(i,j))
+					{
+						SceneToolbox.SetActive(fencePiece.Value.gameObject, buildingFencesDisplaying);
+					}
+				}
+			}
+		}
+
+		// Obstacles still on the map are reused or spawned into newObstacleList; whatever is left
+		// in the old list afterwards is returned to the pool.
+		this.newObstacleList.Clear();
+		for (int y = 0; y < map.obstacles.size; y++)
+		{
+			Vector2 screenPos = map.obstacles[y].position;
+			int index = map.obstacles[y].index;
+			GameObject gameObject = this.GetObstacle(new IntVector2((int)screenPos.x, (int)screenPos.y));
+			if (gameObject == null)
+			{
+				gameObject = ObjectPool.Instantiate(this.obstaclePrefabs[index].gameObject);
+				SceneToolbox.SetParent(gameObject, base.gameObject, false);
+				SceneButton sceneButton = gameObject.GetComponent<SceneButton>();
+				sceneButton.OnClick += () =>
+				{
+					sceneRoot.kittyvilleInput.OnObstacleSelected(sceneButton.gameObject);
+				};
+			}
+			
+			IsoObject component = gameObject.GetComponent<IsoObject>();
+			component.positionX = (int)screenPos.x;
+			component.positionY = (int)screenPos.y;
+			SpriteRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<SpriteRenderer>();
+
+			bool isInBounds = map.IsPositionInBounds(screenPos);
+
+			for(int i = 0; i < componentsInChildren.Length; i++)
+			{
+				if(isInBounds)
+				{
+					componentsInChildren[i].color = Color.white;
+				}
+				else
+				{
+					componentsInChildren[i].color = new Color(0.8f, 0.8f, 0.8f, 1f);
+				}
+			}
+
+			this.newObstacleList.Add(component);
+		}
+		
+		for (int z = 0; z < this.newObstacleList.size; z++)
+		{
+			this.obstacles.Remove(this.newObstacleList[z]);
+		}
+		
+		for (int aa = 0; aa < this.obstacles.size; aa++)
+		{
+			ObjectPool.Destroy(this.obstacles[aa].gameObject);
+		}
+		
+		// The lists are swapped rather than reallocated so both are reused on the next map change.
+		BetterList<IsoObject> betterList = this.obstacles;
+		this.obstacles = this.newObstacleList;
+		this.newObstacleList = betterList;
+		this.newObstacleList.Clear();
+
+		Color inBoundsColor = new Color(1f, 1f, 1f, 1f);
+		Color outBoundsColor = new Color(0.8f, 0.8f, 0.8f, 1f);
+
+		for(int i = 0; i < this.detailRenderers.Length; i++)
+		{
+			Vector3 screenPos = this.detailRenderers[i].transform.position;
+			Vector3 isoPos = isoWorld.ScreenToIso(screenPos, 0f);
+			isoPos.x = Mathf.RoundToInt(isoPos.x);
+			isoPos.y = Mathf.RoundToInt(isoPos.y);
+
+			IntVector2 position = new IntVector2(isoPos.x, isoPos.y);
+
+			bool isRoad = map.IsRoadTile(position);
+			bool isObstacle = map.IsObstacleTile(position);
+
+			if(isRoad)
+			{
+				this.detailRenderers[i].sprite = null;
+			}
+			else
+			{
+				bool isInBounds = map.IsPositionInBounds(position);
+				bool isBuilding = map.IsBuildingTile(position);
+
+				if(isInBounds && isBuilding)
+				{
+					this.detailRenderers[i].sprite = null;
+				}
+				else
+				{
+					int tileDetail = map.GetGroundType(new IntVector2(position.x, position.y));
+					bool isGrainField = tileDetail == 11 || tileDetail == 15;
+					// Out-of-bounds details are set only on the first pass, or for ground types 11
+					// and 15, after which they keep their sprite.
+					if(isInBounds || updatedOOBGroundRenderers == false || isGrainField)
+					{
+						// A ground type of -1 falls back to sprite index 0.
+						if(tileDetail == -1)
+						{
+							tileDetail = 0;
+						}
+
+						this.detailRenderers[i].sprite = this.groundSprites[tileDetail];
+
+						if(isInBounds)
+						{
+							if(this.detailRenderers[i].color != inBoundsColor)
+							{
+								this.detailRenderers[i].color = inBoundsColor;
+							}
+						}
+						else if(this.detailRenderers[i].color != outBoundsColor)
+						{
+							this.detailRenderers[i].color = outBoundsColor;
+						}
+						
+						this.detailRenderers[i].sortingOrder = 10;
+						
+						if(tileDetail >= 12 && tileDetail < 15)
+						{
+							this.detailRenderers[i].sortingOrder = 10;
+						}
+						
+						this.detailRenderers[i].transform.position = screenPos;
+					}
+				}
+			}
+
+			// Detail objects with no sprite, such as roads and in-bounds buildings, are
+			// deactivated.
+			SceneToolbox.SetActive(this.detailRenderers[i].gameObject, this.detailRenderers[i].sprite != null);
+		}
+
+		updatedOOBGroundRenderers = true;
+	}
+
+	public void ShowFencePieces(bool show)
+	{
+		for(int i = 0; i < this.fencePieces.Count; i++)
+		{
+			SceneToolbox.SetActive(this.fencePieces[i].Value.gameObject, show);
+		}
+	}
+
+	public GameObject fenceSW;
+	public GameObject fenceNW;
+	public GameObject fenceNE;
+	public GameObject fenceSE;
+	public Sprite[] fenceSWSprite;
+	public Sprite[] fenceSESprite;
+	private BetterList<KeyValuePair<IntVector2, IsoObject>> fencePieces = new BetterList<KeyValuePair<IntVector2, IsoObject>>();
+
+	/// <summary>
+	/// Destroys and regrows all grass; removeISOComponents strips IsoObject from the new pieces
+	/// after placement.
+	/// </summary>
+	public void Generate(bool removeISOComponents)
+	{
+		// Clear the parent object.
+		this.Remove();
+
+		// Verify the region bounds.
+		if (this.maxX < this.minX)
+		{
+			this.maxX = this.minX + 1;
+		}
+		if (this.maxY < this.minY)
+		{
+			this.maxY = this.minY + 1;
+		}
+
+		// Find the objects we want to avoid.
+		BetterList<IsoObject> avoidObjects = new BetterList<IsoObject>();
+		for (int i = 0; i < this.avoidObjectParents.Length; i++)
+		{
+			for (int j = 0; j < this.avoidObjectParents[i].transform.childCount; j++)
+			{
+				IsoObject obj = this.avoidObjectParents[i].transform.GetChild(j).GetComponent<IsoObject>();
+				if (obj != null)
+				{
+					avoidObjects.Add(obj);
+				}
+			}
+		}
+
+		// Generate the object.
+		BetterList<IsoObject> betterList = new BetterList<IsoObject>();
+		int p = this.hollowMiddleX / 2;
+		int q = this.hollowMiddleY / 2;
+		int numRoadSprites = Random.Range(2, 5);
+		int numRoadSprites2 = Random.Range(2, 5);
+
+		for (int k = this.minX; k < this.maxX; k++)
+		{
+			for (int l = this.minY; l < this.maxY; l++)
+			{
+				bool flag = true;
+				
+				// Skips the hollow middle, e.g. hollowMiddleX 10 gives p 5 and excludes k from -5
+				// to 4.
+				if (k > -p - 1 && k < p && l > -q - 1 && l < q)
+				{
+					continue;
+				}
+
+				if (k <= this.outerRegionMinX || k >= this.outerRegionMaxX || l <= this.outerRegionMinY || l >= this.outerRegionMaxY)
+				{
+					// In the outer band only tiles whose row or column hits the random step are
+					// kept, and the steps are re-rolled after each kept tile, giving sparse
+					// irregular lines.
+					if(k % numRoadSprites != 0 && l % numRoadSprites2 != 0)
+					{
+						continue;
+					}
+					else
+					{
+						numRoadSprites = Random.Range(2, 5);
+						numRoadSprites2 = Random.Range(2, 5);
+					}
+				}
+
+				// Check for avoid objects.
+				for (int i = 0; i < avoidObjects.size; i++)
+				{
+					if (avoidObjects[i].tilePositionX == k && avoidObjects[i].tilePositionY == l)
+					{
+						flag = false;
+						break;
+					}
+				}
+
+				// Spawn a grass prefab.
+				if(flag)
+				{
+					GameObject gameObject = (GameObject)Object.Instantiate(this.grassPrefab.gameObject);
+					gameObject.SetActive(true);
+					SceneToolbox.SetParent(gameObject, this.grassParent, false);
+					IsoObject component = gameObject.GetComponent<IsoObject>();
+					component.tilePositionX = k;
+					component.tilePositionY = l;
+					betterList.Add(component);
+					
+					// About one in fifteen grass tiles gets a random alternate sprite when any are
+					// set.
+					if(ToolBox.ProbabilityCheck(1,15) && alternateGrassSprites.Length > 0)
+					{
+						SpriteRenderer renderer = gameObject.GetComponent<SpriteRenderer>();
+						int randomIndex = Random.Range(0, alternateGrassSprites.Length);
+						renderer.sprite = alternateGrassSprites[randomIndex];
+					}
+				}
+			}
+		}
+
+		// Remove all iso object components.
+		if (removeISOComponents)
+		{
+			for (int i = 0; i < betterList.size; i++)
+			{
+				Object.DestroyImmediate(betterList[i]);
+			}
+		}
+	}
+
+	// Completely remove all generated object.
+	private void Remove()
+	{
+		// Children are destroyed from the last index down so removing one does not shift the ones
+		// still to visit.
+		for (int i = grassParent.transform.childCount-1; i >= 0; i--)
+		{
+			Object.DestroyImmediate(this.grassParent.transform.GetChild(i).gameObject);
+		}
+	}
+
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Initialises the game data and systems the test scenes need, and gives the player a random
+/// avatar.
+/// </summary>
+public class TestSceneTop : MonoBehaviour
+{
+    void Awake()
+    {
+        // The database must be ready before GameWorld initialises and before characters are
+        // created.
+        SpreadsheetDatabase.Instance.Initialise(false);
+        GameWorld.Instance.Initialise();
+
+        PriceHelper.Init();
+
+        Character c = Character.Create();
+        c.NewRandomCharacter(false);
+        GameWorld.GameState.player.avatar = c;
+        GameWorld.GameState.player.avatar.speechVoice = 0;
+    }
+}

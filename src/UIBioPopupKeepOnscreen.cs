@@ -1,0 +1,82 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Pushes the popup's content left by adding right padding when its right edge would pass the
+/// canvas edge.
+/// </summary>
+public class UIBioPopupKeepOnscreen : MonoBehaviour
+{
+    public Canvas parentCanvas;
+    public CanvasGroup canvasGroup;
+    public HorizontalLayoutGroup layoutGroup;
+    private RectTransform layoutGroupRT;
+    private float lastWidth;
+    private Vector3 lastPos = Vector3.zero;
+
+    // ---------------------------------	
+    private void Update()
+    {
+        MoveOnscreen();
+    }
+
+    private void MoveOnscreen()
+    {
+        if (layoutGroupRT == null)
+        {
+            layoutGroupRT = layoutGroup.GetComponent<RectTransform>();
+        }
+        if (parentCanvas == null)
+        {
+            parentCanvas = transform.parent.GetComponentInParent<Canvas>();
+        }
+        if (canvasGroup.alpha > 0)
+        {
+            // The layout is only rebuilt when the width or the position has changed, because this
+            // check runs every frame.
+            if (lastWidth != layoutGroupRT.rect.width || lastPos != transform.position)
+            {
+                Vector3 maxPoint = layoutGroupRT.localToWorldMatrix.MultiplyPoint(layoutGroupRT.rect.max);
+                Vector3 n = parentCanvas.transform.worldToLocalMatrix.MultiplyPoint(maxPoint);
+                RectTransform prt = parentCanvas.GetComponent<RectTransform>();
+                // The canvas-local origin is at the centre, so half the canvas width is the right
+                // edge; for example, an edge at 560 on a 1000-wide canvas needs 60 + 5 = 65
+                // padding.
+                if (n.x >= prt.rect.width/2)
+                {
+                    float dif = n.x - prt.rect.width / 2;
+                    RectOffset ro = layoutGroup.padding;
+                    ro.right = (int)(dif + 5);
+                    layoutGroup.padding = ro;
+                    layoutGroup.CalculateLayoutInputHorizontal();
+                    layoutGroup.SetLayoutHorizontal();
+                }
+                else
+                {
+                    ResetLayout();
+                }
+                lastWidth = layoutGroupRT.rect.width;
+                lastPos = transform.position;
+            }
+        }
+        else
+        {
+            // A hidden popup (alpha 0) drops any extra padding, so it is laid out from scratch the
+            // next time it appears.
+            ResetLayout();
+        }
+    }
+
+    // ---------------------------------	
+    private void ResetLayout()
+    {
+        RectOffset ro = layoutGroup.padding;
+        if (ro.right != 0)
+        {
+            ro.right = 0;
+            layoutGroup.padding = ro;
+            layoutGroup.CalculateLayoutInputHorizontal();
+            layoutGroup.SetLayoutHorizontal();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Struct around a single IListType container field.
+/// </summary>
+public struct Wrapper {
+    public IListType container;
+}
