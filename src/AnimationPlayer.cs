@@ -273,7 +273,7 @@ public class AnimationPlayer : MonoBehaviour
 
 		// Default alternates: after a Forward play it plays Reverse, and after Reverse it plays
 		// Forward.
-		if (playDirection == AnimationDirection.Default)
+		if (playDirection == AnimationDirection.Toggle)
 		{
 			// guess playback direction if default is specified
 			playDirection = (lastDirection == AnimationDirection.Forward) ? AnimationDirection.Reverse : AnimationDirection.Forward;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using SimpleUI;
 using TMPro;
 using DarkTonic.MasterAudio;
 
@@ -233,7 +232,7 @@ public class BuildHouseScreen : KittyvilleScreenBase
         // Row 0 is skipped, and rows missing from the table are silently left out.
         for (int i = 1; i < 5; i++) // only rows 1 to 4 are offered
         {
-            if (housesTable.TryGetRowByIndex(i, out housesTableRow))
+            if (housesTable.TryGetRowByIndex(i, ref housesTableRow))
             {
                 string key = housesTableRow.GetValueFromColumnIndex(0);
                 buildingList.Add(MakeBuildingInformationFromKey(key, housesTable));

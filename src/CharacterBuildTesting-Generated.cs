@@ -4,26 +4,6 @@ using UnityEngine.UI;
 public partial class CharacterBuildTesting : MonoBehaviour
 {
 	/// <summary>
-	/// Lock and Randomise button references.
-	/// </summary>
-	public Button sexualityLockButton, genderLockButton, outerTypeLockButton, innerTypeLockButton, occupationLockButton, starRatingLockButton, birthdayLockButton, birthmonthLockButton,
-	skinLockButton, faceLockButton, noseLockButton, mouthLockButton, hairstyleLockButton, hairColourLockButton, eyeLockButton, eyeColourLockButton, facialHairLockButton, makeUpLockButton, eyebrowLockButton,
-	innerLockButton, innerColourLockButton, outerLockButton, outerColourLockButton, headwearLockButton, headwearColourLockButton, accessoryLockButton, accessoryColourLockButton,
-	glassesLockButton, glassesColourLockButton, earringsLockButton, earringColourLockButton, goodHabitLockButton, badHabitLockButton, hobby1LockButton, hobby2LockButton, hobby3LockButton,
-	romanticLockButton, activeLockButton, controlLockButton, introvertLockButton, oldfashionedLockButton, guilty1LockButton, guilty2LockButton, guilty3LockButton;
-
-	/// <summary>
-	/// The randomise buttons pair one-to-one with the lock buttons above, in the same order and
-	/// under the same trait names. Both lists are public so they can be assigned in the Inspector.
-	/// Any field left unassigned stops the matching Initialise method at that trait.
-	/// </summary>
-	public Button sexualityRandomiseButton, genderRandomiseButton, outerTypeRandomiseButton, innerTypeRandomiseButton, occupationRandomiseButton, starRatingRandomiseButton, birthdayRandomiseButton, birthmonthRandomiseButton,
-	skinRandomiseButton, faceRandomiseButton, noseRandomiseButton, mouthRandomiseButton, hairstyleRandomiseButton, hairColourRandomiseButton, eyeRandomiseButton, eyeColourRandomiseButton, facialHairRandomiseButton, makeUpRandomiseButton, eyebrowRandomiseButton,
-	innerRandomiseButton, innerColourRandomiseButton, outerRandomiseButton, outerColourRandomiseButton, headwearRandomiseButton, headwearColourRandomiseButton, accessoryRandomiseButton, accessoryColourRandomiseButton,
-	glassesRandomiseButton, glassesColourRandomiseButton, earringsRandomiseButton, earringColourRandomiseButton, goodHabitRandomiseButton, badHabitRandomiseButton, hobby1RandomiseButton, hobby2RandomiseButton, hobby3RandomiseButton,
-	romanticRandomiseButton, activeRandomiseButton, controlRandomiseButton, introvertRandomiseButton, oldfashionedRandomiseButton, guilty1RandomiseButton, guilty2RandomiseButton, guilty3RandomiseButton;
-
-	/// <summary>
 	/// Hooks each lock button up to the handler that locks its trait.
 	/// </summary>
 	void InitialiseLockButtons()

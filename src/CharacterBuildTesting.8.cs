@@ -3,17 +3,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 
-using DebugUtils;
 
 public partial class CharacterBuildTesting : MonoBehaviour
 {
 
-	/// <summary>
-	/// Zero until the first press, so the first Swap shows row 1 and the first Retract shows the
-	/// last row. Swap and Retract share this field, so they step back and forth from the same
-	/// position.
-	/// </summary>
-	private int selectedHobby3;
 	/// <summary>
 	/// Steps forward through the "interests" rows. It wraps from the last row back to row 1, so row
 	/// 0 is never chosen. The table is fetched on every call, so a change in its row count takes
@@ -93,11 +86,6 @@ public partial class CharacterBuildTesting : MonoBehaviour
 
 
 	/// <summary>
-	/// Index of the first guilty pleasure row. It uses the same 1-based wrap over the "interests"
-	/// table as the hobby selector.
-	/// </summary>
-	private int selectedGuiltyPleasure;
-	/// <summary>
 	/// Fills guilty pleasure slot 0 with an "#interestName" key. It draws from the same table as
 	/// the hobbies, so the same interest can appear in both lists.
 	/// </summary>
@@ -159,11 +147,6 @@ public partial class CharacterBuildTesting : MonoBehaviour
 
 
 
-	/// <summary>
-	/// Drives guilty pleasure slot 1. Its counter is separate from slots 0 and 2, so duplicate
-	/// picks across the slots are possible.
-	/// </summary>
-	private int selectedGuiltyPleasure2;
 	public void SwapSelectedGuiltyPleasure2() {
 
 		SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("interests");
@@ -221,10 +204,6 @@ public partial class CharacterBuildTesting : MonoBehaviour
 	}
 
 
-	/// <summary>
-	/// Drives guilty pleasure slot 2, so guiltyPleasures must hold at least three entries.
-	/// </summary>
-	private int selectedGuiltyPleasure3;
 	public void SwapSelectedGuiltyPleasure3() {
 
 		SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("interests");
@@ -398,10 +377,6 @@ public partial class CharacterBuildTesting : MonoBehaviour
 
 
 	/// <summary>
-	/// Index into "bad_habits", kept in 1..Length-1 the same way as the interest selectors.
-	/// </summary>
-	private int selectedBadHabit;
-	/// <summary>
 	/// Unlike the interest selectors, the label comes from column 1, and the key prefix is
 	/// "#badHabitName" with the same two-digit padding, for example "#badHabitName03".
 	/// </summary>
@@ -468,11 +443,6 @@ public partial class CharacterBuildTesting : MonoBehaviour
 	}
 
 
-	/// <summary>
-	/// Index into "good_habits", with the same wrap, column and padding rules as the bad habit
-	/// selector.
-	/// </summary>
-	private int selectedGoodHabit;
 	/// <summary>
 	/// Sets goodHabit to a key such as "#goodHabitName09" or "#goodHabitName15".
 	/// </summary>

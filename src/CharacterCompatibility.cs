@@ -232,7 +232,7 @@ public class CharacterCompatibility
             case CharacterInfoCategory.PersonalityActiveRelaxed:
                 results.UpdateJudgement(
                     characterScoring.ScorePersonality(judge, subject,
-                                                      (int)PersonalityTypes.Scales.ActiveRelaxed),
+                                                      (int)PersonalityType.Activity),
                     positiveJudgementScore,
                     negativeJudgementScore,
                     "activity");
@@ -241,7 +241,7 @@ public class CharacterCompatibility
             case CharacterInfoCategory.PersonalityMethodicalCarefree:
                 results.UpdateJudgement(
                     characterScoring.ScorePersonality(judge, subject,
-                                                      (int)PersonalityTypes.Scales.MethodicalCarefree),
+                                                      (int)PersonalityType.Organisation),
                     positiveJudgementScore,
                     negativeJudgementScore,
                     "control");
@@ -250,7 +250,7 @@ public class CharacterCompatibility
             case CharacterInfoCategory.PersonalityExtrovertIntrovert:
                 results.UpdateJudgement(
                     characterScoring.ScorePersonality(judge, subject,
-                                                      (int)PersonalityTypes.Scales.ExtrovertIntrovert),
+                                                      (int)PersonalityType.Social),
                     positiveJudgementScore,
                     negativeJudgementScore,
                     "social");
@@ -259,7 +259,7 @@ public class CharacterCompatibility
             case CharacterInfoCategory.PersonalityTraditionalExperimental:
                 results.UpdateJudgement(
                     characterScoring.ScorePersonality(judge, subject,
-                                                      (int) PersonalityTypes.Scales.TraditionalExperimental),
+                                                      (int) PersonalityType.Tradition),
                     positiveJudgementScore,
                     negativeJudgementScore,
                     "tradition");
@@ -268,7 +268,7 @@ public class CharacterCompatibility
             case CharacterInfoCategory.PersonalityRomanticSpicy:
                 results.UpdateJudgement(
                     characterScoring.ScorePersonality(judge, subject,
-                                                      (int) PersonalityTypes.Scales.RomanticSpicy),
+                                                      (int) PersonalityType.Spiciness),
                     positiveJudgementScore,
                     negativeJudgementScore,
                     "spicyness");

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Extensions;
 
 /// <summary>
 /// Per-character progress and schedule state; only locationsScoredToday is cleared by

@@ -225,7 +225,7 @@ public class CharacterNodeHandler
 
         // Compares the raw gender number with Gender.MALE; any other value reads as false.
         StoryVariableHelper.MakeNodeOutputVariable(nodeData, "isMale", "bool",
-            new fsData(character.genderNumber == (int) Gender.MALE));
+            new fsData(character.genderNumber == (int) Gender.Male));
         context.PopCallStack();
     }
 
@@ -454,18 +454,18 @@ public class CharacterNodeHandler
             score = characterScoring.ScoreClothes(judge, character);
         else if (ToolBox.StringCompare(subject, "activeRelaxed"))
             score =
-                characterScoring.ScorePersonality(judge, character, (int) PersonalityCategories.ActiveRelaxed);
+                characterScoring.ScorePersonality(judge, character, (int) PersonalityType.Activity);
         else if (ToolBox.StringCompare(subject, "methodicalCarefree"))
             score =
-                characterScoring.ScorePersonality(judge, character, (int) PersonalityCategories.MethodicalCarefree);
+                characterScoring.ScorePersonality(judge, character, (int) PersonalityType.Organisation);
         else if (ToolBox.StringCompare(subject, "introvertExtrovert"))
             score =
-                characterScoring.ScorePersonality(judge, character, (int) PersonalityCategories.IntrovertExtrovert);
+                characterScoring.ScorePersonality(judge, character, (int) PersonalityType.Social);
         else if (ToolBox.StringCompare(subject, "traditionalExperimental"))
             score =
-                characterScoring.ScorePersonality(judge, character, (int) PersonalityCategories.TraditionalExperimental);
+                characterScoring.ScorePersonality(judge, character, (int) PersonalityType.Tradition);
         else if (ToolBox.StringCompare(subject, "romanticSpicy"))
-            score = characterScoring.ScorePersonality(judge, character, (int) PersonalityCategories.RomanticSpicy);
+            score = characterScoring.ScorePersonality(judge, character, (int) PersonalityType.Spiciness);
 
         StoryVariableHelper.MakeNodeOutputVariable(nodeData, "score", "integer", new fsData(score));
         context.PopCallStack();

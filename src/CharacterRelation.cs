@@ -79,7 +79,7 @@ public class CharacterRelation
 		int column = 0;
 		
 		// Column 0 holds the names used by default, and column 1 holds the female names.
-		if(relationType == CharacterRelationType.kFemaleRelative)
+		if(relationType == CharacterRelationType.Mum)
 		{
 			column = 1;
 		}

@@ -297,7 +297,7 @@ public class CharacterRelationshipUpdater
 	{
 		// Assigning directly from None avoids OR-ing into an empty mask. With flag values, both
 		// branches give the same result.
-		if(relationship.history == CharacterRelationshipHistory.None)
+		if(relationship.history == CharacterRelationshipHistory.Unknown)
 		{
 			relationship.history = historyToAdd;
 		}
@@ -351,7 +351,7 @@ public class CharacterRelationshipUpdater
 
 		// A missing relationship with None type does nothing at all, including no message and no
 		// love score reset.
-		if(relationship1.relationshipType != CharacterRelationshipType.None)
+		if(relationship1.relationshipType != CharacterRelationshipType.NotEstablished)
 		{
 			if(success)
 			{
@@ -452,7 +452,7 @@ public class CharacterRelationshipUpdater
 		CharacterRelationship relationship1 = character1.Relationships.GetRelationshipWithCharacter(character2.GetCharacterID());
 		CharacterRelationship relationship2 = character2.Relationships.GetRelationshipWithCharacter(character1.GetCharacterID());
 
-		if(relationship1.relationshipType != CharacterRelationshipType.None)
+		if(relationship1.relationshipType != CharacterRelationshipType.NotEstablished)
 		{
 			if(downgradeRelationship)
 			{
@@ -858,7 +858,7 @@ public class CharacterRelationshipUpdater
 		eventData.arePartners = (relationship.relationshipType == CharacterRelationshipType.Partner);
 
 		// Level 3 is treated as the couple splitting rather than a normal level change.
-		DBObjectType type = relationship.level == 3 ? DBObjectType.CoupleSplit : DBObjectType.RelationshipChange;
+		DBObjectType type = relationship.level == 3 ? DBObjectType.CoupleFullyLevelled : DBObjectType.RelationshipChangeEvent;
 
 		int eventID = GameTools.socialMediaPosting.PostEvent(type, character1, character2, JsonUtility.ToJson(eventData), dateTime);
 

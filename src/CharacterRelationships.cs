@@ -349,7 +349,7 @@ public class CharacterRelationships
         problems.Normalize(character, dateTime);
     }
 
-    public int GetNumberOfFriendRelationships(bool includeAcquaintances)
+    public int GetNumberOfFriendRelationships(bool includeAcquaintances = false)
     {
         int count = 0;
         for (int i = 0; i < relationshipList.size; i++)

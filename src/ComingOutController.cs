@@ -1,5 +1,4 @@
 using FullSerializer;
-using Syvazo;
 using System;
 using UnityEngine;
 

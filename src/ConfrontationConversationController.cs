@@ -1,5 +1,4 @@
 using FullSerializer;
-using Syvazo;
 using System;
 using UnityEngine;
 
@@ -38,7 +37,7 @@ public class ConfrontationConversationController : LocationConversationControlle
 		// A missing building, meaning a home that is not a registered building, or group quarters
 		// is treated as a house. It counts as the invited character's house only when that
 		// character is the client's partner.
-		if (building == null || building.buildingType == BuildingType.GroupQuarters)
+		if (building == null || building.buildingType == BuildingType.House)
 		{
 			this.isLocationAHouse = true;
 			this.isLocationInvitedCharactersHouse = (client.Relationships.partnerID == otherCharacter.GetCharacterID());

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using Sexuality = Character.Sexuality;
 
 /// <summary>
 /// Builds applicant couples and special NPCs. Couple makeup depends on reputation, player level,
@@ -114,10 +113,10 @@ public class CreateCharacters
         }
         else {
 			if ( firstCharacterIsStraight == true ) {
-				createParameters1.sexuality = Sexuality.Heterosexual;
+				createParameters1.sexuality = Sexuality.Straight;
 			}
 			else {
-				createParameters1.sexuality = Sexuality.Homosexual;
+				createParameters1.sexuality = Sexuality.Gay;
 			}
         }
 

@@ -8,5 +8,6 @@ public enum DBEdgeType {
     Tagged,
     TaggedIn,
     Comment,
-    CommentOn
+    CommentOn,
+    Interaction
 }

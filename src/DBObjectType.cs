@@ -16,5 +16,6 @@ public enum DBObjectType {
     CoupleFullyLevelled,
     NewCoupleAfterAffair,
     CoupleDumpedAfterAffair,
-    CoupleEvicted
+    CoupleEvicted,
+    Unknown
 }

@@ -20,7 +20,7 @@ public class DBTesting : MonoBehaviour
 
         user1.gameID = 3;
         DBNode node1 = new DBNode();
-        node1.ObjectType = NodeType.User;
+        node1.ObjectType = (int)DBObjectType.User;
         node1.Data = JsonUtility.ToJson(user1);
         dBAccess.InsertNode(node1);
 
@@ -28,32 +28,32 @@ public class DBTesting : MonoBehaviour
         // second node.
         user1.gameID = 10;
         DBNode node2 = new DBNode();
-        node2.ObjectType = NodeType.User;
+        node2.ObjectType = (int)DBObjectType.User;
         node2.Data = JsonUtility.ToJson(user1);
         dBAccess.InsertNode(node2);
 
         post.text = "Squirrels are so funny";
         DBNode node3 = new DBNode();
-        node3.ObjectType = NodeType.Post;
+        node3.ObjectType = (int)DBObjectType.Post;
         node3.Data = JsonUtility.ToJson(post);
         dBAccess.InsertNode(node3);
 
         post.text = "I thought squirrels were extinct?";
         DBNode node4 = new DBNode();
-        node4.ObjectType = NodeType.Comment;
+        node4.ObjectType = (int)DBObjectType.Comment;
         node4.Data = JsonUtility.ToJson(post);
         dBAccess.InsertNode(node4);
 
         post.text = "You noob, they are very real!";
         DBNode node5 = new DBNode();
-        node5.ObjectType = NodeType.Comment;
+        node5.ObjectType = (int)DBObjectType.Comment;
         node5.Data = JsonUtility.ToJson(post);
         dBAccess.InsertNode(node5);
 
         eventD.revealingCharacterID = 10;
         eventD.infoRevealed = CharacterInfoCategory.BadHabit;
         DBNode node6 = new DBNode();
-        node6.ObjectType = NodeType.InformationRevealEvent;
+        node6.ObjectType = (int)DBObjectType.InformationRevealEvent;
         node6.Data = JsonUtility.ToJson(eventD);
         dBAccess.InsertNode(node6);
 
@@ -62,48 +62,48 @@ public class DBTesting : MonoBehaviour
         // reference has been inserted.
         edgeUserPost1.Origin = node1.Id;
         edgeUserPost1.Destination = node3.Id;
-        edgeUserPost1.EdgeType = DBEdgeType.Created;
+        edgeUserPost1.EdgeType = (int)DBEdgeType.Authored;
         edgeUserPost1.Timestamp = new DateTime(2016, 1, 10, 8, 0, 0);
         dBAccess.InsertEdge(edgeUserPost1);
         DBEdge edgeUserPost2 = new DBEdge();
         edgeUserPost2.Origin = node2.Id;
         edgeUserPost2.Destination = node4.Id;
-        edgeUserPost2.EdgeType = DBEdgeType.Created;
+        edgeUserPost2.EdgeType = (int)DBEdgeType.Authored;
         edgeUserPost2.Timestamp = new DateTime(2016, 1, 10, 9, 0, 0);
         dBAccess.InsertEdge(edgeUserPost2);
 
         DBEdge edgeComment1 = new DBEdge();
         edgeComment1.Origin = node4.Id;
         edgeComment1.Destination = node3.Id;
-        edgeComment1.EdgeType = DBEdgeType.PostedOn;
+        edgeComment1.EdgeType = (int)DBEdgeType.CommentOn;
         edgeComment1.Timestamp = new DateTime(2016, 1, 10, 9, 0, 0);
         dBAccess.InsertEdge(edgeComment1);
 
         DBEdge edgeUserPost3 = new DBEdge();
         edgeUserPost3.Origin = node1.Id;
         edgeUserPost3.Destination = node5.Id;
-        edgeUserPost3.EdgeType = DBEdgeType.Created;
+        edgeUserPost3.EdgeType = (int)DBEdgeType.Authored;
         edgeUserPost3.Timestamp = new DateTime(2016, 1, 10, 11, 0, 0);
         dBAccess.InsertEdge(edgeUserPost3);
 
         DBEdge edgeComment2 = new DBEdge();
         edgeComment2.Origin = node5.Id;
         edgeComment2.Destination = node3.Id;
-        edgeComment2.EdgeType = DBEdgeType.PostedOn;
+        edgeComment2.EdgeType = (int)DBEdgeType.CommentOn;
         edgeComment2.Timestamp = new DateTime(2016, 1, 10, 11, 0, 0);
         dBAccess.InsertEdge(edgeComment2);
 
         DBEdge edgeEvent = new DBEdge();
         edgeEvent.Origin = node6.Id;
         edgeEvent.Destination = node1.Id;
-        edgeEvent.EdgeType = DBEdgeType.InvolvesCharacter;
+        edgeEvent.EdgeType = (int)DBEdgeType.Tagged;
         edgeEvent.Timestamp = new DateTime(2016, 1, 19, 16, 32, 00);
         dBAccess.InsertEdge(edgeEvent);
 
         DBEdge edgeEvent2 = new DBEdge();
         edgeEvent2.Origin = node6.Id;
         edgeEvent2.Destination = node2.Id;
-        edgeEvent2.EdgeType = DBEdgeType.InvolvesCharacter;
+        edgeEvent2.EdgeType = (int)DBEdgeType.Tagged;
         edgeEvent2.Timestamp = new DateTime(2016, 1, 19, 16, 32, 00);
         dBAccess.InsertEdge(edgeEvent2);
 
@@ -115,16 +115,16 @@ public class DBTesting : MonoBehaviour
         {
             // Only CreatedBy and Owner edges are walked, not the Created edges inserted above, so
             // what gets printed depends on edges added by DoTimelineUpdate.
-            if (dBAccess.edges[j].EdgeType == DBEdgeType.CreatedBy || dBAccess.edges[j].EdgeType == DBEdgeType.Owner)
+            if (dBAccess.edges[j].EdgeType == (int)DBEdgeType.AuthoredBy || dBAccess.edges[j].EdgeType == (int)DBEdgeType.AuthoredBy)
             {
                 DBNode createdNode = GetNodeFromList(dBAccess.edges[j].Origin, dBAccess.nodes);
                 if (createdNode != null)
                 {
-                    if (createdNode.ObjectType != NodeType.User || createdNode.ObjectType != NodeType.Comment)
+                    if (createdNode.ObjectType != (int)DBObjectType.User || createdNode.ObjectType != (int)DBObjectType.Comment)
                     {
-                        if (createdNode.ObjectType == NodeType.Post)
+                        if (createdNode.ObjectType == (int)DBObjectType.Post)
                             PrintPost(createdNode, dBAccess.edges[j], dBAccess);
-                        else if (createdNode.ObjectType == NodeType.InformationRevealEvent)
+                        else if (createdNode.ObjectType == (int)DBObjectType.InformationRevealEvent)
                         {
                             PrintInformationRevealEvent(createdNode, dBAccess.edges[j], dBAccess);
                         }
@@ -159,7 +159,7 @@ public class DBTesting : MonoBehaviour
         //Print comments on this post
         for (int j = dbAccess.edges.Count - 1; j >= 0; j--)
         {
-            if (dbAccess.edges[j].Origin == postNode.Id && dbAccess.edges[j].EdgeType == DBEdgeType.Comment)
+            if (dbAccess.edges[j].Origin == postNode.Id && dbAccess.edges[j].EdgeType == (int)DBEdgeType.Comment)
                 PrintComment(GetNodeFromList(dbAccess.edges[j].Destination, dbAccess.nodes), dbAccess.edges[j], dbAccess);
         }
     }
@@ -171,7 +171,7 @@ public class DBTesting : MonoBehaviour
         // at the first match.
         for (int j = dbAccess.edges.Count - 1; j >= 0; j--)
         {
-            if (dbAccess.edges[j].Origin == commentNode.Id && dbAccess.edges[j].EdgeType == DBEdgeType.CreatedBy)
+            if (dbAccess.edges[j].Origin == commentNode.Id && dbAccess.edges[j].EdgeType == (int)DBEdgeType.AuthoredBy)
             {
                 userNode = GetNodeFromList(dbAccess.edges[j].Destination, dbAccess.nodes);
                 break;

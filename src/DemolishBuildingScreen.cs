@@ -148,11 +148,11 @@ public class DemolishBuildingScreen : KittyvilleScreenBase
 		for (int i = 0; i < couples.size; i++)
 		{
 			// Both partners of each couple are checked; only couples are scanned for workers.
-			if (couples[i].character1.Occupation.locationType == OccupationLocationType.Location && ToolBox.StringCompare(couples[i].character1.Occupation.location, GameWorld.GameState.currentBuilding.townKey))
+			if (couples[i].character1.Occupation.locationType == OccupationLocationType.Fixed && ToolBox.StringCompare(couples[i].character1.Occupation.location, GameWorld.GameState.currentBuilding.townKey))
 			{
 				betterList.Add(couples[i].character1);
 			}
-			if (couples[i].character2.Occupation.locationType == OccupationLocationType.Location && ToolBox.StringCompare(couples[i].character2.Occupation.location, GameWorld.GameState.currentBuilding.townKey))
+			if (couples[i].character2.Occupation.locationType == OccupationLocationType.Fixed && ToolBox.StringCompare(couples[i].character2.Occupation.location, GameWorld.GameState.currentBuilding.townKey))
 			{
 				betterList.Add(couples[i].character2);
 			}

@@ -230,7 +230,7 @@ public class DragCamera : MonoBehaviour
 
     // Moves to the passed position using the speed for moving, clamping the position to the map
     // 0.5f is an about right speed
-    public void MoveToPosition(Vector3 target, float speed)
+    public void MoveToPosition(Vector3 target, float speed = 5f)
     {
         // Cancels any drag first, so a drag cannot overwrite the new target.
         EndDrag();

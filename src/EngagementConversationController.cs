@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
-using DebugUtils;
 
 #region
 
-using Kittyville;
 
 #endregion
 

@@ -4,7 +4,6 @@ using UnityEngine;
 
 #region
 
-using Kittyville;
 
 #endregion
 

@@ -1,6 +1,4 @@
-using DebugUtils;
 using FullSerializer;
-using Kittyville;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -190,7 +188,7 @@ public class FriendChatController : LocationConversationController
 
         for (i = 0; i < friendsRelationships.Count; i++)
         {
-            if (friendsRelationships[i].relationshipType == RelationshipType.Stranger)
+            if (friendsRelationships[i].relationshipType == CharacterRelationshipType.NotEstablished)
             {
                 continue;
             }

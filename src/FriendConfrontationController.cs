@@ -1,6 +1,4 @@
-using DebugUtils;
 using FullSerializer;
-using Kittyville;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;

@@ -161,7 +161,7 @@ public class FriendImportScreen : MonoBehaviour
 		}
 		else
 		{
-			if(SocialManager.FriendLoginType == SocialManager.FriendFeaturesCondition.UseFacebook || SocialManager.FriendLoginType == SocialManager.FriendFeaturesCondition.BuiltIn)
+			if(SocialManager.FriendLoginType == SocialManager.FriendFeaturesCondition.UseFacebook || SocialManager.FriendLoginType == SocialManager.FriendFeaturesCondition.UsePlatform)
 			{
 				// The user has logged out at some point. We need them to log back in.
 				HideAll();

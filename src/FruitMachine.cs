@@ -232,7 +232,7 @@ public class FruitMachine : MonoBehaviour {
     void Update () {
         // Challenge mode runs the reels 1.75 times faster than level completion. Every timer and
         // velocity below uses this scaled time.
-        float timeMultiplier = mode == FruitMachineMode.LevelCompletion ? 1f : 1.75f;
+        float timeMultiplier = mode == FruitMachineMode.LoveHandle ? 1f : 1.75f;
         float time = Time.deltaTime * timeMultiplier;
 
         for ( int i = 0; i < 3; i++ ) {
@@ -448,7 +448,7 @@ public class FruitMachine : MonoBehaviour {
 
         // Only level-completion mode pays the jackpot here. Challenge mode pays its own bonus in
         // PostGameInteraction.
-        if ( mode == FruitMachineMode.LevelCompletion && CheckJackpot () ) {
+        if ( mode == FruitMachineMode.LoveHandle && CheckJackpot () ) {
             StartCoroutine ( MatchCoroutine () );
         } else {
             StartCoroutine ( PostGameWithDelay( 0.25f ) );
@@ -674,7 +674,7 @@ public class FruitMachine : MonoBehaviour {
     }
 
     public void PostGameInteraction () {
-        if ( mode == FruitMachineMode.LevelCompletion ) {
+        if ( mode == FruitMachineMode.LoveHandle ) {
             for ( int i = 0; i < 3; i ++ ) {
                 wheelClass[i].ActivateButton ();
             }
@@ -732,10 +732,10 @@ public class FruitMachine : MonoBehaviour {
 
                     // In this branch the mode is never level completion, so the wait is always 1
                     // second and the continue button is shown.
-                    var gameWaitTime = mode == FruitMachineMode.LevelCompletion ? 2.5f : 1f;
+                    var gameWaitTime = mode == FruitMachineMode.LoveHandle ? 2.5f : 1f;
 
                     CoroutineUtils.AfterGameSecondsCoroutine ( gameWaitTime, () => {
-                        if ( mode == FruitMachineMode.LevelCompletion ) {
+                        if ( mode == FruitMachineMode.LoveHandle ) {
                             Top.Instance.Kitty.Hide();
                             SceneToolbox.SetActive( gameObject, false );
                             if ( onGameComplete != null ) {
@@ -750,9 +750,9 @@ public class FruitMachine : MonoBehaviour {
 
                     if ( gameNudgesRemaining <= 0 ) {
                         ShowEndOfGameKitty( success, jackpot );
-                        var waitTime = mode == FruitMachineMode.LevelCompletion ? 2.5f : 1f;
+                        var waitTime = mode == FruitMachineMode.LoveHandle ? 2.5f : 1f;
                         CoroutineUtils.AfterGameSecondsCoroutine ( waitTime, () => {
-                            if ( mode == FruitMachineMode.LevelCompletion ) {
+                            if ( mode == FruitMachineMode.LoveHandle ) {
                                 Top.Instance.Kitty.Hide();
                                 SceneToolbox.SetActive( gameObject, false );
                                 if ( onGameComplete != null ) {
@@ -808,7 +808,7 @@ public class FruitMachine : MonoBehaviour {
         yield return new WaitForSeconds(time);
 
         if (Top.Instance.Kitty != null) {
-            if(mode == FruitMachineMode.LevelCompletion ) {
+            if(mode == FruitMachineMode.LoveHandle ) {
                 string faceName = KittyUIHelper.GetKittyFaceForUIKey("#kittyGame01");
                 Top.Instance.Kitty.ShowMessageAndTitle( "#kittyGame01", GameText.GetString("#kittyGame01"), GameText.GetString("#kittyGame02"), faceName, kittyOnMachineUI, true );
             } else {

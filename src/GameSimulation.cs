@@ -620,7 +620,7 @@ public class GameSimulation
 
                     if (neighboursHouseProximity != null)
                     {
-                        if (neighboursHouseProximity.proximityType == BuildingProximity.ProximityType.Neighbour)
+                        if (neighboursHouseProximity.proximityType == BuildingProximityType.Neighbour)
                         {
                             neighbours.Add(theirCouple);
                         }
@@ -1014,7 +1014,7 @@ public class GameSimulation
                         BuildingProximity proximityData = LocationHelper.GetProximityDataForCharactersHouses(character, otherCharacter);
                         if (proximityData != null)
                         {
-                            if (proximityData.proximityType == BuildingProximity.ProximityType.Neighbour)
+                            if (proximityData.proximityType == BuildingProximityType.Neighbour)
                             {
                                 // Neighbours who already spend an hour together today are not
                                 // paired again.
@@ -1098,7 +1098,7 @@ public class GameSimulation
                         CharacterRelationship relationship = character.Relationships.GetRelationshipWithCharacter(otherCharacter.GetCharacterID());
                         // Chance meetings only happen with neutral acquaintances or friends above
                         // level 0.
-                        if (relationship.relationshipType == CharacterRelationshipType.Neutral ||
+                        if (relationship.relationshipType == CharacterRelationshipType.NotEstablished ||
                             (relationship.relationshipType == CharacterRelationshipType.Friend && relationship.level != 0))
                         {
                             possibleSerendipitousCharacters.Add(charactersToProcessList[charIndex]);

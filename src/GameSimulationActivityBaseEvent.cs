@@ -170,7 +170,7 @@ public abstract class GameSimulationActivityBaseEvent : GameSimulationEventBase
     {
         PlannedEvent plannedProposalEvent = ToolBox.Find<PlannedEvent>(gameState.plannedEvents, (pe) =>
         {
-            if (pe.eventType == PlannedEventType.LevelUp && pe.clientCharacterID == character1.GetCharacterID() && pe.otherCharacterID == character2.GetCharacterID())
+            if (pe.eventType == PlannedEventType.RelationshipUp && pe.clientCharacterID == character1.GetCharacterID() && pe.otherCharacterID == character2.GetCharacterID())
             {
                 return true;
             }
@@ -261,7 +261,7 @@ public abstract class GameSimulationActivityBaseEvent : GameSimulationEventBase
         PrivateMessageThread thread = gameState.privateMessageInbox.GetThreadForCharacter(character1.GetCharacterID());
         RelationshipThresholdMessage pm = thread.Find<RelationshipThresholdMessage>(delegate(RelationshipThresholdMessage rtm)
         {
-            if (rtm.actionState == ActionMessageState.Available && rtm.subjectCharacterID == character2.GetCharacterID() && rtm.relationshipScore < Thresholds.MidLoveScore())
+            if (rtm.actionState == ActionMessageState.NotStarted && rtm.subjectCharacterID == character2.GetCharacterID() && rtm.relationshipScore < Thresholds.MidLoveScore())
             {
                 return true;
             }
@@ -281,7 +281,7 @@ public abstract class GameSimulationActivityBaseEvent : GameSimulationEventBase
                 {
                     PlannedEvent pe = gameState.plannedEvents[i];
 
-                    if ((pe.eventType == PlannedEventType.LevelUp && pm.relationshipScore >= Thresholds.MidLoveScore())
+                    if ((pe.eventType == PlannedEventType.RelationshipUp && pm.relationshipScore >= Thresholds.MidLoveScore())
                         || (pe.eventType == PlannedEventType.RelationshipDown && pm.relationshipScore < Thresholds.MidLoveScore()))
                     {
                         if (pe.clientCharacterID == character1.Relationships.PartnerRelationship.characterID && pe.otherCharacterID == character1.GetCharacterID())

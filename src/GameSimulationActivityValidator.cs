@@ -60,7 +60,7 @@ public static class GameSimulationActivityValidator
             while (character.State.adviceTracking.TryGetAdviceForCategory<ActivityCategoryAdvice>(AdviceCategory.ActivityCategory, adIndex, out advice))
             {
                 ++adIndex;
-                if (advice.rule == AdviceRule.Avoid)
+                if (advice.rule == ActivityAdviceBase.ActivityAdviceRule.Stop)
                 {
                     if ((scheduleActivity.scheduleType == ScheduleActivityType.Active && advice.activityCategory == ActivityCategoryAdvice.ActivityCategory.Active)
                         || (scheduleActivity.scheduleType == ScheduleActivityType.Relaxing && advice.activityCategory == ActivityCategoryAdvice.ActivityCategory.Relaxed)
@@ -89,7 +89,7 @@ public static class GameSimulationActivityValidator
             while (character.State.adviceTracking.TryGetAdviceForCategory<ActivityAdvice>(AdviceCategory.Activity, adIndex, out advice))
             {
                 ++adIndex;
-                if (advice.rule == AdviceRule.Avoid && advice.targetCharacterID != character.GetCharacterID())
+                if (advice.rule == ActivityAdviceBase.ActivityAdviceRule.Stop && advice.targetCharacterID != character.GetCharacterID())
                 {
                     // Interest advice matches on the activity's associated key, other advice on
                     // its activity key.

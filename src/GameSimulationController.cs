@@ -422,7 +422,7 @@ public class GameSimulationController : MonoBehaviour
                     sceneRoot.ShowTutorialThenEnableInput("#tutScheduledEvent1");
                 }
             }
-            else if (nextEvent.eventType == PlannedEventType.Proposal)
+            else if (nextEvent.eventType == PlannedEventType.RelationshipUp)
             {
                 if (!GameWorld.GameState.player.tutorial.HasSeenMessage("#tutFirstProposal1"))
                 {

@@ -118,7 +118,7 @@ public class GameSimulationInteractionActivityEvent : GameSimulationSoloActivity
     private void LookToMakeFriends(GameState gameState, Character character1, Character character2)
     {
         CharacterRelationship relationshipWithCharacter = character1.Relationships.GetRelationshipWithCharacter(character2.GetCharacterID());
-        if (relationshipWithCharacter.relationshipType == RelationshipType.Acquaintance)
+        if (relationshipWithCharacter.relationshipType == CharacterRelationshipType.NotEstablished)
         {
             CharacterRelationshipUpdater characterRelationshipUpdater = new CharacterRelationshipUpdater();
             characterRelationshipUpdater.MakeAcquaintances(gameState, character1, character2, this.dateTime, ActivityHelper.characterScoring);

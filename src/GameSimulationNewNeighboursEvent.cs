@@ -24,7 +24,7 @@ public class GameSimulationNewNeighboursEvent : GameSimulationEventBase
             // If the poster is scheduled to be asleep at this hour, the "sleeping" criterion is
             // added to the post.
             ScheduleActivity scheduleActivity = characterByID.schedule.Today.GetScheduleActivityForHour(this.dateTime.Hour);
-            if (scheduleActivity != null && scheduleActivity.scheduleType == ScheduleActivity.ScheduleType.Sleep)
+            if (scheduleActivity != null && scheduleActivity.scheduleType == ScheduleActivityType.Sleep)
             {
                 socialMediaPostingCriteria.Add("sleeping");
             }
@@ -58,7 +58,7 @@ public class GameSimulationNewNeighboursEvent : GameSimulationEventBase
                     if (characterByID4 != null)
                     {
                         scheduleActivity = characterByID4.schedule.Today.GetScheduleActivityForHour(this.dateTime.Hour);
-                        if (scheduleActivity != null && scheduleActivity.scheduleType == ScheduleActivity.ScheduleType.Sleep)
+                        if (scheduleActivity != null && scheduleActivity.scheduleType == ScheduleActivityType.Sleep)
                         {
                             socialMediaPostingCriteria.Add("sleeping");
                         }

@@ -52,7 +52,7 @@ public class GameSimulationPostJobAdEvent : GameSimulationActivityBaseEvent
         for (int i = 0; i < GameWorld.GameState.map.buildings.size; i++)
         {
             Building building = GameWorld.GameState.map.buildings[i];
-            if (building.buildingType != BuildingType.Player && building.buildingType != BuildingType.KittyHQ && building.spreadsheetKey != LocationHelper.outOfTownLocationKey)
+            if (building.buildingType != BuildingType.House && building.buildingType != BuildingType.KittyHQ && building.spreadsheetKey != LocationHelper.outOfTownLocationKey)
             {
                 GameSimulationPostJobAdEvent.potentialLocations.Add(GameWorld.GameState.map.buildings[i].townKey);
             }

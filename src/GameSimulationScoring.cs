@@ -60,7 +60,7 @@ public static class GameSimulationScoring
     public static void CharacterInteractionResponseUpdate(Character respondingCharacter, Character opinionCharacter, GameSimulationCharacterInteraction interaction, DateTime dateTime)
     {
         CharacterRelationship relationshipWithCharacter = respondingCharacter.Relationships.GetRelationshipWithCharacter(opinionCharacter.GetCharacterID());
-        if (relationshipWithCharacter.relationshipType != RelationshipType.Stranger)
+        if (relationshipWithCharacter.relationshipType != CharacterRelationshipType.NotEstablished)
         {
             if (interaction.HasCharacterJudgement())
             {

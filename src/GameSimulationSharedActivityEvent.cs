@@ -258,7 +258,7 @@ public class GameSimulationSharedActivityEvent : GameSimulationActivityBaseEvent
 	{
 		// Characters can become aquaintances if they have a positive interaction - does not depend on their relationship with each other as a result of sharing the activity.
 		CharacterRelationship relationshipWithCharacter = character1.Relationships.GetRelationshipWithCharacter(character2.GetCharacterID());
-		if (relationshipWithCharacter.relationshipType == RelationshipType.Stranger)
+		if (relationshipWithCharacter.relationshipType == CharacterRelationshipType.NotEstablished)
 		{
 			CharacterRelationshipUpdater relationshipUpdater = new CharacterRelationshipUpdater();
 

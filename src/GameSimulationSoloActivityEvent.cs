@@ -29,7 +29,7 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
                 int loveScore = this.characterInfo.character.Relationships.loveScore;
                 this.HandleSoloActivity(this.characterInfo);
                 GameSimulationScoring.SoloActivityUpdate(this.characterInfo.character, this.characterInfo.activity, this.dateTime);
-                GameSimulationActivityBaseEvent.HandleLoveScoreUpdate(gameState, this.characterInfo, loveScore);
+                base.HandleLoveScoreUpdate(gameState, this.characterInfo, loveScore);
                 this.DoTimelineUpdate(gameState);
             }
         }
@@ -179,7 +179,7 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
             }
             else
             {
-                GameSimulationActivityBaseEvent.DoRegularSocialTimelineUpdate(gameState, this.characterInfo, null, false);
+                base.DoRegularSocialTimelineUpdate(gameState, this.characterInfo, null, false);
             }
         }
         return num > -1;

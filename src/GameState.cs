@@ -396,7 +396,7 @@ public class GameState
                         continue;
                     }
 
-                    MapNode mapNode = map.mapNodes[point];
+                    GameMap.MapNode mapNode = map.mapNodes[point];
                     if(mapNode.isRoad)
                     {
                         houseConnectionNodes.RemoveAt(i);
@@ -615,7 +615,7 @@ public class GameState
                 // Clears activities at the building from the current hour on. Past hours of today
                 // are left as they were.
                 allCharacters[i].schedule.RemoveActivitiesAtLocation(building.townKey, gameTime.CurrentHour, false);
-                if (allCharacters[i].Occupation.locationType == OccupationLocationType.placeOfInterest)
+                if (allCharacters[i].Occupation.locationType == OccupationLocationType.Fixed)
                 {
                     if(ToolBox.StringCompare(allCharacters[i].Occupation.location, building.townKey))
                     {
@@ -654,7 +654,7 @@ public class GameState
                 {
                     // These events already put a relationship message in flight. It is set back to
                     // NotStarted so the meeting can be offered again.
-                    if (plannedEvent.eventType == PlannedEventType.SchedulerFun || plannedEvent.eventType == PlannedEventType.RelationshipDown)
+                    if (plannedEvent.eventType == PlannedEventType.RelationshipUp || plannedEvent.eventType == PlannedEventType.RelationshipDown)
                     {
                         // Update message to be NOT STARTED as we didn't actually meet.
                         PrivateMessageThread thread = privateMessageInbox.GetThreadForCharacter(plannedEvents[i].clientCharacterID);
@@ -915,7 +915,7 @@ public class GameState
         {
             RemoveCoupleFromTown(couple);
             
-            DBObjectType objectType = evicted ? DBObjectType.FactCoupleWasEvictedFromTown : DBObjectType.FactCoupleBrokeUp;
+            DBObjectType objectType = evicted ? DBObjectType.CoupleEvicted : DBObjectType.CoupleBrokeUpEvent;
             GameTools.socialMediaPosting.PostEvent(objectType, couple.character1, couple.character2, string.Empty, gameTime.CurrentDateTime);
             gameSimulation.markSocialTimelineAsChanged = true;
         }

@@ -16,7 +16,7 @@ public class GameStateProcessor : fsObjectProcessor
         GameState gameState = instance as GameState;
 
         // Connect before FixGameTime, because the repair queries the database.
-        gameState.database.Connect();
+        gameState.database.Connect(false);
         gameState.dbAccess = new DBAccess(gameState.database);
 
         FixGameTime(gameState);

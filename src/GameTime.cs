@@ -11,6 +11,7 @@ public class GameTime
     public static readonly float SECONDS_IN_DAY = 24 * 60 * 60;
     public static readonly float SECONDS_PER_HOUR = 60 * 60;
     public static readonly float SECONDS_PER_MINUTE = 60;
+    public static readonly int HOURS_PER_DAY = 24;
 
     public int CurrentHour
     {

@@ -417,7 +417,7 @@ public class HelpCharacterScreen : KittyvilleScreenBase
 		}
 		else if (helpEvent.playerEvent != null)
 		{
-			if (helpEvent.playerEvent.eventType == PlayerEventType.FriendsVent)
+			if (helpEvent.playerEvent.eventType == PlayerEventType.PartnerChat)
 			{
 				Top.Instance.innerFlow = 4;
 			}

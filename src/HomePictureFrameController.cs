@@ -1,5 +1,4 @@
 using FullSerializer;
-using ObsaVan;
 using UnityEngine;
 using UnityEngine.UI;
 

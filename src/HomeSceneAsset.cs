@@ -1,5 +1,4 @@
 using System;
-using ObsaVan;
 using UnityEngine;
 
 [Serializable]

@@ -971,7 +971,7 @@ public static class InterestOccupationHelper
         }
     }
 
-    public static string GetOccupationString(string key, bool includeArticle)
+    public static string GetOccupationString(string key, bool includeArticle = false)
     {
         if (includeArticle)
         {

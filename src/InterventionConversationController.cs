@@ -466,7 +466,7 @@ public class InterventionConversationController : LocationConversationController
 
         // A house at 20,20 is created so that the couple has a home for the schedule and
         // isPartnersHouse checks.
-        Building building = GameWorld.GameState.AddBuildingToKittyville(20, 20, Vector3.one, BuildingType.House, buildingStyleId: "#house004");
+        Building building = GameWorld.GameState.AddBuildingToKittyville(20, 20, Vector3.one, BuildingType.House, spreadsheetKey: "#house004");
         GameWorld.GameState.MoveCoupleIntoBuilding(couple, building);
 
         //give the other partner some active advice

@@ -648,7 +648,7 @@ public class JarOpener : MonoBehaviour
         if (cheatButtonObject == null)
         {
             cheatButtonObject = GameObject.Instantiate(cheatButtonPrefab);
-            SceneToolbox.SetParent(cheatButtonObject, cheatButtonParent, keepLocalPosition: false);
+            SceneToolbox.SetParent(cheatButtonObject, cheatButtonParent, worldPositionStays: false);
             cheatButtonObject.transform.localPosition = Vector3.zero;
 
             Button cheatButton = cheatButtonObject.GetComponent<Button>();

@@ -1,6 +1,4 @@
 using UnityEngine;
-using GameWorld;
-using Framework.Unity;
 
 /// <summary>
 /// Keeps the scene's KittyvilleBuilding components in step with GameState: places, removes and
@@ -28,12 +26,12 @@ public class KittyvilleBuilder : MonoBehaviour
 
     private void OnEnable()
     {
-        GameState.map.onMapSizeChanged += OnMapSizeChanged;
+        GameWorld.GameState.map.onMapSizeChanged += OnMapSizeChanged;
     }
 
     private void OnDisable()
     {
-        GameState.map.onMapSizeChanged -= OnMapSizeChanged;
+        GameWorld.GameState.map.onMapSizeChanged -= OnMapSizeChanged;
     }
 
     /// <summary>
@@ -42,7 +40,7 @@ public class KittyvilleBuilder : MonoBehaviour
     /// </summary>
     private void OnMapSizeChanged()
     {
-        Building townHallBuilding = GameState.GetBuilding(LocationHelper.outOfTownLocationKey);
+        Building townHallBuilding = GameWorld.GameState.GetBuilding(LocationHelper.outOfTownLocationKey);
         KittyvilleBuilding kittyvilleBuilding = FindKittyvilleBuildingForBuilding(townHallBuilding);
         if (townHallBuilding != null && kittyvilleBuilding != null)
         {
@@ -78,7 +76,7 @@ public class KittyvilleBuilder : MonoBehaviour
     {
         buildArea.RebuildObjectLists();
         bool isTileUsedByMisc = buildArea.IsTileUsed(buildArea.allIsoObjects, (int) tilePos.x, (int) tilePos.y);
-        bool isTileAvailableOnMap = GameState.map.IsTileAvailable(new IntVector2(tilePos.x,tilePos.y));
+        bool isTileAvailableOnMap = GameWorld.GameState.map.IsTileAvailable(new IntVector2(tilePos.x,tilePos.y));
         if (!isTileUsedByMisc && isTileAvailableOnMap)
         {
             return true;
@@ -116,10 +114,10 @@ public class KittyvilleBuilder : MonoBehaviour
     /// </summary>
     public void CreateLinkingRoad(KittyvilleBuilding building)
     {
-        Building kittyTowers = GameState.GetBuilding(LocationHelper.kittyTowers);
-        IntVector2 closestNode = GameState.map.GetClosestAvailableMapNodeToPoint(kittyTowers.position, true);
+        Building kittyTowers = GameWorld.GameState.GetBuilding(LocationHelper.kittyTowers);
+        IntVector2 closestNode = GameWorld.GameState.map.GetClosestAvailableMapNodeToPoint(kittyTowers.position, true);
 
-        BetterList<IntVector2> road = GameState.map.CreateRoadToBuilding(closestNode, building.building, buildArea.currentRoadIndex);
+        BetterList<IntVector2> road = GameWorld.GameState.map.CreateRoadToBuilding(closestNode, building.building, buildArea.currentRoadIndex);
         CreateRoad(road);
         UpdateBuildingProximityLists();
     }
@@ -148,7 +146,7 @@ public class KittyvilleBuilder : MonoBehaviour
         kittyvilleBuildingList.Remove(building);
         if (updateGameState)
         {
-            GameState.RemoveBuildingFromKittyville(building.building);
+            GameWorld.GameState.RemoveBuildingFromKittyville(building.building);
         }
         UpdateBuildingProximityLists();
         buildArea.BuildingsChanged();
@@ -188,11 +186,11 @@ public class KittyvilleBuilder : MonoBehaviour
     /// </summary>
     public KittyvilleBuilding GetKittyTowersBuilding()
     {
-        for (int i = 0; i < GameState.kittyvilleBuildings.size; i++)
+        for (int i = 0; i < GameWorld.GameState.kittyvilleBuildings.size; i++)
         {
-            if (GameState.kittyvilleBuildings[i].buildingType == BuildingType.KittyHQ)
+            if (GameWorld.GameState.kittyvilleBuildings[i].buildingType == BuildingType.KittyHQ)
             {
-                return FindKittyvilleBuildingForBuilding(GameState.kittyvilleBuildings[i]);
+                return FindKittyvilleBuildingForBuilding(GameWorld.GameState.kittyvilleBuildings[i]);
             }
         }
         return null;
@@ -208,18 +206,18 @@ public class KittyvilleBuilder : MonoBehaviour
     /// </summary>
     public void Setup()
     {
-        CreateRoad(GameState.map.roads);
+        CreateRoad(GameWorld.GameState.map.roads);
 
-        for (int i = 0; i < GameState.kittyvilleBuildings.size; i++)
+        for (int i = 0; i < GameWorld.GameState.kittyvilleBuildings.size; i++)
         {
-            Building building = GameState.kittyvilleBuildings[i];
+            Building building = GameWorld.GameState.kittyvilleBuildings[i];
             KittyvilleBuilding kittyvilleBuilding = PlaceBuildingAtFloorGridIndex(building.gridPositionX, building.gridPositionY, building, true);
 
             // The out-of-town building faces based on which map edge it lies beyond. When it is
             // outside on both axes, SouthWest wins because it is applied last.
             if (building.spreadsheetKey == LocationHelper.outOfTownLocationKey)
             {
-                Bounds mapBounds = GameState.map.GetBounds();
+                Bounds mapBounds = GameWorld.GameState.map.GetBounds();
 
                 if (building.position.x > (int)mapBounds.max.x || building.position.x < (int)mapBounds.min.x)
                 {

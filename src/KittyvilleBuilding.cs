@@ -1,7 +1,5 @@
 using IsoTools;
 using UnityEngine;
-using GameWorld;
-using Framework.Unity;
 
 [System.Serializable]
 public class KittyvilleBuildingMapDefinition
@@ -361,7 +359,7 @@ public class KittyvilleBuilding : MonoBehaviour
 
     private float GetMinDistanceBetweenBuildings(KittyvilleBuilding buildingOne, KittyvilleBuilding buildingTwo)
     {
-        float value = GameState.map.GetRoadDistanceBetweenBuildings(buildingOne.building, buildingTwo.building);
+        float value = GameWorld.GameState.map.GetRoadDistanceBetweenBuildings(buildingOne.building, buildingTwo.building);
         return value;
     }
 

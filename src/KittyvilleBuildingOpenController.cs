@@ -1,8 +1,4 @@
 using UnityEngine;
-using Framework.DataModel;
-using GameWorld;
-using GameWorld.Chibis;
-using Framework.Unity;
 
 [RequireComponent(typeof(KittyvilleBuilding))]
 public class KittyvilleBuildingOpenController : MonoBehaviour
@@ -29,7 +25,7 @@ public class KittyvilleBuildingOpenController : MonoBehaviour
         }
 
         // Applies the current hour straight away rather than waiting for the next change.
-        OnGameTimeHourChanged(GameTime.CurrentHour);
+        OnGameTimeHourChanged(GameWorld.GameTime.CurrentHour);
     }
 
     private void OnEnable()
@@ -40,18 +36,18 @@ public class KittyvilleBuildingOpenController : MonoBehaviour
         }
 
         // Removing before adding keeps a repeated enable from subscribing twice.
-        GameState.gameSimulation.HourChanged -= OnGameTimeHourChanged;
-        GameState.gameSimulation.HourChanged += OnGameTimeHourChanged;
+        GameWorld.GameState.gameSimulation.HourChanged -= OnGameTimeHourChanged;
+        GameWorld.GameState.gameSimulation.HourChanged += OnGameTimeHourChanged;
     }
 
     private void OnDisable()
     {
-        GameState.gameSimulation.HourChanged -= OnGameTimeHourChanged;
+        GameWorld.GameState.gameSimulation.HourChanged -= OnGameTimeHourChanged;
     }
 
     private void OnDestroy()
     {
-        GameState.gameSimulation.HourChanged -= OnGameTimeHourChanged;
+        GameWorld.GameState.gameSimulation.HourChanged -= OnGameTimeHourChanged;
     }
 
     /// <summary>
@@ -86,6 +82,6 @@ public class KittyvilleBuildingOpenController : MonoBehaviour
 
     public void ForceUpdate()
     {
-        OnGameTimeHourChanged(GameTime.CurrentHour);
+        OnGameTimeHourChanged(GameWorld.GameTime.CurrentHour);
     }
 }

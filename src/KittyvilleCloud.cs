@@ -1,6 +1,4 @@
 using UnityEngine;
-using GameWorld;
-using Framework.Unity;
 
 [ExecuteInEditMode]
 public class KittyvilleCloud : MonoBehaviour
@@ -70,7 +68,7 @@ public class KittyvilleCloud : MonoBehaviour
             // Clouds move at game speed and freeze when the game is paused.
             mainModule.simulationSpeed = pace;
             //Rain particle stuff
-            if (GameState.isRaining && !isRaining)
+            if (GameWorld.GameState.isRaining && !isRaining)
             {
                 // In the editor the rain colour is re-applied so Inspector changes to it show up.
                 if (Application.isEditor)
@@ -83,7 +81,7 @@ public class KittyvilleCloud : MonoBehaviour
                 isRaining = true;
                 ChangeParticleSystemColor(rainingColorKeyArray);
             }
-            else if (!GameState.isRaining && isRaining)
+            else if (!GameWorld.GameState.isRaining && isRaining)
             {
                 isRaining = false;
                 ChangeParticleSystemColor(regularColorKeyArray);

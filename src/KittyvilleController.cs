@@ -801,7 +801,7 @@ public class KittyvilleController : MonoBehaviour
         // The alarm plays only on the map screen with player events pending, no cars moving, no
         // message open and the game not paused.
         if (GameWorld.GameState.gameSimulation.playerEventList.Count > 0
-            && this.sceneRoot.CurrentScreenFlow == KittyvilleSceneFlow.Map
+            && this.sceneRoot.CurrentScreenFlow == KittyvilleSceneFlow.Kittyville
             && !this.traffic.areCarsMoving
             && !Top.Instance.IsKittyMessageOpen() && !isPaused)
         {

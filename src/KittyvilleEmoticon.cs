@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GameWorld;
 
 public class KittyvilleEmoticon : MonoBehaviour
 {

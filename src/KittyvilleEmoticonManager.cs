@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameWorld;
 
 public class KittyvilleEmoticonManager : MonoBehaviour
 {
@@ -63,7 +62,7 @@ public class KittyvilleEmoticonManager : MonoBehaviour
 				
 				// Assumes the town key resolves to a building that has a scene object; a missing
 				// one would throw on the position read.
-				KittyvilleBuilding kittyvilleBuilding = sceneRoot.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(GameState.GetBuilding(tempStruct.townKey));
+				KittyvilleBuilding kittyvilleBuilding = sceneRoot.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(GameWorld.GameState.GetBuilding(tempStruct.townKey));
 				
 				Vector3 pos = kittyvilleBuilding.transform.position;
 				if(kittyvilleBuilding.uiTransform != null)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using IsoTools;
-using GameWorld;
 
 public class KittyvilleGrassGen : MonoBehaviour
 {
@@ -55,14 +54,14 @@ public class KittyvilleGrassGen : MonoBehaviour
 
 	void OnEnable()
 	{
-		GameState.map.onMapSizeChanged += new System.Action(this.MapSizeChanged);
-		GameState.map.onMapChanged += new System.Action(this.MapChanged);
+		GameWorld.GameState.map.onMapSizeChanged += new System.Action(this.MapSizeChanged);
+		GameWorld.GameState.map.onMapChanged += new System.Action(this.MapChanged);
 	}
 
 	void OnDisable()
 	{
-		GameState.map.onMapSizeChanged -= new System.Action(this.MapSizeChanged);
-		GameState.map.onMapChanged -= new System.Action(this.MapChanged);
+		GameWorld.GameState.map.onMapSizeChanged -= new System.Action(this.MapSizeChanged);
+		GameWorld.GameState.map.onMapChanged -= new System.Action(this.MapChanged);
 	}
 
 	void Start()
@@ -114,7 +113,7 @@ public class KittyvilleGrassGen : MonoBehaviour
 		ObjectPool.ResetPool(this.fenceNW);
 		ObjectPool.ResetPool(this.fenceSE);
 		ObjectPool.ResetPool(this.fenceNE);
-		GameMap map = GameState.map;
+		GameMap map = GameWorld.GameState.map;
 		this.fencePieces.Clear();
 		Bounds mapBounds = map.GetBounds();
 		IntVector2 min = new IntVector2(mapBounds.min.x, mapBounds.min.y);
@@ -177,7 +176,7 @@ public class KittyvilleGrassGen : MonoBehaviour
 	{
 		KittyvilleSceneRoot sceneRoot = Top.Instance.sceneRoot as KittyvilleSceneRoot;
 		IsoWorld isoWorld = sceneRoot.isoWorld;
-		GameMap map = GameState.map;
+		GameMap map = GameWorld.GameState.map;
 		Bounds mapBounds = map.GetBounds();
 		IntVector2 min = new IntVector2(mapBounds.min.x, mapBounds.min.y);
 		IntVector2 max = new IntVector2(mapBounds.max.x, mapBounds.max.y);

@@ -198,7 +198,7 @@ public class KittyvilleMapOverlay : MonoBehaviour
         for(int i = 0; i < buildings.size; i++)
         {
             Building building = buildings[i];
-            if(building.couple == null && building.buildingType == Building.BuildingType.HOUSE)
+            if(building.couple == null && building.buildingType == BuildingType.House)
             {
                 GameObject indi = ObjectPool.Instantiate(emptyHouseIndicatorPrefab, emptyHouseIndicatorContainer.transform);
                 KittyvilleBuilding kittyvilleBuilding = sceneRoot.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(building);

@@ -97,7 +97,7 @@ public class KittyvilleSceneRoot : SceneRoot
         }
     }
 
-    private MasterAudio.PlaySoundResult mapMusicSound;
+    private PlaySoundResult mapMusicSound;
     /// <summary>
     /// True only once map music has been started and its variation is still playing.
     /// </summary>

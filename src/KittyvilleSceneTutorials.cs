@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using KittyTags;
 
 /// <summary>
 /// Handles tutorial actions sent by Kitty's messages: unlocks features and points the tutorial

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DebugUtils;
 
 /// <summary>
 /// Scene root holding the background, foreground and kept-object parents for a loaded scene.

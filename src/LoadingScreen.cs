@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
-using ModelShark;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,4 +1,3 @@
-using ModelShark;
 using System.Collections.Generic;
 using UnityEngine;
 

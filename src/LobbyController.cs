@@ -1177,7 +1177,7 @@ public class LobbyController : MonoBehaviour
             dialogueLine = "#salesman16";
             SalesmanDialogue();
         }
-        else if (Top.Instance.TryToMakePurchase((uint) (loveJuiceCost * option), freebiesFree: true))
+        else if (Top.Instance.TryToMakePurchase((uint) (loveJuiceCost * option), spendPlayerCoins: true))
         {
             SceneToolbox.SetActive(lovePotionOptions.gameObject, false);
             SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("salesman");

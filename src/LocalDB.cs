@@ -4,22 +4,7 @@ using UnityEngine;
 using SQLite4Unity3d;
 using Random = UnityEngine.Random;
 
-using Debug = DebugUtils.Debug;
 using Object = UnityEngine.Object;
-
-/// <summary>
-/// Members are stored by their integer value in DBNode.ObjectType, so reordering or inserting
-/// members changes what existing rows mean.
-/// </summary>
-public enum DBObjectType
-{
-	User,
-	Subject,
-	Lesson,
-	Section,
-	Topic,
-	Exercise
-}
 
 public class DBNode
 {

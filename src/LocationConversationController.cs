@@ -1,6 +1,5 @@
 using UnityEngine;
 using FullSerializer;
-using DebugUtils;
 using System;
 
 /// <summary>
@@ -84,11 +83,11 @@ public abstract class LocationConversationController : MonoBehaviour
 
         // Activate Idle Anims for Visuals
         ConversationCharacter clientConversationCharacter = clientVisuals.GetComponent<ConversationCharacter>();
-        clientConversationCharacter.Animator.IdleAtPlayer( atCenter: false );
+        clientConversationCharacter.Animator.IdleAtPlayer( lookAtPlayerDuringIdle: false );
 
         if (other != null) {
             ConversationCharacter otherConversationCharacter = friendVisuals.GetComponent<ConversationCharacter>();
-            otherConversationCharacter.Animator.IdleAtPlayer( atCenter: false );
+            otherConversationCharacter.Animator.IdleAtPlayer( lookAtPlayerDuringIdle: false );
         }
 
         // Load Story Context
@@ -239,8 +238,8 @@ public abstract class LocationConversationController : MonoBehaviour
                     characterRelationshipUpdater.SendRelationshipThresholdPM(
                         partner, 
                         character,
-                        firstThreshold: false, //break-up
-                        currentDateTime: GameWorld.GameTime.CurrentDateTime
+                        isPositiveMessage: false, //break-up
+                        dateTime: GameWorld.GameTime.CurrentDateTime
                     );
 
                     // remove any planned activities other than inviting the player to an event this hour
@@ -256,8 +255,8 @@ public abstract class LocationConversationController : MonoBehaviour
                     characterRelationshipUpdater.SendRelationshipThresholdPM(
                         character, 
                         partner, 
-                        firstThreshold: true, //get-together
-                        currentDateTime: GameWorld.GameTime.CurrentDateTime
+                        isPositiveMessage: true, //get-together
+                        dateTime: GameWorld.GameTime.CurrentDateTime
                     );
                 }
             }
@@ -270,7 +269,7 @@ public abstract class LocationConversationController : MonoBehaviour
     /// </summary>
     protected void RemovePlannedProposalEvent(Character character1, Character character2) {
 
-        PlannedEvent plannedProposalEvent = ToolBox.Find<PlannedEvent>(GameWorld.GameState.plannedEvents, pe => { if (pe.eventType == PlannedEventType.ProposalInvite && pe.clientCharacterID == character1.GetCharacterID() && pe.otherCharacterID == character2.GetCharacterID()) { return true; } return false;});
+        PlannedEvent plannedProposalEvent = ToolBox.Find<PlannedEvent>(GameWorld.GameState.plannedEvents, pe => { if (pe.eventType == PlannedEventType.RelationshipUp && pe.clientCharacterID == character1.GetCharacterID() && pe.otherCharacterID == character2.GetCharacterID()) { return true; } return false;});
         if (plannedProposalEvent != null) {
 
             GameWorld.GameState.plannedEvents.Remove(plannedProposalEvent);

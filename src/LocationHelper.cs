@@ -289,7 +289,7 @@ public static class LocationHelper
         return randomLocation;
     }
     
-    public static string GetRandomActivityLocationInTown(bool includeHouses, bool includeUtilities)
+    public static string GetRandomActivityLocationInTown(bool includeHouses = false, bool includeUtilities = true)
     {
         // Returns an empty string early when the count finds nothing; the count here always
         // includes utilities.
@@ -347,7 +347,7 @@ public static class LocationHelper
         return string.Empty;
     }
     
-    public static int GetNumberOfActivityLocationsInTown(bool includeHouses, bool includeUtilities = true)
+    public static int GetNumberOfActivityLocationsInTown(bool includeHouses = false, bool includeUtilities = true)
     {
         int numberOfActivityLocations = 0;
         for (int i = 0; i < GameWorld.GameState.kittyvilleBuildings.size; i++)

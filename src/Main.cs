@@ -578,7 +578,7 @@ public class Top : MonoBehaviour
 		return worldPosition;
 	}
 
-	public LTDescr AnimateObjectToCoins(GameObject go, Camera renderCamera)
+	public LTDescr AnimateObjectToCoins(GameObject go, Camera renderCamera = null)
 	{
 		// Without a render camera the UI position is used as a world position directly.
 		Vector3 targetPosition = instance.kittyPauseButton.GetCoinTextPosition();

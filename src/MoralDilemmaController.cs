@@ -97,7 +97,7 @@ public class MoralDilemmaController : NPCPanicConversationController
         else if (ToolBox.StringCompare(nodeName, "Add Coins"))
         {
             int coins = (int)inputData.AsDictionary["coins"].AsInt64;
-            GameWorld.GameState.AddCoins(coins, addCoinFromCash: true);
+            GameWorld.GameState.AddCoins(coins, updateWeeklyMissionStat: true);
             Top.Instance.UpdateCoins(true);
             CoroutineUtils.AfterGameSecondsCoroutine(1f, ContinueAfterCoinsAddedOrRemoved);
         }

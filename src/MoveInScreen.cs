@@ -58,7 +58,7 @@ public class MoveInScreen : KittyvilleScreenBase
             float bestDistance = float.PositiveInfinity;
             for (int i = 0; i < buildingsList.size; i++)
             {
-                if ((buildingsList[i].couple == null) && (buildingsList[i].buildingType == BuildingType.PlayerHouse))
+                if ((buildingsList[i].couple == null) && (buildingsList[i].buildingType == BuildingType.House))
                 {
                     selectedHouse = buildingsList[i];
                     Vector3 currentPosition = this.SceneRoot.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(selectedHouse).transform.position;
@@ -101,7 +101,7 @@ public class MoveInScreen : KittyvilleScreenBase
         KittyvilleBuilding kittyvilleBuilding = selectedGO.GetComponent<KittyvilleBuilding>();
         Building building = kittyvilleBuilding.building;
 
-        if(building.buildingType == BuildingType.PlayerHouse)
+        if(building.buildingType == BuildingType.House)
         {
             if(building.couple == null)
             {

@@ -86,7 +86,7 @@ public class OfficeComeOutController : MonoBehaviour
             // A problem that was NotShared becomes SharedWithPlayer and is remembered; a problem
             // already shared is left as it is.
             if (comingOutProblem != null &&
-                comingOutProblem.problemStatus == ProblemStatus.NotShared) {
+                comingOutProblem.problemStatus == ProblemStatus.Undiscovered) {
                 didHaveUnknownRepressionProblem = true;
                 comingOutProblem.problemStatus = ProblemStatus.SharedWithPlayer;
             }

@@ -473,7 +473,7 @@ public class OfficeProblemsController : MonoBehaviour
                      // for the partner too.
                      ScheduleDay schedDay = clientCharacter.schedule.GetDayByDate(eventAtHour.specificDate.Date);
                      ScheduleActivity schedActivity = schedDay.GetScheduleActivityForHour(eventAtHour.specificDate.Hour);
-                     schedDay.RemoveAndResolveActivity(schedActivity);
+                     schedDay.RemoveAndResolveActivity(schedActivity, eventAtHour.specificDate.Hour);
                      Character otherCharacter = GameWorld.GameState.GetCharacterByID(eventAtHour.otherCharacterID);
                      GameWorld.GameState.gameSimulation.ScheduleUpdater.FullUpdateForCharacter(clientCharacter);
                      GameWorld.GameState.gameSimulation.ScheduleUpdater.FullUpdateForCharacter(otherCharacter);
@@ -752,7 +752,7 @@ public class OfficeProblemsController : MonoBehaviour
       {
          // Each problem lands in exactly one bucket. Disappeared problems are excluded from all
          // three counts and are collected separately.
-         if (character.Relationships.problems.problemList[i].problemStatus == ProblemStatus.NotSharedWithPlayer)
+         if (character.Relationships.problems.problemList[i].problemStatus == ProblemStatus.Undiscovered)
          {
             undiscoveredProblems++;
          }
@@ -840,7 +840,7 @@ public class OfficeProblemsController : MonoBehaviour
 
       // Routing depends on the selected problem's state. Unshared problems go to the problem game,
       // advised or resolved ones to an update, and the rest to choosing an action.
-      if (problem.problemStatus == ProblemStatus.NotSharedWithPlayer)
+      if (problem.problemStatus == ProblemStatus.Undiscovered)
       {
          currentStoryContext.GoToNamedOutput(currentNodeData, "newProblem");
       }

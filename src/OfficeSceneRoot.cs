@@ -235,7 +235,7 @@ public class OfficeSceneRoot : SceneRoot
 	/// A fadeTime of exactly 0 stops at once; any other value fades out over that many seconds. The
 	/// handle is cleared either way.
 	/// </summary>
-	public void StopOfficeMusic(bool stopRain, float fadeTime)
+	public void StopOfficeMusic(bool stopRain = false, float fadeTime = 1f)
 	{
 		if (stopRain && ambientOfficeRainSound != null)
 		{

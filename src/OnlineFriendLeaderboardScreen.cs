@@ -116,7 +116,7 @@ public class OnlineFriendLeaderboardScreen : MonoBehaviour
 					SceneToolbox.SetActive(this.loginParentRT.gameObject, true);
 					return;
 				}
-				case SocialManager.FriendFeaturesCondition.UseLocal:
+				case SocialManager.FriendFeaturesCondition.UsePlatform:
 				{
 					this.HideAll();
 					SceneToolbox.SetActive(this.loginParentRT.gameObject, true);

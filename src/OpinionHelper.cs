@@ -57,7 +57,7 @@ public class OpinionHelper
 
 		// This check comes after the switch, so the default key lookup still runs even for
 		// categories that produce no opinion.
-		if (opinionType == OpinionType.None)
+		if (opinionType == OpinionType.Unknown)
 		{
 			return null;
 		}

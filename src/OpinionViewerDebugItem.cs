@@ -65,7 +65,7 @@ public class OpinionViewerDebugItem : MonoBehaviour
 
             if (problem != null)
             {
-                if (problem.problemStatus == ProblemStatus.NotDiscovered)
+                if (problem.problemStatus == ProblemStatus.Undiscovered)
                 {
                     statusText.text = "Undiscovered Problem";
                     statusText.color = undiscoveredProblemColor;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FullSerializer;
 using System;
-using KittyTowers;
 
 public class PartnerChatController : LocationConversationController
 {
@@ -743,7 +742,7 @@ public class PartnerChatController : LocationConversationController
         // remove the event associated with this scene if it didn't go past agenda
         for (int i = 0; i < GameWorld.GameState.gameSimulation.playerEventList.size; i++)
         {
-            if (GameWorld.GameState.gameSimulation.playerEventList[i].eventType == PlannedEventType.Hypnotherapy)
+            if (GameWorld.GameState.gameSimulation.playerEventList[i].eventType == PlayerEventType.PartnerChat)
             {
                 if (GameWorld.GameState.gameSimulation.playerEventList[i].clientCharacterID == GameWorld.GameState.client.GetCharacterID())
                 {

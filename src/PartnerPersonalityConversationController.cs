@@ -1,5 +1,4 @@
 using FullSerializer;
-using StoryScript;
 
 /// <summary>
 /// Story scene where the client and partner reveal and compare personality traits, driven by

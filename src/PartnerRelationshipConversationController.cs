@@ -48,7 +48,7 @@ public class PartnerRelationshipConversationController : MonoBehaviour
 			if (threadForCharacter.messages[i] is RelationshipThresholdMessage)
 			{
 				RelationshipThresholdMessage relationshipThresholdMessage = threadForCharacter.messages[i] as RelationshipThresholdMessage;
-				if (relationshipThresholdMessage.actionState == ActionMessageState.Unscheduled)
+				if (relationshipThresholdMessage.actionState == ActionMessageState.NotStarted)
 				{
 					partnerRelThresholdMessage = relationshipThresholdMessage;
 					break;

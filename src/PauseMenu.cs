@@ -121,7 +121,7 @@ public class PauseMenu : MonoBehaviour
 
 		// In the world menu flow only the game clock is paused. Every other flow stops
 		// Time.timeScale and pauses the music and ambient buses.
-		if(sceneRoot != null && sceneRoot.CurrentScreenFlow == KittyvilleSceneFlow.World_Menu)
+		if(sceneRoot != null && sceneRoot.CurrentScreenFlow == KittyvilleSceneFlow.Kittyville)
 		{
 			if(paused)
 			{

@@ -1,14 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using TMPro;
-using BuildingKit;
 using System;
 using DarkTonic.MasterAudio;
-using KittyvilleEnums;
-using RenneRen.GeneratedLogic.Classes;
-using KittyvilleBase;
-using BK.KittyvilleSpreadsheet;
-using BackdoorBase;
 using UnityEngine.UI;
 
 /// <summary>
@@ -285,7 +279,7 @@ public class ProgressionScreen : KittyvilleScreenBase
 			{
 				KittyPrivateMessage pm = new KittyPrivateMessage(spreadsheetRow.GetValueFromColumnIndex(0));
 				pm.messageSendDateTime = GameWorld.GameTime.CurrentDateTime;
-				CharacterID kittyID = GameWorld.GameState.kitty.GetCharacterID();
+				int kittyID = GameWorld.GameState.kitty.GetCharacterID();
 				
 				PrivateMessageThread kittyMessageThread = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(kittyID);
 				GameWorld.GameState.privateMessageInbox.AddMessageToThread(kittyMessageThread, pm);

@@ -1,5 +1,4 @@
 using FullSerializer;
-using StoryScript;
 using UnityEngine;
 
 /// <summary>
@@ -132,7 +131,7 @@ public class RelationshipLevelUpConversationController : LocationConversationCon
 			PlannedEvent pEvent = GameWorld.GameState.plannedEvents[i];
 
 			// Level up event, remove all level up events between the two of them
-			if (pEvent.eventType == PlannedEventType.DateRelationshipLevelUp)
+			if (pEvent.eventType == PlannedEventType.RelationshipUp)
 			{
 				// Step-up events are matched in either direction, since either character may be
 				// the planned client.

@@ -611,7 +611,7 @@ public class RotateNFix : MonoBehaviour
 
 	private void OnButtonClicked(IntVector2 postion, bool clockwise)
 	{
-		redWires[postion.x, postion.y].Rotate(1, alteredByPlayer: true, clockwise ? (-1) : 1);
+		redWires[postion.x, postion.y].Rotate(1, reportRotation: true, clockwise ? (-1) : 1);
 	}
 
 	/// <summary>

@@ -1,5 +1,4 @@
 using FullSerializer;
-using StoryScript;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -213,7 +212,7 @@ public class SalonConversationController : LocationConversationController
 						}
 					}
 				}
-				else if (plannedEvent.eventType == PlannedEventType.DateRelationshipLevelUp)
+				else if (plannedEvent.eventType == PlannedEventType.RelationshipUp)
 				{
 					levelUpEvent = plannedEvent;
 				}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using FullSerializer;
-using BehaviourMachine;
 
 /// <summary>
 /// Story node handler for "fruitMachine" nodes: spins the node's outputs as topics in LoveHandle

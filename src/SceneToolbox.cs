@@ -2,23 +2,23 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 
-public class SceneToolbox
+public static class SceneToolbox
 {
     // GameObjects
-    public static void SetActive(GameObject go, bool active)
+    public static void SetActive(GameObject go, bool value)
     {
         // Null is ignored, and SetActive is called only when the state actually changes.
-        if (go != null && go.activeSelf != active)
+        if (go != null && go.activeSelf != value)
         {
-            go.SetActive(active);
+            go.SetActive(value);
         }
     }
 
     /// <summary>
-    /// keepWorldPosition applies only to RectTransforms, because assigning transform.parent always
+    /// worldPositionStays applies only to RectTransforms, because assigning transform.parent always
     /// keeps the world position. A null parent moves the object to the scene root.
     /// </summary>
-    public static void SetParent(GameObject go, GameObject parent, bool keepWorldPosition = false)
+    public static void SetParent(this GameObject go, GameObject parent, bool worldPositionStays = false)
     {
         // Generic parenting function (for use with UI objects as well.
         Transform parentTransform = null;
@@ -29,7 +29,7 @@ public class SceneToolbox
         RectTransform rectTransform = go.GetComponent<RectTransform>();
         if (rectTransform != null)
         {
-            rectTransform.SetParent(parentTransform, keepWorldPosition);
+            rectTransform.SetParent(parentTransform, worldPositionStays);
         }
         else
         {

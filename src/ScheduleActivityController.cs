@@ -420,12 +420,12 @@ public class ScheduleActivityController : MonoBehaviour
         PlannedActivity plan = null;
 		for (int i = 0; i < client.State.plannedActivities.size; i++)
 		{
-            PlannedActivity plannedActivity = client.State.plannedActivities[i];
-            if (plannedActivity.activityType == ScheduleActivityType.Interest &&
-                ToolBox.StringCompare(plannedActivity.activityKey, "#activityName02") &&
-                ToolBox.StringCompare(plannedActivity.associatedKey, chosenActivity))
+            PlannedActivity clientPlan = client.State.plannedActivities[i];
+            if (clientPlan.activityType == ScheduleActivityType.Interest &&
+                ToolBox.StringCompare(clientPlan.activityKey, "#activityName02") &&
+                ToolBox.StringCompare(clientPlan.associatedKey, chosenActivity))
             {
-                plan = plannedActivity;
+                plan = clientPlan;
                 break;
 			}
 		}
@@ -545,7 +545,7 @@ public class ScheduleActivityController : MonoBehaviour
             adviceIndex++;
             if (ToolBox.StringCompare(locationAdvice.locationKey, activity.location))
             {
-                if (locationAdvice.rule == SubjectiveAdvice.AdviceRules.Good)
+                if (locationAdvice.rule == LocationAdvice.LocationAdviceRule.GoMore)
                 {
                     currentStoryContext.SetVariable("locationContradictsAdvice", true);
                 }

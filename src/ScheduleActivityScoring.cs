@@ -111,7 +111,7 @@ public class ScheduleActivityScoring
                 Building otherCharacterHomeBuilding = LocationHelper.GetHouseBuildingForCharacter(otherCharacter);
                 BuildingProximity proxmityData = homeBuilding.GetProxmityData(otherCharacterHomeBuilding);
                 // A missing proximity record counts as not adjacent and removes the activity.
-                if (proxmityData != null && proxmityData.proximityType == BuildingProximity.ProximityToBuilding.Adjacent)
+                if (proxmityData != null && proxmityData.proximityType == BuildingProximityType.Neighbour)
                 {
                     activityInfo.score += 100;
                 }

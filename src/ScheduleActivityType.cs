@@ -14,5 +14,11 @@ public enum ScheduleActivityType {
     Active,
     Relaxing,
     PlannedEvent,
-    Other
+    Other,
+    HomeTime,
+    Invalid,
+    NULL,
+    NoActivity,
+    None,
+    Undefined
 }

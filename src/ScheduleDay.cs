@@ -48,7 +48,7 @@ public class ScheduleDay {
 		return GetScheduleActivityForHourImpl(hour, activities, previousDayActivities);
 	}
 	
-	public ScheduleActivity GetCancelledScheduleActivityForHour(int hour, bool checkFullDurationOfCancelledActivities) {
+	public ScheduleActivity GetCancelledScheduleActivityForHour(int hour, bool checkFullDurationOfCancelledActivities = false) {
 		BetterList<ScheduleActivity> previousDayCancelledActivities = null;
 		if (previousDay != null) {
 			previousDayCancelledActivities = previousDay.cancelledActivities;

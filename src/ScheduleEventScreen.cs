@@ -171,7 +171,7 @@ public class ScheduleEventScreen : KittyvilleScreenBase
             for(int i = 0; i < GameWorld.GameState.plannedEvents.Count; i++)
             {
                 var evt = GameWorld.GameState.plannedEvents[i];
-                if(evt.eventType == PlannedEventType.Event && evt.specificDate > GameWorld.GameTime.CurrentDateTime && evt.clientCharacterID == GameWorld.GameState.client.GetCharacterID())
+                if(evt.eventType == PlannedEventType.RelationshipUp && evt.specificDate > GameWorld.GameTime.CurrentDateTime && evt.clientCharacterID == GameWorld.GameState.client.GetCharacterID())
                 {
                     plannedEvent = evt;
                 }
@@ -492,7 +492,7 @@ public class ScheduleEventScreen : KittyvilleScreenBase
                 {
                     if (!ScheduleHelper.IsImmutableActivity(scheduleActivity, availableDay)) // activity is movable, so could be picked in previous runs, or is free timeslot
                     {
-                        if (scheduleActivity.scheduleType != default(ScheduleOption.Option))
+                        if (scheduleActivity.scheduleType != default(ScheduleActivityType))
                         {
                             dayHasFreeTimeslot = true;
                         }

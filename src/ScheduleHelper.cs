@@ -71,7 +71,7 @@ public static class ScheduleHelper {
 		// When the shifts match, or one of them is Any, or they are Early and Night in either
 		// order, chores go in a free hour after sleep or anywhere in the day; other pairs use
 		// fixed windows.
-		if (character1Shift == character2Shift || character1Shift == OccupationShiftType.Any || character2Shift == OccupationShiftType.Any ||
+		if (character1Shift == character2Shift || character1Shift == OccupationShiftType.None || character2Shift == OccupationShiftType.None ||
 			(character1Shift == OccupationShiftType.Early && character2Shift == OccupationShiftType.Night) ||
 			(character1Shift == OccupationShiftType.Night && character2Shift == OccupationShiftType.Early)) {
 
@@ -148,7 +148,7 @@ public class ScheduleLocationScoring {
 		// from Reset.
 		if (info.IsEmpty == false) {
 			info.Reset();
-			if (info.building.buildingType == Building.eBuildingType.House) {
+			if (info.building.buildingType == BuildingType.House) {
 				Character partner = GameWorld.GameState.GetCharacterByID(character.Relationships.partnerID);
 				if(partner != null) {
 					ScheduleDay partnerDay = partner.schedule.GetDayByDate(scheduleDay.date);

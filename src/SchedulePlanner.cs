@@ -230,7 +230,7 @@ public class SchedulePlanner
         CharacterRelationship neighbourRelationship = character.Relationships.GetRelationshipWithCharacter(neighbourCharacter.GetCharacterID());
         // Only neighbours with a non-negative level are planned. Anyone else leaves the hour
         // unplanned.
-        if (neighbourRelationship.level >= 0 && neighbourRelationship.relationshipType == CharacterRelationship.CharacterRelationshipType.Neighbour)
+        if (neighbourRelationship.level >= 0 && neighbourRelationship.relationshipType == CharacterRelationshipType.Friend)
         {
             neighbourInfo = AddPersonInfo(neighbourRelationship);
         }
@@ -1290,7 +1290,7 @@ public class SchedulePlanner
     public void MakeWorkShift(Character character, ScheduleDay day)
     {
         OccupationShiftType shiftType = character.Occupation.GetShiftTypeForDate(day.date, GameWorld.GameTime.CurrentDateTime);
-        if (shiftType != OccupationShiftType.Unemployed)
+        if (shiftType != OccupationShiftType.None)
         {
             int shiftTime = 8; // Shift Length
             int startTime = 8;
@@ -1308,7 +1308,7 @@ public class SchedulePlanner
             shiftActivity.MakeWorkActivity(character);
 
             // If this is an out of town job set the location here
-            if (character.Occupation.locationType == OccupationLocationType.OutOfTown)
+            if (character.Occupation.locationType == OccupationLocationType.Fixed)
             {
                 shiftActivity.location = character.Occupation.location;
             }

@@ -158,7 +158,7 @@ public class ScheduleUpdater {
 	/// <summary>
 	/// Removes the activities for single character on a specific day.
 	/// </summary>
-	public void RemoveActivitiesForCharacterOnDay(Character character, ShouldRemoveActivityDelegate conditionFunction, int dayIndex, int startTime) {
+	public void RemoveActivitiesForCharacterOnDay(Character character, ShouldRemoveActivityDelegate conditionFunction, int dayIndex, int startTime = 0) {
 		// Earlier hours of today are never touched; the start is raised to the current hour. Later
 		// days keep the given start.
 		if (dayIndex == 0 && startTime < GameWorld.GameTime.CurrentHour) {

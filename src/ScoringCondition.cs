@@ -8,5 +8,6 @@ public enum ScoringCondition {
     VeryNegative,
     Negative,
     AnyNegative,
-    Neutral
+    Neutral,
+    Any
 }

@@ -111,7 +111,7 @@ public class SelectAquaintenceScreen : MonoBehaviour
             // is never listed.
             int characterID = 0;
 
-            if (pageType == UIContactsPage.ContactsPageType.Partners && cr.relationshipType == CharacterRelationshipType.Partner)
+            if (pageType == UIContactsPage.ContactsPageType.Partner && cr.relationshipType == CharacterRelationshipType.Partner)
             {
                 characterID = cr.characterID;
             }

@@ -280,7 +280,7 @@ public class SelectContactScreen : MonoBehaviour
 
             int characterID = 0;
 
-            if (pageType == UIContactsPage.ContactsPageType.Partners && cr.relationshipType == CharacterRelationshipType.Partner)
+            if (pageType == UIContactsPage.ContactsPageType.Partner && cr.relationshipType == CharacterRelationshipType.Partner)
             {
                 characterID = cr.characterID;
             } else if (pageType == UIContactsPage.ContactsPageType.Friends && cr.relationshipType == CharacterRelationshipType.Friend && cr.level > 0)

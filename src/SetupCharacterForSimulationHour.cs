@@ -389,7 +389,7 @@ public class SetupCharacterForSimulationHour
 			if(thread.messages[i] is RelationshipThresholdMessage)
 			{
 				RelationshipThresholdMessage relationshipThresholdMessage = thread.messages[i] as RelationshipThresholdMessage;
-				if(relationshipThresholdMessage.actionState == ActionMessageState.NotActioned)
+				if(relationshipThresholdMessage.actionState == ActionMessageState.NotStarted)
 				{
 					if((gameState.gameTime.CurrentDateTime - relationshipThresholdMessage.messageSendDateTime).Days >= Thresholds.DaysUntilFollowingUpRelationshipMessage(character.Occupation.successLevel))
 					{

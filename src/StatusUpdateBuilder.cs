@@ -219,16 +219,16 @@ public class StatusUpdateBuilder
             {
                 switch (postingCharacter.speechVoice)
                 {
-                    case CharacterSpeechVoice.Posh:
+                    case (int)SpeechVoice.Posh:
                         templateSpreadsheetTable = templateSpreadsheetTablePosh;
                         break;
-                    case CharacterSpeechVoice.Earthy:
+                    case (int)SpeechVoice.Earthy:
                         templateSpreadsheetTable = templateSpreadsheetTableEarthy;
                         break;
-                    case CharacterSpeechVoice.Trendy:
+                    case (int)SpeechVoice.Trendy:
                         templateSpreadsheetTable = templateSpreadsheetTableTrendy;
                         break;
-                    case CharacterSpeechVoice.Nerdy:
+                    case (int)SpeechVoice.Nerdy:
                         templateSpreadsheetTable = templateSpreadsheetTableNerdy;
                         break;
                 }
@@ -642,7 +642,7 @@ public class StatusUpdateBuilder
                     }
                     break;
                 case CharacterInfoCategory.HairColour:
-                    if (taggedCharacter.Appearance.lastChangedAppearanceStyle == AppearanceStyle.HairColour
+                    if (taggedCharacter.Appearance.lastChangedAppearanceStyle == AppearanceStyle.Haircolour
                         && areCharactersPartners)
                     {
                         criteria = "changed";
@@ -856,7 +856,7 @@ public class StatusUpdateBuilder
             }
             else
             {
-                return DialogueHelper.GetStringForVoiceType(spreadsheetTable.arrayData[useRow][0], CharacterSpeechVoice.Normal);
+                return DialogueHelper.GetStringForVoiceType(spreadsheetTable.arrayData[useRow][0], (int)SpeechVoice.Normal);
             }
         }
         else

@@ -95,7 +95,7 @@ public class StereotypeShop : MonoBehaviour
 		// new selection.
 		StopAllCoroutines();
 
-		KittyvilleGameState gameState = GameWorld.GameState;
+		GameState gameState = GameWorld.GameState;
 		if(!gameState.player.progression.IsStereotypeUnlocked(item.stereoType))
 		{
 			string str;

@@ -58,7 +58,7 @@ public class StereotypeSubpage : MonoBehaviour
 
 		SpreadsheetTable scoreTable = SpreadsheetDatabase.Instance.GetTable("stereotype_preferences_scoring");
 		SpreadsheetTableRow row = new SpreadsheetTableRow();
-		if(scoreTable.TryGetRowByKey(shopItem.stereoType.ToString().ToLower(), out row))
+		if(scoreTable.TryGetRowByKey(shopItem.stereoType.ToString().ToLower(), ref row))
 		{
 			for(int i = 0; i < compatibilityIcons.Length; i++)
 			{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Drawing;
 
 /// <summary>
 /// Test harness that builds a random couple and books a hypnotherapy appointment for them right

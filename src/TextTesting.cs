@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using AdvancedPeopleSystem;
 
 /// <summary>
 /// Font preview screen: shows one of three text groups at a time and sizes every text under the

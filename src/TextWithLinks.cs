@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using RenveRel;
 
 /// <summary>
 /// Forwards clicks on TextMeshPro link tags to LinkSelectedDelegate as the link ID.

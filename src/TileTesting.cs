@@ -110,7 +110,7 @@ public class TileTesting : MonoBehaviour
         isX = true;
 
         KittyvilleBuilding randomBuilding = PlaceBuilding(randomPosition.x, randomPosition.y, BuildingType.PlaceOfInterest, LocationHelper.outOfTownLocationKey);
-        randomBuilding.UpdateFacing(isX ? MapFacing.B : MapFacing.A);
+        randomBuilding.UpdateFacing(isX ? MapFacing.SouthEast : MapFacing.SouthWest);
 
         path.Clear();
         roadPosition = randomPosition;

@@ -20,7 +20,7 @@ public static class ToolBox
     /// The int overload of Random.Range excludes total, so rolls run 0 to total-1. Example: number
     /// 3, total 10 passes on 0, 1 or 2, a 30% chance. A number of total or more always passes.
     /// </summary>
-    public static bool ProbabilityCheck(int number, int total)
+    public static bool ProbabilityCheck(int number, int total = 100)
 	{
         return Random.Range(0, total) < number;
 	}
@@ -249,7 +249,7 @@ public static class ToolBox
     }
 
     // Changes the color's alpha component to the value given
-    public static Color ColorAlpha(Color color, float alpha)
+    public static Color ColorAlpha(this Color color, float alpha)
     {
         return new Color(color.r, color.g, color.b, alpha);
     }
@@ -294,7 +294,7 @@ public static class ToolBox
 
     #region String Manipulation
 
-    public static string UpperCaseFirst(string name)
+    public static string UpperCaseFirst(this string name)
     {
         // Needs at least one character, since an empty string throws on name[0]. The invariant
         // rules keep the result independent of the device language.
@@ -310,7 +310,7 @@ public static class ToolBox
     /// Capitalises the first letter, and the first letter or digit after each '.', '?' or '!'. The
     /// text must not be empty.
     /// </summary>
-    public static string CheckSentences(string text)
+    public static string CheckSentences(this string text)
     {
         // Capitalize first letter of the whole string
         if (char.IsLetter(text[0]) && !char.IsUpper(text[0]))
@@ -456,7 +456,7 @@ public static class ToolBox
         return results;
     }
 
-    public static bool StringCompare(string a, string b)
+    public static bool StringCompare(this string a, string b)
     {
         // Unequal lengths return early. Nulls fall through to CompareOrdinal, where two nulls
         // compare equal. The comparison is case-sensitive.

@@ -123,7 +123,7 @@ public class TopKittyMessage : MonoBehaviour
         ShowMessageAndTitle( key, null, titleText, expression, ui, shouldBeGlitzy );
     }
 
-    public void ShowTitle(string key, KittyMessageUI ui, MessageType messageType, bool shouldBeGlitzy = true)
+    public void ShowTitle(string key, KittyMessageUI ui, MessageType messageType = MessageType.UI, bool shouldBeGlitzy = true)
     {
         // The title comes from the key, and the face is looked up differently for UI and message
         // keys; any other MessageType leaves the face empty.

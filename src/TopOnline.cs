@@ -96,7 +96,7 @@ public class TopOnline : MonoBehaviour
 
                     // This is set only on a successful fetch. On error versionStatus stays
                     // NotChecked, so the callback gets NotChecked and the next call tries again.
-                    versionStatus = isCurrentVersion ? OnlineVersionStatus.Current : OnlineVersionStatus.Outdated;
+                    versionStatus = isCurrentVersion ? OnlineVersionStatus.Valid : OnlineVersionStatus.Invalid;
                 }
 			
 				if (callback != null) { callback(versionStatus); }
@@ -154,7 +154,7 @@ public class TopOnline : MonoBehaviour
 			};
 			
 			var loginType = SocialManager.FriendLoginType;
-			if (loginType == SocialManager.FriendFeaturesCondition.UseGameCenter)
+			if (loginType == SocialManager.FriendFeaturesCondition.UsePlatform)
 			{
 				Social.localUser.LoadFriends(
 				    delegate(bool result)
@@ -543,7 +543,7 @@ public class TopOnline : MonoBehaviour
 			});
 	}
 	
-	public void UploadPlayerAvatar(Player player, Action<bool> callback)
+	public void UploadPlayerAvatar(Player player, Action<bool> callback = null)
 	{
 		StopCurrentCoroutine();
         webInterface.Cancel();
@@ -620,7 +620,7 @@ public class TopOnline : MonoBehaviour
 				var loginType = SocialManager.FriendLoginType;
 				// Stats follow the avatar upload only for Game Center with a linked account. They
 				// depend on the avatar's online ID, which OnPlayerAvatarUploaded has just set.
-				if (loginType == SocialManager.FriendFeaturesCondition.UseGameCenter)
+				if (loginType == SocialManager.FriendFeaturesCondition.UsePlatform)
 				{
 					// only upload the player stats if the player has linked their account
 					// with a social platform id
@@ -1204,7 +1204,7 @@ public class TopOnline : MonoBehaviour
 	{
 		var loginType = SocialManager.FriendLoginType;
 		var userObjArray = Social.localUser.friends;
-		if (loginType == SocialManager.FriendFeaturesCondition.UseGameCenter)
+		if (loginType == SocialManager.FriendFeaturesCondition.UsePlatform)
 		{
 			for (int j = 0; j < userObjArray.Length; j++)
             {

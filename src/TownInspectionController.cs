@@ -1,5 +1,4 @@
 using FullSerializer;
-using FullInspector;
 using System;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using DarkTonic.MasterAudio;
 using TMPro;
-using Pouch;
 
 /// <summary>
 /// Three volume steppers. Each value lies in [0, 1], is kept in PlayerPrefs and defaults to 1 when

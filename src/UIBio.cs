@@ -76,7 +76,7 @@ public class UIBio : MonoBehaviour
         // neither and a reused screen keeps no badge from the last character.
         SceneToolbox.SetActive(characterTypeImage.gameObject, false);
         SceneToolbox.SetActive(friendProfileRawImage.transform.parent.gameObject, false);
-        if (character.characterType != CharacterType.Local)
+        if (character.characterType != CharacterType.Generated)
         {
             switch (character.characterType)
             {
@@ -193,7 +193,7 @@ public class UIBio : MonoBehaviour
     {
         string text = GameText.GetString("#bioPopUpEye");
         SpreadsheetTable table = CharacterAppearance.GetSpreadsheetTableForCharacterAssets(
-            CharacterAppearanceType.EyeColour, character);
+            AssetCategory.EyeColor, character);
         // The preference value is used as a row index into the appearance table, and the first
         // column of that row is the colour name put into the text.
         string eyeColourStr = table.arrayData[character.Personality.eyeColourPreference][0];
@@ -207,7 +207,7 @@ public class UIBio : MonoBehaviour
     {
         string text = GameText.GetString("#bioPopUpHair");
         SpreadsheetTable table = CharacterAppearance.GetSpreadsheetTableForCharacterAssets(
-            CharacterAppearanceType.HairColour, character);
+            AssetCategory.HairColor, character);
         string hairColourStr = table.arrayData[character.Personality.hairColourPreference][0];
         text = text.Replace("@hairColour", hairColourStr);
         ShowPopUp(bioLikes.hairPreferenceImage, text);

@@ -54,7 +54,7 @@ public class UIBioBadHabits : MonoBehaviour
             if (relationship != null)
             {
                 CharacterInfoCategoryTracking category = relationship.GetInfoTracking(
-                    (CharacterInfoCategory)((int) CharacterInfoCategory.BadHabitGeneric + i));
+                    (CharacterInfoCategory)((int) CharacterInfoCategory.BadHabit + i));
                 // A category that is missing is treated the same as one that is not yet revealed.
                 if ((category != null && !category.revealed) || category == null)
                 {

@@ -51,7 +51,7 @@ public class UIBioGoodHabits : MonoBehaviour
             if (relationship != null)
             {
                 CharacterInfoCategoryTracking category = relationship.GetInfoTracking(
-                    (CharacterInfoCategory)((int)CharacterInfoCategory.GoodHabitGeneric + i));
+                    (CharacterInfoCategory)((int)CharacterInfoCategory.GoodHabit + i));
                 // A missing category counts as not revealed.
                 if ((category != null && !category.revealed) || category == null)
                 {

@@ -30,7 +30,7 @@ public class UIBioTabs : MonoBehaviour
         }
     }
 
-    public void ChangeTab(int newTabIndex, bool sendTabChangedEvent)
+    public void ChangeTab(int newTabIndex, bool sendTabChangedEvent = true)
     {
         Init();
         // The flag is only cleared for the duration of the synchronous ChangeTab call, then set

@@ -1,29 +1,6 @@
 using UnityEngine;
 using System;
 
-public enum UIButtonBaseState
-{
-    Normal,
-    Highlighted,
-    Disabled,
-    Selected,
-    None,
-}
-
-public enum UIButtonInputState
-{
-    None,
-    Hovered,
-    Pressed,
-}
-
-public enum UIButtonPlatformCondition
-{
-    Touch,
-    Pointer,
-    TouchAndPointer,
-}
-
 [Serializable]
 public class UIButtonState
 {

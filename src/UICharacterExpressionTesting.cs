@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using FullSerializer;
-using AdvancedPeopleSystem;
 using TMPro;
 
 /// <summary>
@@ -32,20 +31,20 @@ public class UICharacterExpressionTesting : MonoBehaviour
 
     public void GenerateNewCharacter()
     {
-        Character.Sex sex;
+        Gender sex;
 
         if (Random.Range(0, 2) == 0)
         {
-            sex = Character.Sex.Man;
+            sex = Gender.Male;
         }
         else
         {
-            sex = Character.Sex.Woman;
+            sex = Gender.Female;
         }
 
         character = Character.Create();
 
-        character.NewSpecificCharacter((int)sex, Random.Range(0, 10), Random.Range(0, 10), 0, (int)AgeGroup.Adult, false);
+        character.NewSpecificCharacter((int)sex, Random.Range(0, 10), Random.Range(0, 10), 0, 1, false);
 
         character.Personality.RevealAll();
 

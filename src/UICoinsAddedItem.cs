@@ -79,7 +79,7 @@ public class UICoinsAddedItem : MonoBehaviour
         LTDescr tween =  TweenHelper.TweenAnchoredPosition(rt, rt.anchoredPosition, new Vector2(0.0f, 5.0f), 0.20f);
         tween.setEase(LeanTweenType.easeOutCubic);
         // The object is deactivated only after the 0.2 second slide up finishes.
-        tween.setOnComplete(delegate
+        tween.setOnComplete(delegate()
             {
                 SceneToolbox.SetActive(base.gameObject, false);
             });

@@ -66,7 +66,7 @@ public class UIDirectoryItem : MonoBehaviour
 			if( thread.messages[i] is PrivateActionMessage )
 			{
 				var message = thread.messages[i] as PrivateActionMessage;
-				if( message.actionState == ActionMessageState.Unanswered )
+				if( message.actionState == ActionMessageState.NotStarted )
 				{
 					actionMessageCount++;
 				}
@@ -74,7 +74,7 @@ public class UIDirectoryItem : MonoBehaviour
 			else if( thread.messages[i] is PrivateSubjectActionMessage )
 			{
 				var message = thread.messages[i] as PrivateSubjectActionMessage;
-				if( message.actionState == ActionMessageState.Unanswered )
+				if( message.actionState == ActionMessageState.NotStarted )
 				{
 					actionMessageCount++;
 				}

@@ -25,11 +25,11 @@ public class UIFriendsListPlannedActivityItem : MonoBehaviour
         string value = string.Empty;
         if (activity.activityType == ScheduleActivityType.Interest)
         {
-            value = InterestOccupationHelper.GetActiveInterestString(activity.associatedKey, withArticle: true);
+            value = InterestOccupationHelper.GetActiveInterestString(activity.associatedKey, usePresentParticiple: true);
         }
         else
         {
-            value = ActivityHelper.GetActivityString(activity.activityKey, withArticle: true);
+            value = ActivityHelper.GetActivityString(activity.activityKey, usePresentParticiple: true);
         }
         // An hour of -1 yields "-1am", which means no set time, so the time part is left out.
         if (text != "-1am" && text != "-1pm")

@@ -94,7 +94,7 @@ public class UIJobDirectoryItem : UIDirectoryItem
 			jobNameText.text = UICharacterActivity.GetActivityText( activity, this.character );
 
 			// A partner name is appended only for shared activities that are not sleep.
-			if( activity.otherCharacterIDs.size > 0 && activity.scheduleType != ScheduleType.Sleep )
+			if( activity.otherCharacterIDs.size > 0 && activity.scheduleType != ScheduleActivityType.Sleep )
 			{
 				Character character = null;
 				// If someone else owns the event, that owner is named. Otherwise the first other

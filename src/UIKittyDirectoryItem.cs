@@ -44,7 +44,7 @@ public class UIKittyDirectoryItem : MonoBehaviour
 			if (thread.messages[i] is PrivateActionMessage)
 			{
 				var message = thread.messages[i] as PrivateActionMessage;
-				if (message.actionState == ActionMessageState.Unanswered)
+				if (message.actionState == ActionMessageState.NotStarted)
 				{
 					actionMessageCount++;
 				}
@@ -52,7 +52,7 @@ public class UIKittyDirectoryItem : MonoBehaviour
 			else if (thread.messages[i] is PrivateSubjectActionMessage)
 			{
 				var message = thread.messages[i] as PrivateSubjectActionMessage;
-				if (message.actionState == ActionMessageState.Unanswered)
+				if (message.actionState == ActionMessageState.NotStarted)
 				{
 					actionMessageCount++;
 				}

@@ -61,7 +61,7 @@ public class UIKittyvilleOverlay : MonoBehaviour
         SetActiveAndInteractable(true, false);
     }
 
-    public void SetActiveAndInteractable(bool active, bool pauseClock)
+    public void SetActiveAndInteractable(bool active, bool pauseClock = false)
     {
         if (pauseClock)
         {

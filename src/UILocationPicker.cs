@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Pouch;
 
 /// <summary>
 /// Lists buildings as pooled items under scrollRect.content. It ends with either
@@ -72,7 +71,7 @@ public class UILocationPicker : MonoBehaviour
         buildingSprite = buildingSpriteCollection.GetSpriteByName(spriteNameForLocation);
 
         // Get name 
-        if (building.buildingType != BuildingType.Apartment)
+        if (building.buildingType != BuildingType.House)
         {
             buildingName = GameText.GetString(building.spreadsheetKey);
         }

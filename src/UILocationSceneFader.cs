@@ -23,7 +23,7 @@ public class UILocationSceneFader : MonoBehaviour
     private bool showTapToContinue;
     private bool canContinue;
 
-    public void FadeIn(string headerStr, string subStr, bool tapToContinue)
+    public void FadeIn(string headerStr = "", string subStr = "", bool tapToContinue = false)
     {
         SceneToolbox.SetActive(gameObject, true);
         SceneToolbox.SetActive(headerText.gameObject, false);

@@ -56,7 +56,7 @@ public class UILoveMeter : MonoBehaviour
         }
 
         // lastValue still holds the score from the previous call here.
-        if((int) (CharacterRelationships.GetLoveScoreLevel((int)lastValue)) >= (int) LoveScoreLevel.PerfectlySatisfied)
+        if((int) (CharacterRelationships.GetLoveScoreLevel((int)lastValue)) >= (int) CharacterLoveLevel.VeryGood)
         {
             SceneToolbox.SetActive(sparklePFX.gameObject, true);
             sparklePFX.Emit(7);
@@ -134,14 +134,14 @@ public class UILoveMeter : MonoBehaviour
         moodBarDarkener.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, moodCategoryBarContainer.rect.width * value1);
 
         UpdateProblems();
-        if((int)(CharacterRelationships.GetLoveScoreLevel((int)newLoveScore)) >= (int) LoveScoreLevel.PerfectlySatisfied)
+        if((int)(CharacterRelationships.GetLoveScoreLevel((int)newLoveScore)) >= (int) CharacterLoveLevel.VeryGood)
         {
             SceneToolbox.SetActive(sparklePFX.gameObject, true);
             sparklePFX.Play();
 
             // The burst plays only when the score first reaches PerfectlySatisfied, judged against
             // lastValue. So lastValue must not be updated before this check.
-            if((int)(CharacterRelationships.GetLoveScoreLevel((int)lastValue)) < (int) LoveScoreLevel.PerfectlySatisfied)
+            if((int)(CharacterRelationships.GetLoveScoreLevel((int)lastValue)) < (int) CharacterLoveLevel.VeryGood)
             {
                 SceneToolbox.SetActive(sparkleExplostionPFX.gameObject, true);
                 sparkleExplostionPFX.Play();

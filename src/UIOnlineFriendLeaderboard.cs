@@ -284,7 +284,7 @@ public class UIOnlineFriendLeaderboard : MonoBehaviour
         // a 64x64 picture, which arrives later.
         switch(SocialManager.FriendLoginType)
         {
-            case SocialManager.FriendFeaturesCondition.GameCenter:
+            case SocialManager.FriendFeaturesCondition.UsePlatform:
                 OnPlayerPictureRetrieved(Social.Active.localUser.image);
                 break;
             default:

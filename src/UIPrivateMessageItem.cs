@@ -54,7 +54,7 @@ public class UIPrivateMessageItem : MonoBehaviour
             RelationshipThresholdMessage thresholdMessage = message as RelationshipThresholdMessage;
             // The countdown is shown only for threshold messages that have not been replied to.
             // Inaction messages blink but never show it.
-            if(thresholdMessage.actionState == PrivateMessageActionState.DidNotReply)
+            if(thresholdMessage.actionState == ActionMessageState.NotStarted)
             {
                 urgentMessage = true;
             }
@@ -66,7 +66,7 @@ public class UIPrivateMessageItem : MonoBehaviour
         else if (message is RelationshipInactionMessage)
         {
             RelationshipInactionMessage inactionMessage = message as RelationshipInactionMessage;
-            if (inactionMessage.actionState == PrivateMessageActionState.DidNotReply)
+            if (inactionMessage.actionState == ActionMessageState.NotStarted)
             {
                 urgentMessage = true;
             }

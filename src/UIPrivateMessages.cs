@@ -143,7 +143,7 @@ public class UIPrivateMessages : MonoBehaviour {
                     if (messageThread.messages[i] is RelationshipInactionMessage)
                     {
                         RelationshipInactionMessage inaction = messageThread.messages[i] as RelationshipInactionMessage;
-                        if (inaction.actionState == ActionMessageState.Incomplete)
+                        if (inaction.actionState == ActionMessageState.NotStarted)
                         {
                             inactionResponseAvailable = true;
                         }
@@ -239,7 +239,7 @@ public class UIPrivateMessages : MonoBehaviour {
             if (messageThread.messages[i] is RelationshipInactionMessage)
             {
                 RelationshipInactionMessage inaction = messageThread.messages[i] as RelationshipInactionMessage;
-                if (inaction.actionState == ActionMessageState.Incomplete)
+                if (inaction.actionState == ActionMessageState.NotStarted)
                 {
                     //Mark the inaction as finished
                     inaction.actionState = ActionMessageState.Finished;

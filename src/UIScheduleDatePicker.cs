@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using TMPro;
 using UnityEngine.UI;
-using Database;
 
 /// <summary>
 /// Slides in, lets the player click an hour, asks for confirmation, then reports the chosen
@@ -41,7 +40,7 @@ public class UIScheduleDatePicker : MonoBehaviour {
     /// Resets the panel to the slot list with the confirmation hidden, so each opening starts from
     /// a fresh choice.
     /// </summary>
-    public void Populate(Character character, Character otherCharacter, int planningDuration) {
+    public void Populate(Character character, Character otherCharacter = null, int planningDuration = 1) {
         rectTransform = GetComponent<RectTransform>();
         SceneToolbox.SetActive(confirmDateRT.gameObject, false);
         SceneToolbox.SetActive(content, true);

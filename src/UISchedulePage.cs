@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using GameDataEditor;
 using UnityEngine.UI;
 using System;
 

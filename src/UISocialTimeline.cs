@@ -564,7 +564,7 @@ public class UISocialTimeline : MonoBehaviour
             {
                 // Only Creation and Tag edges start an entry; comment and other edges are picked
                 // up by the Add methods for their parent node.
-                if (dbAccess.edges[i].EdgeType == (int)DBEdgeType.Creation || dbAccess.edges[i].EdgeType == (int)DBEdgeType.Tag)
+                if (dbAccess.edges[i].EdgeType == (int)DBEdgeType.AuthoredBy || dbAccess.edges[i].EdgeType == (int)DBEdgeType.Tagged)
                 {
                     if (processedEdgeList.Contains(dbAccess.edges[i].Id) == false)
                     {
@@ -572,9 +572,9 @@ public class UISocialTimeline : MonoBehaviour
 
                         // Reward nodes are the comments themselves and are shown under their post,
                         // not as entries of their own.
-                        if (node.ObjectType != (int)DBObjectType.Unknown && node.ObjectType != (int)DBObjectType.Reward)
+                        if (node.ObjectType != (int)DBObjectType.Unknown && node.ObjectType != (int)DBObjectType.Comment)
                         {
-                            if(node.ObjectType == (int)DBObjectType.Post || node.ObjectType == (int)DBObjectType.PostNeedComment)
+                            if(node.ObjectType == (int)DBObjectType.Post || node.ObjectType == (int)DBObjectType.SharedActivityPost)
                             {
                                 AddTimelinePost(node, dbAccess.edges[i], dbAccess, timelineIndex, processedEdgeList);
                             }
@@ -667,7 +667,7 @@ public class UISocialTimeline : MonoBehaviour
 
         // Rebuilds the lists the shared filter refers to; the filter holds these list objects, so
         // they are cleared and refilled in place.
-        if (filterType == TimelineFilterType.All)
+        if (filterType == TimelineFilterType.None)
         {
             timelineUpdateFilter.useNodeDataSearch = false;
             timelineUpdateFilter.useNodeFiltering = false;
@@ -715,13 +715,13 @@ public class UISocialTimeline : MonoBehaviour
             timelineUpdateFilter.useNotInNodeFiltering = false;
             timelineUpdateFilter.nodeFilterList = nodeTypeFilterList;
             nodeTypeFilterList.Add((int)DBObjectType.Post);
-            nodeTypeFilterList.Add((int)DBObjectType.PostNeedComment);
+            nodeTypeFilterList.Add((int)DBObjectType.SharedActivityPost);
 
             if (filterType == TimelineFilterType.GoodPosts || filterType == TimelineFilterType.BadPosts)
             {
                 // Reward nodes are included so comment emoticons can qualify a post under the good
                 // and bad filters.
-                nodeTypeFilterList.Add((int)DBObjectType.Reward);  //with PostNeedComment you can't tell if really good or only Yes or Really
+                nodeTypeFilterList.Add((int)DBObjectType.Comment);  //with PostNeedComment you can't tell if really good or only Yes or Really
             }
         }
     }
@@ -781,7 +781,7 @@ public class UISocialTimeline : MonoBehaviour
 
     private void AddTimelineJobAdvert(DBNode postNode, DBEdge edge, DBAccess dbAccess, int timelineIndex, BetterList<int> processedEdgeList)
     {
-        if (filterType == TimelineFilterType.All || filterType == TimelineFilterType.JobAdverts)
+        if (filterType == TimelineFilterType.None || filterType == TimelineFilterType.JobAdverts)
         {
             DBJobAdvertData postNodeData = JsonUtility.FromJson<DBJobAdvertData>(postNode.Data);
 
@@ -850,7 +850,7 @@ public class UISocialTimeline : MonoBehaviour
         // the text.
         for (int i = 0; i < dbAccess.edges.Count; i++)
         {
-            if(dbAccess.edges[i].Origin == postNode.Id && dbAccess.edges[i].EdgeType == (int)DBEdgeType.Tag)
+            if(dbAccess.edges[i].Origin == postNode.Id && dbAccess.edges[i].EdgeType == (int)DBEdgeType.Tagged)
             {
                 if(taggedUserData == null)
                 {
@@ -1007,7 +1007,7 @@ public class UISocialTimeline : MonoBehaviour
 
     private void AddTimelineEvent (DBNode eventNode, DBEdge edge, DBAccess dbAccess, int timelineIndex, BetterList<int> processedEdgeList)
     {
-        if(filterType == TimelineFilterType.All)
+        if(filterType == TimelineFilterType.None)
         {
             UISocialTimelineEvent eventItem = socialEventPool.GetItemFromPool();
             eventItem.ResetTaggedCharacters();
@@ -1021,7 +1021,7 @@ public class UISocialTimeline : MonoBehaviour
             {
                 // The creation edge itself is skipped; each further tag adds a character, and
                 // userData is overwritten in place for each one.
-                if (dbAccess.edges[i].Origin == eventNode.Id && dbAccess.edges[i] != edge && dbAccess.edges[i].EdgeType == (int)DBEdgeType.Tag)
+                if (dbAccess.edges[i].Origin == eventNode.Id && dbAccess.edges[i] != edge && dbAccess.edges[i].EdgeType == (int)DBEdgeType.Tagged)
                 {
                     userNode = GetNodeFromList(dbAccess.edges[i].Destination, dbAccess.nodes);
                     JsonUtility.FromJsonOverwrite(userNode.Data, userData);
@@ -1125,7 +1125,7 @@ public class UISocialTimeline : MonoBehaviour
             {
                 // The commenter is the destination of the comment node's Creation edge; with none
                 // found no comment is made.
-                if (dbAccess.edges[i].EdgeType == (int)DBEdgeType.Creation && dbAccess.edges[i].Origin == rewardNode.Id)
+                if (dbAccess.edges[i].EdgeType == (int)DBEdgeType.AuthoredBy && dbAccess.edges[i].Origin == rewardNode.Id)
                 {
                     userNode = GetNodeFromList(dbAccess.edges[i].Destination, dbAccess.nodes);
                     break;

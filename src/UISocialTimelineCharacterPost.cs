@@ -1,4 +1,3 @@
-using RenveRel;
 using DarkTonic.MasterAudio;
 using System;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using RenveRel;
 using DarkTonic.MasterAudio;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using RenveRel;
 
 /// <summary>
 /// The container for an entry's comments. It is shown only while it holds comments, and the

@@ -1,4 +1,3 @@
-using RenveRel;
 using UnityEngine;
 
 /// <summary>

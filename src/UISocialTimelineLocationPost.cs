@@ -1,4 +1,3 @@
-using DW.ElectusMatch;
 using UnityEngine;
 using UnityEngine.UI;
 

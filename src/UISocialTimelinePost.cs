@@ -1,4 +1,3 @@
-using RenveRel;
 using System;
 using TMPro;
 using UnityEngine;

@@ -70,7 +70,7 @@ public class UITimeSkipOverlay : MonoBehaviour
         yield return new WaitForSeconds(fadeInTime);
     }
 
-    public void SetMainText(string hoursLaterStr, string dateStr, string timeStr)
+    public void SetMainText(string hoursLaterStr, string dateStr, string timeStr = "")
     {
         skipText.text = hoursLaterStr;
         faderDateText.text = dateStr;

@@ -79,7 +79,7 @@ public class UpdateOnlineFriendStats : MonoBehaviour
 				{
 					Top.Instance.Online.CheckVersionStatus((OnlineVersionStatus versionStatus) =>
 					{
-						if (versionStatus == OnlineVersionStatus.valid)
+						if (versionStatus == OnlineVersionStatus.Valid)
 						{
 							if (SocialManager.IsLoggedInForFriendFeatures())
 							{

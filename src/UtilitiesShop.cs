@@ -217,7 +217,7 @@ public class UtilitiesShop : MonoBehaviour
 		SpreadsheetTable shopProgressTable = SpreadsheetDatabase.Instance.GetTable("progression");
 		// Matches the row whose "Value" column equals the name; column 0 holds the key stored in
 		// the notification list.
-		if(shopProgressTable.TryGetRowWithColumnValue("Value", value, out reusableSpreadsheetRow))
+		if(shopProgressTable.TryGetRowWithColumnValue("Value", value, ref reusableSpreadsheetRow))
 		{
 			Progression.ShopUnlockData unlockData = ToolBox.Find(progression.notificationsRequired.newShopUnlockList, findUnlockData => ToolBox.StringCompare(findUnlockData.key, reusableSpreadsheetRow.GetValueFromColumnIndex(0)));
 			if(unlockData != null)

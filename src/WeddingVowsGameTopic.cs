@@ -13,5 +13,6 @@ public enum WeddingVowsGameTopic {
     Wrong1,
     Wrong2,
     Wrong3,
-    Wrong4
+    Wrong4,
+    None
 }

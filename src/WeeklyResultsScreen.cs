@@ -112,8 +112,8 @@ public class WeeklyResultsScreen : MonoBehaviour
 		awardGiftAfterResults = GameWorld.GameState.player.progression.hasGiftShop 
 			&& GameWorld.GameState.player.weeklyMissions.NumberOfMissionsComplete() > 0
 			&& LocationHelper.GetNumberOfActivityLocationsInTown(
-				includeGiftShops: false,
-				includeMuseums: false) > 0;
+				includeHouses: false,
+				includeUtilities: false) > 0;
 	}
 
 	/// <summary>

@@ -2,5 +2,5 @@
 /// Struct around a single IListType container field.
 /// </summary>
 public struct Wrapper {
-    public IListType container;
+    public IBetterList container;
 }

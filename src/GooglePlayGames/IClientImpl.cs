@@ -4,8 +4,6 @@ namespace GooglePlayGames
 {
     using System;
     using GooglePlayGames.BasicApi;
-    using GooglePlayGames.BasicApi.Multiplayer;
-    using GooglePlayGames.OurUtils;
     using GooglePlayGames.Native;
     using UnityEngine;
 

@@ -1,0 +1,29 @@
+// Stand-in for LeanTween (LeanTweenType): the ease curves and loop kinds the game names.
+public enum LeanTweenType
+{
+    linear,
+    easeInQuad,
+    easeOutQuad,
+    easeInOutQuad,
+    easeInCubic,
+    easeOutCubic,
+    easeInOutCubic,
+    easeInQuart,
+    easeOutQuart,
+    easeInOutQuint,
+    easeInSine,
+    easeInOutSine,
+    easeInExpo,
+    easeOutExpo,
+    easeOutCirc,
+    easeInBack,
+    easeOutBack,
+    easeInOutBack,
+    easeOutElastic,
+    easeOutBounce,
+    easeSpring,
+    punch,
+    once,
+    clamp,
+    pingPong
+}

@@ -1,0 +1,107 @@
+// Stand-in for the Unity engine (UnityEngine): asset types as plain holders of values (no art is loaded
+// headless; a missing image is a blank asset). ScriptableObject.
+using System;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = string.Empty;
+            return so;
+        }
+    }
+
+    public class Texture : Object
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; internal set; }
+        public Rect rect { get; internal set; }
+
+        public Rect textureRect
+        {
+            get { return rect; }
+        }
+
+        // pivot given normalized (0..1), kept in pixels as Unity's Sprite.pivot is
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            Sprite s = new Sprite();
+            s.texture = texture;
+            s.rect = rect;
+            s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
+            s.pixelsPerUnit = pixelsPerUnit;
+            return s;
+        }
+        public Vector2 pivot { get; internal set; }
+        public float pixelsPerUnit { get; internal set; } = 100f;
+    }
+
+    public class Material : Object
+    {
+        public Material(Material source)
+        {
+            foreach (System.Collections.Generic.KeyValuePair<string, object> p in source.m_Properties)
+            {
+                m_Properties[p.Key] = p.Value;
+            }
+        }
+
+        public Material(Shader shader)
+        {
+        }
+
+        internal Material()
+        {
+        }
+
+        readonly System.Collections.Generic.Dictionary<string, object> m_Properties = new System.Collections.Generic.Dictionary<string, object>();
+
+        public Color color
+        {
+            get { return GetColor("_Color"); }
+            set { SetColor("_Color", value); }
+        }
+
+        public void SetColor(string name, Color value) { m_Properties[name] = value; }
+        public void SetFloat(string name, float value) { m_Properties[name] = value; }
+        public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
+        public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
+
+        public Color GetColor(string name)
+        {
+            object v;
+            return m_Properties.TryGetValue(name, out v) && v is Color ? (Color)v : Color.white;
+        }
+
+        public float GetFloat(string name)
+        {
+            object v;
+            return m_Properties.TryGetValue(name, out v) && v is float ? (float)v : 0f;
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        internal Shader()
+        {
+        }
+    }
+
+    public sealed class AudioClip : Object
+    {
+        public float length { get; internal set; }
+    }
+}

@@ -1,0 +1,480 @@
+// Stand-in for the Unity engine (UnityEngine): GameObject, a node of the scene tree that holds components.
+// Active state (activeSelf / activeInHierarchy with Awake/OnEnable/OnDisable sent as Unity does),
+// AddComponent (honours RequireComponent), GetComponent(s) in self/children/parent, Find, tags, layers, scene.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_Components = new List<Component>();
+        internal Transform m_Transform;
+        internal bool m_ActiveSelf = true;
+        internal Scene m_Scene;
+        internal bool m_IsPrefab;
+        string m_Tag = "Untagged";
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, null)
+        {
+        }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            m_Transform = new Transform();
+            AttachComponent(m_Transform);
+            if (Engine.s_MakingPrefab > 0)
+            {
+                m_IsPrefab = true;
+            }
+            else
+            {
+                m_Scene = SceneManager.GetActiveScene();
+                Engine.RegisterGameObject(this);
+            }
+            if (components != null)
+            {
+                foreach (Type t in components)
+                {
+                    AddComponent(t);
+                }
+            }
+        }
+
+        internal void AttachComponent(Component c)
+        {
+            c.m_GameObject = this;
+            m_Components.Add(c);
+        }
+
+        public Transform transform
+        {
+            get { return m_Transform; }
+        }
+
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        public Scene scene
+        {
+            get { return m_Transform.root.gameObject.m_Scene; }
+        }
+
+        internal void MoveToScene(Scene s)
+        {
+            m_Scene = s;
+        }
+
+        public string tag
+        {
+            get { return m_Tag; }
+            set { m_Tag = value; }
+        }
+
+        public int layer { get; set; }
+
+        public bool isStatic { get; set; }
+
+        public bool CompareTag(string tag)
+        {
+            return m_Tag == tag;
+        }
+
+        public bool activeSelf
+        {
+            get { return m_ActiveSelf; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (m_Destroyed || !m_ActiveSelf || m_IsPrefab)
+                {
+                    return false;
+                }
+                Transform p = m_Transform.m_Parent;
+                return p == null || p.gameObject.activeInHierarchy;
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (m_Destroyed || m_ActiveSelf == value)
+            {
+                return;
+            }
+            bool wasActive = activeInHierarchy;
+            m_ActiveSelf = value;
+            bool isActive = activeInHierarchy;
+            if (wasActive == isActive)
+            {
+                return;
+            }
+            if (isActive)
+            {
+                Engine.SendActivation(this);
+            }
+            else
+            {
+                Engine.SendDeactivation(this);
+            }
+        }
+
+        // ---- components ----
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(Transform))
+            {
+                return m_Transform;
+            }
+            if (componentType == typeof(RectTransform))
+            {
+                return EnsureRectTransform();
+            }
+            foreach (object a in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                RequireComponent rc = (RequireComponent)a;
+                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                {
+                    if (req != null && GetComponent(req) == null && !req.IsAbstract)
+                    {
+                        AddComponent(req);
+                    }
+                }
+            }
+            Component c = (Component)Activator.CreateInstance(componentType, true);
+            AttachComponent(c);
+            Engine.ComponentAdded(c);
+            return c;
+        }
+
+        internal RectTransform EnsureRectTransform()
+        {
+            RectTransform rt = m_Transform as RectTransform;
+            if (rt != null)
+            {
+                return rt;
+            }
+            rt = new RectTransform();
+            m_Transform.CopyTo(rt);
+            int index = m_Components.IndexOf(m_Transform);
+            rt.m_GameObject = this;
+            m_Components[index] = rt;
+            Transform old = m_Transform;
+            m_Transform = rt;
+            old.m_GameObject = null;
+            old.m_Destroyed = true;
+            return rt;
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in m_Components)
+            {
+                if (!c.m_Destroyed && type.IsInstanceOfType(c))
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in m_Components)
+            {
+                if (!c.m_Destroyed && c.GetType().Name == type)
+                {
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            List<T> list = new List<T>();
+            CollectComponents(typeof(T), false, true, list);
+            return list.ToArray();
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            List<Component> list = new List<Component>();
+            CollectComponents(type, false, true, list);
+            return list.ToArray();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            return GetComponentInChildren(type, false);
+        }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            List<Component> list = new List<Component>();
+            CollectComponents(type, includeInactive, true, list, true);
+            return list.Count > 0 ? list[0] : null;
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            List<T> list = new List<T>();
+            CollectComponents(typeof(T), includeInactive, true, list);
+            return list.ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
+        {
+            result.Clear();
+            CollectComponents(typeof(T), includeInactive, true, result);
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+        {
+            List<Component> list = new List<Component>();
+            CollectComponents(type, includeInactive, true, list);
+            return list.ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return GetComponentInParent<T>(false);
+        }
+
+        public T GetComponentInParent<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInParent(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInParent(Type type)
+        {
+            return GetComponentInParent(type, false);
+        }
+
+        public Component GetComponentInParent(Type type, bool includeInactive)
+        {
+            for (Transform t = m_Transform; t != null; t = t.m_Parent)
+            {
+                GameObject go = t.gameObject;
+                if (includeInactive || go.activeInHierarchy)
+                {
+                    Component c = go.GetComponent(type);
+                    if (c != null)
+                    {
+                        return c;
+                    }
+                }
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInParent<T>()
+        {
+            return GetComponentsInParent<T>(false);
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            List<T> list = new List<T>();
+            for (Transform t = m_Transform; t != null; t = t.m_Parent)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                {
+                    t.gameObject.CollectComponents(typeof(T), includeInactive, false, list);
+                }
+            }
+            return list.ToArray();
+        }
+
+        // Collects the live components of the given type on this object and (when deep) its descendants, depth first.
+        internal void CollectComponents<T>(Type type, bool includeInactive, bool deep, List<T> into, bool firstOnly = false)
+        {
+            if (includeInactive || activeInHierarchy || !deep)
+            {
+                foreach (Component c in m_Components.ToArray())
+                {
+                    if (!c.m_Destroyed && type.IsInstanceOfType(c))
+                    {
+                        into.Add((T)(object)c);
+                        if (firstOnly)
+                        {
+                            return;
+                        }
+                    }
+                }
+            }
+            if (!deep)
+            {
+                return;
+            }
+            foreach (Transform child in m_Transform.m_Children.ToArray())
+            {
+                child.gameObject.CollectComponents(type, includeInactive, true, into, firstOnly);
+                if (firstOnly && into.Count > 0)
+                {
+                    return;
+                }
+            }
+        }
+
+        // ---- messages ----
+
+        public void SendMessage(string methodName)
+        {
+            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+        }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (Component c in m_Components.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb != null && !mb.m_Destroyed)
+                {
+                    received |= Engine.SendMessageTo(mb, methodName, value);
+                }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+            foreach (Transform child in m_Transform.m_Children.ToArray())
+            {
+                child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        // ---- find ----
+
+        public static GameObject Find(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return null;
+            }
+            bool path = name.Contains("/");
+            foreach (GameObject go in Engine.AllGameObjects())
+            {
+                if (!go.activeInHierarchy)
+                {
+                    continue;
+                }
+                if (!path)
+                {
+                    if (go.name == name)
+                    {
+                        return go;
+                    }
+                }
+                else if (go.m_Transform.m_Parent == null)
+                {
+                    string p = name.StartsWith("/") ? name.Substring(1) : name;
+                    int slash = p.IndexOf('/');
+                    if (p.Substring(0, slash) == go.name)
+                    {
+                        Transform t = go.m_Transform.Find(p.Substring(slash + 1));
+                        if (t != null && t.gameObject.activeInHierarchy)
+                        {
+                            return t.gameObject;
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            return FindGameObjectWithTag(tag);
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in Engine.AllGameObjects())
+            {
+                if (go.activeInHierarchy && go.m_Tag == tag)
+                {
+                    return go;
+                }
+            }
+            return null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            List<GameObject> list = new List<GameObject>();
+            foreach (GameObject go in Engine.AllGameObjects())
+            {
+                if (go.activeInHierarchy && go.m_Tag == tag)
+                {
+                    list.Add(go);
+                }
+            }
+            return list.ToArray();
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+}

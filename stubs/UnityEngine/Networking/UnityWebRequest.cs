@@ -1,0 +1,183 @@
+// Stand-in for the Unity engine (UnityEngine.Networking): UnityWebRequest, DownloadHandlerBuffer,
+// UploadHandlerRaw, handed on to System.Net.Http. Send() starts the request and answers an AsyncOperation
+// that a coroutine can wait for; the frame loop sees it done once the response has arrived.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine.Networking
+{
+    public abstract class DownloadHandler : IDisposable
+    {
+        internal byte[] m_Data = new byte[0];
+
+        public byte[] data
+        {
+            get { return m_Data; }
+        }
+
+        public string text
+        {
+            get { return System.Text.Encoding.UTF8.GetString(m_Data); }
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public sealed class DownloadHandlerBuffer : DownloadHandler
+    {
+    }
+
+    public abstract class UploadHandler : IDisposable
+    {
+        internal byte[] m_Data;
+
+        public byte[] data
+        {
+            get { return m_Data; }
+        }
+
+        public string contentType { get; set; } = "application/octet-stream";
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public sealed class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data)
+        {
+            m_Data = data;
+        }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        static readonly HttpClient s_Client = new HttpClient();
+
+        readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+        Task m_Task;
+
+        public UnityWebRequest()
+        {
+        }
+
+        public UnityWebRequest(string url) : this(url, "GET")
+        {
+        }
+
+        public UnityWebRequest(string url, string method)
+        {
+            this.url = url;
+            this.method = method;
+        }
+
+        public string url { get; set; }
+        public string method { get; set; } = "GET";
+        public DownloadHandler downloadHandler { get; set; }
+        public UploadHandler uploadHandler { get; set; }
+        public long responseCode { get; private set; }
+        public string error { get; private set; }
+        public int timeout { get; set; }
+
+        public bool isDone
+        {
+            get { return m_Task != null && m_Task.IsCompleted; }
+        }
+
+        public bool isNetworkError { get; private set; }
+
+        public bool isHttpError
+        {
+            get { return responseCode >= 400; }
+        }
+
+        public static UnityWebRequest Get(string uri)
+        {
+            UnityWebRequest r = new UnityWebRequest(uri, "GET");
+            r.downloadHandler = new DownloadHandlerBuffer();
+            return r;
+        }
+
+        public void SetRequestHeader(string name, string value)
+        {
+            m_Headers[name] = value;
+        }
+
+        public AsyncOperation Send()
+        {
+            return SendWebRequest();
+        }
+
+        public AsyncOperation SendWebRequest()
+        {
+            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation(this);
+            m_Task = Run();
+            Engine.WatchOperation(op, () => m_Task.IsCompleted);
+            return op;
+        }
+
+        async Task Run()
+        {
+            try
+            {
+                using (HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), url))
+                {
+                    if (uploadHandler != null && uploadHandler.data != null)
+                    {
+                        message.Content = new ByteArrayContent(uploadHandler.data);
+                        message.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
+                    }
+                    foreach (KeyValuePair<string, string> h in m_Headers)
+                    {
+                        if (!message.Headers.TryAddWithoutValidation(h.Key, h.Value) && message.Content != null)
+                        {
+                            message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                        }
+                    }
+                    using (System.Threading.CancellationTokenSource cts = new System.Threading.CancellationTokenSource(timeout > 0 ? TimeSpan.FromSeconds(timeout) : System.Threading.Timeout.InfiniteTimeSpan))
+                    using (HttpResponseMessage response = await s_Client.SendAsync(message, cts.Token).ConfigureAwait(false))
+                    {
+                        responseCode = (long)response.StatusCode;
+                        byte[] body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                        if (downloadHandler != null)
+                        {
+                            downloadHandler.m_Data = body;
+                        }
+                        if (responseCode >= 400)
+                        {
+                            error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                isNetworkError = true;
+                error = e is TaskCanceledException ? "Request timeout" : "Cannot connect to destination host";
+            }
+        }
+
+        public void Abort()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
+        {
+            webRequest = request;
+        }
+
+        public UnityWebRequest webRequest { get; private set; }
+    }
+}

@@ -1,0 +1,359 @@
+// Stand-in for the Unity engine (UnityEngine): 2D physics bodies and colliders as holders of values.
+// There is no physics simulation headless: bodies keep the velocities they are given and do not move on their
+// own, no contacts happen, and Physics2D queries hit nothing.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum RigidbodyType2D
+    {
+        Dynamic = 0,
+        Kinematic = 1,
+        Static = 2
+    }
+
+    [System.Flags]
+    public enum RigidbodyConstraints2D
+    {
+        None = 0,
+        FreezePositionX = 1,
+        FreezePositionY = 2,
+        FreezePosition = 3,
+        FreezeRotation = 4,
+        FreezeAll = 7
+    }
+
+    public enum ForceMode2D
+    {
+        Force = 0,
+        Impulse = 1
+    }
+
+    public sealed class PhysicsMaterial2D : Object
+    {
+        public float bounciness { get; set; }
+        public float friction { get; set; } = 0.4f;
+    }
+
+    public sealed class Rigidbody2D : Component
+    {
+        public Vector2 velocity { get; set; }
+        public float angularVelocity { get; set; }
+        public RigidbodyType2D bodyType { get; set; }
+        public RigidbodyConstraints2D constraints { get; set; }
+        public float gravityScale { get; set; } = 1f;
+        public float mass { get; set; } = 1f;
+        public bool simulated { get; set; } = true;
+
+        public bool isKinematic
+        {
+            get { return bodyType == RigidbodyType2D.Kinematic; }
+            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
+        }
+
+        public float rotation
+        {
+            get { return transform.eulerAngles.z; }
+            set { MoveRotation(value); }
+        }
+
+        public Vector2 position
+        {
+            get { return transform.position; }
+            set { transform.position = value; }
+        }
+
+        public void MoveRotation(float angle)
+        {
+            Vector3 e = transform.eulerAngles;
+            transform.eulerAngles = new Vector3(e.x, e.y, angle);
+        }
+
+        public void MovePosition(Vector2 position)
+        {
+            transform.position = position;
+        }
+
+        // A force changes the velocity as it would over one fixed step (an impulse at once).
+        public void AddForce(Vector2 force)
+        {
+            AddForce(force, ForceMode2D.Force);
+        }
+
+        public void AddForce(Vector2 force, ForceMode2D mode)
+        {
+            if (bodyType != RigidbodyType2D.Dynamic || mass <= 0f)
+            {
+                return;
+            }
+            float scale = mode == ForceMode2D.Impulse ? 1f / mass : Time.fixedDeltaTime / mass;
+            velocity += force * scale;
+        }
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger { get; set; }
+        public PhysicsMaterial2D sharedMaterial { get; set; }
+        public Vector2 offset { get; set; }
+
+        public Rigidbody2D attachedRigidbody
+        {
+            get { return GetComponentInParent<Rigidbody2D>(); }
+        }
+
+        public Bounds bounds
+        {
+            get { return new Bounds(transform.TransformPoint(offset), Vector3.zero); }
+        }
+
+        public bool OverlapPoint(Vector2 point)
+        {
+            return false;
+        }
+
+        // The outline in world space (closed for shapes, open for an edge); a circle gives none.
+        internal virtual Vector2[] WorldOutline()
+        {
+            Vector2 c = transform.TransformPoint(offset);
+            return new[] { c };
+        }
+
+        internal virtual bool Closed
+        {
+            get { return true; }
+        }
+
+        internal Vector2[] ToWorld(Vector2[] local)
+        {
+            Vector2[] w = new Vector2[local.Length];
+            for (int i = 0; i < local.Length; i++)
+            {
+                w[i] = transform.TransformPoint(local[i] + offset);
+            }
+            return w;
+        }
+
+        // The gap between the two colliders' shapes (negative when they overlap), worked out from their
+        // outlines and radii; no physics engine is needed for it.
+        public ColliderDistance2D Distance(Collider2D collider)
+        {
+            ColliderDistance2D result = new ColliderDistance2D();
+            if (collider == null)
+            {
+                return result;
+            }
+            result.isValid = true;
+            float ra = Radius, rb = collider.Radius;
+            Vector2[] a = WorldOutline();
+            Vector2[] b = collider.WorldOutline();
+            float best = float.MaxValue;
+            for (int i = 0; i < a.Length; i++)
+            {
+                best = System.Math.Min(best, PointToOutline(a[i], b, collider.Closed));
+            }
+            for (int i = 0; i < b.Length; i++)
+            {
+                best = System.Math.Min(best, PointToOutline(b[i], a, Closed));
+            }
+            bool inside = (b.Length > 2 && collider.Closed && a.Length > 0 && Inside(a[0], b))
+                || (a.Length > 2 && Closed && b.Length > 0 && Inside(b[0], a));
+            float d = best - ra - rb;
+            result.distance = inside ? -System.Math.Abs(best) - ra - rb : d;
+            return result;
+        }
+
+        internal virtual float Radius
+        {
+            get { return 0f; }
+        }
+
+        static float PointToOutline(Vector2 p, Vector2[] outline, bool closed)
+        {
+            if (outline.Length == 1)
+            {
+                return Vector2.Distance(p, outline[0]);
+            }
+            float best = float.MaxValue;
+            int n = closed ? outline.Length : outline.Length - 1;
+            for (int i = 0; i < n; i++)
+            {
+                Vector2 s0 = outline[i];
+                Vector2 s1 = outline[(i + 1) % outline.Length];
+                Vector2 seg = s1 - s0;
+                float len2 = seg.sqrMagnitude;
+                float t = len2 > 0f ? Mathf.Clamp01(Vector2.Dot(p - s0, seg) / len2) : 0f;
+                best = System.Math.Min(best, Vector2.Distance(p, s0 + seg * t));
+            }
+            return best;
+        }
+
+        static bool Inside(Vector2 p, Vector2[] poly)
+        {
+            bool inside = false;
+            for (int i = 0, j = poly.Length - 1; i < poly.Length; j = i++)
+            {
+                if ((poly[i].y > p.y) != (poly[j].y > p.y)
+                    && p.x < (poly[j].x - poly[i].x) * (p.y - poly[i].y) / (poly[j].y - poly[i].y) + poly[i].x)
+                {
+                    inside = !inside;
+                }
+            }
+            return inside;
+        }
+    }
+
+    public struct ColliderDistance2D
+    {
+        public float distance { get; set; }
+        public bool isValid { get; set; }
+
+        public bool isOverlapped
+        {
+            get { return distance < 0f; }
+        }
+    }
+
+    public sealed class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+
+        internal override float Radius
+        {
+            get
+            {
+                Vector3 s = transform.lossyScale;
+                return radius * System.Math.Max(System.Math.Abs(s.x), System.Math.Abs(s.y));
+            }
+        }
+    }
+
+    public sealed class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+
+        internal override Vector2[] WorldOutline()
+        {
+            Vector2 h = size * 0.5f;
+            return ToWorld(new[] { new Vector2(-h.x, -h.y), new Vector2(-h.x, h.y), new Vector2(h.x, h.y), new Vector2(h.x, -h.y) });
+        }
+    }
+
+    public sealed class EdgeCollider2D : Collider2D
+    {
+        public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
+
+        internal override Vector2[] WorldOutline()
+        {
+            return ToWorld(points);
+        }
+
+        internal override bool Closed
+        {
+            get { return false; }
+        }
+    }
+
+    public sealed class PolygonCollider2D : Collider2D
+    {
+        public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(-0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, -0.5f) };
+
+        internal override Vector2[] WorldOutline()
+        {
+            return ToWorld(points);
+        }
+    }
+
+    public class Collision2D
+    {
+        public Collider2D collider { get; internal set; }
+        public Collider2D otherCollider { get; internal set; }
+        public Rigidbody2D rigidbody { get; internal set; }
+
+        public GameObject gameObject
+        {
+            get { return collider != null ? collider.gameObject : null; }
+        }
+
+        public Transform transform
+        {
+            get { return collider != null ? collider.transform : null; }
+        }
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider { get; set; }
+        public Vector2 point { get; set; }
+        public Vector2 normal { get; set; }
+        public float distance { get; set; }
+
+        public Transform transform
+        {
+            get { return collider != null ? collider.transform : null; }
+        }
+
+        public static implicit operator bool(RaycastHit2D hit)
+        {
+            return hit.collider != null;
+        }
+    }
+
+    public static class Physics2D
+    {
+        static readonly HashSet<KeyValuePair<Collider2D, Collider2D>> s_Ignored = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+
+        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
+        {
+            return new RaycastHit2D();
+        }
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
+        {
+            return new RaycastHit2D();
+        }
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
+        {
+            return new RaycastHit2D();
+        }
+
+        public static Collider2D OverlapPoint(Vector2 point)
+        {
+            return null;
+        }
+
+        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2)
+        {
+            IgnoreCollision(collider1, collider2, true);
+        }
+
+        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore)
+        {
+            KeyValuePair<Collider2D, Collider2D> pair = new KeyValuePair<Collider2D, Collider2D>(collider1, collider2);
+            if (ignore)
+            {
+                s_Ignored.Add(pair);
+            }
+            else
+            {
+                s_Ignored.Remove(pair);
+                s_Ignored.Remove(new KeyValuePair<Collider2D, Collider2D>(collider2, collider1));
+            }
+        }
+
+        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
+        {
+            return s_Ignored.Contains(new KeyValuePair<Collider2D, Collider2D>(collider1, collider2))
+                || s_Ignored.Contains(new KeyValuePair<Collider2D, Collider2D>(collider2, collider1));
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+    }
+}
