@@ -361,7 +361,7 @@ public class Character
             PrivateSubjectActionMessage message = thread.messages[i] as PrivateSubjectActionMessage;
             if (message != null
                 && message.subjectCharacterID == other.GetCharacterID()
-                && message.actionState == ActionMessageState.Unanswered)
+                && message.actionState == ActionMessageState.NotStarted)
             {
                 return true;
             }

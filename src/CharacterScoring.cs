@@ -215,6 +215,11 @@ public class CharacterScoring
     /// The same element is a great match (2), fire with air or earth with water a good one (1),
     /// any other pair a poor one (-1).
     /// </summary>
+    public int ScoreHoroscopeMatch(Character judge, Character subject)
+    {
+        return ScoreHoroscopeMatch(judge, subject.horoscopeNumber);
+    }
+
     public int ScoreHoroscopeMatch(Character judge, int horoscopeNumber)
     {
         int judgeElement = judge.horoscopeNumber % 4;
