@@ -1,0 +1,99 @@
+using FullSerializer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Issue 13: what the jobs rest on. BetterList inside a game object goes through the save's
+    /// path (FullSerializer, string store, binary) and back; CoroutineUtils' game-time delay runs
+    /// its action after that much game time and not before.
+    /// </summary>
+    [Collection("Engine")]
+    public class UtilitiesTests
+    {
+        private static T SaveAndLoad<T>(T value) where T : class
+        {
+            // The same steps as SaveHelper.SaveGame and SaveHelper.LoadGame.
+            fsSerializer serializer = new fsSerializer();
+            fsData data;
+            Assert.True(serializer.TrySerialize(value, out data).Succeeded);
+            data = fsDataStringStore.ConvertToStringStore(data);
+            byte[] bytes = fsBinaryPrinter.ToBinary(data);
+
+            fsData loadedData = fsBinaryParser.Parse(bytes);
+            loadedData = fsDataStringStore.ConvertFromStringStore(loadedData);
+            T loaded = null;
+            Assert.True(new fsSerializer().TryDeserialize<T>(loadedData, ref loaded).Succeeded);
+            return loaded;
+        }
+
+        [Fact]
+        public void BetterListInGameObjectSurvivesSaveAndLoad()
+        {
+            GameMapConfig config = new GameMapConfig();
+            config.validGroundPositionsList.Add(new IntVector2(3, -2));
+            config.validGroundPositionsList.Add(new IntVector2(-7, 11));
+            config.validGroundPositionsList.Add(new IntVector2(0, 0));
+
+            GameMapConfig loaded = SaveAndLoad(config);
+
+            Assert.NotSame(config.validGroundPositionsList, loaded.validGroundPositionsList);
+            Assert.Equal(3, loaded.validGroundPositionsList.size);
+            Assert.Equal(new IntVector2(3, -2), loaded.validGroundPositionsList[0]);
+            Assert.Equal(new IntVector2(-7, 11), loaded.validGroundPositionsList[1]);
+            Assert.Equal(new IntVector2(0, 0), loaded.validGroundPositionsList[2]);
+        }
+
+        [Fact]
+        public void EmptyBetterListInGameObjectLoadsEmpty()
+        {
+            GameMapConfig loaded = SaveAndLoad(new GameMapConfig());
+
+            Assert.NotNull(loaded.validGroundPositionsList);
+            Assert.Equal(0, loaded.validGroundPositionsList.size);
+        }
+
+        [Fact]
+        public void AfterGameSecondsRunsAfterThatMuchGameTimeAndNotBefore()
+        {
+            EngineHost.Reset();
+            int calls = 0;
+
+            CoroutineUtils.AfterGameSecondsCoroutine(1f, () => calls++);
+
+            EngineHost.Run(0.9f, 0.1f);
+            Assert.Equal(0, calls);
+
+            EngineHost.Run(0.2f, 0.1f);
+            Assert.Equal(1, calls);
+
+            // It runs once only.
+            EngineHost.Run(2f, 0.1f);
+            Assert.Equal(1, calls);
+
+            EngineHost.Reset();
+        }
+
+        [Fact]
+        public void AfterGameSecondsCountsGameTimeNotRealTime()
+        {
+            EngineHost.Reset();
+            int calls = 0;
+            Time.timeScale = 0.5f;
+
+            CoroutineUtils.AfterGameSecondsCoroutine(1f, () => calls++);
+
+            // 1.5 real seconds are 0.75 game seconds.
+            EngineHost.Run(1.5f, 0.1f);
+            Assert.Equal(0, calls);
+
+            // 2.2 real seconds are 1.1 game seconds.
+            EngineHost.Run(0.7f, 0.1f);
+            Assert.Equal(1, calls);
+
+            Time.timeScale = 1f;
+            EngineHost.Reset();
+        }
+    }
+}
