@@ -7,7 +7,7 @@
 //   click <object name>                 a pointer click on the active object of that name (a Button's onClick)
 //   call <Component>.<Method> [args]    the public handler a scene's button calls, on the active component
 //   wait <game seconds>                 runs the frame loop
-// With no input, the program runs DefaultSeconds of game time.
+// Input is read after the first second of frames; with no input, the program runs DefaultSeconds of game time.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,6 +20,7 @@ public static class Program
 {
     const float FrameTime = 1f / 30f;
     const float DefaultSeconds = 10f;
+    const float FirstFrames = 1f;   // the first scene's start-up frames, before any input
 
     static readonly string[] ArtScenes =
     {
@@ -37,6 +38,7 @@ public static class Program
     {
         RegisterScenes();
         EngineHost.LoadScene("Title Scene");
+        Wait(FirstFrames);
 
         List<string> lines = Console.IsInputRedirected ? ReadLines() : new List<string>();
         if (lines.Count == 0)

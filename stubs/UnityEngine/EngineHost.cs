@@ -168,9 +168,28 @@ namespace UnityEngine
             return c;
         }
 
+        // The game's types and the stand-ins' own components (UI, TextMeshPro, the packages) hold scene data;
+        // the engine's core types don't.
         static bool IsGameType(Type t)
         {
-            return t.Assembly != typeof(Object).Assembly;
+            return t.Assembly != typeof(Object).Assembly || t.Namespace != "UnityEngine";
+        }
+
+        // A field of an abstract component type holds one of its concrete kinds in a scene.
+        static Type ConcreteType(Type ft)
+        {
+            if (!ft.IsAbstract)
+            {
+                return ft;
+            }
+            foreach (Type t in ft.Assembly.GetTypes())
+            {
+                if (!t.IsAbstract && !t.ContainsGenericParameters && ft.IsAssignableFrom(t))
+                {
+                    return t;
+                }
+            }
+            return null;
         }
 
         static void Fill(Object owner, int depth, HashSet<Type> path)
@@ -190,7 +209,8 @@ namespace UnityEngine
                         {
                             continue;
                         }
-                        if ((object)f.GetValue(owner) != null || f.FieldType.IsAbstract || f.FieldType.IsInterface)
+                        if ((object)f.GetValue(owner) != null || f.FieldType.IsInterface
+                            || (f.FieldType.IsAbstract && !typeof(Component).IsAssignableFrom(f.FieldType)))
                         {
                             continue;
                         }
@@ -221,7 +241,7 @@ namespace UnityEngine
         // list, or a new instance of a [Serializable] class (AnimationCurve, Gradient, the game's own data classes).
         static object MakePlainValue(Type ft)
         {
-            if (ft.IsArray)
+            if (ft.IsArray && ft.GetArrayRank() == 1)
             {
                 return Array.CreateInstance(ft.GetElementType(), 0);
             }
@@ -247,8 +267,8 @@ namespace UnityEngine
 
         static Object MakeFieldValue(Object owner, FieldInfo f, int depth, HashSet<Type> path)
         {
-            Type ft = f.FieldType;
-            if (typeof(Component).IsAssignableFrom(ft) || ft == typeof(GameObject))
+            Type ft = ConcreteType(f.FieldType);
+            if (ft != null && (typeof(Component).IsAssignableFrom(ft) || ft == typeof(GameObject)))
             {
                 if (path.Contains(ft))
                 {
@@ -277,6 +297,10 @@ namespace UnityEngine
                         return go;
                     }
                     Component c = go.AddComponent(ft);
+                    if (c is UI.Selectable && go.GetComponent<UI.Graphic>() == null)
+                    {
+                        go.AddComponent<UI.Image>();
+                    }
                     Fill(c, depth + 1, path);
                     return c;
                 }
@@ -288,7 +312,7 @@ namespace UnityEngine
                     }
                 }
             }
-            if (ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+            if (ft == null || ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
             {
                 return null;
             }
