@@ -376,16 +376,14 @@ public class CreateCharacters
         // Variety is only limited when the most and least common types differ by 2 or more.
         if (maxOccurances - minOccurances >= 2)
         {
-            returnedList.Sort(
-                delegate (StereoType a, StereoType b)
-                {
-                    // The count list is indexed by the enum value, but it only holds unlocked
-                    // types in order. Sorting changes the type list and not the count list.
-                    int indexA = stereotypeCountList[(int)a];
-                    int indexB = stereotypeCountList[(int)b];
-                    return indexA.CompareTo(indexB);
-                }
-            );
+            // Both lists are sorted together by count, so each type keeps its own count.
+            int[] counts = stereotypeCountList.ToArray();
+            StereoType[] types = returnedList.ToArray();
+            System.Array.Sort(counts, types);
+            returnedList.Clear();
+            returnedList.AddRange(types);
+            stereotypeCountList.Clear();
+            stereotypeCountList.AddRange(counts);
 
             int stereotypeIndexToTest = 0;
 

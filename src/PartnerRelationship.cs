@@ -23,8 +23,13 @@ public class PartnerRelationship : CharacterRelationship
     {
     }
 
+    /// <summary>
+    /// The opinions are about the partner, so they name the partner as their target
+    /// (CharacterRelationshipUpdater and ProblemHelper compare it with partnerID).
+    /// </summary>
     public PartnerRelationship(int characterID)
         : base(characterID)
     {
+        opinions.SetCharacterID(characterID);
     }
 }
