@@ -65,7 +65,22 @@ public static class Program
             EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
-        RegisterRoot<KittyvilleSceneRoot>("Kittyville");
+        EngineHost.RegisterScene("Kittyville", scene =>
+        {
+            // The town's camera, whose parts the scene's fields point at (KittyvilleInput, the road builder, the
+            // clock), and the root, whose object also runs the simulation and the tutorials.
+            EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController));
+            GameObject root = EngineHost.CreateSceneObject(typeof(KittyvilleSceneRoot).Name, typeof(KittyvilleSceneRoot), typeof(GameSimulationController), typeof(KittyvilleSceneTutorials));
+            // The road art: one blank tile template; road tiles show a sprite and keep their template.
+            KittyvilleRoadBuilder roads = root.GetComponentInChildren<KittyvilleRoadBuilder>(true);
+            roads.tileSprites = new[] { new TileSprite { sprite = new Sprite { name = "road" } } };
+            foreach (Component road in new Component[] { roads.roadPrefab, roads.ghostRoadPrefab })
+            {
+                road.gameObject.AddComponent<SpriteRenderer>();
+                road.gameObject.AddComponent<RoadTile>();
+            }
+            EngineHost.CreateSceneObject<EventSystem>("EventSystem");
+        });
         RegisterRoot<OfficeSceneRoot>("Office");
         RegisterRoot<LocationSceneRoot>("Location");
         RegisterRoot<WeeklyUpdateSceneRoot>("Weekly Update");
@@ -79,7 +94,37 @@ public static class Program
         {
             EngineHost.RegisterScene(name, typeof(LoadedSceneRoot));
         }
+
+        // The prefabs that the game loads from Resources, with the component that their callers take.
+        foreach (KeyValuePair<string, Type> prefab in Prefabs)
+        {
+            EngineHost.RegisterPrefab(prefab.Key, prefab.Value);
+        }
+        for (int level = 1; level <= 20; level++)
+        {
+            EngineHost.RegisterPrefab("KittyTowers Level " + level, typeof(KittyvilleBuilding), typeof(SceneButton));
+        }
+        for (int house = 1; house <= 4; house++)
+        {
+            EngineHost.RegisterPrefab("House" + house + "_SpriteCollection", typeof(SpriteCollection));
+        }
     }
+
+    static readonly Dictionary<string, Type> Prefabs = new Dictionary<string, Type>
+    {
+        { "Attempts Bar Horizontal", typeof(AttemptBar) }, { "Attempts Bar Vertical", typeof(AttemptBar) },
+        { "Blackjack Game", typeof(BlackjackGame) }, { "Customer Feedback Game", typeof(CustomerFeedbackGame) },
+        { "Dreams Game", typeof(DreamsGame) }, { "Game Rounds UI", typeof(UIGameRounds) }, { "Gift Reveal", typeof(GiftReveal) },
+        { "Hidden Insects Game", typeof(HiddenInsectsGame) }, { "ID The Type Game", typeof(IDTheTypeGame) },
+        { "Jar Opener Game", typeof(JarOpener) }, { "Locate the Item Game", typeof(LocateTheItemGame) },
+        { "Mastermind Game", typeof(Mastermind) }, { "Pachinko Machine", typeof(PachinkoGame) }, { "Phone", typeof(Phone) },
+        { "Photofit Game", typeof(PhotofitGame) }, { "Pinball Machine", typeof(PinballMachine) },
+        { "Pipe Problems Game", typeof(PipeProblems) }, { "Rotate'n'Fix Game", typeof(RotateNFix) },
+        { "Smoothie Maker Game", typeof(SmoothieMaker) }, { "Thin Ice Game", typeof(ThinIceGame) },
+        { "Town Inspection Objects", typeof(TownInspectionObjects) }, { "Treasure Hunt Game", typeof(TreasureHunt) },
+        { "Wedding Vows Game", typeof(WeddingVowsGame) }, { "Wedding Scene Layout", typeof(LocationLevelUpLayout) },
+        { "True Love Scene Layout", typeof(LocationLevelUpLayout) }, { "Audio/House Ambient Audio 1", typeof(AudioSource) },
+    };
 
     static void RegisterRoot<T>(string sceneName) where T : Component
     {

@@ -25,10 +25,25 @@ namespace UnityEngine
         public int height { get; set; }
     }
 
+    // A sprite made without Sprite.Create is a blank placeholder for missing art: 100x100 pixels, pivot in the centre.
     public class Sprite : Object
     {
-        public Texture2D texture { get; internal set; }
-        public Rect rect { get; internal set; }
+        Texture2D m_Texture;
+        bool m_Created;
+
+        public Texture2D texture
+        {
+            get
+            {
+                if (m_Texture == null && !m_Created)
+                {
+                    m_Texture = new Texture2D((int)rect.width, (int)rect.height);
+                }
+                return m_Texture;
+            }
+        }
+
+        public Rect rect { get; internal set; } = new Rect(0f, 0f, 100f, 100f);
 
         public Rect textureRect
         {
@@ -39,13 +54,14 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             Sprite s = new Sprite();
-            s.texture = texture;
+            s.m_Created = true;
+            s.m_Texture = texture;
             s.rect = rect;
             s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
             s.pixelsPerUnit = pixelsPerUnit;
             return s;
         }
-        public Vector2 pivot { get; internal set; }
+        public Vector2 pivot { get; internal set; } = new Vector2(50f, 50f);
         public float pixelsPerUnit { get; internal set; } = 100f;
     }
 

@@ -145,7 +145,6 @@ namespace UnityEngine
         // The engine's own types (and those of the other stand-ins for engine packages) keep all their state.
         internal static bool IsEngineType(Type t)
         {
-            string ns = t.Namespace ?? "";
             return t.Assembly == typeof(Object).Assembly;
         }
 

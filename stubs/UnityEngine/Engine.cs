@@ -112,11 +112,6 @@ namespace UnityEngine
             return found;
         }
 
-        static bool Has(MonoBehaviour mb, string message)
-        {
-            return FindMethod(mb.GetType(), message, 0) != null;
-        }
-
         // Calls a message method of the behaviour if it has one; an IEnumerator result is started as a coroutine.
         internal static void Send(MonoBehaviour mb, string message)
         {

@@ -12,11 +12,15 @@
 //                                             Update, Invoke, coroutines, LateUpdate, async operations,
 //                                             end-of-frame coroutines, destroys.
 //   EngineHost.Run(float seconds, float deltaTime) - frames of deltaTime until seconds of real (unscaled) time pass.
+//   EngineHost.RegisterPrefab(string path, params Type[] components)
+//       A prefab that Resources.Load finds at that path: one object holding those components, filled.
 //   EngineHost.Reset()                      - destroys the whole world (objects, scenes, registered scenes,
-//                                             coroutines, time, Input state, scene events) between tests.
+//                                             coroutines, time, Input state, scene events, the data path:
+//                                             $GAME_DATA_PATH is read again) between tests.
 //   EngineHost.CreateSceneObject<T>(string name) / CreateSceneObject(Type type, string name)
 //       A new root GameObject holding T, its null serialized fields filled as scene data would fill them,
 //       then Awake/OnEnable sent (Start comes with the next Step).
+//   EngineHost.CreateSceneObject(string name, params Type[] types) - the same, one root GameObject holding them all.
 //   Input state: EngineHost.SetKey(KeyCode key, bool down), SetMouseButton(int button, bool down),
 //       SetMousePosition(Vector3 position), SetTouches(params Touch[] touches), SetAxis(string axisName, float value).
 //       Down/up edges (GetKeyDown, GetMouseButtonUp...) hold for the next frame only.
@@ -35,6 +39,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -63,6 +68,47 @@ namespace UnityEngine
                 s_SceneNames.Add(sceneName);
             }
             s_Builders[sceneName] = builder;
+        }
+
+        static readonly Dictionary<string, Type[]> s_Prefabs = new Dictionary<string, Type[]>();
+        static readonly Dictionary<string, GameObject> s_MadePrefabs = new Dictionary<string, GameObject>();
+
+        // A prefab that the game loads from Resources by path: one object holding these components, filled as
+        // scene data would be, made on first load; it gets no messages and is only there to be Instantiated.
+        public static void RegisterPrefab(string path, params Type[] components)
+        {
+            s_Prefabs[path] = (Type[])components.Clone();
+        }
+
+        internal static GameObject LoadPrefab(string path)
+        {
+            GameObject go;
+            if (s_MadePrefabs.TryGetValue(path, out go) || !s_Prefabs.ContainsKey(path))
+            {
+                return go;
+            }
+            Engine.s_MakingPrefab++;
+            Engine.s_Suspended++;
+            try
+            {
+                go = new GameObject(System.IO.Path.GetFileName(path));
+                List<Component> added = new List<Component>();
+                foreach (Type t in s_Prefabs[path])
+                {
+                    added.Add(go.GetComponent(t) ?? go.AddComponent(t));
+                }
+                foreach (Component c in added)
+                {
+                    Fill(c, 0, new HashSet<Type>());
+                }
+            }
+            finally
+            {
+                Engine.s_Suspended--;
+                Engine.s_MakingPrefab--;
+            }
+            s_MadePrefabs[path] = go;
+            return go;
         }
 
         internal static bool HasScene(string sceneName)
@@ -138,8 +184,11 @@ namespace UnityEngine
             SceneManager.Reset();
             s_SceneNames.Clear();
             s_Builders.Clear();
+            s_Prefabs.Clear();
+            s_MadePrefabs.Clear();
             Time.Reset();
             Input.Reset();
+            Application.ResetPaths();
         }
 
         // ---- objects as scene data makes them ----
@@ -168,6 +217,32 @@ namespace UnityEngine
             return c;
         }
 
+        // A new root GameObject holding several components (RequireComponent honoured), each filled as above.
+        public static GameObject CreateSceneObject(string name, params Type[] types)
+        {
+            GameObject go;
+            Engine.s_Suspended++;
+            try
+            {
+                go = new GameObject(name);
+                List<Component> added = new List<Component>();
+                foreach (Type t in types)
+                {
+                    added.Add(go.GetComponent(t) ?? go.AddComponent(t));
+                }
+                foreach (Component c in added)
+                {
+                    Fill(c, 0, new HashSet<Type>());
+                }
+            }
+            finally
+            {
+                Engine.s_Suspended--;
+            }
+            Engine.SendActivation(go);
+            return go;
+        }
+
         // The game's types and the stand-ins' own components (UI, TextMeshPro, the packages) hold scene data;
         // the engine's core types don't.
         static bool IsGameType(Type t)
@@ -194,6 +269,12 @@ namespace UnityEngine
 
         static void Fill(Object owner, int depth, HashSet<Type> path)
         {
+            Fill(owner, owner as Component, depth, path);
+        }
+
+        // owner: a component, an asset, or a [Serializable] class held in one (host: the component holding it).
+        static void Fill(object owner, Component host, int depth, HashSet<Type> path)
+        {
             Type type = owner.GetType();
             if (!IsGameType(type) || depth > 8 || !path.Add(type))
             {
@@ -201,33 +282,64 @@ namespace UnityEngine
             }
             try
             {
-                for (Type t = type; t != null && IsGameType(t); t = t.BaseType)
+                // A scene's root component points at the scene's managers and screens; they are made first, so
+                // that the fields deeper down that name them find them (see FindInScene).
+                if (host != null && owner == host)
                 {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    AddOwnParts(host, depth, path);
+                }
+                List<Component> made = new List<Component>();
+                if (host != null && owner == host && host.transform.parent == null && Engine.s_MakingPrefab == 0)
+                {
+                    foreach (FieldInfo f in SerializedFields(type))
                     {
-                        if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                        Type ft = ConcreteType(f.FieldType);
+                        if ((object)f.GetValue(owner) != null || ft == null || !typeof(Component).IsAssignableFrom(ft)
+                            || IsPrefabField(f) || path.Contains(ft))
                         {
                             continue;
                         }
-                        if ((object)f.GetValue(owner) != null || f.FieldType.IsInterface
-                            || (f.FieldType.IsAbstract && !typeof(Component).IsAssignableFrom(f.FieldType)))
+                        Component c = FindInScene(owner, host, f) ?? MakeChild(host, f, ft, made);
+                        f.SetValue(owner, c);
+                    }
+                }
+                foreach (Component c in made)
+                {
+                    Fill(c, depth + 1, path);
+                }
+                foreach (FieldInfo f in SerializedFields(type))
+                {
+                    object current = f.GetValue(owner);
+                    if (current != null)
+                    {
+                        // Unity's deserializer fills the fields of a [Serializable] class that the code made.
+                        if (!(current is Object) && IsSerializableClass(current.GetType()))
                         {
-                            continue;
+                            Fill(current, host, depth + 1, path);
                         }
-                        if (!typeof(Object).IsAssignableFrom(f.FieldType))
+                        continue;
+                    }
+                    if (f.FieldType.IsInterface || (f.FieldType.IsAbstract && !typeof(Component).IsAssignableFrom(f.FieldType)))
+                    {
+                        continue;
+                    }
+                    if (!typeof(Object).IsAssignableFrom(f.FieldType))
+                    {
+                        object plain = MakePlainValue(f.FieldType);
+                        if (plain != null)
                         {
-                            object plain = MakePlainValue(f.FieldType);
-                            if (plain != null)
+                            f.SetValue(owner, plain);
+                            if (IsSerializableClass(plain.GetType()))
                             {
-                                f.SetValue(owner, plain);
+                                Fill(plain, host, depth + 1, path);
                             }
-                            continue;
                         }
-                        Object value = MakeFieldValue(owner, f, depth, path);
-                        if ((object)value != null)
-                        {
-                            f.SetValue(owner, value);
-                        }
+                        continue;
+                    }
+                    Object value = MakeFieldValue(owner, host, f, depth, path);
+                    if ((object)value != null)
+                    {
+                        f.SetValue(owner, value);
                     }
                 }
             }
@@ -236,6 +348,232 @@ namespace UnityEngine
                 path.Remove(type);
             }
         }
+
+        // A game component that takes a part from its own object (this.GetComponent<CanvasGroup>() ...) sits, in a
+        // scene, on an object that holds that part: the filler adds what the object lacks (a part of the game's own
+        // only when the scene holds none elsewhere), filled in turn.
+        static void AddOwnParts(Component c, int depth, HashSet<Type> path)
+        {
+            GameObject go = c.gameObject;
+            foreach (Type part in OwnParts(c.GetType()))
+            {
+                if (go.GetComponent(part) != null || (typeof(UI.Graphic).IsAssignableFrom(part) && go.GetComponent<UI.Graphic>() != null))
+                {
+                    continue;
+                }
+                bool gamePart = part.Assembly != typeof(Object).Assembly;
+                if (gamePart && (go.m_IsPrefab ? false : SceneLevel(go.scene).Exists(o => o.GetComponent(part) != null)))
+                {
+                    continue;
+                }
+                Component added = go.AddComponent(part);
+                GiveSprite(go);
+                if (gamePart)
+                {
+                    Fill(added, depth + 1, path);
+                }
+            }
+        }
+
+        // The scene's root objects and their children, where its managers and screens sit.
+        static List<GameObject> SceneLevel(SceneManagement.Scene scene)
+        {
+            List<GameObject> objects = new List<GameObject>();
+            foreach (GameObject root in scene.GetRootGameObjects())
+            {
+                objects.Add(root);
+                foreach (Transform child in root.transform)
+                {
+                    objects.Add(child.gameObject);
+                }
+            }
+            return objects;
+        }
+
+        static readonly Dictionary<Type, List<Type>> s_OwnParts = new Dictionary<Type, List<Type>>();
+        static OpCode[] s_OneByte, s_TwoByte;
+
+        // The components T of the calls this.GetComponent<T>() in the type's own methods (read from their IL).
+        static List<Type> OwnParts(Type type)
+        {
+            List<Type> parts;
+            if (s_OwnParts.TryGetValue(type, out parts))
+            {
+                return parts;
+            }
+            parts = new List<Type>();
+            if (s_OneByte == null)
+            {
+                s_OneByte = new OpCode[256];
+                s_TwoByte = new OpCode[256];
+                foreach (FieldInfo fi in typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static))
+                {
+                    OpCode op = (OpCode)fi.GetValue(null);
+                    if (op.Size == 1)
+                    {
+                        s_OneByte[(ushort)op.Value] = op;
+                    }
+                    else
+                    {
+                        s_TwoByte[(ushort)op.Value & 0xff] = op;
+                    }
+                }
+            }
+            for (Type t = type; t != null && IsGameType(t) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            {
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    MethodBody body = m.GetMethodBody();
+                    byte[] il = body == null ? null : body.GetILAsByteArray();
+                    if (il == null || m.ContainsGenericParameters)
+                    {
+                        continue;
+                    }
+                    bool afterThis = false;
+                    for (int i = 0; i < il.Length;)
+                    {
+                        OpCode op = il[i] == 0xFE && i + 1 < il.Length ? s_TwoByte[il[i + 1]] : s_OneByte[il[i]];
+                        i += op.Size;
+                        if ((op == OpCodes.Call || op == OpCodes.Callvirt) && afterThis)
+                        {
+                            MethodBase callee = null;
+                            try
+                            {
+                                callee = t.Module.ResolveMethod(BitConverter.ToInt32(il, i));
+                            }
+                            catch (ArgumentException)
+                            {
+                            }
+                            if (callee != null && callee.Name == "GetComponent" && callee.IsGenericMethod && callee.DeclaringType == typeof(Component))
+                            {
+                                Type part = callee.GetGenericArguments()[0];
+                                if (typeof(Component).IsAssignableFrom(part) && !part.IsAbstract
+                                    && !typeof(Transform).IsAssignableFrom(part) && !parts.Contains(part))
+                                {
+                                    parts.Add(part);
+                                }
+                            }
+                        }
+                        afterThis = op == OpCodes.Ldarg_0;
+                        switch (op.OperandType)
+                        {
+                            case OperandType.InlineNone: break;
+                            case OperandType.ShortInlineBrTarget:
+                            case OperandType.ShortInlineI:
+                            case OperandType.ShortInlineVar: i += 1; break;
+                            case OperandType.InlineVar: i += 2; break;
+                            case OperandType.InlineI8:
+                            case OperandType.InlineR: i += 8; break;
+                            case OperandType.InlineSwitch: i += 4 + 4 * BitConverter.ToInt32(il, i); break;
+                            default: i += 4; break;
+                        }
+                    }
+                }
+            }
+            s_OwnParts[type] = parts;
+            return parts;
+        }
+
+        static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != null && IsGameType(t); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                    {
+                        yield return f;
+                    }
+                }
+            }
+        }
+
+        static bool IsSerializableClass(Type t)
+        {
+            return t.IsClass && t != typeof(string) && !t.IsArray && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false)
+                && !typeof(Delegate).IsAssignableFrom(t);
+        }
+
+        static bool IsPrefabField(FieldInfo f)
+        {
+            return f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        // A field naming a behaviour of the game or of a package (not a UI element) points, in a scene, at the one
+        // the scene holds: the one among the scene's root objects and their children (where its managers and
+        // screens sit), when there is exactly one and the owner has no second field of that type (nor is one: a
+        // field naming its own kind, like a parent style, is a chain, not a manager).
+        static Component FindInScene(object owner, Component host, FieldInfo f)
+        {
+            Type ft = f.FieldType;
+            string ns = ft.Namespace ?? string.Empty;
+            if (host == null || Engine.s_MakingPrefab > 0 || host.gameObject.m_IsPrefab || !typeof(MonoBehaviour).IsAssignableFrom(ft)
+                || ns == "UnityEngine" || ns.StartsWith("UnityEngine.", StringComparison.Ordinal) || ns == "TMPro"
+                || ft.IsAssignableFrom(owner.GetType()))
+            {
+                return null;
+            }
+            int sameType = 0;
+            foreach (FieldInfo g in SerializedFields(owner.GetType()))
+            {
+                if (g.FieldType == ft)
+                {
+                    sameType++;
+                }
+            }
+            if (sameType > 1)
+            {
+                return null;
+            }
+            Component found = null;
+            foreach (GameObject go in SceneLevel(host.gameObject.scene))
+            {
+                foreach (Component c in go.GetComponents(ft))
+                {
+                    if ((object)found != null && found != c)
+                    {
+                        return null;
+                    }
+                    found = c;
+                }
+            }
+            return found;
+        }
+
+        // A child GameObject named after the field, holding the field's component (not yet filled); a component
+        // that fetches one made before, or is fetched by it, with GetComponent joins that one's object.
+        static Component MakeChild(Component host, FieldInfo f, Type ft, List<Component> made)
+        {
+            foreach (Component m in made)
+            {
+                if (OwnParts(m.GetType()).Contains(ft) || OwnParts(ft).Contains(m.GetType()))
+                {
+                    Component joined = m.gameObject.GetComponent(ft);
+                    if (joined == null)
+                    {
+                        joined = m.gameObject.AddComponent(ft);
+                        made.Add(joined);
+                    }
+                    return joined;
+                }
+            }
+            GameObject go = new GameObject(f.Name);
+            Transform parent = host.transform;
+            if (ft == typeof(RectTransform) || parent is RectTransform)
+            {
+                go.EnsureRectTransform();
+            }
+            go.transform.SetParent(parent, false);
+            Component c = go.AddComponent(ft);
+            if (c is UI.Selectable && go.GetComponent<UI.Graphic>() == null)
+            {
+                go.AddComponent<UI.Image>();
+            }
+            GiveSprite(go);
+            made.Add(c);
+            return c;
+        }
+
 
         // What Unity's deserializer leaves in a serialized field that is not an engine object: an empty array or
         // list, or a new instance of a [Serializable] class (AnimationCurve, Gradient, the game's own data classes).
@@ -265,17 +603,47 @@ namespace UnityEngine
             return null;
         }
 
-        static Object MakeFieldValue(Object owner, FieldInfo f, int depth, HashSet<Type> path)
+        // A scene's sprite renderer or image shows a sprite: missing art is a blank placeholder, named after its object.
+        static void GiveSprite(GameObject go)
+        {
+            SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
+            if (sr != null && sr.sprite == null)
+            {
+                sr.sprite = new Sprite { name = go.name };
+            }
+            UI.Image image = go.GetComponent<UI.Image>();
+            if (image != null && image.sprite == null)
+            {
+                image.sprite = new Sprite { name = go.name };
+            }
+            // likewise a scene's Animation holds its clip (a blank one, of length 0)
+            Animation anim = go.GetComponent<Animation>();
+            if (anim != null && anim.clip == null)
+            {
+                anim.clip = new AnimationClip { name = go.name };
+                anim.AddClip(anim.clip, anim.clip.name);
+            }
+        }
+
+        static Object MakeFieldValue(object owner, Component host, FieldInfo f, int depth, HashSet<Type> path)
         {
             Type ft = ConcreteType(f.FieldType);
             if (ft != null && (typeof(Component).IsAssignableFrom(ft) || ft == typeof(GameObject)))
             {
+                bool prefab = IsPrefabField(f);
+                if (!prefab && ft != typeof(GameObject))
+                {
+                    Component shared = FindInScene(owner, host, f);
+                    if ((object)shared != null)
+                    {
+                        return shared;
+                    }
+                }
                 if (path.Contains(ft))
                 {
                     return null;
                 }
-                bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-                Transform parent = owner is Component ? ((Component)owner).transform : null;
+                Transform parent = host != null ? host.transform : null;
                 GameObject go;
                 if (prefab)
                 {
@@ -301,6 +669,7 @@ namespace UnityEngine
                     {
                         go.AddComponent<UI.Image>();
                     }
+                    GiveSprite(go);
                     Fill(c, depth + 1, path);
                     return c;
                 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Resources and TextAsset.
 // Text assets are read from the Resources folder beside the running program (the game's Resources as copied
-// to the output), by path without extension. Anything that is not there answers null, as in Unity.
+// to the output), by path without extension; prefabs are the ones the host registers (EngineHost.RegisterPrefab).
+// Anything that is not there answers null, as in Unity.
 using System;
 using System.IO;
 using System.Text;
@@ -89,9 +90,17 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            if (systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
+            {
+                GameObject prefab = EngineHost.LoadPrefab(path);
+                if (prefab != null)
+                {
+                    return prefab;
+                }
+            }
             if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
             {
-                // only text assets are shipped headless; art, audio and prefabs are not there
+                // only text assets and the host's prefabs are there headless; art and audio are not
                 return null;
             }
             string file = FindFile(path);
