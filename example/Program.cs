@@ -15,6 +15,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -62,7 +63,10 @@ public static class Program
             GameObject pointer = new GameObject("Mouse Pointer");
             pointer.transform.SetParent(top.transform, false);
             pointer.AddComponent<UIMousePointer>();
-            EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
+            // The kitty message's glitzy frame goes back to the message it sits in when it is detached.
+            KittyMessageGlitzyBubble glitzy = top.GetComponentInChildren<KittyMessageGlitzyBubble>(true);
+            glitzy.originalParent = glitzy.transform.parent.gameObject.AddComponent<RectTransform>();
+            AddVocalTools(EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root"));
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
         EngineHost.RegisterScene("Kittyville", scene =>
@@ -71,6 +75,7 @@ public static class Program
             // clock), and the root, whose object also runs the simulation and the tutorials.
             EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController));
             GameObject root = EngineHost.CreateSceneObject(typeof(KittyvilleSceneRoot).Name, typeof(KittyvilleSceneRoot), typeof(GameSimulationController), typeof(KittyvilleSceneTutorials));
+            AddVocalTools(root.transform);
             // The road art: one blank tile template; road tiles show a sprite and keep their template.
             KittyvilleRoadBuilder roads = root.GetComponentInChildren<KittyvilleRoadBuilder>(true);
             roads.tileSprites = new[] { new TileSprite { sprite = new Sprite { name = "road" } } };
@@ -79,6 +84,21 @@ public static class Program
                 road.gameObject.AddComponent<SpriteRenderer>();
                 road.gameObject.AddComponent<RoadTile>();
             }
+            // One building prefab per house and place key, as the build area's list holds them.
+            KittyvilleBuildArea area = root.GetComponentInChildren<KittyvilleBuildArea>(true);
+            area.buildingPrefabPairs = new[] { "houses", "places" }
+                .SelectMany(table => SpreadsheetDatabase.Instance.GetTable(table).arrayData.Skip(1))
+                .Select(row => new KittyvilleBuildingPrefabPair { key = row[0], prefab = EngineHost.CreatePrefab(row[0],
+                    typeof(KittyvilleBuilding), typeof(SceneButton)).GetComponent<KittyvilleBuilding>() }).ToArray();
+            // The clock's seven day pips, each sized by a layout element and coloured by its first child's image.
+            UIGameClockWeekPips weekPips = root.GetComponentInChildren<UIGameClockWeekPips>(true);
+            weekPips.pips = Enumerable.Range(1, 7).Select(day => Child(weekPips.gameObject, "Pip " + day, typeof(LayoutElement))).ToArray();
+            foreach (GameObject pip in weekPips.pips)
+            {
+                Child(pip, "Inner", typeof(Image));
+            }
+            // The map's location indicators scale with the overlay camera.
+            root.GetComponentInChildren<KittyvilleMapOverlay>(true).uiLocationIndicatorPrefab.gameObject.AddComponent<ScaleWithCamera>();
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
         RegisterRoot<OfficeSceneRoot>("Office");
@@ -126,11 +146,27 @@ public static class Program
         { "True Love Scene Layout", typeof(LocationLevelUpLayout) }, { "Audio/House Ambient Audio 1", typeof(AudioSource) },
     };
 
+    // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
+    static void AddVocalTools(Component root)
+    {
+        if (root is SceneRoot || root.GetComponent<SceneRoot>() != null)
+        {
+            EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
+        }
+    }
+
+    static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name, components.Prepend(typeof(RectTransform)).ToArray());
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
     static void RegisterRoot<T>(string sceneName) where T : Component
     {
         EngineHost.RegisterScene(sceneName, scene =>
         {
-            EngineHost.CreateSceneObject<T>(typeof(T).Name);
+            AddVocalTools(EngineHost.CreateSceneObject<T>(typeof(T).Name));
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }
@@ -224,7 +260,14 @@ public static class Program
             Type pt = parameters[i].ParameterType;
             values[i] = pt.IsEnum ? Enum.Parse(pt, args[i]) : Convert.ChangeType(args[i], pt, CultureInfo.InvariantCulture);
         }
-        method.Invoke(target, values);
+        try
+        {
+            method.Invoke(target, values);
+        }
+        catch (TargetInvocationException e)
+        {
+            Debug.LogException(e.InnerException);   // the engine logs an exception from a button's handler
+        }
         EngineHost.Step(FrameTime);
     }
 }

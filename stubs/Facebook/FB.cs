@@ -54,8 +54,6 @@ namespace Facebook.Unity
             public bool Cancelled { get { return true; } }
 
             public string Error { get { return null; } }
-
-            public AccessToken AccessToken { get { return null; } }
         }
 
         private class GraphResult : IGraphResult

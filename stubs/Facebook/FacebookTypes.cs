@@ -25,8 +25,6 @@ namespace Facebook.Unity
         bool Cancelled { get; }
 
         string Error { get; }
-
-        AccessToken AccessToken { get; }
     }
 
     public class AccessToken

@@ -137,12 +137,6 @@ namespace FullSerializer
             return Print(data, Formatting.None);
         }
 
-        /// <summary>Indented JSON text.</summary>
-        public static string PrettyJson(fsData data)
-        {
-            return Print(data, Formatting.Indented);
-        }
-
         private static string Print(fsData data, Formatting formatting)
         {
             StringWriter text = new StringWriter(CultureInfo.InvariantCulture);

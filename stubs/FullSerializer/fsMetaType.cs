@@ -30,11 +30,6 @@ namespace FullSerializer
             return cache.GetOrAdd(type, t => new fsMetaType(t));
         }
 
-        public Type ReflectedType
-        {
-            get { return reflectedType; }
-        }
-
         /// <summary>
         /// A new instance through the parameterless constructor (public or not); a type without one is
         /// made without running a constructor.

@@ -64,22 +64,6 @@ namespace FullSerializer
             get { return config; }
         }
 
-        /// <summary>Adds a converter; it is asked before the built-in ones.</summary>
-        public void AddConverter(fsBaseConverter converter)
-        {
-            converter.Serializer = this;
-            converterCache.Clear();
-            fsDirectConverter direct = converter as fsDirectConverter;
-            if (direct != null)
-            {
-                userDirectConverters[direct.ModelType] = direct;
-            }
-            else
-            {
-                userConverters.Insert(0, (fsConverter)converter);
-            }
-        }
-
         // ---------------------------------------------------------------- serialize
 
         public fsResult TrySerialize<T>(T instance, out fsData data)

@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): the legacy Animation component, AnimationClip, AnimationState,
 // AnimationEvent, and Animator (parameters only). Nothing is posed headless, but playing is real: the states'
 // times run with game time after Update, events on a clip are sent as messages when the time passes them, and
-// a clip ends after its length. A clip played by a name the (absent) scene data would have held is a blank
-// clip of length 0, like any other missing art.
+// a clip ends after its length. A clip played or looked up (animation["name"]) by a name the (absent) scene
+// data would have held is a blank clip of length 0, like any other missing art.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,9 +47,7 @@ namespace UnityEngine
         readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
 
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
 
         public AnimationEvent[] events
         {
@@ -62,11 +60,6 @@ namespace UnityEngine
                     m_Events.AddRange(value);
                 }
             }
-        }
-
-        public void AddEvent(AnimationEvent evt)
-        {
-            m_Events.Add(evt);
         }
     }
 
@@ -85,7 +78,6 @@ namespace UnityEngine
         public AnimationClip clip { get; private set; }
         public float time { get; set; }
         public float speed { get; set; } = 1f;
-        public float weight { get; set; } = 1f;
         public bool enabled { get; set; }
         public WrapMode wrapMode { get; set; }
 
@@ -112,7 +104,7 @@ namespace UnityEngine
 
         public AnimationState this[string name]
         {
-            get { return m_States.Find(s => s.name == name); }
+            get { return StateFor(name); }
         }
 
         public bool isPlaying
@@ -122,23 +114,13 @@ namespace UnityEngine
 
         public bool IsPlaying(string name)
         {
-            AnimationState s = this[name];
+            AnimationState s = m_States.Find(x => x.name == name);
             return s != null && s.m_Playing;
-        }
-
-        public bool Contains(string name)
-        {
-            return this[name] != null;
-        }
-
-        public int GetClipCount()
-        {
-            return m_States.Count;
         }
 
         public AnimationClip GetClip(string name)
         {
-            AnimationState s = this[name];
+            AnimationState s = m_States.Find(x => x.name == name);
             return s != null ? s.clip : null;
         }
 
@@ -155,7 +137,7 @@ namespace UnityEngine
 
         AnimationState StateFor(string name)
         {
-            AnimationState s = this[name];
+            AnimationState s = m_States.Find(x => x.name == name);
             if (s == null)
             {
                 AnimationClip blank = clip != null && clip.name == name ? clip : new AnimationClip { name = name };
@@ -172,11 +154,6 @@ namespace UnityEngine
                 return false;
             }
             return Play(clip.name);
-        }
-
-        public bool Play(PlayMode mode)
-        {
-            return Play();
         }
 
         public bool Play(string animation)
@@ -242,25 +219,6 @@ namespace UnityEngine
                 s.time = 0f;
             }
             m_Queue.Clear();
-        }
-
-        public void Stop(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null)
-            {
-                s.m_Playing = false;
-                s.enabled = false;
-                s.time = 0f;
-            }
-        }
-
-        public void Rewind()
-        {
-            foreach (AnimationState s in m_States)
-            {
-                s.time = 0f;
-            }
         }
 
         public void Sample()
@@ -343,26 +301,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) { m_Parameters[name] = value; }
         public void SetBool(string name, bool value) { m_Parameters[name] = value; }
-        public void SetFloat(string name, float value) { m_Parameters[name] = value; }
         public void SetTrigger(string name) { m_Parameters[name] = true; }
-        public void ResetTrigger(string name) { m_Parameters.Remove(name); }
-
-        public int GetInteger(string name)
-        {
-            object v;
-            return m_Parameters.TryGetValue(name, out v) && v is int ? (int)v : 0;
-        }
-
-        public bool GetBool(string name)
-        {
-            object v;
-            return m_Parameters.TryGetValue(name, out v) && v is bool && (bool)v;
-        }
-
-        public float GetFloat(string name)
-        {
-            object v;
-            return m_Parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f;
-        }
     }
 }

@@ -69,11 +69,6 @@ namespace UnityEngine
             get { return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar); }
         }
 
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
         // $GAME_DATA_PATH if set, else a folder under the user's local application data; made if missing.
         public static string persistentDataPath
         {
@@ -98,11 +93,6 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath
-        {
-            get { return Path.GetTempPath(); }
-        }
-
         public static string companyName
         {
             get { return "DefaultCompany"; }
@@ -111,11 +101,6 @@ namespace UnityEngine
         public static string productName
         {
             get { return "Game"; }
-        }
-
-        public static string version
-        {
-            get { return "1.0"; }
         }
 
         public static bool isQuitting { get; private set; }
@@ -164,11 +149,6 @@ namespace UnityEngine
         public static int height
         {
             get { return s_Height; }
-        }
-
-        public static float dpi
-        {
-            get { return 96f; }
         }
 
         public static bool fullScreen { get; set; }
@@ -221,16 +201,6 @@ namespace UnityEngine
         public static int systemMemorySize
         {
             get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }
-        }
-
-        public static string deviceModel
-        {
-            get { return "PC"; }
-        }
-
-        public static string operatingSystem
-        {
-            get { return Environment.OSVersion.ToString(); }
         }
     }
 }

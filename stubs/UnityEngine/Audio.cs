@@ -13,9 +13,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         float Elapsed
         {
@@ -38,38 +35,12 @@ namespace UnityEngine
             }
         }
 
-        public float time
-        {
-            get
-            {
-                if (!m_Playing)
-                {
-                    return 0f;
-                }
-                float t = Elapsed;
-                return clip != null && clip.length > 0f ? (loop ? t % clip.length : Mathf.Min(t, clip.length)) : t;
-            }
-            set
-            {
-                m_Offset = value;
-                m_StartedAt = Time.unscaledTime;
-            }
-        }
-
         public void Play()
         {
             m_Playing = true;
             m_Paused = false;
             m_Offset = 0f;
             m_StartedAt = Time.unscaledTime;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
         }
 
         public void Stop()
@@ -99,7 +70,5 @@ namespace UnityEngine
 
     public sealed class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): components that only hold values headless
-// (cameras, canvases, renderers, lines, meshes); nothing is drawn. Camera maths (screen/world/viewport)
+// (cameras, canvases, renderers, meshes); nothing is drawn. Camera maths (screen/world/viewport)
 // follows Unity's orthographic camera.
 namespace UnityEngine
 {
@@ -29,11 +29,6 @@ namespace UnityEngine
 
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
-
-        public Vector3 GetPoint(float distance)
-        {
-            return origin + direction * distance;
-        }
     }
 
     public sealed class Camera : Behaviour
@@ -59,9 +54,7 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public RenderTexture targetTexture { get; set; }
         public bool useOcclusionCulling { get; set; } = true;
@@ -170,13 +163,6 @@ namespace UnityEngine
     {
         public Camera worldCamera { get; set; }
         public RenderMode renderMode { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-        public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
-
-        public static void ForceUpdateCanvases()
-        {
-        }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -184,7 +170,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 
     public class Renderer : Component
@@ -195,8 +180,6 @@ namespace UnityEngine
             get { return false; }
         }
 
-        public Material material { get; set; }
-        public Material sharedMaterial { get; set; }
         public int sortingOrder { get; set; }
         public int sortingLayerID { get; set; }
         public string sortingLayerName { get; set; } = "Default";
@@ -212,8 +195,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         public override Bounds bounds
         {
@@ -236,38 +217,15 @@ namespace UnityEngine
     {
     }
 
-    public sealed class LineRenderer : Renderer
-    {
-        Vector3[] m_Positions = new Vector3[0];
-
-        public int positionCount
-        {
-            get { return m_Positions.Length; }
-            set { System.Array.Resize(ref m_Positions, value); }
-        }
-
-        public void SetPosition(int index, Vector3 position)
-        {
-            m_Positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return m_Positions[index];
-        }
-    }
-
     public sealed class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get; set; }
     }
 
     public sealed class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public int[] triangles { get; set; } = new int[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
 
         public void UploadMeshData(bool markNoLongerReadable)

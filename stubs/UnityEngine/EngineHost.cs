@@ -14,6 +14,7 @@
 //   EngineHost.Run(float seconds, float deltaTime) - frames of deltaTime until seconds of real (unscaled) time pass.
 //   EngineHost.RegisterPrefab(string path, params Type[] components)
 //       A prefab that Resources.Load finds at that path: one object holding those components, filled.
+//   EngineHost.CreatePrefab(string name, params Type[] components) - such a prefab for a scene's field to point at.
 //   EngineHost.Reset()                      - destroys the whole world (objects, scenes, registered scenes,
 //                                             coroutines, time, Input state, scene events, the data path:
 //                                             $GAME_DATA_PATH is read again) between tests.
@@ -29,7 +30,8 @@
 // (and of the game's ScriptableObjects) gets, by its type:
 //   GameObject                -> a child GameObject named after the field
 //   Transform / RectTransform -> such a child's transform
-//   a concrete Component type -> a child GameObject named after the field holding that component (filled too)
+//   a concrete Component type -> a child GameObject named after the field holding that component (filled too),
+//                                or the owner's own object when one of the two takes the other with GetComponent
 //   a concrete asset type     -> a blank asset (Sprite, Texture2D, Material, AudioClip, TextAsset ...)
 // A field whose name contains "prefab" gets a prefab instead: an object tree outside every scene that gets no
 // messages and is only there to be Instantiated. Null arrays and lists become empty ones, a null [Serializable]
@@ -87,13 +89,22 @@ namespace UnityEngine
             {
                 return go;
             }
+            go = CreatePrefab(System.IO.Path.GetFileName(path), s_Prefabs[path]);
+            s_MadePrefabs[path] = go;
+            return go;
+        }
+
+        // A prefab that scene data points at (not loaded by path): one object holding these components, filled.
+        public static GameObject CreatePrefab(string name, params Type[] components)
+        {
+            GameObject go;
             Engine.s_MakingPrefab++;
             Engine.s_Suspended++;
             try
             {
-                go = new GameObject(System.IO.Path.GetFileName(path));
+                go = new GameObject(name);
                 List<Component> added = new List<Component>();
-                foreach (Type t in s_Prefabs[path])
+                foreach (Type t in components)
                 {
                     added.Add(go.GetComponent(t) ?? go.AddComponent(t));
                 }
@@ -107,7 +118,6 @@ namespace UnityEngine
                 Engine.s_Suspended--;
                 Engine.s_MakingPrefab--;
             }
-            s_MadePrefabs[path] = go;
             return go;
         }
 
@@ -351,7 +361,7 @@ namespace UnityEngine
 
         // A game component that takes a part from its own object (this.GetComponent<CanvasGroup>() ...) sits, in a
         // scene, on an object that holds that part: the filler adds what the object lacks (a part of the game's own
-        // only when the scene holds none elsewhere), filled in turn.
+        // only when the scene holds none elsewhere), filled in turn. One that takes its RectTransform is a UI object.
         static void AddOwnParts(Component c, int depth, HashSet<Type> path)
         {
             GameObject go = c.gameObject;
@@ -448,7 +458,7 @@ namespace UnityEngine
                             {
                                 Type part = callee.GetGenericArguments()[0];
                                 if (typeof(Component).IsAssignableFrom(part) && !part.IsAbstract
-                                    && !typeof(Transform).IsAssignableFrom(part) && !parts.Contains(part))
+                                    && part != typeof(Transform) && !parts.Contains(part))
                                 {
                                     parts.Add(part);
                                 }
@@ -642,6 +652,19 @@ namespace UnityEngine
                 if (path.Contains(ft))
                 {
                     return null;
+                }
+                // A component that takes the owner from its own object with GetComponent (or that the owner takes
+                // so) sits on the owner's object.
+                if (!prefab && ft != typeof(GameObject) && host != null && owner == host
+                    && (OwnParts(ft).Contains(host.GetType()) || OwnParts(host.GetType()).Contains(ft)))
+                {
+                    Component joined = host.gameObject.GetComponent(ft);
+                    if (joined == null)
+                    {
+                        joined = host.gameObject.AddComponent(ft);
+                        Fill(joined, depth + 1, path);
+                    }
+                    return joined;
                 }
                 Transform parent = host != null ? host.transform : null;
                 GameObject go;

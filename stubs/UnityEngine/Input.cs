@@ -38,9 +38,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -57,16 +55,9 @@ namespace UnityEngine
 
         public static bool simulateMouseWithTouches { get; set; } = true;
 
-        public static bool multiTouchEnabled { get; set; } = true;
-
         public static Vector3 mousePosition
         {
             get { return s_MousePosition; }
-        }
-
-        public static bool anyKey
-        {
-            get { return s_Held.Count > 0 || s_MouseHeld[0] || s_MouseHeld[1] || s_MouseHeld[2]; }
         }
 
         public static int touchCount
@@ -92,11 +83,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return s_Down.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return s_Up.Contains(key);
         }
 
         public static bool GetMouseButton(int button)

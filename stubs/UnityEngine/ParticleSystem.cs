@@ -12,10 +12,6 @@ namespace UnityEngine
 
         public struct Particle
         {
-            public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
-            public float remainingLifetime { get; set; }
-            public Color32 startColor { get; set; }
         }
 
         public struct MinMaxGradient
@@ -34,11 +30,6 @@ namespace UnityEngine
 
             public Color color { get; set; }
             public Gradient gradient { get; set; }
-
-            public static implicit operator MinMaxGradient(Color color)
-            {
-                return new MinMaxGradient(color);
-            }
         }
 
         public struct MainModule
@@ -72,12 +63,6 @@ namespace UnityEngine
                 get { return m_System.m_SimulationSpeed; }
                 set { m_System.m_SimulationSpeed = value; }
             }
-
-            public bool loop
-            {
-                get { return m_System.m_Loop; }
-                set { m_System.m_Loop = value; }
-            }
         }
 
         public struct ColorOverLifetimeModule
@@ -88,8 +73,6 @@ namespace UnityEngine
             {
                 m_System = system;
             }
-
-            public bool enabled { get; set; }
 
             public MinMaxGradient color
             {
@@ -107,12 +90,6 @@ namespace UnityEngine
                 m_System = system;
             }
 
-            public bool enabled
-            {
-                get { return m_System.m_EmissionEnabled; }
-                set { m_System.m_EmissionEnabled = value; }
-            }
-
             public float rateOverTimeMultiplier
             {
                 get { return m_System.m_RateOverTime; }
@@ -123,8 +100,6 @@ namespace UnityEngine
         internal int m_MaxParticles = 1000;
         internal float m_Duration = 5f;
         internal float m_SimulationSpeed = 1f;
-        internal bool m_Loop = true;
-        internal bool m_EmissionEnabled = true;
         internal float m_RateOverTime = 10f;
 
         public MainModule main
@@ -153,11 +128,6 @@ namespace UnityEngine
             get { return m_Playing; }
         }
 
-        public int particleCount
-        {
-            get { return m_ParticleCount; }
-        }
-
         public void Play()
         {
             m_Playing = true;
@@ -178,18 +148,6 @@ namespace UnityEngine
         public void Stop()
         {
             m_Playing = false;
-        }
-
-        public void Stop(bool withChildren)
-        {
-            Stop();
-            if (withChildren)
-            {
-                foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>())
-                {
-                    child.m_Playing = false;
-                }
-            }
         }
 
         public void Clear()

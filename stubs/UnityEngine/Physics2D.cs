@@ -31,8 +31,6 @@ namespace UnityEngine
 
     public sealed class PhysicsMaterial2D : Object
     {
-        public float bounciness { get; set; }
-        public float friction { get; set; } = 0.4f;
     }
 
     public sealed class Rigidbody2D : Component
@@ -41,9 +39,7 @@ namespace UnityEngine
         public float angularVelocity { get; set; }
         public RigidbodyType2D bodyType { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
-        public float gravityScale { get; set; } = 1f;
         public float mass { get; set; } = 1f;
-        public bool simulated { get; set; } = true;
 
         public bool isKinematic
         {
@@ -57,21 +53,10 @@ namespace UnityEngine
             set { MoveRotation(value); }
         }
 
-        public Vector2 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
-
         public void MoveRotation(float angle)
         {
             Vector3 e = transform.eulerAngles;
             transform.eulerAngles = new Vector3(e.x, e.y, angle);
-        }
-
-        public void MovePosition(Vector2 position)
-        {
-            transform.position = position;
         }
 
         // A force changes the velocity as it would over one fixed step (an impulse at once).
@@ -97,19 +82,9 @@ namespace UnityEngine
         public PhysicsMaterial2D sharedMaterial { get; set; }
         public Vector2 offset { get; set; }
 
-        public Rigidbody2D attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody2D>(); }
-        }
-
         public Bounds bounds
         {
             get { return new Bounds(transform.TransformPoint(offset), Vector3.zero); }
-        }
-
-        public bool OverlapPoint(Vector2 point)
-        {
-            return false;
         }
 
         // The outline in world space (closed for shapes, open for an edge); a circle gives none.
@@ -207,11 +182,6 @@ namespace UnityEngine
     {
         public float distance { get; set; }
         public bool isValid { get; set; }
-
-        public bool isOverlapped
-        {
-            get { return distance < 0f; }
-        }
     }
 
     public sealed class CircleCollider2D : Collider2D
@@ -225,17 +195,6 @@ namespace UnityEngine
                 Vector3 s = transform.lossyScale;
                 return radius * System.Math.Max(System.Math.Abs(s.x), System.Math.Abs(s.y));
             }
-        }
-    }
-
-    public sealed class BoxCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = Vector2.one;
-
-        internal override Vector2[] WorldOutline()
-        {
-            Vector2 h = size * 0.5f;
-            return ToWorld(new[] { new Vector2(-h.x, -h.y), new Vector2(-h.x, h.y), new Vector2(h.x, h.y), new Vector2(h.x, -h.y) });
         }
     }
 
@@ -267,67 +226,20 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
-
-        public GameObject gameObject
-        {
-            get { return collider != null ? collider.gameObject : null; }
-        }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
-        public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
-        public float distance { get; set; }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
-
-        public static implicit operator bool(RaycastHit2D hit)
-        {
-            return hit.collider != null;
-        }
     }
 
     public static class Physics2D
     {
         static readonly HashSet<KeyValuePair<Collider2D, Collider2D>> s_Ignored = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
 
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
-        {
-            return new RaycastHit2D();
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
-        {
-            return new RaycastHit2D();
-        }
-
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             return new RaycastHit2D();
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point)
-        {
-            return null;
-        }
-
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2)
-        {
-            IgnoreCollision(collider1, collider2, true);
         }
 
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore)
@@ -343,17 +255,10 @@ namespace UnityEngine
                 s_Ignored.Remove(new KeyValuePair<Collider2D, Collider2D>(collider2, collider1));
             }
         }
-
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
-        {
-            return s_Ignored.Contains(new KeyValuePair<Collider2D, Collider2D>(collider1, collider2))
-                || s_Ignored.Contains(new KeyValuePair<Collider2D, Collider2D>(collider2, collider1));
-        }
     }
 
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
 }

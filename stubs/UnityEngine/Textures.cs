@@ -39,11 +39,6 @@ namespace UnityEngine
             m_Pixels = new Color[Math.Max(0, w * h)];
         }
 
-        public Color[] GetPixels()
-        {
-            return (Color[])m_Pixels.Clone();
-        }
-
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length != m_Pixels.Length)
@@ -155,11 +150,6 @@ namespace UnityEngine
             return Color.clear;
         }
 
-        public static RenderTexture GetTemporary(int width, int height)
-        {
-            return new RenderTexture(width, height, 0);
-        }
-
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
         {
             return new RenderTexture(width, height, depthBuffer);
@@ -171,10 +161,6 @@ namespace UnityEngine
         }
 
         public static void ReleaseTemporary(RenderTexture temp)
-        {
-        }
-
-        public void Release()
         {
         }
     }

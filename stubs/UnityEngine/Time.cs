@@ -45,24 +45,9 @@ namespace UnityEngine
             get { return s_UnscaledTime; }
         }
 
-        public static float timeSinceLevelLoad
-        {
-            get { return s_Time - Engine.s_LevelLoadTime; }
-        }
-
-        public static float fixedTime
-        {
-            get { return s_FixedTime; }
-        }
-
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
-
-        public static int frameCount
-        {
-            get { return s_FrameCount; }
-        }
 
         public static float timeScale
         {

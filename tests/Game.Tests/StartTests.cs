@@ -1,6 +1,8 @@
 // The start as the program joins it: the example's scenes, "Title Scene" with Top, a new game, StartGame into the
-// town's intro; and the save and load of a whole GameState (FullSerializer, the binary save, the SQLite database).
+// town's intro, with no exception logged; the game's own save on a new day, found at the next boot's title and
+// continued; and the save and load of a whole GameState (FullSerializer, the binary save, the SQLite database).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -12,8 +14,15 @@ namespace Game.Tests
     public class StartTests : IDisposable
     {
         private readonly string dataPath = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
 
         public StartTests()
+        {
+            Application.logMessageReceived += OnLog;
+            Boot();
+        }
+
+        private void Boot()
         {
             EngineHost.Reset();
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
@@ -22,8 +31,17 @@ namespace Game.Tests
             Program.Wait(1f);
         }
 
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text);
+            }
+        }
+
         public void Dispose()
         {
+            Application.logMessageReceived -= OnLog;
             EngineHost.Reset();
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
             try
@@ -55,6 +73,33 @@ namespace Game.Tests
             Assert.Same(town, Top.Instance.sceneRoot);
             Assert.True(town.progressionScreen.gameObject.activeInHierarchy);
             Assert.Same(state, GameWorld.GameState);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void TheNewDaySaveIsContinuedFromTheNextBootsTitle()
+        {
+            foreach (string line in new[] { "call TitleSceneRoot.StartGame", "wait 20", "call UIGameClock.SkipTimeButtonPressed", "wait 15",
+                "call TopKittyMessage.ContinueButtonPressed", "wait 3", "call UIGameClock.SkipTimeButtonPressed", "wait 15" })
+            {
+                Program.Run(line);
+            }
+            Assert.True(File.Exists(Path.Combine(dataPath, "GameA.txt")));
+            GameState saved = GameWorld.GameState;
+            DateTime savedTime = GameWorld.GameTime.CurrentDateTime;
+
+            Boot();
+            Assert.NotSame(saved, GameWorld.GameState);
+            Program.Run("call TitleSceneRoot.StartTitleScene");
+            Program.Wait(10f);
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+
+            Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+            Assert.Equal(saved.townName, GameWorld.GameState.townName);
+            Assert.Equal(saved.player.avatar.GetDisplayName(), GameWorld.GameState.player.avatar.GetDisplayName());
+            Assert.Equal(savedTime, GameWorld.GameTime.CurrentDateTime);
+            Assert.Empty(exceptions);
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.Analytics): Analytics, which records nothing and sends nothing.
-using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
@@ -13,11 +12,6 @@ namespace UnityEngine.Analytics
     public static class Analytics
     {
         public static AnalyticsResult CustomEvent(string customEventName)
-        {
-            return AnalyticsResult.AnalyticsDisabled;
-        }
-
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             return AnalyticsResult.AnalyticsDisabled;
         }

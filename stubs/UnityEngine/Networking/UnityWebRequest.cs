@@ -91,11 +91,6 @@ namespace UnityEngine.Networking
 
         public bool isNetworkError { get; private set; }
 
-        public bool isHttpError
-        {
-            get { return responseCode >= 400; }
-        }
-
         public static UnityWebRequest Get(string uri)
         {
             UnityWebRequest r = new UnityWebRequest(uri, "GET");
@@ -160,10 +155,6 @@ namespace UnityEngine.Networking
                 isNetworkError = true;
                 error = e is TaskCanceledException ? "Request timeout" : "Cannot connect to destination host";
             }
-        }
-
-        public void Abort()
-        {
         }
 
         public void Dispose()

@@ -17,11 +17,6 @@ namespace UnityEngine
 
         public string url { get; private set; }
 
-        public bool isDone
-        {
-            get { return m_Request.isDone; }
-        }
-
         public override bool keepWaiting
         {
             get { return !m_Request.isDone; }
@@ -35,11 +30,6 @@ namespace UnityEngine
         public byte[] bytes
         {
             get { return m_Request.isDone ? m_Request.downloadHandler.data : new byte[0]; }
-        }
-
-        public string text
-        {
-            get { return m_Request.isDone ? m_Request.downloadHandler.text : string.Empty; }
         }
 
         // The downloaded image; what is not a readable image gives an 8x8 texture, as in Unity.

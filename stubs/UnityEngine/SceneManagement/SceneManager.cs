@@ -27,34 +27,14 @@ namespace UnityEngine.SceneManagement
             get { return SceneManager.GetData(m_Handle); }
         }
 
-        public int handle
-        {
-            get { return m_Handle; }
-        }
-
         public string name
         {
             get { return Data != null ? Data.name : null; }
         }
 
-        public string path
-        {
-            get { return Data != null ? "Assets/Scenes/" + Data.name + ".unity" : null; }
-        }
-
-        public int buildIndex
-        {
-            get { return Data != null ? EngineHost.BuildIndexOf(Data.name) : -1; }
-        }
-
         public bool isLoaded
         {
             get { return Data != null && Data.loaded; }
-        }
-
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
         }
 
         public bool IsValid()
@@ -73,16 +53,6 @@ namespace UnityEngine.SceneManagement
                 }
             }
             return roots.ToArray();
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.m_Handle == b.m_Handle;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a.m_Handle != b.m_Handle;
         }
 
         public bool Equals(Scene other)
@@ -211,33 +181,6 @@ namespace UnityEngine.SceneManagement
             return new Scene(0);
         }
 
-        public static Scene GetSceneAt(int index)
-        {
-            int i = 0;
-            foreach (SceneData d in s_Scenes.Values)
-            {
-                if (d.loaded && d.handle != s_DontDestroyHandle)
-                {
-                    if (i == index)
-                    {
-                        return new Scene(d.handle);
-                    }
-                    i++;
-                }
-            }
-            throw new ArgumentException("Invalid scene index");
-        }
-
-        static string NameOf(int sceneBuildIndex)
-        {
-            string n = EngineHost.SceneNameAt(sceneBuildIndex);
-            if (n == null)
-            {
-                Debug.LogError("Cannot load scene: Invalid scene build index " + sceneBuildIndex);
-            }
-            return n;
-        }
-
         public static void LoadScene(string sceneName)
         {
             LoadScene(sceneName, LoadSceneMode.Single);
@@ -253,25 +196,6 @@ namespace UnityEngine.SceneManagement
             s_PendingLoads.Add(new KeyValuePair<string, LoadSceneMode>(sceneName, mode));
         }
 
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            string n = NameOf(sceneBuildIndex);
-            if (n != null)
-            {
-                LoadScene(n, mode);
-            }
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!EngineHost.HasScene(sceneName))
@@ -284,12 +208,6 @@ namespace UnityEngine.SceneManagement
             op.m_Progress = 0.9f;
             Engine.s_PendingOperations.Add(op);
             return op;
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            string n = NameOf(sceneBuildIndex);
-            return n == null ? null : LoadSceneAsync(n, mode);
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)

@@ -53,11 +53,6 @@ namespace UnityEngine.UI
             get { return GetComponent<RectTransform>(); }
         }
 
-        public virtual bool IsActive()
-        {
-            return isActiveAndEnabled;
-        }
-
         // Sizes the rect to the graphic's own content; a bare Graphic has none, so nothing changes.
         public virtual void SetNativeSize()
         {
