@@ -4,8 +4,10 @@
 //
 // Scene files also wire buttons to public handler methods; that wiring is scene data that isn't written, so
 // the host delivers a click as the engine would. Commands, one a line on standard input:
-//   click <object name>                 a pointer click on the active object of that name (a Button's onClick)
+//   click <object name>                 a pointer click on the active object of that name (a Button's onClick, a
+//                                       map object's scene button)
 //   call <Component>.<Method> [args]    the public handler a scene's button calls, on the active component
+//   type <object name> <text>           a player's typing into the active text field of that name
 //   wait <game seconds>                 runs the frame loop
 // Input is read after the first second of frames; with no input, the program runs DefaultSeconds of game time.
 using System;
@@ -66,6 +68,11 @@ public static class Program
             // The kitty message's glitzy frame goes back to the message it sits in when it is detached.
             KittyMessageGlitzyBubble glitzy = top.GetComponentInChildren<KittyMessageGlitzyBubble>(true);
             glitzy.originalParent = glitzy.transform.parent.gameObject.AddComponent<RectTransform>();
+            // The portrait maker's character is rigged like every character in a scene.
+            LocationScenes.Rig(top.characterPictureMaker.characterPortraitPrefab);
+            // The sprite maker's camera draws into its render texture; the texture it reads that back into is made at run time.
+            top.spriteMaker.currentRTex = new RenderTexture(512, 512, 24);
+            top.spriteMaker.currentRTexAsTex2D = null;
             AddVocalTools(EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root"));
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
@@ -90,6 +97,12 @@ public static class Program
                 .SelectMany(table => SpreadsheetDatabase.Instance.GetTable(table).arrayData.Skip(1))
                 .Select(row => new KittyvilleBuildingPrefabPair { key = row[0], prefab = EngineHost.CreatePrefab(row[0],
                     typeof(KittyvilleBuilding), typeof(SceneButton)).GetComponent<KittyvilleBuilding>() }).ToArray();
+            // The town's buildings stand beside the build area, whose overlay is hidden outside build mode.
+            area.housesParent.transform.SetParent(area.transform.parent, false);
+            // The map's move-in effect (a serialized private field) is a particle system.
+            KittyvilleMapOverlay overlay = root.GetComponentInChildren<KittyvilleMapOverlay>(true);
+            ((GameObject)typeof(KittyvilleMapOverlay).GetField("moveInPFX", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(overlay))
+                .AddComponent<ParticleSystem>();
             // The clock's seven day pips, each sized by a layout element and coloured by its first child's image.
             UIGameClockWeekPips weekPips = root.GetComponentInChildren<UIGameClockWeekPips>(true);
             weekPips.pips = Enumerable.Range(1, 7).Select(day => Child(weekPips.gameObject, "Pip " + day, typeof(LayoutElement))).ToArray();
@@ -99,13 +112,66 @@ public static class Program
             }
             // The map's location indicators scale with the overlay camera.
             root.GetComponentInChildren<KittyvilleMapOverlay>(true).uiLocationIndicatorPrefab.gameObject.AddComponent<ScaleWithCamera>();
+            TownScene.Fill(root);
+            // The avatar's name fields report each change of text, and check the name when an edit ends.
+            CreateScreenName names = root.GetComponentInChildren<CreateScreenName>(true);
+            names.firstNameInput.onValueChanged.AddListener(text => names.InputBoxValueChanged());
+            names.lastNameInput.onValueChanged.AddListener(text => names.InputBoxValueChanged());
+            names.firstNameInput.onEndEdit.AddListener(names.CheckFirstName);
+            names.lastNameInput.onEndEdit.AddListener(names.CheckSurname);
+            // The town's figures drawn in the UI hold their image layers. The avatar screens' lists: ten type buttons on
+            // each type screen, three looks to pick from, each button (and the quiz's two) with its tick; five segments on the personality
+            // bar, five traits on the summary.
+            foreach (UICharacterVisuals figure in root.GetComponentsInChildren<UICharacterVisuals>(true))
+            {
+                Figure(figure);
+            }
+            // The ID card's badge: its figure, and a colour for each of the five reputation levels.
+            NameBadge badge = root.GetComponentInChildren<CreateScreenIDCard>(true).nameBadgePrefab;
+            Figure(badge.characterVisualsPrefab);
+            badge.levelColour = new[] { Color.grey, Color.green, Color.cyan, Color.blue, Color.magenta };
+            Action<UIChoiceButton> choice = button =>
+            {
+                button.gameObject.AddComponent<Button>();
+                Child(button.gameObject, "tick");
+            };
+            CreateCharacterFlow avatar = root.GetComponentInChildren<CreateCharacterFlow>(true);
+            avatar.screenStereotype.stereotypeButtons = Items(avatar.screenStereotype, "Type", 10, choice);
+            avatar.screenInnerType.stereotypeButtons = Items(avatar.screenInnerType, "Type", 10, choice);
+            avatar.screenChoice.characterBody = Items<UICharacterVisuals>(avatar.screenChoice, "Look", 3, Figure);
+            avatar.screenChoice.characterButton = Items(avatar.screenChoice, "Look Button", 3, choice);
+            Child(avatar.createPersonality.buttonLeft.gameObject, "tick");
+            Child(avatar.createPersonality.buttonRight.gameObject, "tick");
+            avatar.createPersonality.personalityBar.segments = Items<CreateCharacterProgressBarSegment>(avatar.createPersonality.personalityBar, "Segment", 5, null);
+            avatar.screenAreYouSure.personality = Items<UIImage>(avatar.screenAreYouSure, "Trait", 5, null);
+            avatar.screenAreYouSure.personalityLabels = Items<TMPro.TextMeshProUGUI>(avatar.screenAreYouSure, "Trait Label", 5, null);
+            foreach (UIBio bio in root.GetComponentsInChildren<UIBio>(true))
+            {
+                Bio(bio);
+            }
+            foreach (UIBioTabs tabs in root.GetComponentsInChildren<UIBioTabs>(true))
+            {
+                tabs.tabControl.buttons = Parts<Button>(tabs.tabControl, "Tab", 5);
+            }
+            // The type shop's ten websites, in the order of the types, each a button that picks it.
+            StereotypeShop websites = root.GetComponentInChildren<StereotypeShop>(true);
+            websites.shopItems = Items<StereotypeShopItem>(websites, "Website", 10, item => item.gameObject.AddComponent<Button>());
+            for (int type = 0; type < websites.shopItems.Length; type++)
+            {
+                StereotypeShopItem item = websites.shopItems[type];
+                item.stereoType = (StereoType)type;
+                item.name = "Website " + item.stereoType;
+                item.GetComponent<Button>().onClick.AddListener(item.Pressed);
+            }
+            // Its confirm button shows over the bought website's page (the shop's page, not the list) and confirms it.
+            websites.confirmButton.transform.SetParent(websites.GetComponentInParent<ShopScreen>().transform, false);
+            websites.confirmButton.name = "Confirm Website";
+            websites.confirmButton.AddComponent<Button>().onClick.AddListener(websites.ConfirmPurchase);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
-        RegisterRoot<OfficeSceneRoot>("Office");
-        RegisterRoot<LocationSceneRoot>("Location");
-        RegisterRoot<WeeklyUpdateSceneRoot>("Weekly Update");
-        RegisterRoot<CharacterResultsSceneRoot>("Character Results");
-        RegisterRoot<CreditsSceneRoot>("Credits");
+        OfficeScene.Register();
+        LocationScenes.Register();
+        WeeklyScenes.Register();
         RegisterRoot<SalonSceneRoot>("Salon");
         RegisterRoot<MiniGamesTestingScene>("MiniGamesTesting");
         RegisterRoot<AchievementsTestingScene>("AchievementsTesting");
@@ -134,7 +200,7 @@ public static class Program
     {
         { "Attempts Bar Horizontal", typeof(AttemptBar) }, { "Attempts Bar Vertical", typeof(AttemptBar) },
         { "Blackjack Game", typeof(BlackjackGame) }, { "Customer Feedback Game", typeof(CustomerFeedbackGame) },
-        { "Dreams Game", typeof(DreamsGame) }, { "Game Rounds UI", typeof(UIGameRounds) }, { "Gift Reveal", typeof(GiftReveal) },
+        { "Dreams Game", typeof(DreamsGame) }, { "Gift Reveal", typeof(GiftReveal) },
         { "Hidden Insects Game", typeof(HiddenInsectsGame) }, { "ID The Type Game", typeof(IDTheTypeGame) },
         { "Jar Opener Game", typeof(JarOpener) }, { "Locate the Item Game", typeof(LocateTheItemGame) },
         { "Mastermind Game", typeof(Mastermind) }, { "Pachinko Machine", typeof(PachinkoGame) }, { "Phone", typeof(Phone) },
@@ -153,6 +219,78 @@ public static class Program
         {
             EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
         }
+    }
+
+    // Count copies of one scene item (a list's buttons, a screen's figures) under the parent: the first made in the
+    // scene and filled as the scene holds it, the others copies of it.
+    static T[] Items<T>(Component parent, string name, int count, Action<T> make) where T : Component
+    {
+        T first = (T)EngineHost.CreateSceneObject(typeof(T), name);
+        make?.Invoke(first);
+        first.transform.SetParent(parent.transform, false);
+        return Enumerable.Range(1, count - 1).Select(i => UnityEngine.Object.Instantiate(first, parent.transform)).Prepend(first).ToArray();
+    }
+
+    // A character's bio: the friend picture in its own frame (which the bio shows or hides), three job stars, three
+    // hobbies, two habits and three guilty pleasures, each a text on its backing; five tabs of pages.
+    public static void Bio(UIBio bio)
+    {
+        bio.friendProfileRawImage.transform.SetParent(Child(bio.gameObject, "Friend Frame").transform, false);
+        bio.bioBasics.jobStarImageArray = Parts<Image>(bio.bioBasics, "Job Star", 3);
+        bio.bioLikes.hobbyTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioLikes, "Hobby", 3);
+        bio.bioLikes.hobbyBackingImage = Parts<Image>(bio.bioLikes, "Hobby Backing", 3);
+        bio.bioHabits.hTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioHabits, "Habit", 2);
+        bio.bioHabits.hBackingImage = Parts<Image>(bio.bioHabits, "Habit Backing", 2);
+        bio.bioGuiltyPleasures.gpTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioGuiltyPleasures, "Guilty Pleasure", 3);
+        bio.bioGuiltyPleasures.gpBackingImage = Parts<Image>(bio.bioGuiltyPleasures, "Guilty Pleasure Backing", 3);
+    }
+
+    // Count plain UI parts (images, texts, buttons) under the parent.
+    static T[] Parts<T>(Component parent, string name, int count) where T : Component
+    {
+        return Enumerable.Range(1, count).Select(i => Child(parent.gameObject, name + " " + i, typeof(T)).GetComponent<T>()).ToArray();
+    }
+
+    // A figure drawn in the UI holds its image layers, as many of each kind as its code draws.
+    public static void Figure(UICharacterVisuals figure)
+    {
+        Image[] Layers(string kind, int count) => Enumerable.Range(1, count).Select(i =>
+        {
+            Image layer = Child(figure.gameObject, kind + " " + i, typeof(Image)).GetComponent<Image>();
+            layer.sprite = new Sprite { name = layer.name };
+            return layer;
+        }).ToArray();
+        figure.skinImages = Layers("Skin", 4);
+        figure.hairImages = Layers("Hair", 3);
+        figure.eyesImages = Layers("Eyes", 4);
+        figure.facialHairImages = Layers("Facial Hair", 1);
+        figure.makeupImages = Layers("Makeup", 2);
+        figure.clothesImages = Layers("Clothes", 3);
+        figure.headWearImages = Layers("Head Wear", 3);
+        foreach (SpriteCollection art in new[] { figure.baseSpriteCollection, figure.maleSpriteCollection, figure.femaleSpriteCollection, figure.eyesCollection, figure.hatsCollection })
+        {
+            art.sprites = CharacterArt();
+        }
+    }
+
+    // The character art that a figure's sprite collections hold, blank (nothing is drawn) and named as the code asks
+    // for it: each name in the character tables and the eyes' frames and pupils, with frames (_01 to _20) and masks.
+    static Sprite[] s_CharacterArt;
+
+    static Sprite[] CharacterArt()
+    {
+        if (s_CharacterArt == null)
+        {
+            IEnumerable<string> tables = "eyebrows eyes mouths faces bodies noses facial_hair make_up".Split(' ').Concat(
+                "hairstyles clothing_inner clothing_outer accessories_body accessories_hair glasses earrings".Split(' ')
+                .SelectMany(t => new[] { t + "_male", t + "_female" }));
+            IEnumerable<string> names = tables.SelectMany(t => SpreadsheetDatabase.Instance.GetTable(t).arrayData.Skip(1).SelectMany(row => row))
+                .Concat(new[] { "eyes01", "eyes02", "pupil_left", "pupil_right", "pupil_alien_left", "pupil_alien_right" });
+            string[] frames = Enumerable.Range(1, 20).Select(i => "_" + i.ToString("00")).Prepend(string.Empty).ToArray();
+            s_CharacterArt = names.SelectMany(n => frames.SelectMany(f => new[] { n + f, n + f + "_mask" })).Distinct()
+                .Select(n => new Sprite { name = n }).ToArray();
+        }
+        return s_CharacterArt;
     }
 
     static GameObject Child(GameObject parent, string name, params Type[] components)
@@ -200,6 +338,9 @@ public static class Program
             case "call":
                 Call(rest);
                 break;
+            case "type":
+                TypeText(rest);
+                break;
             default:
                 Console.WriteLine("Unknown command: " + words[0]);
                 break;
@@ -229,6 +370,29 @@ public static class Program
         {
             handler.OnPointerClick(data);
         }
+        // a tap on a map object: the scene's input presses and releases its scene button
+        SceneButton sceneButton = go.GetComponent<SceneButton>();
+        if (sceneButton != null)
+        {
+            sceneButton.Pressed();
+            sceneButton.Released();
+        }
+        EngineHost.Step(FrameTime);
+    }
+
+    // A player's typing into the active text field of that name: its text changes, then the edit ends.
+    public static void TypeText(string text)
+    {
+        string[] words = text.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+        GameObject go = GameObject.Find(words[0]);
+        TMPro.TMP_InputField field = go == null ? null : go.GetComponent<TMPro.TMP_InputField>();
+        if (field == null)
+        {
+            Console.WriteLine("No active text field named " + words[0]);
+            return;
+        }
+        field.text = words.Length > 1 ? words[1] : string.Empty;
+        field.onEndEdit.Invoke(field.text);
         EngineHost.Step(FrameTime);
     }
 

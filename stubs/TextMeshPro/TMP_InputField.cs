@@ -1,7 +1,10 @@
 // Stand-in for TextMeshPro (TMPro): TMP_InputField, a text entry. It holds its text (shown by its text
-// component, and filtered by its character validation as TMP does), and is focused while selected.
+// component, and filtered by its character validation as TMP does), is focused while selected, and sends
+// onValueChanged when its text changes and onEndEdit when an edit ends.
+using System;
 using System.Text;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -17,6 +20,16 @@ namespace TMPro
             Alphanumeric
         }
 
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
         string m_Text = string.Empty;
         CharacterValidation m_CharacterValidation = CharacterValidation.None;
         // The text child a TMP input field is made with.
@@ -29,13 +42,24 @@ namespace TMPro
             get { return m_Text; }
             set
             {
-                m_Text = Validate(value ?? string.Empty);
+                string text = Validate(value ?? string.Empty);
+                if (text == m_Text)
+                {
+                    return;
+                }
+                m_Text = text;
                 if (m_TextComponent != null)
                 {
                     m_TextComponent.text = m_Text;
                 }
+                onValueChanged.Invoke(m_Text);
             }
         }
+
+        // The scene wires these to the game's handlers: a change of text, and the end of an edit (the player
+        // leaving the field).
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public SubmitEvent onEndEdit = new SubmitEvent();
 
         public CharacterValidation characterValidation
         {

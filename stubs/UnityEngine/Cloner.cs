@@ -232,11 +232,19 @@ namespace UnityEngine
                 foreach (object item in (IList)value)
                 {
                     bool c;
-                    list.Add(CopyValue(item, et, map, allFields, depth + 1, out c));
+                    object itemCopy = CopyValue(item, et, map, allFields, depth + 1, out c);
+                    if (!c)
+                    {
+                        // A list of values that aren't serialized isn't either: the copy keeps its own.
+                        copied = false;
+                        return null;
+                    }
+                    list.Add(itemCopy);
                 }
                 return list;
             }
-            if (vt.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(vt))
+            // a [Serializable] class, or a plain class of the engine's own held in an engine component (an animation's states)
+            if ((vt.IsDefined(typeof(SerializableAttribute), false) || allFields && IsEngineType(vt)) && !typeof(Delegate).IsAssignableFrom(vt))
             {
                 object copy;
                 try

@@ -14,6 +14,8 @@
 //   EngineHost.Run(float seconds, float deltaTime) - frames of deltaTime until seconds of real (unscaled) time pass.
 //   EngineHost.RegisterPrefab(string path, params Type[] components)
 //       A prefab that Resources.Load finds at that path: one object holding those components, filled.
+//   EngineHost.RegisterPrefab(string path, Action<GameObject> builder, params Type[] components)
+//       The same; the builder then adds what the prefab holds beyond its filled fields.
 //   EngineHost.CreatePrefab(string name, params Type[] components) - such a prefab for a scene's field to point at.
 //   EngineHost.Reset()                      - destroys the whole world (objects, scenes, registered scenes,
 //                                             coroutines, time, Input state, scene events, the data path:
@@ -36,7 +38,8 @@
 // A field whose name contains "prefab" gets a prefab instead: an object tree outside every scene that gets no
 // messages and is only there to be Instantiated. Null arrays and lists become empty ones, a null [Serializable]
 // class field a new instance (as Unity's deserializer leaves them); abstract types stay null.
-// Children use RectTransforms when their parent has one. Messages are held until the whole tree is filled.
+// Children use RectTransforms when their parent has one or when they hold a UI part (a canvas group, a UI or
+// TextMeshPro component). Messages are held until the whole tree is filled.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -80,7 +83,17 @@ namespace UnityEngine
         public static void RegisterPrefab(string path, params Type[] components)
         {
             s_Prefabs[path] = (Type[])components.Clone();
+            s_PrefabBuilders.Remove(path);
         }
+
+        // The same, and the builder adds what the prefab holds beyond its filled fields (its lists' items ...).
+        public static void RegisterPrefab(string path, Action<GameObject> builder, params Type[] components)
+        {
+            RegisterPrefab(path, components);
+            s_PrefabBuilders[path] = builder;
+        }
+
+        static readonly Dictionary<string, Action<GameObject>> s_PrefabBuilders = new Dictionary<string, Action<GameObject>>();
 
         internal static GameObject LoadPrefab(string path)
         {
@@ -90,6 +103,21 @@ namespace UnityEngine
                 return go;
             }
             go = CreatePrefab(System.IO.Path.GetFileName(path), s_Prefabs[path]);
+            Action<GameObject> builder;
+            if (s_PrefabBuilders.TryGetValue(path, out builder))
+            {
+                Engine.s_MakingPrefab++;
+                Engine.s_Suspended++;
+                try
+                {
+                    builder(go);
+                }
+                finally
+                {
+                    Engine.s_Suspended--;
+                    Engine.s_MakingPrefab--;
+                }
+            }
             s_MadePrefabs[path] = go;
             return go;
         }
@@ -196,6 +224,7 @@ namespace UnityEngine
             s_Builders.Clear();
             s_Prefabs.Clear();
             s_MadePrefabs.Clear();
+            s_PrefabBuilders.Clear();
             Time.Reset();
             Input.Reset();
             Application.ResetPaths();
@@ -512,7 +541,8 @@ namespace UnityEngine
         // A field naming a behaviour of the game or of a package (not a UI element) points, in a scene, at the one
         // the scene holds: the one among the scene's root objects and their children (where its managers and
         // screens sit), when there is exactly one and the owner has no second field of that type (nor is one: a
-        // field naming its own kind, like a parent style, is a chain, not a manager).
+        // field naming its own kind, like a parent style, is a chain, not a manager; nor is it a part of another
+        // object of the owner's kind).
         static Component FindInScene(object owner, Component host, FieldInfo f)
         {
             Type ft = f.FieldType;
@@ -540,6 +570,12 @@ namespace UnityEngine
             {
                 foreach (Component c in go.GetComponents(ft))
                 {
+                    // a part of another object of the owner's kind is that one's own part, not the scene's
+                    Component kin = c.gameObject.GetComponentInParent(owner.GetType(), true);
+                    if (owner is Component && (object)kin != null && kin != owner)
+                    {
+                        continue;
+                    }
                     if ((object)found != null && found != c)
                     {
                         return null;
@@ -569,7 +605,7 @@ namespace UnityEngine
             }
             GameObject go = new GameObject(f.Name);
             Transform parent = host.transform;
-            if (ft == typeof(RectTransform) || parent is RectTransform)
+            if (ft == typeof(RectTransform) || parent is RectTransform || IsUIPart(ft))
             {
                 go.EnsureRectTransform();
             }
@@ -584,6 +620,12 @@ namespace UnityEngine
             return c;
         }
 
+
+        // A UI part (a canvas group, a UI or TextMeshPro component) sits on a UI object, which has a RectTransform.
+        static bool IsUIPart(Type ft)
+        {
+            return ft == typeof(CanvasGroup) || ft.Namespace == "UnityEngine.UI" || ft.Namespace == "TMPro";
+        }
 
         // What Unity's deserializer leaves in a serialized field that is not an engine object: an empty array or
         // list, or a new instance of a [Serializable] class (AnimationCurve, Gradient, the game's own data classes).
@@ -675,7 +717,7 @@ namespace UnityEngine
                 try
                 {
                     go = new GameObject(f.Name);
-                    if (ft == typeof(RectTransform) || (parent is RectTransform))
+                    if (ft == typeof(RectTransform) || (parent is RectTransform) || IsUIPart(ft))
                     {
                         go.EnsureRectTransform();
                     }

@@ -223,6 +223,12 @@ namespace UnityEngine
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
+            // The object it is called on is searched first, active or not; includeInactive is about the children.
+            Component own = GetComponent(type);
+            if (own != null)
+            {
+                return own;
+            }
             List<Component> list = new List<Component>();
             CollectComponents(type, includeInactive, true, list, true);
             return list.Count > 0 ? list[0] : null;

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent and UnityAction with real runtime listeners.
+// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent, UnityEvent<T0> and UnityAction with real runtime
+// listeners.
 using System;
 using System.Collections.Generic;
 
@@ -37,6 +38,20 @@ namespace UnityEngine.Events
             foreach (Delegate d in m_Listeners.ToArray())
             {
                 ((UnityAction)d)();
+            }
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate d in m_Listeners.ToArray())
+            {
+                ((UnityAction<T0>)d)(arg0);
             }
         }
     }

@@ -1,0 +1,153 @@
+// The host's part for the "Location" scene: the scene data that its scene file would hold and that the filler
+// can't guess (EngineHost.RegisterScene). The scene's one conversation handler, whose character slots, speech
+// bubbles and choice buttons every conversation controller shares; the cat bonus on a clickable object; each
+// controller's story (its inspector field storyName); the partner-panic controllers under the partner chat.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public static class LocationScenes
+{
+    // The partner panics that the partner chat holds, with their stories.
+    static readonly (Type controller, string story)[] PartnerPanics =
+    {
+        (typeof(PartnerArgumentController), "panic - argument"),
+    };
+
+    public static void Register()
+    {
+        EngineHost.RegisterScene("Location", scene =>
+        {
+            EngineHost.CreateSceneObject("CatBonus", typeof(CatBonus), typeof(SceneButton));
+            SceneConversationHandler conversation = EngineHost.CreateSceneObject<SceneConversationHandler>("Conversation");
+            ConversationCharacter[] slots = new[] { "client", "friend", "other" }.Select(name => Slot(conversation, name)).ToArray();
+            conversation.conversationCharacterArray = slots;
+            conversation.conversationTools.characters = slots;
+            conversation.conversationTools.speechBubbles = new[] { "client", "friend", "other", "player" }
+                .Select(name => Under<UISpeechBubble>(conversation.conversationTools, name + " bubble")).ToArray();
+            foreach (UISpeechBubble bubble in conversation.conversationTools.speechBubbles)
+            {
+                bubble.nameIdentifier = bubble.name.Split(' ')[0];
+                bubble.gameObject.SetActive(false);
+            }
+            conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
+
+            LocationSceneRoot root = EngineHost.CreateSceneObject<LocationSceneRoot>(typeof(LocationSceneRoot).Name);
+            EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
+            // The location art's parents keep its sprites on their layers; the date banner has a backing image.
+            root.sceneBackgroundGO.AddComponent<SetSortingLayer>();
+            root.sceneForegroundGO.AddComponent<SetSortingLayer>();
+            root.commonUI.dateBacking.AddComponent<UnityEngine.UI.Image>();
+            root.partnerChatController.storyName = "partner chat";
+            root.makeFriendsController.storyName = "make friends";
+            root.engagementController.storyName = "engagement";
+            foreach ((Type controller, string story) panic in PartnerPanics)
+            {
+                Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;
+            }
+            // The controllers show the client and the other character in the first two slots.
+            foreach (LocationConversationController controller in root.GetComponentsInChildren<LocationConversationController>(true))
+            {
+                UnityEngine.Object.DestroyImmediate(controller.clientVisuals.gameObject);
+                UnityEngine.Object.DestroyImmediate(controller.friendVisuals.gameObject);
+                controller.clientVisuals = slots[0].GetComponent<CharacterVisuals>();
+                controller.friendVisuals = slots[1].GetComponent<CharacterVisuals>();
+            }
+            // The game machines wait hidden until a story shows them.
+            foreach (FruitMachine machine in scene.GetRootGameObjects().SelectMany(go => go.GetComponentsInChildren<FruitMachine>(true)))
+            {
+                machine.gameObject.SetActive(false);
+            }
+            EngineHost.CreateSceneObject<EventSystem>("EventSystem");
+        });
+
+        EngineHost.RegisterScene("Character Results", scene =>
+        {
+            CharacterResultsSceneRoot root = EngineHost.CreateSceneObject<CharacterResultsSceneRoot>(typeof(CharacterResultsSceneRoot).Name);
+            EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
+            root.sceneBackgroundGO.AddComponent<SetSortingLayer>();
+            root.sceneForegroundGO.AddComponent<SetSortingLayer>();
+            // The couple on the stage: each figure the results screen draws is the one that the root animates.
+            RelationshipUpdateScreen results = root.resultsUpdate;
+            UnityEngine.Object.DestroyImmediate(root.characterAnimator1.gameObject);
+            UnityEngine.Object.DestroyImmediate(root.characterAnimator2.gameObject);
+            UnityEngine.Object.DestroyImmediate(results.clientVisuals.gameObject);
+            UnityEngine.Object.DestroyImmediate(results.candidateVisuals.gameObject);
+            results.clientVisuals = Figure(root, "client");
+            results.candidateVisuals = Figure(root, "candidate");
+            root.characterAnimator1 = results.clientVisuals.GetComponent<CharacterAnimator>();
+            root.characterAnimator2 = results.candidateVisuals.GetComponent<CharacterAnimator>();
+            OfficeScene.LoveMeter(results.clientRelationshipBar);
+            OfficeScene.LoveMeter(results.candidateRelationshipBar);
+            WeeklyScenes.Badge(results.nameBadgeAnim.nameBadge);
+            EngineHost.CreateSceneObject<EventSystem>("EventSystem");
+        });
+
+        // The mini-games' rounds panel: a light for each of up to three rounds, each with its lit image.
+        EngineHost.RegisterPrefab("Game Rounds UI", go =>
+        {
+            UIGameRounds rounds = go.GetComponent<UIGameRounds>();
+            rounds.lightsArray = Enumerable.Range(1, 3).Select(i => Child(rounds.uiParentRT.gameObject, "Light " + i)).ToArray();
+            rounds.lightOnImageArray = rounds.lightsArray.Select(light => Child(light, "On", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
+        }, typeof(UIGameRounds));
+    }
+
+    static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name, components.Prepend(typeof(RectTransform)).ToArray());
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // A character slot: the character's rig, its animator and animation.
+    static ConversationCharacter Slot(SceneConversationHandler conversation, string name)
+    {
+        GameObject go = EngineHost.CreateSceneObject(name, typeof(ConversationCharacter), typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        go.transform.SetParent(conversation.transform, false);
+        Rig(go.GetComponent<CharacterVisuals>());
+        ConversationCharacter slot = go.GetComponent<ConversationCharacter>();
+        slot.nameIdentifier = name;
+        return slot;
+    }
+
+    // A figure on a stage: the character's rig, its animator and animation.
+    static CharacterVisuals Figure(Component parent, string name)
+    {
+        GameObject go = EngineHost.CreateSceneObject(name, typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        go.transform.SetParent(parent.transform, false);
+        Rig(go.GetComponent<CharacterVisuals>());
+        return go.GetComponent<CharacterVisuals>();
+    }
+
+    // A character's rig holds one sprite renderer a part, as many of each kind as its code draws.
+    public static void Rig(CharacterVisuals visuals)
+    {
+        GameObject go = visuals.gameObject;
+        visuals.skinSprites = Parts(go, "skin", 4);
+        visuals.hairSprites = Parts(go, "hair", 3);
+        visuals.eyesSprites = Parts(go, "eyes", 7);
+        visuals.facialHairSprites = Parts(go, "facialHair", 1);
+        visuals.makeupSprites = Parts(go, "makeup", 2);
+        visuals.clothesSprites = Parts(go, "clothes", 3);
+        visuals.headWearSprites = Parts(go, "headWear", 3);
+    }
+
+    static SpriteRenderer[] Parts(GameObject rig, string part, int count)
+    {
+        return Enumerable.Range(1, count).Select(i =>
+        {
+            GameObject go = new GameObject(part + " " + i, typeof(SpriteRenderer));
+            go.transform.SetParent(rig.transform, false);
+            return go.GetComponent<SpriteRenderer>();
+        }).ToArray();
+    }
+
+    // A scene object of that component, filled, under a parent.
+    static T Under<T>(Component parent, string name, Type type = null) where T : Component
+    {
+        Component c = EngineHost.CreateSceneObject(type ?? typeof(T), name);
+        c.transform.SetParent(parent.transform, false);
+        return (T)c;
+    }
+}

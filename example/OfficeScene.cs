@@ -1,0 +1,107 @@
+// The host's part for the "Office" scene (Kitty Towers): the scene data that its scene file would hold and that
+// the filler can't guess (EngineHost.RegisterScene). One conversation handler that the root, the interview and
+// its topic controllers share, with the client's slot, speech bubbles and choice buttons; the love meter's bands
+// and problem pip template; the case file's slide and problem rows.
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class OfficeScene
+{
+    public static void Register()
+    {
+        EngineHost.RegisterScene("Office", scene =>
+        {
+            // The conversation handler comes first, so that the root's parts that talk find it.
+            SceneConversationHandler conversation = EngineHost.CreateSceneObject<SceneConversationHandler>("Conversation");
+            ConversationCharacter client = Slot(conversation, "client");
+            conversation.conversationCharacterArray = new[] { client };
+            conversation.conversationTools.characters = new[] { client };
+            conversation.conversationTools.speechBubbles = new[] { "client", "player" }
+                .Select(name => Under<UISpeechBubble>(conversation.conversationTools, name + " bubble")).ToArray();
+            foreach (UISpeechBubble bubble in conversation.conversationTools.speechBubbles)
+            {
+                bubble.nameIdentifier = bubble.name.Split(' ')[0];
+                bubble.gameObject.SetActive(false);
+            }
+            conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
+            OfficeSceneRoot root = EngineHost.CreateSceneObject<OfficeSceneRoot>(typeof(OfficeSceneRoot).Name);
+            EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
+            LoveMeter(root.characterInterviewController.loveScoreBar);
+            // The case file slides in and out with its one clip.
+            Animation slide = root.characterInterviewController.problemsController.caseFile.gameObject.AddComponent<AnimationPlayer>().GetComponent<Animation>();
+            slide.clip = new AnimationClip { name = "Case File Slide", length = 0.5f };
+            slide.AddClip(slide.clip, slide.clip.name);
+            // A problem's row in the case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons.
+            UICaseFileProblems problems = root.characterInterviewController.problemsController.caseFile.problemsPage;
+            foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab })
+            {
+                item.gameObject.AddComponent<Button>();
+                item.gameObject.AddComponent<UICaseFileProblemItemButton>();
+                item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => Under<UIImage>(item.problemIndicator, "Icon " + i)).ToArray();
+            }
+            EngineHost.CreateSceneObject<EventSystem>("EventSystem");
+        });
+    }
+
+    // The love meter: five coloured bands and a problem pip template (its pip image and the pip's glow).
+    public static void LoveMeter(UIMoodRelationshipBar bar)
+    {
+        UILoveMeter meter = Field<UILoveMeter>(bar, "loveMeter");
+        Field<Image[]>(meter, "moodCategoryBars", Enumerable.Range(1, 5).Select(i => Under<Image>(meter, "Band " + i)).ToArray());
+        GameObject pip = Field<GameObject>(meter, "problemIndicator");
+        UIImage image = Under<UIImage>(pip.transform, "Pip");
+        image.transform.SetAsFirstSibling();
+        Under<UIImage>(image, "Glow").transform.SetAsFirstSibling();
+    }
+
+    static T Field<T>(object owner, string name, T value = null) where T : class
+    {
+        FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (value != null)
+        {
+            field.SetValue(owner, value);
+        }
+        return (T)field.GetValue(owner);
+    }
+
+    // A character slot: the character's rig (one sprite renderer a part), its animator and animation; hidden until
+    // a story puts a character in it.
+    static ConversationCharacter Slot(SceneConversationHandler conversation, string name)
+    {
+        GameObject go = EngineHost.CreateSceneObject(name, typeof(ConversationCharacter), typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        go.transform.SetParent(conversation.transform, false);
+        CharacterVisuals visuals = go.GetComponent<CharacterVisuals>();
+        visuals.skinSprites = Parts(go, "skin", 4);
+        visuals.hairSprites = Parts(go, "hair", 3);
+        visuals.eyesSprites = Parts(go, "eyes", 7);
+        visuals.facialHairSprites = Parts(go, "facialHair", 1);
+        visuals.makeupSprites = Parts(go, "makeup", 2);
+        visuals.clothesSprites = Parts(go, "clothes", 3);
+        visuals.headWearSprites = Parts(go, "headWear", 3);
+        ConversationCharacter slot = go.GetComponent<ConversationCharacter>();
+        slot.nameIdentifier = name;
+        go.SetActive(false);
+        return slot;
+    }
+
+    static SpriteRenderer[] Parts(GameObject rig, string part, int count)
+    {
+        return Enumerable.Range(1, count).Select(i =>
+        {
+            GameObject go = new GameObject(part + " " + i, typeof(SpriteRenderer));
+            go.transform.SetParent(rig.transform, false);
+            return go.GetComponent<SpriteRenderer>();
+        }).ToArray();
+    }
+
+    // A scene object of that component, filled, under a parent.
+    static T Under<T>(Component parent, string name) where T : Component
+    {
+        Component c = EngineHost.CreateSceneObject(typeof(T), name);
+        c.transform.SetParent(parent.transform, false);
+        return (T)c;
+    }
+}

@@ -1,0 +1,69 @@
+// The host's part for the "Kittyville" scene (the town): the scene data that its scene file would hold and that the
+// filler can't guess (EngineHost.RegisterScene): the social timelines' post templates, held by the timelines as
+// plain GameObjects, each with its post component; the map's location indicators' five people pips and their
+// positions in a row; the live feed's templates, each an element of the feed that grows in and fades out; the
+// building shop's up and down arrows of its three sort buttons; each building prefab's south-west view, its art and
+// its size on the map from its houses/places row (the other views are left out, so the building keeps that one).
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class TownScene
+{
+    public static void Fill(GameObject root)
+    {
+        UILocationIndicator indicator = root.GetComponentInChildren<KittyvilleMapOverlay>(true).uiLocationIndicatorPrefab;
+        indicator.pipImageArray = Enumerable.Range(1, 5).Select(pip => Child<Image>(indicator, "Pip " + pip)).ToArray();
+        indicator.oddNumberPositions = new[] { 0f, -20f, 20f, -40f, 40f }.Select(x => new Vector2(x, 0f)).ToArray();
+        indicator.evenNumberPositions = new[] { -10f, 10f, -30f, 30f, 50f }.Select(x => new Vector2(x, 0f)).ToArray();
+        foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
+        {
+            timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
+            timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
+            timeline.timelineJobAdvertPrefab = EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert));
+            timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
+        }
+        foreach (KittyvilleBuildingPrefabPair pair in root.GetComponentInChildren<KittyvilleBuildArea>(true).buildingPrefabPairs)
+        {
+            SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable(pair.key.StartsWith("#house") ? "houses" : "places");
+            KittyvilleBuildingMapDefinition view = pair.prefab.facingSW;
+            view.buildingSprite = new Sprite { name = pair.key };
+            view.sizeX = view.footprintX = int.Parse(table.GetValue(pair.key, "Width"));
+            view.sizeY = view.footprintY = int.Parse(table.GetValue(pair.key, "Height"));
+        }
+        foreach (BuildingShopScreen shop in root.GetComponentsInChildren<BuildingShopScreen>(true))
+        {
+            shop.sortAlphabeticalArrows = Arrows(shop.sortAlphabeticalButton);
+            shop.sortCostArrows = Arrows(shop.sortCostButton);
+            shop.sortSizeArrows = Arrows(shop.sortSizeButton);
+        }
+        UILiveFeed feed = root.GetComponentInChildren<UILiveFeed>(true);
+        SetField(feed, "timelinePostPrefab", FeedItem<UISocialTimelineCharacterPost>("Live Feed Post"));
+        SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
+        SetField(feed, "timelineJobAdvertPrefab", FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert"));
+        SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
+    }
+
+    static GameObject[] Arrows(Component sortButton)
+    {
+        return new[] { "Up", "Down" }.Select(arrow => Child<Image>(sortButton, arrow + " Arrow").gameObject).ToArray();
+    }
+
+    static T FeedItem<T>(string name) where T : Component
+    {
+        return EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(LayoutElement), typeof(CanvasGroup), typeof(UILiveFeedElement), typeof(T)).GetComponent<T>();
+    }
+
+    static void SetField(object owner, string name, object value)
+    {
+        owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
+    }
+
+    static T Child<T>(Component parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform), typeof(T));
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<T>();
+    }
+}

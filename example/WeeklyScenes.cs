@@ -1,0 +1,62 @@
+// The host's part for the "Credits" and "Weekly Update" scenes: the scene data that their scene files would hold
+// and that the filler can't guess (EngineHost.RegisterScene).
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public static class WeeklyScenes
+{
+    public static void Register()
+    {
+        EngineHost.RegisterScene("Credits", scene =>
+        {
+            CreditsSceneRoot root = EngineHost.CreateSceneObject<CreditsSceneRoot>(typeof(CreditsSceneRoot).Name);
+            EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
+            // The credit blocks: a scroll item (still until told to scroll) holding text lines; the logo strip waits too.
+            CreditsController credits = root.controller;
+            credits.scrollItemPrefab.AddComponent<RectTransform>();
+            credits.scrollItemPrefab.AddComponent<CreditsScrollItem>().enabled = false;
+            credits.logosScrollItem.enabled = false;
+            foreach (GameObject line in new[] { credits.namePrefab, credits.sectionHeaderPrefab, credits.sectionHeaderSmallPrefab, credits.personExtraInfoPrefab })
+            {
+                line.AddComponent<TMPro.TextMeshProUGUI>();
+            }
+            EngineHost.CreateSceneObject<EventSystem>("EventSystem");
+        });
+        EngineHost.RegisterScene("Weekly Update", scene =>
+        {
+            WeeklyUpdateSceneRoot root = EngineHost.CreateSceneObject<WeeklyUpdateSceneRoot>(typeof(WeeklyUpdateSceneRoot).Name);
+            EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
+            WeeklyResultsScreen results = root.weeklyResultsScreen;
+            Badge(results.nameBadge);
+            results.resultsBoard.itemPrefab.gameObject.AddComponent<RectTransform>();
+            // The board's figures (coins, rep, xp) each show their value.
+            foreach (GameObject info in new[] { results.resultsBoard.coinsInfoPrefab, results.resultsBoard.repInfoPrefab, results.resultsBoard.xpInfoPrefab })
+            {
+                info.AddComponent<TMPro.TextMeshProUGUI>();
+            }
+            // The panels that come and go are animated: the totals, the board and the badge.
+            Clips(results.resultsTotals, "resultsTotalsAnimateIn", "resultsTotalsAnimateAboveCard");
+            Clips(results.resultsBoard, "resultsBoardAnimateIn", "resultsBoardAnimateOut");
+            Clips(results.nameBadge, "namebadgeAnimateIn");
+            EngineHost.CreateSceneObject<EventSystem>("EventSystem");
+        });
+    }
+
+    // An animation player on the object, with its clips (half a second each; nothing is drawn).
+    static void Clips(Component owner, params string[] names)
+    {
+        owner.gameObject.AddComponent<AnimationPlayer>();
+        Animation animation = owner.GetComponent<Animation>();
+        foreach (string name in names)
+        {
+            animation.AddClip(new AnimationClip { name = name, length = 0.5f }, name);
+        }
+    }
+
+    // A name badge: its figure's image layers, and a colour for each of the five reputation levels.
+    public static void Badge(NameBadge badge)
+    {
+        Program.Figure(badge.characterVisualsPrefab);
+        badge.levelColour = new[] { Color.grey, Color.yellow, Color.green, Color.cyan, Color.magenta };
+    }
+}

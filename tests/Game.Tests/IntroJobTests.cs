@@ -1,0 +1,99 @@
+// The level-1 intro as the program joins it: from StartGame through the progression screen's messages, the avatar's
+// creation, the first type bought, the first couple's applications and their moving in, to the save the intro
+// makes at its end, with no exception logged.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class IntroJobTests : IDisposable
+    {
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "intro-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
+
+        public IntroJobTests()
+        {
+            Application.logMessageReceived += OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private static void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                Program.Run(line);
+            }
+        }
+
+        [Fact]
+        public void TheIntroCreatesTheAvatarMovesTheFirstCoupleInAndSaves()
+        {
+            const string tap = "call ProgressionScreen.FullscreenButtonPressed";
+            const string next = "call CreateCharacterFlow.NextScreen";
+            Run("call TitleSceneRoot.StartGame", "wait 20", tap, "wait 1", tap, "wait 1");
+
+            // The avatar: name, likes, beliefs, outer and inner type, a look, the fifteen questions, the card.
+            Run("type firstNameInput anna", "type lastNameInput lee", next, next,
+                "call CreateScreenBeliefs.VegetarianNoPressed", "call CreateScreenBeliefs.HoroscopeNoPressed", next,
+                "call CreateScreenStereotype.SelectStereotype 2", next, "call CreateScreenInnerType.SelectStereotype 3", next,
+                "call CreateScreenChoice.SelectCharacter 0", next, next);
+            for (int question = 0; question < 15; question++)
+            {
+                Run("call CreateScreenPersonality.ChooseLeft", next);
+            }
+            Run("call CreateScreenAreYouSure.Continue", "wait 2", next, next, next, next, "wait 1");
+            Player player = GameWorld.GameState.player;
+            Assert.Equal("Anna Lee", player.avatar.GetDisplayName());
+            Assert.Equal(2, player.avatar.outerTypeNumber);
+            Assert.Equal(3, player.avatar.innerTypeNumber);
+            Assert.True(player.coins > 0);
+
+            // The first type bought brings the first couple's application; they move into the empty house.
+            Run(tap, "wait 1", tap, "wait 1", tap, "wait 1", "click Website Hippy", "call StereotypeShop.OnConfirmPurchase", "wait 3",
+                "click Confirm Website", "wait 1");
+            Assert.Contains(StereoType.Hippy, player.progression.unlockedSterotypes);
+            CharacterCouple couple = Assert.Single(GameWorld.GameState.pendingCouples);
+            Run(tap, "wait 1", "call CoupleComparisonScreen.MoveInButtonPressed", "click #house001(Clone)", "wait 5", tap, "wait 1");
+            Assert.Empty(GameWorld.GameState.pendingCouples);
+            Assert.Contains(couple, GameWorld.GameState.couples);
+            Assert.True(player.progression.hasCompletedInitialSetup);
+
+            // The intro's own save, made when its last message ends.
+            SaveData saved;
+            Assert.True(SaveHelper.LoadGame("GameA", out saved));
+            Assert.True(saved.gameState.player.progression.hasCompletedInitialSetup);
+            Assert.Equal("Anna Lee", saved.gameState.player.avatar.GetDisplayName());
+            Assert.Equal(couple.character1.GetDisplayName(), saved.gameState.couples[0].character1.GetDisplayName());
+            Assert.Empty(exceptions);
+        }
+    }
+}

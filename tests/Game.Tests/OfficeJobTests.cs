@@ -1,0 +1,103 @@
+// The office job as the program joins it: a new game in town, a couple moved in (CreateCharacters, GameState) with
+// a problem shared with the player and an office appointment now, the client taken to the office as the lobby does
+// it (client, innerFlow 1, "Office"); the interview's topic menu, the problems talk, the case file, the advice
+// "do nothing", then leaving the office back to the town.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class OfficeJobTests : IDisposable
+    {
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "office-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
+
+        public OfficeJobTests()
+        {
+            Application.logMessageReceived += OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        // The player's tap on the shown choice whose option id is that.
+        private static void Pick(string option)
+        {
+            UIChoiceBubble bubble = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+            Assert.NotNull(bubble);
+            int index = Array.FindIndex(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == option);
+            Assert.True(index >= 0, "no choice " + option);
+            Program.Run("call UIChoiceBubble.Button" + (index + 1) + "Clicked");
+            Program.Wait(3f);
+        }
+
+        [Fact]
+        public void AClientInterviewTalksThroughAProblemTakesTheAdviceAndLeavesTheOffice()
+        {
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            GameState state = GameWorld.GameState;
+            CharacterCouple couple = new CreateCharacters().MakeNewApplicantCouple(state);
+            Building house = state.map.buildings.FirstOrDefault(b => b.buildingType == BuildingType.House && b.couple == null)
+                ?? state.AddBuildingToKittyville(3, 5, new Vector2(1f, 1f), BuildingType.House, "#house001", true);
+            state.MoveCoupleIntoBuilding(couple, house);
+            Character client = couple.character1;
+            CharacterOpinion opinion = OpinionHelper.UpdateHouseOpinion(client, LocationHelper.homeString, -10f, GameWorld.GameTime.CurrentDateTime);
+            CharacterProblem problem = client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime);
+            problem.problemStatus = ProblemStatus.SharedWithPlayer;
+            state.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), locationKey = LocationHelper.kittyTowers,
+                eventType = PlannedEventType.OfficeAppointment, specificDate = GameWorld.GameTime.CurrentDateTime });
+
+            state.client = client;
+            Top.Instance.innerFlow = 1;
+            Top.Instance.ChangeScene("Office", true);
+            Program.Wait(10f);
+            Assert.Equal("Office", SceneManager.GetActiveScene().name);
+            Assert.DoesNotContain(state.plannedEvents, e => e.eventType == PlannedEventType.OfficeAppointment);
+
+            Pick("problems");
+            Program.Run("call UICaseFileProblemItemButton.Pressed");
+            Program.Wait(3f);
+            Pick("doNothing");
+            Assert.Equal(CharacterProblem.ProblemActionType.DoNothing, problem.GetLastActionTaken().actionType);
+            Program.Run("call OfficeProblemsController.CancelCaseFileSelection");
+            Program.Wait(3f);
+            Pick("leave");
+            Program.Wait(10f);
+
+            Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+            Assert.Null(state.client);
+            Assert.Contains(problem, client.Relationships.problems.problemList);
+            Assert.Empty(exceptions);
+        }
+    }
+}

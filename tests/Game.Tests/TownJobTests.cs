@@ -1,0 +1,137 @@
+// The town's jobs as the program joins them, from a game whose intro is done: a new game is started, the intro's end
+// state is set by the game's own skip (ProgressionScreen.SkipInitialStartup) with its first applicants moved into the
+// starter house (GameState.MoveCoupleIntoBuilding), saved by the game, and continued from the next boot's title.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class TownJobTests : IDisposable
+    {
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "town-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
+        private readonly KittyvilleSceneRoot town;
+        private readonly CharacterCouple couple;
+
+        public TownJobTests()
+        {
+            Application.logMessageReceived += OnLog;
+            Boot();
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            GameState state = GameWorld.GameState;
+            ProgressionScreen.SkipInitialStartup();
+            CharacterCouple applicants = state.pendingCouples[0];
+            state.MoveCoupleIntoBuilding(applicants, state.map.buildings.ToList().First(b => b.buildingType == BuildingType.House));
+            state.pendingCouples.Remove(applicants);
+            SaveHelper.SaveGame("GameA", true);
+
+            Boot();
+            Program.Run("call TitleSceneRoot.StartTitleScene");
+            Program.Wait(10f);
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            town = UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>();
+            for (int tap = 0; tap < 5 && town.CurrentScreenFlow == KittyvilleSceneFlow.Progression; tap++)
+            {
+                Program.Run("call ProgressionScreen.FullscreenButtonPressed");
+                Program.Wait(2f);
+            }
+            couple = GameWorld.GameState.couples[0];
+        }
+
+        private void Boot()
+        {
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text + "\n" + stackTrace);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void ADayPassesWithTheCoupleInTown()
+        {
+            GameState state = GameWorld.GameState;
+            Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+            DateTime start = GameWorld.GameTime.CurrentDateTime;
+            int nodes = state.database.Connection.Table<DBNode>().Count();
+
+            // The clock's skip button runs the simulation hour by hour up to the evening, then through the night.
+            Program.Run("call UIGameClock.SkipTimeButtonPressed");
+            Program.Wait(15f);
+            Assert.True(GameWorld.GameTime.CurrentDateTime > start);
+            Program.Run("call UIGameClock.SkipTimeButtonPressed");
+            Program.Wait(15f);
+
+            Assert.Equal(start.Date.AddDays(1), GameWorld.GameTime.CurrentDateTime.Date);
+            Assert.Same(couple, state.couples[0]);
+            foreach (Character character in new[] { couple.character1, couple.character2 })
+            {
+                Assert.True(character.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour) != null);
+            }
+            Assert.True(state.database.Connection.Table<DBNode>().Count() > nodes);
+            RentalIncome rent = state.gameSimulation.lastRentalIncome;
+            Assert.NotNull(rent);
+            Assert.Contains(rent.incomes, income => income.buildingKey == LocationHelper.GetHouseKeyForCharacter(couple.character1) && income.GetRent() > 0);
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void AHouseIsBoughtFromTheShopAndBuiltOnTheMap()
+        {
+            GameState state = GameWorld.GameState;
+            state.AddCoins(500, false);
+            int houses = state.map.buildings.ToList().Count(b => b.buildingType == BuildingType.House);
+
+            // Shop, houses, the first house on sale and its pop-up's buy button start the build mode; a tap on a free
+            // tile of the build area puts the house there (KittyvilleBuildArea.Update), the confirm button builds it.
+            Program.Run("call UIGameClock.KittyShopButtonPressed");
+            Program.Run("call ShopScreen.BuildHousePressed");
+            Assert.Equal(KittyvilleSceneFlow.BuildHouse, town.CurrentScreenFlow);
+            UnityEngine.Object.FindObjectsOfType<UIBuildingShopItem>().First(i => i.gameObject.activeInHierarchy && i.button.interactable).Selected();
+            Program.Run("call BuildingPopUp.OnBuildButtonPressed");
+            KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
+            Assert.True(area.gameObject.activeInHierarchy);
+            int x = 0, y = 0;
+            Assert.True(area.GetValidBuildPosition(1, 1, ref x, ref y));
+            area.CreateBuildingAtPosition("#house001", x, y, true);
+            town.buildHouseScreen.confirmHouseButton.onClick.Invoke();
+            Program.Wait(3f);
+
+            Building built = state.currentBuilding;
+            Assert.Equal("#house001", built.spreadsheetKey);
+            Assert.Equal(new Vector2(x, y), new Vector2(built.gridPositionX, built.gridPositionY));
+            Assert.Equal(houses + 1, state.map.buildings.ToList().Count(b => b.buildingType == BuildingType.House));
+            Assert.Equal(500u - PriceHelper.GetPrice(built.spreadsheetKey + PriceHelper.COST_SUFFIX_STR), state.player.coins);
+            Assert.Empty(exceptions);
+        }
+    }
+}
