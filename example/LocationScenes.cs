@@ -13,6 +13,7 @@ public static class LocationScenes
     static readonly (Type controller, string story)[] PartnerPanics =
     {
         (typeof(PartnerArgumentController), "panic - argument"),
+        (typeof(PipeProblemsController), "panic - pipe problems"),
     };
 
     public static void Register()
@@ -42,6 +43,9 @@ public static class LocationScenes
             root.partnerChatController.storyName = "partner chat";
             root.makeFriendsController.storyName = "make friends";
             root.engagementController.storyName = "engagement";
+            root.weddingController.storyName = "wedding";
+            root.happyEverAfterController.storyName = "happy ever after";
+            root.comingOutController.storyName = "coming out";
             foreach ((Type controller, string story) panic in PartnerPanics)
             {
                 Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;
@@ -91,6 +95,61 @@ public static class LocationScenes
             rounds.lightsArray = Enumerable.Range(1, 3).Select(i => Child(rounds.uiParentRT.gameObject, "Light " + i)).ToArray();
             rounds.lightOnImageArray = rounds.lightsArray.Select(light => Child(light, "On", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         }, typeof(UIGameRounds));
+    }
+
+    // The location mini-games' prefabs beyond their filled fields; registered after the plain prefabs, so these win.
+    public static void RegisterPrefabs()
+    {
+        // The wedding vows: a card for each of up to eight topics (its icon and paper, its button, its flip), and
+        // the clip that moves the cards off the screen.
+        EngineHost.RegisterPrefab("Wedding Vows Game", go =>
+        {
+            WeddingVowsGame game = go.GetComponent<WeddingVowsGame>();
+            Clips(game.itemsAnimPlayer, "hideProposalGameItems");
+            game.itemsArray = Enumerable.Range(1, 8).Select(i =>
+            {
+                GameObject card = EngineHost.CreatePrefab("Vow " + i, typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(Animation), typeof(AnimationPlayer), typeof(WeddingVowsGameItem));
+                card.transform.SetParent(game.itemsCanvasGroup.transform, false);
+                // Half-way through the flip the card turns its icon side up (or down, played back).
+                Clips(card.GetComponent<AnimationPlayer>(), "Vow Flip");
+                card.GetComponent<Animation>().clip.events = new[] { new AnimationEvent { time = 0.25f, functionName = "ToggleIcon" } };
+                return card.GetComponent<WeddingVowsGameItem>();
+            }).ToArray();
+        }, typeof(RectTransform), typeof(WeddingVowsGame));
+        EngineHost.RegisterPrefab("Dreams Game", DreamsGamePrefab, typeof(RectTransform), typeof(DreamsGame));
+    }
+
+    // The dreams: the cloud that rises from below the screen past the top line, three choice buttons above two,
+    // the cheat button.
+    static void DreamsGamePrefab(GameObject go)
+    {
+        DreamsGame game = go.GetComponent<DreamsGame>();
+        game.cloudPrefab = EngineHost.CreatePrefab("Dream Cloud", typeof(RectTransform), typeof(DreamsGameCloudItem));
+        game.spawnPosMin = new Vector2(-300f, -700f);
+        game.spawnPosMax = new Vector2(300f, -500f);
+        game.endPositionY = 700f;
+        game.reachedTopPositionY = 500f;
+        game.topRowButtonArray = Enumerable.Range(1, 3).Select(i => DreamButton(game.itemLayoutTopRowRT, "Dream " + i)).ToArray();
+        game.bottomRowButtonArray = Enumerable.Range(4, 2).Select(i => DreamButton(game.itemLayoutBottomRowRT, "Dream " + i)).ToArray();
+        game.cheatButtonPrefab.AddComponent<UnityEngine.UI.Button>();
+    }
+
+    static DreamsGameButton DreamButton(Transform row, string name)
+    {
+        GameObject button = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(UIButtonStateController), typeof(DreamsGameButton));
+        button.transform.SetParent(row, false);
+        return button.GetComponent<DreamsGameButton>();
+    }
+
+    // An animation player with its clips (half a second each; nothing is drawn).
+    static void Clips(AnimationPlayer player, params string[] names)
+    {
+        Animation animation = player.GetComponent<Animation>() ?? player.gameObject.AddComponent<Animation>();
+        foreach (string name in names)
+        {
+            animation.AddClip(new AnimationClip { name = name, length = 0.5f }, name);
+        }
+        animation.clip = animation.clip ?? animation[names[0]].clip;
     }
 
     static GameObject Child(GameObject parent, string name, params Type[] components)

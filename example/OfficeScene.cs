@@ -29,19 +29,40 @@ public static class OfficeScene
             conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
             OfficeSceneRoot root = EngineHost.CreateSceneObject<OfficeSceneRoot>(typeof(OfficeSceneRoot).Name);
             EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
-            LoveMeter(root.characterInterviewController.loveScoreBar);
+            foreach (UIMoodRelationshipBar bar in root.GetComponentsInChildren<UIMoodRelationshipBar>(true))
+            {
+                LoveMeter(bar);
+            }
             // The case file slides in and out with its one clip.
             Animation slide = root.characterInterviewController.problemsController.caseFile.gameObject.AddComponent<AnimationPlayer>().GetComponent<Animation>();
             slide.clip = new AnimationClip { name = "Case File Slide", length = 0.5f };
             slide.AddClip(slide.clip, slide.clip.name);
             // A problem's row in the case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons.
             UICaseFileProblems problems = root.characterInterviewController.problemsController.caseFile.problemsPage;
-            foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab })
+            // The unknown-problems row sits in its own area, which is hidden when there is no unknown problem.
+            problems.unknownProblemsItem.transform.SetParent(problems.unknownProblemsRT, false);
+            foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
             {
                 item.gameObject.AddComponent<Button>();
                 item.gameObject.AddComponent<UICaseFileProblemItemButton>();
                 item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => Under<UIImage>(item.problemIndicator, "Icon " + i)).ToArray();
+                // The unknown-problems row shows the problem game's three strikes as crosses.
+                item.crosses = Enumerable.Range(1, 3).Select(i => Under<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
             }
+            // The information overlay's social timeline holds its post templates as plain GameObjects, each with its post component.
+            foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
+            {
+                timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
+                timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
+                timeline.timelineJobAdvertPrefab = EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert));
+                timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
+            }
+            // The compromise game: a meter bar 600 wide whose indicator sweeps its inner area, and nine point pips.
+            CompromiseGame compromise = root.characterInterviewController.problemsController.compromiseGame;
+            compromise.golfMeter.barRT.sizeDelta = compromise.golfMeter.innerAreaRT.sizeDelta = new Vector2(600f, 40f);
+            compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
+            // The information overlay moves the conversation's click-to-continue prompt, a UI element.
+            root.characterInterviewController.informationOverlay.conversationClickToContinue.gameObject.AddComponent<RectTransform>();
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }

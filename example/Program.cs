@@ -186,6 +186,8 @@ public static class Program
         {
             EngineHost.RegisterPrefab(prefab.Key, prefab.Value);
         }
+        MiniGamePrefabs.Register();
+        LocationScenes.RegisterPrefabs();
         for (int level = 1; level <= 20; level++)
         {
             EngineHost.RegisterPrefab("KittyTowers Level " + level, typeof(KittyvilleBuilding), typeof(SceneButton));
@@ -205,7 +207,7 @@ public static class Program
         { "Jar Opener Game", typeof(JarOpener) }, { "Locate the Item Game", typeof(LocateTheItemGame) },
         { "Mastermind Game", typeof(Mastermind) }, { "Pachinko Machine", typeof(PachinkoGame) }, { "Phone", typeof(Phone) },
         { "Photofit Game", typeof(PhotofitGame) }, { "Pinball Machine", typeof(PinballMachine) },
-        { "Pipe Problems Game", typeof(PipeProblems) }, { "Rotate'n'Fix Game", typeof(RotateNFix) },
+        { "Rotate'n'Fix Game", typeof(RotateNFix) },
         { "Smoothie Maker Game", typeof(SmoothieMaker) }, { "Thin Ice Game", typeof(ThinIceGame) },
         { "Town Inspection Objects", typeof(TownInspectionObjects) }, { "Treasure Hunt Game", typeof(TreasureHunt) },
         { "Wedding Vows Game", typeof(WeddingVowsGame) }, { "Wedding Scene Layout", typeof(LocationLevelUpLayout) },

@@ -38,6 +38,45 @@ public static class TownScene
             shop.sortCostArrows = Arrows(shop.sortCostButton);
             shop.sortSizeArrows = Arrows(shop.sortSizeButton);
         }
+        // The overlay's canvas draws with the town's UI camera (the social timeline's pop-out reads it to centre the map).
+        KittyvilleSceneRoot town = root.GetComponent<KittyvilleSceneRoot>();
+        Canvas canvas = town.uiKittyvilleOverlay.gameObject.AddComponent<Canvas>();
+        canvas.renderMode = RenderMode.ScreenSpaceCamera;
+        canvas.worldCamera = town.uiCamera;
+        foreach (UIMoodRelationshipBar bar in root.GetComponentsInChildren<UIMoodRelationshipBar>(true))
+        {
+            OfficeScene.LoveMeter(bar);
+        }
+        // The location pop-up's entries: one character, or two sharing an activity.
+        UILocationPopup popup = root.GetComponentInChildren<KittyvilleMapOverlay>(true).uiLocationPopup;
+        SetField(popup, "characterEntryPrefab", EngineHost.CreatePrefab("Location Popup Character", typeof(RectTransform), typeof(UILocationPopupCharacter)));
+        SetField(popup, "sharedActivityPrefab", EngineHost.CreatePrefab("Location Popup Shared Activity", typeof(RectTransform), typeof(UILocationPopupSharedActivity)));
+        // Its empty-location note (the text's parent, shown or hidden) holds the text and the applicants button.
+        Image empty = Child<Image>(popup, "Empty Location");
+        popup.emptyLocationText.transform.SetParent(empty.transform, false);
+        popup.emptyLocationApplicantsButton.transform.SetParent(empty.transform, false);
+        // A directory entry's unread count sits in a badge (the count's parent), which the entry shows or hides.
+        foreach (UIDirectory list in root.GetComponentsInChildren<UIDirectory>(true))
+        {
+            foreach (UIDirectoryItem entry in new[] { list.itemPrefab, list.coupleItemPrefab?.directoryItem1, list.coupleItemPrefab?.directoryItem2 })
+            {
+                if (entry != null)
+                {
+                    entry.newMessagesCountText.transform.SetParent(Child<Image>(entry, "Badge").transform, false);
+                }
+            }
+        }
+        // The directory's first entry is the kitty's own, whose badge (the count's parent) and blocking alert it shows.
+        UIDirectory directory = town.uiKittyvilleOverlay.socialTimeline.directory.directory;
+        GameObject kittyEntry = new GameObject("Kitty Directory Item", typeof(RectTransform), typeof(Image), typeof(Button));
+        kittyEntry.SetActive(false);
+        kittyEntry.transform.SetParent(directory.transform, false);
+        UIKittyDirectoryItem kittyItem = kittyEntry.AddComponent<UIKittyDirectoryItem>();
+        kittyItem.nameText = Child<TMPro.TextMeshProUGUI>(kittyItem, "Name");
+        kittyItem.newMessagesCountText = Child<TMPro.TextMeshProUGUI>(Child<Image>(kittyItem, "Badge"), "Count");
+        kittyItem.blockingIndicatorRT = Child<Image>(kittyItem, "Blocking Alert").rectTransform;
+        kittyEntry.GetComponent<Button>().onClick.AddListener(kittyItem.PMButtonPressed);
+        kittyEntry.SetActive(true);
         UILiveFeed feed = root.GetComponentInChildren<UILiveFeed>(true);
         SetField(feed, "timelinePostPrefab", FeedItem<UISocialTimelineCharacterPost>("Live Feed Post"));
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));

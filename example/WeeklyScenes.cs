@@ -34,6 +34,11 @@ public static class WeeklyScenes
             {
                 info.AddComponent<TMPro.TextMeshProUGUI>();
             }
+            // The totals count up from the zero that their labels show.
+            foreach (TMPro.TextMeshProUGUI total in new[] { results.resultsTotals.coinTotalText, results.resultsTotals.goodRepTotalText, results.resultsTotals.badRepTotalText })
+            {
+                total.text = "0";
+            }
             // The panels that come and go are animated: the totals, the board and the badge.
             Clips(results.resultsTotals, "resultsTotalsAnimateIn", "resultsTotalsAnimateAboveCard");
             Clips(results.resultsBoard, "resultsBoardAnimateIn", "resultsBoardAnimateOut");

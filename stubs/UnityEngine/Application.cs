@@ -63,10 +63,27 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        // The folder the game's data would be shipped in: the running program's folder.
+        // The folder the game's data is shipped in: "Data" in the run's data folder (persistentDataPath), made on
+        // first use with a copy of the Resources shipped beside the program, so that what the game writes there
+        // stays with the run and never lands beside the program or in the source tree.
         public static string dataPath
         {
-            get { return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar); }
+            get
+            {
+                string path = Path.Combine(persistentDataPath, "Data");
+                if (!Directory.Exists(path))
+                {
+                    string shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
+                    foreach (string file in Directory.Exists(shipped) ? Directory.GetFiles(shipped, "*", SearchOption.AllDirectories) : new string[0])
+                    {
+                        string copy = Path.Combine(path, "Resources", Path.GetRelativePath(shipped, file));
+                        Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                        File.Copy(file, copy);
+                    }
+                    Directory.CreateDirectory(path);
+                }
+                return path;
+            }
         }
 
         // $GAME_DATA_PATH if set, else a folder under the user's local application data; made if missing.

@@ -315,7 +315,19 @@ namespace UnityEngine
         static void Fill(object owner, Component host, int depth, HashSet<Type> path)
         {
             Type type = owner.GetType();
-            if (!IsGameType(type) || depth > 8 || !path.Add(type))
+            if (IsGameType(type) && depth > 8)
+            {
+                // below the depth that parts are made to, Unity's deserializer still leaves no array or list null
+                foreach (FieldInfo f in SerializedFields(type))
+                {
+                    if (f.GetValue(owner) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType))
+                    {
+                        f.SetValue(owner, MakePlainValue(f.FieldType));
+                    }
+                }
+                return;
+            }
+            if (!IsGameType(type) || !path.Add(type))
             {
                 return;
             }

@@ -1,0 +1,131 @@
+// The office interview's other topics as the program joins them: a new game in town, a couple moved in (CreateCharacters,
+// GameState) with a problem of the client's own (a house opinion made a problem as CharacterInterviewController's
+// test data does), the client taken to the office (client, innerFlow 1, "Office"); then the problems talk's case file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class OfficeTopicsJobTests : IDisposable
+    {
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "office-topics-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
+
+        public OfficeTopicsJobTests()
+        {
+            Application.logMessageReceived += OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        // The player's tap on the shown choice whose option id is that.
+        private static void Pick(string option)
+        {
+            UIChoiceBubble bubble = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+            Assert.NotNull(bubble);
+            int index = Array.FindIndex(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == option);
+            Assert.True(index >= 0, "no choice " + option);
+            Program.Run("call UIChoiceBubble.Button" + (index + 1) + "Clicked");
+            Program.Wait(3f);
+        }
+
+        // A new game, a client with a house problem in that state and an office appointment, taken into the office
+        // and into the problems talk.
+        private static (CharacterProblem problem, OfficeSceneRoot office) ClientInOfficeWithProblem(ProblemStatus status)
+        {
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            GameState state = GameWorld.GameState;
+            CharacterCouple couple = new CreateCharacters().MakeNewApplicantCouple(state);
+            Building house = state.map.buildings.FirstOrDefault(b => b.buildingType == BuildingType.House && b.couple == null)
+                ?? state.AddBuildingToKittyville(3, 5, new Vector2(1f, 1f), BuildingType.House, "#house001", true);
+            state.MoveCoupleIntoBuilding(couple, house);
+            Character client = couple.character1;
+            CharacterOpinion opinion = OpinionHelper.UpdateHouseOpinion(client, LocationHelper.homeString, -10f, GameWorld.GameTime.CurrentDateTime);
+            CharacterProblem problem = client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime);
+            problem.problemStatus = status;
+            state.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), locationKey = LocationHelper.kittyTowers,
+                eventType = PlannedEventType.OfficeAppointment, specificDate = GameWorld.GameTime.CurrentDateTime });
+            state.client = client;
+            Top.Instance.innerFlow = 1;
+            Top.Instance.ChangeScene("Office", true);
+            Program.Wait(10f);
+            Assert.Equal("Office", SceneManager.GetActiveScene().name);
+            Pick("problems");
+            return (problem, UnityEngine.Object.FindObjectOfType<OfficeSceneRoot>());
+        }
+
+        [Fact]
+        public void TheProblemGameFindsAnUnknownProblemByQuestions()
+        {
+            (CharacterProblem problem, OfficeSceneRoot office) = ClientInOfficeWithProblem(ProblemStatus.Undiscovered);
+            // The case file's unknown-problems row starts the problem game.
+            office.characterInterviewController.problemsController.caseFile.problemsPage.unknownProblemsItem.GetComponent<UICaseFileProblemItemButton>().Pressed();
+            Program.Wait(3f);
+            Pick("partner");   // a wrong guess: one strike
+            Pick("home");
+            Program.Run("call ConversationTools.NextButtonPressed");
+            Program.Wait(2f);
+            Pick("house");
+            Program.Wait(5f);
+
+            Assert.Equal(ProblemStatus.SharedWithPlayer, problem.problemStatus);
+            Assert.Equal(1, GameWorld.GameState.client.State.mistakesMadeInProblemGame);
+            Assert.True(office.characterInterviewController.problemsController.caseFile.gameObject.activeSelf);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void ACompromiseIsPlayedOutForTheClientsOwnProblem()
+        {
+            (CharacterProblem problem, OfficeSceneRoot office) = ClientInOfficeWithProblem(ProblemStatus.SharedWithPlayer);
+            Program.Run("call UICaseFileProblemItemButton.Pressed");
+            Program.Wait(3f);
+            Pick("compromise");
+            Program.Run("call UIChoiceBubble.Button1Clicked");
+            Program.Wait(5f);
+            CompromiseGame game = office.characterInterviewController.problemsController.compromiseGame;
+            Assert.True(game.gameObject.activeInHierarchy);
+            for (int round = 0; round < 3; round++)
+            {
+                Program.Run("call CompromiseGame.StopIndicatorPressed");
+                Program.Wait(5f);
+            }
+            Program.Wait(10f);
+
+            Assert.False(game.gameObject.activeSelf);
+            Assert.True(office.characterInterviewController.problemsController.caseFile.gameObject.activeSelf);
+            Assert.Empty(exceptions);
+        }
+    }
+}

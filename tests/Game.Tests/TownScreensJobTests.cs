@@ -1,0 +1,127 @@
+// The town's screens as the program joins them, from a game whose intro is done: a new game is started, the intro's end
+// state is set by the game's own skip (ProgressionScreen.SkipInitialStartup) with its first applicants moved into the
+// starter house (GameState.MoveCoupleIntoBuilding), saved by the game, and continued from the next boot's title.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class TownScreensJobTests : IDisposable
+    {
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "town-screens-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
+        private readonly KittyvilleSceneRoot town;
+        private readonly CharacterCouple couple;
+
+        public TownScreensJobTests()
+        {
+            Application.logMessageReceived += OnLog;
+            Boot();
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            GameState state = GameWorld.GameState;
+            ProgressionScreen.SkipInitialStartup();
+            CharacterCouple applicants = state.pendingCouples[0];
+            state.MoveCoupleIntoBuilding(applicants, state.map.buildings.ToList().First(b => b.buildingType == BuildingType.House));
+            state.pendingCouples.Remove(applicants);
+            SaveHelper.SaveGame("GameA", true);
+
+            Boot();
+            Program.Run("call TitleSceneRoot.StartTitleScene");
+            Program.Wait(10f);
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            town = UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>();
+            for (int tap = 0; tap < 5 && town.CurrentScreenFlow == KittyvilleSceneFlow.Progression; tap++)
+            {
+                Program.Run("call ProgressionScreen.FullscreenButtonPressed");
+                Program.Wait(2f);
+            }
+            couple = GameWorld.GameState.couples[0];
+        }
+
+        private void Boot()
+        {
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text + "\n" + stackTrace);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void MessagesAreReadAndCharactersOpenedFromTheDirectoryAndTheMap()
+        {
+            GameState state = GameWorld.GameState;
+            PrivateMessageThread kittyThread = state.privateMessageInbox.GetThreadForCharacter(state.kitty.GetCharacterID());
+            int unread = state.privateMessageInbox.CountInboxUnreadMessages();
+            Assert.True(kittyThread.CountUnreadMessages() > 0);
+
+            // The clock's kittybox button opens the directory; the kitty's entry opens its messages, which are read.
+            Program.Run("call UIGameClock.KittyboxButtonPressed");
+            Program.Run("click Kitty Directory Item");
+            Assert.Equal(0, kittyThread.CountUnreadMessages());
+            Assert.True(state.privateMessageInbox.CountInboxUnreadMessages() < unread);
+
+            // Back to the directory: one entry a resident; an entry's messages lead to the character's profile.
+            Program.Run("call UISidebarDirectory.BackButtonPressed");
+            UIDirectoryItem[] entries = UnityEngine.Object.FindObjectsOfType<UIDirectoryItem>();
+            Assert.Equal(new[] { couple.character1.GetCharacterID(), couple.character2.GetCharacterID() }.OrderBy(id => id), entries.Select(e => e.CharacterID).OrderBy(id => id));
+            entries[0].PrivateMessageButtonPressed();
+            Program.Run("call UIPrivateMessages.ShowCharacterOverviewScreen");
+            Assert.Equal(KittyvilleSceneFlow.CharacterOverview, town.CurrentScreenFlow);
+            Assert.Equal(entries[0].CharacterID, state.client.GetCharacterID());
+            Program.Run("call CharacterOverviewScreen.BackButtonPressed");
+
+            // An entry's invite button opens the profile at its case file.
+            Program.Run("call UIGameClock.KittyboxButtonPressed");
+            UnityEngine.Object.FindObjectsOfType<UIDirectoryItem>()[0].InviteButtonPressed();
+            Assert.Equal(KittyvilleSceneFlow.CharacterOverviewWithCaseFile, town.CurrentScreenFlow);
+            Program.Run("call UICaseFile.ShowAdvicePage");
+            Program.Run("call UICaseFile.ShowProblemsPage");
+            Program.Run("call CharacterOverviewScreen.BackButtonPressed");
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+
+            // The kittyfeed button opens the social timeline tab.
+            Program.Run("call UIGameClock.KittyfeedButtonPressed");
+            Assert.Equal(UISocialTimelineOverlay.PopoutTab.Kittybook, town.uiKittyvilleOverlay.socialTimeline.showingTab);
+            Program.Run("call UIGameClock.KittyfeedButtonPressed");
+
+            // A tap on the couple's house opens its pop-up with the residents; an entry opens that character's profile.
+            Program.Run("click #house001(Clone)");
+            UILocationPopupCharacter[] residents = UnityEngine.Object.FindObjectsOfType<UILocationPopupCharacter>();
+            Assert.Equal(2, residents.Length);
+            residents[1].Pressed();
+            Assert.Equal(KittyvilleSceneFlow.CharacterOverview, town.CurrentScreenFlow);
+            Assert.Same(residents[1].character, state.client);
+            Assert.Empty(exceptions);
+        }
+    }
+}
