@@ -14,6 +14,13 @@ public static class LocationScenes
     {
         (typeof(PartnerArgumentController), "panic - argument"),
         (typeof(PipeProblemsController), "panic - pipe problems"),
+        (typeof(OpenLockController), "panic - open lock"),
+        (typeof(ScratchTheItchController), "panic - scratch the itch"),
+        (typeof(JarOpenerController), "panic - jar opener"),
+        (typeof(InsectController), "panic - hidden insects"),
+        (typeof(SmoothieMakerController), "panic - smoothie"),
+        (typeof(LocateTheItemController), "panic - locate the item"),
+        (typeof(FirstFartController), "panic - first fart"),
     };
 
     public static void Register()
@@ -33,6 +40,8 @@ public static class LocationScenes
                 bubble.gameObject.SetActive(false);
             }
             conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
+            // The label that marks an answer as the truth or a lie.
+            conversation.choiceBubble.truthOrLieItemPrefab = EngineHost.CreatePrefab("Truth Or Lie", typeof(RectTransform), typeof(UIChoiceBubbleTruthOrLie));
 
             LocationSceneRoot root = EngineHost.CreateSceneObject<LocationSceneRoot>(typeof(LocationSceneRoot).Name);
             EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
@@ -40,12 +49,18 @@ public static class LocationScenes
             root.sceneBackgroundGO.AddComponent<SetSortingLayer>();
             root.sceneForegroundGO.AddComponent<SetSortingLayer>();
             root.commonUI.dateBacking.AddComponent<UnityEngine.UI.Image>();
+            // The scene's camera is its main camera.
+            root.mainCamera.tag = "MainCamera";
             root.partnerChatController.storyName = "partner chat";
             root.makeFriendsController.storyName = "make friends";
             root.engagementController.storyName = "engagement";
             root.weddingController.storyName = "wedding";
             root.happyEverAfterController.storyName = "happy ever after";
             root.comingOutController.storyName = "coming out";
+            root.friendChatController.storyName = "friend chat";
+            root.friendConfrontationController.storyName = "friend confrontation";
+            root.friendReconciliationController.storyName = "friend reconciliation";
+            root.confrontationController.storyName = "confrontation";
             foreach ((Type controller, string story) panic in PartnerPanics)
             {
                 Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;
@@ -61,6 +76,7 @@ public static class LocationScenes
             // The game machines wait hidden until a story shows them.
             foreach (FruitMachine machine in scene.GetRootGameObjects().SelectMany(go => go.GetComponentsInChildren<FruitMachine>(true)))
             {
+                FruitMachineReels(machine, root.mainCamera);
                 machine.gameObject.SetActive(false);
             }
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
@@ -139,6 +155,38 @@ public static class LocationScenes
         GameObject button = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(UIButtonStateController), typeof(DreamsGameButton));
         button.transform.SetParent(row, false);
         return button.GetComponent<DreamsGameButton>();
+    }
+
+    // The fruit machine: three reels behind its window, each a wheel of reusable topic cells, and the lever that
+    // spins them.
+    static void FruitMachineReels(FruitMachine machine, Camera camera)
+    {
+        Transform window = Child(machine.gameObject, "Window").transform;
+        GameObject cell = EngineHost.CreatePrefab("Fruit Machine Item", typeof(RectTransform), typeof(Collider), typeof(FruitMachineItem));
+        machine.wheel = new Transform[3];
+        machine.wheelClass = new FruitMachineWheel[3];
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject reel = Child(machine.gameObject, "Reel " + (i + 1));
+            FruitMachineWheel wheel = Under<FruitMachineWheel>(reel.transform, "Wheel " + (i + 1));
+            wheel.fruitMachine = machine;
+            wheel.parentObject = reel.transform;
+            wheel.panel = window;
+            wheel.itemPrefab = cell;
+            wheel.holdButton.gameObject.AddComponent<UnityEngine.UI.Image>();
+            wheel.holdButton.gameObject.AddComponent<UnityEngine.UI.Button>();
+            machine.wheel[i] = reel.transform;
+            machine.wheelClass[i] = wheel;
+        }
+        machine.wheelSpun = new bool[3];
+        machine.buttonSelected = new int[3];
+        machine.wheelStopInterval = new[] { 1f, 0.5f, 0.5f };
+        machine.wheelStartVelocity = 10f;
+        // The lever is dragged through the scene's input, on the scene's camera.
+        machine.lever.fruitMachine = machine;
+        machine.lever.gameObject.AddComponent<Collider>();
+        UnityEngine.Object.DestroyImmediate(machine.lever.sceneInput.gameObject);
+        machine.lever.sceneInput = camera.GetComponent<SceneInput>() ?? camera.gameObject.AddComponent<SceneInput>();
     }
 
     // An animation player with its clips (half a second each; nothing is drawn).

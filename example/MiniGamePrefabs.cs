@@ -3,6 +3,7 @@
 // of its animation players, the connections of its tiles. Registered after the plain prefabs, so these win.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,6 +27,98 @@ public static class MiniGamePrefabs
             game.pipeButtons = Enumerable.Range(0, 3).Select(i => Child(go, "Pipe Button " + (i + 1), typeof(Image), typeof(CanvasGroup), typeof(Button)).GetComponent<Button>()).ToArray();
             game.buttonPipeParents = game.pipeButtons.Select(button => Child(button.gameObject, "Pipes")).ToArray();
         }, typeof(RectTransform), typeof(PipeProblems));
+        // The phone lock: the phone's show clip, its four signal bars, four digit boxes each with its digit.
+        EngineHost.RegisterPrefab("Phone", go =>
+        {
+            Phone phone = go.GetComponent<Phone>();
+            Clips(phone.phoneAnim.gameObject.AddComponent<AnimationPlayer>(), "Phone Show");
+            phone.signalBars = Enumerable.Range(1, 4).Select(i => Child(go, "Signal " + i, typeof(Image)).GetComponent<Image>()).ToArray();
+            phone.boxes = Enumerable.Range(1, 4).Select(i => Child(phone.boxesParent, "Box " + i)).ToArray();
+            phone.digits = phone.boxes.Select(box => Child(box, "Digit", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>()).ToArray();
+        }, typeof(RectTransform), typeof(Phone));
+        // Scratch the itch: the back's tiles (a button each, its cover, detail and frame), the game's show clip.
+        EngineHost.RegisterPrefab("Treasure Hunt Game", go =>
+        {
+            TreasureHunt game = go.GetComponent<TreasureHunt>();
+            TreasureTile tile = EngineHost.CreatePrefab("Treasure Tile", typeof(RectTransform), typeof(Button), typeof(TreasureTile)).GetComponent<TreasureTile>();
+            tile.potentialDetailImages = new[] { "", "back_freckle", "back_mole", "back_hair" };
+            game.buttonTilePrefab = tile;
+            Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Treasure Hunt Show");
+        }, typeof(RectTransform), typeof(TreasureHunt));
+        // The jar opener: the jar's show clip, a light for each of up to five numbers (its slot, its glow, its result),
+        // the sound window's cover, the cheat button.
+        EngineHost.RegisterPrefab("Jar Opener Game", go =>
+        {
+            JarOpener game = go.GetComponent<JarOpener>();
+            Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Jar Opener Show");
+            JarOpenerLights lights = game.lights;
+            lights.lights = Enumerable.Range(1, 5).Select(i => Child(lights.gameObject, "Light " + i)).ToArray();
+            lights.onLights = lights.lights.Select(light => Child(light, "On", typeof(Image)).GetComponent<Image>()).ToArray();
+            lights.lightSlots = lights.lights.Select(light => Part<UIImage>(light, "Slot")).ToArray();
+            lights.lightResults = lights.lights.Select(light => Part<UIImage>(light, "Result")).ToArray();
+            game.audioWindow.cover.gameObject.AddComponent<Image>();
+            game.cheatButtonPrefab.AddComponent<Button>();
+        }, typeof(RectTransform), typeof(JarOpener));
+        // Hidden insects: for each difficulty a room of furniture (each piece covering its two resting spots, the
+        // table with its decoration) and the insects (a collider, the animated sprite, a health bar); the backdrop,
+        // the results' backing, the spray cloud, the cheat button; the game catches the presses itself.
+        EngineHost.RegisterPrefab("Hidden Insects Game", go =>
+        {
+            HiddenInsectsGame game = go.GetComponent<HiddenInsectsGame>();
+            foreach (GameObject room in new[] { game.easyDifficultyParent, game.mediumDifficultyParent, game.hardDifficultyParent })
+            {
+                GameObject insects = Child(room, "Insects");
+                GameObject furniture = Child(room, "Furniture");
+                for (int i = 0; i < 6; i++)
+                {
+                    GameObject insect = Child(insects, "Insect " + (i + 1), typeof(CircleCollider2D));
+                    insect.GetComponent<CircleCollider2D>().radius = 10f;
+                    Child(insect, "Sprite", typeof(Image), typeof(Animator));
+                    Part<Slider>(insect, "Health");
+                }
+                Vector2[] places = { new Vector2(-300f, -150f), new Vector2(0f, 150f), new Vector2(300f, -150f), new Vector2(0f, -250f) };
+                for (int i = 0; i < places.Length; i++)
+                {
+                    GameObject piece = Child(furniture, "Furniture " + (i + 1), typeof(Image), typeof(PolygonCollider2D));
+                    piece.transform.localPosition = places[i];
+                    piece.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-100f, -50f), new Vector2(-100f, 50f), new Vector2(100f, 50f), new Vector2(100f, -50f) };
+                    Child(piece, "Spot A").transform.localPosition = new Vector3(-60f, 0f, 0f);
+                    Child(piece, "Spot B").transform.localPosition = new Vector3(60f, 0f, 0f);
+                    Child(piece, "Decoration", typeof(Image));
+                }
+            }
+            game.backdropParent.AddComponent<Image>();
+            game.resultsBacking.AddComponent<Image>();
+            game.sprayPrefab.AddComponent<Image>();
+            game.sprayPrefab.AddComponent<HiddenInsectsSprayCloud>();
+            game.cheatButtonPrefab.AddComponent<Button>();
+        }, typeof(RectTransform), typeof(HiddenInsectsGame), typeof(InputDetection));
+        // The smoothie maker: three ingredient buttons (icon, name), the layer poured into the jar (its three
+        // images), the accuracy meter's five bars, the blender's clips, the game's show clip, the cheat button.
+        EngineHost.RegisterPrefab("Smoothie Maker Game", go =>
+        {
+            SmoothieMaker game = go.GetComponent<SmoothieMaker>();
+            Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Smoothie Show");
+            game.ingedientButtons = Enumerable.Range(1, 3).Select(i => Child(game.buttonsParent, "Ingredient " + i, typeof(Image), typeof(Button))).ToArray();
+            game.ingredientIcons = game.ingedientButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
+            game.ingredientText = game.ingedientButtons.Select(button => Child(button, "Name", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>()).ToArray();
+            game.fillItemPrefab = EngineHost.CreatePrefab("Smoothie Layer", typeof(RectTransform), typeof(SmoothieIngredient)).GetComponent<RectTransform>();
+            UIAccuracyMeter meter = game.accuracyMeter;
+            meter.GetType().GetField("accuracyBars", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(meter, Enumerable.Range(1, 5).Select(i => Child(meter.gameObject, "Bar " + i, typeof(Image)).GetComponent<Image>()).ToArray());
+            foreach (string clip in new[] { "mixer idle", "mixer" })
+            {
+                game.jarTopAnimation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+            }
+            game.cheatButtonPrefab.AddComponent<Button>();
+        }, typeof(RectTransform), typeof(SmoothieMaker));
+        // The cups game: three cups in the cups' group (each a button), the cheat button.
+        EngineHost.RegisterPrefab("Shell Game", go =>
+        {
+            ShellGame game = go.GetComponent<ShellGame>();
+            game.cupsRTArray = Enumerable.Range(1, 3).Select(i => Child(game.cupsCanvasGroup.gameObject, "Cup " + i, typeof(Image), typeof(Button)).GetComponent<RectTransform>()).ToArray();
+            game.cheatButtonPrefab.AddComponent<Button>();
+        }, typeof(RectTransform), typeof(ShellGame));
     }
 
     // An animation player with its clips (half a second each; nothing is drawn).
@@ -37,6 +130,14 @@ public static class MiniGamePrefabs
             animation.AddClip(new AnimationClip { name = name, length = 0.5f }, name);
         }
         animation.clip = animation.clip ?? animation[names[0]].clip;
+    }
+
+    // A part of the prefab holding that component, filled as the prefab holds it.
+    static T Part<T>(GameObject parent, string name) where T : Component
+    {
+        GameObject go = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(T));
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<T>();
     }
 
     static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -63,11 +63,64 @@ public static class OfficeScene
             compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
             // The information overlay moves the conversation's click-to-continue prompt, a UI element.
             root.characterInterviewController.informationOverlay.conversationClickToContinue.gameObject.AddComponent<RectTransform>();
+            // The bios (the friend picker's, the overlay's) are made as the town's are.
+            foreach (UIBio bio in root.GetComponentsInChildren<UIBio>(true))
+            {
+                Program.Bio(bio);
+            }
+            // Each tab strip is its owner's own, a row of tab buttons: the lobby's player info (which takes its strip's
+            // events from its Awake) keeps the one made first; the bios (five tabs), contacts pages (partner, friends,
+            // enemies, acquaintances), case file (problems, advice) and gift shop get theirs.
+            foreach (PlayerInfoScreen info in root.GetComponentsInChildren<PlayerInfoScreen>(true))
+            {
+                TabStrip(info.tabControl, 3);
+            }
+            foreach (UIBioTabs tabs in root.GetComponentsInChildren<UIBioTabs>(true))
+            {
+                tabs.tabControl = TabStrip(Under<UITabControl>(tabs, "tabControl"), 5);
+            }
+            foreach (UIContactsPage contacts in root.GetComponentsInChildren<UIContactsPage>(true))
+            {
+                contacts.tabControl = TabStrip(Under<UITabControl>(contacts, "tabControl"), 4);
+            }
+            foreach (UICaseFile caseFile in root.GetComponentsInChildren<UICaseFile>(true))
+            {
+                caseFile.tabControl = TabStrip(Under<UITabControl>(caseFile, "tabControl"), 2);
+            }
+            foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
+            {
+                shop.tabControl = TabStrip(Under<UITabControl>(shop, "tabControl"), 2);
+            }
+            // A friends list's row template is a prefab holding the row's component.
+            foreach (UIFriendsList list in root.GetComponentsInChildren<UIFriendsList>(true))
+            {
+                list.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
+            }
+            // The schedule talk's activity row (a UI element shown inside a choice button).
+            root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab =
+                EngineHost.CreatePrefab("Friend Activity Item", typeof(RectTransform), typeof(UIFriendScheduleActivityItem)).GetComponent<UIFriendScheduleActivityItem>();
+            // The date picker: its schedule page as the town's; its confirmation panel and other character's header.
+            foreach (UISchedulePage page in root.GetComponentsInChildren<UISchedulePage>(true))
+            {
+                TownScene.SchedulePage(page);
+            }
+            foreach (UIScheduleDatePicker picker in root.GetComponentsInChildren<UIScheduleDatePicker>(true))
+            {
+                picker.confirmDateRT = Under<Image>(picker, "Confirm Date").rectTransform;
+                picker.otherCharacterHeaderRT = Under<Image>(picker, "Other Character Header").rectTransform;
+            }
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }
 
     // The love meter: five coloured bands and a problem pip template (its pip image and the pip's glow).
+    static UITabControl TabStrip(UITabControl strip, int tabs)
+    {
+        strip.gameObject.AddComponent<HorizontalLayoutGroup>();
+        strip.buttons = Enumerable.Range(1, tabs).Select(i => Under<Image>(strip, "Tab " + i).gameObject.AddComponent<Button>()).ToArray();
+        return strip;
+    }
+
     public static void LoveMeter(UIMoodRelationshipBar bar)
     {
         UILoveMeter meter = Field<UILoveMeter>(bar, "loveMeter");

@@ -68,11 +68,16 @@ public static class Program
             // The kitty message's glitzy frame goes back to the message it sits in when it is detached.
             KittyMessageGlitzyBubble glitzy = top.GetComponentInChildren<KittyMessageGlitzyBubble>(true);
             glitzy.originalParent = glitzy.transform.parent.gameObject.AddComponent<RectTransform>();
+            // The mission and achievement popups are hidden until one has something to show.
+            top.weeklyMissionsPopup.gameObject.SetActive(false);
+            top.achievementPopup.gameObject.SetActive(false);
             // The portrait maker's character is rigged like every character in a scene.
             LocationScenes.Rig(top.characterPictureMaker.characterPortraitPrefab);
             // The sprite maker's camera draws into its render texture; the texture it reads that back into is made at run time.
             top.spriteMaker.currentRTex = new RenderTexture(512, 512, 24);
             top.spriteMaker.currentRTexAsTex2D = null;
+            // The options screen's music, effects and voice volume steppers.
+            EngineHost.CreateSceneObject<UIAudioControl>("Audio Control").transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
             AddVocalTools(EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root"));
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
@@ -113,6 +118,8 @@ public static class Program
             // The map's location indicators scale with the overlay camera.
             root.GetComponentInChildren<KittyvilleMapOverlay>(true).uiLocationIndicatorPrefab.gameObject.AddComponent<ScaleWithCamera>();
             TownScene.Fill(root);
+            // A car that leaves the map goes in a puff of sprite particles.
+            root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.disappearSpritePFXPrefab = EngineHost.CreatePrefab("Car Disappear", typeof(SpriteParticleSystem));
             // The avatar's name fields report each change of text, and check the name when an edit ends.
             CreateScreenName names = root.GetComponentInChildren<CreateScreenName>(true);
             names.firstNameInput.onValueChanged.AddListener(text => names.InputBoxValueChanged());

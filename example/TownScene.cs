@@ -77,11 +77,71 @@ public static class TownScene
         kittyItem.blockingIndicatorRT = Child<Image>(kittyItem, "Blocking Alert").rectTransform;
         kittyEntry.GetComponent<Button>().onClick.AddListener(kittyItem.PMButtonPressed);
         kittyEntry.SetActive(true);
+        foreach (UISchedulePage page in root.GetComponentsInChildren<UISchedulePage>(true))
+        {
+            SchedulePage(page);
+        }
+        // The date picker's confirmation panel and other character's header are its children (the filler gives a
+        // RectTransform field the owner's own, as the picker takes its own with GetComponent).
+        foreach (UIScheduleDatePicker picker in root.GetComponentsInChildren<UIScheduleDatePicker>(true))
+        {
+            picker.confirmDateRT = Child<Image>(picker, "Confirm Date").rectTransform;
+            picker.otherCharacterHeaderRT = Child<Image>(picker, "Other Character Header").rectTransform;
+        }
+        // A car pulling away puffs smoke (a particle system).
+        root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.smokePFXPrefab.AddComponent<ParticleSystem>();
+        // The eviction screen's two figures: each a character's rig with its animator and animation.
+        EvictCoupleScreen evict = town.evictCoupleScreen;
+        evict.clientVisuals = Figure(evict, "Client");
+        evict.partnerVisuals = Figure(evict, "Partner");
+        // A name badge shows the player's avatar (a figure drawn in the UI, with its animator and animation) and a colour
+        // for each reputation level.
+        foreach (NameBadge badge in root.GetComponentsInChildren<NameBadge>(true))
+        {
+            badge.characterVisualsPrefab = EngineHost.CreatePrefab("Name Badge Avatar", typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
+            WeeklyScenes.Badge(badge);
+        }
         UILiveFeed feed = root.GetComponentInChildren<UILiveFeed>(true);
         SetField(feed, "timelinePostPrefab", FeedItem<UISocialTimelineCharacterPost>("Live Feed Post"));
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
         SetField(feed, "timelineJobAdvertPrefab", FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert"));
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
+    }
+
+    // A schedule page: its eight day buttons (yesterday and the next seven days, each with its label, each showing its
+    // day) and the week's separator among them; its schedule's scrolled content lays out the 24 hour slots, each a
+    // button that selects itself, and holds the hidden activity item that the schedule copies beside the slots.
+    public static void SchedulePage(UISchedulePage page)
+    {
+        GameObject dayButtonPrefab = EngineHost.CreatePrefab("Day Button", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIButtonStateController));
+        Child<TMPro.TextMeshProUGUI>(dayButtonPrefab.transform, "Label");
+        Transform days = Child<HorizontalLayoutGroup>(page, "Day Buttons").transform;
+        page.changeDayButtons = Enumerable.Range(-1, 8).Select(day => Object.Instantiate(dayButtonPrefab, days).GetComponent<Button>()).ToArray();
+        for (int day = -1; day < 7; day++)
+        {
+            int offset = day;
+            page.changeDayButtons[day + 1].onClick.AddListener(() => page.ChangeScheduleDayButtonPressed(offset));
+        }
+        page.separatorRT.SetParent(days, false);
+        UISchedule schedule = page.uiSchedule;
+        schedule.scrollRect.content = Child<VerticalLayoutGroup>(schedule.scrollRect, "Content").GetComponent<RectTransform>();
+        GameObject slotPrefab = EngineHost.CreatePrefab("Slot", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIButtonStateController), typeof(UIScheduleSlot));
+        schedule.slots = Enumerable.Range(0, 24).Select(hour => Object.Instantiate(slotPrefab, schedule.scrollRect.content).GetComponent<UIScheduleSlot>()).ToArray();
+        foreach (UIScheduleSlot slot in schedule.slots)
+        {
+            slot.Button.onClick.AddListener(slot.ButtonPressed);
+        }
+        UIScheduleItem item = Object.Instantiate(schedule.itemPrefab, Child<CanvasGroup>(schedule.scrollRect.content, "Items").transform);
+        item.gameObject.SetActive(false);
+        schedule.itemPrefab = item;
+    }
+
+    static CharacterVisuals Figure(Component parent, string name)
+    {
+        GameObject figure = EngineHost.CreateSceneObject(name, typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        figure.transform.SetParent(parent.transform, false);
+        LocationScenes.Rig(figure.GetComponent<CharacterVisuals>());
+        return figure.GetComponent<CharacterVisuals>();
     }
 
     static GameObject[] Arrows(Component sortButton)

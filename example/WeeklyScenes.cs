@@ -1,5 +1,7 @@
 // The host's part for the "Credits" and "Weekly Update" scenes: the scene data that their scene files would hold
 // and that the filler can't guess (EngineHost.RegisterScene).
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -16,6 +18,10 @@ public static class WeeklyScenes
             credits.scrollItemPrefab.AddComponent<RectTransform>();
             credits.scrollItemPrefab.AddComponent<CreditsScrollItem>().enabled = false;
             credits.logosScrollItem.enabled = false;
+            // The blocks scroll across the screen's width, from right to left.
+            credits.startPositionX = 1000f;
+            credits.endPositionX = -1000f;
+            credits.textScrollSpeedRegular = credits.textScrollSpeedEndOfGame = 200f;
             foreach (GameObject line in new[] { credits.namePrefab, credits.sectionHeaderPrefab, credits.sectionHeaderSmallPrefab, credits.personExtraInfoPrefab })
             {
                 line.AddComponent<TMPro.TextMeshProUGUI>();
@@ -34,11 +40,13 @@ public static class WeeklyScenes
             {
                 info.AddComponent<TMPro.TextMeshProUGUI>();
             }
-            // The totals count up from the zero that their labels show.
+            // The totals count up from the zero that their labels show, and fade as one group.
+            results.resultsTotals.gameObject.AddComponent<CanvasGroup>();
             foreach (TMPro.TextMeshProUGUI total in new[] { results.resultsTotals.coinTotalText, results.resultsTotals.goodRepTotalText, results.resultsTotals.badRepTotalText })
             {
                 total.text = "0";
             }
+            KittyArt(results.fullKitty);
             // The panels that come and go are animated: the totals, the board and the badge.
             Clips(results.resultsTotals, "resultsTotalsAnimateIn", "resultsTotalsAnimateAboveCard");
             Clips(results.resultsBoard, "resultsBoardAnimateIn", "resultsBoardAnimateOut");
@@ -56,6 +64,23 @@ public static class WeeklyScenes
         {
             animation.AddClip(new AnimationClip { name = name, length = 0.5f }, name);
         }
+    }
+
+    // The kitty's art, blank and named as the code asks for it: heads by expression (neutral 1-3, the others 1-4) and
+    // bodies (default, phone, tea 1-3, clipboard 1-5).
+    public static void KittyArt(FullKitty kitty)
+    {
+        List<string> names = new List<string> { "body_default", "body_Phone" };
+        names.AddRange(Enumerable.Range(1, 3).Select(i => "body_Tea" + i));
+        names.AddRange(Enumerable.Range(1, 5).Select(i => "body_clipboard" + i));
+        names.AddRange(Enumerable.Range(1, 3).Select(i => "neutral_" + i));
+        foreach (string face in new[] { "positive_", "super_positive_", "negative_", "super_negative_" })
+        {
+            names.AddRange(Enumerable.Range(1, 4).Select(i => face + i));
+        }
+        kitty.fullKittySpriteCollection.sprites = names.Select(name => new Sprite { name = name }).ToArray();
+        kitty.bodySR.sprite = kitty.fullKittySpriteCollection.sprites[0];
+        kitty.headSR.sprite = kitty.fullKittySpriteCollection.sprites.First(sprite => sprite.name == "neutral_1");
     }
 
     // A name badge: its figure's image layers, and a colour for each of the five reputation levels.

@@ -1,0 +1,191 @@
+// More of the town's screens as the program joins them, from a game whose intro is done: a new game is started, the intro's end
+// state is set by the game's own skip (ProgressionScreen.SkipInitialStartup) with its first applicants moved into the
+// starter house (GameState.MoveCoupleIntoBuilding), saved by the game, and continued from the next boot's title.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class TownScreens2JobTests : IDisposable
+    {
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "town-screens2-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
+        private readonly KittyvilleSceneRoot town;
+        private readonly CharacterCouple couple;
+
+        public TownScreens2JobTests()
+        {
+            Application.logMessageReceived += OnLog;
+            Boot();
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            GameState state = GameWorld.GameState;
+            ProgressionScreen.SkipInitialStartup();
+            CharacterCouple applicants = state.pendingCouples[0];
+            state.MoveCoupleIntoBuilding(applicants, state.map.buildings.ToList().First(b => b.buildingType == BuildingType.House));
+            state.pendingCouples.Remove(applicants);
+            SaveHelper.SaveGame("GameA", true);
+
+            Boot();
+            Program.Run("call TitleSceneRoot.StartTitleScene");
+            Program.Wait(10f);
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            town = UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>();
+            for (int tap = 0; tap < 5 && town.CurrentScreenFlow == KittyvilleSceneFlow.Progression; tap++)
+            {
+                Program.Run("call ProgressionScreen.FullscreenButtonPressed");
+                Program.Wait(2f);
+            }
+            couple = GameWorld.GameState.couples[0];
+        }
+
+        private void Boot()
+        {
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text + "\n" + stackTrace);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [Fact]
+        public void AnOfficeAppointmentIsPlannedFromTheProfile()
+        {
+            GameState state = GameWorld.GameState;
+            Character client = couple.character1;
+            DateTime tomorrow = GameWorld.GameTime.CurrentDateTime.Date.AddDays(1);
+
+            // The profile's invite button opens the date picker for its character; tomorrow's button, a free hour
+            // and the confirm button book the office appointment.
+            state.client = client;
+            town.Flow(KittyvilleSceneFlow.CharacterOverview);
+            Program.Run("call CharacterOverviewScreen.InviteToOfficeButtonPressed");
+            Assert.Equal(KittyvilleSceneFlow.ScheduleEvent, town.CurrentScreenFlow);
+            UIScheduleDatePicker picker = UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>();
+            picker.uiSchedulePage.changeDayButtons[2].onClick.Invoke();
+            Assert.Equal(tomorrow, picker.uiSchedulePage.CurrentDate);
+            UIScheduleSlot[] slots = picker.uiSchedulePage.uiSchedule.slots;
+            int hour = Array.FindIndex(slots, slot => slot.Button.interactable);
+            Assert.True(hour >= 0);
+            slots[hour].Button.onClick.Invoke();
+            Program.Run("call UIScheduleDatePicker.ConfirmDate");
+            Program.Wait(1f);
+
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+            PlannedEvent planned = Assert.Single(state.plannedEvents.ToList(), e => e.clientCharacterID == client.GetCharacterID());
+            Assert.Equal(PlannedEventType.OfficeAppointment, planned.eventType);
+            Assert.Equal(tomorrow.AddHours(hour), planned.specificDate);
+            ScheduleActivity activity = client.schedule.GetDayByDate(tomorrow).GetScheduleActivityForHour(hour);
+            Assert.Equal(ScheduleActivityType.PlannedEvent, activity.scheduleType);
+            Assert.Equal(LocationHelper.kittyTowers, activity.location);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void APlaceIsBuiltMovedAndDemolishedARoadLaidAndTheCoupleEvicted()
+        {
+            GameState state = GameWorld.GameState;
+            state.AddCoins(1000, false);
+            KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
+            int x = 0, y = 0;
+
+            // Shop, places, a place on sale and its pop-up's buy button start the build mode; a free tile and the
+            // confirm button build it.
+            Program.Run("call UIGameClock.KittyShopButtonPressed");
+            Program.Run("call ShopScreen.BuildPlaceOfInterestPressed");
+            Assert.Equal(KittyvilleSceneFlow.BuildLocation, town.CurrentScreenFlow);
+            UnityEngine.Object.FindObjectsOfType<UIBuildingShopItem>().First(i => i.gameObject.activeInHierarchy && i.button.interactable).Selected();
+            string label = UnityEngine.Object.FindObjectOfType<BuildingPopUp>().buildingLabel.text;
+            Program.Run("call BuildingPopUp.OnBuildButtonPressed");
+            SpreadsheetTable places = SpreadsheetDatabase.Instance.GetTable("places");
+            string key = places.arrayData.Skip(1).Select(row => row[0]).First(place => LocationHelper.GetLocationNameFromKey(place) == label);
+            Assert.True(area.GetValidBuildPosition(int.Parse(places.GetValue(key, "Width")), int.Parse(places.GetValue(key, "Height")), ref x, ref y));
+            area.CreateBuildingAtPosition(key, x, y, true);
+            uint coins = state.player.coins;
+            town.buildLocationScreen.confirmHouseButton.onClick.Invoke();
+            Program.Wait(3f);
+            Building placed = state.GetBuilding(key);
+            Assert.NotNull(placed);
+            Assert.Equal(new Vector2(x, y), new Vector2(placed.gridPositionX, placed.gridPositionY));
+            Assert.Equal(coins - PriceHelper.GetPrice(key + PriceHelper.COST_SUFFIX_STR), state.player.coins);
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+
+            // Its pop-up's move button: the place goes to another free tile.
+            town.kittyvilleController.OpenBuildingIndicator(town.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(placed));
+            Program.Run("call UILocationPopup.MovePOIButtonPressed");
+            Assert.Equal(KittyvilleSceneFlow.MoveLocation, town.CurrentScreenFlow);
+            int movedX = 0, movedY = 0;
+            Assert.True(area.GetValidBuildPosition(placed.footprintSize.x, placed.footprintSize.y, ref movedX, ref movedY));
+            area.CreateBuildingAtPosition(placed.spreadsheetKey, movedX, movedY, true);
+            town.buildLocationScreen.confirmHouseButton.onClick.Invoke();
+            Program.Wait(12f);
+            Assert.Equal(new Vector2(movedX, movedY), new Vector2(placed.gridPositionX, placed.gridPositionY));
+            Assert.NotEqual(new Vector2(x, y), new Vector2(movedX, movedY));
+
+            // Its pop-up's demolish button and the confirm: the place is gone, half its price refunded.
+            town.kittyvilleController.OpenBuildingIndicator(town.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(placed));
+            Program.Run("call UILocationPopup.DemolishButtonPressed");
+            Assert.Equal(KittyvilleSceneFlow.DemolishBuilding, town.CurrentScreenFlow);
+            uint beforeDemolish = state.player.coins;
+            Program.Run("call DemolishBuildingScreen.ConfirmButtonClicked");
+            Program.Wait(2f);
+            Assert.Null(state.GetBuilding(placed.spreadsheetKey));
+            Assert.Equal(beforeDemolish + PriceHelper.GetPrice(placed.spreadsheetKey + PriceHelper.COST_SUFFIX_STR) / 2, state.player.coins);
+
+            // Shop, utilities, the road and its pop-up's buy button: a road tile on a free tile, confirmed.
+            Program.Run("call UIGameClock.KittyShopButtonPressed");
+            Program.Run("call ShopScreen.UtilitiesButtonPressed");
+            Program.Run("call UtilitiesShop.BuildRoadPressed");
+            Program.Run("call ItemPopUp.BuyButtonPressed");
+            Assert.Equal(KittyvilleSceneFlow.BuildLocation, town.CurrentScreenFlow);
+            IntVector2 road = state.map.GetAvailableMapLocations().ToList().First(tile =>
+            {
+                area.CreateRoadTileAtPosition(tile.x, tile.y);
+                return area.roadBuilder.ghostRoadList.size > 0;
+            });
+            uint beforeRoad = state.player.coins;
+            town.buildLocationScreen.confirmHouseButton.onClick.Invoke();
+            Assert.True(state.map.IsRoadTile(road));
+            Assert.Equal(beforeRoad - PriceHelper.GetPrice("#cost_build_road"), state.player.coins);
+            town.buildLocationScreen.cancelHouseButton.onClick.Invoke();
+            town.Flow(KittyvilleSceneFlow.Kittyville);
+
+            // The house's pop-up's evict button and the evict button: the couple leaves the town.
+            town.kittyvilleController.OpenBuildingIndicator(town.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(state.GetBuilding(LocationHelper.GetHouseKeyForCharacter(couple.character1))));
+            Program.Run("call UILocationPopup.KickButtonPressed");
+            Assert.Equal(KittyvilleSceneFlow.EvictCouple, town.CurrentScreenFlow);
+            Program.Wait(3f);
+            Program.Run("call EvictCoupleScreen.EvictButtonClicked");
+            Assert.DoesNotContain(couple, state.couples.ToList());
+            Assert.Empty(exceptions);
+        }
+    }
+}

@@ -1,0 +1,206 @@
+// The weekly group of jobs as the program joins them: the credits from the title; the end of a week, reached the way
+// the clock reaches it in a game that the game's own config loader set up, through the weekly results and back to
+// the town.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class WeeklyJobTests : IDisposable
+    {
+        // A game on the last day of its first week (Sunday noon) at level 2, with one couple in a house.
+        private const string SundayConfig = "{\"game\":{\"days_elapsed\":6,\"unlocks\":\"skip\"},\"player\":{\"level\":2}," +
+            "\"town\":{\"houses\":[{\"name\":\"h1\",\"data\":{\"key\":\"#house001\",\"pos_x\":3,\"pos_y\":5}}]}," +
+            "\"couples\":[{\"character1\":{},\"character2\":{},\"house\":\"h1\",\"rel_level\":2}]}";
+
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "weekly-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
+
+        public WeeklyJobTests()
+        {
+            Application.logMessageReceived += OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text + "\n" + stackTrace);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private static void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                Program.Run(line);
+            }
+        }
+
+        private static T Find<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        // A new game from a config, as the debug menu's config loader starts one (Top.NewGame with newGameConfigJson).
+        private static void NewGameFromConfig(string config)
+        {
+            Run("call TitleSceneRoot.StartTitleScene", "wait 10");
+            Top.Instance.newGameConfigJson = config;
+            Top.Instance.NewGame(true);
+            Program.Wait(20f);
+            Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+        }
+
+        // Lets the clock run on to the end of the day; the last day of the week ends in the weekly update.
+        private static void RunToEndOfWeek()
+        {
+            Assert.True(GameWorld.GameState.isLastDayOfWeek);
+            Run("call UIGameClock.AdvanceSimulationButtonPressed");
+            for (int i = 0; i < 20 && GameWorld.GameTime.CurrentDateTime.DayOfWeek != DayOfWeek.Monday; i++)
+            {
+                Program.Wait(10f);
+            }
+            Program.Wait(5f);
+            Run("call UITimeSkipOverlay.MainButtonPressed", "wait 30");
+            Assert.Equal("Weekly Update", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TheCreditsRollFromTheTitleAndGoBackToIt()
+        {
+            Run("call TitleSceneRoot.StartTitleScene", "wait 10", "call TitleSceneRoot.ShowCredits", "wait 40");
+
+            Assert.Equal("Credits", SceneManager.GetActiveScene().name);
+            CreditsSceneRoot credits = Find<CreditsSceneRoot>();
+            Assert.False(credits.isEndOfGame);
+            Assert.True(credits.controller.thanksForPlayingText.gameObject.activeInHierarchy);
+            Assert.Equal("Thanks for watching the credits!", credits.controller.thanksForPlayingText.text);
+            Assert.True(credits.tapToContinue.gameObject.activeInHierarchy);
+
+            Run("call CreditsSceneRoot.ContinuePressed", "wait 10");
+            Assert.Equal("Title Scene", SceneManager.GetActiveScene().name);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void TheEndOfAWeekShowsItsResultsPaysTheRentAndGoesBackToTown()
+        {
+            NewGameFromConfig(SundayConfig);
+            uint coinsBefore = GameWorld.GameState.player.coins;
+
+            RunToEndOfWeek();
+            WeeklyResultsScreen results = Find<WeeklyResultsScreen>();
+            Assert.True(results.continueButton.gameObject.activeInHierarchy);
+            Assert.True(GameWorld.GameState.player.coins > coinsBefore);
+
+            Run("call WeeklyResultsScreen.ContinueButtonPressed", "wait 20");
+            Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+            Assert.False(GameWorld.GameState.isLastDayOfWeek);
+            Assert.Equal(DayOfWeek.Monday, GameWorld.GameTime.CurrentDateTime.DayOfWeek);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void FromLevelThreeTheNewWeekSetsMissionsAndAFinishedOnePaysItsBonus()
+        {
+            NewGameFromConfig(SundayConfig.Replace("\"level\":2", "\"level\":3"));
+            RunToEndOfWeek();
+            Run("call WeeklyResultsScreen.ContinueButtonPressed", "wait 20");
+
+            WeeklyMissions missions = GameWorld.GameState.player.weeklyMissions;
+            Assert.True(GameWorld.GameState.player.progression.weeklyMissionsUnlocked);
+            Assert.Equal(3, missions.missionList.Count);
+            Assert.Equal(0, missions.NumberOfMissionsComplete());
+            KittyvilleSceneRoot town = Find<KittyvilleSceneRoot>();
+            Assert.Equal(KittyvilleSceneFlow.Progression, town.CurrentScreenFlow);
+            for (int i = 0; i < 5 && town.CurrentScreenFlow == KittyvilleSceneFlow.Progression; i++)
+            {
+                Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
+            }
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+
+            // The first mission's stat is counted as the game counts it; the popup shows it and pays its bonus.
+            uint coins = GameWorld.GameState.player.coins;
+            StatHelper.UpdateWeeklyMissionStat(GameWorld.GameState, missions.missionList[0].statName, 5);
+            Program.Wait(1f);
+            Assert.True(missions.missionList[0].complete);
+            Assert.True(Top.Instance.weeklyMissionsPopup.gameObject.activeSelf);
+            Assert.Equal(GameText.GetString(missions.missionList[0].key), Top.Instance.weeklyMissionsPopup.descriptionText.text);
+            Program.Wait(5f);
+            uint bonus = uint.Parse(SpreadsheetDatabase.Instance.GetTable("weekly_missions").GetValue(missions.missionList[0].key, "bonus"));
+            Assert.Equal(coins + bonus, GameWorld.GameState.player.coins);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void ALevelUpShowsItsUnlocksAfterTheNewTypeIsChosen()
+        {
+            NewGameFromConfig("{\"game\":{\"unlocks\":\"skip\"},\"player\":{\"level\":2}}");
+            // The XP for the next level, and its notice, as the game's level-up debug action gives them.
+            Player player = GameWorld.GameState.player;
+            player.UpdateXP(player.GetLevelXP(3) - player.xpTotal);
+            Assert.Equal(3, player.GetLevel());
+            player.progression.notificationsRequired.LevelUnlocked(3);
+            int types = player.progression.unlockedSterotypes.Count;
+
+            Run("call KittyvilleSceneRoot.CheckProgression", "wait 5", "call ProgressionScreen.FullscreenButtonPressed", "wait 3",
+                "call ProgressionScreen.FullscreenButtonPressed", "wait 3");
+            KittyvilleSceneRoot town = Find<KittyvilleSceneRoot>();
+            Assert.Equal(KittyvilleSceneFlow.StereotypeShopUnlock, town.CurrentScreenFlow);
+            Assert.Equal(types + 1, player.progression.maxUnlockableStereoTypes);
+
+            StereotypeShopItem website = Array.Find(UnityEngine.Object.FindObjectsOfType<StereotypeShopItem>(), item => !player.progression.IsStereotypeUnlocked(item.stereoType));
+            Run("click " + website.name, "wait 2", "call StereotypeShop.OnConfirmPurchase", "wait 5", "click Confirm Website", "wait 5");
+            Assert.True(player.progression.IsStereotypeUnlocked(website.stereoType));
+            Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
+            Assert.True(town.progressionScreen.unlockScreen.gameObject.activeInHierarchy);
+
+            Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AnAchievementReachedByItsStatShowsItsPopupAndPaysItsCoins()
+        {
+            NewGameFromConfig(SundayConfig);
+            Achievements achievements = GameWorld.GameState.player.achievements;
+            uint coins = GameWorld.GameState.player.coins;
+
+            // Problems solved are counted as the game counts them, up to the achievement's target.
+            StatHelper.UpdateTownStat(GameWorld.GameState, StatStrings.problemsSolved, achievements.GetAchievementTarget("#achievement12"));
+            Program.Wait(1f);
+            Assert.True(achievements.IsUnlocked("#achievement12"));
+            Assert.True(Top.Instance.achievementPopup.gameObject.activeSelf);
+            Assert.Equal(GameText.GetString("#achievement12"), Top.Instance.achievementPopup.titleText.text);
+            Program.Wait(8f);
+            uint reward = uint.Parse(SpreadsheetDatabase.Instance.GetTable("achievements").GetValue("#achievement12", "Coins"));
+            Assert.Equal(coins + reward, GameWorld.GameState.player.coins);
+            Assert.Empty(exceptions);
+        }
+    }
+}
