@@ -61,6 +61,7 @@ public static class LocationScenes
             root.friendConfrontationController.storyName = "friend confrontation";
             root.friendReconciliationController.storyName = "friend reconciliation";
             root.confrontationController.storyName = "confrontation";
+            root.salonController.storyName = "salon";
             foreach ((Type controller, string story) panic in PartnerPanics)
             {
                 Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;

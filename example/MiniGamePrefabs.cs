@@ -119,6 +119,23 @@ public static class MiniGamePrefabs
             game.cupsRTArray = Enumerable.Range(1, 3).Select(i => Child(game.cupsCanvasGroup.gameObject, "Cup " + i, typeof(Image), typeof(Button)).GetComponent<RectTransform>()).ToArray();
             game.cheatButtonPrefab.AddComponent<Button>();
         }, typeof(RectTransform), typeof(ShellGame));
+        // Hypnotherapy (mastermind): six symbols to pick from, three places for the current guess and three for the
+        // last one (each last one's result backing and icon), three crosses for the guesses, the wheel's show clip;
+        // a guess is a button whose choice panel offers the six symbols.
+        EngineHost.RegisterPrefab("Mastermind Game", go =>
+        {
+            Mastermind game = go.GetComponent<Mastermind>();
+            game.possibleItems = new[] { "clock", "spiral", "candle", "crystal", "feather", "shell" }.Select(id => new MastermindItem { id = id, icon = id }).ToArray();
+            game.currentGuessLocations = Enumerable.Range(1, 3).Select(i => Child(game.guessesParent, "Guess Place " + i).transform).ToArray();
+            game.previousGuessLocations = Enumerable.Range(1, 3).Select(i => Child(game.previousGuessesParent, "Last Guess Place " + i).transform).ToArray();
+            game.lastGuessBackgrounds = game.previousGuessLocations.Select(place => Child(place.gameObject, "Result", typeof(Image)).GetComponent<Image>()).ToArray();
+            game.lastGuessIcons = game.lastGuessBackgrounds.Select(result => Child(result.gameObject, "Icon", typeof(Image)).GetComponent<Image>()).ToArray();
+            game.crosses = Enumerable.Range(1, 3).Select(i => Child(go, "Cross " + i, typeof(Image)).GetComponent<Image>()).ToArray();
+            Clips(game.animPlayer, "wheelEnter");
+            MastermindGuessItem guess = game.guessItemPrefab;
+            guess.newChoicesButtons = Enumerable.Range(0, 6).Select(i => Child(guess.newChoicesBackground.gameObject, "Choice " + (i + 1), typeof(Image), typeof(Button))).ToArray();
+            guess.newChoicesImages = guess.newChoicesButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
+        }, typeof(RectTransform), typeof(Mastermind));
     }
 
     // An animation player with its clips (half a second each; nothing is drawn).

@@ -68,6 +68,13 @@ public static class Program
             // The kitty message's glitzy frame goes back to the message it sits in when it is detached.
             KittyMessageGlitzyBubble glitzy = top.GetComponentInChildren<KittyMessageGlitzyBubble>(true);
             glitzy.originalParent = glitzy.transform.parent.gameObject.AddComponent<RectTransform>();
+            // Each kitty bubble's "click to continue" label sits on its own strip, which the bubble shows or hides.
+            foreach (KittyMessage message in top.GetComponentsInChildren<KittyMessage>(true))
+            {
+                message.tapToContinueText.transform.SetParent(Child(message.gameObject, "Tap To Continue").transform, false);
+            }
+            // The glitzy frame's lamps: enough for its longest walls (13 lamps each, 3 on each short wall).
+            Items<UIImage>(glitzy.lightsParentGO.transform, "Lamp", 32, null);
             // The mission and achievement popups are hidden until one has something to show.
             top.weeklyMissionsPopup.gameObject.SetActive(false);
             top.achievementPopup.gameObject.SetActive(false);
@@ -179,7 +186,7 @@ public static class Program
         OfficeScene.Register();
         LocationScenes.Register();
         WeeklyScenes.Register();
-        RegisterRoot<SalonSceneRoot>("Salon");
+        SalonScene.Register();
         RegisterRoot<MiniGamesTestingScene>("MiniGamesTesting");
         RegisterRoot<AchievementsTestingScene>("AchievementsTesting");
         EngineHost.RegisterScene("Empty", scene => { });

@@ -731,7 +731,8 @@ namespace UnityEngine
                     s_PendingOperations.Add(w.Key);
                 }
             }
-            foreach (AsyncOperation op in s_PendingOperations.ToArray())
+            List<AsyncOperation> completed = new List<AsyncOperation>(s_PendingOperations);
+            foreach (AsyncOperation op in completed)
             {
                 s_PendingOperations.Remove(op);
                 try
@@ -741,6 +742,17 @@ namespace UnityEngine
                 catch (Exception e)
                 {
                     Debug.LogException(e);
+                }
+            }
+            // A coroutine that waits on an operation goes on as soon as it completes, before the Start of what a
+            // loaded scene holds (as Unity does: the code after `yield return LoadSceneAsync` sees the scene
+            // awake but not started).
+            foreach (Coroutine co in s_Coroutines.ToArray())
+            {
+                AsyncOperation op = co.m_Waiting as AsyncOperation;
+                if (op != null && completed.Contains(op) && !co.m_Done && !co.m_Owner.m_Destroyed)
+                {
+                    Advance(co);
                 }
             }
         }

@@ -116,5 +116,96 @@ namespace Game.Tests
             Assert.Contains(GameWorld.GameState.plannedEvents, e => e.eventType == PlannedEventType.MakeFriends && e.otherCharacterID == acquaintance.GetCharacterID());
             Assert.Empty(exceptions);
         }
+        // An hour on that day when neither of the two shares an activity with someone else (booking over a shared
+        // activity stops in CharacterInterviewController.AddPlannedEventToSchedule: see the report).
+        private static int HourAlone(int days, params Character[] characters)
+        {
+            return Enumerable.Range(9, 13).First(hour => characters.All(c =>
+                c.schedule.GetDayByDate(GameWorld.GameTime.CurrentDateTime.Date.AddDays(days)).GetScheduleActivityForHour(hour).otherCharacterIDs.size == 0));
+        }
+
+        [Fact]
+        public void AProposalIsBookedAtHomeFromTheRelationshipMessage()
+        {
+            Character client = NewGameWithClient();
+            Character partner = GameWorld.GameState.GetCharacterByID(client.Relationships.partnerID);
+            RelationshipThresholdMessage message = new RelationshipThresholdMessage();
+            message.Create(client, partner, true, GameWorld.GameTime.CurrentDateTime);
+            PrivateMessageInbox inbox = GameWorld.GameState.privateMessageInbox;
+            inbox.AddMessageToThread(inbox.GetThreadForCharacter(client.GetCharacterID()), message);
+            ToOffice(client);
+            Pick("proposal");
+            // The client's home (the picker's first place), then the day after tomorrow.
+            Program.Run("call UILocationPickerItem.Selected");
+            Program.Wait(3f);
+            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 2");
+            int hour = HourAlone(2, client, partner);
+            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[hour].Button.onClick.Invoke();
+            Program.Run("call UIScheduleDatePicker.ConfirmDate");
+            Program.Wait(8f);
+
+            PlannedEvent proposal = Assert.Single(GameWorld.GameState.plannedEvents, e => e.eventType == PlannedEventType.RelationshipUp);
+            Assert.Equal(partner.GetCharacterID(), proposal.otherCharacterID);
+            Assert.Equal(GameWorld.GameTime.CurrentDateTime.Date.AddDays(2).AddHours(hour), proposal.specificDate);
+            Assert.Equal(LocationHelper.GetHouseKeyForCharacter(client), proposal.locationKey);
+            Assert.Equal(ActionMessageState.Started, message.actionState);
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void HypnotherapyWithTheRightSymbolsCuresTheBadHabit()
+        {
+            Character client = NewGameWithClient();
+            PlannedEvent therapy = new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = client.Relationships.partnerID,
+                locationKey = LocationHelper.kittyTowers, eventType = PlannedEventType.Hypnotherapy, specificDate = GameWorld.GameTime.CurrentDateTime };
+            GameWorld.GameState.plannedEvents.Add(therapy);
+            ToOffice(client);
+            Pick("doHypno");
+            Program.Wait(5f);
+            // The player sets each of the three guesses to its symbol and submits.
+            Mastermind game = UnityEngine.Object.FindObjectOfType<Mastermind>();
+            MastermindGuessItem[] guesses = game.guessesParent.GetComponentsInChildren<MastermindGuessItem>();
+            Assert.Equal(3, guesses.Length);
+            for (int i = 0; i < 3; i++)
+            {
+                guesses[i].OnPressed();
+                guesses[i].OnNewChoicePressed(game.correctSequence[i]);
+            }
+            Program.Run("call Mastermind.OnSubmitButtonPressed");
+            Program.Wait(20f);
+
+            Assert.True(client.State.stoppedDoingBadHabit);
+            Assert.Equal(100f, client.Personality.habitControl);
+            Assert.DoesNotContain(therapy, GameWorld.GameState.plannedEvents);
+            Assert.False(game.gameObject.activeSelf);
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void AMeetingToEndTheAffairIsBookedAtAPlaceInTown()
+        {
+            Character client = NewGameWithClient();
+            GameWorld.GameState.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, "#location001", true);
+            Character lover = MoveIn();
+            client.Relationships.affairID = lover.GetCharacterID();
+            lover.Relationships.affairID = client.GetCharacterID();
+            client.Relationships.hadAffair = lover.Relationships.hadAffair = true;
+            client.Relationships.revealedAffair = lover.Relationships.revealedAffair = true;
+            ToOffice(client);
+            Pick("affair");
+            // The library (the only place in town), then tomorrow.
+            Program.Run("call UILocationPickerItem.Selected");
+            Program.Wait(3f);
+            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 1");
+            int hour = HourAlone(1, client, lover);
+            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[hour].Button.onClick.Invoke();
+            Program.Run("call UIScheduleDatePicker.ConfirmDate");
+            Program.Wait(8f);
+
+            PlannedEvent meeting = Assert.Single(GameWorld.GameState.plannedEvents, e => e.eventType == PlannedEventType.AffairResolution);
+            Assert.Equal(client.GetCharacterID(), meeting.clientCharacterID);
+            Assert.Equal(lover.GetCharacterID(), meeting.otherCharacterID);
+            Assert.Equal("#location001", meeting.locationKey);
+            Assert.Equal(GameWorld.GameTime.CurrentDateTime.Date.AddDays(1).AddHours(hour), meeting.specificDate);
+            Assert.Empty(exceptions);
+        }
     }
 }

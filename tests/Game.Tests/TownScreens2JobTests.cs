@@ -187,5 +187,26 @@ namespace Game.Tests
             Assert.DoesNotContain(couple, state.couples.ToList());
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void TheMusicIsTurnedDownFromThePauseMenusOptions()
+        {
+            float volume = PlayerPrefs.GetFloat("MusicVolume", 1f);
+
+            // The pause button opens the pause menu; its options screen's music stepper turns the music bus down a step
+            // and keeps the volume; closing the menu goes back to the town.
+            Program.Run("call Top.ShowPauseMenu");
+            Program.Run("call PauseMenu.OptionsScreen");
+            Program.Run("call UIAudioControl.MusicDown");
+            Assert.Equal(volume - 0.1f, DarkTonic.MasterAudio.MasterAudio.GrabBusByName("MusicBus").volume, 3);
+            Assert.Equal(volume - 0.1f, PlayerPrefs.GetFloat("MusicVolume", 1f), 3);
+            Program.Run("call OptionsPauseScreen.BackToPauseMenu");
+            Program.Run("call PauseMenu.UnPaused");
+            Program.Wait(1f);
+            Assert.False(Top.Instance.pauseMenu.gameObject.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+            Assert.Empty(exceptions);
+        }
     }
 }

@@ -1,0 +1,92 @@
+// The host's part for the "Salon" scene (loaded additively over the salon's conversation): the scene data that its
+// scene file would hold and that the filler can't guess (EngineHost.RegisterScene). Its camera; the client in the
+// chair and the mannequin, each a character's rig; the partner's bio; the styles screen's three looks with their
+// prices and info labels and its ten type buttons; the colourist's colour buttons; the confirm screen's figure.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class SalonScene
+{
+    public static void Register()
+    {
+        EngineHost.RegisterScene("Salon", scene =>
+        {
+            SalonSceneRoot root = EngineHost.CreateSceneObject<SalonSceneRoot>(typeof(SalonSceneRoot).Name);
+            EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
+            GameObject camera = EngineHost.CreateSceneObject("Salon Camera", typeof(Camera), typeof(AudioListener));
+            camera.transform.SetParent(root.transform, false);
+            SalonScreenController salon = root.salonScreenController;
+            salon.clientVisuals = Rig(salon, salon.clientVisuals);
+            salon.mannequinVisuals = Rig(salon, salon.mannequinVisuals);
+            Program.Figure(salon.bioPartnerVisuals);
+            OfficeScene.LoveMeter(salon.bioRelationshipBar);
+            // The partner's bio holds its tabs.
+            GameObject bio = Under(salon, salon.bioPartnerBio.name, typeof(UIBio), typeof(UIBioTabs));
+            UnityEngine.Object.DestroyImmediate(salon.bioPartnerBio.gameObject);
+            salon.bioPartnerBio = bio.GetComponent<UIBio>();
+            Program.Bio(salon.bioPartnerBio);
+            UIBioTabs tabs = bio.GetComponent<UIBioTabs>();
+            tabs.tabControl.buttons = Enumerable.Range(1, 5).Select(i => Under(tabs.tabControl, "Tab " + i, typeof(Button)).GetComponent<Button>()).ToArray();
+
+            SalonStylesScreen styles = salon.stylesScreen;
+            // The screen's two pages (the looks, the type grid) are its children, not the screen itself.
+            styles.mainRT = (RectTransform)Under(styles, "Looks").transform;
+            styles.stereotypeGridRT = (RectTransform)Under(styles, "Type Grid").transform;
+            styles.confirmButton.transform.SetParent(styles.stereotypeGridRT, false);
+            styles.characterVisualsArray = Enumerable.Range(1, 3).Select(i =>
+            {
+                UICharacterVisuals look = Under(styles.mainRT, "Look " + i, typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
+                Program.Figure(look);
+                return look;
+            }).ToArray();
+            styles.costTextArray = Labels(styles.mainRT, "Cost", 3);
+            styles.infoTextArray = Enumerable.Range(1, 3).Select(i => Labels(Under(styles.mainRT, "Info " + i).transform, "Info Text", 1)[0]).ToArray();
+            // The type grid's ten buttons, each naming its type.
+            styles.salonStereotypeButtons = Enumerable.Range(0, 10).Select(type =>
+            {
+                SalonStereotypeButton button = (SalonStereotypeButton)EngineHost.CreateSceneObject(typeof(SalonStereotypeButton), "Type " + type);
+                button.transform.SetParent(styles.stereotypeGridRT, false);
+                button.stereotypeKey = "#stereo0" + type;
+                return button;
+            }).ToArray();
+
+            SalonColouristScreen colourist = salon.colouristScreen;
+            colourist.characterVisuals = Rig(colourist, colourist.characterVisuals);
+            colourist.hairColourButtons = Enumerable.Range(1, 3).Select(i =>
+            {
+                SalonHairColourButton button = (SalonHairColourButton)EngineHost.CreateSceneObject(typeof(SalonHairColourButton), "Colour " + i);
+                button.transform.SetParent(colourist.transform, false);
+                return button;
+            }).ToArray();
+            salon.confirmScreen.characterVisuals = Rig(salon.confirmScreen, salon.confirmScreen.characterVisuals);
+            EngineHost.CreateSceneObject<EventSystem>("EventSystem");
+        });
+    }
+
+    // A character in the salon, in place of the filled one: its rig, animator, animation and conversation figure.
+    static CharacterVisuals Rig(Component parent, CharacterVisuals filled)
+    {
+        string name = filled.name;
+        UnityEngine.Object.DestroyImmediate(filled.gameObject);
+        GameObject go = EngineHost.CreateSceneObject(name, typeof(ConversationCharacter), typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        go.transform.SetParent(parent.transform, false);
+        LocationScenes.Rig(go.GetComponent<CharacterVisuals>());
+        return go.GetComponent<CharacterVisuals>();
+    }
+
+    static TMPro.TextMeshProUGUI[] Labels(Transform parent, string name, int count)
+    {
+        return Enumerable.Range(1, count).Select(i => Under(parent, name + " " + i, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>()).ToArray();
+    }
+
+    // A scene object holding those components, filled, under a parent.
+    static GameObject Under(Component parent, string name, params Type[] components)
+    {
+        GameObject go = EngineHost.CreateSceneObject(name, components.Prepend(typeof(RectTransform)).ToArray());
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+}

@@ -1,0 +1,239 @@
+// The friends' and partners' location flows as the program joins them: a new game in the town, couples moved in as
+// the game moves couples in, the relationship brought to where the simulation raises the player event (or where the
+// game plans the event), then the "Location" scene with the flow that the help screen sets; the player reads each
+// line, answers, plays the mini-game and continues from the results, until the scene changes; no exception logged.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LocationFlows2JobTests : IDisposable
+    {
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "location-flows2-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
+        private readonly HashSet<string> gamesPlayed = new HashSet<string>();
+        private string lastLog = string.Empty;
+
+        public LocationFlows2JobTests()
+        {
+            Application.logMessageReceived += OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            UnityEngine.Random.InitState(11);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text);
+            }
+            lastLog = text;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private static DateTime Now
+        {
+            get { return GameWorld.GameTime.CurrentDateTime; }
+        }
+
+        // A couple from the applicants, moved into a house: the first into the town's empty house, a later one into a
+        // new house.
+        private static CharacterCouple MoveCoupleIn(GameState gameState)
+        {
+            gameState.player.progression.StereotypeUnlocked(StereoType.Edgy);
+            gameState.player.progression.StereotypeUnlocked(StereoType.Vintage);
+            CharacterCouple couple = new CreateCharacters().MakeCoupleWithCompatibility(gameState, 2);
+            new CreateCharacters().SetupCoupleForMoveIn(gameState, couple);
+            Building house = null;
+            for (int i = 0; i < gameState.map.buildings.size && house == null; i++)
+            {
+                Building building = gameState.map.buildings[i];
+                if (building.buildingType == BuildingType.House && building.couple == null)
+                {
+                    house = building;
+                }
+            }
+            house = house ?? gameState.AddBuildingToKittyville(5, 5, Vector2.one, BuildingType.House, "#house001", true);
+            gameState.MoveCoupleIntoBuilding(couple, house);
+            return couple;
+        }
+
+        // As HelpCharacterScreen.EventButtonClicked: the client and the other character, the flow, then the scene.
+        private static void GoToLocation(Character client, Character other, LocationSceneFlow flow)
+        {
+            GameWorld.GameState.client = client;
+            GameWorld.GameState.otherCharacter = other;
+            Top.Instance.innerFlow = (int)flow;
+            Top.Instance.ChangeScene("Location");
+            for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
+            {
+                Program.Wait(1f);
+            }
+            Assert.Equal("Location", SceneManager.GetActiveScene().name);
+        }
+
+        // The player: plays the mini-game on the screen, closes kitty's messages, continues from the results, reads on
+        // and answers, until the scene is the one expected.
+        private void PlayUntil(string sceneName)
+        {
+            float end = Time.time + 300f;
+            while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
+            {
+                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
+                RelationshipUpdateScreen results = UnityEngine.Object.FindObjectOfType<RelationshipUpdateScreen>();
+                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+                if (PlayFruitMachine())
+                {
+                    // A game's move first: its kitty hints stay up while the player plays.
+                }
+                else if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
+                {
+                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                }
+                else if (results != null && results.continueButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call CharacterResultsSceneRoot.ContinueButtonPressed");
+                }
+                else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call ConversationTools.NextButtonPressed");
+                }
+                else if (choice != null)
+                {
+                    Program.Run("call UIChoiceBubble.Button" + (ChoiceToTake(choice) + 1) + "Clicked");
+                }
+                Program.Wait(1f);
+            }
+            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
+        }
+
+        // The answer the partner is looking for when the confrontation game asks (the game prints it as it sets the
+        // question); else the first.
+        private int ChoiceToTake(UIChoiceBubble choice)
+        {
+            if (UnityEngine.Object.FindObjectOfType<ConfrontationGame>() != null)
+            {
+                gamesPlayed.Add("confrontation");
+                int index = Array.FindIndex(choice.buttons, button => button.gameObject.activeSelf && Equals(button.tag, lastLog));
+                return Math.Max(index, 0);
+            }
+            return 0;
+        }
+
+        // The fruit machine: pulls the lever down while it can, then continues from the result.
+        private bool PlayFruitMachine()
+        {
+            FruitMachine machine = UnityEngine.Object.FindObjectOfType<FruitMachine>();
+            if (machine == null)
+            {
+                return false;
+            }
+            gamesPlayed.Add("fruit machine");
+            if (machine.continueButton.gameObject.activeInHierarchy)
+            {
+                Program.Run("call FruitMachine.ContinueButtonPressed");
+            }
+            else if (machine.lever.GetComponent<Collider>().enabled && machine.GetRemainingSpins() > 0)
+            {
+                EngineHost.SetMousePosition(Vector3.zero);
+                Program.Wait(0.1f);
+                Program.Run("call FruitMachineLever.OnDrag");
+            }
+            return true;
+        }
+
+        [Fact]
+        public void FriendsGossipAboutANeighbourAndALieCostsAStrike()
+        {
+            GameState gameState = GameWorld.GameState;
+            CharacterCouple first = MoveCoupleIn(gameState);
+            CharacterCouple second = MoveCoupleIn(gameState);
+            // Friends, one of whom knows the other's partner, as the simulation wants for a friends' chat.
+            new CharacterRelationshipUpdater().MakeFriends(gameState, first.character1, second.character1, Now, ActivityHelper.characterScoring);
+            new CharacterRelationshipUpdater().MakeAcquaintances(gameState, first.character1, second.character2, Now, ActivityHelper.characterScoring);
+
+            GoToLocation(first.character1, second.character1, LocationSceneFlow.FriendChat);
+            PlayUntil("Kittyville");
+
+            // The first answer, "I love it", is a lie unless the client likes the subject's looks.
+            CharacterRelationship friendsView = second.character1.Relationships.GetRelationshipWithCharacter(first.character1.GetCharacterID());
+            Assert.Equal(1, friendsView.strike);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AFriendWithThreeStrikesIsWonBackByAnApology()
+        {
+            GameState gameState = GameWorld.GameState;
+            CharacterCouple first = MoveCoupleIn(gameState);
+            CharacterCouple second = MoveCoupleIn(gameState);
+            new CharacterRelationshipUpdater().MakeFriends(gameState, first.character1, second.character1, Now, ActivityHelper.characterScoring);
+            CharacterRelationship friendsView = second.character1.Relationships.GetRelationshipWithCharacter(first.character1.GetCharacterID());
+            friendsView.strike = 3;
+
+            GoToLocation(first.character1, second.character1, LocationSceneFlow.FriendConfrontation);
+            PlayUntil("Kittyville");
+
+            Assert.Equal(0, friendsView.strike);
+            Assert.Equal(CharacterRelationshipType.Friend, friendsView.relationshipType);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void EnemiesPlayTheFruitMachineToBecomeFriendsAgain()
+        {
+            GameState gameState = GameWorld.GameState;
+            CharacterCouple first = MoveCoupleIn(gameState);
+            CharacterCouple second = MoveCoupleIn(gameState);
+            new CharacterRelationshipUpdater().MakeEnemies(gameState, first.character1, second.character1, Now, ActivityHelper.characterScoring);
+
+            GoToLocation(first.character1, second.character1, LocationSceneFlow.FriendReconciliation);
+            PlayUntil("Kittyville");
+
+            Assert.Contains("fruit machine", gamesPlayed);
+            Assert.Equal(1, gameState.player.miniGameTracking.GetMiniGameCount("funFruit"));
+            Assert.Equal(CharacterRelationshipType.Friend, second.character1.Relationships.GetRelationshipWithCharacter(first.character1.GetCharacterID()).relationshipType);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AClientWhoKnowsTheirPartnerSavesTheRelationshipInTheConfrontation()
+        {
+            GameState gameState = GameWorld.GameState;
+            CharacterCouple couple = MoveCoupleIn(gameState);
+            couple.character2.Relationships.SetLoveScore(-60);
+
+            GoToLocation(couple.character1, couple.character2, LocationSceneFlow.Confrontation);
+            PlayUntil("Character Results");
+            Assert.Equal((int)CharacterResultsSceneFlow.SavedRelationship, Top.Instance.innerFlow);
+            PlayUntil("Kittyville");
+
+            Assert.Contains("confrontation", gamesPlayed);
+            Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.totalRelationshipsSaved));
+            Assert.Empty(exceptions);
+        }
+    }
+}

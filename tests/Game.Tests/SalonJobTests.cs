@@ -1,0 +1,167 @@
+// The salon job as the program joins it: a new game in the town, a couple moved in and a salon built, then the
+// "Location" scene with the salon flow that the help screen sets; the player reads each line, and in the salon
+// (loaded over the conversation) hires the hair stylist, picks a type and the first of its looks, pays for it and
+// leaves; the story ends and the town is back, with the client wearing the new hairstyle; no exception logged.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SalonJobTests : IDisposable
+    {
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "salon-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> exceptions = new List<string>();
+
+        public SalonJobTests()
+        {
+            Application.logMessageReceived += OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            UnityEngine.Random.InitState(11);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text + "\n" + stackTrace);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        // A couple from the applicants, moved into the town's empty house.
+        private static CharacterCouple MoveCoupleIn(GameState gameState)
+        {
+            CharacterCouple couple = new CreateCharacters().MakeCoupleWithCompatibility(gameState, 2);
+            new CreateCharacters().SetupCoupleForMoveIn(gameState, couple);
+            Building house = null;
+            for (int i = 0; i < gameState.map.buildings.size && house == null; i++)
+            {
+                Building building = gameState.map.buildings[i];
+                if (building.buildingType == BuildingType.House && building.couple == null)
+                {
+                    house = building;
+                }
+            }
+            house = house ?? gameState.AddBuildingToKittyville(5, 5, Vector2.one, BuildingType.House, "#house001", true);
+            gameState.MoveCoupleIntoBuilding(couple, house);
+            return couple;
+        }
+
+        // The player reads on (and closes kitty's messages) until the salon's home screen shows.
+        private static void ReadUntilTheSalonOpens()
+        {
+            float end = Time.time + 120f;
+            SalonScreenController salon = null;
+            while (Time.time < end && (salon == null || !salon.homeScreenRT.gameObject.activeInHierarchy))
+            {
+                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
+                if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
+                {
+                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                }
+                else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call ConversationTools.NextButtonPressed");
+                }
+                Program.Wait(1f);
+                salon = UnityEngine.Object.FindObjectOfType<SalonScreenController>();
+            }
+            Assert.True(salon != null && salon.homeScreenRT.gameObject.activeInHierarchy);
+        }
+
+        // A salon button's handler, after closing kitty's tutorial message if one is up.
+        private static void Press(string handler)
+        {
+            if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
+            {
+                Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                Program.Wait(1f);
+            }
+            Program.Run("call " + handler);
+            Program.Wait(1f);
+        }
+
+        // The player reads on to the end of the story, until the town is back.
+        private static void ReadUntilTown()
+        {
+            float end = Time.time + 120f;
+            while (Time.time < end && SceneManager.GetActiveScene().name != "Kittyville")
+            {
+                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
+                if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
+                {
+                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                }
+                else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call ConversationTools.NextButtonPressed");
+                }
+                Program.Wait(1f);
+            }
+            Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void AClientGetsANewHairstyleAtTheSalonAndWearsItBackInTown()
+        {
+            GameState gameState = GameWorld.GameState;
+            CharacterCouple couple = MoveCoupleIn(gameState);
+            gameState.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, LocationHelper.salon, true);
+            Character client = couple.character1;
+            int hairstyle = client.Appearance.hairstyle;
+            gameState.player.coins = 500;
+
+            // As HelpCharacterScreen.EventButtonClicked for a salon event.
+            gameState.client = client;
+            gameState.otherCharacter = couple.character2;
+            Top.Instance.innerFlow = (int)LocationSceneFlow.Salon;
+            Top.Instance.ChangeScene("Location");
+            ReadUntilTheSalonOpens();
+
+            Press("SalonScreenController.UnlockHairstyleFunction");
+            Press("QuestionBox.ConfirmButtonClicked");
+            Assert.True(gameState.player.progression.salonUnlocks[0]);
+            Assert.Equal(500u - PriceHelper.GetPrice("#cost_salon_unlock_hairstyle"), gameState.player.coins);
+            Press("SalonScreenController.ShowHairstyleOptions");
+            Press("SalonStylesScreen.ChangeStereotype " + client.outerTypeNumber);
+            Press("SalonStylesScreen.ConfirmButtonPressed");
+            Press("SalonStylesScreen.Choice 0");
+            SalonConfirmScreen confirm = UnityEngine.Object.FindObjectOfType<SalonConfirmScreen>();
+            int newHairstyle = confirm.characterVisuals.character.Appearance.hairstyle;
+            uint coins = gameState.player.coins;
+            Press("SalonConfirmScreen.Confirm");
+            Assert.Equal(coins - uint.Parse(confirm.costText.text), gameState.player.coins);
+            Press("SalonScreenController.ExitButtonPressed");
+            ReadUntilTown();
+
+            Assert.NotEqual(hairstyle, newHairstyle);
+            Assert.Equal(newHairstyle, client.Appearance.hairstyle);
+            Assert.Equal(newHairstyle, client.Appearances.GetAppearance("main").hairstyle);
+            Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.makeovers));
+            Assert.Empty(exceptions);
+        }
+    }
+}
