@@ -49,6 +49,8 @@ public static class LocationScenes
             root.sceneBackgroundGO.AddComponent<SetSortingLayer>();
             root.sceneForegroundGO.AddComponent<SetSortingLayer>();
             root.commonUI.dateBacking.AddComponent<UnityEngine.UI.Image>();
+            PersonalityIcons(root.commonUI.clientPersonalityIcons);
+            PersonalityIcons(root.commonUI.candidatePersonalityIcons);
             // The scene's camera is its main camera.
             root.mainCamera.tag = "MainCamera";
             root.partnerChatController.storyName = "partner chat";
@@ -61,6 +63,13 @@ public static class LocationScenes
             root.friendConfrontationController.storyName = "friend confrontation";
             root.friendReconciliationController.storyName = "friend reconciliation";
             root.confrontationController.storyName = "confrontation";
+            root.partnerPersonalityController.storyName = "partner personality reveal";
+            root.jobInterviewController.storyName = "job interview";
+            // The interviewer's impression face plays its own clips.
+            Impression impression = root.jobInterviewController.impression;
+            impression.gameObject.AddComponent<Animation>();
+            impression.anim = impression.gameObject.AddComponent<AnimationPlayer>();
+            Clips(impression.anim, "Show Impression", "Hide Impression", "Impression Changed");
             root.salonController.storyName = "salon";
             foreach ((Type controller, string story) panic in PartnerPanics)
             {
@@ -188,6 +197,15 @@ public static class LocationScenes
         machine.lever.gameObject.AddComponent<Collider>();
         UnityEngine.Object.DestroyImmediate(machine.lever.sceneInput.gameObject);
         machine.lever.sceneInput = camera.GetComponent<SceneInput>() ?? camera.gameObject.AddComponent<SceneInput>();
+    }
+
+    // The five personality traits in a row, each an icon on its backing with its glow.
+    static void PersonalityIcons(UIPersonalityIcons icons)
+    {
+        GameObject[] traits = Enumerable.Range(1, 5).Select(i => Child(icons.gameObject, "Trait " + i)).ToArray();
+        icons.backingImages = traits.Select(trait => Child(trait, "Backing", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
+        icons.glowImages = traits.Select(trait => Child(trait, "Glow", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
+        icons.iconImages = traits.Select(trait => Child(trait, "Icon", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
     }
 
     // An animation player with its clips (half a second each; nothing is drawn).

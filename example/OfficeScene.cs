@@ -79,9 +79,17 @@ public static class OfficeScene
             {
                 tabs.tabControl = TabStrip(Under<UITabControl>(tabs, "tabControl"), 5);
             }
+            // The contact picker holds its own contacts page (not the friend picker's).
+            SelectContactScreen contactPicker = root.characterInterviewController.contactPicker;
+            contactPicker.contactsPage = Under<UIContactsPage>(contactPicker, "contactsPage");
             foreach (UIContactsPage contacts in root.GetComponentsInChildren<UIContactsPage>(true))
             {
                 contacts.tabControl = TabStrip(Under<UITabControl>(contacts, "tabControl"), 4);
+                // A friend's row lists the plans with that friend and their totals: prefabs holding those rows' parts.
+                contacts.plannedActivityInfoPrefab = EngineHost.CreatePrefab("Planned Activity", typeof(RectTransform), typeof(UIFriendsListPlannedActivityItem));
+                contacts.plannedActivityTotalsPrefab = EngineHost.CreatePrefab("Planned Activity Totals", typeof(RectTransform), typeof(UIFriendsListActivityTotals));
+                UIFriendsListStrikeUI strikes = contacts.plannedActivityTotalsPrefab.GetComponent<UIFriendsListActivityTotals>().strikes;
+                strikes.strikes = Enumerable.Range(1, 3).Select(i => Under<Image>(strikes, "Strike " + i)).ToArray();
             }
             foreach (UICaseFile caseFile in root.GetComponentsInChildren<UICaseFile>(true))
             {

@@ -94,6 +94,11 @@ public static class TownScene
         EvictCoupleScreen evict = town.evictCoupleScreen;
         evict.clientVisuals = Figure(evict, "Client");
         evict.partnerVisuals = Figure(evict, "Partner");
+        // Their walk-in and walk-out clips (half a second each; nothing is drawn).
+        evict.characterAnimationCollection.animationList = new[] { "characterAnim_enter_location_worried_front", "characterAnim_exit_location_sad_front" }
+            .Select(clip => new AnimationClip { name = clip, length = 0.5f }).ToArray();
+        // The reputation change sits in its own bubble (the text's parent, shown, bounced and moved) in the faded group.
+        evict.reputationChangeText.transform.SetParent(Child<Image>(evict.reputationCanvasGroup, "Reputation Change").transform, false);
         // A name badge shows the player's avatar (a figure drawn in the UI, with its animator and animation) and a colour
         // for each reputation level.
         foreach (NameBadge badge in root.GetComponentsInChildren<NameBadge>(true))
@@ -101,11 +106,57 @@ public static class TownScene
             badge.characterVisualsPrefab = EngineHost.CreatePrefab("Name Badge Avatar", typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
             WeeklyScenes.Badge(badge);
         }
+        Ground(town);
+        // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
+        foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
+        {
+            shop.tabControl.gameObject.AddComponent<HorizontalLayoutGroup>();
+            shop.tabControl.buttons = Enumerable.Range(0, 4).Select(rarity => Child<Image>(shop.tabControl, "Tab " + rarity).gameObject.AddComponent<Button>()).ToArray();
+            // Its list scrolls a content column that holds the spacers above and below the rows; a row shows up to three stars.
+            FixedItemSizePooledScrollRect list = shop.itemsPage.scrollRect;
+            list.content = Child<VerticalLayoutGroup>(list, "Content").GetComponent<RectTransform>();
+            list.topLayout.transform.SetParent(list.content, false);
+            list.bottomLayout.transform.SetParent(list.content, false);
+            UIGiftShopItem row = EngineHost.CreatePrefab("Gift Shop Item", typeof(RectTransform), typeof(UIGiftShopItem)).GetComponent<UIGiftShopItem>();
+            shop.itemsPage.itemPrefab = row;
+            row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
+        }
         UILiveFeed feed = root.GetComponentInChildren<UILiveFeed>(true);
         SetField(feed, "timelinePostPrefab", FeedItem<UISocialTimelineCharacterPost>("Live Feed Post"));
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
         SetField(feed, "timelineJobAdvertPrefab", FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert"));
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
+    }
+
+    // The town's ground (KittyvilleGrassGen, found by its type) on the town's iso world: the fence templates, tiles with
+    // their art (three looks for each of the two slopes), that it lays along the map's edges; the shade over the land
+    // outside the town; the obstacles on that land: three small ones (a rock, a tree, a bush) and the abandoned
+    // building (2 by 2 tiles), which can become the abandoned mansion or a mansion.
+    static void Ground(KittyvilleSceneRoot town)
+    {
+        KittyvilleGrassGen ground = EngineHost.CreateSceneObject<KittyvilleGrassGen>("Ground");
+        ground.transform.SetParent(town.isoWorld.transform, false);
+        ground.isoWorld = town.isoWorld;
+        foreach (GameObject fence in new[] { ground.fenceSW, ground.fenceNW, ground.fenceNE, ground.fenceSE })
+        {
+            fence.AddComponent<IsoTools.IsoObject>();
+            new GameObject("Art", typeof(SpriteRenderer)).transform.SetParent(fence.transform, false);
+        }
+        ground.fenceSWSprite = Enumerable.Range(1, 3).Select(look => new Sprite { name = "fence_sw_" + look }).ToArray();
+        ground.fenceSESprite = Enumerable.Range(1, 3).Select(look => new Sprite { name = "fence_se_" + look }).ToArray();
+        KittyvilleGrassOverlay shade = EngineHost.CreateSceneObject("Grass Overlay", typeof(MeshFilter), typeof(KittyvilleGrassOverlay)).GetComponent<KittyvilleGrassOverlay>();
+        shade.transform.SetParent(ground.transform, false);
+        shade.isoWorld = town.isoWorld;
+        ground.obstaclePrefabs = new[] { "Rock", "Tree", "Bush", "Abandoned Building" }.Select(name =>
+        {
+            GameObject obstacle = EngineHost.CreatePrefab(name, typeof(IsoTools.IsoObject), typeof(SceneButton), typeof(KittyvilleObstacle));
+            new GameObject("Art", typeof(SpriteRenderer)).transform.SetParent(obstacle.transform, false);
+            return obstacle.GetComponent<IsoTools.IsoObject>();
+        }).ToArray();
+        KittyvilleObstacle abandoned = ground.obstaclePrefabs[3].GetComponent<KittyvilleObstacle>();
+        abandoned.isBuilding = true;
+        abandoned.POIKey = LocationHelper.abandonedMansion;
+        abandoned.houseKey = "#house004";
     }
 
     // A schedule page: its eight day buttons (yesterday and the next seven days, each with its label, each showing its

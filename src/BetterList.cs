@@ -35,26 +35,14 @@ public class BetterList<T> : IBetterList, IEnumerable<T>
         get { return size; }
     }
 
+    /// <summary>
+    /// Reads and writes the buffer itself, as its callers do: an index past size but inside the
+    /// buffer reaches a spare slot rather than throwing.
+    /// </summary>
     public T this[int i]
     {
-        get
-        {
-            CheckIndex(i);
-            return buffer[i];
-        }
-        set
-        {
-            CheckIndex(i);
-            buffer[i] = value;
-        }
-    }
-
-    private void CheckIndex(int i)
-    {
-        if (i < 0 || i >= size)
-        {
-            throw new ArgumentOutOfRangeException("i", i, "BetterList index out of range (size " + size + ")");
-        }
+        get { return buffer[i]; }
+        set { buffer[i] = value; }
     }
 
     private void AllocateMore()

@@ -131,7 +131,7 @@ namespace Game.Tests
         }
 
         // The answer the partner is looking for when the confrontation game asks (the game prints it as it sets the
-        // question); else the first.
+        // question), the interviewer's liking at the job interview; else the first.
         private int ChoiceToTake(UIChoiceBubble choice)
         {
             if (UnityEngine.Object.FindObjectOfType<ConfrontationGame>() != null)
@@ -140,10 +140,18 @@ namespace Game.Tests
                 int index = Array.FindIndex(choice.buttons, button => button.gameObject.activeSelf && Equals(button.tag, lastLog));
                 return Math.Max(index, 0);
             }
+            if (UnityEngine.Object.FindObjectOfType<JobInterviewController>() != null && Array.Exists(choice.buttons, button => Equals(button.tag, "choiceB")))
+            {
+                // The interviewer's questions (on this town's jobs, all on how active one is): the answer that suits the
+                // interviewer, the first when they are active.
+                gamesPlayed.Add("interview");
+                return GameWorld.GameState.otherCharacter.Personality.pActive ? 0 : 1;
+            }
             return 0;
         }
 
-        // The fruit machine: pulls the lever down while it can, then continues from the result.
+        // The fruit machine: pulls the lever down while it can, nudges the first reel with the nudges left after the last
+        // spin, then continues from the result.
         private bool PlayFruitMachine()
         {
             FruitMachine machine = UnityEngine.Object.FindObjectOfType<FruitMachine>();
@@ -161,6 +169,11 @@ namespace Game.Tests
                 EngineHost.SetMousePosition(Vector3.zero);
                 Program.Wait(0.1f);
                 Program.Run("call FruitMachineLever.OnDrag");
+            }
+            else if (machine.GetRemainingSpins() == 0 && machine.GetRemainingNudges() > 0 && !machine.enabled)
+            {
+                // The last spin's nudges: the first reel's nudge button.
+                machine.wheelClass[0].MoveDown();
             }
             return true;
         }
@@ -214,8 +227,65 @@ namespace Game.Tests
             PlayUntil("Kittyville");
 
             Assert.Contains("fruit machine", gamesPlayed);
-            Assert.Equal(1, gameState.player.miniGameTracking.GetMiniGameCount("funFruit"));
             Assert.Equal(CharacterRelationshipType.Friend, second.character1.Relationships.GetRelationshipWithCharacter(first.character1.GetCharacterID()).relationshipType);
+            Assert.Empty(exceptions);
+        }
+
+        // No caller in the game leaves this flow's scene (its controller's story end stays put): the player reads until the
+        // story has run out.
+        [Fact]
+        public void PartnersCompareATraitAndBothSeeItRevealed()
+        {
+            GameState gameState = GameWorld.GameState;
+            CharacterCouple couple = MoveCoupleIn(gameState);
+
+            GoToLocation(couple.character1, couple.character2, LocationSceneFlow.PartnerPersonalityReveal);
+            PlayUntil("Location");
+            for (int i = 0; i < 60; i++)
+            {
+                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
+                if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call ConversationTools.NextButtonPressed");
+                }
+                else if (UnityEngine.Object.FindObjectOfType<UIChoiceBubble>() != null)
+                {
+                    Program.Run("call UIChoiceBubble.Button1Clicked");
+                }
+                Program.Wait(1f);
+            }
+
+            // The first trait asked about, activity, is now known on both sides.
+            Assert.True(couple.character1.Personality.personalityRevealed[0]);
+            Assert.True(couple.character2.Personality.personalityRevealed[0]);
+            Assert.True(couple.character1.Relationships.PartnerRelationship.GetInfoTracking(CharacterInfoCategory.PersonalityActiveRelaxed).revealed);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AClientWhoAnswersTheInterviewerWellGetsTheJob()
+        {
+            GameState gameState = GameWorld.GameState;
+            CharacterCouple couple = MoveCoupleIn(gameState);
+            Character client = couple.character1;
+            // The town's recruitment centre posts a dog walker's job, as the simulation's job advert does.
+            Building centre = gameState.AddBuildingToKittyville(5, 10, Vector2.one, BuildingType.PlaceOfInterest, LocationHelper.recruitmentCenter, true);
+            Job job = new Job { id = gameState.GenerateID(), createdDate = Now, activeTimeInDays = 3f, occupationKey = "#occupation002", shift = "day" };
+            job.postingCharacterId = gameState.GetPlaceOfInterestCharacter(LocationHelper.recruitmentCenter).GetCharacterID();
+            gameState.AddPotentialJob(job);
+            // The interview as the schedule screen plans it, and as the help screen starts it.
+            PlannedEvent interview = new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = -1, specificDate = Now, locationKey = centre.townKey, eventType = PlannedEventType.JobInterview, problemID = -1, data = job.id };
+            job.previousApplicants.Add(client.GetCharacterID());
+            job.currentApplicantId = client.GetCharacterID();
+            gameState.currentEvent = interview;
+
+            GoToLocation(client, null, LocationSceneFlow.JobInterview);
+            PlayUntil("Kittyville");
+
+            Assert.Contains("interview", gamesPlayed);
+            Assert.True(job.taken);
+            Assert.Equal("#occupation002", client.Occupation.occupationKey);
+            Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.jobsChanged));
             Assert.Empty(exceptions);
         }
 

@@ -207,5 +207,36 @@ namespace Game.Tests
             Assert.Equal(GameWorld.GameTime.CurrentDateTime.Date.AddDays(1).AddHours(hour), meeting.specificDate);
             Assert.Empty(exceptions);
         }
+        [Fact]
+        public void AComingOutToAFriendIsBooked()
+        {
+            Character client = NewGameWithClient();
+            Character partner = GameWorld.GameState.GetCharacterByID(client.Relationships.partnerID);
+            Character friend = MoveIn();
+            CharacterRelationshipUpdater updater = new CharacterRelationshipUpdater();
+            updater.MakeFriends(GameWorld.GameState, client, friend, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
+            updater.HandlePartnerLevelUpAttempt(client, partner, true, GameWorld.GameTime.CurrentDateTime);
+            updater.HandlePartnerLevelUpAttempt(client, partner, true, GameWorld.GameTime.CurrentDateTime);
+            client.Personality.hasRevealedInnerTypeToPlayer = true;
+            CharacterOpinion opinion = OpinionHelper.UpdateInnerTypeNotRevealedOpinion(client, -100f, GameWorld.GameTime.CurrentDateTime);
+            CharacterProblem problem = client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime);
+            problem.problemStatus = ProblemStatus.SharedWithPlayer;
+            ToOffice(client);
+            Pick("repressed");
+            // The friend's row in the contact picker, then tomorrow.
+            UnityEngine.Object.FindObjectsOfType<UIFriendsListItem>().First(i => i.GetComponentInParent<UIFriendsList>() != null).ViewDelegatePressed();
+            Program.Wait(3f);
+            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 1");
+            int hour = HourAlone(1, client, friend);
+            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[hour].Button.onClick.Invoke();
+            Program.Run("call UIScheduleDatePicker.ConfirmDate");
+            Program.Wait(8f);
+
+            PlannedEvent comingOut = Assert.Single(GameWorld.GameState.plannedEvents, e => e.eventType == PlannedEventType.ComingOut);
+            Assert.Equal(friend.GetCharacterID(), comingOut.otherCharacterID);
+            Assert.Equal(GameWorld.GameTime.CurrentDateTime.Date.AddDays(1).AddHours(hour), comingOut.specificDate);
+            Assert.Equal(CharacterProblem.ProblemActionType.ComingOutScheduled, problem.GetLastActionTaken().actionType);
+            Assert.Empty(exceptions);
+        }
     }
 }
