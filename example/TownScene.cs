@@ -4,6 +4,8 @@
 // positions in a row; the live feed's templates, each an element of the feed that grows in and fades out; the
 // building shop's up and down arrows of its three sort buttons; each building prefab's south-west view, its art and
 // its size on the map from its houses/places row (the other views are left out, so the building keeps that one).
+// Also the ground (fences, the shade outside the town, the obstacles), the gift shop's tabs and list, and the eviction
+// screen's walk clips.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;

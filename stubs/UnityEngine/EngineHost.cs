@@ -19,7 +19,7 @@
 //   EngineHost.CreatePrefab(string name, params Type[] components) - such a prefab for a scene's field to point at.
 //   EngineHost.Reset()                      - destroys the whole world (objects, scenes, registered scenes,
 //                                             coroutines, time, Input state, scene events, the data path:
-//                                             $GAME_DATA_PATH is read again) between tests.
+//                                             $GAME_DATA_PATH is read again; Random is seeded with 0) between tests.
 //   EngineHost.CreateSceneObject<T>(string name) / CreateSceneObject(Type type, string name)
 //       A new root GameObject holding T, its null serialized fields filled as scene data would fill them,
 //       then Awake/OnEnable sent (Start comes with the next Step).
@@ -227,6 +227,7 @@ namespace UnityEngine
             s_PrefabBuilders.Clear();
             Time.Reset();
             Input.Reset();
+            Random.InitState(0);   // each reset world draws the same numbers
             Application.ResetPaths();
         }
 

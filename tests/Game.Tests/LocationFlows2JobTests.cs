@@ -16,7 +16,7 @@ namespace Game.Tests
         private readonly string dataPath = Path.Combine(Path.GetTempPath(), "location-flows2-tests-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> exceptions = new List<string>();
         private readonly HashSet<string> gamesPlayed = new HashSet<string>();
-        private string lastLog = string.Empty;
+        private readonly List<string> logs = new List<string>();
 
         public LocationFlows2JobTests()
         {
@@ -37,7 +37,7 @@ namespace Game.Tests
             {
                 exceptions.Add(text);
             }
-            lastLog = text;
+            logs.Add(text);
         }
 
         public void Dispose()
@@ -137,8 +137,16 @@ namespace Game.Tests
             if (UnityEngine.Object.FindObjectOfType<ConfrontationGame>() != null)
             {
                 gamesPlayed.Add("confrontation");
-                int index = Array.FindIndex(choice.buttons, button => button.gameObject.activeSelf && Equals(button.tag, lastLog));
-                return Math.Max(index, 0);
+                // The newest line printed that names one of the buttons on screen (other lines may come after it).
+                for (int i = logs.Count - 1; i >= 0; i--)
+                {
+                    int index = Array.FindIndex(choice.buttons, button => button.gameObject.activeSelf && Equals(button.tag, logs[i]));
+                    if (index >= 0)
+                    {
+                        return index;
+                    }
+                }
+                return 0;
             }
             if (UnityEngine.Object.FindObjectOfType<JobInterviewController>() != null && Array.Exists(choice.buttons, button => Equals(button.tag, "choiceB")))
             {
