@@ -159,7 +159,5 @@ namespace UnityEngine
         {
             Engine.StopCoroutines(this, c => true);
         }
-
-        // ---- Invoke ----
     }
 }

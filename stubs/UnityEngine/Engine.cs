@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the engine's inside, headless. Keeps every live GameObject,
-// sends the life-cycle messages (found by name by reflection, whatever their access), runs coroutines and
-// Invoke, destroys objects at the end of the frame and runs one frame at a time for EngineHost.Step.
+// sends the life-cycle messages (found by name by reflection, whatever their access), runs coroutines,
+// destroys objects at the end of the frame and runs one frame at a time for EngineHost.Step.
 // An exception thrown by one message is logged and the loop goes on, as in Unity.
 using System;
 using System.Collections;
@@ -14,19 +14,10 @@ namespace UnityEngine
         static readonly List<GameObject> s_GameObjects = new List<GameObject>();
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> s_PendingDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_Methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
         internal static readonly List<AsyncOperation> s_PendingOperations = new List<AsyncOperation>();
         internal static float s_LevelLoadTime;
-
-        class InvokeEntry
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public float time;
-            public float repeat;
-        }
 
         // ---- registry ----
 
@@ -74,7 +65,6 @@ namespace UnityEngine
             s_GameObjects.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_PendingDestroys.Clear();
             s_PendingOperations.Clear();
             s_Watched.Clear();
@@ -390,7 +380,6 @@ namespace UnityEngine
                 if (mb != null)
                 {
                     StopCoroutines(mb, x => true);
-                    CancelInvoke(mb, null);
                     if (mb.m_Awoken)
                     {
                         Send(mb, "OnDestroy");
@@ -409,7 +398,6 @@ namespace UnityEngine
             if (mb != null)
             {
                 StopCoroutines(mb, x => true);
-                CancelInvoke(mb, null);
                 if (mb.m_OnEnableSent)
                 {
                     mb.m_OnEnableSent = false;
@@ -597,56 +585,6 @@ namespace UnityEngine
             }
         }
 
-        // ---- Invoke ----
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            InvokeEntry e = new InvokeEntry();
-            e.owner = owner;
-            e.method = method;
-            e.time = Time.s_Time + time;
-            e.repeat = repeat;
-            s_Invokes.Add(e);
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            s_Invokes.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Exists(e => e.owner == (object)owner && (method == null || e.method == method));
-        }
-
-        static void RunInvokes()
-        {
-            foreach (InvokeEntry e in s_Invokes.ToArray())
-            {
-                if (!s_Invokes.Contains(e) || e.time > Time.s_Time)
-                {
-                    continue;
-                }
-                if (e.owner.m_Destroyed)
-                {
-                    s_Invokes.Remove(e);
-                    continue;
-                }
-                if (e.repeat > 0f)
-                {
-                    e.time += e.repeat;
-                }
-                else
-                {
-                    s_Invokes.Remove(e);
-                }
-                if (e.owner.gameObject.activeInHierarchy || e.repeat <= 0f)
-                {
-                    CallNamed(e.owner, e.method, null);
-                }
-            }
-        }
-
         // ---- the frame ----
 
         internal static void Step(float dt)
@@ -684,7 +622,6 @@ namespace UnityEngine
             }
 
             SendToAll("Update");
-            RunInvokes();
             TickAnimations(scaled);
             RunCoroutines(1);
             RunStarts();

@@ -6,10 +6,9 @@
 //       The scene holds one root GameObject per type, named after the type, holding that component.
 //   EngineHost.RegisterScene(string sceneName, Action<Scene> builder)
 //       The builder makes the scene's objects (e.g. with CreateSceneObject); they land in the scene.
-//       Scenes get build indices in the order they are registered.
 //   EngineHost.LoadScene(string sceneName)  - loads at once (no frame needed), same as SceneManager.LoadScene + Step(0).
 //   EngineHost.Step(float deltaTime)        - one frame: pending scene loads, Start, FixedUpdate at the fixed step,
-//                                             Update, Invoke, coroutines, LateUpdate, async operations,
+//                                             Update, coroutines, LateUpdate, async operations,
 //                                             end-of-frame coroutines, destroys.
 //   EngineHost.Run(float seconds, float deltaTime) - frames of deltaTime until seconds of real (unscaled) time pass.
 //   EngineHost.RegisterPrefab(string path, params Type[] components)
@@ -51,7 +50,6 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        static readonly List<string> s_SceneNames = new List<string>();
         static readonly Dictionary<string, Action<Scene>> s_Builders = new Dictionary<string, Action<Scene>>();
 
         public static void RegisterScene(string sceneName, params Type[] rootComponents)
@@ -68,10 +66,6 @@ namespace UnityEngine
 
         public static void RegisterScene(string sceneName, Action<Scene> builder)
         {
-            if (!s_Builders.ContainsKey(sceneName))
-            {
-                s_SceneNames.Add(sceneName);
-            }
             s_Builders[sceneName] = builder;
         }
 
@@ -154,16 +148,6 @@ namespace UnityEngine
             return s_Builders.ContainsKey(sceneName);
         }
 
-        internal static int BuildIndexOf(string sceneName)
-        {
-            return s_SceneNames.IndexOf(sceneName);
-        }
-
-        internal static string SceneNameAt(int index)
-        {
-            return index >= 0 && index < s_SceneNames.Count ? s_SceneNames[index] : null;
-        }
-
         // Builds the scene's objects with messages held; the loader sends Awake/OnEnable afterwards.
         internal static List<GameObject> BuildScene(Scene scene)
         {
@@ -220,7 +204,6 @@ namespace UnityEngine
             Engine.Reset();
             SceneManager.ClearEvents();
             SceneManager.Reset();
-            s_SceneNames.Clear();
             s_Builders.Clear();
             s_Prefabs.Clear();
             s_MadePrefabs.Clear();
