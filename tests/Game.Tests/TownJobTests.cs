@@ -11,71 +11,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class TownJobTests : IDisposable
+    public class TownJobTests : TownGameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "town-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
-        private readonly KittyvilleSceneRoot town;
-        private readonly CharacterCouple couple;
-
-        public TownJobTests()
-        {
-            Application.logMessageReceived += OnLog;
-            Boot();
-            Program.Run("call TitleSceneRoot.StartGame");
-            Program.Wait(20f);
-            GameState state = GameWorld.GameState;
-            ProgressionScreen.SkipInitialStartup();
-            CharacterCouple applicants = state.pendingCouples[0];
-            state.MoveCoupleIntoBuilding(applicants, state.map.buildings.ToList().First(b => b.buildingType == BuildingType.House));
-            state.pendingCouples.Remove(applicants);
-            SaveHelper.SaveGame("GameA", true);
-
-            Boot();
-            Program.Run("call TitleSceneRoot.StartTitleScene");
-            Program.Wait(10f);
-            Program.Run("call TitleSceneRoot.StartGame");
-            Program.Wait(20f);
-            town = UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>();
-            for (int tap = 0; tap < 5 && town.CurrentScreenFlow == KittyvilleSceneFlow.Progression; tap++)
-            {
-                Program.Run("call ProgressionScreen.FullscreenButtonPressed");
-                Program.Wait(2f);
-            }
-            couple = GameWorld.GameState.couples[0];
-        }
-
-        private void Boot()
-        {
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text + "\n" + stackTrace);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
-
         [Fact]
         public void ADayPassesWithTheCoupleInTown()
         {

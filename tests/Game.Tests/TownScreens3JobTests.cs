@@ -1,5 +1,5 @@
 // The town's ground, gift shop and eviction as the program joins them, from a game whose intro is done (set up as in
-// TownScreens2JobTests: the game's own skip, its first applicants moved into the starter house, saved and continued).
+// TownGameTests: the game's own skip, its first applicants moved into the starter house, saved and continued).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,69 +9,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class TownScreens3JobTests : IDisposable
+    public class TownScreens3JobTests : TownGameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "town-screens3-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
-        private readonly KittyvilleSceneRoot town;
-
-        public TownScreens3JobTests()
-        {
-            Application.logMessageReceived += OnLog;
-            Boot();
-            Program.Run("call TitleSceneRoot.StartGame");
-            Program.Wait(20f);
-            GameState state = GameWorld.GameState;
-            ProgressionScreen.SkipInitialStartup();
-            CharacterCouple applicants = state.pendingCouples[0];
-            state.MoveCoupleIntoBuilding(applicants, state.map.buildings.ToList().First(b => b.buildingType == BuildingType.House));
-            state.pendingCouples.Remove(applicants);
-            SaveHelper.SaveGame("GameA", true);
-
-            Boot();
-            Program.Run("call TitleSceneRoot.StartTitleScene");
-            Program.Wait(10f);
-            Program.Run("call TitleSceneRoot.StartGame");
-            Program.Wait(20f);
-            town = UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>();
-            for (int tap = 0; tap < 5 && town.CurrentScreenFlow == KittyvilleSceneFlow.Progression; tap++)
-            {
-                Program.Run("call ProgressionScreen.FullscreenButtonPressed");
-                Program.Wait(2f);
-            }
-        }
-
-        private void Boot()
-        {
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text + "\n" + stackTrace);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
-
         // A tap on an obstacle of the ground: the scene's input presses and releases its scene button.
         private static void Tap(KittyvilleObstacle obstacle)
         {

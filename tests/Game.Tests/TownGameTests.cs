@@ -1,0 +1,78 @@
+// The town's jobs as the program joins them, from a game whose intro is done: a new game is started, the intro's end
+// state is set by the game's own skip (ProgressionScreen.SkipInitialStartup) with its first applicants moved into the
+// starter house (GameState.MoveCoupleIntoBuilding), saved by the game, and continued from the next boot's title.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public abstract class TownGameTests : IDisposable
+    {
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "town-tests-" + Guid.NewGuid().ToString("N"));
+        protected readonly List<string> exceptions = new List<string>();
+        protected readonly KittyvilleSceneRoot town;
+        protected readonly CharacterCouple couple;
+
+        protected TownGameTests()
+        {
+            Application.logMessageReceived += OnLog;
+            Boot();
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            GameState state = GameWorld.GameState;
+            ProgressionScreen.SkipInitialStartup();
+            CharacterCouple applicants = state.pendingCouples[0];
+            state.MoveCoupleIntoBuilding(applicants, state.map.buildings.ToList().First(b => b.buildingType == BuildingType.House));
+            state.pendingCouples.Remove(applicants);
+            SaveHelper.SaveGame("GameA", true);
+
+            Boot();
+            Program.Run("call TitleSceneRoot.StartTitleScene");
+            Program.Wait(10f);
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            town = UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>();
+            for (int tap = 0; tap < 5 && town.CurrentScreenFlow == KittyvilleSceneFlow.Progression; tap++)
+            {
+                Program.Run("call ProgressionScreen.FullscreenButtonPressed");
+                Program.Wait(2f);
+            }
+            couple = GameWorld.GameState.couples[0];
+        }
+
+        private void Boot()
+        {
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+            Program.RegisterScenes();
+            EngineHost.LoadScene("Title Scene");
+            Program.Wait(1f);
+        }
+
+        private void OnLog(string text, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                exceptions.Add(text + "\n" + stackTrace);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineHost.Reset();
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            try
+            {
+                Directory.Delete(dataPath, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
