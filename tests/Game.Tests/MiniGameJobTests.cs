@@ -1,6 +1,7 @@
 // The location mini-games as the program joins them: a new game in the town, a couple moved in, then the "Location"
-// scene with the flow that the help screen sets; the player reads each line, takes the first choice and plays the
-// mini-game through its own handlers until the game reaches its result and the scene goes back to the town.
+// scene with the flow that the help screen sets and the panic that the debug scenario list queues; the player reads
+// each line, takes the first choice and plays the mini-game through its own handlers until the game reaches its
+// result and the scene goes back to the town.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +13,7 @@ namespace Game.Tests
 {
     public class MiniGameJobTests : IDisposable
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "minigame-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "minigame2-tests-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> exceptions = new List<string>();
 
         public MiniGameJobTests()
@@ -70,8 +71,6 @@ namespace Game.Tests
             gameState.MoveCoupleIntoBuilding(couple, house);
             gameState.client = couple.character1;
             gameState.otherCharacter = couple.character2;
-            // As the debug scenario list queues a partner panic.
-            gameState.doPanicScenarioList.Add(true);
             Top.Instance.innerFlow = (int)flow;
             Top.Instance.ChangeScene("Location");
             for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
@@ -82,11 +81,24 @@ namespace Game.Tests
             return couple;
         }
 
+        // As the debug scenario list queues a partner panic by its story.
+        private static void PartnerPanic(string storyName)
+        {
+            GameWorld.GameState.doPanicScenarioList.Add(true);
+            GameWorld.GameState.potentialPanicScenario.Add(storyName);
+            CoupleAtLocation(LocationSceneFlow.PartnerChat);
+        }
+
         // The player, once a second: the mini-game's move if it asks for one; else closes kitty's messages, reads on,
         // takes the first choice; until the scene is the one expected.
         private void PlayUntil(string sceneName, Func<bool> gameMove)
         {
-            float end = Time.time + 120f;
+            PlayUntil(sceneName, 200f, gameMove);
+        }
+
+        private void PlayUntil(string sceneName, float seconds, Func<bool> gameMove)
+        {
+            float end = Time.time + seconds;
             while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
             {
                 ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
@@ -110,14 +122,298 @@ namespace Game.Tests
             Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
         }
 
+        // The game was won once: it is tracked at the partner's difficulty.
+        private static void AssertWonOnce()
+        {
+            Assert.Equal(1, GameWorld.GameState.player.miniGameTracking.GetNumberOfMiniGamesAtLevel(MiniGameHelper.GetDifficulty()));
+        }
+
+        [Fact]
+        public void ALockedPhoneIsOpenedByTypingTheCodeThatTheCluesGive()
+        {
+            PartnerPanic("panic - open lock");
+            // The phone: the player types the code the clues spelt out and accepts it.
+            int entries = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                Phone phone = UnityEngine.Object.FindObjectOfType<Phone>();
+                if (phone == null || !phone.keypadEntry)
+                {
+                    return false;
+                }
+                foreach (int digit in phone.desiredSeries)
+                {
+                    Program.Run("call Phone.NumberButton " + digit);
+                }
+                Program.Run("call Phone.Accept");
+                entries++;
+                return true;
+            });
+
+            Assert.Equal(1, entries);
+            Assert.Equal("panic - open lock", GameWorld.GameState.lastPanicScenario);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void AnItchIsFoundByScratchingWhereThePartnerSaysItIs()
+        {
+            PartnerPanic("panic - scratch the itch");
+            // The back: the player scratches the first tile, then moves by what the partner says ("1 across and 0 down").
+            IntVector2 next = new IntVector2(0, 0);
+            string heard = null;
+            int scratches = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                UISpeechBubble said = Array.Find(UnityEngine.Object.FindObjectsOfType<UISpeechBubble>(), b => b.speechText.text.Contains("across"));
+                if (said != null && said.speechText.text != heard)
+                {
+                    heard = said.speechText.text;
+                    System.Text.RegularExpressions.MatchCollection numbers = System.Text.RegularExpressions.Regex.Matches(heard, "-?[0-9]+");
+                    next = new IntVector2(next.x + int.Parse(numbers[0].Value), next.y + int.Parse(numbers[1].Value));
+                }
+                TreasureHunt game = UnityEngine.Object.FindObjectOfType<TreasureHunt>();
+                if (game == null || game.blockInput.activeSelf)
+                {
+                    return false;
+                }
+                heard = null;
+                Array.Find(game.GetComponentsInChildren<TreasureTile>(), tile => tile.position == next).ButtonClicked(true);
+                scratches++;
+                return true;
+            });
+
+            Assert.InRange(scratches, 1, 3);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void AStuckJarIsOpenedByTurningItsDialToTheNumbersOnTheLabel()
+        {
+            PartnerPanic("panic - jar opener");
+            // The dial: the player reads the label's numbers, then for the lit number drags the lid round to it (ten
+            // degrees a number, clockwise from the top), holds it a moment and lets go.
+            int[] numbers = null;
+            int turns = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                UISpeechBubble said = Array.Find(UnityEngine.Object.FindObjectsOfType<UISpeechBubble>(), b => b.speechText.text.Contains("label say"));
+                if (said != null)
+                {
+                    numbers = Array.ConvertAll(System.Text.RegularExpressions.Regex.Split(said.speechText.text.Split(':')[1].Trim(), "[ ,]+"), int.Parse);
+                }
+                JarOpener jar = UnityEngine.Object.FindObjectOfType<JarOpener>();
+                int lit = jar == null ? -1 : Array.FindIndex(jar.lights.onLights, light => light.gameObject.activeSelf);
+                if (jar == null || jar.inputCover.activeSelf || lit < 0)
+                {
+                    return false;
+                }
+                Camera camera = jar.canvas.worldCamera;
+                Vector3 centre = camera == null ? jar.jarContainer.position : camera.WorldToScreenPoint(jar.jarContainer.position);
+                float from = (Mathf.Atan2(jar.jar.up.x, jar.jar.up.y) * Mathf.Rad2Deg + 360f) % 360f;
+                float turn = ((numbers[lit] * 10f - from) % 360f + 540f) % 360f - 180f;
+                Func<float, Vector3> at = angle => centre + new Vector3(Mathf.Sin(angle * Mathf.Deg2Rad), Mathf.Cos(angle * Mathf.Deg2Rad), 0f) * 100f;
+                EngineHost.SetMousePosition(at(from));
+                jar.OnJarPressed(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = at(from) });
+                int steps = Mathf.CeilToInt(Mathf.Abs(turn) / 5f);
+                for (int i = 1; i <= steps + 1; i++)
+                {
+                    EngineHost.SetMousePosition(at(from + turn * Mathf.Min(i, steps) / Mathf.Max(steps, 1)));
+                    EngineHost.Step(1f / 30f);
+                }
+                jar.OnJarReleased(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                turns++;
+                return true;
+            });
+
+            Assert.NotNull(numbers);
+            Assert.InRange(turns, numbers.Length, numbers.Length * 2);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void BugsInTheLivingRoomAreSprayedWhenTheyRunBetweenTheFurniture()
+        {
+            PartnerPanic("panic - hidden insects");
+            // The room: the player reads kitty's tutorial, starts the game, then frame by frame holds the spray on
+            // an insect that is running in the open (where it will be next frame) and lets go when none is.
+            bool readTutorial = false;
+            int sprayedFrames = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                HiddenInsectsGame game = UnityEngine.Object.FindObjectOfType<HiddenInsectsGame>();
+                if (game == null || (game.startGameButton.gameObject.activeSelf && !readTutorial))
+                {
+                    readTutorial = game != null;
+                    return false;
+                }
+                if (game.startGameButton.gameObject.activeSelf)
+                {
+                    Program.Run("call HiddenInsectsGame.StartGameButton");
+                    return true;
+                }
+                if (!game.sprayCursor.activeSelf)
+                {
+                    return false;
+                }
+                InputDetection pad = game.GetComponent<InputDetection>();
+                UnityEngine.EventSystems.PointerEventData press = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+                Vector3[] before = Array.ConvertAll(game.bug, insect => insect.transform.position);
+                bool spraying = false;
+                for (int frame = 0; frame < 30 && game.gameObject.activeInHierarchy; frame++)
+                {
+                    int target = Array.FindIndex(game.bug, insect =>
+                        insect.GetComponentInChildren<UnityEngine.UI.Slider>() != null
+                        && insect.transform.position != before[Array.IndexOf(game.bug, insect)]
+                        && !Array.Exists(game.obstacle, piece => Mathf.Abs(insect.transform.localPosition.x - piece.transform.localPosition.x) < 115f
+                            && Mathf.Abs(insect.transform.localPosition.y - piece.transform.localPosition.y) < 65f));
+                    if (target >= 0)
+                    {
+                        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(game.bug[target].transform.position * 2f - before[target]));
+                        if (!spraying)
+                        {
+                            pad.OnPointerDown(press);
+                        }
+                        spraying = true;
+                        sprayedFrames++;
+                    }
+                    else if (spraying)
+                    {
+                        pad.OnPointerUp(press);
+                        spraying = false;
+                    }
+                    before = Array.ConvertAll(game.bug, insect => insect.transform.position);
+                    EngineHost.Step(1f / 30f);
+                }
+                if (spraying)
+                {
+                    pad.OnPointerUp(press);
+                }
+                return true;
+            });
+
+            Assert.True(sprayedFrames > 0);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void ASmoothieIsPouredToTheRecipeCard()
+        {
+            PartnerPanic("panic - smoothie");
+            // The blender: the player reads the card ("3 parts banana"), then holds each ingredient's button for its
+            // share of the jar, the last until the jar is full.
+            bool poured = false;
+            PlayUntil("Kittyville", () =>
+            {
+                SmoothieMaker game = UnityEngine.Object.FindObjectOfType<SmoothieMaker>();
+                if (game == null || poured || string.IsNullOrEmpty(game.recipeText.text))
+                {
+                    return false;
+                }
+                string[] lines = game.recipeText.text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                int[] parts = Array.ConvertAll(lines, line => int.Parse(line.Split(' ')[0]));
+                int total = 0;
+                Array.ForEach(parts, part => total += part);
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    string name = lines[i].Split(new[] { ' ' }, 3)[2];
+                    int button = Array.FindIndex(game.ingredientText, text => text.text == name);
+                    game.OnIngredientPressed(button);
+                    int frames = Mathf.RoundToInt(parts[i] / (float)total / game.fillSpeed * 60f) + (i == lines.Length - 1 ? 30 : 0);
+                    for (int frame = 0; frame < frames; frame++)
+                    {
+                        EngineHost.Step(1f / 60f);
+                    }
+                    game.OnIngredientReleased(button);
+                }
+                poured = true;
+                return true;
+            });
+
+            Assert.True(poured);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void LostKeysAreFoundWhereThePartnerRemembersPuttingThem()
+        {
+            PartnerPanic("panic - locate the item");
+            // The choice: the player picks the place that the partner named ("I'm sure I put them next to the sofa").
+            string heard = null;
+            string picked = null;
+            PlayUntil("Kittyville", () =>
+            {
+                UISpeechBubble said = Array.Find(UnityEngine.Object.FindObjectsOfType<UISpeechBubble>(), b => b.speechText.text.Contains("put them"));
+                heard = said != null ? said.speechText.text.ToLower() : heard;
+                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+                int place = choice == null || heard == null ? -1
+                    : Array.FindIndex(choice.buttons, b => b.gameObject.activeSelf && heard.Contains(b.displayText.text.ToLower()));
+                if (place < 0)
+                {
+                    return false;
+                }
+                picked = choice.buttons[place].displayText.text;
+                Program.Run("call UIChoiceBubble.Button" + (place + 1) + "Clicked");
+                heard = null;
+                return true;
+            });
+
+            Assert.NotNull(picked);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void AFirstFartIsLaughedOffOverThreeRoundsOfTheCupsGame()
+        {
+            PartnerPanic("panic - first fart");
+            // The cups: the player starts the game, watches which cup the ball goes under, and picks that cup once
+            // the shuffling stops; three rounds.
+            int ballCup = -1;
+            int picks = 0;
+            bool laughedOff = false;
+            PlayUntil("Kittyville", () =>
+            {
+                laughedOff |= Array.Exists(UnityEngine.Object.FindObjectsOfType<UISpeechBubble>(), b => b.speechText.text.Contains("forgotten already"));
+                ShellGame game = UnityEngine.Object.FindObjectOfType<ShellGame>();
+                if (game == null)
+                {
+                    return false;
+                }
+                if (game.ballImage.gameObject.activeInHierarchy && !game.cupsCanvasGroup.interactable)
+                {
+                    ballCup = Array.FindIndex(game.cupsRTArray, cup => Mathf.Abs(cup.anchoredPosition.x - game.ballImage.rectTransform.anchoredPosition.x) < 1f);
+                }
+                if (game.fullscreenButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call ShellGame.IntroButtonPressed");
+                    return true;
+                }
+                if (!game.cupsCanvasGroup.interactable || ballCup < 0)
+                {
+                    return false;
+                }
+                Program.Run("call ShellGame.Cup" + (ballCup + 1) + "Pressed");
+                ballCup = -1;
+                picks++;
+                return true;
+            });
+
+            Assert.Equal(3, picks);
+            Assert.True(laughedOff);
+            Assert.Equal("panic - first fart", GameWorld.GameState.lastPanicScenario);
+            Assert.Empty(exceptions);
+        }
+
         [Fact]
         public void TheFirstPartnerPanicIsAPipeProblemThatThePlayerFixesByPickingTheMissingSection()
         {
             GameState gameState = GameWorld.GameState;
+            // As the debug scenario list queues a partner panic, with no story named: the game picks the first.
+            gameState.doPanicScenarioList.Add(true);
             CoupleAtLocation(LocationSceneFlow.PartnerChat);
             // The pipe game: while kitty points at the answers (the first panic ever), the player tries them in turn.
             int picks = 0;
-            PlayUntil("Kittyville", () =>
+            PlayUntil("Kittyville", 120f, () =>
             {
                 PipeProblems pipes = UnityEngine.Object.FindObjectOfType<PipeProblems>();
                 if (pipes == null || pipes.GetComponentInChildren<UIPointer>() == null)
