@@ -71,6 +71,7 @@ public static class LocationScenes
             impression.anim = impression.gameObject.AddComponent<AnimationPlayer>();
             Clips(impression.anim, "Show Impression", "Hide Impression", "Impression Changed");
             root.salonController.storyName = "salon";
+            LocationEvents(root);
             foreach ((Type controller, string story) panic in PartnerPanics)
             {
                 Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;
@@ -121,6 +122,29 @@ public static class LocationScenes
             rounds.lightsArray = Enumerable.Range(1, 3).Select(i => Child(rounds.uiParentRT.gameObject, "Light " + i)).ToArray();
             rounds.lightOnImageArray = rounds.lightsArray.Select(light => Child(light, "On", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         }, typeof(UIGameRounds));
+    }
+
+    // The location events that the office books or the simulation raises (intervention, affair resolution, town
+    // inspection): each controller's story and the parts of its games that the filler can't guess.
+    static void LocationEvents(LocationSceneRoot root)
+    {
+        root.interventionController.storyName = "intervention";
+        // The compromise game as the office's: a meter bar 600 wide whose indicator sweeps its inner area, nine point pips.
+        CompromiseGame compromise = root.interventionController.compromiseGame;
+        compromise.golfMeter.barRT.sizeDelta = compromise.golfMeter.innerAreaRT.sizeDelta = new Vector2(600f, 40f);
+        compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<UnityEngine.UI.Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
+        // The mood points fly from the scene's love meter into the game's own results bar.
+        compromise.miniGameBarUpdater.resultBar = compromise.miniGameResultsBar;
+        compromise.miniGameBarUpdater.loveScoreController = root.commonUI.loveScoreController;
+        // The partner's case file slides in with its one clip and shows the new advice on its advice page, an advice row
+        // fading as a group.
+        InterventionConversationController intervention = root.interventionController;
+        UnityEngine.Object.DestroyImmediate(intervention.caseFileAnimation.gameObject);
+        intervention.caseFileAnimation = intervention.caseFile.gameObject.AddComponent<AnimationPlayer>();
+        Clips(intervention.caseFileAnimation, "Case File Slide");
+        UICurrentAdviceItem row = intervention.caseFileAdvice.adviceOverview.itemPrefab;
+        UnityEngine.Object.DestroyImmediate(row.group.gameObject);
+        row.group = row.gameObject.AddComponent<CanvasGroup>();
     }
 
     // The location mini-games' prefabs beyond their filled fields; registered after the plain prefabs, so these win.

@@ -1,0 +1,113 @@
+// The location events that the office books or the simulation raises, as the program joins them, from a game whose
+// intro is done (TownGameTests): the event's circumstances set up as the game's own code makes them, then the
+// "Location" scene with the flow that the help screen sets for the event; the player reads each line, answers,
+// plays the mini-games and continues from the results, until the scene changes; no exception logged.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LocationEventsJobTests : TownGameTests
+    {
+        private readonly HashSet<string> gamesPlayed = new HashSet<string>();
+
+        private static DateTime Now
+        {
+            get { return GameWorld.GameTime.CurrentDateTime; }
+        }
+
+        // As HelpCharacterScreen.EventButtonClicked: the client and the other character, the flow, then the scene.
+        private static void GoToLocation(Character client, Character other, LocationSceneFlow flow)
+        {
+            GameWorld.GameState.client = client;
+            GameWorld.GameState.otherCharacter = other;
+            Top.Instance.innerFlow = (int)flow;
+            Top.Instance.ChangeScene("Location");
+            for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
+            {
+                Program.Wait(1f);
+            }
+            Assert.Equal("Location", SceneManager.GetActiveScene().name);
+        }
+
+        // The player: plays the mini-game on the screen, closes kitty's messages, continues from the results, reads on and
+        // answers (the choice that choose picks, else the first), until the scene is the one expected.
+        private void PlayUntil(string sceneName, Func<UIChoiceBubble, int> choose = null)
+        {
+            float end = Time.time + 300f;
+            while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
+            {
+                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
+                RelationshipUpdateScreen results = UnityEngine.Object.FindObjectOfType<RelationshipUpdateScreen>();
+                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+                if (PlayMiniGames())
+                {
+                    // A game's move first: its kitty hints stay up while the player plays.
+                }
+                else if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
+                {
+                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                }
+                else if (results != null && results.continueButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call CharacterResultsSceneRoot.ContinueButtonPressed");
+                }
+                else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call ConversationTools.NextButtonPressed");
+                }
+                else if (choice != null)
+                {
+                    Program.Run("call UIChoiceBubble.Button" + ((choose == null ? 0 : choose(choice)) + 1) + "Clicked");
+                }
+                Program.Wait(1f);
+            }
+            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
+        }
+
+        // A move in the mini-game on the screen, if one waits for the player.
+        private bool PlayMiniGames()
+        {
+            CompromiseGame compromise = UnityEngine.Object.FindObjectOfType<CompromiseGame>();
+            if (compromise != null && compromise.golfMeter.gameObject.activeInHierarchy && compromise.GetComponent<CanvasGroup>().interactable)
+            {
+                // The player taps as the sweeping indicator passes over the pink zone.
+                gamesPlayed.Add("compromise");
+                RectTransform pink = compromise.golfMeter.pinkAreaRT;
+                for (int frame = 0; frame < 300 && !(compromise.golfMeter.indicatorRT.localPosition.x >= pink.offsetMin.x && compromise.golfMeter.indicatorRT.localPosition.x < pink.offsetMax.x); frame++)
+                {
+                    EngineHost.Step(1f / 30f);
+                }
+                Program.Run("call CompromiseGame.StopIndicatorPressed");
+                return true;
+            }
+            return false;
+        }
+
+        [Fact]
+        public void AnInterventionTalksThePartnerIntoACompromise()
+        {
+            GameState state = GameWorld.GameState;
+            Character client = couple.character1;
+            Character partner = couple.character2;
+            // The client's problem with the partner's chores, taken up with the partner as the office's intervention books it.
+            CharacterRelationship relationship = client.Relationships.GetRelationshipWithCharacter(partner.GetCharacterID());
+            CharacterOpinion opinion = OpinionHelper.UpdateChoresOpinion(client, partner, relationship, -60f, Now);
+            CharacterProblem problem = client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, relationship.level, Now);
+            problem.ActionTaken(CharacterProblem.ProblemActionType.SpeakWithOtherCharacter, client.Relationships.loveScore, relationship.level, Now);
+            int advice = partner.State.adviceTracking.currentAdviceList.size;
+
+            GoToLocation(client, partner, LocationSceneFlow.Intervention);
+            PlayUntil("Kittyville");
+
+            Assert.Contains("compromise", gamesPlayed);
+            Assert.Equal(advice + 1, partner.State.adviceTracking.currentAdviceList.size);
+            Assert.Equal(CharacterProblem.ProblemActionType.AdviceFollowedByOtherCharacter, problem.GetLastActionTaken().actionType);
+            Assert.Empty(exceptions);
+        }
+    }
+}
