@@ -115,6 +115,8 @@ public static class LocationScenes
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
 
+        HomeLocation();
+
         // The mini-games' rounds panel: a light for each of up to three rounds, each with its lit image.
         EngineHost.RegisterPrefab("Game Rounds UI", go =>
         {
@@ -145,6 +147,17 @@ public static class LocationScenes
         UICurrentAdviceItem row = intervention.caseFileAdvice.adviceOverview.itemPrefab;
         UnityEngine.Object.DestroyImmediate(row.group.gameObject);
         row.group = row.gameObject.AddComponent<CanvasGroup>();
+    }
+
+    // The home location: one root that is both the loaded scene's root and the house's controller, which loads the
+    // house's background (Home_Location_BG_n) into its own parent inside the background that the location takes.
+    static void HomeLocation()
+    {
+        EngineHost.RegisterScene("Home_Location", scene =>
+        {
+            GameObject go = EngineHost.CreateSceneObject("Home_Location", typeof(LoadedSceneRoot), typeof(HomeSceneController));
+            go.GetComponent<HomeSceneController>().houseBackgroundParentGO.transform.SetParent(go.GetComponent<LoadedSceneRoot>().backgroundParentGO.transform, false);
+        });
     }
 
     // The location mini-games' prefabs beyond their filled fields; registered after the plain prefabs, so these win.

@@ -27,7 +27,7 @@ public static class Program
 
     static readonly string[] ArtScenes =
     {
-        "Level_Up_1", "Level_Up_2", "Level_Up_3", "Level_Down", "Home_Location",
+        "Level_Up_1", "Level_Up_2", "Level_Up_3", "Level_Down",
         "Home_Location_BG_1", "Home_Location_BG_2", "Home_Location_BG_3", "Home_Location_BG_4",
         "Library_POI", "Shopping_Mall_POI", "Salon_POI", "Auditorium_POI", "Nightclub_POI", "Cinema_POI",
         "Cemetery_POI", "Fairground_POI", "Park_POI", "Museum_POI", "Gallery_POI", "Laboratory_POI", "Beach_POI",

@@ -109,5 +109,27 @@ namespace Game.Tests
             Assert.Equal(CharacterProblem.ProblemActionType.AdviceFollowedByOtherCharacter, problem.GetLastActionTaken().actionType);
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void AnEventAtTheCouplesHouseTakesPlaceInTheirFurnishedHouse()
+        {
+            Character client = couple.character1;
+            Building house = LocationHelper.GetLocationOfCharacter(client);
+            Assert.Equal(BuildingType.House, house.buildingType);
+            List<string> loaded = new List<string>();
+            SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
+            // As the help screen enters an event at the house the couple are in.
+            GameWorld.GameState.currentBuilding = house;
+
+            GoToLocation(client, couple.character2, LocationSceneFlow.Intervention);
+            Program.Wait(5f);
+
+            Assert.Equal(new[] { "Home_Location", "Home_Location_BG_" + LocationHelper.GetLocationAffluenceLevel(house.townKey) }, loaded.Where(name => name.StartsWith("Home")));
+            // The house's background sits in the location's background, inside the home scene's own parent.
+            LocationSceneRoot location = UnityEngine.Object.FindObjectOfType<LocationSceneRoot>();
+            Transform houseBackground = location.sceneBackgroundGO.GetComponentsInChildren<Transform>(true).Single(t => t.name == "houseBackgroundParentGO");
+            Assert.Equal(1, houseBackground.childCount);
+            Assert.Empty(exceptions);
+        }
     }
 }
