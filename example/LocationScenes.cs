@@ -180,6 +180,19 @@ public static class LocationScenes
             }).ToArray();
         }, typeof(RectTransform), typeof(WeddingVowsGame));
         EngineHost.RegisterPrefab("Dreams Game", DreamsGamePrefab, typeof(RectTransform), typeof(DreamsGame));
+        EngineHost.RegisterPrefab("Gift Reveal", GiftRevealPrefab, typeof(GiftReveal));
+    }
+
+    // The gift reveal: the box that comes in and bounces out, the present that bounces in with the gift's sprite (one
+    // blank sprite for each gift in the gifts table, named as the table names it).
+    static void GiftRevealPrefab(GameObject go)
+    {
+        GiftReveal reveal = go.GetComponent<GiftReveal>();
+        Clips(reveal.boxParent.AddComponent<AnimationPlayer>(), "enterGift", "generalBounceOut");
+        Clips(reveal.presentParent.AddComponent<AnimationPlayer>(), "generalBounceIn", "generalBounceOut");
+        reveal.presentImage.transform.SetParent(reveal.presentParent.transform, false);
+        reveal.giftsSpriteCollection.sprites = SpreadsheetDatabase.Instance.GetTable("gifts").arrayData.Skip(1)
+            .Select(row => new Sprite { name = row[5] }).ToArray();
     }
 
     // The dreams: the cloud that rises from below the screen past the top line, three choice buttons above two,

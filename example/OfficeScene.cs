@@ -98,6 +98,8 @@ public static class OfficeScene
             foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
             {
                 shop.tabControl = TabStrip(Under<UITabControl>(shop, "tabControl"), 2);
+                // The gift picker's list, as the town's gift shop.
+                TownScene.GiftShopList(shop.itemsPage);
             }
             // A friends list's row template is a prefab holding the row's component.
             foreach (UIFriendsList list in root.GetComponentsInChildren<UIFriendsList>(true))

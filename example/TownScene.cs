@@ -114,20 +114,26 @@ public static class TownScene
         {
             shop.tabControl.gameObject.AddComponent<HorizontalLayoutGroup>();
             shop.tabControl.buttons = Enumerable.Range(0, 4).Select(rarity => Child<Image>(shop.tabControl, "Tab " + rarity).gameObject.AddComponent<Button>()).ToArray();
-            // Its list scrolls a content column that holds the spacers above and below the rows; a row shows up to three stars.
-            FixedItemSizePooledScrollRect list = shop.itemsPage.scrollRect;
-            list.content = Child<VerticalLayoutGroup>(list, "Content").GetComponent<RectTransform>();
-            list.topLayout.transform.SetParent(list.content, false);
-            list.bottomLayout.transform.SetParent(list.content, false);
-            UIGiftShopItem row = EngineHost.CreatePrefab("Gift Shop Item", typeof(RectTransform), typeof(UIGiftShopItem)).GetComponent<UIGiftShopItem>();
-            shop.itemsPage.itemPrefab = row;
-            row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
+            GiftShopList(shop.itemsPage);
         }
         UILiveFeed feed = root.GetComponentInChildren<UILiveFeed>(true);
         SetField(feed, "timelinePostPrefab", FeedItem<UISocialTimelineCharacterPost>("Live Feed Post"));
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
         SetField(feed, "timelineJobAdvertPrefab", FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert"));
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
+    }
+
+    // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to
+    // three stars.
+    public static void GiftShopList(UIGiftShopItemsPage page)
+    {
+        FixedItemSizePooledScrollRect list = page.scrollRect;
+        list.content = Child<VerticalLayoutGroup>(list, "Content").GetComponent<RectTransform>();
+        list.topLayout.transform.SetParent(list.content, false);
+        list.bottomLayout.transform.SetParent(list.content, false);
+        UIGiftShopItem row = EngineHost.CreatePrefab("Gift Shop Item", typeof(RectTransform), typeof(UIGiftShopItem)).GetComponent<UIGiftShopItem>();
+        page.itemPrefab = row;
+        row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
     }
 
     // The town's ground (KittyvilleGrassGen, found by its type) on the town's iso world: the fence templates, tiles with

@@ -131,5 +131,63 @@ namespace Game.Tests
             Assert.Equal(1, houseBackground.childCount);
             Assert.Empty(exceptions);
         }
+        [Fact]
+        public void AGiftChosenForTheProposalIsRevealedAtTheEngagement()
+        {
+            GameState state = GameWorld.GameState;
+            Character client = couple.character1;
+            Character partner = couple.character2;
+            // The player owns a gift from the gift shop; the client's love has grown to where they message about the next step.
+            state.player.progression.hasGiftShop = true;
+            state.player.gifts.AddGift("#gift002");
+            RelationshipThresholdMessage message = new RelationshipThresholdMessage();
+            message.Create(client, partner, true, Now);
+            state.privateMessageInbox.AddMessageToThread(state.privateMessageInbox.GetThreadForCharacter(client.GetCharacterID()), message);
+            state.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), locationKey = LocationHelper.kittyTowers,
+                eventType = PlannedEventType.OfficeAppointment, specificDate = Now });
+            state.client = client;
+            Top.Instance.innerFlow = 1;
+            Top.Instance.ChangeScene("Office", true);
+            Program.Wait(10f);
+            // The proposal at the client's home, the day after tomorrow, then the gift: the one-star tab, its row, then give it.
+            Program.Run("call UIChoiceBubble.Button" + (Array.FindIndex(UnityEngine.Object.FindObjectOfType<UIChoiceBubble>().buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == "proposal") + 1) + "Clicked");
+            Program.Wait(3f);
+            Program.Run("call UILocationPickerItem.Selected");
+            Program.Wait(3f);
+            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 2");
+            // An hour when neither shares an activity with someone else (see OfficeTopics2JobTests.HourAlone).
+            int hour = Enumerable.Range(9, 13).First(h => new[] { client, partner }.All(c =>
+                c.schedule.GetDayByDate(Now.Date.AddDays(2)).GetScheduleActivityForHour(h).otherCharacterIDs.size == 0));
+            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[hour].Button.onClick.Invoke();
+            Program.Run("call UIScheduleDatePicker.ConfirmDate");
+            Program.Wait(8f);
+            UnityEngine.Object.FindObjectOfType<UIGiftShop>().tabControl.ChangeTab(1);
+            Program.Wait(1f);
+            UnityEngine.Object.FindObjectsOfType<UIGiftShopItem>().Single(item => item.gameObject.activeInHierarchy && item.nameText.text == "bunch of roses").Pressed();
+            Program.Run("call UIGiftShopDetailsPage.BuyButtonPressed");
+            Program.Wait(5f);
+            StoryDataStoreContainer store = state.storyManager.dataStore.GetCharacterContainer(client.GetCharacterID().ToString());
+            Assert.Equal("#gift002", store.GetStringVariableValue("levelUpGift", StoryVariableHelper.stringString));
+            Assert.False(state.player.gifts.ownedGiftsDict.ContainsKey("#gift002") && state.player.gifts.ownedGiftsDict["#gift002"] > 0);
+
+            // The proposal, as the help screen starts it when its time has come.
+            GoToLocation(client, partner, LocationSceneFlow.Engagement);
+            GiftReveal reveal = null;
+            float end = Time.time + 60f;
+            while (Time.time < end && (reveal == null || !reveal.presentParent.activeInHierarchy))
+            {
+                reveal = UnityEngine.Object.FindObjectOfType<GiftReveal>();
+                if (UnityEngine.Object.FindObjectOfType<ConversationTools>().nextButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call ConversationTools.NextButtonPressed");
+                }
+                Program.Wait(1f);
+            }
+            Assert.Equal("gift002", reveal.presentImage.sprite.name);
+            PlayUntil("Character Results");
+
+            Assert.Equal("", store.GetStringVariableValue("levelUpGift", StoryVariableHelper.stringString));
+            Assert.Empty(exceptions);
+        }
     }
 }
