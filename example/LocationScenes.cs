@@ -147,6 +147,43 @@ public static class LocationScenes
         UICurrentAdviceItem row = intervention.caseFileAdvice.adviceOverview.itemPrefab;
         UnityEngine.Object.DestroyImmediate(row.group.gameObject);
         row.group = row.gameObject.AddComponent<CanvasGroup>();
+
+        // The town inspection: its story, and its own date picker for the next inspection, with its schedule page as the
+        // town's.
+        root.townInspectionController.storyName = "town inspection";
+        root.townInspectionController.schedulePicker = Under<SceneSchedulePickerHandler>(root.townInspectionController, "schedulePicker");
+        UIScheduleDatePicker picker = root.townInspectionController.schedulePicker.scheduleDatePicker;
+        TownScene.SchedulePage(picker.uiSchedulePage);
+        picker.confirmDateRT = Under<UnityEngine.UI.Image>(picker, "Confirm Date").rectTransform;
+        picker.otherCharacterHeaderRT = Under<UnityEngine.UI.Image>(picker, "Other Character Header").rectTransform;
+    }
+
+    // The town inspection's picks: three characters, or three couples (two figures each), each a choice button with its
+    // result icon.
+    static void TownInspectionObjectsPrefab(GameObject go)
+    {
+        TownInspectionObjects objects = go.GetComponent<TownInspectionObjects>();
+        objects.characterButtons = Enumerable.Range(1, 3).Select(i => Part<UIChoiceButton>(objects.chooseCharacterRT, "Character " + i)).ToArray();
+        objects.characterButtonIcons = objects.characterButtons.Select(button => Part<UIImage>(button.transform, "Icon")).ToArray();
+        objects.characterVisuals = Enumerable.Range(1, 3).Select(i => PictureFigure(objects.chooseCharacterRT, "Character Figure " + i)).ToArray();
+        objects.coupleButtons = Enumerable.Range(1, 3).Select(i => Part<UIChoiceButton>(objects.chooseCoupleRT, "Couple " + i)).ToArray();
+        objects.coupleButtonIcons = objects.coupleButtons.Select(button => Part<UIImage>(button.transform, "Icon")).ToArray();
+        objects.coupleVisuals = Enumerable.Range(1, 6).Select(i => PictureFigure(objects.chooseCoupleRT, "Couple Figure " + i)).ToArray();
+    }
+
+    static UICharacterVisuals PictureFigure(Transform parent, string name)
+    {
+        UICharacterVisuals figure = Part<UICharacterVisuals>(parent, name, typeof(CharacterAnimator), typeof(CharacterAnimation));
+        Program.Figure(figure);
+        return figure;
+    }
+
+    // A part of a prefab holding those components, filled as the prefab holds it.
+    static T Part<T>(Transform parent, string name, params Type[] more) where T : Component
+    {
+        GameObject go = EngineHost.CreatePrefab(name, more.Prepend(typeof(T)).Prepend(typeof(RectTransform)).ToArray());
+        go.transform.SetParent(parent, false);
+        return go.GetComponent<T>();
     }
 
     // The home location: one root that is both the loaded scene's root and the house's controller, which loads the
@@ -181,6 +218,7 @@ public static class LocationScenes
         }, typeof(RectTransform), typeof(WeddingVowsGame));
         EngineHost.RegisterPrefab("Dreams Game", DreamsGamePrefab, typeof(RectTransform), typeof(DreamsGame));
         EngineHost.RegisterPrefab("Gift Reveal", GiftRevealPrefab, typeof(GiftReveal));
+        EngineHost.RegisterPrefab("Town Inspection Objects", TownInspectionObjectsPrefab, typeof(RectTransform), typeof(TownInspectionObjects));
     }
 
     // The gift reveal: the box that comes in and bounces out, the present that bounces in with the gift's sprite (one

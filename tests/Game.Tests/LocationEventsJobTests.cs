@@ -14,6 +14,7 @@ namespace Game.Tests
     public class LocationEventsJobTests : TownGameTests
     {
         private readonly HashSet<string> gamesPlayed = new HashSet<string>();
+        private readonly List<string> logs = new List<string>();
 
         private static DateTime Now
         {
@@ -83,6 +84,25 @@ namespace Game.Tests
                     EngineHost.Step(1f / 30f);
                 }
                 Program.Run("call CompromiseGame.StopIndicatorPressed");
+                return true;
+            }
+            TownInspectionObjects picks = UnityEngine.Object.FindObjectOfType<TownInspectionObjects>();
+            if (picks != null && !picks.characterInputCover.gameObject.activeInHierarchy)
+            {
+                // The inspector's pick of residents: the game prints the answer's name as it sets the question; the player
+                // picks another.
+                gamesPlayed.Add("residents");
+                UIChoiceButton[] buttons = picks.chooseCharacterRT.gameObject.activeInHierarchy ? picks.characterButtons : picks.coupleButtons;
+                string answer = logs.Last(line => buttons.Any(button => button.displayText.text.Contains(line.Split(" : ")[0]))).Split(" : ")[0];
+                picks.ButtonChosen(Array.FindIndex(buttons, button => !button.displayText.text.Contains(answer)));
+                return true;
+            }
+            UIScheduleDatePicker picker = UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>();
+            if (picker != null && picker.GetComponentInParent<LocationSceneRoot>() != null)
+            {
+                // A date: the first day the picker shows, at noon.
+                picker.uiSchedulePage.uiSchedule.slots[12].Button.onClick.Invoke();
+                Program.Run("call UIScheduleDatePicker.ConfirmDate");
                 return true;
             }
             return false;
@@ -187,6 +207,48 @@ namespace Game.Tests
             PlayUntil("Character Results");
 
             Assert.Equal("", store.GetStringVariableValue("levelUpGift", StoryVariableHelper.stringString));
+            Assert.Empty(exceptions);
+        }
+        [Fact]
+        public void KittyBooksTheTownInspectorsAndIsAssessedAgainAfterFailing()
+        {
+            GameState state = GameWorld.GameState;
+            Character kitty = state.kitty;
+            // By then the town has a place to meet (a library).
+            state.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, "#location001", true);
+            // Kitty's own appointment, as the level-20 progression books it, taken from the office lobby.
+            state.plannedEvents.Add(new PlannedEvent { eventType = PlannedEventType.OfficeAppointment, clientCharacterID = kitty.GetCharacterID(),
+                specificDate = Now, locationKey = LocationHelper.kittyTowers });
+            state.client = kitty;
+            Top.Instance.innerFlow = 2;
+            Top.Instance.ChangeScene("Office", true);
+            Program.Wait(10f);
+            // The library, then tomorrow at ten.
+            Program.Run("call UILocationPickerItem.Selected");
+            Program.Wait(3f);
+            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 1");
+            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[10].Button.onClick.Invoke();
+            Program.Run("call UIScheduleDatePicker.ConfirmDate");
+            Program.Wait(10f);
+            PlannedEvent inspection = Assert.Single(state.plannedEvents, e => e.eventType == PlannedEventType.TownInspection);
+            Assert.Equal(Now.Date.AddDays(1).AddHours(10), inspection.specificDate);
+            Assert.DoesNotContain(state.plannedEvents, e => e.eventType == PlannedEventType.OfficeAppointment);
+            Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+
+            // The inspection, as the help screen starts it at the place booked: the statistics questions answered with the
+            // first answer, every resident picked wrong, so the town fails and the inspectors are booked to come back.
+            state.currentBuilding = state.GetBuilding(inspection.locationKey);
+            Application.LogCallback onLog = (text, stackTrace, type) => logs.Add(text);
+            Application.logMessageReceived += onLog;
+            GoToLocation(kitty, null, LocationSceneFlow.TownInspection);
+            PlayUntil("Kittyville");
+            Application.logMessageReceived -= onLog;
+
+            Assert.Contains("residents", gamesPlayed);
+            Assert.True(state.hasFailedEndGameScenario);
+            PlannedEvent again = Assert.Single(state.plannedEvents, e => e.eventType == PlannedEventType.TownInspection);
+            Assert.Equal(inspection.locationKey, again.locationKey);
+            Assert.True(again.specificDate.Date >= Now.Date.AddDays(4));
             Assert.Empty(exceptions);
         }
     }
