@@ -148,6 +148,8 @@ public static class LocationScenes
         UnityEngine.Object.DestroyImmediate(row.group.gameObject);
         row.group = row.gameObject.AddComponent<CanvasGroup>();
 
+        root.affairController.storyName = "affair resolution";
+
         // The town inspection: its story, and its own date picker for the next inspection, with its schedule page as the
         // town's.
         root.townInspectionController.storyName = "town inspection";

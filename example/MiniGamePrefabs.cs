@@ -136,6 +136,114 @@ public static class MiniGamePrefabs
             guess.newChoicesButtons = Enumerable.Range(0, 6).Select(i => Child(guess.newChoicesBackground.gameObject, "Choice " + (i + 1), typeof(Image), typeof(Button))).ToArray();
             guess.newChoicesImages = guess.newChoicesButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
         }, typeof(RectTransform), typeof(Mastermind));
+        EngineHost.RegisterPrefab("Pachinko Machine", PachinkoMachine, typeof(RectTransform), typeof(PachinkoGame));
+        EngineHost.RegisterPrefab("Thin Ice Game", ThinIceBoard, typeof(RectTransform), typeof(ThinIceGame));
+    }
+
+    // Pachinko (the affair's new couple): a machine 4 units wide in world units, where its ball falls under the engine's
+    // gravity. Its enter clip; the dropper sweeping along the top, the ball spawning under it; the ball (a circle on a
+    // body); the frame's walls and floor (bumpers); for each difficulty a board: six staggered rows of pegs (circles),
+    // five bins along the bottom (triggers: the easy board has three good ones, the medium two, the hard one) with
+    // separators (solid) between them; the peg's hit flash, the bonus coin, the cheat coin's clips, the cheat button.
+    static void PachinkoMachine(GameObject go)
+    {
+        PachinkoGame game = go.GetComponent<PachinkoGame>();
+        Clips(go.AddComponent<AnimationPlayer>(), "pachinkoEnter");
+        game.dropperObject.transform.localPosition = new Vector3(0f, 2.8f, 0f);
+        game.ballSpawnTransform.SetParent(game.dropperObject.transform, false);
+        game.dropperPosMinX = -1.6f;
+        game.dropperPosMaxX = 1.6f;
+        game.dropperMovementCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+        game.ballObject.AddComponent<Rigidbody2D>();
+        game.ballObject.AddComponent<CircleCollider2D>().radius = 0.12f;
+        GameObject frame = Child(go, "Frame");
+        foreach ((string name, Vector2 min, Vector2 max) wall in new[] { ("Left Wall", new Vector2(-2.2f, -2.8f), new Vector2(-2f, 3.2f)),
+            ("Right Wall", new Vector2(2f, -2.8f), new Vector2(2.2f, 3.2f)), ("Floor", new Vector2(-2.2f, -2.8f), new Vector2(2.2f, -2.6f)) })
+        {
+            Solid(frame, wall.name, wall.min, wall.max, typeof(PachinkoBumper));
+        }
+        PachinkoBoard(game.easyDifficultyParent, 0, 2, 4);
+        PachinkoBoard(game.mediumDifficultyParent, 1, 3);
+        PachinkoBoard(game.hardDifficultyParent, 2);
+        game.hitObjectPrefab = EngineHost.CreatePrefab("Peg Hit", typeof(RectTransform), typeof(Image));
+        game.coinBonusObjectPrefab = EngineHost.CreatePrefab("Bonus Coin", typeof(RectTransform), typeof(CanvasGroup), typeof(PachinkoBonusCoin));
+        Clips(game.cheatCoinAnimationPlayer, "pachinkoCheatCoinEnter", "pachinkoCheatCoinDrop");
+        game.cheatButtonPrefab.AddComponent<Button>();
+    }
+
+    static void PachinkoBoard(GameObject board, params int[] goodBins)
+    {
+        for (int row = 0; row < 6; row++)
+        {
+            for (int column = 0; column < 5 - row % 2; column++)
+            {
+                GameObject peg = Filled(board, "Peg " + (row + 1) + " " + (column + 1), typeof(UIImage), typeof(CircleCollider2D), typeof(PachinkoPeg));
+                peg.transform.localPosition = new Vector3(-1.6f + 0.8f * column + 0.4f * (row % 2), 1.6f - 0.6f * row, 0f);
+                peg.GetComponent<CircleCollider2D>().radius = 0.08f;
+            }
+        }
+        for (int i = 0; i < 5; i++)
+        {
+            PachinkoBin bin = Filled(board, "Bin " + (i + 1), typeof(PolygonCollider2D), typeof(PachinkoBin)).GetComponent<PachinkoBin>();
+            PolygonCollider2D area = bin.GetComponent<PolygonCollider2D>();
+            area.isTrigger = true;
+            area.points = Box(new Vector2(-1.98f + 0.8f * i, -2.6f), new Vector2(-1.22f + 0.8f * i, -2.2f));
+            bin.isGoodBin = goodBins.Contains(i);
+        }
+        for (int i = 0; i <= 5; i++)
+        {
+            Solid(board, "Separator " + (i + 1), new Vector2(-2.02f + 0.8f * i, -2.6f), new Vector2(-1.98f + 0.8f * i, -1.9f), typeof(PachinkoBinSeparator));
+        }
+    }
+
+    // A part of the prefab holding those components, filled as the prefab holds it.
+    static GameObject Filled(GameObject parent, string name, params Type[] components)
+    {
+        GameObject go = EngineHost.CreatePrefab(name, components.Prepend(typeof(RectTransform)).ToArray());
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // A solid box (a polygon collider) between two corners, with the script it holds.
+    static GameObject Solid(GameObject parent, string name, Vector2 min, Vector2 max, Type script)
+    {
+        GameObject go = Filled(parent, name, typeof(PolygonCollider2D), script);
+        go.GetComponent<PolygonCollider2D>().points = Box(min, max);
+        return go;
+    }
+
+    static Vector2[] Box(Vector2 min, Vector2 max)
+    {
+        return new[] { min, new Vector2(min.x, max.y), max, new Vector2(max.x, min.y) };
+    }
+
+    // Thin ice (the affair's break-up): a grid of six by six tiles, 100 apart, each a button; the last column is the far
+    // bank (End tiles); the start spot left of the third tile of the first column, the end zone right of the grid; eight
+    // highlight overlays and eight move arrows; the ice's sprites; its suspense music's sound group; the cheat button.
+    static void ThinIceBoard(GameObject go)
+    {
+        ThinIceGame game = go.GetComponent<ThinIceGame>();
+        GameObject tiles = Child(go, "Tiles");
+        game.tileArray = new ThinIceGameTile[game.tilesX * game.tilesY];
+        for (int x = 0; x < game.tilesX; x++)
+        {
+            for (int y = 0; y < game.tilesY; y++)
+            {
+                GameObject tile = Filled(tiles, "Ice " + (x + 1) + " " + (y + 1), typeof(Image), typeof(Button), typeof(ThinIceGameTile));
+                tile.transform.localPosition = new Vector3(-250f + 100f * x, 250f - 100f * y, 0f);
+                tile.GetComponent<ThinIceGameTile>().tileType = x == game.tilesX - 1 ? ThinIceGameTile.TileType.End : ThinIceGameTile.TileType.Regular;
+                game.tileArray[game.tilesX * x + y] = tile.GetComponent<ThinIceGameTile>();
+            }
+        }
+        game.adjacentStartTileIndex = 2;
+        game.startingPositionRT.localPosition = new Vector3(-350f, 50f, 0f);
+        game.endZoneRT.localPosition = new Vector3(350f, 0f, 0f);
+        game.overlayImageArray = Enumerable.Range(1, 8).Select(i => Child(go, "Overlay " + i, typeof(Image)).GetComponent<Image>()).ToArray();
+        game.moveArrowRTArray = Enumerable.Range(1, 8).Select(i => Child(go, "Arrow " + i, typeof(Image)).GetComponent<RectTransform>()).ToArray();
+        game.gameSpriteCollection.sprites = new[] { "ice_tile", "ice_tile_broken", "ice_tile_1", "ice_tile_2", "ice_tile_3", "ice_cracked" }
+            .Select(name => new Sprite { name = name }).ToArray();
+        game.suspenseMusicController.suspenseMusicSoundGroup = "sfx_thinice_suspense";
+        game.cheatButtonPrefab.AddComponent<Button>();
     }
 
     // An animation player with its clips (half a second each; nothing is drawn).

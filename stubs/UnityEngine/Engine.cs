@@ -613,6 +613,8 @@ namespace UnityEngine
                 try
                 {
                     SendToAll("FixedUpdate");
+                    Physics2D.Simulate(Time.fixedDeltaTime);
+                    Physics2D.SendTriggers();
                     RunCoroutines(0);
                 }
                 finally

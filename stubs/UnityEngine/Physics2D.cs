@@ -1,6 +1,10 @@
-// Stand-in for the Unity engine (UnityEngine): 2D physics bodies and colliders as holders of values.
-// There is no physics simulation headless: bodies keep the velocities they are given and do not move on their
-// own, no contacts happen, and Physics2D queries hit nothing.
+// Stand-in for the Unity engine (UnityEngine): 2D physics bodies and colliders, with the smallest simulation the
+// game's code needs: each fixed step, a dynamic body whose object holds a circle collider falls under gravity and is
+// pushed out of the solid colliders it meets (the part of its velocity into them is taken away, as with Unity's
+// default material, which does not bounce); a contact that begins sends OnCollisionEnter2D to the scripts of both
+// objects. Physics2D queries hit nothing. Triggers are found from the colliders' shapes where
+// their transforms put them: after each fixed step, a pair that has come to overlap (one a trigger, one on a body)
+// sends OnTriggerEnter2D to the scripts of both objects, as Unity's physics does.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -163,6 +167,36 @@ namespace UnityEngine
             return best;
         }
 
+        // How far a circle at center with that radius reaches into this collider's shape, and the way out of it.
+        internal bool Penetration(Vector2 center, float radius, out Vector2 normal, out float depth)
+        {
+            Vector2[] outline = WorldOutline();
+            Vector2 closest = outline[0];
+            if (outline.Length > 1)
+            {
+                float best = float.MaxValue;
+                int n = Closed ? outline.Length : outline.Length - 1;
+                for (int i = 0; i < n; i++)
+                {
+                    Vector2 s0 = outline[i];
+                    Vector2 seg = outline[(i + 1) % outline.Length] - s0;
+                    float t = seg.sqrMagnitude > 0f ? Mathf.Clamp01(Vector2.Dot(center - s0, seg) / seg.sqrMagnitude) : 0f;
+                    Vector2 q = s0 + seg * t;
+                    if (Vector2.Distance(center, q) < best)
+                    {
+                        best = Vector2.Distance(center, q);
+                        closest = q;
+                    }
+                }
+            }
+            Vector2 d = center - closest;
+            float dist = d.magnitude;
+            bool inside = outline.Length > 2 && Closed && Inside(center, outline);
+            normal = dist > 0f ? (inside ? -d : d) / dist : new Vector2(0f, 1f);
+            depth = inside ? radius + Radius + dist : radius + Radius - dist;
+            return depth > 0f;
+        }
+
         static bool Inside(Vector2 p, Vector2[] poly)
         {
             bool inside = false;
@@ -240,6 +274,93 @@ namespace UnityEngine
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             return new RaycastHit2D();
+        }
+
+        internal static readonly List<Collider2D> s_Colliders = new List<Collider2D>();
+        static readonly HashSet<KeyValuePair<Collider2D, Collider2D>> s_Touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+
+        internal static void SendTriggers()
+        {
+            s_Colliders.RemoveAll(c => c.m_Destroyed);
+            List<Collider2D> colliders = s_Colliders.FindAll(c => c.enabled && !c.gameObject.m_IsPrefab && c.gameObject.activeInHierarchy);
+            HashSet<KeyValuePair<Collider2D, Collider2D>> touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+            for (int i = 0; i < colliders.Count; i++)
+            {
+                for (int j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider2D a = colliders[i], b = colliders[j];
+                    KeyValuePair<Collider2D, Collider2D> pair = new KeyValuePair<Collider2D, Collider2D>(a, b);
+                    if ((a.isTrigger || b.isTrigger) && (a.GetComponentInParent<Rigidbody2D>() != null || b.GetComponentInParent<Rigidbody2D>() != null)
+                        && !s_Ignored.Contains(pair) && !s_Ignored.Contains(new KeyValuePair<Collider2D, Collider2D>(b, a)) && a.Distance(b).distance <= 0f)
+                    {
+                        touching.Add(pair);
+                        if (!s_Touching.Contains(pair))
+                        {
+                            a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
+                            b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+                        }
+                    }
+                }
+            }
+            s_Touching.Clear();
+            s_Touching.UnionWith(touching);
+        }
+
+        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+
+        static readonly HashSet<KeyValuePair<Collider2D, Collider2D>> s_Contacts = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+
+        // One fixed step for the dynamic bodies: gravity, then the move in steps of at most half the body's radius, so that
+        // it cannot pass through a thin part; at each step the body is pushed out of each solid collider it reaches into.
+        internal static void Simulate(float dt)
+        {
+            s_Colliders.RemoveAll(c => c.m_Destroyed);
+            List<Collider2D> colliders = s_Colliders.FindAll(c => c.enabled && !c.isTrigger && !c.gameObject.m_IsPrefab && c.gameObject.activeInHierarchy);
+            HashSet<KeyValuePair<Collider2D, Collider2D>> contacts = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+            foreach (Collider2D c in colliders)
+            {
+                CircleCollider2D ball = c as CircleCollider2D;
+                Rigidbody2D body = c.GetComponent<Rigidbody2D>();
+                if (ball == null || body == null || body.bodyType != RigidbodyType2D.Dynamic)
+                {
+                    continue;
+                }
+                body.velocity += gravity * dt;
+                float radius = ball.Radius;
+                int steps = System.Math.Max(1, (int)System.Math.Ceiling(body.velocity.magnitude * dt / (radius * 0.5f)));
+                for (int step = 0; step < steps; step++)
+                {
+                    body.transform.position += (Vector3)(body.velocity * (dt / steps));
+                    foreach (Collider2D other in colliders)
+                    {
+                        Vector2 normal;
+                        float depth;
+                        if (other.gameObject == c.gameObject || s_Ignored.Contains(new KeyValuePair<Collider2D, Collider2D>(c, other))
+                            || s_Ignored.Contains(new KeyValuePair<Collider2D, Collider2D>(other, c))
+                            || !other.Penetration(c.transform.TransformPoint(c.offset), radius, out normal, out depth))
+                        {
+                            continue;
+                        }
+                        body.transform.position += (Vector3)(normal * depth);
+                        float into = Vector2.Dot(body.velocity, normal);
+                        if (into < 0f)
+                        {
+                            body.velocity -= normal * into;
+                        }
+                        contacts.Add(new KeyValuePair<Collider2D, Collider2D>(c, other));
+                    }
+                }
+            }
+            foreach (KeyValuePair<Collider2D, Collider2D> contact in contacts)
+            {
+                if (!s_Contacts.Contains(contact))
+                {
+                    contact.Key.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = contact.Value }, SendMessageOptions.DontRequireReceiver);
+                    contact.Value.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = contact.Key }, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            s_Contacts.Clear();
+            s_Contacts.UnionWith(contacts);
         }
 
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore)

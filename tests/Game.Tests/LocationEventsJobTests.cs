@@ -15,6 +15,7 @@ namespace Game.Tests
     {
         private readonly HashSet<string> gamesPlayed = new HashSet<string>();
         private readonly List<string> logs = new List<string>();
+        private readonly List<string> pachinkoResults = new List<string>();
 
         private static DateTime Now
         {
@@ -95,6 +96,32 @@ namespace Game.Tests
                 UIChoiceButton[] buttons = picks.chooseCharacterRT.gameObject.activeInHierarchy ? picks.characterButtons : picks.coupleButtons;
                 string answer = logs.Last(line => buttons.Any(button => button.displayText.text.Contains(line.Split(" : ")[0]))).Split(" : ")[0];
                 picks.ButtonChosen(Array.FindIndex(buttons, button => !button.displayText.text.Contains(answer)));
+                return true;
+            }
+            PachinkoGame pachinko = UnityEngine.Object.FindObjectOfType<PachinkoGame>();
+            if (pachinko != null && pachinko.canvasGroup.interactable && pachinko.dropBallButton.interactable)
+            {
+                // The player drops the heart as the dropper passes (or continues after a lost round) and watches it fall.
+                gamesPlayed.Add("pachinko");
+                bool drop = pachinko.dropBallText.text.StartsWith("Drop");
+                Program.Run("call PachinkoGame.DropButtonPressed");
+                for (int frame = 0; drop && frame < 300 && !pachinko.resultsText.gameObject.activeInHierarchy; frame++)
+                {
+                    EngineHost.Step(1f / 30f);
+                }
+                if (drop)
+                {
+                    pachinkoResults.Add(pachinko.resultsText.GetComponent<TMPro.TextMeshProUGUI>().text);
+                }
+                return true;
+            }
+            ThinIceGame ice = UnityEngine.Object.FindObjectOfType<ThinIceGame>();
+            if (ice != null && ice.gameCanvasGroup.interactable)
+            {
+                // The player who knows the ice: the sound tile furthest across, one not stepped on first.
+                gamesPlayed.Add("thin ice");
+                ice.tileArray.Where(tile => tile.Button.interactable && !tile.isBadTile)
+                    .OrderByDescending(tile => Array.IndexOf(ice.tileArray, tile) / ice.tilesX).ThenBy(tile => tile.visited).First().Clicked();
                 return true;
             }
             UIScheduleDatePicker picker = UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>();
@@ -249,6 +276,58 @@ namespace Game.Tests
             PlannedEvent again = Assert.Single(state.plannedEvents, e => e.eventType == PlannedEventType.TownInspection);
             Assert.Equal(inspection.locationKey, again.locationKey);
             Assert.True(again.specificDate.Date >= Now.Date.AddDays(4));
+            Assert.Empty(exceptions);
+        }
+        // A couple from the applicants, moved into a new house.
+        private static CharacterCouple MoveIn(GameState state, int x)
+        {
+            CharacterCouple applicants = new CreateCharacters().MakeNewApplicantCouple(state);
+            state.MoveCoupleIntoBuilding(applicants, state.AddBuildingToKittyville(x, 5, Vector2.one, BuildingType.House, "#house001", true));
+            return applicants;
+        }
+
+        // An affair between friends, as the simulation starts one, revealed and met over as the office books it.
+        private static void Affair(Character client, Character lover)
+        {
+            GameState state = GameWorld.GameState;
+            new CharacterRelationshipUpdater().MakeFriends(state, client, lover, Now, ActivityHelper.characterScoring);
+            client.Relationships.affairID = lover.GetCharacterID();
+            lover.Relationships.affairID = client.GetCharacterID();
+            client.Relationships.hadAffair = lover.Relationships.hadAffair = true;
+            client.Relationships.revealedAffair = lover.Relationships.revealedAffair = true;
+            state.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = lover.GetCharacterID(),
+                specificDate = Now, locationKey = LocationHelper.GetHouseKeyForCharacter(client), eventType = PlannedEventType.AffairResolution });
+        }
+
+        [Fact]
+        public void AnAffairEndsOnThinIceOrTheLoversTryTheirLuckAtPachinko()
+        {
+            GameState state = GameWorld.GameState;
+            Func<UIChoiceBubble, int> decide(string option) => bubble => Array.FindIndex(bubble.buttons, button => (string)button.tag == option);
+
+            // The client ends it, stepping carefully over the thin ice: a good break-up.
+            Character lover = MoveIn(state, 3).character1;
+            Affair(couple.character1, lover);
+            GoToLocation(couple.character1, lover, LocationSceneFlow.AffairResolution);
+            PlayUntil("Kittyville", decide("endIt"));
+            Assert.Contains("thin ice", gamesPlayed);
+            Assert.Equal(0, couple.character1.Relationships.affairID);
+            Assert.Equal(0, couple.character1.Relationships.GetRelationshipWithCharacter(lover.GetCharacterID()).level);
+            Assert.Equal(1, state.stats.GetIntStatValue(StatStrings.successfulAffairResolutions));
+            Assert.DoesNotContain(state.plannedEvents, e => e.eventType == PlannedEventType.AffairResolution);
+
+            // Another affair: the lovers drop five hearts; three that land well make them a new couple, none make enemies.
+            Character secondLover = MoveIn(state, 7).character1;
+            Affair(couple.character2, secondLover);
+            GoToLocation(couple.character2, secondLover, LocationSceneFlow.AffairResolution);
+            PlayUntil("Kittyville", decide("together"));
+            Assert.Equal(5, pachinkoResults.Count);
+            int wins = pachinkoResults.Count(result => result == "Success!");
+            CharacterRelationship relationship = couple.character2.Relationships.GetRelationshipWithCharacter(secondLover.GetCharacterID());
+            Assert.Equal(wins >= 3 ? 2 : 1, state.stats.GetIntStatValue(StatStrings.successfulAffairResolutions));
+            // A new couple after the results; no longer friends after a break-up; enemies after none.
+            Assert.Equal(wins >= 3, couple.character2.Relationships.partnerID == secondLover.GetCharacterID());
+            Assert.Equal(wins >= 3 ? relationship.level : wins > 0 ? 0 : -1, relationship.level);
             Assert.Empty(exceptions);
         }
     }
