@@ -141,7 +141,6 @@ public static class LocationScenes
         // The partner's case file slides in with its one clip and shows the new advice on its advice page, an advice row
         // fading as a group.
         InterventionConversationController intervention = root.interventionController;
-        UnityEngine.Object.DestroyImmediate(intervention.caseFileAnimation.gameObject);
         intervention.caseFileAnimation = intervention.caseFile.gameObject.AddComponent<AnimationPlayer>();
         Clips(intervention.caseFileAnimation, "Case File Slide");
         UICurrentAdviceItem row = intervention.caseFileAdvice.adviceOverview.itemPrefab;
