@@ -571,10 +571,13 @@ public class GameMap
             }
             obstacles.Clear();
 
+            // Abandoned buildings stand where the town's expansion reaches, so a grown town finds them.
             int placed = 0;
+            int townHalfSize = GetHalfSize(maxMapLevel);
+            int abandonedSize = obstacleSizes[obstacleSizes.Length - 1].x;
             for (int attempt = 0; attempt < 200 && placed < abandonedBuildingCount; attempt++)
             {
-                IntVector2 position = new IntVector2(UnityEngine.Random.Range(totalMin, totalMax), UnityEngine.Random.Range(totalMin, totalMax));
+                IntVector2 position = new IntVector2(UnityEngine.Random.Range(-townHalfSize, townHalfSize - abandonedSize + 1), UnityEngine.Random.Range(-townHalfSize, townHalfSize - abandonedSize + 1));
                 if (TryPlaceObstacle(position, obstacleSizes.Length - 1))
                 {
                     placed++;

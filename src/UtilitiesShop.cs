@@ -153,7 +153,7 @@ public class UtilitiesShop : MonoBehaviour
     {
         uint price = PriceHelper.GetPrice("#location004" + PriceHelper.COST_SUFFIX_STR);
 
-        if (Top.Instance.TryToMakePurchase(price))
+        if (Top.Instance.TryToMakePurchase(price, false))
         {
             BuildLocationScreen.specificBuildingKey = LocationHelper.salon;
             BuildLocationScreen.mode = BuildLocationScreen.BuildMode.SpecificBuilding;
@@ -173,7 +173,7 @@ public class UtilitiesShop : MonoBehaviour
     {
         uint price = PriceHelper.GetPrice("#location038" + PriceHelper.COST_SUFFIX_STR);
 
-        if (Top.Instance.TryToMakePurchase(price))
+        if (Top.Instance.TryToMakePurchase(price, false))
         {
             BuildLocationScreen.specificBuildingKey = LocationHelper.recruitmentCenter;
             BuildLocationScreen.mode = BuildLocationScreen.BuildMode.SpecificBuilding;

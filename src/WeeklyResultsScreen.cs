@@ -720,7 +720,7 @@ public class WeeklyResultsScreen : MonoBehaviour
 			CoroutineUtils.AfterGameSecondsCoroutine(1f, ()=>
 			{
 				SceneToolbox.SetActive(kittyMessageHorizontalFinal.gameObject, true);
-				kittyMessageHorizontalFinal.ShowSpeechAndTitle(GameText.GetString(finalMessageKey), null, "superpositive");
+				kittyMessageHorizontalFinal.ShowSpeechAndTitle(GameText.GetString(finalMessageKey).Replace("@townName", GameWorld.GameState.townName), null, "superpositive");
 				Top.Instance.sceneRoot.VocalTools.PlayKittyVoice("positive", finalMessageKey);
 
 				ShowTapToContinueButton();

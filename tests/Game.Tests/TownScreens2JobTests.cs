@@ -126,6 +126,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRecruitmentCentreCostsItsPriceOnce()
+        {
+            GameState state = GameWorld.GameState;
+            state.AddCoins(2000, false);
+            KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
+            string key = LocationHelper.recruitmentCenter;
+            uint coins = state.player.coins;
+
+            // Shop, utilities, the recruitment centre and its pop-up's build button start the build mode; a free tile and
+            // the confirm button build it.
+            Program.Run("call UIGameClock.KittyShopButtonPressed");
+            Program.Run("call ShopScreen.UtilitiesButtonPressed");
+            Program.Run("call UtilitiesShop.BuildRecruitmentCenterButtonPressed");
+            Program.Run("call BuildingPopUp.OnBuildButtonPressed");
+            Assert.Equal(KittyvilleSceneFlow.BuildLocation, town.CurrentScreenFlow);
+            Assert.Equal(coins, state.player.coins);
+            int x = 0, y = 0;
+            SpreadsheetTable places = SpreadsheetDatabase.Instance.GetTable("places");
+            Assert.True(area.GetValidBuildPosition(int.Parse(places.GetValue(key, "Width")), int.Parse(places.GetValue(key, "Height")), ref x, ref y));
+            area.CreateBuildingAtPosition(key, x, y, true);
+            town.buildLocationScreen.confirmHouseButton.onClick.Invoke();
+            Program.Wait(3f);
+            Assert.NotNull(state.GetBuilding(key));
+            Assert.Equal(coins - PriceHelper.GetPrice(key + PriceHelper.COST_SUFFIX_STR), state.player.coins);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void TheMusicIsTurnedDownFromThePauseMenusOptions()
         {
             float volume = PlayerPrefs.GetFloat("MusicVolume", 1f);

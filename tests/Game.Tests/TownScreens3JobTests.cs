@@ -57,14 +57,13 @@ namespace Game.Tests
             Assert.Equal(coins - PriceHelper.GetPrice("#cost_demolish_obstacle"), state.player.coins);
             Assert.False(small.gameObject.activeInHierarchy);
 
-            // An abandoned building on free land in the town (put back as the abandoned building screen's cancel does):
-            // a tap opens its screen; convert to a house and the confirm build the mansion on its tiles.
-            List<IntVector2> free = map.GetAvailableMapLocations().ToList();
-            IntVector2 corner = free.First(t => free.Contains(new IntVector2(t.x + 1, t.y)) && free.Contains(new IntVector2(t.x, t.y + 1)) && free.Contains(new IntVector2(t.x + 1, t.y + 1)));
-            map.AddObstacle(new GameMap.Obstacle { position = corner, size = new IntVector2(2, 2), index = 3 });
+            // The town grown to its largest holds the abandoned buildings that the map scattered: a tap on one opens its
+            // screen; convert to a house and the confirm build the mansion on its tiles.
+            map.SetMapSizeToLevel(5, true);
             Program.Wait(1f);
-            KittyvilleObstacle abandoned = ObstacleAt(o => o.isBuilding && o.GetComponent<IsoTools.IsoObject>().tilePositionXY == (Vector2)corner);
+            KittyvilleObstacle abandoned = ObstacleAt(o => o.isBuilding && map.IsPositionInBounds(o.GetComponent<IsoTools.IsoObject>().tilePositionXY));
             Assert.NotNull(abandoned);
+            IntVector2 corner = (IntVector2)abandoned.GetComponent<IsoTools.IsoObject>().tilePositionXY;
             Tap(abandoned);
             Assert.Equal(KittyvilleSceneFlow.AbandonedBuilding, town.CurrentScreenFlow);
             Assert.Equal(PriceHelper.GetPrice("#cost_convert_mansion_to_house").ToString(), town.abandonedBuildingScreen.houseCostText.text);
