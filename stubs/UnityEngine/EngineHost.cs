@@ -535,10 +535,9 @@ namespace UnityEngine
         }
 
         // A field naming a behaviour of the game or of a package (not a UI element) points, in a scene, at the one
-        // the scene holds: the one among the scene's root objects and their children (where its managers and
-        // screens sit), when there is exactly one and the owner has no second field of that type (nor is one: a
+        // the scene holds, when there is exactly one and the owner has no second field of that type (nor is one: a
         // field naming its own kind, like a parent style, is a chain, not a manager; nor is it a part of another
-        // object of the owner's kind).
+        // object of the owner's kind, like another screen's own part for a screen).
         static Component FindInScene(object owner, Component host, FieldInfo f)
         {
             Type ft = f.FieldType;
@@ -561,23 +560,30 @@ namespace UnityEngine
             {
                 return null;
             }
-            Component found = null;
-            foreach (GameObject go in SceneLevel(host.gameObject.scene))
+            // the owner's kind: its type, or the game's base class of its type (the screens' base ...)
+            Type kind = owner.GetType();
+            while (kind.BaseType != typeof(MonoBehaviour) && kind.BaseType != null && kind.BaseType.Assembly != typeof(Object).Assembly)
             {
-                foreach (Component c in go.GetComponents(ft))
+                kind = kind.BaseType;
+            }
+            List<Component> inScene = new List<Component>();
+            foreach (GameObject root in host.gameObject.scene.GetRootGameObjects())
+            {
+                root.CollectComponents(ft, false, true, inScene);
+            }
+            Component found = null;
+            foreach (Component c in inScene)
+            {
+                Component kin = c.gameObject.GetComponentInParent(kind, true);
+                if (owner is Component && (object)kin != null && kin != owner)
                 {
-                    // a part of another object of the owner's kind is that one's own part, not the scene's
-                    Component kin = c.gameObject.GetComponentInParent(owner.GetType(), true);
-                    if (owner is Component && (object)kin != null && kin != owner)
-                    {
-                        continue;
-                    }
-                    if ((object)found != null && found != c)
-                    {
-                        return null;
-                    }
-                    found = c;
+                    continue;
                 }
+                if ((object)found != null && found != c)
+                {
+                    return null;
+                }
+                found = c;
             }
             return found;
         }

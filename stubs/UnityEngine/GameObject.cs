@@ -200,14 +200,14 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
-            CollectComponents(typeof(T), false, true, list);
+            CollectComponents(typeof(T), false, false, list);
             return list.ToArray();
         }
 
         public Component[] GetComponents(Type type)
         {
             List<Component> list = new List<Component>();
-            CollectComponents(type, false, true, list);
+            CollectComponents(type, false, false, list);
             return list.ToArray();
         }
 
