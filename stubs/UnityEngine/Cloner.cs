@@ -142,6 +142,24 @@ namespace UnityEngine
             }
         }
 
+        // A listener on an object of the copied tree calls the copy; a lambda's captured objects of the tree are the copies.
+        static Delegate Retarget(Delegate d, Dictionary<object, object> map)
+        {
+            object target = d.Target;
+            object mapped;
+            if (target == null || target is Object)
+            {
+                return target != null && map.TryGetValue(target, out mapped) ? Delegate.CreateDelegate(d.GetType(), mapped, d.Method) : d;
+            }
+            object closure = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(target.GetType());
+            foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                object v = f.GetValue(target);
+                f.SetValue(closure, v != null && map.TryGetValue(v, out mapped) ? mapped : v);
+            }
+            return Delegate.CreateDelegate(d.GetType(), closure, d.Method);
+        }
+
         // The engine's own types (and those of the other stand-ins for engine packages) keep all their state.
         internal static bool IsEngineType(Type t)
         {
@@ -209,9 +227,16 @@ namespace UnityEngine
                 copied = false;
                 return null;
             }
-            if (value is UnityEventBase)
+            UnityEventBase unityEvent = value as UnityEventBase;
+            if (unityEvent != null)
             {
-                return Activator.CreateInstance(vt, true);
+                // the copy keeps the persistent listeners, pointed at the copies of their targets; not the run-time ones
+                UnityEventBase eventCopy = (UnityEventBase)Activator.CreateInstance(vt, true);
+                foreach (Delegate d in unityEvent.m_Persistent)
+                {
+                    eventCopy.m_Persistent.Add(Retarget(d, map));
+                }
+                return eventCopy;
             }
             Array array = value as Array;
             if (array != null)

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent, UnityEvent<T0> and UnityAction with real runtime
-// listeners.
+// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent, UnityEvent<T0> and UnityAction with real listeners.
+// A listener added while the host builds a scene or a prefab is scene data: persistent, as one wired in Unity's
+// inspector (a clone keeps it, RemoveAllListeners leaves it); one added at run time is not.
 using System;
 using System.Collections.Generic;
 
@@ -12,19 +13,28 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        internal readonly List<Delegate> m_Listeners = new List<Delegate>();
+        internal readonly List<Delegate> m_Persistent = new List<Delegate>();
+        readonly List<Delegate> m_Listeners = new List<Delegate>();
 
         protected void AddDelegate(Delegate d)
         {
             if (d != null)
             {
-                m_Listeners.Add(d);
+                (Engine.s_Suspended > 0 ? m_Persistent : m_Listeners).Add(d);
             }
         }
 
         public void RemoveAllListeners()
         {
             m_Listeners.Clear();
+        }
+
+        // The persistent listeners first, then the run-time ones, as Unity calls them.
+        protected Delegate[] Calls()
+        {
+            List<Delegate> calls = new List<Delegate>(m_Persistent);
+            calls.AddRange(m_Listeners);
+            return calls.ToArray();
         }
     }
 
@@ -35,7 +45,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
-            foreach (Delegate d in m_Listeners.ToArray())
+            foreach (Delegate d in Calls())
             {
                 ((UnityAction)d)();
             }
@@ -49,7 +59,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (Delegate d in m_Listeners.ToArray())
+            foreach (Delegate d in Calls())
             {
                 ((UnityAction<T0>)d)(arg0);
             }
