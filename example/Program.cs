@@ -4,8 +4,9 @@
 //
 // Scene files also wire buttons to public handler methods; that wiring is scene data that isn't written, so
 // the host delivers a click as the engine would. Commands, one a line on standard input:
-//   click <object name>                 a pointer click on the active object of that name (a Button's onClick, a
-//                                       map object's scene button)
+//   screen [filter]                     what the player sees: the active scene, its active buttons and texts
+//   click <object name> [n]             a pointer click on the active object of that name (a Button's onClick, a
+//                                       map object's scene button), or on the n-th of them (0-based, hierarchy order)
 //   call <Component>.<Method> [args]    the public handler a scene's button calls, on the active component
 //   type <object name> <text>           a player's typing into the active text field of that name
 //   wait <game seconds>                 runs the frame loop
@@ -17,6 +18,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static class Program
@@ -346,7 +348,18 @@ public static class Program
         switch (words[0])
         {
             case "wait":
-                Wait(float.Parse(rest, CultureInfo.InvariantCulture));
+                float seconds;
+                if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    Wait(seconds);
+                }
+                else
+                {
+                    Console.WriteLine("Not a number of seconds: " + rest);
+                }
+                break;
+            case "screen":
+                ShowScreen(rest);
                 break;
             case "click":
                 Click(rest);
@@ -373,12 +386,74 @@ public static class Program
         }
     }
 
-    public static void Click(string objectName)
+    // The active object of that name, or (when no object has the whole name and it ends in a number n) the n-th active
+    // object of the name before it, in hierarchy order.
+    static GameObject FindActive(string text)
     {
-        GameObject go = GameObject.Find(objectName);
+        GameObject go = GameObject.Find(text);
+        int space = text.LastIndexOf(' ');
+        int n;
+        if (go == null && space > 0 && int.TryParse(text.Substring(space + 1), NumberStyles.None, CultureInfo.InvariantCulture, out n))
+        {
+            string name = text.Substring(0, space).Trim();
+            go = Hierarchy().Where(o => o.name == name).ElementAtOrDefault(n);
+        }
         if (go == null)
         {
-            Console.WriteLine("No active object named " + objectName);
+            Console.WriteLine("No active object named " + text);
+        }
+        return go;
+    }
+
+    // The active objects as the engine's hierarchy lists them: each root (the scenes' first, the kept ones last), then
+    // its children in order, depth first.
+    static IEnumerable<GameObject> Hierarchy()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+            .OrderBy(t => t.gameObject.scene.name == "DontDestroyOnLoad").SelectMany(Tree);
+    }
+
+    static IEnumerable<GameObject> Tree(Transform t)
+    {
+        return t.gameObject.activeSelf
+            ? Enumerable.Range(0, t.childCount).SelectMany(i => Tree(t.GetChild(i))).Prepend(t.gameObject)
+            : Enumerable.Empty<GameObject>();
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    // What the player sees, as text: the active scene's name, each active button and each active text that isn't empty,
+    // in hierarchy order; with a filter, only those whose path or text holds it.
+    public static void ShowScreen(string filter)
+    {
+        Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+        Func<string, bool> holds = s => s.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0;
+        foreach (GameObject go in Hierarchy())
+        {
+            string path = PathOf(go.transform);
+            Button button = go.GetComponent<Button>();
+            if (button != null && button.isActiveAndEnabled && holds(path))
+            {
+                Console.WriteLine("  button " + go.name + (button.IsInteractable() ? string.Empty : " (not interactable)") + "  at " + path);
+            }
+            TMPro.TMP_Text tmp = go.GetComponent<TMPro.TMP_Text>();
+            Text uiText = go.GetComponent<Text>();
+            string text = tmp != null && tmp.isActiveAndEnabled ? tmp.text : uiText != null && uiText.isActiveAndEnabled ? uiText.text : null;
+            if (!string.IsNullOrWhiteSpace(text) && (holds(path) || holds(text)))
+            {
+                Console.WriteLine("  text " + go.name + ": " + string.Join(" / ", text.Trim().Split('\n').Select(l => l.Trim())));
+            }
+        }
+    }
+
+    public static void Click(string text)
+    {
+        GameObject go = FindActive(text);
+        if (go == null)
+        {
             return;
         }
         PointerEventData data = new PointerEventData(EventSystem.current);
