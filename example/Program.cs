@@ -7,6 +7,7 @@
 //   screen [filter]                     what the player sees: the active scene, its active buttons and texts
 //   click <object name> [n]             a pointer click on the active object of that name (a Button's onClick, a
 //                                       map object's scene button), or on the n-th of them (0-based, hierarchy order)
+//   tile <x> <y>                        a tap on the town map's tile at grid x,y, through the engine's input
 //   call <Component>.<Method> [args]    the public handler a scene's button calls, on the active component
 //   type <object name> <text>           a player's typing into the active text field of that name
 //   wait <game seconds>                 runs the frame loop
@@ -94,7 +95,11 @@ public static class Program
         {
             // The town's camera, whose parts the scene's fields point at (KittyvilleInput, the road builder, the
             // clock), and the root, whose object also runs the simulation and the tutorials.
-            EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController));
+            GameObject camera = EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController));
+            // The map's tiles at the camera's scale (its zoom runs from 3.2 to 9.6 units): a tile is half a unit high, so
+            // the new town fills the closest view and the largest town fits in the farthest.
+            IsoTools.IsoWorld isoWorld = camera.GetComponent<IsoTools.IsoWorld>();
+            isoWorld.tileSize = isoWorld.tileHeight = 0.5f;
             GameObject root = EngineHost.CreateSceneObject(typeof(KittyvilleSceneRoot).Name, typeof(KittyvilleSceneRoot), typeof(GameSimulationController), typeof(KittyvilleSceneTutorials));
             AddVocalTools(root.transform);
             // The road art: one blank tile template; road tiles show a sprite and keep their template.
@@ -364,6 +369,9 @@ public static class Program
             case "click":
                 Click(rest);
                 break;
+            case "tile":
+                Tile(rest);
+                break;
             case "call":
                 Call(rest);
                 break;
@@ -468,6 +476,39 @@ public static class Program
             sceneButton.Pressed();
             sceneButton.Released();
         }
+        EngineHost.Step(FrameTime);
+    }
+
+    // A tap on the town map's tile at grid x,y: the pointer moves over the middle of the tile, where the town camera shows
+    // it (the map's iso conversion, then the camera's projection), is pressed and let go, a frame each, as the engine's
+    // input reports them to the game.
+    public static void Tile(string text)
+    {
+        string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        int x = 0, y = 0;
+        if (words.Length != 2 || !int.TryParse(words[0], out x) || !int.TryParse(words[1], out y))
+        {
+            Console.WriteLine("Not a tile: " + text);
+            return;
+        }
+        IsoTools.IsoWorld map = UnityEngine.Object.FindObjectOfType<IsoTools.IsoWorld>();
+        Camera camera = map == null ? null : map.GetComponent<Camera>();
+        if (camera == null)
+        {
+            Console.WriteLine("No town map on the screen");
+            return;
+        }
+        Vector3 point = camera.WorldToScreenPoint(map.IsoToScreen(new Vector3(x + 0.5f, y + 0.5f, 0f)));
+        if (!camera.pixelRect.Contains(point))
+        {
+            Console.WriteLine("Tile " + x + "," + y + " is off the screen");
+            return;
+        }
+        EngineHost.SetMousePosition(point);
+        EngineHost.Step(FrameTime);
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Step(FrameTime);
+        EngineHost.SetMouseButton(0, false);
         EngineHost.Step(FrameTime);
     }
 

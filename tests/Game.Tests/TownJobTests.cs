@@ -48,8 +48,9 @@ namespace Game.Tests
             state.AddCoins(500, false);
             int houses = state.map.buildings.ToList().Count(b => b.buildingType == BuildingType.House);
 
-            // Shop, houses, the first house on sale and its pop-up's buy button start the build mode; a tap on a free
-            // tile of the build area puts the house there (KittyvilleBuildArea.Update), the confirm button builds it.
+            // Shop, houses, the first house on sale and its pop-up's buy button start the build mode; a tap on a tile
+            // (KittyvilleBuildArea.Update) where the starter house stands puts nothing there, a tap on a free one puts the
+            // house there, the confirm button builds it.
             Program.Run("call UIGameClock.KittyShopButtonPressed");
             Program.Run("call ShopScreen.BuildHousePressed");
             Assert.Equal(KittyvilleSceneFlow.BuildHouse, town.CurrentScreenFlow);
@@ -57,9 +58,13 @@ namespace Game.Tests
             Program.Run("call BuildingPopUp.OnBuildButtonPressed");
             KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
             Assert.True(area.gameObject.activeInHierarchy);
+            Building starter = state.map.buildings.ToList().First(b => b.buildingType == BuildingType.House);
+            Program.Run("tile " + starter.gridPositionX + " " + starter.gridPositionY);
+            Assert.Null(area.currentBuilding);
             int x = 0, y = 0;
             Assert.True(area.GetValidBuildPosition(1, 1, ref x, ref y));
-            area.CreateBuildingAtPosition("#house001", x, y, true);
+            Program.Run("tile " + x + " " + y);
+            Assert.NotNull(area.currentBuilding);
             town.buildHouseScreen.confirmHouseButton.onClick.Invoke();
             Program.Wait(3f);
 
