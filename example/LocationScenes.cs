@@ -21,6 +21,7 @@ public static class LocationScenes
         (typeof(SmoothieMakerController), "panic - smoothie"),
         (typeof(LocateTheItemController), "panic - locate the item"),
         (typeof(FirstFartController), "panic - first fart"),
+        (typeof(WireWorriesController), "panic - wire worries"),
     };
 
     public static void Register()
@@ -83,6 +84,7 @@ public static class LocationScenes
                 controller.clientVisuals = slots[0].GetComponent<CharacterVisuals>();
                 controller.friendVisuals = slots[1].GetComponent<CharacterVisuals>();
             }
+            StoryNodeGames(root, conversation);
             // The game machines wait hidden until a story shows them.
             foreach (FruitMachine machine in scene.GetRootGameObjects().SelectMany(go => go.GetComponentsInChildren<FruitMachine>(true)))
             {
@@ -121,6 +123,35 @@ public static class LocationScenes
             rounds.lightsArray = Enumerable.Range(1, 3).Select(i => Child(rounds.uiParentRT.gameObject, "Light " + i)).ToArray();
             rounds.lightOnImageArray = rounds.lightsArray.Select(light => Child(light, "On", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         }, typeof(UIGameRounds));
+    }
+
+    // The love meters that a story's love change slides in (the client's and the other character's, as the slots
+    // name them), each with its slide clip and its hearts and clouds; the handlers of the story-node games beside
+    // the conversation (the lie wheel beside the love meters it hides, the scenario's wheel beside the conversation
+    // tools, the pinball machine under the root, the topic machines), each on the scene's own machine.
+    static void StoryNodeGames(LocationSceneRoot root, SceneConversationHandler conversation)
+    {
+        SceneLoveScoreController love = conversation.loveScoreController;
+        love.characterLoveScoreItemsArray = new[] { ("client", root.commonUI.moodBarClient), ("friend", root.commonUI.moodBarPartner) }.Select(meter =>
+        {
+            OfficeScene.LoveMeter(meter.Item2);
+            SceneCharacterLoveScoreItems items = new SceneCharacterLoveScoreItems { identifier = meter.Item1, loveMeter = meter.Item2 };
+            items.loveMeterAnimationSlideInName = meter.Item1 + "MoodBarSlideIn";
+            Clips(meter.Item2.gameObject.AddComponent<AnimationPlayer>(), items.loveMeterAnimationSlideInName);
+            items.positiveEffects = meter.Item1 == "friend" ? root.candidatePositiveEffects : Under<PositiveScoringEffects>(root, "clientPositiveEffects");
+            items.negativeEffects = meter.Item1 == "friend" ? root.candidateNegativeEffects : Under<NegativeScoringEffects>(root, "clientNegativeEffects");
+            return items;
+        }).ToArray();
+        root.commonUI.loveScoreController = love;
+        SceneWheelOfMisfortuneHandler lie = love.gameObject.AddComponent<SceneWheelOfMisfortuneHandler>();
+        lie.conversationTools = conversation.conversationTools;
+        lie.wheelOfFortune = root.commonUI.wheelOfFortune;
+        SceneScenarioHandler scenario = conversation.conversationTools.gameObject.AddComponent<SceneScenarioHandler>();
+        scenario.scenarioScoringBar = root.commonUI.scenarioScoringBar;
+        scenario.wheelOfDestiny = root.commonUI.wheelOfFortune;
+        scenario.loveScoreController = love;
+        Under<ScenePinballMachineHandler>(root, "Pinball");
+        conversation.gameObject.AddComponent<SceneFruitMachineHandler>().fruitMachine = root.friendReconciliationController.fruitMachine;
     }
 
     // The location mini-games' prefabs beyond their filled fields; registered after the plain prefabs, so these win.

@@ -410,7 +410,9 @@ namespace Game.Tests
             GameState gameState = GameWorld.GameState;
             // As the debug scenario list queues a partner panic, with no story named: the game picks the first.
             gameState.doPanicScenarioList.Add(true);
-            CoupleAtLocation(LocationSceneFlow.PartnerChat);
+            CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
+            int clientLove = couple.character1.Relationships.loveScore;
+            int partnerLove = couple.character2.Relationships.loveScore;
             // The pipe game: while kitty points at the answers (the first panic ever), the player tries them in turn.
             int picks = 0;
             PlayUntil("Kittyville", 120f, () =>
@@ -427,6 +429,10 @@ namespace Game.Tests
             Assert.InRange(picks, 1, 3);
             Assert.Equal("panic - pipe problems", gameState.lastPanicScenario);
             Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.partnerPanicEvents));
+            // The win raised both partners' love, which counts as a successful panic.
+            Assert.True(couple.character1.Relationships.loveScore > clientLove);
+            Assert.True(couple.character2.Relationships.loveScore > partnerLove);
+            Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.successfulPartnerPanics, StatStrings.weeklyMissionsGroupName));
             // The game was won: it is tracked at the partner's difficulty.
             Assert.Equal(1, gameState.player.miniGameTracking.GetNumberOfMiniGamesAtLevel(MiniGameHelper.GetDifficulty()));
             Assert.Empty(exceptions);
