@@ -128,7 +128,8 @@ public static class LocationScenes
     // The love meters that a story's love change slides in (the client's and the other character's, as the slots
     // name them), each with its slide clip and its hearts and clouds; the handlers of the story-node games beside
     // the conversation (the lie wheel beside the love meters it hides, the scenario's wheel beside the conversation
-    // tools, the pinball machine under the root, the topic machines), each on the scene's own machine.
+    // tools, the pinball machine under the root, the topic machines), each on the scene's own machine; the partner
+    // chat's date picker.
     static void StoryNodeGames(LocationSceneRoot root, SceneConversationHandler conversation)
     {
         SceneLoveScoreController love = conversation.loveScoreController;
@@ -152,6 +153,37 @@ public static class LocationScenes
         scenario.loveScoreController = love;
         Under<ScenePinballMachineHandler>(root, "Pinball");
         conversation.gameObject.AddComponent<SceneFruitMachineHandler>().fruitMachine = root.friendReconciliationController.fruitMachine;
+        BingoMachine(root.partnerChatController.bingoBallsHandler.bingoBalls);
+        // The partner chat's date picker (for hypnotherapy) is made as the office's.
+        UIScheduleDatePicker picker = root.partnerChatController.schedulePicker.scheduleDatePicker;
+        TownScene.SchedulePage(picker.uiSchedulePage);
+        picker.confirmDateRT = Under<UnityEngine.UI.Image>(picker, "Confirm Date").rectTransform;
+        picker.otherCharacterHeaderRT = Under<UnityEngine.UI.Image>(picker, "Other Character Header").rectTransform;
+    }
+
+    // The bingo machine: its clips (the drum's entry and the exit), the middle button's light and presses, the couple's
+    // figures, the ball template (a button under a cover that breaks open, fading out as a whole).
+    static void BingoMachine(BingoBallsMachine machine)
+    {
+        Clips(machine.animPlayer, "LoveEggsEnter", "LoveEggsExit");
+        machine.middleButtonLight.gameObject.AddComponent<UnityEngine.UI.Image>();
+        machine.middleButton.onClick.AddListener(machine.StartButtonPressed);
+        machine.leftCharacterVisuals = BingoFigure(machine.leftCharacterVisuals);
+        machine.rightCharacterVisuals = BingoFigure(machine.rightCharacterVisuals);
+        BingoBall ball = machine.bingoBallPrefab;
+        ball.gameObject.AddComponent<CanvasGroup>();
+        ball.revealEffect.gameObject.AddComponent<CanvasGroup>();
+        ball.button.onClick.AddListener(ball.OnEggButtonPressed);
+    }
+
+    // A figure drawn in the machine, animated: in place of the plain one.
+    static UICharacterVisuals BingoFigure(UICharacterVisuals plain)
+    {
+        GameObject go = EngineHost.CreateSceneObject(plain.name, typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        go.transform.SetParent(plain.transform.parent, false);
+        UnityEngine.Object.DestroyImmediate(plain.gameObject);
+        Program.Figure(go.GetComponent<UICharacterVisuals>());
+        return go.GetComponent<UICharacterVisuals>();
     }
 
     // The location mini-games' prefabs beyond their filled fields; registered after the plain prefabs, so these win.

@@ -405,6 +405,47 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PartnersChatAboutOneOfTheClientsInterestsAndLoveEachOtherMore()
+        {
+            // As the debug scenario list queues a partner chat with no panic.
+            GameWorld.GameState.doPanicScenarioList.Add(false);
+            CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
+            int clientLove = couple.character1.Relationships.loveScore;
+            int partnerLove = couple.character2.Relationships.loveScore;
+            // The bingo machine: the player starts the drum and takes the interests ball (the drum's physics, which
+            // draws balls into the chute, is not run headless: the ball is taken through its own button); then picks
+            // an interest that the client has.
+            string said = null;
+            PlayUntil("Kittyville", () =>
+            {
+                BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
+                BingoBall interests = machine == null ? null : Array.Find(machine.GetComponentsInChildren<BingoBall>(), ball => ball.topic == "interests");
+                if (interests != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+                {
+                    machine.StartButtonPressed();
+                    interests.OnEggButtonPressed();
+                    return true;
+                }
+                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+                int own = choice == null ? -1 : Array.FindIndex(choice.buttons, b => b.gameObject.activeSelf && Array.IndexOf(couple.character1.Personality.hobbies, b.tag as string) >= 0);
+                if (own < 0)
+                {
+                    return false;
+                }
+                said = (string)choice.buttons[own].tag;
+                Program.Run("call UIChoiceBubble.Button" + (own + 1) + "Clicked");
+                return true;
+            });
+
+            Assert.NotNull(said);
+            Assert.Contains(said, couple.character1.Relationships.PartnerRelationship.topicsDiscussedInChat);
+            Assert.True(couple.character1.Relationships.loveScore > clientLove);
+            Assert.True(couple.character2.Relationships.loveScore > partnerLove);
+            Assert.Equal(1, GameWorld.GameState.stats.GetIntStatValue(StatStrings.partnerChatEvents));
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void TheFirstPartnerPanicIsAPipeProblemThatThePlayerFixesByPickingTheMissingSection()
         {
             GameState gameState = GameWorld.GameState;
