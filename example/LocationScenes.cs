@@ -154,6 +154,7 @@ public static class LocationScenes
         Under<ScenePinballMachineHandler>(root, "Pinball");
         conversation.gameObject.AddComponent<SceneFruitMachineHandler>().fruitMachine = root.friendReconciliationController.fruitMachine;
         BingoMachine(root.partnerChatController.bingoBallsHandler.bingoBalls);
+        Wheel(root.commonUI.wheelOfFortune);
         // The partner chat's date picker (for hypnotherapy) is made as the office's.
         UIScheduleDatePicker picker = root.partnerChatController.schedulePicker.scheduleDatePicker;
         TownScene.SchedulePage(picker.uiSchedulePage);
@@ -174,6 +175,35 @@ public static class LocationScenes
         ball.gameObject.AddComponent<CanvasGroup>();
         ball.revealEffect.gameObject.AddComponent<CanvasGroup>();
         ball.button.onClick.AddListener(ball.OnEggButtonPressed);
+    }
+
+    // The wheel (of misfortune, of destiny): its entry clip; twelve segments and six larger ones on the turning pivot,
+    // a peg on the rim at each segment's edge (a unit and a half from the centre, as the arrow's reach is counted in
+    // world units); the arrow above the top peg, a trigger on its own body, that the pegs tick past.
+    static void Wheel(WheelOfFortune wheel)
+    {
+        Clips(wheel.gameObject.AddComponent<AnimationPlayer>(), "Wheel Enter");
+        wheel.wheel.wheel = wheel;
+        Transform pivot = wheel.wheel.pivot;
+        wheel.segmentArray = Segments(pivot, 12);
+        wheel.smallerSegmentArray = Segments(pivot, 6);
+        for (int i = 0; i < 12; i++)
+        {
+            GameObject peg = Child(pivot.gameObject, "Peg " + (i + 1), typeof(CircleCollider2D));
+            peg.transform.localPosition = Quaternion.Euler(0f, 0f, i * 30f) * new Vector3(0f, 1.5f, 0f);
+            peg.GetComponent<CircleCollider2D>().radius = 0.1f;
+        }
+        wheel.arrow.wheel = wheel;
+        wheel.arrow.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+        wheel.arrow.gameObject.AddComponent<CircleCollider2D>().radius = 0.3f;
+        wheel.arrow.GetComponent<CircleCollider2D>().isTrigger = true;
+        wheel.arrow.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+    }
+
+    static WheelOfFortuneSegment[] Segments(Transform pivot, int count)
+    {
+        GameObject ring = Child(pivot.gameObject, count + " Segments");
+        return Enumerable.Range(1, count).Select(i => Under<WheelOfFortuneSegment>(ring.transform, "Segment " + i)).ToArray();
     }
 
     // A figure drawn in the machine, animated: in place of the plain one.

@@ -613,6 +613,7 @@ namespace UnityEngine
                 try
                 {
                     SendToAll("FixedUpdate");
+                    Physics2D.SendTriggers();
                     RunCoroutines(0);
                 }
                 finally

@@ -51,6 +51,10 @@ namespace UnityEngine
         {
             c.m_GameObject = this;
             m_Components.Add(c);
+            if (c is Collider2D)
+            {
+                Physics2D.s_Colliders.Add((Collider2D)c);
+            }
         }
 
         public Transform transform

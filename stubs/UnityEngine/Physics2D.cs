@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): 2D physics bodies and colliders as holders of values.
 // There is no physics simulation headless: bodies keep the velocities they are given and do not move on their
-// own, no contacts happen, and Physics2D queries hit nothing.
+// own, no collisions happen, and Physics2D queries hit nothing. Triggers are found from the colliders' shapes where
+// their transforms put them: after each fixed step, a pair that has come to overlap (one a trigger, one on a body)
+// sends OnTriggerEnter2D to the scripts of both objects, as Unity's physics does.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -240,6 +242,36 @@ namespace UnityEngine
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             return new RaycastHit2D();
+        }
+
+        internal static readonly List<Collider2D> s_Colliders = new List<Collider2D>();
+        static readonly HashSet<KeyValuePair<Collider2D, Collider2D>> s_Touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+
+        internal static void SendTriggers()
+        {
+            s_Colliders.RemoveAll(c => c.m_Destroyed);
+            List<Collider2D> colliders = s_Colliders.FindAll(c => c.enabled && !c.gameObject.m_IsPrefab && c.gameObject.activeInHierarchy);
+            HashSet<KeyValuePair<Collider2D, Collider2D>> touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+            for (int i = 0; i < colliders.Count; i++)
+            {
+                for (int j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider2D a = colliders[i], b = colliders[j];
+                    KeyValuePair<Collider2D, Collider2D> pair = new KeyValuePair<Collider2D, Collider2D>(a, b);
+                    if ((a.isTrigger || b.isTrigger) && (a.GetComponentInParent<Rigidbody2D>() != null || b.GetComponentInParent<Rigidbody2D>() != null)
+                        && !s_Ignored.Contains(pair) && !s_Ignored.Contains(new KeyValuePair<Collider2D, Collider2D>(b, a)) && a.Distance(b).distance <= 0f)
+                    {
+                        touching.Add(pair);
+                        if (!s_Touching.Contains(pair))
+                        {
+                            a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
+                            b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+                        }
+                    }
+                }
+            }
+            s_Touching.Clear();
+            s_Touching.UnionWith(touching);
         }
 
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore)

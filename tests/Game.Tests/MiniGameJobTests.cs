@@ -446,6 +446,75 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALieAboutTheChoresIsSpunOnTheWheelOfMisfortuneAndItsOutcomeMovesLove()
+        {
+            GameWorld.GameState.doPanicScenarioList.Add(false);
+            CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
+            int partnerLove = couple.character2.Relationships.loveScore;
+            // The chores ball (taken as in the chat about interests), the lie, then the wheel: the player drags it round
+            // a quarter turn a second and lets go, and goes on from its result.
+            bool spun = false;
+            bool? won = null;
+            PlayUntil("Kittyville", () =>
+            {
+                BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
+                BingoBall chores = machine == null ? null : Array.Find(machine.GetComponentsInChildren<BingoBall>(), ball => ball.topic == "chores");
+                if (chores != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+                {
+                    machine.StartButtonPressed();
+                    chores.OnEggButtonPressed();
+                    return true;
+                }
+                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+                int lie = choice == null ? -1 : Array.FindIndex(choice.buttons, b => b.gameObject.activeSelf && "lie".Equals(b.tag));
+                if (lie >= 0)
+                {
+                    Program.Run("call UIChoiceBubble.Button" + (lie + 1) + "Clicked");
+                    return true;
+                }
+                WheelOfFortune wheel = UnityEngine.Object.FindObjectOfType<WheelOfFortune>();
+                if (wheel == null)
+                {
+                    return false;
+                }
+                if (wheel.continueButton.gameObject.activeSelf)
+                {
+                    won = wheel.wheelCenterLampImage.color == wheel.goodColor || wheel.wheelCenterLampImage.color == wheel.fabulousColor;
+                    Program.Run("call WheelOfFortune.ContinueButtonPressed");
+                    return true;
+                }
+                if (spun || !wheel.wheel.enabled)
+                {
+                    return false;
+                }
+                WheelOfFortuneWheel face = wheel.wheel;
+                Func<float, UnityEngine.EventSystems.PointerEventData> at = angle => new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)
+                {
+                    pointerCurrentRaycast = new UnityEngine.EventSystems.RaycastResult
+                    {
+                        gameObject = face.gameObject,
+                        screenPosition = Camera.main.WorldToScreenPoint(face.transform.position + Quaternion.Euler(0f, 0f, angle) * Vector3.up),
+                    },
+                };
+                face.OnPointerDown(at(0f));
+                for (int frame = 1; frame <= 6; frame++)
+                {
+                    EngineHost.Step(1f / 30f);
+                    ((UnityEngine.EventSystems.IDragHandler)face).OnDrag(at(-20f * frame));
+                }
+                face.OnPointerUp(at(-120f));
+                spun = true;
+                return true;
+            });
+
+            Assert.True(spun);
+            Assert.NotNull(won);
+            Assert.Equal(won.Value, couple.character2.Relationships.loveScore > partnerLove);
+            Assert.Contains("chores", couple.character1.Relationships.PartnerRelationship.topicsDiscussedInChat);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void TheFirstPartnerPanicIsAPipeProblemThatThePlayerFixesByPickingTheMissingSection()
         {
             GameState gameState = GameWorld.GameState;
