@@ -151,6 +151,21 @@ public static class LocationScenes
 
         root.affairController.storyName = "affair resolution";
 
+        // The level-up talks' gift box: one handler of the gift nodes, which it takes for the story manager as it wakes,
+        // shared by the engagement, the wedding and happy ever after.
+        SceneGiftHandler gifts = Under<SceneGiftHandler>(root, "Gifts");
+        SceneGiftHandler Shared(SceneGiftHandler own)
+        {
+            if (own != null)
+            {
+                UnityEngine.Object.DestroyImmediate(own.gameObject);
+            }
+            return gifts;
+        }
+        root.engagementController.giftHandler = Shared(root.engagementController.giftHandler);
+        root.weddingController.giftHandler = Shared(root.weddingController.giftHandler);
+        root.happyEverAfterController.giftHandler = Shared(root.happyEverAfterController.giftHandler);
+
         // The town inspection: its story, and its own date picker for the next inspection, with its schedule page as the
         // town's.
         root.townInspectionController.storyName = "town inspection";
@@ -198,17 +213,25 @@ public static class LocationScenes
         picker.otherCharacterHeaderRT = Under<UnityEngine.UI.Image>(picker, "Other Character Header").rectTransform;
     }
 
-    // The town inspection's picks: three characters, or three couples (two figures each), each a choice button with its
-    // result icon.
+    // The town inspection's picks: three characters, or three couples (two figures each), each a choice button (a tap picks
+    // it) with its result icon.
     static void TownInspectionObjectsPrefab(GameObject go)
     {
         TownInspectionObjects objects = go.GetComponent<TownInspectionObjects>();
-        objects.characterButtons = Enumerable.Range(1, 3).Select(i => Part<UIChoiceButton>(objects.chooseCharacterRT, "Character " + i)).ToArray();
+        objects.characterButtons = Enumerable.Range(1, 3).Select(i => Pick(objects, objects.chooseCharacterRT, "Character " + i, i - 1)).ToArray();
         objects.characterButtonIcons = objects.characterButtons.Select(button => Part<UIImage>(button.transform, "Icon")).ToArray();
         objects.characterVisuals = Enumerable.Range(1, 3).Select(i => PictureFigure(objects.chooseCharacterRT, "Character Figure " + i)).ToArray();
-        objects.coupleButtons = Enumerable.Range(1, 3).Select(i => Part<UIChoiceButton>(objects.chooseCoupleRT, "Couple " + i)).ToArray();
+        objects.coupleButtons = Enumerable.Range(1, 3).Select(i => Pick(objects, objects.chooseCoupleRT, "Couple " + i, i - 1)).ToArray();
         objects.coupleButtonIcons = objects.coupleButtons.Select(button => Part<UIImage>(button.transform, "Icon")).ToArray();
         objects.coupleVisuals = Enumerable.Range(1, 6).Select(i => PictureFigure(objects.chooseCoupleRT, "Couple Figure " + i)).ToArray();
+    }
+
+    // A choice button that picks the index'th.
+    static UIChoiceButton Pick(TownInspectionObjects objects, Transform parent, string name, int index)
+    {
+        UIChoiceButton button = Part<UIChoiceButton>(parent, name, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button));
+        button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => objects.ButtonChosen(index));
+        return button;
     }
 
     static UICharacterVisuals PictureFigure(Transform parent, string name)

@@ -141,7 +141,7 @@ public static class MiniGamePrefabs
     }
 
     // Pachinko (the affair's new couple): a machine 4 units wide in world units, where its ball falls under the engine's
-    // gravity. Its enter clip; the dropper sweeping along the top, the ball spawning under it; the ball (a circle on a
+    // gravity. Its enter clip; the dropper sweeping along the top, the ball spawning under it, the drop button; the ball (a circle on a
     // body); the frame's walls and floor (bumpers); for each difficulty a board: six staggered rows of pegs (circles),
     // five bins along the bottom (triggers: the easy board has three good ones, the medium two, the hard one) with
     // separators (solid) between them; the peg's hit flash, the bonus coin, the cheat coin's clips, the cheat button.
@@ -154,6 +154,8 @@ public static class MiniGamePrefabs
         game.dropperPosMinX = -1.6f;
         game.dropperPosMaxX = 1.6f;
         game.dropperMovementCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+        game.dropBallButton.name = "Drop Heart";
+        game.dropBallButton.onClick.AddListener(game.DropButtonPressed);
         game.ballObject.AddComponent<Rigidbody2D>();
         game.ballObject.AddComponent<CircleCollider2D>().radius = 0.12f;
         GameObject frame = Child(go, "Frame");
@@ -218,7 +220,7 @@ public static class MiniGamePrefabs
     }
 
     // Thin ice (the affair's break-up): a grid of six by six tiles, 100 apart, each a button; the last column is the far
-    // bank (End tiles); the start spot left of the third tile of the first column, the end zone right of the grid; eight
+    // bank (End tiles), a tap on a tile moves onto it; the start spot left of the third tile of the first column, the end zone right of the grid; eight
     // highlight overlays and eight move arrows; the ice's sprites; its suspense music's sound group; the cheat button.
     static void ThinIceBoard(GameObject go)
     {
@@ -232,6 +234,7 @@ public static class MiniGamePrefabs
                 GameObject tile = Filled(tiles, "Ice " + (x + 1) + " " + (y + 1), typeof(Image), typeof(Button), typeof(ThinIceGameTile));
                 tile.transform.localPosition = new Vector3(-250f + 100f * x, 250f - 100f * y, 0f);
                 tile.GetComponent<ThinIceGameTile>().tileType = x == game.tilesX - 1 ? ThinIceGameTile.TileType.End : ThinIceGameTile.TileType.Regular;
+                tile.GetComponent<Button>().onClick.AddListener(tile.GetComponent<ThinIceGameTile>().Clicked);
                 game.tileArray[game.tilesX * x + y] = tile.GetComponent<ThinIceGameTile>();
             }
         }

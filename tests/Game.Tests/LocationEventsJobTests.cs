@@ -95,7 +95,7 @@ namespace Game.Tests
                 gamesPlayed.Add("residents");
                 UIChoiceButton[] buttons = picks.chooseCharacterRT.gameObject.activeInHierarchy ? picks.characterButtons : picks.coupleButtons;
                 string answer = logs.Last(line => buttons.Any(button => button.displayText.text.Contains(line.Split(" : ")[0]))).Split(" : ")[0];
-                picks.ButtonChosen(Array.FindIndex(buttons, button => !button.displayText.text.Contains(answer)));
+                Program.Run("click " + buttons.First(button => !button.displayText.text.Contains(answer)).name);
                 return true;
             }
             PachinkoGame pachinko = UnityEngine.Object.FindObjectOfType<PachinkoGame>();
@@ -104,7 +104,7 @@ namespace Game.Tests
                 // The player drops the heart as the dropper passes (or continues after a lost round) and watches it fall.
                 gamesPlayed.Add("pachinko");
                 bool drop = pachinko.dropBallText.text.StartsWith("Drop");
-                Program.Run("call PachinkoGame.DropButtonPressed");
+                Program.Run("click Drop Heart");
                 for (int frame = 0; drop && frame < 300 && !pachinko.resultsText.gameObject.activeInHierarchy; frame++)
                 {
                     EngineHost.Step(1f / 30f);
@@ -120,14 +120,15 @@ namespace Game.Tests
             {
                 // The player who knows the ice: the sound tile furthest across, one not stepped on first.
                 gamesPlayed.Add("thin ice");
-                ice.tileArray.Where(tile => tile.Button.interactable && !tile.isBadTile)
-                    .OrderByDescending(tile => Array.IndexOf(ice.tileArray, tile) / ice.tilesX).ThenBy(tile => tile.visited).First().Clicked();
+                Program.Run("click " + ice.tileArray.Where(tile => tile.Button.interactable && !tile.isBadTile)
+                    .OrderByDescending(tile => Array.IndexOf(ice.tileArray, tile) / ice.tilesX).ThenBy(tile => tile.visited).First().name);
                 return true;
             }
-            UIScheduleDatePicker picker = UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>();
-            if (picker != null && picker.GetComponentInParent<LocationSceneRoot>() != null)
+            TownInspectionController inspection = UnityEngine.Object.FindObjectOfType<TownInspectionController>();
+            UIScheduleDatePicker picker = inspection == null ? null : inspection.schedulePicker.scheduleDatePicker;
+            if (picker != null && picker.gameObject.activeInHierarchy)
             {
-                // A date: the first day the picker shows, at noon.
+                // The inspectors' next visit: the first day the picker shows, at noon.
                 picker.uiSchedulePage.uiSchedule.slots[12].Button.onClick.Invoke();
                 Program.Run("call UIScheduleDatePicker.ConfirmDate");
                 return true;
@@ -278,11 +279,12 @@ namespace Game.Tests
             Assert.True(again.specificDate.Date >= Now.Date.AddDays(4));
             Assert.Empty(exceptions);
         }
-        // A couple from the applicants, moved into a new house.
-        private static CharacterCouple MoveIn(GameState state, int x)
+        // A couple from the applicants, moved into a new house on the first free tile.
+        private static CharacterCouple MoveIn(GameState state)
         {
             CharacterCouple applicants = new CreateCharacters().MakeNewApplicantCouple(state);
-            state.MoveCoupleIntoBuilding(applicants, state.AddBuildingToKittyville(x, 5, Vector2.one, BuildingType.House, "#house001", true));
+            IntVector2 tile = Enumerable.Range(0, 400).Select(i => new IntVector2(i % 20, i / 20)).First(t => state.map.IsTileAvailable(t));
+            state.MoveCoupleIntoBuilding(applicants, state.AddBuildingToKittyville(tile.x, tile.y, Vector2.one, BuildingType.House, "#house001", true));
             return applicants;
         }
 
@@ -306,7 +308,7 @@ namespace Game.Tests
             Func<UIChoiceBubble, int> decide(string option) => bubble => Array.FindIndex(bubble.buttons, button => (string)button.tag == option);
 
             // The client ends it, stepping carefully over the thin ice: a good break-up.
-            Character lover = MoveIn(state, 3).character1;
+            Character lover = MoveIn(state).character1;
             Affair(couple.character1, lover);
             GoToLocation(couple.character1, lover, LocationSceneFlow.AffairResolution);
             PlayUntil("Kittyville", decide("endIt"));
@@ -317,7 +319,7 @@ namespace Game.Tests
             Assert.DoesNotContain(state.plannedEvents, e => e.eventType == PlannedEventType.AffairResolution);
 
             // Another affair: the lovers drop five hearts; three that land well make them a new couple, none make enemies.
-            Character secondLover = MoveIn(state, 7).character1;
+            Character secondLover = MoveIn(state).character1;
             Affair(couple.character2, secondLover);
             GoToLocation(couple.character2, secondLover, LocationSceneFlow.AffairResolution);
             PlayUntil("Kittyville", decide("together"));
