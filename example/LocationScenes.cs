@@ -281,6 +281,12 @@ public static class LocationScenes
     static void Wheel(WheelOfFortune wheel)
     {
         Clips(wheel.gameObject.AddComponent<AnimationPlayer>(), "Wheel Enter");
+        // The centre lamp's colour for each kind of segment the arrow stops on.
+        wheel.fabulousColor = new Color(1f, 0.4f, 0.8f);
+        wheel.goodColor = new Color(0.3f, 0.8f, 0.3f);
+        wheel.neutralColor = new Color(1f, 0.9f, 0.2f);
+        wheel.poorColor = new Color(1f, 0.6f, 0.2f);
+        wheel.badColor = new Color(0.9f, 0.2f, 0.2f);
         wheel.wheel.wheel = wheel;
         Transform pivot = wheel.wheel.pivot;
         wheel.segmentArray = Segments(pivot, 12);
