@@ -1,6 +1,6 @@
 // The level-1 intro as the program joins it: from StartGame through the progression screen's messages, the avatar's
 // creation, the first type bought, the first couple's applications and their moving in, to the save the intro
-// makes at its end, with no exception logged.
+// makes at its end, with no exception logged; then the map's tutorial that follows it opens the clock's shop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,10 +54,11 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void TheIntroCreatesTheAvatarMovesTheFirstCoupleInAndSaves()
+        private const string tap = "call ProgressionScreen.FullscreenButtonPressed";
+
+        // From the title through the progression screen's first messages and the avatar's creation.
+        private static void CreateTheAvatar()
         {
-            const string tap = "call ProgressionScreen.FullscreenButtonPressed";
             const string next = "call CreateCharacterFlow.NextScreen";
             Run("call TitleSceneRoot.StartGame", "wait 20", tap, "wait 1", tap, "wait 1");
 
@@ -71,18 +72,35 @@ namespace Game.Tests
                 Run("call CreateScreenPersonality.ChooseLeft", next);
             }
             Run("call CreateScreenAreYouSure.Continue", "wait 2", next, next, next, next, "wait 1");
+        }
+
+        // The first type bought brings the first couple's application.
+        private static void BuyTheFirstType()
+        {
+            Run(tap, "wait 1", tap, "wait 1", tap, "wait 1", "click Website Hippy", "call StereotypeShop.OnConfirmPurchase", "wait 3",
+                "click Confirm Website", "wait 1");
+        }
+
+        // The applicants move into the empty house; the intro's last message follows.
+        private static void MoveTheApplicantsIn()
+        {
+            Run(tap, "wait 1", "call CoupleComparisonScreen.MoveInButtonPressed", "click #house001(Clone)", "wait 5", tap, "wait 1");
+        }
+
+        [Fact]
+        public void TheIntroCreatesTheAvatarMovesTheFirstCoupleInAndSaves()
+        {
+            CreateTheAvatar();
             Player player = GameWorld.GameState.player;
             Assert.Equal("Anna Lee", player.avatar.GetDisplayName());
             Assert.Equal(2, player.avatar.outerTypeNumber);
             Assert.Equal(3, player.avatar.innerTypeNumber);
             Assert.True(player.coins > 0);
 
-            // The first type bought brings the first couple's application; they move into the empty house.
-            Run(tap, "wait 1", tap, "wait 1", tap, "wait 1", "click Website Hippy", "call StereotypeShop.OnConfirmPurchase", "wait 3",
-                "click Confirm Website", "wait 1");
+            BuyTheFirstType();
             Assert.Contains(StereoType.Hippy, player.progression.unlockedSterotypes);
             CharacterCouple couple = Assert.Single(GameWorld.GameState.pendingCouples);
-            Run(tap, "wait 1", "call CoupleComparisonScreen.MoveInButtonPressed", "click #house001(Clone)", "wait 5", tap, "wait 1");
+            MoveTheApplicantsIn();
             Assert.Empty(GameWorld.GameState.pendingCouples);
             Assert.Contains(couple, GameWorld.GameState.couples);
             Assert.True(player.progression.hasCompletedInitialSetup);
@@ -93,6 +111,22 @@ namespace Game.Tests
             Assert.True(saved.gameState.player.progression.hasCompletedInitialSetup);
             Assert.Equal("Anna Lee", saved.gameState.player.avatar.GetDisplayName());
             Assert.Equal(couple.character1.GetDisplayName(), saved.gameState.couples[0].character1.GetDisplayName());
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void ThePlayedIntroEndsWithTheClocksShopButtonInteractable()
+        {
+            CreateTheAvatar();
+            BuyTheFirstType();
+            MoveTheApplicantsIn();
+            UIGameClock clock = UnityEngine.Object.FindObjectOfType<UIGameClock>();
+            Assert.False(clock.shopButton.interactable);
+
+            // The map's tutorial follows the intro; its last part opens the shop at the clock.
+            Assert.Equal("#tutFirstMap1", Top.Instance.Kitty.CurrentTutorialKey);
+            Run("wait 2", "call TopKittyMessage.ContinueButtonPressed", "wait 1", "call TopKittyMessage.ContinueButtonPressed", "wait 1");
+            Assert.True(clock.shopButton.interactable);
             Assert.Empty(exceptions);
         }
     }

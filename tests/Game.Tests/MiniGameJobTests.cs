@@ -89,8 +89,8 @@ namespace Game.Tests
             CoupleAtLocation(LocationSceneFlow.PartnerChat);
         }
 
-        // The player, once a second: the mini-game's move if it asks for one; else closes kitty's messages, reads on,
-        // takes the first choice; until the scene is the one expected.
+        // The player, once a second: closes kitty's tutorial first; the mini-game's move if it asks for one; else closes
+        // kitty's messages, reads on, takes the first choice; until the scene is the one expected.
         private void PlayUntil(string sceneName, Func<bool> gameMove)
         {
             PlayUntil(sceneName, 200f, gameMove);
@@ -102,7 +102,11 @@ namespace Game.Tests
             while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
             {
                 ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
-                if (gameMove())
+                if (!string.IsNullOrEmpty(Top.Instance.Kitty.CurrentTutorialKey))
+                {
+                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                }
+                else if (gameMove())
                 {
                 }
                 else if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)

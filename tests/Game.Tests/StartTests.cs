@@ -79,8 +79,10 @@ namespace Game.Tests
         [Fact]
         public void TheNewDaySaveIsContinuedFromTheNextBootsTitle()
         {
+            // The first evening's tutorials: the end of the day, then the kitty feed, whose button the player taps.
             foreach (string line in new[] { "call TitleSceneRoot.StartGame", "wait 20", "call UIGameClock.SkipTimeButtonPressed", "wait 15",
-                "call TopKittyMessage.ContinueButtonPressed", "wait 3", "call UIGameClock.SkipTimeButtonPressed", "wait 15" })
+                "call TopKittyMessage.ContinueButtonPressed", "wait 3", "call TutorialController.TutorialButtonPressed", "wait 1",
+                "call UIGameClock.SkipTimeButtonPressed", "wait 15" })
             {
                 Program.Run(line);
             }
