@@ -179,7 +179,11 @@ namespace Game.Tests
             Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
             Assert.True(town.progressionScreen.unlockScreen.gameObject.activeInHierarchy);
 
-            Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
+            // One tap an unlock of the level (progression.csv), then back to the map.
+            for (int tap = 0; tap < 10 && town.CurrentScreenFlow != KittyvilleSceneFlow.Kittyville; tap++)
+            {
+                Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
+            }
             Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
             Assert.Empty(exceptions);
         }
