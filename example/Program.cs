@@ -83,6 +83,7 @@ public static class Program
             // The sprite maker's camera draws into its render texture; the texture it reads that back into is made at run time.
             top.spriteMaker.currentRTex = new RenderTexture(512, 512, 24);
             top.spriteMaker.currentRTexAsTex2D = null;
+            Loading(top.loadingScreen);
             // The options screen's music, effects and voice volume steppers.
             EngineHost.CreateSceneObject<UIAudioControl>("Audio Control").transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
             AddVocalTools(EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root"));
@@ -228,6 +229,21 @@ public static class Program
         { "True Love Scene Layout", typeof(LocationLevelUpLayout) }, { "Audio/House Ambient Audio 1", typeof(AudioSource) },
     };
 
+    // The loading screen, a UI screen (the location snapshot's frame): the camera sequence's figure with its image layers,
+    // its three console lines, six sequence icons and three progress hearts, its camera image (a UI element); the main
+    // window's cover image; the friends list's row template.
+    static void Loading(LoadingScreen loading)
+    {
+        loading.gameObject.AddComponent<RectTransform>();
+        loading.cameraImage = loading.cameraImage.gameObject.AddComponent<RectTransform>();
+        Figure(loading.uiCharacterVisualsPrefab);
+        loading.consoleLines = Items<LoadingScreenConsoleLine>(loading.clientDetailsScreen.transform, "Console Line", 3, null);
+        loading.sequenceIcons = Parts<Image>(loading.clientDetailsScreen.transform, "Sequence Icon", 6);
+        loading.progressHearts = Parts<Image>(loading.clientDetailsScreen.transform, "Progress Heart", 3).Select(heart => heart.gameObject).ToArray();
+        loading.mainWindow.cover.gameObject.AddComponent<Image>();
+        loading.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
+    }
+
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
     static void AddVocalTools(Component root)
     {
@@ -297,6 +313,7 @@ public static class Program
     {
         if (s_CharacterArt == null)
         {
+            SpreadsheetDatabase.Instance.Initialise();   // the title's figure is made before Top reads the tables
             IEnumerable<string> tables = "eyebrows eyes mouths faces bodies noses facial_hair make_up".Split(' ').Concat(
                 "hairstyles clothing_inner clothing_outer accessories_body accessories_hair glasses earrings".Split(' ')
                 .SelectMany(t => new[] { t + "_male", t + "_female" }));
