@@ -93,7 +93,11 @@ public static class Program
         {
             // The town's camera, whose parts the scene's fields point at (KittyvilleInput, the road builder, the
             // clock), and the root, whose object also runs the simulation and the tutorials.
-            EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController));
+            GameObject camera = EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController), typeof(VHSPostProcessEffect));
+            // The map's VHS effect is the camera's own.
+            CameraEffectController effects = camera.GetComponent<CameraEffectController>();
+            UnityEngine.Object.DestroyImmediate(effects.mapVHSEffect.gameObject);
+            effects.mapVHSEffect = camera.GetComponent<VHSPostProcessEffect>();
             GameObject root = EngineHost.CreateSceneObject(typeof(KittyvilleSceneRoot).Name, typeof(KittyvilleSceneRoot), typeof(GameSimulationController), typeof(KittyvilleSceneTutorials));
             AddVocalTools(root.transform);
             // The road art: one blank tile template; road tiles show a sprite and keep their template.
@@ -255,7 +259,7 @@ public static class Program
 
     // Count copies of one scene item (a list's buttons, a screen's figures) under the parent: the first made in the
     // scene and filled as the scene holds it, the others copies of it.
-    static T[] Items<T>(Component parent, string name, int count, Action<T> make) where T : Component
+    public static T[] Items<T>(Component parent, string name, int count, Action<T> make) where T : Component
     {
         T first = (T)EngineHost.CreateSceneObject(typeof(T), name);
         make?.Invoke(first);

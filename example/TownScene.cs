@@ -4,8 +4,8 @@
 // positions in a row; the live feed's templates, each an element of the feed that grows in and fades out; the
 // building shop's up and down arrows of its three sort buttons; each building prefab's south-west view, its art and
 // its size on the map from its houses/places row (the other views are left out, so the building keeps that one).
-// Also the ground (fences, the shade outside the town, the obstacles), the gift shop's tabs and list, and the eviction
-// screen's walk clips.
+// Also the ground (fences, the shade outside the town, the obstacles), the gift shop's tabs and list, the eviction
+// screen's walk clips, the location pop-up's resident buttons and the help screen's entries.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -53,6 +53,12 @@ public static class TownScene
         UILocationPopup popup = root.GetComponentInChildren<KittyvilleMapOverlay>(true).uiLocationPopup;
         SetField(popup, "characterEntryPrefab", EngineHost.CreatePrefab("Location Popup Character", typeof(RectTransform), typeof(UILocationPopupCharacter)));
         SetField(popup, "sharedActivityPrefab", EngineHost.CreatePrefab("Location Popup Shared Activity", typeof(RectTransform), typeof(UILocationPopupSharedActivity)));
+        // Each resident's entry in them is a button that opens that resident (UILocationPopupCharacter.Pressed).
+        UILocationPopupSharedActivity shared = Field<GameObject>(popup, "sharedActivityPrefab").GetComponent<UILocationPopupSharedActivity>();
+        foreach (UILocationPopupCharacter resident in new[] { Field<GameObject>(popup, "characterEntryPrefab").GetComponent<UILocationPopupCharacter>(), shared.characterPopup1, shared.characterPopup2 })
+        {
+            resident.gameObject.AddComponent<Button>().onClick.AddListener(resident.Pressed);
+        }
         // Its empty-location note (the text's parent, shown or hidden) holds the text and the applicants button.
         Image empty = Child<Image>(popup, "Empty Location");
         popup.emptyLocationText.transform.SetParent(empty.transform, false);
@@ -122,6 +128,21 @@ public static class TownScene
             UIGiftShopItem row = EngineHost.CreatePrefab("Gift Shop Item", typeof(RectTransform), typeof(UIGiftShopItem)).GetComponent<UIGiftShopItem>();
             shop.itemsPage.itemPrefab = row;
             row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
+        }
+        // The help screen's list: four entries, each a button (its backing pink or grey) that takes its event to its
+        // location, and a compare button.
+        town.helpCharacterScreen.entryArray = Program.Items<HelpCharacterScreenItem>(town.helpCharacterScreen, "Help Entry", 4, entry =>
+        {
+            Object.DestroyImmediate(entry.button.gameObject);
+            UIImage backing = EngineHost.CreateSceneObject<UIImage>("Help Entry Button");
+            backing.transform.SetParent(entry.transform, false);
+            entry.button = backing.gameObject.AddComponent<Button>();
+            entry.button.onClick.AddListener(entry.EventButtonClicked);
+            entry.compareButton.onClick.AddListener(entry.ShowComparisonButtonClicked);
+        });
+        for (int i = 0; i < town.helpCharacterScreen.entryArray.Length; i++)
+        {
+            town.helpCharacterScreen.entryArray[i].button.name = "Help Entry " + (i + 1);
         }
         UILiveFeed feed = root.GetComponentInChildren<UILiveFeed>(true);
         SetField(feed, "timelinePostPrefab", FeedItem<UISocialTimelineCharacterPost>("Live Feed Post"));
@@ -205,6 +226,11 @@ public static class TownScene
     static T FeedItem<T>(string name) where T : Component
     {
         return EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(LayoutElement), typeof(CanvasGroup), typeof(UILiveFeedElement), typeof(T)).GetComponent<T>();
+    }
+
+    static T Field<T>(object owner, string name)
+    {
+        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
     }
 
     static void SetField(object owner, string name, object value)

@@ -1,0 +1,38 @@
+// The town's ways into Kitty Towers and to a location as the program joins them, from a game whose intro is done: a new
+// game is started, the intro's end state is set by the game's own skip (ProgressionScreen.SkipInitialStartup) with its
+// first applicants moved into the starter house (GameState.MoveCoupleIntoBuilding), saved by the game, and continued
+// from the next boot's title.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class TownVisitsJobTests : TownGameTests
+    {
+        [Fact]
+        public void APartnerChatAtTheHouseIsTakenFromTheHelpScreenToItsLocation()
+        {
+            GameState state = GameWorld.GameState;
+            Building house = state.map.buildings.ToList().First(b => b.couple == couple);
+            state.gameSimulation.playerEventList.Add(new PlayerEvent { eventType = PlayerEventType.PartnerChat, location = house.townKey,
+                clientCharacterID = couple.character1.GetCharacterID(), otherCharacterID = couple.character2.GetCharacterID() });
+            state.currentBuilding = house;
+            town.Flow(KittyvilleSceneFlow.HelpCharacter);
+
+            // The help screen's first entry takes its event: the camera's snapshot of the house, the loading screen's
+            // camera sequence for the client, the location scene, then the loading screen closes.
+            Program.Run("click Help Entry 1");
+            Program.Wait(3f);
+            Assert.True(Top.Instance.loadingScreen.gameObject.activeSelf);
+            Assert.Equal(couple.character1.GetDisplayName(), Top.Instance.loadingScreen.clientName.text);
+            Program.Wait(10f);
+            Assert.Equal("Location", SceneManager.GetActiveScene().name);
+            Assert.False(Top.Instance.loadingScreen.gameObject.activeSelf);
+            Assert.Same(couple.character1, state.client);
+            Assert.Equal(4, Top.Instance.innerFlow);
+            Assert.Empty(exceptions);
+        }
+    }
+}
