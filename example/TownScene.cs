@@ -5,7 +5,7 @@
 // building shop's up and down arrows of its three sort buttons; each building prefab's south-west view, its art and
 // its size on the map from its houses/places row (the other views are left out, so the building keeps that one).
 // Also the ground (fences, the shade outside the town, the obstacles), the gift shop's tabs and list, the eviction
-// screen's walk clips, the location pop-up's resident buttons and the help screen's entries.
+// screen's walk clips, the location pop-up's resident buttons, the help screen's entries and Kitty Towers' lobby.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -109,11 +109,12 @@ public static class TownScene
         evict.reputationChangeText.transform.SetParent(Child<Image>(evict.reputationCanvasGroup, "Reputation Change").transform, false);
         // A name badge shows the player's avatar (a figure drawn in the UI, with its animator and animation) and a colour
         // for each reputation level.
-        foreach (NameBadge badge in root.GetComponentsInChildren<NameBadge>(true))
+        foreach (NameBadge badge in root.GetComponentsInChildren<NameBadge>(true).Append(town.kittyHQScreen.lobbyController.nameBadgePrefab))
         {
             badge.characterVisualsPrefab = EngineHost.CreatePrefab("Name Badge Avatar", typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
             WeeklyScenes.Badge(badge);
         }
+        Lobby(town.kittyHQScreen);
         Ground(town);
         // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
         foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
@@ -149,6 +150,41 @@ public static class TownScene
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
         SetField(feed, "timelineJobAdvertPrefab", FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert"));
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
+    }
+
+    // Kitty Towers' lobby: three client slots, each a button that chooses its client, with the spot its speech bubble
+    // takes; the character that stands in a slot (a character's rig, its animator and animation); the new-village button
+    // in its own panel, shown or hidden; the avatar info's five traits and a colour for each reputation level.
+    static void Lobby(KittyHQScreen hq)
+    {
+        LobbyController lobby = hq.lobbyController;
+        for (int i = 0; i < lobby.clientGameObjects.Length; i++)
+        {
+            int client = i;
+            Button slot = Child<Button>(lobby, "Client " + (i + 1));
+            slot.gameObject.AddComponent<Image>();
+            slot.onClick.AddListener(() => lobby.ClientChosen(client));
+            new GameObject("Speech Bubble Position").transform.SetParent(slot.transform, false);
+            lobby.clientGameObjects[i] = slot.gameObject;
+        }
+        lobby.characterPrefab = EngineHost.CreatePrefab("Lobby Character", typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        LocationScenes.Rig(lobby.characterPrefab.GetComponent<CharacterVisuals>());
+        lobby.newVillageButton.transform.SetParent(Child<RectTransform>(lobby, "New Village").transform, false);
+        UIAvatarInfo avatar = lobby.avatarInfo;
+        avatar.personality = Enumerable.Range(1, 5).Select(i => Under<UIImage>(avatar, "Trait " + i)).ToArray();
+        avatar.personalityLabels = Enumerable.Range(1, 5).Select(i => Child<TMPro.TextMeshProUGUI>(avatar, "Trait Label " + i)).ToArray();
+        avatar.levelColour = lobby.nameBadgePrefab.levelColour;
+        // The friends leaderboard shows its table until a friend is picked for the comparison.
+        lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
+        // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
+        NewApplicationsScreen book = hq.blackBookScreen.newApplications;
+        UIApplicationsItem letter = EngineHost.CreatePrefab("Application Letter", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIApplicationsItem)).GetComponent<UIApplicationsItem>();
+        letter.GetComponent<Button>().onClick.AddListener(letter.OpenLetterPressed);
+        Program.Figure(letter.characterVisuals1);
+        Program.Figure(letter.characterVisuals2);
+        letter.stars1Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Star " + i)).ToArray();
+        letter.stars2Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Partner Star " + i)).ToArray();
+        book.mailItemPrefab = letter.gameObject;
     }
 
     // The town's ground (KittyvilleGrassGen, found by its type) on the town's iso world: the fence templates, tiles with
@@ -236,6 +272,14 @@ public static class TownScene
     static void SetField(object owner, string name, object value)
     {
         owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
+    }
+
+    // A scene object of that component, filled, under a parent.
+    static T Under<T>(Component parent, string name) where T : Component
+    {
+        T c = EngineHost.CreateSceneObject<T>(name);
+        c.transform.SetParent(parent.transform, false);
+        return c;
     }
 
     static T Child<T>(Component parent, string name) where T : Component

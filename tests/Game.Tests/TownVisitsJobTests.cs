@@ -12,6 +12,28 @@ namespace Game.Tests
     public class TownVisitsJobTests : TownGameTests
     {
         [Fact]
+        public void KittyTowersOpensFromTheClockAndItsAvatarInfoDeletesTheSaveIntoANewGame()
+        {
+            // The clock's Kitty Towers button zooms into the lobby, which shows the player's badge and info.
+            Program.Run("call UIGameClock.KittyTowersButtonPressed");
+            Program.Wait(3f);
+            Assert.Equal(KittyvilleSceneFlow.KittyTowers, town.CurrentScreenFlow);
+            Program.Run("call LobbyController.OpenAvatarInfo");
+            UIAvatarInfo info = town.kittyHQScreen.lobbyController.avatarInfo;
+            Assert.Equal(GameWorld.GameState.player.avatar.GetDisplayName(), info.characterName.text);
+
+            // Its delete button and the confirmation start a new game from the intro.
+            Program.Run("call UIAvatarInfo.OnDeleteButtonPressed");
+            Program.Run("call UIAvatarInfo.ConfirmDelete");
+            Program.Wait(20f);
+            KittyvilleSceneRoot newTown = Object.FindObjectOfType<KittyvilleSceneRoot>();
+            Assert.Equal(KittyvilleSceneFlow.Progression, newTown.CurrentScreenFlow);
+            Assert.False(GameWorld.GameState.player.progression.hasCompletedInitialSetup);
+            Assert.Empty(GameWorld.GameState.couples);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void APartnerChatAtTheHouseIsTakenFromTheHelpScreenToItsLocation()
         {
             GameState state = GameWorld.GameState;
