@@ -86,6 +86,7 @@ public static class Program
             // The sprite maker's camera draws into its render texture; the texture it reads that back into is made at run time.
             top.spriteMaker.currentRTex = new RenderTexture(512, 512, 24);
             top.spriteMaker.currentRTexAsTex2D = null;
+            Loading(top.loadingScreen);
             // The options screen's music, effects and voice volume steppers.
             EngineHost.CreateSceneObject<UIAudioControl>("Audio Control").transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
             AddVocalTools(EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root"));
@@ -95,11 +96,15 @@ public static class Program
         {
             // The town's camera, whose parts the scene's fields point at (KittyvilleInput, the road builder, the
             // clock), and the root, whose object also runs the simulation and the tutorials.
-            GameObject camera = EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController));
+            GameObject camera = EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController), typeof(VHSPostProcessEffect));
             // The map's tiles at the camera's scale (its zoom runs from 3.2 to 9.6 units): a tile is half a unit high, so
             // the new town fills the closest view and the largest town fits in the farthest.
             IsoTools.IsoWorld isoWorld = camera.GetComponent<IsoTools.IsoWorld>();
             isoWorld.tileSize = isoWorld.tileHeight = 0.5f;
+            // The map's VHS effect is the camera's own.
+            CameraEffectController effects = camera.GetComponent<CameraEffectController>();
+            UnityEngine.Object.DestroyImmediate(effects.mapVHSEffect.gameObject);
+            effects.mapVHSEffect = camera.GetComponent<VHSPostProcessEffect>();
             GameObject root = EngineHost.CreateSceneObject(typeof(KittyvilleSceneRoot).Name, typeof(KittyvilleSceneRoot), typeof(GameSimulationController), typeof(KittyvilleSceneTutorials));
             AddVocalTools(root.transform);
             // The road art: one blank tile template; road tiles show a sprite and keep their template.
@@ -235,6 +240,21 @@ public static class Program
         { "True Love Scene Layout", typeof(LocationLevelUpLayout) }, { "Audio/House Ambient Audio 1", typeof(AudioSource) },
     };
 
+    // The loading screen, a UI screen (the location snapshot's frame): the camera sequence's figure with its image layers,
+    // its three console lines, six sequence icons and three progress hearts, its camera image (a UI element); the main
+    // window's cover image; the friends list's row template.
+    static void Loading(LoadingScreen loading)
+    {
+        loading.gameObject.AddComponent<RectTransform>();
+        loading.cameraImage = loading.cameraImage.gameObject.AddComponent<RectTransform>();
+        Figure(loading.uiCharacterVisualsPrefab);
+        loading.consoleLines = Items<LoadingScreenConsoleLine>(loading.clientDetailsScreen.transform, "Console Line", 3, null);
+        loading.sequenceIcons = Parts<Image>(loading.clientDetailsScreen.transform, "Sequence Icon", 6);
+        loading.progressHearts = Parts<Image>(loading.clientDetailsScreen.transform, "Progress Heart", 3).Select(heart => heart.gameObject).ToArray();
+        loading.mainWindow.cover.gameObject.AddComponent<Image>();
+        loading.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
+    }
+
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
     static void AddVocalTools(Component root)
     {
@@ -246,7 +266,7 @@ public static class Program
 
     // Count copies of one scene item (a list's buttons, a screen's figures) under the parent: the first made in the
     // scene and filled as the scene holds it, the others copies of it.
-    static T[] Items<T>(Component parent, string name, int count, Action<T> make) where T : Component
+    public static T[] Items<T>(Component parent, string name, int count, Action<T> make) where T : Component
     {
         T first = (T)EngineHost.CreateSceneObject(typeof(T), name);
         make?.Invoke(first);
@@ -304,6 +324,7 @@ public static class Program
     {
         if (s_CharacterArt == null)
         {
+            SpreadsheetDatabase.Instance.Initialise();   // the title's figure is made before Top reads the tables
             IEnumerable<string> tables = "eyebrows eyes mouths faces bodies noses facial_hair make_up".Split(' ').Concat(
                 "hairstyles clothing_inner clothing_outer accessories_body accessories_hair glasses earrings".Split(' ')
                 .SelectMany(t => new[] { t + "_male", t + "_female" }));
