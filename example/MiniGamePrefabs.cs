@@ -58,6 +58,12 @@ public static class MiniGamePrefabs
             lights.lightResults = lights.lights.Select(light => Part<UIImage>(light, "Result")).ToArray();
             game.audioWindow.cover.gameObject.AddComponent<Image>();
             game.cheatButtonPrefab.AddComponent<Button>();
+            // The lid takes the pointer: pressed, it is held and turns with the pointer; let go, it stops.
+            UnityEngine.EventSystems.EventTrigger lid = game.jar.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            lid.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerDown });
+            lid.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerUp });
+            lid.triggers[0].callback.AddListener(game.OnJarPressed);
+            lid.triggers[1].callback.AddListener(game.OnJarReleased);
         }, typeof(RectTransform), typeof(JarOpener));
         // Hidden insects: for each difficulty a room of furniture (each piece covering its two resting spots, the
         // table with its decoration) and the insects (a collider, the animated sprite, a health bar); the backdrop,

@@ -8,6 +8,10 @@
 //   click <object name> [n]             a pointer click on the active object of that name (a Button's onClick, a
 //                                       map object's scene button), or on the n-th of them (0-based, hierarchy order)
 //   tile <x> <y>                        a tap on the town map's tile at grid x,y, through the engine's input
+//   press <object name> [n]            the pointer held down on that object (the n-th of that name), through the
+//                                       engine's input and event system
+//   drag <x> <y>                        the pointer (held or not) moved to that screen position, a step a frame
+//   release                             the held pointer let go
 //   call <Component>.<Method> [args]    the public handler a scene's button calls, on the active component
 //   type <object name> <text>           a player's typing into the active text field of that name
 //   wait <game seconds>                 runs the frame loop
@@ -372,6 +376,15 @@ public static class Program
             case "tile":
                 Tile(rest);
                 break;
+            case "press":
+                Press(rest);
+                break;
+            case "drag":
+                Drag(rest);
+                break;
+            case "release":
+                Release();
+                break;
             case "call":
                 Call(rest);
                 break;
@@ -510,6 +523,157 @@ public static class Program
         EngineHost.Step(FrameTime);
         EngineHost.SetMouseButton(0, false);
         EngineHost.Step(FrameTime);
+    }
+
+    // The pointer held down by press until release, as the event system keeps it: its event data, the object that took
+    // the press, the one that takes its drag, whether the drag has begun.
+    static PointerEventData s_Pointer;
+    static GameObject s_Pressed;
+    static GameObject s_Dragged;
+    static bool s_Dragging;
+    const float DragThreshold = 10f;   // pixels that the pointer moves from the press before a drag begins
+    const float DragStep = 20f;        // pixels that the pointer moves a frame
+
+    // The pointer pressed on an object (where the screen shows it) and held: the engine's input reports the button down
+    // and the event system hands the press to the first object up from it that takes presses (or clicks).
+    public static void Press(string text)
+    {
+        if (s_Pointer != null)
+        {
+            Console.WriteLine("The pointer is held down already");
+            return;
+        }
+        GameObject go = FindActive(text);
+        if (go == null)
+        {
+            return;
+        }
+        Vector2 at = ScreenPoint(go);
+        EngineHost.SetMousePosition(at);
+        EngineHost.SetMouseButton(0, true);
+        s_Pointer = new PointerEventData(EventSystem.current) { position = at, pressPosition = at, pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = at } };
+        s_Pressed = Send<IPointerDownHandler>(go, h => h.OnPointerDown(s_Pointer)) ?? Handler<IPointerClickHandler>(go);
+        s_Dragged = Handler<IDragHandler>(go);
+        s_Dragging = false;
+        Console.WriteLine("Pressed " + go.name + " at " + at.x.ToString("0", CultureInfo.InvariantCulture) + " " + at.y.ToString("0", CultureInfo.InvariantCulture));
+        EngineHost.Step(FrameTime);
+    }
+
+    // The pointer moved to a screen position in a straight line, a step a frame; held down, its drag begins once it is
+    // far enough from the press, and each step after is a drag.
+    public static void Drag(string text)
+    {
+        string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        float x = 0f, y = 0f;
+        if (words.Length != 2 || !float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+            || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+        {
+            Console.WriteLine("Not a screen position: " + text);
+            return;
+        }
+        Vector2 from = Input.mousePosition;
+        Vector2 to = new Vector2(x, y);
+        int steps = Mathf.Max(1, Mathf.CeilToInt(Vector2.Distance(from, to) / DragStep));
+        for (int step = 1; step <= steps; step++)
+        {
+            Vector2 at = Vector2.Lerp(from, to, (float)step / steps);
+            EngineHost.SetMousePosition(at);
+            if (s_Pointer != null)
+            {
+                s_Pointer.position = at;
+                if (s_Dragged != null && !s_Dragging && (at - s_Pointer.pressPosition).sqrMagnitude >= DragThreshold * DragThreshold)
+                {
+                    Send<IBeginDragHandler>(s_Dragged, h => h.OnBeginDrag(s_Pointer), false);
+                    s_Dragging = true;
+                    // a press that another object took ends when the drag begins
+                    if (s_Pressed != s_Dragged && s_Pressed != null)
+                    {
+                        Send<IPointerUpHandler>(s_Pressed, h => h.OnPointerUp(s_Pointer), false);
+                        s_Pressed = null;
+                    }
+                }
+                if (s_Dragging)
+                {
+                    Send<IDragHandler>(s_Dragged, h => h.OnDrag(s_Pointer), false);
+                }
+            }
+            EngineHost.Step(FrameTime);
+        }
+    }
+
+    // The held pointer let go where it is: the press ends, a press that didn't become a drag is a click, a drag ends.
+    public static void Release()
+    {
+        if (s_Pointer == null)
+        {
+            Console.WriteLine("The pointer isn't held down");
+            return;
+        }
+        PointerEventData data = s_Pointer;
+        s_Pointer = null;
+        EngineHost.SetMouseButton(0, false);
+        data.position = Input.mousePosition;
+        if (s_Pressed != null)
+        {
+            Send<IPointerUpHandler>(s_Pressed, h => h.OnPointerUp(data), false);
+            if (!s_Dragging && s_Pressed == Handler<IPointerClickHandler>(data.pointerCurrentRaycast.gameObject))
+            {
+                Send<IPointerClickHandler>(s_Pressed, h => h.OnPointerClick(data), false);
+            }
+        }
+        if (s_Dragging)
+        {
+            Send<IEndDragHandler>(s_Dragged, h => h.OnEndDrag(data), false);
+        }
+        EngineHost.Step(FrameTime);
+    }
+
+    // Where the screen shows an object: a UI object's place on its canvas (through the canvas's camera, or as it is on
+    // an overlay), any other object's through the main camera.
+    static Vector2 ScreenPoint(GameObject go)
+    {
+        Canvas canvas = go.GetComponentInParent<Canvas>();
+        Camera camera = canvas == null ? Camera.main : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+        return camera == null ? (Vector2)go.transform.position : (Vector2)camera.WorldToScreenPoint(go.transform.position);
+    }
+
+    // The first object from this one up that has an enabled handler of that kind.
+    static GameObject Handler<T>(GameObject go) where T : class
+    {
+        for (Transform t = go == null ? null : go.transform; t != null; t = t.parent)
+        {
+            if (Handlers<T>(t.gameObject).Any())
+            {
+                return t.gameObject;
+            }
+        }
+        return null;
+    }
+
+    static IEnumerable<T> Handlers<T>(GameObject go) where T : class
+    {
+        return go.GetComponents<T>().Where(h => ((Component)(object)h).gameObject == go && (!(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled));
+    }
+
+    // The event to the object's handlers (or, up, to the first object that has some); the object that took it.
+    static GameObject Send<T>(GameObject go, Action<T> send, bool up = true) where T : class
+    {
+        GameObject target = up ? Handler<T>(go) : go;
+        if (target != null)
+        {
+            foreach (T handler in Handlers<T>(target).ToArray())
+            {
+                try
+                {
+                    send(handler);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);   // the event system logs an exception from a handler and goes on
+                }
+            }
+        }
+        return target;
     }
 
     // A player's typing into the active text field of that name: its text changes, then the edit ends.
