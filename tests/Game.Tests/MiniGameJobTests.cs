@@ -405,12 +405,124 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PartnersChatAboutOneOfTheClientsInterestsAndLoveEachOtherMore()
+        {
+            // As the debug scenario list queues a partner chat with no panic.
+            GameWorld.GameState.doPanicScenarioList.Add(false);
+            CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
+            int clientLove = couple.character1.Relationships.loveScore;
+            int partnerLove = couple.character2.Relationships.loveScore;
+            // The bingo machine: the player starts the drum and takes the interests ball (the drum's physics, which
+            // draws balls into the chute, is not run headless: the ball is taken through its own button); then picks
+            // an interest that the client has.
+            string said = null;
+            PlayUntil("Kittyville", () =>
+            {
+                BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
+                BingoBall interests = machine == null ? null : Array.Find(machine.GetComponentsInChildren<BingoBall>(), ball => ball.topic == "interests");
+                if (interests != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+                {
+                    machine.StartButtonPressed();
+                    interests.OnEggButtonPressed();
+                    return true;
+                }
+                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+                int own = choice == null ? -1 : Array.FindIndex(choice.buttons, b => b.gameObject.activeSelf && Array.IndexOf(couple.character1.Personality.hobbies, b.tag as string) >= 0);
+                if (own < 0)
+                {
+                    return false;
+                }
+                said = (string)choice.buttons[own].tag;
+                Program.Run("call UIChoiceBubble.Button" + (own + 1) + "Clicked");
+                return true;
+            });
+
+            Assert.NotNull(said);
+            Assert.Contains(said, couple.character1.Relationships.PartnerRelationship.topicsDiscussedInChat);
+            Assert.True(couple.character1.Relationships.loveScore > clientLove);
+            Assert.True(couple.character2.Relationships.loveScore > partnerLove);
+            Assert.Equal(1, GameWorld.GameState.stats.GetIntStatValue(StatStrings.partnerChatEvents));
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void ALieAboutTheChoresIsSpunOnTheWheelOfMisfortuneAndItsOutcomeMovesLove()
+        {
+            GameWorld.GameState.doPanicScenarioList.Add(false);
+            CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
+            int partnerLove = couple.character2.Relationships.loveScore;
+            // The chores ball (taken as in the chat about interests), the lie, then the wheel: the player drags it round
+            // a quarter turn a second and lets go, and goes on from its result.
+            bool spun = false;
+            bool? won = null;
+            PlayUntil("Kittyville", () =>
+            {
+                BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
+                BingoBall chores = machine == null ? null : Array.Find(machine.GetComponentsInChildren<BingoBall>(), ball => ball.topic == "chores");
+                if (chores != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+                {
+                    machine.StartButtonPressed();
+                    chores.OnEggButtonPressed();
+                    return true;
+                }
+                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+                int lie = choice == null ? -1 : Array.FindIndex(choice.buttons, b => b.gameObject.activeSelf && "lie".Equals(b.tag));
+                if (lie >= 0)
+                {
+                    Program.Run("call UIChoiceBubble.Button" + (lie + 1) + "Clicked");
+                    return true;
+                }
+                WheelOfFortune wheel = UnityEngine.Object.FindObjectOfType<WheelOfFortune>();
+                if (wheel == null)
+                {
+                    return false;
+                }
+                if (wheel.continueButton.gameObject.activeSelf)
+                {
+                    won = wheel.wheelCenterLampImage.color == wheel.goodColor || wheel.wheelCenterLampImage.color == wheel.fabulousColor;
+                    Program.Run("call WheelOfFortune.ContinueButtonPressed");
+                    return true;
+                }
+                if (spun || !wheel.wheel.enabled)
+                {
+                    return false;
+                }
+                WheelOfFortuneWheel face = wheel.wheel;
+                Func<float, UnityEngine.EventSystems.PointerEventData> at = angle => new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)
+                {
+                    pointerCurrentRaycast = new UnityEngine.EventSystems.RaycastResult
+                    {
+                        gameObject = face.gameObject,
+                        screenPosition = Camera.main.WorldToScreenPoint(face.transform.position + Quaternion.Euler(0f, 0f, angle) * Vector3.up),
+                    },
+                };
+                face.OnPointerDown(at(0f));
+                for (int frame = 1; frame <= 6; frame++)
+                {
+                    EngineHost.Step(1f / 30f);
+                    ((UnityEngine.EventSystems.IDragHandler)face).OnDrag(at(-20f * frame));
+                }
+                face.OnPointerUp(at(-120f));
+                spun = true;
+                return true;
+            });
+
+            Assert.True(spun);
+            Assert.NotNull(won);
+            Assert.Equal(won.Value, couple.character2.Relationships.loveScore > partnerLove);
+            Assert.Contains("chores", couple.character1.Relationships.PartnerRelationship.topicsDiscussedInChat);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void TheFirstPartnerPanicIsAPipeProblemThatThePlayerFixesByPickingTheMissingSection()
         {
             GameState gameState = GameWorld.GameState;
             // As the debug scenario list queues a partner panic, with no story named: the game picks the first.
             gameState.doPanicScenarioList.Add(true);
-            CoupleAtLocation(LocationSceneFlow.PartnerChat);
+            CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
+            int clientLove = couple.character1.Relationships.loveScore;
+            int partnerLove = couple.character2.Relationships.loveScore;
             // The pipe game: while kitty points at the answers (the first panic ever), the player tries them in turn.
             int picks = 0;
             PlayUntil("Kittyville", 120f, () =>
@@ -427,6 +539,10 @@ namespace Game.Tests
             Assert.InRange(picks, 1, 3);
             Assert.Equal("panic - pipe problems", gameState.lastPanicScenario);
             Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.partnerPanicEvents));
+            // The win raised both partners' love, which counts as a successful panic.
+            Assert.True(couple.character1.Relationships.loveScore > clientLove);
+            Assert.True(couple.character2.Relationships.loveScore > partnerLove);
+            Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.successfulPartnerPanics, StatStrings.weeklyMissionsGroupName));
             // The game was won: it is tracked at the partner's difficulty.
             Assert.Equal(1, gameState.player.miniGameTracking.GetNumberOfMiniGamesAtLevel(MiniGameHelper.GetDifficulty()));
             Assert.Empty(exceptions);
