@@ -192,7 +192,7 @@ namespace Game.Tests
         {
             PartnerPanic("panic - jar opener");
             // The dial: the player reads the label's numbers, then for the lit number drags the lid round to it (ten
-            // degrees a number, clockwise from the top), holds it a moment and lets go.
+            // degrees a number, clockwise from the top) and lets go.
             int[] numbers = null;
             int turns = 0;
             PlayUntil("Kittyville", () =>
@@ -213,15 +213,17 @@ namespace Game.Tests
                 float from = (Mathf.Atan2(jar.jar.up.x, jar.jar.up.y) * Mathf.Rad2Deg + 360f) % 360f;
                 float turn = ((numbers[lit] * 10f - from) % 360f + 540f) % 360f - 180f;
                 Func<float, Vector3> at = angle => centre + new Vector3(Mathf.Sin(angle * Mathf.Deg2Rad), Mathf.Cos(angle * Mathf.Deg2Rad), 0f) * 100f;
-                EngineHost.SetMousePosition(at(from));
-                jar.OnJarPressed(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = at(from) });
-                int steps = Mathf.CeilToInt(Mathf.Abs(turn) / 5f);
-                for (int i = 1; i <= steps + 1; i++)
+                // Through the host: the lid pressed at its middle, the pointer taken up to the lid's top, then round the
+                // middle in steps of at most thirty degrees.
+                Func<float, string> drag = angle => string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1}", at(angle).x, at(angle).y);
+                Program.Run("press jar");
+                Program.Run(drag(from));
+                int steps = Mathf.CeilToInt(Mathf.Abs(turn) / 30f);
+                for (int i = 1; i <= steps; i++)
                 {
-                    EngineHost.SetMousePosition(at(from + turn * Mathf.Min(i, steps) / Mathf.Max(steps, 1)));
-                    EngineHost.Step(1f / 30f);
+                    Program.Run(drag(from + turn * i / steps));
                 }
-                jar.OnJarReleased(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                Program.Run("release");
                 turns++;
                 return true;
             });
