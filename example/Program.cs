@@ -4,8 +4,14 @@
 //
 // Scene files also wire buttons to public handler methods; that wiring is scene data that isn't written, so
 // the host delivers a click as the engine would. Commands, one a line on standard input:
-//   click <object name>                 a pointer click on the active object of that name (a Button's onClick, a
-//                                       map object's scene button)
+//   screen [filter]                     what the player sees: the active scene, its active buttons and texts
+//   click <object name> [n]             a pointer click on the active object of that name (a Button's onClick, a
+//                                       map object's scene button), or on the n-th of them (0-based, hierarchy order)
+//   tile <x> <y>                        a tap on the town map's tile at grid x,y, through the engine's input
+//   press <object name> [n]            the pointer held down on that object (the n-th of that name), through the
+//                                       engine's input and event system
+//   drag <x> <y>                        the pointer (held or not) moved to that screen position, a step a frame
+//   release                             the held pointer let go
 //   call <Component>.<Method> [args]    the public handler a scene's button calls, on the active component
 //   type <object name> <text>           a player's typing into the active text field of that name
 //   wait <game seconds>                 runs the frame loop
@@ -17,6 +23,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static class Program
@@ -83,6 +90,7 @@ public static class Program
             // The sprite maker's camera draws into its render texture; the texture it reads that back into is made at run time.
             top.spriteMaker.currentRTex = new RenderTexture(512, 512, 24);
             top.spriteMaker.currentRTexAsTex2D = null;
+            Loading(top.loadingScreen);
             // The options screen's music, effects and voice volume steppers.
             EngineHost.CreateSceneObject<UIAudioControl>("Audio Control").transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
             AddVocalTools(EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root"));
@@ -92,7 +100,15 @@ public static class Program
         {
             // The town's camera, whose parts the scene's fields point at (KittyvilleInput, the road builder, the
             // clock), and the root, whose object also runs the simulation and the tutorials.
-            EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController));
+            GameObject camera = EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController), typeof(VHSPostProcessEffect));
+            // The map's tiles at the camera's scale (its zoom runs from 3.2 to 9.6 units): a tile is half a unit high, so
+            // the new town fills the closest view and the largest town fits in the farthest.
+            IsoTools.IsoWorld isoWorld = camera.GetComponent<IsoTools.IsoWorld>();
+            isoWorld.tileSize = isoWorld.tileHeight = 0.5f;
+            // The map's VHS effect is the camera's own.
+            CameraEffectController effects = camera.GetComponent<CameraEffectController>();
+            UnityEngine.Object.DestroyImmediate(effects.mapVHSEffect.gameObject);
+            effects.mapVHSEffect = camera.GetComponent<VHSPostProcessEffect>();
             GameObject root = EngineHost.CreateSceneObject(typeof(KittyvilleSceneRoot).Name, typeof(KittyvilleSceneRoot), typeof(GameSimulationController), typeof(KittyvilleSceneTutorials));
             AddVocalTools(root.transform);
             // The road art: one blank tile template; road tiles show a sprite and keep their template.
@@ -228,6 +244,21 @@ public static class Program
         { "True Love Scene Layout", typeof(LocationLevelUpLayout) }, { "Audio/House Ambient Audio 1", typeof(AudioSource) },
     };
 
+    // The loading screen, a UI screen (the location snapshot's frame): the camera sequence's figure with its image layers,
+    // its three console lines, six sequence icons and three progress hearts, its camera image (a UI element); the main
+    // window's cover image; the friends list's row template.
+    static void Loading(LoadingScreen loading)
+    {
+        loading.gameObject.AddComponent<RectTransform>();
+        loading.cameraImage = loading.cameraImage.gameObject.AddComponent<RectTransform>();
+        Figure(loading.uiCharacterVisualsPrefab);
+        loading.consoleLines = Items<LoadingScreenConsoleLine>(loading.clientDetailsScreen.transform, "Console Line", 3, null);
+        loading.sequenceIcons = Parts<Image>(loading.clientDetailsScreen.transform, "Sequence Icon", 6);
+        loading.progressHearts = Parts<Image>(loading.clientDetailsScreen.transform, "Progress Heart", 3).Select(heart => heart.gameObject).ToArray();
+        loading.mainWindow.cover.gameObject.AddComponent<Image>();
+        loading.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
+    }
+
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
     static void AddVocalTools(Component root)
     {
@@ -239,7 +270,7 @@ public static class Program
 
     // Count copies of one scene item (a list's buttons, a screen's figures) under the parent: the first made in the
     // scene and filled as the scene holds it, the others copies of it.
-    static T[] Items<T>(Component parent, string name, int count, Action<T> make) where T : Component
+    public static T[] Items<T>(Component parent, string name, int count, Action<T> make) where T : Component
     {
         T first = (T)EngineHost.CreateSceneObject(typeof(T), name);
         make?.Invoke(first);
@@ -297,6 +328,7 @@ public static class Program
     {
         if (s_CharacterArt == null)
         {
+            SpreadsheetDatabase.Instance.Initialise();   // the title's figure is made before Top reads the tables
             IEnumerable<string> tables = "eyebrows eyes mouths faces bodies noses facial_hair make_up".Split(' ').Concat(
                 "hairstyles clothing_inner clothing_outer accessories_body accessories_hair glasses earrings".Split(' ')
                 .SelectMany(t => new[] { t + "_male", t + "_female" }));
@@ -346,10 +378,33 @@ public static class Program
         switch (words[0])
         {
             case "wait":
-                Wait(float.Parse(rest, CultureInfo.InvariantCulture));
+                float seconds;
+                if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    Wait(seconds);
+                }
+                else
+                {
+                    Console.WriteLine("Not a number of seconds: " + rest);
+                }
+                break;
+            case "screen":
+                ShowScreen(rest);
                 break;
             case "click":
                 Click(rest);
+                break;
+            case "tile":
+                Tile(rest);
+                break;
+            case "press":
+                Press(rest);
+                break;
+            case "drag":
+                Drag(rest);
+                break;
+            case "release":
+                Release();
                 break;
             case "call":
                 Call(rest);
@@ -373,12 +428,74 @@ public static class Program
         }
     }
 
-    public static void Click(string objectName)
+    // The active object of that name, or (when no object has the whole name and it ends in a number n) the n-th active
+    // object of the name before it, in hierarchy order.
+    static GameObject FindActive(string text)
     {
-        GameObject go = GameObject.Find(objectName);
+        GameObject go = GameObject.Find(text);
+        int space = text.LastIndexOf(' ');
+        int n;
+        if (go == null && space > 0 && int.TryParse(text.Substring(space + 1), NumberStyles.None, CultureInfo.InvariantCulture, out n))
+        {
+            string name = text.Substring(0, space).Trim();
+            go = Hierarchy().Where(o => o.name == name).ElementAtOrDefault(n);
+        }
         if (go == null)
         {
-            Console.WriteLine("No active object named " + objectName);
+            Console.WriteLine("No active object named " + text);
+        }
+        return go;
+    }
+
+    // The active objects as the engine's hierarchy lists them: each root (the scenes' first, the kept ones last), then
+    // its children in order, depth first.
+    static IEnumerable<GameObject> Hierarchy()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+            .OrderBy(t => t.gameObject.scene.name == "DontDestroyOnLoad").SelectMany(Tree);
+    }
+
+    static IEnumerable<GameObject> Tree(Transform t)
+    {
+        return t.gameObject.activeSelf
+            ? Enumerable.Range(0, t.childCount).SelectMany(i => Tree(t.GetChild(i))).Prepend(t.gameObject)
+            : Enumerable.Empty<GameObject>();
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    // What the player sees, as text: the active scene's name, each active button and each active text that isn't empty,
+    // in hierarchy order; with a filter, only those whose path or text holds it.
+    public static void ShowScreen(string filter)
+    {
+        Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+        Func<string, bool> holds = s => s.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0;
+        foreach (GameObject go in Hierarchy())
+        {
+            string path = PathOf(go.transform);
+            Button button = go.GetComponent<Button>();
+            if (button != null && button.isActiveAndEnabled && holds(path))
+            {
+                Console.WriteLine("  button " + go.name + (button.IsInteractable() ? string.Empty : " (not interactable)") + "  at " + path);
+            }
+            TMPro.TMP_Text tmp = go.GetComponent<TMPro.TMP_Text>();
+            Text uiText = go.GetComponent<Text>();
+            string text = tmp != null && tmp.isActiveAndEnabled ? tmp.text : uiText != null && uiText.isActiveAndEnabled ? uiText.text : null;
+            if (!string.IsNullOrWhiteSpace(text) && (holds(path) || holds(text)))
+            {
+                Console.WriteLine("  text " + go.name + ": " + string.Join(" / ", text.Trim().Split('\n').Select(l => l.Trim())));
+            }
+        }
+    }
+
+    public static void Click(string text)
+    {
+        GameObject go = FindActive(text);
+        if (go == null)
+        {
             return;
         }
         PointerEventData data = new PointerEventData(EventSystem.current);
@@ -394,6 +511,190 @@ public static class Program
             sceneButton.Released();
         }
         EngineHost.Step(FrameTime);
+    }
+
+    // A tap on the town map's tile at grid x,y: the pointer moves over the middle of the tile, where the town camera shows
+    // it (the map's iso conversion, then the camera's projection), is pressed and let go, a frame each, as the engine's
+    // input reports them to the game.
+    public static void Tile(string text)
+    {
+        string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        int x = 0, y = 0;
+        if (words.Length != 2 || !int.TryParse(words[0], out x) || !int.TryParse(words[1], out y))
+        {
+            Console.WriteLine("Not a tile: " + text);
+            return;
+        }
+        IsoTools.IsoWorld map = UnityEngine.Object.FindObjectOfType<IsoTools.IsoWorld>();
+        Camera camera = map == null ? null : map.GetComponent<Camera>();
+        if (camera == null)
+        {
+            Console.WriteLine("No town map on the screen");
+            return;
+        }
+        Vector3 point = camera.WorldToScreenPoint(map.IsoToScreen(new Vector3(x + 0.5f, y + 0.5f, 0f)));
+        if (!camera.pixelRect.Contains(point))
+        {
+            Console.WriteLine("Tile " + x + "," + y + " is off the screen");
+            return;
+        }
+        EngineHost.SetMousePosition(point);
+        EngineHost.Step(FrameTime);
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Step(FrameTime);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Step(FrameTime);
+    }
+
+    // The pointer held down by press until release, as the event system keeps it: its event data, the object that took
+    // the press, the one that takes its drag, whether the drag has begun.
+    static PointerEventData s_Pointer;
+    static GameObject s_Pressed;
+    static GameObject s_Dragged;
+    static bool s_Dragging;
+    const float DragThreshold = 10f;   // pixels that the pointer moves from the press before a drag begins
+    const float DragStep = 20f;        // pixels that the pointer moves a frame
+
+    // The pointer pressed on an object (where the screen shows it) and held: the engine's input reports the button down
+    // and the event system hands the press to the first object up from it that takes presses (or clicks).
+    public static void Press(string text)
+    {
+        if (s_Pointer != null)
+        {
+            Console.WriteLine("The pointer is held down already");
+            return;
+        }
+        GameObject go = FindActive(text);
+        if (go == null)
+        {
+            return;
+        }
+        Vector2 at = ScreenPoint(go);
+        EngineHost.SetMousePosition(at);
+        EngineHost.SetMouseButton(0, true);
+        s_Pointer = new PointerEventData(EventSystem.current) { position = at, pressPosition = at, pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = at } };
+        s_Pressed = Send<IPointerDownHandler>(go, h => h.OnPointerDown(s_Pointer)) ?? Handler<IPointerClickHandler>(go);
+        s_Dragged = Handler<IDragHandler>(go);
+        s_Dragging = false;
+        Console.WriteLine("Pressed " + go.name + " at " + at.x.ToString("0", CultureInfo.InvariantCulture) + " " + at.y.ToString("0", CultureInfo.InvariantCulture));
+        EngineHost.Step(FrameTime);
+    }
+
+    // The pointer moved to a screen position in a straight line, a step a frame; held down, its drag begins once it is
+    // far enough from the press, and each step after is a drag.
+    public static void Drag(string text)
+    {
+        string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        float x = 0f, y = 0f;
+        if (words.Length != 2 || !float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+            || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+        {
+            Console.WriteLine("Not a screen position: " + text);
+            return;
+        }
+        Vector2 from = Input.mousePosition;
+        Vector2 to = new Vector2(x, y);
+        int steps = Mathf.Max(1, Mathf.CeilToInt(Vector2.Distance(from, to) / DragStep));
+        for (int step = 1; step <= steps; step++)
+        {
+            Vector2 at = Vector2.Lerp(from, to, (float)step / steps);
+            EngineHost.SetMousePosition(at);
+            if (s_Pointer != null)
+            {
+                s_Pointer.position = at;
+                if (s_Dragged != null && !s_Dragging && (at - s_Pointer.pressPosition).sqrMagnitude >= DragThreshold * DragThreshold)
+                {
+                    Send<IBeginDragHandler>(s_Dragged, h => h.OnBeginDrag(s_Pointer), false);
+                    s_Dragging = true;
+                    // a press that another object took ends when the drag begins
+                    if (s_Pressed != s_Dragged && s_Pressed != null)
+                    {
+                        Send<IPointerUpHandler>(s_Pressed, h => h.OnPointerUp(s_Pointer), false);
+                        s_Pressed = null;
+                    }
+                }
+                if (s_Dragging)
+                {
+                    Send<IDragHandler>(s_Dragged, h => h.OnDrag(s_Pointer), false);
+                }
+            }
+            EngineHost.Step(FrameTime);
+        }
+    }
+
+    // The held pointer let go where it is: the press ends, a press that didn't become a drag is a click, a drag ends.
+    public static void Release()
+    {
+        if (s_Pointer == null)
+        {
+            Console.WriteLine("The pointer isn't held down");
+            return;
+        }
+        PointerEventData data = s_Pointer;
+        s_Pointer = null;
+        EngineHost.SetMouseButton(0, false);
+        data.position = Input.mousePosition;
+        if (s_Pressed != null)
+        {
+            Send<IPointerUpHandler>(s_Pressed, h => h.OnPointerUp(data), false);
+            if (!s_Dragging && s_Pressed == Handler<IPointerClickHandler>(data.pointerCurrentRaycast.gameObject))
+            {
+                Send<IPointerClickHandler>(s_Pressed, h => h.OnPointerClick(data), false);
+            }
+        }
+        if (s_Dragging)
+        {
+            Send<IEndDragHandler>(s_Dragged, h => h.OnEndDrag(data), false);
+        }
+        EngineHost.Step(FrameTime);
+    }
+
+    // Where the screen shows an object: a UI object's place on its canvas (through the canvas's camera, or as it is on
+    // an overlay), any other object's through the main camera.
+    static Vector2 ScreenPoint(GameObject go)
+    {
+        Canvas canvas = go.GetComponentInParent<Canvas>();
+        Camera camera = canvas == null ? Camera.main : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+        return camera == null ? (Vector2)go.transform.position : (Vector2)camera.WorldToScreenPoint(go.transform.position);
+    }
+
+    // The first object from this one up that has an enabled handler of that kind.
+    static GameObject Handler<T>(GameObject go) where T : class
+    {
+        for (Transform t = go == null ? null : go.transform; t != null; t = t.parent)
+        {
+            if (Handlers<T>(t.gameObject).Any())
+            {
+                return t.gameObject;
+            }
+        }
+        return null;
+    }
+
+    static IEnumerable<T> Handlers<T>(GameObject go) where T : class
+    {
+        return go.GetComponents<T>().Where(h => ((Component)(object)h).gameObject == go && (!(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled));
+    }
+
+    // The event to the object's handlers (or, up, to the first object that has some); the object that took it.
+    static GameObject Send<T>(GameObject go, Action<T> send, bool up = true) where T : class
+    {
+        GameObject target = up ? Handler<T>(go) : go;
+        if (target != null)
+        {
+            foreach (T handler in Handlers<T>(target).ToArray())
+            {
+                try
+                {
+                    send(handler);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);   // the event system logs an exception from a handler and goes on
+                }
+            }
+        }
+        return target;
     }
 
     // A player's typing into the active text field of that name: its text changes, then the edit ends.
