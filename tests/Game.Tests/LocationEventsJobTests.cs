@@ -1,7 +1,8 @@
 // The location events that the office books or the simulation raises, as the program joins them, from a game whose
-// intro is done (TownGameTests): the event's circumstances set up as the game's own code makes them, then the
-// "Location" scene with the flow that the help screen sets for the event; the player reads each line, answers,
-// plays the mini-games and continues from the results, until the scene changes; no exception logged.
+// intro is done (TownGameTests): the event's circumstances set up as the game's own code makes them, then the event
+// taken from the town's help screen where it is due now (or, for one due on a later day, the "Location" scene with the
+// flow that the help screen sets for it); the player reads each line, answers, plays the mini-games and continues from
+// the results, until the scene changes; no exception logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,6 +30,19 @@ namespace Game.Tests
             GameWorld.GameState.otherCharacter = other;
             Top.Instance.innerFlow = (int)flow;
             Top.Instance.ChangeScene("Location");
+            for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
+            {
+                Program.Wait(1f);
+            }
+            Assert.Equal("Location", SceneManager.GetActiveScene().name);
+        }
+
+        // From the town: the player opens the help screen at the building where the event is due and takes its first entry.
+        private static void FromTown(Building building)
+        {
+            GameWorld.GameState.currentBuilding = building;
+            UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>().Flow(KittyvilleSceneFlow.HelpCharacter);
+            Program.Run("click Help Entry 1");
             for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
             {
                 Program.Wait(1f);
@@ -142,19 +156,23 @@ namespace Game.Tests
             GameState state = GameWorld.GameState;
             Character client = couple.character1;
             Character partner = couple.character2;
-            // The client's problem with the partner's chores, taken up with the partner as the office's intervention books it.
+            // The client's problem with the partner's chores, taken up with the partner as the office's intervention books it:
+            // at the couple's house, where they are now.
             CharacterRelationship relationship = client.Relationships.GetRelationshipWithCharacter(partner.GetCharacterID());
             CharacterOpinion opinion = OpinionHelper.UpdateChoresOpinion(client, partner, relationship, -60f, Now);
             CharacterProblem problem = client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, relationship.level, Now);
             problem.ActionTaken(CharacterProblem.ProblemActionType.SpeakWithOtherCharacter, client.Relationships.loveScore, relationship.level, Now);
+            state.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = partner.GetCharacterID(),
+                specificDate = Now, locationKey = LocationHelper.GetHouseKeyForCharacter(client), eventType = PlannedEventType.PartnerIntervention });
             int advice = partner.State.adviceTracking.currentAdviceList.size;
 
-            GoToLocation(client, partner, LocationSceneFlow.Intervention);
+            FromTown(LocationHelper.GetHouseBuildingForCharacter(client));
             PlayUntil("Kittyville");
 
             Assert.Contains("compromise", gamesPlayed);
             Assert.Equal(advice + 1, partner.State.adviceTracking.currentAdviceList.size);
             Assert.Equal(CharacterProblem.ProblemActionType.AdviceFollowedByOtherCharacter, problem.GetLastActionTaken().actionType);
+            Assert.DoesNotContain(state.plannedEvents, e => e.eventType == PlannedEventType.PartnerIntervention);
             Assert.Empty(exceptions);
         }
 
@@ -166,10 +184,11 @@ namespace Game.Tests
             Assert.Equal(BuildingType.House, house.buildingType);
             List<string> loaded = new List<string>();
             SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
-            // As the help screen enters an event at the house the couple are in.
-            GameWorld.GameState.currentBuilding = house;
+            // An intervention due now at the house the couple are in, taken from the town.
+            GameWorld.GameState.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = couple.character2.GetCharacterID(),
+                specificDate = Now, locationKey = house.townKey, eventType = PlannedEventType.PartnerIntervention });
 
-            GoToLocation(client, couple.character2, LocationSceneFlow.Intervention);
+            FromTown(house);
             Program.Wait(5f);
 
             Assert.Equal(new[] { "Home_Location", "Home_Location_BG_" + LocationHelper.GetLocationAffluenceLevel(house.townKey) }, loaded.Where(name => name.StartsWith("Home")));
@@ -251,24 +270,22 @@ namespace Game.Tests
             Top.Instance.innerFlow = 2;
             Top.Instance.ChangeScene("Office", true);
             Program.Wait(10f);
-            // The library, then tomorrow at ten.
+            // The library, then this hour.
             Program.Run("call UILocationPickerItem.Selected");
             Program.Wait(3f);
-            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 1");
-            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[10].Button.onClick.Invoke();
+            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[Now.Hour].Button.onClick.Invoke();
             Program.Run("call UIScheduleDatePicker.ConfirmDate");
             Program.Wait(10f);
             PlannedEvent inspection = Assert.Single(state.plannedEvents, e => e.eventType == PlannedEventType.TownInspection);
-            Assert.Equal(Now.Date.AddDays(1).AddHours(10), inspection.specificDate);
+            Assert.Equal(Now.Date.AddHours(Now.Hour), inspection.specificDate);
             Assert.DoesNotContain(state.plannedEvents, e => e.eventType == PlannedEventType.OfficeAppointment);
             Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
 
-            // The inspection, as the help screen starts it at the place booked: the statistics questions answered with the
-            // first answer, every resident picked wrong, so the town fails and the inspectors are booked to come back.
-            state.currentBuilding = state.GetBuilding(inspection.locationKey);
+            // The inspection, taken from the help screen at the library: the statistics questions answered with the first
+            // answer, every resident picked wrong, so the town fails and the inspectors are booked to come back.
             Application.LogCallback onLog = (text, stackTrace, type) => logs.Add(text);
             Application.logMessageReceived += onLog;
-            GoToLocation(kitty, null, LocationSceneFlow.TownInspection);
+            FromTown(state.GetBuilding(inspection.locationKey));
             PlayUntil("Kittyville");
             Application.logMessageReceived -= onLog;
 
