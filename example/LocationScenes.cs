@@ -1,7 +1,8 @@
 // The host's part for the "Location" scene: the scene data that its scene file would hold and that the filler
 // can't guess (EngineHost.RegisterScene). The scene's one conversation handler, whose character slots, speech
 // bubbles and choice buttons every conversation controller shares; the cat bonus on a clickable object; each
-// controller's story (its inspector field storyName); the partner-panic controllers under the partner chat.
+// controller's story (its inspector field storyName); the partner-panic controllers under the partner chat; the
+// "Home_Location" scene that loads a house's background.
 using System;
 using System.Linq;
 using UnityEngine;
