@@ -354,7 +354,7 @@ public static class LocationScenes
         Clips(reveal.presentParent.AddComponent<AnimationPlayer>(), "generalBounceIn", "generalBounceOut");
         reveal.presentImage.transform.SetParent(reveal.presentParent.transform, false);
         reveal.giftsSpriteCollection.sprites = SpreadsheetDatabase.Instance.GetTable("gifts").arrayData.Skip(1)
-            .Select(row => new Sprite { name = row[5] }).ToArray();
+            .Select(row => row[5]).Distinct().Select(name => new Sprite { name = name }).ToArray();
     }
 
     // The dreams: the cloud that rises from below the screen past the top line, three choice buttons above two,
