@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine.Networking): UnityWebRequest, DownloadHandlerBuffer,
-// UploadHandlerRaw, handed on to System.Net.Http. Send() starts the request and answers an AsyncOperation
-// that a coroutine can wait for; the frame loop sees it done once the response has arrived.
+// UploadHandlerRaw. No request leaves the machine: with the setting GAME_ONLINE_STORE=<folder> every request
+// goes to the local stand-in of the game's online store (stubs/OnlineStore, started once for that folder),
+// keeping its path and query, through System.Net.Http, and is answered before the next frame; without it each
+// request ends at once as a connection failure. Send() answers an AsyncOperation that a coroutine can wait for.
+// As in Unity, `error` is set for a connection failure only; a server's status is in responseCode and the body.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -57,7 +60,8 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        static readonly HttpClient s_Client = new HttpClient();
+        static readonly HttpClient s_Client = new HttpClient(new SocketsHttpHandler { UseProxy = false });
+        static OnlineStore.DocumentStore s_Store;
 
         readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
         Task m_Task;
@@ -111,16 +115,35 @@ namespace UnityEngine.Networking
         public AsyncOperation SendWebRequest()
         {
             UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation(this);
-            m_Task = Run();
+            string folder = Environment.GetEnvironmentVariable("GAME_ONLINE_STORE");
+            if (string.IsNullOrEmpty(folder))
+            {
+                isNetworkError = true;
+                error = "Cannot connect to destination host";
+                m_Task = Task.CompletedTask;
+            }
+            else
+            {
+                if (s_Store == null || s_Store.Folder != System.IO.Path.GetFullPath(folder))
+                {
+                    if (s_Store != null)
+                    {
+                        s_Store.Stop();
+                    }
+                    s_Store = new OnlineStore.DocumentStore(folder);
+                }
+                m_Task = Run(new Uri(new Uri(s_Store.BaseAddress), new Uri(url).PathAndQuery));
+                m_Task.Wait();
+            }
             Engine.WatchOperation(op, () => m_Task.IsCompleted);
             return op;
         }
 
-        async Task Run()
+        async Task Run(Uri address)
         {
             try
             {
-                using (HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), url))
+                using (HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), address))
                 {
                     if (uploadHandler != null && uploadHandler.data != null)
                     {
@@ -142,10 +165,6 @@ namespace UnityEngine.Networking
                         if (downloadHandler != null)
                         {
                             downloadHandler.m_Data = body;
-                        }
-                        if (responseCode >= 400)
-                        {
-                            error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
                         }
                     }
                 }
