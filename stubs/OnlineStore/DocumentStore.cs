@@ -70,7 +70,16 @@ namespace OnlineStore
             string body;
             lock (m_Lock)
             {
-                status = Answer(context.Request, out body);
+                try
+                {
+                    status = Answer(context.Request, out body);
+                }
+                catch (Exception e)
+                {
+                    // a document or a body that isn't JSON: the server answers, as a server does
+                    body = Error("bad_request", e.Message);
+                    status = 400;
+                }
             }
             byte[] bytes = Encoding.UTF8.GetBytes(body);
             context.Response.StatusCode = status;
