@@ -21,6 +21,7 @@ public static class LocationScenes
         (typeof(SmoothieMakerController), "panic - smoothie"),
         (typeof(LocateTheItemController), "panic - locate the item"),
         (typeof(FirstFartController), "panic - first fart"),
+        (typeof(WireWorriesController), "panic - wire worries"),
     };
 
     public static void Register()
@@ -83,6 +84,7 @@ public static class LocationScenes
                 controller.clientVisuals = slots[0].GetComponent<CharacterVisuals>();
                 controller.friendVisuals = slots[1].GetComponent<CharacterVisuals>();
             }
+            StoryNodeGames(root, conversation);
             // The game machines wait hidden until a story shows them.
             foreach (FruitMachine machine in scene.GetRootGameObjects().SelectMany(go => go.GetComponentsInChildren<FruitMachine>(true)))
             {
@@ -121,6 +123,97 @@ public static class LocationScenes
             rounds.lightsArray = Enumerable.Range(1, 3).Select(i => Child(rounds.uiParentRT.gameObject, "Light " + i)).ToArray();
             rounds.lightOnImageArray = rounds.lightsArray.Select(light => Child(light, "On", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         }, typeof(UIGameRounds));
+    }
+
+    // The love meters that a story's love change slides in (the client's and the other character's, as the slots
+    // name them), each with its slide clip and its hearts and clouds; the handlers of the story-node games beside
+    // the conversation (the lie wheel beside the love meters it hides, the scenario's wheel beside the conversation
+    // tools, the pinball machine under the root, the topic machines), each on the scene's own machine; the partner
+    // chat's date picker.
+    static void StoryNodeGames(LocationSceneRoot root, SceneConversationHandler conversation)
+    {
+        SceneLoveScoreController love = conversation.loveScoreController;
+        love.characterLoveScoreItemsArray = new[] { ("client", root.commonUI.moodBarClient), ("friend", root.commonUI.moodBarPartner) }.Select(meter =>
+        {
+            OfficeScene.LoveMeter(meter.Item2);
+            SceneCharacterLoveScoreItems items = new SceneCharacterLoveScoreItems { identifier = meter.Item1, loveMeter = meter.Item2 };
+            items.loveMeterAnimationSlideInName = meter.Item1 + "MoodBarSlideIn";
+            Clips(meter.Item2.gameObject.AddComponent<AnimationPlayer>(), items.loveMeterAnimationSlideInName);
+            items.positiveEffects = meter.Item1 == "friend" ? root.candidatePositiveEffects : Under<PositiveScoringEffects>(root, "clientPositiveEffects");
+            items.negativeEffects = meter.Item1 == "friend" ? root.candidateNegativeEffects : Under<NegativeScoringEffects>(root, "clientNegativeEffects");
+            return items;
+        }).ToArray();
+        root.commonUI.loveScoreController = love;
+        SceneWheelOfMisfortuneHandler lie = love.gameObject.AddComponent<SceneWheelOfMisfortuneHandler>();
+        lie.conversationTools = conversation.conversationTools;
+        lie.wheelOfFortune = root.commonUI.wheelOfFortune;
+        SceneScenarioHandler scenario = conversation.conversationTools.gameObject.AddComponent<SceneScenarioHandler>();
+        scenario.scenarioScoringBar = root.commonUI.scenarioScoringBar;
+        scenario.wheelOfDestiny = root.commonUI.wheelOfFortune;
+        scenario.loveScoreController = love;
+        Under<ScenePinballMachineHandler>(root, "Pinball");
+        conversation.gameObject.AddComponent<SceneFruitMachineHandler>().fruitMachine = root.friendReconciliationController.fruitMachine;
+        BingoMachine(root.partnerChatController.bingoBallsHandler.bingoBalls);
+        Wheel(root.commonUI.wheelOfFortune);
+        // The partner chat's date picker (for hypnotherapy) is made as the office's.
+        UIScheduleDatePicker picker = root.partnerChatController.schedulePicker.scheduleDatePicker;
+        TownScene.SchedulePage(picker.uiSchedulePage);
+        picker.confirmDateRT = Under<UnityEngine.UI.Image>(picker, "Confirm Date").rectTransform;
+        picker.otherCharacterHeaderRT = Under<UnityEngine.UI.Image>(picker, "Other Character Header").rectTransform;
+    }
+
+    // The bingo machine: its clips (the drum's entry and the exit), the middle button's light and presses, the couple's
+    // figures, the ball template (a button under a cover that breaks open, fading out as a whole).
+    static void BingoMachine(BingoBallsMachine machine)
+    {
+        Clips(machine.animPlayer, "LoveEggsEnter", "LoveEggsExit");
+        machine.middleButtonLight.gameObject.AddComponent<UnityEngine.UI.Image>();
+        machine.middleButton.onClick.AddListener(machine.StartButtonPressed);
+        machine.leftCharacterVisuals = BingoFigure(machine.leftCharacterVisuals);
+        machine.rightCharacterVisuals = BingoFigure(machine.rightCharacterVisuals);
+        BingoBall ball = machine.bingoBallPrefab;
+        ball.gameObject.AddComponent<CanvasGroup>();
+        ball.revealEffect.gameObject.AddComponent<CanvasGroup>();
+        ball.button.onClick.AddListener(ball.OnEggButtonPressed);
+    }
+
+    // The wheel (of misfortune, of destiny): its entry clip; twelve segments and six larger ones on the turning pivot,
+    // a peg on the rim at each segment's edge (a unit and a half from the centre, as the arrow's reach is counted in
+    // world units); the arrow above the top peg, a trigger on its own body, that the pegs tick past.
+    static void Wheel(WheelOfFortune wheel)
+    {
+        Clips(wheel.gameObject.AddComponent<AnimationPlayer>(), "Wheel Enter");
+        wheel.wheel.wheel = wheel;
+        Transform pivot = wheel.wheel.pivot;
+        wheel.segmentArray = Segments(pivot, 12);
+        wheel.smallerSegmentArray = Segments(pivot, 6);
+        for (int i = 0; i < 12; i++)
+        {
+            GameObject peg = Child(pivot.gameObject, "Peg " + (i + 1), typeof(CircleCollider2D));
+            peg.transform.localPosition = Quaternion.Euler(0f, 0f, i * 30f) * new Vector3(0f, 1.5f, 0f);
+            peg.GetComponent<CircleCollider2D>().radius = 0.1f;
+        }
+        wheel.arrow.wheel = wheel;
+        wheel.arrow.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+        wheel.arrow.gameObject.AddComponent<CircleCollider2D>().radius = 0.3f;
+        wheel.arrow.GetComponent<CircleCollider2D>().isTrigger = true;
+        wheel.arrow.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+    }
+
+    static WheelOfFortuneSegment[] Segments(Transform pivot, int count)
+    {
+        GameObject ring = Child(pivot.gameObject, count + " Segments");
+        return Enumerable.Range(1, count).Select(i => Under<WheelOfFortuneSegment>(ring.transform, "Segment " + i)).ToArray();
+    }
+
+    // A figure drawn in the machine, animated: in place of the plain one.
+    static UICharacterVisuals BingoFigure(UICharacterVisuals plain)
+    {
+        GameObject go = EngineHost.CreateSceneObject(plain.name, typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        go.transform.SetParent(plain.transform.parent, false);
+        UnityEngine.Object.DestroyImmediate(plain.gameObject);
+        Program.Figure(go.GetComponent<UICharacterVisuals>());
+        return go.GetComponent<UICharacterVisuals>();
     }
 
     // The location mini-games' prefabs beyond their filled fields; registered after the plain prefabs, so these win.

@@ -51,6 +51,10 @@ namespace UnityEngine
         {
             c.m_GameObject = this;
             m_Components.Add(c);
+            if (c is Collider2D)
+            {
+                Physics2D.s_Colliders.Add((Collider2D)c);
+            }
         }
 
         public Transform transform
@@ -200,14 +204,14 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
-            CollectComponents(typeof(T), false, true, list);
+            CollectComponents(typeof(T), false, false, list);
             return list.ToArray();
         }
 
         public Component[] GetComponents(Type type)
         {
             List<Component> list = new List<Component>();
-            CollectComponents(type, false, true, list);
+            CollectComponents(type, false, false, list);
             return list.ToArray();
         }
 
