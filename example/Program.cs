@@ -8,6 +8,10 @@
 //   click <object name> [n]             a pointer click on the active object of that name (a Button's onClick, a
 //                                       map object's scene button), or on the n-th of them (0-based, hierarchy order)
 //   tile <x> <y>                        a tap on the town map's tile at grid x,y, through the engine's input
+//   press <object name> [n]            the pointer held down on that object (the n-th of that name), through the
+//                                       engine's input and event system
+//   drag <x> <y>                        the pointer (held or not) moved to that screen position, a step a frame
+//   release                             the held pointer let go
 //   call <Component>.<Method> [args]    the public handler a scene's button calls, on the active component
 //   type <object name> <text>           a player's typing into the active text field of that name
 //   wait <game seconds>                 runs the frame loop
@@ -86,6 +90,7 @@ public static class Program
             // The sprite maker's camera draws into its render texture; the texture it reads that back into is made at run time.
             top.spriteMaker.currentRTex = new RenderTexture(512, 512, 24);
             top.spriteMaker.currentRTexAsTex2D = null;
+            Loading(top.loadingScreen);
             // The options screen's music, effects and voice volume steppers.
             EngineHost.CreateSceneObject<UIAudioControl>("Audio Control").transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
             AddVocalTools(EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root"));
@@ -95,11 +100,15 @@ public static class Program
         {
             // The town's camera, whose parts the scene's fields point at (KittyvilleInput, the road builder, the
             // clock), and the root, whose object also runs the simulation and the tutorials.
-            GameObject camera = EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController));
+            GameObject camera = EngineHost.CreateSceneObject("Main Camera", typeof(SceneInput), typeof(DragCamera), typeof(ZoomCamera), typeof(CameraEffectController), typeof(VHSPostProcessEffect));
             // The map's tiles at the camera's scale (its zoom runs from 3.2 to 9.6 units): a tile is half a unit high, so
             // the new town fills the closest view and the largest town fits in the farthest.
             IsoTools.IsoWorld isoWorld = camera.GetComponent<IsoTools.IsoWorld>();
             isoWorld.tileSize = isoWorld.tileHeight = 0.5f;
+            // The map's VHS effect is the camera's own.
+            CameraEffectController effects = camera.GetComponent<CameraEffectController>();
+            UnityEngine.Object.DestroyImmediate(effects.mapVHSEffect.gameObject);
+            effects.mapVHSEffect = camera.GetComponent<VHSPostProcessEffect>();
             GameObject root = EngineHost.CreateSceneObject(typeof(KittyvilleSceneRoot).Name, typeof(KittyvilleSceneRoot), typeof(GameSimulationController), typeof(KittyvilleSceneTutorials));
             AddVocalTools(root.transform);
             // The road art: one blank tile template; road tiles show a sprite and keep their template.
@@ -235,6 +244,21 @@ public static class Program
         { "True Love Scene Layout", typeof(LocationLevelUpLayout) }, { "Audio/House Ambient Audio 1", typeof(AudioSource) },
     };
 
+    // The loading screen, a UI screen (the location snapshot's frame): the camera sequence's figure with its image layers,
+    // its three console lines, six sequence icons and three progress hearts, its camera image (a UI element); the main
+    // window's cover image; the friends list's row template.
+    static void Loading(LoadingScreen loading)
+    {
+        loading.gameObject.AddComponent<RectTransform>();
+        loading.cameraImage = loading.cameraImage.gameObject.AddComponent<RectTransform>();
+        Figure(loading.uiCharacterVisualsPrefab);
+        loading.consoleLines = Items<LoadingScreenConsoleLine>(loading.clientDetailsScreen.transform, "Console Line", 3, null);
+        loading.sequenceIcons = Parts<Image>(loading.clientDetailsScreen.transform, "Sequence Icon", 6);
+        loading.progressHearts = Parts<Image>(loading.clientDetailsScreen.transform, "Progress Heart", 3).Select(heart => heart.gameObject).ToArray();
+        loading.mainWindow.cover.gameObject.AddComponent<Image>();
+        loading.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
+    }
+
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
     static void AddVocalTools(Component root)
     {
@@ -246,7 +270,7 @@ public static class Program
 
     // Count copies of one scene item (a list's buttons, a screen's figures) under the parent: the first made in the
     // scene and filled as the scene holds it, the others copies of it.
-    static T[] Items<T>(Component parent, string name, int count, Action<T> make) where T : Component
+    public static T[] Items<T>(Component parent, string name, int count, Action<T> make) where T : Component
     {
         T first = (T)EngineHost.CreateSceneObject(typeof(T), name);
         make?.Invoke(first);
@@ -304,6 +328,7 @@ public static class Program
     {
         if (s_CharacterArt == null)
         {
+            SpreadsheetDatabase.Instance.Initialise();   // the title's figure is made before Top reads the tables
             IEnumerable<string> tables = "eyebrows eyes mouths faces bodies noses facial_hair make_up".Split(' ').Concat(
                 "hairstyles clothing_inner clothing_outer accessories_body accessories_hair glasses earrings".Split(' ')
                 .SelectMany(t => new[] { t + "_male", t + "_female" }));
@@ -371,6 +396,15 @@ public static class Program
                 break;
             case "tile":
                 Tile(rest);
+                break;
+            case "press":
+                Press(rest);
+                break;
+            case "drag":
+                Drag(rest);
+                break;
+            case "release":
+                Release();
                 break;
             case "call":
                 Call(rest);
@@ -510,6 +544,157 @@ public static class Program
         EngineHost.Step(FrameTime);
         EngineHost.SetMouseButton(0, false);
         EngineHost.Step(FrameTime);
+    }
+
+    // The pointer held down by press until release, as the event system keeps it: its event data, the object that took
+    // the press, the one that takes its drag, whether the drag has begun.
+    static PointerEventData s_Pointer;
+    static GameObject s_Pressed;
+    static GameObject s_Dragged;
+    static bool s_Dragging;
+    const float DragThreshold = 10f;   // pixels that the pointer moves from the press before a drag begins
+    const float DragStep = 20f;        // pixels that the pointer moves a frame
+
+    // The pointer pressed on an object (where the screen shows it) and held: the engine's input reports the button down
+    // and the event system hands the press to the first object up from it that takes presses (or clicks).
+    public static void Press(string text)
+    {
+        if (s_Pointer != null)
+        {
+            Console.WriteLine("The pointer is held down already");
+            return;
+        }
+        GameObject go = FindActive(text);
+        if (go == null)
+        {
+            return;
+        }
+        Vector2 at = ScreenPoint(go);
+        EngineHost.SetMousePosition(at);
+        EngineHost.SetMouseButton(0, true);
+        s_Pointer = new PointerEventData(EventSystem.current) { position = at, pressPosition = at, pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = at } };
+        s_Pressed = Send<IPointerDownHandler>(go, h => h.OnPointerDown(s_Pointer)) ?? Handler<IPointerClickHandler>(go);
+        s_Dragged = Handler<IDragHandler>(go);
+        s_Dragging = false;
+        Console.WriteLine("Pressed " + go.name + " at " + at.x.ToString("0", CultureInfo.InvariantCulture) + " " + at.y.ToString("0", CultureInfo.InvariantCulture));
+        EngineHost.Step(FrameTime);
+    }
+
+    // The pointer moved to a screen position in a straight line, a step a frame; held down, its drag begins once it is
+    // far enough from the press, and each step after is a drag.
+    public static void Drag(string text)
+    {
+        string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        float x = 0f, y = 0f;
+        if (words.Length != 2 || !float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+            || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+        {
+            Console.WriteLine("Not a screen position: " + text);
+            return;
+        }
+        Vector2 from = Input.mousePosition;
+        Vector2 to = new Vector2(x, y);
+        int steps = Mathf.Max(1, Mathf.CeilToInt(Vector2.Distance(from, to) / DragStep));
+        for (int step = 1; step <= steps; step++)
+        {
+            Vector2 at = Vector2.Lerp(from, to, (float)step / steps);
+            EngineHost.SetMousePosition(at);
+            if (s_Pointer != null)
+            {
+                s_Pointer.position = at;
+                if (s_Dragged != null && !s_Dragging && (at - s_Pointer.pressPosition).sqrMagnitude >= DragThreshold * DragThreshold)
+                {
+                    Send<IBeginDragHandler>(s_Dragged, h => h.OnBeginDrag(s_Pointer), false);
+                    s_Dragging = true;
+                    // a press that another object took ends when the drag begins
+                    if (s_Pressed != s_Dragged && s_Pressed != null)
+                    {
+                        Send<IPointerUpHandler>(s_Pressed, h => h.OnPointerUp(s_Pointer), false);
+                        s_Pressed = null;
+                    }
+                }
+                if (s_Dragging)
+                {
+                    Send<IDragHandler>(s_Dragged, h => h.OnDrag(s_Pointer), false);
+                }
+            }
+            EngineHost.Step(FrameTime);
+        }
+    }
+
+    // The held pointer let go where it is: the press ends, a press that didn't become a drag is a click, a drag ends.
+    public static void Release()
+    {
+        if (s_Pointer == null)
+        {
+            Console.WriteLine("The pointer isn't held down");
+            return;
+        }
+        PointerEventData data = s_Pointer;
+        s_Pointer = null;
+        EngineHost.SetMouseButton(0, false);
+        data.position = Input.mousePosition;
+        if (s_Pressed != null)
+        {
+            Send<IPointerUpHandler>(s_Pressed, h => h.OnPointerUp(data), false);
+            if (!s_Dragging && s_Pressed == Handler<IPointerClickHandler>(data.pointerCurrentRaycast.gameObject))
+            {
+                Send<IPointerClickHandler>(s_Pressed, h => h.OnPointerClick(data), false);
+            }
+        }
+        if (s_Dragging)
+        {
+            Send<IEndDragHandler>(s_Dragged, h => h.OnEndDrag(data), false);
+        }
+        EngineHost.Step(FrameTime);
+    }
+
+    // Where the screen shows an object: a UI object's place on its canvas (through the canvas's camera, or as it is on
+    // an overlay), any other object's through the main camera.
+    static Vector2 ScreenPoint(GameObject go)
+    {
+        Canvas canvas = go.GetComponentInParent<Canvas>();
+        Camera camera = canvas == null ? Camera.main : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+        return camera == null ? (Vector2)go.transform.position : (Vector2)camera.WorldToScreenPoint(go.transform.position);
+    }
+
+    // The first object from this one up that has an enabled handler of that kind.
+    static GameObject Handler<T>(GameObject go) where T : class
+    {
+        for (Transform t = go == null ? null : go.transform; t != null; t = t.parent)
+        {
+            if (Handlers<T>(t.gameObject).Any())
+            {
+                return t.gameObject;
+            }
+        }
+        return null;
+    }
+
+    static IEnumerable<T> Handlers<T>(GameObject go) where T : class
+    {
+        return go.GetComponents<T>().Where(h => ((Component)(object)h).gameObject == go && (!(h is Behaviour) || ((Behaviour)(object)h).isActiveAndEnabled));
+    }
+
+    // The event to the object's handlers (or, up, to the first object that has some); the object that took it.
+    static GameObject Send<T>(GameObject go, Action<T> send, bool up = true) where T : class
+    {
+        GameObject target = up ? Handler<T>(go) : go;
+        if (target != null)
+        {
+            foreach (T handler in Handlers<T>(target).ToArray())
+            {
+                try
+                {
+                    send(handler);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);   // the event system logs an exception from a handler and goes on
+                }
+            }
+        }
+        return target;
     }
 
     // A player's typing into the active text field of that name: its text changes, then the edit ends.
