@@ -99,6 +99,7 @@ namespace Game.Tests
             Program.Wait(1f);
             Assert.Equal(id, player.onlineID);
             Assert.StartsWith("3-", (string)Document("lovelife", id)["_rev"]);
+            Assert.Empty(exceptions);
         }
 
         [Fact]
@@ -160,6 +161,7 @@ namespace Game.Tests
             Assert.Equal(CharacterType.MatchmakerImport, imported.character2.characterType);
             Assert.Equal(house.building, state.GetBuilding(LocationHelper.GetHouseKeyForCharacter(imported.character1)));
             Assert.True((bool)Document("mm-2-ll", "samanth-1234")["_deleted"]);
+            Assert.Empty(exceptions);
         }
 
         [Fact]
@@ -172,6 +174,7 @@ namespace Game.Tests
             MatchmakerImportScreen screen = Import("samantha", "1234");
             Assert.True(screen.importFailedRT.gameObject.activeInHierarchy);
             Assert.Contains("Check the username and code", screen.errorMessageText.text);
+            Assert.Empty(exceptions);
         }
     }
 }
