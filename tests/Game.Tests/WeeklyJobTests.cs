@@ -143,9 +143,10 @@ namespace Game.Tests
             }
             Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
 
-            // The first mission's stat is counted as the game counts it; the popup shows it and pays its bonus.
+            // The first mission's stat is counted as the game counts it, up to its target; the popup shows it and pays its bonus.
             uint coins = GameWorld.GameState.player.coins;
-            StatHelper.UpdateWeeklyMissionStat(GameWorld.GameState, missions.missionList[0].statName, 5);
+            int target = int.Parse(SpreadsheetDatabase.Instance.GetTable("weekly_missions").GetValue(missions.missionList[0].key, "count"));
+            StatHelper.UpdateWeeklyMissionStat(GameWorld.GameState, missions.missionList[0].statName, target);
             Program.Wait(1f);
             Assert.True(missions.missionList[0].complete);
             Assert.True(Top.Instance.weeklyMissionsPopup.gameObject.activeSelf);
