@@ -153,13 +153,13 @@ public class CharacterScoring
     }
 
     /// <summary>
-    /// A bad habit is never liked: the judge's five personality cells of the habit's row, each
-    /// plus one, added up and kept within -2..0.
+    /// A bad habit is never liked: the judge's five personality cells of the habit's row added
+    /// up and kept within -2..0.
     /// </summary>
     public int ScoreBadHabit(Character judge, string habitKey)
     {
         int total;
-        if (!TryGetHabitTotal("bad_habits", judge, habitKey, 1, out total))
+        if (!TryGetHabitTotal("bad_habits", judge, habitKey, 0, out total))
         {
             return 0;
         }

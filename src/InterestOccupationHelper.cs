@@ -705,6 +705,11 @@ public static class InterestOccupationHelper
                             habitOk = badHabitScore == 0;
                             break;
                         }
+                        case ScoringCondition.Any:
+                        {
+                            habitOk = true;
+                            break;
+                        }
                     }
 
                     if (habitOk)
