@@ -5,7 +5,8 @@
 // building shop's up and down arrows of its three sort buttons; each building prefab's south-west view, its art and
 // its size on the map from its houses/places row (the other views are left out, so the building keeps that one).
 // Also the ground (fences, the shade outside the town, the obstacles), the gift shop's tabs and list, the eviction
-// screen's walk clips, the location pop-up's resident buttons, the help screen's entries and Kitty Towers' lobby.
+// screen's walk clips, the location pop-up's resident buttons, the help screen's entries, Kitty Towers' lobby and a
+// profile's tabs and case file.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -115,6 +116,7 @@ public static class TownScene
             WeeklyScenes.Badge(badge);
         }
         Lobby(town.kittyHQScreen);
+        Profile(town.characterOverviewScreen);
         Ground(town);
         // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
         foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
@@ -150,6 +152,9 @@ public static class TownScene
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
         SetField(feed, "timelineJobAdvertPrefab", FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert"));
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
+        // The feed's panel is 600 high, its clock messages take the top 80 of it and a post 120.
+        feed.GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 600f);
+        Field<Transform>(feed, "clockMessageRegion").GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 80f);
     }
 
     // Kitty Towers' lobby: three client slots, each a button that chooses its client, with the spot its speech bubble
@@ -174,6 +179,11 @@ public static class TownScene
         avatar.personality = Enumerable.Range(1, 5).Select(i => Under<UIImage>(avatar, "Trait " + i)).ToArray();
         avatar.personalityLabels = Enumerable.Range(1, 5).Select(i => Child<TMPro.TextMeshProUGUI>(avatar, "Trait Label " + i)).ToArray();
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
+        // The player info's tabs: stats, weekly missions (its own button, shown once missions are unlocked) and rent.
+        PlayerInfoScreen info = lobby.playerInfoScreen;
+        info.weeklyMissionsTabButton.name = "Missions Tab";
+        info.weeklyMissionsTabButton.transform.SetParent(info.tabControl.transform, false);
+        Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
@@ -185,6 +195,34 @@ public static class TownScene
         letter.stars1Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Star " + i)).ToArray();
         letter.stars2Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Partner Star " + i)).ToArray();
         book.mailItemPrefab = letter.gameObject;
+    }
+
+    // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs
+    // (partner, friends, enemies, acquaintances) and its case file's (problems, advice), each tab strip a row of buttons
+    // with its separator; the case file's problem rows, the unknown-problems row showing the problem game's three strikes
+    // as crosses.
+    static void Profile(CharacterOverviewScreen profile)
+    {
+        Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
+        Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
+        Tabs(profile.caseFile.tabControl, profile.caseFile.tabControlSeparator, "Problems Tab", "Advice Tab");
+        UICaseFileProblems problems = profile.caseFile.problemsPage;
+        foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
+        {
+            item.crosses = Enumerable.Range(1, 3).Select(i => Child<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+        }
+    }
+
+    // A tab strip's buttons in order, named for the tabs (one the strip holds already, or a new one), with the separator
+    // that the selected tab is drawn over.
+    static void Tabs(UITabControl strip, Image separator, params string[] tabs)
+    {
+        strip.buttons = tabs.Select(tab => strip.transform.Find(tab)?.GetComponent<Button>() ?? Child<Image>(strip, tab).gameObject.AddComponent<Button>()).ToArray();
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            strip.buttons[i].transform.SetSiblingIndex(i);
+        }
+        separator.transform.SetParent(strip.transform, false);
     }
 
     // The town's ground (KittyvilleGrassGen, found by its type) on the town's iso world: the fence templates, tiles with
@@ -261,7 +299,9 @@ public static class TownScene
 
     static T FeedItem<T>(string name) where T : Component
     {
-        return EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(LayoutElement), typeof(CanvasGroup), typeof(UILiveFeedElement), typeof(T)).GetComponent<T>();
+        GameObject item = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(LayoutElement), typeof(CanvasGroup), typeof(UILiveFeedElement), typeof(T));
+        item.GetComponent<UILiveFeedElement>().content.sizeDelta = new Vector2(320f, 120f);
+        return item.GetComponent<T>();
     }
 
     static T Field<T>(object owner, string name)
