@@ -118,6 +118,7 @@ public static class TownScene
         Lobby(town.kittyHQScreen);
         Profile(town.characterOverviewScreen);
         Ground(town);
+        Bonuses(town);
         // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
         foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
         {
@@ -254,6 +255,34 @@ public static class TownScene
         abandoned.isBuilding = true;
         abandoned.POIKey = LocationHelper.abandonedMansion;
         abandoned.houseKey = "#house004";
+    }
+
+    // The map's bonuses, in the town (the rock's cat tells the town's tutorial): the flying coin, a map object that is
+    // tapped (its collider and scene button), its flying part (an animated bird), its caught part (the coin that rises)
+    // and its effects (a burst for each of the three streaks), that its manager sends across the map camera's view; the
+    // rock on the map with its cat, each tapped, the coin that rises from it and its effect.
+    static void Bonuses(KittyvilleSceneRoot town)
+    {
+        KittyvilleFlyingCoinBonus coin = EngineHost.CreateSceneObject("Flying Coin", typeof(CircleCollider2D), typeof(SceneButton), typeof(KittyvilleFlyingCoinBonus)).GetComponent<KittyvilleFlyingCoinBonus>();
+        coin.transform.SetParent(town.transform, false);
+        new GameObject("Bird", typeof(SpriteRenderer), typeof(Animator)).transform.SetParent(coin.movingParentGO.transform, false);
+        coin.coinSprite.transform.SetParent(coin.selectedParentGO.transform, false);
+        coin.destroyPFXArray = Enumerable.Range(1, 3).Select(streak => new GameObject("Destroy Effect " + streak, typeof(ParticleSystem)).GetComponent<ParticleSystem>()).ToArray();
+        foreach (ParticleSystem burst in coin.destroyPFXArray)
+        {
+            burst.transform.SetParent(coin.transform, false);
+        }
+        KittyvilleFlyingCoinBonusManager coins = EngineHost.CreateSceneObject<KittyvilleFlyingCoinBonusManager>("Flying Coin Bonus");
+        coins.transform.SetParent(town.transform, false);
+        Object.DestroyImmediate(coins.kittyvilleCamera.gameObject);
+        coins.kittyvilleCamera = town.kittyvilleInput.dragCamera.GetComponent<Camera>();
+        KittyvilleRockCoinBonus rock = EngineHost.CreateSceneObject("Rock Bonus", typeof(IsoTools.IsoObject), typeof(CircleCollider2D), typeof(SceneButton), typeof(SpriteRenderer), typeof(KittyvilleRockCoinBonus)).GetComponent<KittyvilleRockCoinBonus>();
+        rock.transform.SetParent(town.transform, false);
+        rock.coinSprite.transform.SetParent(rock.coinParentGO.transform, false);
+        rock.catGO.name = "Rock Cat";
+        Object.DestroyImmediate(rock.catRenderer.gameObject);
+        rock.catRenderer = rock.catGO.AddComponent<SpriteRenderer>();
+        rock.catGO.AddComponent<SceneButton>();
     }
 
     // A schedule page: its eight day buttons (yesterday and the next seven days, each with its label, each showing its
