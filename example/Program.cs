@@ -93,7 +93,19 @@ public static class Program
             Loading(top.loadingScreen);
             // The options screen's music, effects and voice volume steppers.
             EngineHost.CreateSceneObject<UIAudioControl>("Audio Control").transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
-            AddVocalTools(EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root"));
+            // The pause button is a button that opens the pause menu.
+            top.kittyPauseButton.gameObject.AddComponent<RectTransform>();
+            top.kittyPauseButton.gameObject.AddComponent<Image>();
+            top.kittyPauseButton.gameObject.AddComponent<Button>().onClick.AddListener(top.ShowPauseMenu);
+            TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
+            AddVocalTools(title);
+            // The title's buttons, shown once the saves are read: Start (its label reads Continue when there is a save) and Credits.
+            Button start = Child(title.titleContent, "Start Button", typeof(Image), typeof(Button)).GetComponent<Button>();
+            title.startGameText.transform.SetParent(start.transform, false);
+            start.onClick.AddListener(title.StartGame);
+            Button credits = Child(title.titleContent, "Credits Button", typeof(Image), typeof(Button)).GetComponent<Button>();
+            credits.onClick.AddListener(title.ShowCredits);
+            title.buttons = new[] { start.gameObject, credits.gameObject };
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
         EngineHost.RegisterScene("Kittyville", scene =>

@@ -117,6 +117,23 @@ public static class TownScene
         }
         Lobby(town.kittyHQScreen);
         Profile(town.characterOverviewScreen);
+        // The build area's settings panel, shown by a chosen tile: its rotate and next-road buttons, and the confirm and
+        // cancel buttons that the house, place and abandoned building screens share.
+        KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
+        area.buildSettingsRotateButton.transform.SetParent(area.buildSettingsRT, false);
+        area.buildSettingsNextRoadButton.transform.SetParent(area.buildSettingsRT, false);
+        Button confirm = Child<Image>(area.buildSettingsRT, "Confirm Build").gameObject.AddComponent<Button>();
+        Button cancel = Child<Image>(area.buildSettingsRT, "Cancel Build").gameObject.AddComponent<Button>();
+        foreach (Button old in new[] { town.buildHouseScreen.confirmHouseButton, town.buildHouseScreen.cancelHouseButton, town.buildLocationScreen.confirmHouseButton,
+            town.buildLocationScreen.cancelHouseButton, town.abandonedBuildingScreen.confirmBuildButton, town.abandonedBuildingScreen.cancelBuildButton })
+        {
+            Object.DestroyImmediate(old.gameObject);
+        }
+        town.buildHouseScreen.confirmHouseButton = town.buildLocationScreen.confirmHouseButton = town.abandonedBuildingScreen.confirmBuildButton = confirm;
+        town.buildHouseScreen.cancelHouseButton = town.buildLocationScreen.cancelHouseButton = town.abandonedBuildingScreen.cancelBuildButton = cancel;
+        // The utilities shop is a page of the shop screen, shown when the shop opens it.
+        town.utilityShopScreen.transform.SetParent(town.shopScreen.transform, false);
+        town.utilityShopScreen.gameObject.SetActive(false);
         Ground(town);
         Bonuses(town);
         // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
@@ -132,6 +149,8 @@ public static class TownScene
             UIGiftShopItem row = EngineHost.CreatePrefab("Gift Shop Item", typeof(RectTransform), typeof(UIGiftShopItem)).GetComponent<UIGiftShopItem>();
             shop.itemsPage.itemPrefab = row;
             row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
+            // The count of a gift owned sits in its badge, which the row shows or hides.
+            row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
         }
         // The help screen's list: four entries, each a button (its backing pink or grey) that takes its event to its
         // location, and a compare button.

@@ -131,7 +131,7 @@ namespace Game.Tests
         }
 
         // The answer the partner is looking for when the confrontation game asks (the game prints it as it sets the
-        // question), the interviewer's liking at the job interview; else the first.
+        // question), the interviewer's liking at the job interview, the lie where kitty marks one; else the first.
         private int ChoiceToTake(UIChoiceBubble choice)
         {
             if (UnityEngine.Object.FindObjectOfType<ConfrontationGame>() != null)
@@ -155,7 +155,10 @@ namespace Game.Tests
                 gamesPlayed.Add("interview");
                 return GameWorld.GameState.otherCharacter.Personality.pActive ? 0 : 1;
             }
-            return 0;
+            // Kitty marks the gossip's answers as truth or lie: the lie.
+            int lie = Array.FindIndex(choice.buttons, button => button.gameObject.activeSelf
+                && Array.Exists(button.GetComponentsInChildren<UIChoiceBubbleTruthOrLie>(), mark => mark.text.text == "LIE"));
+            return Math.Max(lie, 0);
         }
 
         // The fruit machine: pulls the lever down while it can, nudges the first reel with the nudges left after the last
@@ -199,7 +202,7 @@ namespace Game.Tests
             GoToLocation(first.character1, second.character1, LocationSceneFlow.FriendChat);
             PlayUntil("Kittyville");
 
-            // The first answer, "I love it", is a lie unless the client likes the subject's looks.
+            // The answer kitty marks as a lie costs the client a strike with the friend.
             CharacterRelationship friendsView = second.character1.Relationships.GetRelationshipWithCharacter(first.character1.GetCharacterID());
             Assert.Equal(1, friendsView.strike);
             Assert.Empty(exceptions);

@@ -40,7 +40,10 @@ namespace Game.Tests
             Program.Run("call ItemPopUp.BuyButtonPressed");
             Assert.Equal(KittyvilleSceneFlow.ExpandMap, town.CurrentScreenFlow);
             Assert.Equal(coins - PriceHelper.GetPrice("#cost_map_level2"), state.player.coins);
-            Program.Wait(30f);
+            for (int second = 0; second < 30 && town.CurrentScreenFlow == KittyvilleSceneFlow.ExpandMap; second++)
+            {
+                Program.Wait(1f);
+            }
             Assert.Equal(2, map.mapLevel);
             Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
 
