@@ -68,7 +68,6 @@ public static class Program
         EngineHost.RegisterScene("Title Scene", scene =>
         {
             Top top = EngineHost.CreateSceneObject<Top>("Top");
-            top.gameObject.AddComponent<TopOnline>();
             GameObject pointer = new GameObject("Mouse Pointer");
             pointer.transform.SetParent(top.transform, false);
             pointer.AddComponent<UIMousePointer>();

@@ -134,6 +134,21 @@ public static class TownScene
         // The utilities shop is a page of the shop screen, shown when the shop opens it.
         town.utilityShopScreen.transform.SetParent(town.shopScreen.transform, false);
         town.utilityShopScreen.gameObject.SetActive(false);
+        // The tutorials highlight the clock's buttons: its shop and fast-forward buttons, and beside it the feed and box
+        // buttons; the tutorial's overlay button passes a tap on to the button it highlights.
+        KittyvilleSceneTutorials tutorials = town.GetComponent<KittyvilleSceneTutorials>();
+        UIGameClock clock = town.uiKittyvilleOverlay.gameClock;
+        Object.DestroyImmediate(tutorials.shopButton.gameObject);
+        Object.DestroyImmediate(tutorials.fastForwardButton.gameObject);
+        tutorials.shopButton = clock.shopButton;
+        tutorials.fastForwardButton = clock.fastForwardButton.GetComponent<Button>();
+        tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
+        tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
+        clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
+        tutorials.fastForwardButton.onClick.AddListener(clock.FastforwardButtonPressed);
+        tutorials.kittyFeedButton.onClick.AddListener(clock.KittyfeedButtonPressed);
+        tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
+        tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
         Ground(town);
         Bonuses(town);
         // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
