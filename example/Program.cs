@@ -256,14 +256,18 @@ public static class Program
     };
 
     // The loading screen, a UI screen (the location snapshot's frame): the camera sequence's figure with its image layers,
-    // its three console lines, six sequence icons and three progress hearts, its camera image (a UI element); the main
-    // window's cover image; the friends list's row template.
+    // its three console lines (each text in its in-progress or complete part), six sequence icons and three progress
+    // hearts, its camera image (a UI element); the main window's cover image; the friends list's row template.
     static void Loading(LoadingScreen loading)
     {
         loading.gameObject.AddComponent<RectTransform>();
         loading.cameraImage = loading.cameraImage.gameObject.AddComponent<RectTransform>();
         Figure(loading.uiCharacterVisualsPrefab);
-        loading.consoleLines = Items<LoadingScreenConsoleLine>(loading.clientDetailsScreen.transform, "Console Line", 3, null);
+        loading.consoleLines = Items<LoadingScreenConsoleLine>(loading.clientDetailsScreen.transform, "Console Line", 3, line =>
+        {
+            line.inprogressText.transform.SetParent(line.inProgressObject.transform, false);
+            line.completeText.transform.SetParent(line.completeObject.transform, false);
+        });
         loading.sequenceIcons = Parts<Image>(loading.clientDetailsScreen.transform, "Sequence Icon", 6);
         loading.progressHearts = Parts<Image>(loading.clientDetailsScreen.transform, "Progress Heart", 3).Select(heart => heart.gameObject).ToArray();
         loading.mainWindow.cover.gameObject.AddComponent<Image>();

@@ -135,7 +135,7 @@ public static class TownScene
         town.utilityShopScreen.transform.SetParent(town.shopScreen.transform, false);
         town.utilityShopScreen.gameObject.SetActive(false);
         // The tutorials highlight the clock's buttons: its shop and fast-forward buttons, and beside it the feed and box
-        // buttons; the tutorial's overlay button passes a tap on to the button it highlights.
+        // buttons; the tutorial's overlay (shown by a tutorial) passes a tap on its button to the button it highlights.
         KittyvilleSceneTutorials tutorials = town.GetComponent<KittyvilleSceneTutorials>();
         UIGameClock clock = town.uiKittyvilleOverlay.gameClock;
         Object.DestroyImmediate(tutorials.shopButton.gameObject);
@@ -149,6 +149,7 @@ public static class TownScene
         tutorials.kittyFeedButton.onClick.AddListener(clock.KittyfeedButtonPressed);
         tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
+        tutorials.tutorialController.gameObject.SetActive(false);
         Ground(town);
         Bonuses(town);
         // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
@@ -234,14 +235,15 @@ public static class TownScene
 
     // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs
     // (partner, friends, enemies, acquaintances) and its case file's (problems, advice), each tab strip a row of buttons
-    // with its separator; the case file's problem rows, the unknown-problems row showing the problem game's three strikes
-    // as crosses.
+    // with its separator; the case file's problem rows, the unknown-problems row (a template that the page copies) showing
+    // the problem game's three strikes as crosses.
     static void Profile(CharacterOverviewScreen profile)
     {
         Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
         Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
         Tabs(profile.caseFile.tabControl, profile.caseFile.tabControlSeparator, "Problems Tab", "Advice Tab");
         UICaseFileProblems problems = profile.caseFile.problemsPage;
+        problems.unknownProblemsItem.gameObject.SetActive(false);
         foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
         {
             item.crosses = Enumerable.Range(1, 3).Select(i => Child<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
