@@ -5,7 +5,8 @@
 // building shop's up and down arrows of its three sort buttons; each building prefab's south-west view, its art and
 // its size on the map from its houses/places row (the other views are left out, so the building keeps that one).
 // Also the ground (fences, the shade outside the town, the obstacles), the gift shop's tabs and list, the eviction
-// screen's walk clips, the location pop-up's resident buttons, the help screen's entries and Kitty Towers' lobby.
+// screen's walk clips, the location pop-up's resident buttons, the help screen's entries, Kitty Towers' lobby and a
+// profile's tabs and case file.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -115,7 +116,42 @@ public static class TownScene
             WeeklyScenes.Badge(badge);
         }
         Lobby(town.kittyHQScreen);
+        Profile(town.characterOverviewScreen);
+        // The build area's settings panel, shown by a chosen tile: its rotate and next-road buttons, and the confirm and
+        // cancel buttons that the house, place and abandoned building screens share.
+        KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
+        area.buildSettingsRotateButton.transform.SetParent(area.buildSettingsRT, false);
+        area.buildSettingsNextRoadButton.transform.SetParent(area.buildSettingsRT, false);
+        Button confirm = Child<Image>(area.buildSettingsRT, "Confirm Build").gameObject.AddComponent<Button>();
+        Button cancel = Child<Image>(area.buildSettingsRT, "Cancel Build").gameObject.AddComponent<Button>();
+        foreach (Button old in new[] { town.buildHouseScreen.confirmHouseButton, town.buildHouseScreen.cancelHouseButton, town.buildLocationScreen.confirmHouseButton,
+            town.buildLocationScreen.cancelHouseButton, town.abandonedBuildingScreen.confirmBuildButton, town.abandonedBuildingScreen.cancelBuildButton })
+        {
+            Object.DestroyImmediate(old.gameObject);
+        }
+        town.buildHouseScreen.confirmHouseButton = town.buildLocationScreen.confirmHouseButton = town.abandonedBuildingScreen.confirmBuildButton = confirm;
+        town.buildHouseScreen.cancelHouseButton = town.buildLocationScreen.cancelHouseButton = town.abandonedBuildingScreen.cancelBuildButton = cancel;
+        // The utilities shop is a page of the shop screen, shown when the shop opens it.
+        town.utilityShopScreen.transform.SetParent(town.shopScreen.transform, false);
+        town.utilityShopScreen.gameObject.SetActive(false);
+        // The tutorials highlight the clock's buttons: its shop and fast-forward buttons, and beside it the feed and box
+        // buttons; the tutorial's overlay (shown by a tutorial) passes a tap on its button to the button it highlights.
+        KittyvilleSceneTutorials tutorials = town.GetComponent<KittyvilleSceneTutorials>();
+        UIGameClock clock = town.uiKittyvilleOverlay.gameClock;
+        Object.DestroyImmediate(tutorials.shopButton.gameObject);
+        Object.DestroyImmediate(tutorials.fastForwardButton.gameObject);
+        tutorials.shopButton = clock.shopButton;
+        tutorials.fastForwardButton = clock.fastForwardButton.GetComponent<Button>();
+        tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
+        tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
+        clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
+        tutorials.fastForwardButton.onClick.AddListener(clock.FastforwardButtonPressed);
+        tutorials.kittyFeedButton.onClick.AddListener(clock.KittyfeedButtonPressed);
+        tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
+        tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
+        tutorials.tutorialController.gameObject.SetActive(false);
         Ground(town);
+        Bonuses(town);
         // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
         foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
         {
@@ -129,6 +165,8 @@ public static class TownScene
             UIGiftShopItem row = EngineHost.CreatePrefab("Gift Shop Item", typeof(RectTransform), typeof(UIGiftShopItem)).GetComponent<UIGiftShopItem>();
             shop.itemsPage.itemPrefab = row;
             row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
+            // The count of a gift owned sits in its badge, which the row shows or hides.
+            row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
         }
         // The help screen's list: four entries, each a button (its backing pink or grey) that takes its event to its
         // location, and a compare button.
@@ -150,6 +188,9 @@ public static class TownScene
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
         SetField(feed, "timelineJobAdvertPrefab", FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert"));
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
+        // The feed's panel is 600 high, its clock messages take the top 80 of it and a post 120.
+        feed.GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 600f);
+        Field<Transform>(feed, "clockMessageRegion").GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 80f);
     }
 
     // Kitty Towers' lobby: three client slots, each a button that chooses its client, with the spot its speech bubble
@@ -174,6 +215,11 @@ public static class TownScene
         avatar.personality = Enumerable.Range(1, 5).Select(i => Under<UIImage>(avatar, "Trait " + i)).ToArray();
         avatar.personalityLabels = Enumerable.Range(1, 5).Select(i => Child<TMPro.TextMeshProUGUI>(avatar, "Trait Label " + i)).ToArray();
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
+        // The player info's tabs: stats, weekly missions (its own button, shown once missions are unlocked) and rent.
+        PlayerInfoScreen info = lobby.playerInfoScreen;
+        info.weeklyMissionsTabButton.name = "Missions Tab";
+        info.weeklyMissionsTabButton.transform.SetParent(info.tabControl.transform, false);
+        Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
@@ -185,6 +231,35 @@ public static class TownScene
         letter.stars1Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Star " + i)).ToArray();
         letter.stars2Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Partner Star " + i)).ToArray();
         book.mailItemPrefab = letter.gameObject;
+    }
+
+    // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs
+    // (partner, friends, enemies, acquaintances) and its case file's (problems, advice), each tab strip a row of buttons
+    // with its separator; the case file's problem rows, the unknown-problems row (a template that the page copies) showing
+    // the problem game's three strikes as crosses.
+    static void Profile(CharacterOverviewScreen profile)
+    {
+        Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
+        Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
+        Tabs(profile.caseFile.tabControl, profile.caseFile.tabControlSeparator, "Problems Tab", "Advice Tab");
+        UICaseFileProblems problems = profile.caseFile.problemsPage;
+        problems.unknownProblemsItem.gameObject.SetActive(false);
+        foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
+        {
+            item.crosses = Enumerable.Range(1, 3).Select(i => Child<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+        }
+    }
+
+    // A tab strip's buttons in order, named for the tabs (one the strip holds already, or a new one), with the separator
+    // that the selected tab is drawn over.
+    static void Tabs(UITabControl strip, Image separator, params string[] tabs)
+    {
+        strip.buttons = tabs.Select(tab => strip.transform.Find(tab)?.GetComponent<Button>() ?? Child<Image>(strip, tab).gameObject.AddComponent<Button>()).ToArray();
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            strip.buttons[i].transform.SetSiblingIndex(i);
+        }
+        separator.transform.SetParent(strip.transform, false);
     }
 
     // The town's ground (KittyvilleGrassGen, found by its type) on the town's iso world: the fence templates, tiles with
@@ -216,6 +291,34 @@ public static class TownScene
         abandoned.isBuilding = true;
         abandoned.POIKey = LocationHelper.abandonedMansion;
         abandoned.houseKey = "#house004";
+    }
+
+    // The map's bonuses, in the town (the rock's cat tells the town's tutorial): the flying coin, a map object that is
+    // tapped (its collider and scene button), its flying part (an animated bird), its caught part (the coin that rises)
+    // and its effects (a burst for each of the three streaks), that its manager sends across the map camera's view; the
+    // rock on the map with its cat, each tapped, the coin that rises from it and its effect.
+    static void Bonuses(KittyvilleSceneRoot town)
+    {
+        KittyvilleFlyingCoinBonus coin = EngineHost.CreateSceneObject("Flying Coin", typeof(CircleCollider2D), typeof(SceneButton), typeof(KittyvilleFlyingCoinBonus)).GetComponent<KittyvilleFlyingCoinBonus>();
+        coin.transform.SetParent(town.transform, false);
+        new GameObject("Bird", typeof(SpriteRenderer), typeof(Animator)).transform.SetParent(coin.movingParentGO.transform, false);
+        coin.coinSprite.transform.SetParent(coin.selectedParentGO.transform, false);
+        coin.destroyPFXArray = Enumerable.Range(1, 3).Select(streak => new GameObject("Destroy Effect " + streak, typeof(ParticleSystem)).GetComponent<ParticleSystem>()).ToArray();
+        foreach (ParticleSystem burst in coin.destroyPFXArray)
+        {
+            burst.transform.SetParent(coin.transform, false);
+        }
+        KittyvilleFlyingCoinBonusManager coins = EngineHost.CreateSceneObject<KittyvilleFlyingCoinBonusManager>("Flying Coin Bonus");
+        coins.transform.SetParent(town.transform, false);
+        Object.DestroyImmediate(coins.kittyvilleCamera.gameObject);
+        coins.kittyvilleCamera = town.kittyvilleInput.dragCamera.GetComponent<Camera>();
+        KittyvilleRockCoinBonus rock = EngineHost.CreateSceneObject("Rock Bonus", typeof(IsoTools.IsoObject), typeof(CircleCollider2D), typeof(SceneButton), typeof(SpriteRenderer), typeof(KittyvilleRockCoinBonus)).GetComponent<KittyvilleRockCoinBonus>();
+        rock.transform.SetParent(town.transform, false);
+        rock.coinSprite.transform.SetParent(rock.coinParentGO.transform, false);
+        rock.catGO.name = "Rock Cat";
+        Object.DestroyImmediate(rock.catRenderer.gameObject);
+        rock.catRenderer = rock.catGO.AddComponent<SpriteRenderer>();
+        rock.catGO.AddComponent<SceneButton>();
     }
 
     // A schedule page: its eight day buttons (yesterday and the next seven days, each with its label, each showing its
@@ -261,7 +364,9 @@ public static class TownScene
 
     static T FeedItem<T>(string name) where T : Component
     {
-        return EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(LayoutElement), typeof(CanvasGroup), typeof(UILiveFeedElement), typeof(T)).GetComponent<T>();
+        GameObject item = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(LayoutElement), typeof(CanvasGroup), typeof(UILiveFeedElement), typeof(T));
+        item.GetComponent<UILiveFeedElement>().content.sizeDelta = new Vector2(320f, 120f);
+        return item.GetComponent<T>();
     }
 
     static T Field<T>(object owner, string name)
