@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 public static class LocationScenes
 {
@@ -75,6 +76,7 @@ public static class LocationScenes
             {
                 Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;
             }
+            NPCPanics(root);
             // The controllers show the client and the other character in the first two slots.
             foreach (LocationConversationController controller in root.GetComponentsInChildren<LocationConversationController>(true))
             {
@@ -89,6 +91,7 @@ public static class LocationScenes
                 FruitMachineReels(machine, root.mainCamera);
                 machine.gameObject.SetActive(false);
             }
+            HideGameMachines(scene);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
 
@@ -121,6 +124,51 @@ public static class LocationScenes
             rounds.lightsArray = Enumerable.Range(1, 3).Select(i => Child(rounds.uiParentRT.gameObject, "Light " + i)).ToArray();
             rounds.lightOnImageArray = rounds.lightsArray.Select(light => Child(light, "On", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         }, typeof(UIGameRounds));
+        EngineHost.RegisterPrefab("Gift Unlock", GiftUnlockPrefab, typeof(RectTransform), typeof(GiftUnlock));
+    }
+
+    // The NPC panics that the NPC location chat holds, with their stories: three mini-games and the moral dilemma
+    // (the chat's dilemma story). The photofit's subject runs across the screen on a clip of its own.
+    static void NPCPanics(LocationSceneRoot root)
+    {
+        (Type controller, string story)[] panics =
+        {
+            (typeof(CustomerFeedbackController), "npc panic - customer feedback"),
+            (typeof(IDTheTypeController), "npc panic - id the type"),
+            (typeof(PhotofitController), "npc panic - photofit"),
+            (typeof(MoralDilemmaController), root.npcLocationChatController.dilemmaStoryName),
+        };
+        foreach ((Type controller, string story) panic in panics)
+        {
+            NPCPanicConversationController controller = Under<NPCPanicConversationController>(root.npcLocationChatController, panic.story, panic.controller);
+            controller.storyName = panic.story;
+            controller.playerCanEarnGift = true;
+        }
+        root.npcLocationChatController.GetComponentInChildren<PhotofitController>(true).runAcrossScreenAnim = new AnimationClip { name = "characterAnim_runAcrossScreen", length = 2f };
+    }
+
+    // The gift found at a place: the box (closed and open), the gift on its pivot, its name, its rarity's label (a
+    // gradient for each of the three rarities) and stars, the glow and its rays, the button over the whole screen.
+    static void GiftUnlockPrefab(GameObject go)
+    {
+        GiftUnlock gift = go.GetComponent<GiftUnlock>();
+        gift.rarityTextGradientArray = Enumerable.Range(1, 3).Select(i => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()).ToArray();
+        gift.rarityStarArray = Enumerable.Range(1, 3).Select(i => Child(gift.rarityParentRT.gameObject, "Star " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
+        gift.rayImageArray = Enumerable.Range(1, 4).Select(i => Child(gift.boxOpenParentRT.gameObject, "Ray " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
+        gift.fullscreenButton.name = "Gift Unlock Button";
+        gift.fullscreenButton.onClick.AddListener(gift.FullscreenButtonPressed);
+    }
+
+    // The bingo machine and the wheels wait hidden, their buttons with them, until a story shows them.
+    static void HideGameMachines(Scene scene)
+    {
+        foreach (GameObject go in scene.GetRootGameObjects())
+        {
+            foreach (Component machine in go.GetComponentsInChildren<BingoBallsMachine>(true).Concat<Component>(go.GetComponentsInChildren<WheelOfFortune>(true)))
+            {
+                machine.gameObject.SetActive(false);
+            }
+        }
     }
 
     // The location mini-games' prefabs beyond their filled fields; registered after the plain prefabs, so these win.
@@ -226,12 +274,14 @@ public static class LocationScenes
         return go;
     }
 
-    // A character slot: the character's rig, its animator and animation.
+    // A character slot: the character's rig, its animator, animation and animation player.
     static ConversationCharacter Slot(SceneConversationHandler conversation, string name)
     {
         GameObject go = EngineHost.CreateSceneObject(name, typeof(ConversationCharacter), typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
         go.transform.SetParent(conversation.transform, false);
         Rig(go.GetComponent<CharacterVisuals>());
+        // Its animation player moves it off the screen (and plays the clips a controller adds).
+        Clips(go.AddComponent<AnimationPlayer>(), "characterAnim_offscreen");
         ConversationCharacter slot = go.GetComponent<ConversationCharacter>();
         slot.nameIdentifier = name;
         return slot;

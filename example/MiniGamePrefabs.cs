@@ -35,6 +35,17 @@ public static class MiniGamePrefabs
             phone.signalBars = Enumerable.Range(1, 4).Select(i => Child(go, "Signal " + i, typeof(Image)).GetComponent<Image>()).ToArray();
             phone.boxes = Enumerable.Range(1, 4).Select(i => Child(phone.boxesParent, "Box " + i)).ToArray();
             phone.digits = phone.boxes.Select(box => Child(box, "Digit", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>()).ToArray();
+            // The keypad: a key for each digit, then accept and cancel; the skip button.
+            phone.phoneButtons = Enumerable.Range(0, 12).Select(i => Child(go, i < 10 ? "Phone Key " + i : i == 10 ? "Phone Accept" : "Phone Cancel", typeof(Image), typeof(Button)).GetComponent<Button>()).ToArray();
+            for (int digit = 0; digit < 10; digit++)
+            {
+                Phone keypad = phone;
+                int number = digit;
+                phone.phoneButtons[digit].onClick.AddListener(() => keypad.NumberButton(number));
+            }
+            phone.phoneButtons[10].onClick.AddListener(phone.Accept);
+            phone.phoneButtons[11].onClick.AddListener(phone.Cancel);
+            phone.cheatButton.onClick.AddListener(phone.Cheat);
         }, typeof(RectTransform), typeof(Phone));
         // Scratch the itch: the back's tiles (a button each, its cover, detail and frame), the game's show clip.
         EngineHost.RegisterPrefab("Treasure Hunt Game", go =>
@@ -42,7 +53,9 @@ public static class MiniGamePrefabs
             TreasureHunt game = go.GetComponent<TreasureHunt>();
             TreasureTile tile = EngineHost.CreatePrefab("Treasure Tile", typeof(RectTransform), typeof(Button), typeof(TreasureTile)).GetComponent<TreasureTile>();
             tile.potentialDetailImages = new[] { "", "back_freckle", "back_mole", "back_hair" };
+            tile.GetComponent<Button>().onClick.AddListener(() => tile.ButtonClicked(true));
             game.buttonTilePrefab = tile;
+            game.cheatButton.AddComponent<Button>().onClick.AddListener(game.CheatButtonPressed);
             Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Treasure Hunt Show");
         }, typeof(RectTransform), typeof(TreasureHunt));
         // The jar opener: the jar's show clip, a light for each of up to five numbers (its slot, its glow, its result),
@@ -136,6 +149,93 @@ public static class MiniGamePrefabs
             guess.newChoicesButtons = Enumerable.Range(0, 6).Select(i => Child(guess.newChoicesBackground.gameObject, "Choice " + (i + 1), typeof(Image), typeof(Button))).ToArray();
             guess.newChoicesImages = guess.newChoicesButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
         }, typeof(RectTransform), typeof(Mastermind));
+        // Blackjack: the hit and stand buttons.
+        EngineHost.RegisterPrefab("Blackjack Game", go =>
+        {
+            BlackjackGame game = go.GetComponent<BlackjackGame>();
+            Child(game.buttonsCanvasGroup.gameObject, "Hit", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.HitButtonPressed);
+            Child(game.buttonsCanvasGroup.gameObject, "Stand", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.StandButtonPressed);
+        }, typeof(RectTransform), typeof(BlackjackGame));
+        // Customer feedback: the two rows of envelopes (in the envelopes' part), each row laid out by its group; the envelope (a button that
+        // picks it, its back, its front with the sprite's pivot, the card inside); the feedback bar (faded as a
+        // group) with a slot for each of the three rounds and a result with its point for each; the cheat button.
+        EngineHost.RegisterPrefab("Customer Feedback Game", go =>
+        {
+            CustomerFeedbackGame game = go.GetComponent<CustomerFeedbackGame>();
+            foreach (RectTransform row in new[] { game.envelopeTopRowRT, game.envelopeBottomRowRT })
+            {
+                row.SetParent(game.envelopesRT, false);
+                row.gameObject.AddComponent<HorizontalLayoutGroup>();
+            }
+            CustomerFeedbackEnvelope envelope = game.envelopePrefab;
+            envelope.name = "Envelope";
+            envelope.gameObject.AddComponent<Image>();
+            envelope.gameObject.AddComponent<Button>().onClick.AddListener(envelope.Selected);
+            envelope.envelopeFrontImage.gameObject.AddComponent<UISpritePivot>();
+            CustomerFeedbackBar bar = game.feedbackBar;
+            bar.gameObject.AddComponent<CanvasGroup>();
+            bar.feedbackBarSlotArray = Enumerable.Range(1, 3).Select(i => (RectTransform)Child(bar.gameObject, "Slot " + i).transform).ToArray();
+            bar.resultsBarItemArray = Enumerable.Range(1, 3).Select(i => (RectTransform)Child(bar.resultsBarRT.gameObject, "Result " + i).transform).ToArray();
+            bar.resultsBarPointImageArray = bar.resultsBarItemArray.Select(item => Child(item.gameObject, "Point", typeof(Image)).GetComponent<Image>()).ToArray();
+            game.cheatButtonPrefab.AddComponent<Button>();
+        }, typeof(RectTransform), typeof(CustomerFeedbackGame));
+        // The photofit: the face being put together (a figure with its layers), four categories (each a name, an
+        // icon, the two buttons that step through its options, a light for each of the four options), the confirm
+        // button, the cheat button.
+        EngineHost.RegisterPrefab("Photofit Game", go =>
+        {
+            PhotofitGame game = go.GetComponent<PhotofitGame>();
+            UnityEngine.Object.DestroyImmediate(game.uiCharacterVisuals.gameObject);
+            game.uiCharacterVisuals = Figure(go, "Photofit");
+            game.uiCategoryArray = Enumerable.Range(1, 4).Select(i => Part<UIPhotofitGameCategory>(go, "Category " + i)).ToArray();
+            for (int i = 0; i < game.uiCategoryArray.Length; i++)
+            {
+                UIPhotofitGameCategory category = game.uiCategoryArray[i];
+                category.leftButton.name = "Photofit Left " + (i + 1);
+                category.leftButton.onClick.AddListener(category.DownButtonPressed);
+                category.rightButton.name = "Photofit Right " + (i + 1);
+                category.rightButton.onClick.AddListener(category.UpButtonPressed);
+                category.optionsLightImageArray = Enumerable.Range(1, 4).Select(n => Child(category.gameObject, "Light " + n, typeof(Image)).GetComponent<Image>()).ToArray();
+            }
+            game.confirmButton.name = "Photofit Confirm";
+            game.confirmButton.onClick.AddListener(game.ConfirmButtonPressed);
+            game.cheatButtonPrefab.AddComponent<Button>();
+        }, typeof(RectTransform), typeof(PhotofitGame));
+        // Rotate'n'Fix: the grid of wires and the grid of buttons over it (five columns of cells each, laid out by
+        // their groups), the wire pieces (straight, corner, endpoint with their openings; the blocker, which can't be
+        // moved), a button for each cell (its image is the place it can be dropped on), the rating box's two answers,
+        // the cheat button.
+        EngineHost.RegisterPrefab("Rotate'n'Fix Game", go =>
+        {
+            RotateNFix game = go.GetComponent<RotateNFix>();
+            foreach (Transform grid in new[] { game.grid, game.buttonsParent })
+            {
+                grid.gameObject.AddComponent<GridLayoutGroup>();
+                ((RectTransform)grid).sizeDelta = new Vector2(500f, 500f);
+            }
+            game.buttonTilePrefab.gameObject.AddComponent<Image>();
+            game.buttonTilePrefab.gameObject.AddComponent<Button>();
+            game.straightTilePrefab.connections = new[] { true, false, true, false };
+            game.cornerTilePrefab.connections = new[] { true, false, false, true };
+            game.cornerTilePrefab.isCornerPiece = true;
+            game.endPointPrefab.connections = new[] { false, false, true, false };
+            game.blockerTilePrefab.canBeMoved = false;
+            Child(game.ratingBox, "Rating Yes", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.YesRatingPressed);
+            Child(game.ratingBox, "Rating No", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.NoRatingPressed);
+            game.cheatButtonPrefab.AddComponent<Button>();
+        }, typeof(RectTransform), typeof(RotateNFix));
+        // ID the type: the line-up, a figure for each of up to five characters, each a button that picks it.
+        EngineHost.RegisterPrefab("ID The Type Game", go =>
+        {
+            IDTheTypeGame game = go.GetComponent<IDTheTypeGame>();
+            game.lineUpVisuals = Enumerable.Range(0, 5).Select(i =>
+            {
+                IDTheTypeGame lineUp = game;
+                UICharacterVisuals figure = Figure(game.lineUpCanvasGroup.gameObject, "Line-up " + (i + 1));
+                figure.gameObject.AddComponent<Button>().onClick.AddListener(() => lineUp.CharacterPressed(i));
+                return (CharacterVisualsBase)figure;
+            }).ToArray();
+        }, typeof(RectTransform), typeof(IDTheTypeGame));
     }
 
     // An animation player with its clips (half a second each; nothing is drawn).
@@ -155,6 +255,16 @@ public static class MiniGamePrefabs
         GameObject go = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(T));
         go.transform.SetParent(parent.transform, false);
         return go.GetComponent<T>();
+    }
+
+    // A figure drawn in the UI that changes its expression: its layers, animator and animation.
+    static UICharacterVisuals Figure(GameObject parent, string name)
+    {
+        GameObject go = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        go.transform.SetParent(parent.transform, false);
+        UICharacterVisuals figure = go.GetComponent<UICharacterVisuals>();
+        Program.Figure(figure);
+        return figure;
     }
 
     static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -222,7 +222,8 @@ public abstract class LocationConversationController : MonoBehaviour
     /// </summary>
     protected void CheckRelationshipThresholdsForCharacter(Character character) {
 
-        if (character.Relationships != null) {
+        // A character with no partner (a place's own character in an NPC chat) has no thresholds to cross.
+        if (character.Relationships != null && character.Relationships.PartnerRelationship != null) {
             PartnerRelationship partnerRelationship = character.Relationships.PartnerRelationship;
             Character partner = GameWorld.GameState.GetCharacterByID(character.Relationships.partnerID);
 

@@ -71,6 +71,13 @@ namespace Game.Tests
             gameState.MoveCoupleIntoBuilding(couple, house);
             gameState.client = couple.character1;
             gameState.otherCharacter = couple.character2;
+            if (flow == LocationSceneFlow.NPCLocationChat)
+            {
+                // A place built in the town, the client's hour there, and the event's other character is the place's own.
+                ScheduleActivity activity = couple.character1.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
+                activity.location = gameState.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, "#location001", true).townKey;
+                gameState.otherCharacter = gameState.GetPlaceOfInterestCharacter(activity.location);
+            }
             Top.Instance.innerFlow = (int)flow;
             Top.Instance.ChangeScene("Location");
             for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
@@ -87,6 +94,13 @@ namespace Game.Tests
             GameWorld.GameState.doPanicScenarioList.Add(true);
             GameWorld.GameState.potentialPanicScenario.Add(storyName);
             CoupleAtLocation(LocationSceneFlow.PartnerChat);
+        }
+
+        // As the simulation raises an NPC chat, with the panic that the chat's pool gives next.
+        private static void NPCPanic(string storyName)
+        {
+            GameWorld.GameState.potentialNPCPanicScenario.Add(storyName);
+            CoupleAtLocation(LocationSceneFlow.NPCLocationChat);
         }
 
         // The player, once a second: the mini-game's move if it asks for one; else closes kitty's messages, reads on,
@@ -429,6 +443,116 @@ namespace Game.Tests
             Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.partnerPanicEvents));
             // The game was won: it is tracked at the partner's difficulty.
             Assert.Equal(1, gameState.player.miniGameTracking.GetNumberOfMiniGamesAtLevel(MiniGameHelper.GetDifficulty()));
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void FeedbackCardsAreSortedByFollowingEachGoodCardThroughTheShuffle()
+        {
+            NPCPanic("npc panic - customer feedback");
+            // The envelopes: the player watches the good card before they close and picks it once the shuffle stops.
+            CustomerFeedbackEnvelope watched = null;
+            int picks = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                CustomerFeedbackGame game = UnityEngine.Object.FindObjectOfType<CustomerFeedbackGame>();
+                CustomerFeedbackEnvelope[] envelopes = game == null ? new CustomerFeedbackEnvelope[0] : game.envelopesRT.GetComponentsInChildren<CustomerFeedbackEnvelope>();
+                watched = Array.Find(envelopes, envelope => !envelope.IsClosed && envelope.contentBackgroundImage.color == Color.green) ?? watched;
+                if (watched == null || !watched.Button.interactable)
+                {
+                    return false;
+                }
+                watched.Selected();
+                watched = null;
+                picks++;
+                return true;
+            });
+
+            Assert.Equal(3, picks);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AnArgumentOverCardsIsSettledByBeatingTheDealer()
+        {
+            PartnerPanic("panic - argument");
+            // The cards: the player hits below 17 and stands from there, hand after hand, until the story moves on.
+            int moves = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                BlackjackGame game = UnityEngine.Object.FindObjectOfType<BlackjackGame>();
+                if (game == null || !game.buttonsCanvasGroup.interactable)
+                {
+                    return false;
+                }
+                Program.Run(game.PlayerTotal < 17 ? "call BlackjackGame.HitButtonPressed" : "call BlackjackGame.StandButtonPressed");
+                moves++;
+                return true;
+            });
+
+            Assert.True(moves > 0);
+            Assert.Equal("panic - argument", GameWorld.GameState.lastPanicScenario);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void ADateIsPickedOutOfTheLineUpByTheTypeTheyAreSaidToBe()
+        {
+            NPCPanic("npc panic - id the type");
+            // The line-up: the player picks the figure of the type that the place's character named.
+            int picks = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                IDTheTypeGame game = UnityEngine.Object.FindObjectOfType<IDTheTypeGame>();
+                if (game == null || !game.lineUpCanvasGroup.interactable)
+                {
+                    return false;
+                }
+                int pick = Array.FindIndex(game.lineUpVisuals, figure => figure.gameObject.activeSelf && figure.character.outerTypeNumber == game.correctCharacter.outerTypeNumber);
+                Program.Run("call IDTheTypeGame.CharacterPressed " + pick);
+                picks++;
+                return true;
+            });
+
+            Assert.Equal(1, picks);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void APhotofitOfTheRunawayIsPutTogetherFromWhatThePlayerSaw()
+        {
+            NPCPanic("npc panic - photofit");
+            // The face: for each category the player steps through the options until that part looks as the runaway
+            // did, then confirms.
+            bool confirmed = false;
+            PlayUntil("Kittyville", () =>
+            {
+                PhotofitGame game = UnityEngine.Object.FindObjectOfType<PhotofitGame>();
+                if (game == null || confirmed || !game.confirmButton.gameObject.activeInHierarchy)
+                {
+                    return false;
+                }
+                Character runaway = game.uiCharacterVisuals.character;
+                foreach (UIPhotofitGameCategory category in game.uiCategoryArray)
+                {
+                    string part = category.categoryText.text;
+                    Func<CharacterAppearance, int> look = a => part == "hairstyle" ? a.hairstyle : part == "hair colour" ? a.colour_hair
+                        : part == "hair accessory" ? a.accessories_hair : part == "eye colour" ? a.colour_eyes : part == "make-up" ? a.make_up
+                        : part == "facial hair" ? a.facial_hair : part == "inner clothes" ? a.clothing_inner : a.clothing_outer;
+                    for (int step = 0; category.gameObject.activeSelf && step < 4 && look(runaway.Appearances.GetAppearance("photofit")) != look(runaway.Appearances.GetAppearance("main")); step++)
+                    {
+                        category.UpButtonPressed();
+                    }
+                }
+                Program.Run("call PhotofitGame.ConfirmButtonPressed");
+                confirmed = true;
+                return true;
+            });
+
+            Assert.True(confirmed);
+            AssertWonOnce();
             Assert.Empty(exceptions);
         }
     }
