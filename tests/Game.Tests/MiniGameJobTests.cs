@@ -157,9 +157,9 @@ namespace Game.Tests
                 }
                 foreach (int digit in phone.desiredSeries)
                 {
-                    Program.Run("call Phone.NumberButton " + digit);
+                    Program.Run("click Phone Key " + digit);
                 }
-                Program.Run("call Phone.Accept");
+                Program.Run("click Phone Accept");
                 entries++;
                 return true;
             });
@@ -192,7 +192,7 @@ namespace Game.Tests
                     return false;
                 }
                 heard = null;
-                Array.Find(game.GetComponentsInChildren<TreasureTile>(), tile => tile.position == next).ButtonClicked(true);
+                Program.Run("click Treasure Tile(Clone) " + (next.y * TreasureHunt.gridWidth + next.x));
                 scratches++;
                 return true;
             });
@@ -462,7 +462,7 @@ namespace Game.Tests
                 {
                     return false;
                 }
-                watched.Selected();
+                Program.Run("click Envelope(Clone) " + Array.FindIndex(envelopes, envelope => envelope == watched));
                 watched = null;
                 picks++;
                 return true;
@@ -486,7 +486,7 @@ namespace Game.Tests
                 {
                     return false;
                 }
-                Program.Run(game.PlayerTotal < 17 ? "call BlackjackGame.HitButtonPressed" : "call BlackjackGame.StandButtonPressed");
+                Program.Run(game.PlayerTotal < 17 ? "click Hit" : "click Stand");
                 moves++;
                 return true;
             });
@@ -510,7 +510,7 @@ namespace Game.Tests
                     return false;
                 }
                 int pick = Array.FindIndex(game.lineUpVisuals, figure => figure.gameObject.activeSelf && figure.character.outerTypeNumber == game.correctCharacter.outerTypeNumber);
-                Program.Run("call IDTheTypeGame.CharacterPressed " + pick);
+                Program.Run("click Line-up " + (pick + 1));
                 picks++;
                 return true;
             });
@@ -535,18 +535,19 @@ namespace Game.Tests
                     return false;
                 }
                 Character runaway = game.uiCharacterVisuals.character;
-                foreach (UIPhotofitGameCategory category in game.uiCategoryArray)
+                for (int i = 0; i < game.uiCategoryArray.Length; i++)
                 {
+                    UIPhotofitGameCategory category = game.uiCategoryArray[i];
                     string part = category.categoryText.text;
                     Func<CharacterAppearance, int> look = a => part == "hairstyle" ? a.hairstyle : part == "hair colour" ? a.colour_hair
                         : part == "hair accessory" ? a.accessories_hair : part == "eye colour" ? a.colour_eyes : part == "make-up" ? a.make_up
                         : part == "facial hair" ? a.facial_hair : part == "inner clothes" ? a.clothing_inner : a.clothing_outer;
                     for (int step = 0; category.gameObject.activeSelf && step < 4 && look(runaway.Appearances.GetAppearance("photofit")) != look(runaway.Appearances.GetAppearance("main")); step++)
                     {
-                        category.UpButtonPressed();
+                        Program.Run("click Photofit Right " + (i + 1));
                     }
                 }
-                Program.Run("call PhotofitGame.ConfirmButtonPressed");
+                Program.Run("click Photofit Confirm");
                 confirmed = true;
                 return true;
             });
