@@ -77,7 +77,7 @@ public static class LocationScenes
             {
                 Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;
             }
-            NPCPanics(root);
+            NPCPanics(root, slots[2]);
             // The controllers show the client and the other character in the first two slots.
             foreach (LocationConversationController controller in root.GetComponentsInChildren<LocationConversationController>(true))
             {
@@ -131,7 +131,7 @@ public static class LocationScenes
 
     // The NPC panics that the NPC location chat holds, with their stories: three mini-games and the moral dilemma
     // (the chat's dilemma story). The photofit's subject runs across the screen on a clip of its own.
-    static void NPCPanics(LocationSceneRoot root)
+    static void NPCPanics(LocationSceneRoot root, ConversationCharacter subjectSlot)
     {
         (Type controller, string story)[] panics =
         {
@@ -147,6 +147,8 @@ public static class LocationScenes
             controller.playerCanEarnGift = true;
         }
         root.npcLocationChatController.GetComponentInChildren<PhotofitController>(true).runAcrossScreenAnim = new AnimationClip { name = "characterAnim_runAcrossScreen", length = 2f };
+        // The third slot, where the photofit's subject stands, plays that clip and moves off the screen.
+        Clips(subjectSlot.gameObject.AddComponent<AnimationPlayer>(), "characterAnim_offscreen");
     }
 
     // The gift found at a place: the box (closed and open), the gift on its pivot, its name, its rarity's label (a
@@ -367,14 +369,12 @@ public static class LocationScenes
         return go;
     }
 
-    // A character slot: the character's rig, its animator, animation and animation player.
+    // A character slot: the character's rig, its animator and animation.
     static ConversationCharacter Slot(SceneConversationHandler conversation, string name)
     {
         GameObject go = EngineHost.CreateSceneObject(name, typeof(ConversationCharacter), typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
         go.transform.SetParent(conversation.transform, false);
         Rig(go.GetComponent<CharacterVisuals>());
-        // Its animation player moves it off the screen (and plays the clips a controller adds).
-        Clips(go.AddComponent<AnimationPlayer>(), "characterAnim_offscreen");
         ConversationCharacter slot = go.GetComponent<ConversationCharacter>();
         slot.nameIdentifier = name;
         return slot;

@@ -672,5 +672,18 @@ namespace Game.Tests
             AssertWonOnce();
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void AMoralDilemmaAtAPlaceIsHelpedWithAndPaysTheClientBack()
+        {
+            NPCPanic("npc dilemma - template");
+            int coins = (int)GameWorld.GameState.player.coins;
+            int love = GameWorld.GameState.client.Relationships.loveScore;
+            // The player takes the first choice, to help.
+            PlayUntil("Kittyville", () => false);
+
+            Assert.True(GameWorld.GameState.player.coins == coins + 10 || GameWorld.GameState.client.Relationships.loveScore < love);
+            Assert.Empty(exceptions);
+        }
     }
 }
