@@ -5,6 +5,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class MiniGamePrefabs
@@ -209,18 +210,28 @@ public static class MiniGamePrefabs
         }, typeof(RectTransform), typeof(PhotofitGame));
         // Rotate'n'Fix: the grid of wires and the grid of buttons over it (five columns of cells each, laid out by
         // their groups), the wire pieces (straight, corner, endpoint with their openings; the blocker, which can't be
-        // moved), a button for each cell (its image is the place it can be dropped on), the rating box's two answers,
-        // the cheat button.
+        // moved), a button for each cell (its image is the place it can be dropped on; dragged, it takes its wire to the
+        // cell where it is let go), the rating box's two answers, the cheat button.
         EngineHost.RegisterPrefab("Rotate'n'Fix Game", go =>
         {
             RotateNFix game = go.GetComponent<RotateNFix>();
+            // Drawn at the screen's scale, as its canvas is: a point a pixel, where the scene's camera shows a hundred
+            // pixels a unit.
+            go.transform.localScale = Vector3.one * 0.01f;
             foreach (Transform grid in new[] { game.grid, game.buttonsParent })
             {
                 grid.gameObject.AddComponent<GridLayoutGroup>();
                 ((RectTransform)grid).sizeDelta = new Vector2(500f, 500f);
             }
-            game.buttonTilePrefab.gameObject.AddComponent<Image>();
-            game.buttonTilePrefab.gameObject.AddComponent<Button>();
+            RotateTile button = game.buttonTilePrefab;
+            button.name = "Wire Button";
+            button.gameObject.AddComponent<Image>();
+            button.gameObject.AddComponent<Button>();
+            EventTrigger drag = button.gameObject.AddComponent<EventTrigger>();
+            drag.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.BeginDrag });
+            drag.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.EndDrag });
+            drag.triggers[0].callback.AddListener(button.ButtonBeginDrag);
+            drag.triggers[1].callback.AddListener(button.ButtonEndDrag);
             game.straightTilePrefab.connections = new[] { true, false, true, false };
             game.cornerTilePrefab.connections = new[] { true, false, false, true };
             game.cornerTilePrefab.isCornerPiece = true;

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -685,6 +686,47 @@ namespace Game.Tests
             PlayUntil("Kittyville", () => false);
 
             Assert.True(GameWorld.GameState.player.coins == coins + 10 || GameWorld.GameState.client.Relationships.loveScore < love);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void LooseWiresAreMendedByDraggingEachPieceOfTheRouteIntoPlace()
+        {
+            PartnerPanic("panic - wire worries");
+            // The board: along the route the wire has to run, the player finds the first cell whose piece doesn't join
+            // its neighbours, drags that cell's button onto a cell holding the piece that does, and lets go; then says
+            // whether the puzzle was a good one.
+            int moves = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                RotateNFix game = UnityEngine.Object.FindObjectOfType<RotateNFix>();
+                if (game != null && game.ratingBox.activeInHierarchy)
+                {
+                    Program.Run("click Rating No");
+                    return true;
+                }
+                if (game == null || game.blockInput.activeSelf)
+                {
+                    return false;
+                }
+                BetterList<IntVector2> route = (BetterList<IntVector2>)typeof(RotateNFix).GetField("redPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+                RotateTile[] wires = game.grid.GetComponentsInChildren<RotateTile>();
+                Func<IntVector2, IntVector2, int> side = (cell, next) => next.x < cell.x ? 0 : next.y < cell.y ? 1 : next.x > cell.x ? 2 : 3;
+                Func<RotateTile, int, bool> joins = (wire, i) => wire.connections.Length == 4 && Enumerable.Range(0, 4).All(s =>
+                    wire.connections[s] == (s == side(route[i], route[i - 1]) || s == side(route[i], route[i + 1])));
+                int broken = Enumerable.Range(1, route.size - 2).First(i => !joins(Array.Find(wires, wire => wire.position == route[i]), i));
+                RotateTile piece = Array.Find(wires, wire => wire.canBeMoved && joins(wire, broken)
+                    && !(route.Contains(wire.position) && route.IndexOf(wire.position) > 0 && route.IndexOf(wire.position) < route.size - 1 && joins(wire, route.IndexOf(wire.position))));
+                Vector3 to = Camera.main.WorldToScreenPoint(game.buttonsParent.GetChild(piece.position.y * RotateNFix.gridWidth + piece.position.x).position);
+                Program.Run("press Wire Button(Clone) " + (route[broken].y * RotateNFix.gridWidth + route[broken].x));
+                Program.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1}", to.x, to.y));
+                Program.Run("release");
+                moves++;
+                return true;
+            });
+
+            Assert.True(moves > 0);
+            AssertWonOnce();
             Assert.Empty(exceptions);
         }
     }
