@@ -42,6 +42,7 @@ public static class LocationScenes
                 bubble.gameObject.SetActive(false);
             }
             conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
+            ConversationPresses(conversation);
             // The label that marks an answer as the truth or a lie.
             conversation.choiceBubble.truthOrLieItemPrefab = EngineHost.CreatePrefab("Truth Or Lie", typeof(RectTransform), typeof(UIChoiceBubbleTruthOrLie));
 
@@ -127,6 +128,18 @@ public static class LocationScenes
             rounds.lightOnImageArray = rounds.lightsArray.Select(light => Child(light, "On", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         }, typeof(UIGameRounds));
         EngineHost.RegisterPrefab("Gift Unlock", GiftUnlockPrefab, typeof(RectTransform), typeof(GiftUnlock));
+    }
+
+    // What the player presses in a conversation: the next button reads on, each choice is a button that answers it.
+    static void ConversationPresses(SceneConversationHandler conversation)
+    {
+        conversation.conversationTools.nextButton.onClick.AddListener(conversation.conversationTools.NextButtonPressed);
+        UIChoiceBubble bubble = conversation.choiceBubble;
+        UnityEngine.Events.UnityAction[] answers = { bubble.Button1Clicked, bubble.Button2Clicked, bubble.Button3Clicked, bubble.Button4Clicked, bubble.Button5Clicked, bubble.Button6Clicked };
+        for (int i = 0; i < answers.Length; i++)
+        {
+            bubble.buttons[i].gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(answers[i]);
+        }
     }
 
     // The NPC panics that the NPC location chat holds, with their stories: three mini-games and the moral dilemma
