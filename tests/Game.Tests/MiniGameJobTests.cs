@@ -104,8 +104,8 @@ namespace Game.Tests
             CoupleAtLocation(LocationSceneFlow.NPCLocationChat);
         }
 
-        // The player, once a second: the mini-game's move if it asks for one; else closes kitty's messages, reads on,
-        // takes the first choice; until the scene is the one expected.
+        // The player, once a second: closes kitty's tutorial first; the mini-game's move if it asks for one; else closes
+        // kitty's messages, reads on, takes the first choice; until the scene is the one expected.
         private void PlayUntil(string sceneName, Func<bool> gameMove)
         {
             PlayUntil(sceneName, 200f, gameMove);
@@ -117,7 +117,11 @@ namespace Game.Tests
             while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
             {
                 ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
-                if (gameMove())
+                if (!string.IsNullOrEmpty(Top.Instance.Kitty.CurrentTutorialKey))
+                {
+                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                }
+                else if (gameMove())
                 {
                 }
                 else if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
@@ -126,11 +130,11 @@ namespace Game.Tests
                 }
                 else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
                 {
-                    Program.Run("call ConversationTools.NextButtonPressed");
+                    Program.Run("click nextButton");
                 }
                 else if (UnityEngine.Object.FindObjectOfType<UIChoiceBubble>() != null)
                 {
-                    Program.Run("call UIChoiceBubble.Button1Clicked");
+                    Program.Run("click Choice 1");
                 }
                 Program.Wait(1f);
             }
