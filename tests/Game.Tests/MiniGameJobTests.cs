@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -71,6 +72,13 @@ namespace Game.Tests
             gameState.MoveCoupleIntoBuilding(couple, house);
             gameState.client = couple.character1;
             gameState.otherCharacter = couple.character2;
+            if (flow == LocationSceneFlow.NPCLocationChat)
+            {
+                // A place built in the town, the client's hour there, and the event's other character is the place's own.
+                ScheduleActivity activity = couple.character1.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
+                activity.location = gameState.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, "#location001", true).townKey;
+                gameState.otherCharacter = gameState.GetPlaceOfInterestCharacter(activity.location);
+            }
             Top.Instance.innerFlow = (int)flow;
             Top.Instance.ChangeScene("Location");
             for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
@@ -87,6 +95,13 @@ namespace Game.Tests
             GameWorld.GameState.doPanicScenarioList.Add(true);
             GameWorld.GameState.potentialPanicScenario.Add(storyName);
             CoupleAtLocation(LocationSceneFlow.PartnerChat);
+        }
+
+        // As the simulation raises an NPC chat, with the panic that the chat's pool gives next.
+        private static void NPCPanic(string storyName)
+        {
+            GameWorld.GameState.potentialNPCPanicScenario.Add(storyName);
+            CoupleAtLocation(LocationSceneFlow.NPCLocationChat);
         }
 
         // The player, once a second: closes kitty's tutorial first; the mini-game's move if it asks for one; else closes
@@ -115,11 +130,11 @@ namespace Game.Tests
                 }
                 else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
                 {
-                    Program.Run("call ConversationTools.NextButtonPressed");
+                    Program.Run("click nextButton");
                 }
                 else if (UnityEngine.Object.FindObjectOfType<UIChoiceBubble>() != null)
                 {
-                    Program.Run("call UIChoiceBubble.Button1Clicked");
+                    Program.Run("click Choice 1");
                 }
                 Program.Wait(1f);
             }
@@ -147,9 +162,9 @@ namespace Game.Tests
                 }
                 foreach (int digit in phone.desiredSeries)
                 {
-                    Program.Run("call Phone.NumberButton " + digit);
+                    Program.Run("click Phone Key " + digit);
                 }
-                Program.Run("call Phone.Accept");
+                Program.Run("click Phone Accept");
                 entries++;
                 return true;
             });
@@ -182,7 +197,7 @@ namespace Game.Tests
                     return false;
                 }
                 heard = null;
-                Array.Find(game.GetComponentsInChildren<TreasureTile>(), tile => tile.position == next).ButtonClicked(true);
+                Program.Run("click Treasure Tile(Clone) " + (next.y * TreasureHunt.gridWidth + next.x));
                 scratches++;
                 return true;
             });
@@ -551,6 +566,171 @@ namespace Game.Tests
             Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.successfulPartnerPanics, StatStrings.weeklyMissionsGroupName));
             // The game was won: it is tracked at the partner's difficulty.
             Assert.Equal(1, gameState.player.miniGameTracking.GetNumberOfMiniGamesAtLevel(MiniGameHelper.GetDifficulty()));
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void FeedbackCardsAreSortedByFollowingEachGoodCardThroughTheShuffle()
+        {
+            NPCPanic("npc panic - customer feedback");
+            // The envelopes: the player watches the good card before they close and picks it once the shuffle stops.
+            CustomerFeedbackEnvelope watched = null;
+            int picks = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                CustomerFeedbackGame game = UnityEngine.Object.FindObjectOfType<CustomerFeedbackGame>();
+                CustomerFeedbackEnvelope[] envelopes = game == null ? new CustomerFeedbackEnvelope[0] : game.envelopesRT.GetComponentsInChildren<CustomerFeedbackEnvelope>();
+                watched = Array.Find(envelopes, envelope => !envelope.IsClosed && envelope.contentBackgroundImage.color == Color.green) ?? watched;
+                if (watched == null || !watched.Button.interactable)
+                {
+                    return false;
+                }
+                Program.Run("click Envelope(Clone) " + Array.FindIndex(envelopes, envelope => envelope == watched));
+                watched = null;
+                picks++;
+                return true;
+            });
+
+            Assert.Equal(3, picks);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AnArgumentOverCardsIsSettledByBeatingTheDealer()
+        {
+            PartnerPanic("panic - argument");
+            // The cards: the player hits below 17 and stands from there, hand after hand, until the story moves on.
+            int moves = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                BlackjackGame game = UnityEngine.Object.FindObjectOfType<BlackjackGame>();
+                if (game == null || !game.buttonsCanvasGroup.interactable)
+                {
+                    return false;
+                }
+                Program.Run(game.PlayerTotal < 17 ? "click Hit" : "click Stand");
+                moves++;
+                return true;
+            });
+
+            Assert.True(moves > 0);
+            Assert.Equal("panic - argument", GameWorld.GameState.lastPanicScenario);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void ADateIsPickedOutOfTheLineUpByTheTypeTheyAreSaidToBe()
+        {
+            NPCPanic("npc panic - id the type");
+            // The line-up: the player picks the figure of the type that the place's character named.
+            int picks = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                IDTheTypeGame game = UnityEngine.Object.FindObjectOfType<IDTheTypeGame>();
+                if (game == null || !game.lineUpCanvasGroup.interactable)
+                {
+                    return false;
+                }
+                int pick = Array.FindIndex(game.lineUpVisuals, figure => figure.gameObject.activeSelf && figure.character.outerTypeNumber == game.correctCharacter.outerTypeNumber);
+                Program.Run("click Line-up " + (pick + 1));
+                picks++;
+                return true;
+            });
+
+            Assert.Equal(1, picks);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void APhotofitOfTheRunawayIsPutTogetherFromWhatThePlayerSaw()
+        {
+            NPCPanic("npc panic - photofit");
+            // The face: for each category the player steps through the options until that part looks as the runaway
+            // did, then confirms.
+            bool confirmed = false;
+            PlayUntil("Kittyville", () =>
+            {
+                PhotofitGame game = UnityEngine.Object.FindObjectOfType<PhotofitGame>();
+                if (game == null || confirmed || !game.confirmButton.gameObject.activeInHierarchy)
+                {
+                    return false;
+                }
+                Character runaway = game.uiCharacterVisuals.character;
+                for (int i = 0; i < game.uiCategoryArray.Length; i++)
+                {
+                    UIPhotofitGameCategory category = game.uiCategoryArray[i];
+                    string part = category.categoryText.text;
+                    Func<CharacterAppearance, int> look = a => part == "hairstyle" ? a.hairstyle : part == "hair colour" ? a.colour_hair
+                        : part == "hair accessory" ? a.accessories_hair : part == "eye colour" ? a.colour_eyes : part == "make-up" ? a.make_up
+                        : part == "facial hair" ? a.facial_hair : part == "inner clothes" ? a.clothing_inner : a.clothing_outer;
+                    for (int step = 0; category.gameObject.activeSelf && step < 4 && look(runaway.Appearances.GetAppearance("photofit")) != look(runaway.Appearances.GetAppearance("main")); step++)
+                    {
+                        Program.Run("click Photofit Right " + (i + 1));
+                    }
+                }
+                Program.Run("click Photofit Confirm");
+                confirmed = true;
+                return true;
+            });
+
+            Assert.True(confirmed);
+            AssertWonOnce();
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AMoralDilemmaAtAPlaceIsHelpedWithAndPaysTheClientBack()
+        {
+            NPCPanic("npc dilemma - template");
+            int coins = (int)GameWorld.GameState.player.coins;
+            int love = GameWorld.GameState.client.Relationships.loveScore;
+            // The player takes the first choice, to help.
+            PlayUntil("Kittyville", () => false);
+
+            Assert.True(GameWorld.GameState.player.coins == coins + 10 || GameWorld.GameState.client.Relationships.loveScore < love);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void LooseWiresAreMendedByDraggingEachPieceOfTheRouteIntoPlace()
+        {
+            PartnerPanic("panic - wire worries");
+            // The board: along the route the wire has to run, the player finds the first cell whose piece doesn't join
+            // its neighbours, drags that cell's button onto a cell holding the piece that does, and lets go; then says
+            // whether the puzzle was a good one.
+            int moves = 0;
+            PlayUntil("Kittyville", () =>
+            {
+                RotateNFix game = UnityEngine.Object.FindObjectOfType<RotateNFix>();
+                if (game != null && game.ratingBox.activeInHierarchy)
+                {
+                    Program.Run("click Rating No");
+                    return true;
+                }
+                if (game == null || game.blockInput.activeSelf)
+                {
+                    return false;
+                }
+                BetterList<IntVector2> route = (BetterList<IntVector2>)typeof(RotateNFix).GetField("redPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+                RotateTile[] wires = game.grid.GetComponentsInChildren<RotateTile>();
+                Func<IntVector2, IntVector2, int> side = (cell, next) => next.x < cell.x ? 0 : next.y < cell.y ? 1 : next.x > cell.x ? 2 : 3;
+                Func<RotateTile, int, bool> joins = (wire, i) => wire.connections.Length == 4 && Enumerable.Range(0, 4).All(s =>
+                    wire.connections[s] == (s == side(route[i], route[i - 1]) || s == side(route[i], route[i + 1])));
+                int broken = Enumerable.Range(1, route.size - 2).First(i => !joins(Array.Find(wires, wire => wire.position == route[i]), i));
+                RotateTile piece = Array.Find(wires, wire => wire.canBeMoved && joins(wire, broken)
+                    && !(route.Contains(wire.position) && route.IndexOf(wire.position) > 0 && route.IndexOf(wire.position) < route.size - 1 && joins(wire, route.IndexOf(wire.position))));
+                Vector3 to = Camera.main.WorldToScreenPoint(game.buttonsParent.GetChild(piece.position.y * RotateNFix.gridWidth + piece.position.x).position);
+                Program.Run("press Wire Button(Clone) " + (route[broken].y * RotateNFix.gridWidth + route[broken].x));
+                Program.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1}", to.x, to.y));
+                Program.Run("release");
+                moves++;
+                return true;
+            });
+
+            Assert.True(moves > 0);
+            AssertWonOnce();
             Assert.Empty(exceptions);
         }
     }
