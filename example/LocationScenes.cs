@@ -7,6 +7,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 public static class LocationScenes
 {
@@ -42,6 +43,7 @@ public static class LocationScenes
                 bubble.gameObject.SetActive(false);
             }
             conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
+            ConversationPresses(conversation);
             // The label that marks an answer as the truth or a lie.
             conversation.choiceBubble.truthOrLieItemPrefab = EngineHost.CreatePrefab("Truth Or Lie", typeof(RectTransform), typeof(UIChoiceBubbleTruthOrLie));
 
@@ -77,6 +79,7 @@ public static class LocationScenes
             {
                 Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;
             }
+            NPCPanics(root, slots[2]);
             // The controllers show the client and the other character in the first two slots.
             foreach (LocationConversationController controller in root.GetComponentsInChildren<LocationConversationController>(true))
             {
@@ -93,6 +96,7 @@ public static class LocationScenes
                 FruitMachineReels(machine, root.mainCamera);
                 machine.gameObject.SetActive(false);
             }
+            HideGameMachines(scene);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
 
@@ -127,6 +131,65 @@ public static class LocationScenes
             rounds.lightsArray = Enumerable.Range(1, 3).Select(i => Child(rounds.uiParentRT.gameObject, "Light " + i)).ToArray();
             rounds.lightOnImageArray = rounds.lightsArray.Select(light => Child(light, "On", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         }, typeof(UIGameRounds));
+        EngineHost.RegisterPrefab("Gift Unlock", GiftUnlockPrefab, typeof(RectTransform), typeof(GiftUnlock));
+    }
+
+    // What the player presses in a conversation: the next button reads on, each choice is a button that answers it.
+    static void ConversationPresses(SceneConversationHandler conversation)
+    {
+        conversation.conversationTools.nextButton.onClick.AddListener(conversation.conversationTools.NextButtonPressed);
+        UIChoiceBubble bubble = conversation.choiceBubble;
+        UnityEngine.Events.UnityAction[] answers = { bubble.Button1Clicked, bubble.Button2Clicked, bubble.Button3Clicked, bubble.Button4Clicked, bubble.Button5Clicked, bubble.Button6Clicked };
+        for (int i = 0; i < answers.Length; i++)
+        {
+            bubble.buttons[i].gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(answers[i]);
+        }
+    }
+
+    // The NPC panics that the NPC location chat holds, with their stories: three mini-games and the moral dilemma
+    // (the chat's dilemma story). The photofit's subject runs across the screen on a clip of its own.
+    static void NPCPanics(LocationSceneRoot root, ConversationCharacter subjectSlot)
+    {
+        (Type controller, string story)[] panics =
+        {
+            (typeof(CustomerFeedbackController), "npc panic - customer feedback"),
+            (typeof(IDTheTypeController), "npc panic - id the type"),
+            (typeof(PhotofitController), "npc panic - photofit"),
+            (typeof(MoralDilemmaController), root.npcLocationChatController.dilemmaStoryName),
+        };
+        foreach ((Type controller, string story) panic in panics)
+        {
+            NPCPanicConversationController controller = Under<NPCPanicConversationController>(root.npcLocationChatController, panic.story, panic.controller);
+            controller.storyName = panic.story;
+            controller.playerCanEarnGift = true;
+        }
+        root.npcLocationChatController.GetComponentInChildren<PhotofitController>(true).runAcrossScreenAnim = new AnimationClip { name = "characterAnim_runAcrossScreen", length = 2f };
+        // The third slot, where the photofit's subject stands, plays that clip and moves off the screen.
+        Clips(subjectSlot.gameObject.AddComponent<AnimationPlayer>(), "characterAnim_offscreen");
+    }
+
+    // The gift found at a place: the box (closed and open), the gift on its pivot, its name, its rarity's label (a
+    // gradient for each of the three rarities) and stars, the glow and its rays, the button over the whole screen.
+    static void GiftUnlockPrefab(GameObject go)
+    {
+        GiftUnlock gift = go.GetComponent<GiftUnlock>();
+        gift.rarityTextGradientArray = Enumerable.Range(1, 3).Select(i => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()).ToArray();
+        gift.rarityStarArray = Enumerable.Range(1, 3).Select(i => Child(gift.rarityParentRT.gameObject, "Star " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
+        gift.rayImageArray = Enumerable.Range(1, 4).Select(i => Child(gift.boxOpenParentRT.gameObject, "Ray " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
+        gift.fullscreenButton.name = "Gift Unlock Button";
+        gift.fullscreenButton.onClick.AddListener(gift.FullscreenButtonPressed);
+    }
+
+    // The bingo machine and the wheels wait hidden, their buttons with them, until a story shows them.
+    static void HideGameMachines(Scene scene)
+    {
+        foreach (GameObject go in scene.GetRootGameObjects())
+        {
+            foreach (Component machine in go.GetComponentsInChildren<BingoBallsMachine>(true).Concat<Component>(go.GetComponentsInChildren<WheelOfFortune>(true)))
+            {
+                machine.gameObject.SetActive(false);
+            }
+        }
     }
 
     // The location events that the office books or the simulation raises (intervention, affair resolution, town

@@ -68,7 +68,6 @@ public static class Program
         EngineHost.RegisterScene("Title Scene", scene =>
         {
             Top top = EngineHost.CreateSceneObject<Top>("Top");
-            top.gameObject.AddComponent<TopOnline>();
             GameObject pointer = new GameObject("Mouse Pointer");
             pointer.transform.SetParent(top.transform, false);
             pointer.AddComponent<UIMousePointer>();
@@ -93,7 +92,19 @@ public static class Program
             Loading(top.loadingScreen);
             // The options screen's music, effects and voice volume steppers.
             EngineHost.CreateSceneObject<UIAudioControl>("Audio Control").transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
-            AddVocalTools(EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root"));
+            // The pause button is a button that opens the pause menu.
+            top.kittyPauseButton.gameObject.AddComponent<RectTransform>();
+            top.kittyPauseButton.gameObject.AddComponent<Image>();
+            top.kittyPauseButton.gameObject.AddComponent<Button>().onClick.AddListener(top.ShowPauseMenu);
+            TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
+            AddVocalTools(title);
+            // The title's buttons, shown once the saves are read: Start (its label reads Continue when there is a save) and Credits.
+            Button start = Child(title.titleContent, "Start Button", typeof(Image), typeof(Button)).GetComponent<Button>();
+            title.startGameText.transform.SetParent(start.transform, false);
+            start.onClick.AddListener(title.StartGame);
+            Button credits = Child(title.titleContent, "Credits Button", typeof(Image), typeof(Button)).GetComponent<Button>();
+            credits.onClick.AddListener(title.ShowCredits);
+            title.buttons = new[] { start.gameObject, credits.gameObject };
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
         EngineHost.RegisterScene("Kittyville", scene =>
@@ -245,14 +256,18 @@ public static class Program
     };
 
     // The loading screen, a UI screen (the location snapshot's frame): the camera sequence's figure with its image layers,
-    // its three console lines, six sequence icons and three progress hearts, its camera image (a UI element); the main
-    // window's cover image; the friends list's row template.
+    // its three console lines (each text in its in-progress or complete part), six sequence icons and three progress
+    // hearts, its camera image (a UI element); the main window's cover image; the friends list's row template.
     static void Loading(LoadingScreen loading)
     {
         loading.gameObject.AddComponent<RectTransform>();
         loading.cameraImage = loading.cameraImage.gameObject.AddComponent<RectTransform>();
         Figure(loading.uiCharacterVisualsPrefab);
-        loading.consoleLines = Items<LoadingScreenConsoleLine>(loading.clientDetailsScreen.transform, "Console Line", 3, null);
+        loading.consoleLines = Items<LoadingScreenConsoleLine>(loading.clientDetailsScreen.transform, "Console Line", 3, line =>
+        {
+            line.inprogressText.transform.SetParent(line.inProgressObject.transform, false);
+            line.completeText.transform.SetParent(line.completeObject.transform, false);
+        });
         loading.sequenceIcons = Parts<Image>(loading.clientDetailsScreen.transform, "Sequence Icon", 6);
         loading.progressHearts = Parts<Image>(loading.clientDetailsScreen.transform, "Progress Heart", 3).Select(heart => heart.gameObject).ToArray();
         loading.mainWindow.cover.gameObject.AddComponent<Image>();
