@@ -26,7 +26,12 @@ public static class OfficeScene
                 bubble.nameIdentifier = bubble.name.Split(' ')[0];
                 bubble.gameObject.SetActive(false);
             }
+            // The choice buttons are UI elements (the problem game's pointer reads a button's rect).
             conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
+            foreach (UIChoiceButton button in conversation.choiceBubble.buttons)
+            {
+                button.gameObject.AddComponent<RectTransform>();
+            }
             OfficeSceneRoot root = EngineHost.CreateSceneObject<OfficeSceneRoot>(typeof(OfficeSceneRoot).Name);
             EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
             foreach (UIMoodRelationshipBar bar in root.GetComponentsInChildren<UIMoodRelationshipBar>(true))
@@ -39,13 +44,21 @@ public static class OfficeScene
             slide.AddClip(slide.clip, slide.clip.name);
             // A problem's row in the case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons.
             UICaseFileProblems problems = root.characterInterviewController.problemsController.caseFile.problemsPage;
-            // The unknown-problems row sits in its own area, which is hidden when there is no unknown problem.
+            // The unknown-problems row is a hidden template in its own area (which is hidden when there is no unknown
+            // problem): the case file shows a copy of it.
             problems.unknownProblemsItem.transform.SetParent(problems.unknownProblemsRT, false);
+            problems.unknownProblemsItem.gameObject.SetActive(false);
             foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
             {
-                item.gameObject.AddComponent<Button>();
-                item.gameObject.AddComponent<UICaseFileProblemItemButton>();
+                UICaseFileProblemItemButton itemButton = item.gameObject.AddComponent<UICaseFileProblemItemButton>();
+                item.gameObject.AddComponent<Button>().onClick.AddListener(itemButton.Pressed);
                 item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => Under<UIImage>(item.problemIndicator, "Icon " + i)).ToArray();
+                // The size-change arrow plays one of its two clips.
+                Animation arrow = item.problemIndicator.problemSizeChangedArrowImage.gameObject.AddComponent<Animation>();
+                foreach (string clip in new[] { "ProblemLevelUp", "ProblemLevelDown" })
+                {
+                    arrow.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+                }
                 // The unknown-problems row shows the problem game's three strikes as crosses.
                 item.crosses = Enumerable.Range(1, 3).Select(i => Under<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
             }

@@ -106,9 +106,16 @@ public class CharacterProblem
         return null;
     }
 
+    /// <summary>
+    /// Advised on while the player's advice is the last action: after none, "do nothing", the character's inaction,
+    /// an expired remedy or a coming out that passed, the problem waits for the player's action again (the office
+    /// then asks the problem's action status, OfficeProblemsController's "actionProblem").
+    /// </summary>
     public bool HasBeenAdvisedOn()
     {
-        return GetLastActionTakenByPlayer() != null;
+        ProblemAction action = GetLastActionTaken();
+        return action != null && IsPlayerAction(action.actionType) && action.actionType != ProblemActionType.DoNothing
+            && action.actionType != ProblemActionType.ComingOutPassed;
     }
 
     /// <summary>
@@ -122,7 +129,7 @@ public class CharacterProblem
             return false;
         }
 
-        if (HasBeenAdvisedOn())
+        if (GetLastActionTakenByPlayer() != null)
         {
             return true;
         }

@@ -106,6 +106,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AProblemLeftWithDoNothingAsksForAdviceAgainWhenReopened()
+        {
+            (CharacterProblem problem, OfficeSceneRoot office) = ClientInOfficeWithProblem(ProblemStatus.SharedWithPlayer);
+            Program.Run("call UICaseFileProblemItemButton.Pressed");
+            Program.Wait(3f);
+            Pick("doNothing");
+            Assert.Equal(CharacterProblem.ProblemActionType.DoNothing, problem.GetLastActionTaken().actionType);
+            // The case file is back; the same problem, opened again, goes on to the advice.
+            Program.Run("call UICaseFileProblemItemButton.Pressed");
+            Program.Wait(3f);
+            Pick("compromise");
+
+            Assert.True(office.characterInterviewController.problemsController.compromiseBubbleController.gameObject.activeInHierarchy);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void ACompromiseIsPlayedOutForTheClientsOwnProblem()
         {
             (CharacterProblem problem, OfficeSceneRoot office) = ClientInOfficeWithProblem(ProblemStatus.SharedWithPlayer);
