@@ -78,6 +78,8 @@ public static class Program
             // The mission and achievement popups are hidden until one has something to show.
             top.weeklyMissionsPopup.gameObject.SetActive(false);
             top.achievementPopup.gameObject.SetActive(false);
+            // The difficulty banner's three job stars.
+            top.difficultyPopup.jobStarImageArray = Items<UIImage>(top.difficultyPopup, "Star", 3, null);
             // The portrait maker's character is rigged like every character in a scene.
             LocationScenes.Rig(top.characterPictureMaker.characterPortraitPrefab);
             // The sprite maker's camera draws into its render texture; the texture it reads that back into is made at run time.
