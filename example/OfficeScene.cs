@@ -42,25 +42,9 @@ public static class OfficeScene
             Animation slide = root.characterInterviewController.problemsController.caseFile.gameObject.AddComponent<AnimationPlayer>().GetComponent<Animation>();
             slide.clip = new AnimationClip { name = "Case File Slide", length = 0.5f };
             slide.AddClip(slide.clip, slide.clip.name);
-            // A problem's row in the case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons.
-            UICaseFileProblems problems = root.characterInterviewController.problemsController.caseFile.problemsPage;
-            // The unknown-problems row is a hidden template in its own area (which is hidden when there is no unknown
-            // problem): the case file shows a copy of it.
-            problems.unknownProblemsItem.transform.SetParent(problems.unknownProblemsRT, false);
-            problems.unknownProblemsItem.gameObject.SetActive(false);
-            foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
+            foreach (UICaseFileProblems problems in root.GetComponentsInChildren<UICaseFileProblems>(true))
             {
-                UICaseFileProblemItemButton itemButton = item.gameObject.AddComponent<UICaseFileProblemItemButton>();
-                item.gameObject.AddComponent<Button>().onClick.AddListener(itemButton.Pressed);
-                item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => Under<UIImage>(item.problemIndicator, "Icon " + i)).ToArray();
-                // The size-change arrow plays one of its two clips.
-                Animation arrow = item.problemIndicator.problemSizeChangedArrowImage.gameObject.AddComponent<Animation>();
-                foreach (string clip in new[] { "ProblemLevelUp", "ProblemLevelDown" })
-                {
-                    arrow.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-                }
-                // The unknown-problems row shows the problem game's three strikes as crosses.
-                item.crosses = Enumerable.Range(1, 3).Select(i => Under<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+                CaseFileProblems(problems);
             }
             // The information overlay's social timeline holds its post templates as plain GameObjects, each with its post component.
             foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
@@ -132,6 +116,29 @@ public static class OfficeScene
             }
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
+    }
+
+    // A problem's row in a case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons and a
+    // size-change arrow. The unknown-problems row is a hidden template in its own area (which is hidden when there is
+    // no unknown problem): the case file shows a copy of it.
+    public static void CaseFileProblems(UICaseFileProblems problems)
+    {
+        problems.unknownProblemsItem.transform.SetParent(problems.unknownProblemsRT, false);
+        problems.unknownProblemsItem.gameObject.SetActive(false);
+        foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
+        {
+            UICaseFileProblemItemButton itemButton = item.gameObject.AddComponent<UICaseFileProblemItemButton>();
+            item.gameObject.AddComponent<Button>().onClick.AddListener(itemButton.Pressed);
+            item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => Under<UIImage>(item.problemIndicator, "Icon " + i)).ToArray();
+            // The arrow plays one of its two clips.
+            Animation arrow = item.problemIndicator.problemSizeChangedArrowImage.gameObject.AddComponent<Animation>();
+            foreach (string clip in new[] { "ProblemLevelUp", "ProblemLevelDown" })
+            {
+                arrow.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+            }
+            // The unknown-problems row shows the problem game's three strikes as crosses.
+            item.crosses = Enumerable.Range(1, 3).Select(i => Under<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+        }
     }
 
     // The love meter: five coloured bands and a problem pip template (its pip image and the pip's glow).
