@@ -42,6 +42,11 @@ public static class OfficeScene
             Animation slide = root.characterInterviewController.problemsController.caseFile.gameObject.AddComponent<AnimationPlayer>().GetComponent<Animation>();
             slide.clip = new AnimationClip { name = "Case File Slide", length = 0.5f };
             slide.AddClip(slide.clip, slide.clip.name);
+            // The case file's exit button, on the case file, closes it.
+            OfficeProblemsController problemsController = root.characterInterviewController.problemsController;
+            problemsController.caseFileExitButton.transform.SetParent(problemsController.caseFile.transform, false);
+            problemsController.caseFileExitButton.AddComponent<Image>();
+            problemsController.caseFileExitButton.AddComponent<Button>().onClick.AddListener(problemsController.CancelCaseFileSelection);
             foreach (UICaseFileProblems problems in root.GetComponentsInChildren<UICaseFileProblems>(true))
             {
                 CaseFileProblems(problems);
@@ -120,9 +125,10 @@ public static class OfficeScene
 
     // A problem's row in a case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons and a
     // size-change arrow. The unknown-problems row is a hidden template in its own area (which is hidden when there is
-    // no unknown problem): the case file shows a copy of it.
+    // no unknown problem), in the problems' layout (hidden when there is no problem): the case file shows a copy of it.
     public static void CaseFileProblems(UICaseFileProblems problems)
     {
+        problems.unknownProblemsRT.SetParent(problems.problemsLayoutRT, false);
         problems.unknownProblemsItem.transform.SetParent(problems.unknownProblemsRT, false);
         problems.unknownProblemsItem.gameObject.SetActive(false);
         foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })

@@ -152,12 +152,13 @@ public static class TownScene
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
     }
 
-    // Kitty Towers' lobby: three client slots, each a button that chooses its client, with the spot its speech bubble
-    // takes; the character that stands in a slot (a character's rig, its animator and animation); the new-village button
-    // in its own panel, shown or hidden; the avatar info's five traits and a colour for each reputation level.
-    static void Lobby(KittyHQScreen hq)
+    // Kitty Towers' lobby (the town's, the office's): three client slots, each a button that chooses its client, with the
+    // spot its speech bubble takes; its one speech bubble, which its conversation speaks through; the character that
+    // stands in a slot (a character's rig, its animator and animation); the new-village button in its own panel, shown
+    // or hidden; the avatar info's five traits and a colour for each reputation level.
+    public static void Lobby(LobbyController lobby)
     {
-        LobbyController lobby = hq.lobbyController;
+        lobby.conversationTools.speechBubbles = new[] { lobby.speechBubble };
         for (int i = 0; i < lobby.clientGameObjects.Length; i++)
         {
             int client = i;
@@ -167,6 +168,9 @@ public static class TownScene
             new GameObject("Speech Bubble Position").transform.SetParent(slot.transform, false);
             lobby.clientGameObjects[i] = slot.gameObject;
         }
+        // The office button, shown once a client is chosen, takes that client to the office.
+        lobby.toHotseatButton.AddComponent<Image>();
+        lobby.toHotseatButton.AddComponent<Button>().onClick.AddListener(lobby.TakeClientToOffice);
         lobby.characterPrefab = EngineHost.CreatePrefab("Lobby Character", typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
         LocationScenes.Rig(lobby.characterPrefab.GetComponent<CharacterVisuals>());
         lobby.newVillageButton.transform.SetParent(Child<RectTransform>(lobby, "New Village").transform, false);
@@ -176,6 +180,11 @@ public static class TownScene
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
+    }
+
+    static void Lobby(KittyHQScreen hq)
+    {
+        Lobby(hq.lobbyController);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
         NewApplicationsScreen book = hq.blackBookScreen.newApplications;
         UIApplicationsItem letter = EngineHost.CreatePrefab("Application Letter", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIApplicationsItem)).GetComponent<UIApplicationsItem>();
