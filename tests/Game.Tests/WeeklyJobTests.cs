@@ -143,9 +143,10 @@ namespace Game.Tests
             }
             Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
 
-            // The first mission's stat is counted as the game counts it; the popup shows it and pays its bonus.
+            // The first mission's stat is counted as the game counts it, up to its target; the popup shows it and pays its bonus.
             uint coins = GameWorld.GameState.player.coins;
-            StatHelper.UpdateWeeklyMissionStat(GameWorld.GameState, missions.missionList[0].statName, 5);
+            int target = int.Parse(SpreadsheetDatabase.Instance.GetTable("weekly_missions").GetValue(missions.missionList[0].key, "count"));
+            StatHelper.UpdateWeeklyMissionStat(GameWorld.GameState, missions.missionList[0].statName, target);
             Program.Wait(1f);
             Assert.True(missions.missionList[0].complete);
             Assert.True(Top.Instance.weeklyMissionsPopup.gameObject.activeSelf);
@@ -179,7 +180,11 @@ namespace Game.Tests
             Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
             Assert.True(town.progressionScreen.unlockScreen.gameObject.activeInHierarchy);
 
-            Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
+            // One tap an unlock of the level (progression.csv), then back to the map.
+            for (int tap = 0; tap < 10 && town.CurrentScreenFlow != KittyvilleSceneFlow.Kittyville; tap++)
+            {
+                Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
+            }
             Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
             Assert.Empty(exceptions);
         }
