@@ -180,6 +180,17 @@ public static class TownScene
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
+        // The tap-to-continue button moves the salesman's talk on; his offer's bubble holds a button for each number
+        // of bottles and one that turns the offer down.
+        lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
+        UIChoiceButton[] offers = { lobby.buyOne, lobby.buyTwo, lobby.buyThree, lobby.buyFour };
+        for (int i = 0; i < offers.Length; i++)
+        {
+            int bottles = i + 1;
+            offers[i].transform.SetParent(lobby.lovePotionOptions.transform, false);
+            offers[i].gameObject.AddComponent<Button>().onClick.AddListener(() => lobby.PurchaseLovePotion(bottles));
+        }
+        Child<Button>(lobby.lovePotionOptions, "No Thanks").onClick.AddListener(() => lobby.PurchaseLovePotion(0));
     }
 
     static void Lobby(KittyHQScreen hq)
