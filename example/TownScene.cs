@@ -180,8 +180,8 @@ public static class TownScene
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
-        // The tap-to-continue button moves the salesman's talk on; his offer's bubble holds a button for each number
-        // of bottles and one that turns the offer down.
+        // The tap-to-continue button moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a
+        // button for each number of bottles and one that turns the offer down.
         lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
         UIChoiceButton[] offers = { lobby.buyOne, lobby.buyTwo, lobby.buyThree, lobby.buyFour };
         for (int i = 0; i < offers.Length; i++)
@@ -191,6 +191,7 @@ public static class TownScene
             offers[i].gameObject.AddComponent<Button>().onClick.AddListener(() => lobby.PurchaseLovePotion(bottles));
         }
         Child<Button>(lobby.lovePotionOptions, "No Thanks").onClick.AddListener(() => lobby.PurchaseLovePotion(0));
+        lobby.lovePotionOptions.gameObject.SetActive(false);
     }
 
     static void Lobby(KittyHQScreen hq)
