@@ -120,8 +120,10 @@ public static class OfficeScene
                 picker.otherCharacterHeaderRT = Under<Image>(picker, "Other Character Header").rectTransform;
             }
             // The office's own lobby, shown after an interview while other clients wait, is built as the town's, with its
-            // own conversation (it puts its clients in the conversation's slots); its player badge as the town's badges.
+            // own conversation (it puts its clients in the conversation's slots) and the salesman's own offer; its player
+            // badge as the town's badges.
             root.lobbyController.conversationTools = Under<ConversationTools>(root.lobbyController, "conversationTools");
+            root.lobbyController.lovePotionOptions = Under<UIChoiceBubble>(root.lobbyController, "lovePotionOptions");
             NameBadge badge = root.lobbyController.nameBadgePrefab;
             badge.characterVisualsPrefab = EngineHost.CreatePrefab("Name Badge Avatar", typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
             WeeklyScenes.Badge(badge);
