@@ -26,7 +26,12 @@ public static class OfficeScene
                 bubble.nameIdentifier = bubble.name.Split(' ')[0];
                 bubble.gameObject.SetActive(false);
             }
+            // The choice buttons are UI elements (the problem game's pointer reads a button's rect).
             conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
+            foreach (UIChoiceButton button in conversation.choiceBubble.buttons)
+            {
+                button.gameObject.AddComponent<RectTransform>();
+            }
             OfficeSceneRoot root = EngineHost.CreateSceneObject<OfficeSceneRoot>(typeof(OfficeSceneRoot).Name);
             EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
             foreach (UIMoodRelationshipBar bar in root.GetComponentsInChildren<UIMoodRelationshipBar>(true))
@@ -37,17 +42,14 @@ public static class OfficeScene
             Animation slide = root.characterInterviewController.problemsController.caseFile.gameObject.AddComponent<AnimationPlayer>().GetComponent<Animation>();
             slide.clip = new AnimationClip { name = "Case File Slide", length = 0.5f };
             slide.AddClip(slide.clip, slide.clip.name);
-            // A problem's row in the case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons.
-            UICaseFileProblems problems = root.characterInterviewController.problemsController.caseFile.problemsPage;
-            // The unknown-problems row sits in its own area, which is hidden when there is no unknown problem.
-            problems.unknownProblemsItem.transform.SetParent(problems.unknownProblemsRT, false);
-            foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
+            // The case file's exit button, on the case file, closes it.
+            OfficeProblemsController problemsController = root.characterInterviewController.problemsController;
+            problemsController.caseFileExitButton.transform.SetParent(problemsController.caseFile.transform, false);
+            problemsController.caseFileExitButton.AddComponent<Image>();
+            problemsController.caseFileExitButton.AddComponent<Button>().onClick.AddListener(problemsController.CancelCaseFileSelection);
+            foreach (UICaseFileProblems problems in root.GetComponentsInChildren<UICaseFileProblems>(true))
             {
-                item.gameObject.AddComponent<Button>();
-                item.gameObject.AddComponent<UICaseFileProblemItemButton>();
-                item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => Under<UIImage>(item.problemIndicator, "Icon " + i)).ToArray();
-                // The unknown-problems row shows the problem game's three strikes as crosses.
-                item.crosses = Enumerable.Range(1, 3).Select(i => Under<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+                CaseFileProblems(problems);
             }
             // The information overlay's social timeline holds its post templates as plain GameObjects, each with its post component.
             foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
@@ -119,8 +121,41 @@ public static class OfficeScene
                 picker.confirmDateRT = Under<Image>(picker, "Confirm Date").rectTransform;
                 picker.otherCharacterHeaderRT = Under<Image>(picker, "Other Character Header").rectTransform;
             }
+            // The office's own lobby, shown after an interview while other clients wait, is built as the town's, with its
+            // own conversation (it puts its clients in the conversation's slots) and the salesman's own offer; its player
+            // badge as the town's badges.
+            root.lobbyController.conversationTools = Under<ConversationTools>(root.lobbyController, "conversationTools");
+            root.lobbyController.lovePotionOptions = Under<UIChoiceBubble>(root.lobbyController, "lovePotionOptions");
+            NameBadge badge = root.lobbyController.nameBadgePrefab;
+            badge.characterVisualsPrefab = EngineHost.CreatePrefab("Name Badge Avatar", typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
+            WeeklyScenes.Badge(badge);
+            TownScene.Lobby(root.lobbyController);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
+    }
+
+    // A problem's row in a case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons and a
+    // size-change arrow. The unknown-problems row is a hidden template in its own area (which is hidden when there is
+    // no unknown problem), in the problems' layout (hidden when there is no problem): the case file shows a copy of it.
+    public static void CaseFileProblems(UICaseFileProblems problems)
+    {
+        problems.unknownProblemsRT.SetParent(problems.problemsLayoutRT, false);
+        problems.unknownProblemsItem.transform.SetParent(problems.unknownProblemsRT, false);
+        problems.unknownProblemsItem.gameObject.SetActive(false);
+        foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
+        {
+            UICaseFileProblemItemButton itemButton = item.gameObject.AddComponent<UICaseFileProblemItemButton>();
+            item.gameObject.AddComponent<Button>().onClick.AddListener(itemButton.Pressed);
+            item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => Under<UIImage>(item.problemIndicator, "Icon " + i)).ToArray();
+            // The arrow plays one of its two clips.
+            Animation arrow = item.problemIndicator.problemSizeChangedArrowImage.gameObject.AddComponent<Animation>();
+            foreach (string clip in new[] { "ProblemLevelUp", "ProblemLevelDown" })
+            {
+                arrow.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+            }
+            // The unknown-problems row shows the problem game's three strikes as crosses.
+            item.crosses = Enumerable.Range(1, 3).Select(i => Under<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+        }
     }
 
     // The love meter: five coloured bands and a problem pip template (its pip image and the pip's glow).

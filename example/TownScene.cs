@@ -199,12 +199,13 @@ public static class TownScene
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
     }
 
-    // Kitty Towers' lobby: three client slots, each a button that chooses its client, with the spot its speech bubble
-    // takes; the character that stands in a slot (a character's rig, its animator and animation); the new-village button
-    // in its own panel, shown or hidden; the avatar info's five traits and a colour for each reputation level.
-    static void Lobby(KittyHQScreen hq)
+    // Kitty Towers' lobby (the town's, the office's): three client slots, each a button that chooses its client, with the
+    // spot its speech bubble takes; its one speech bubble, which its conversation speaks through; the character that
+    // stands in a slot (a character's rig, its animator and animation); the new-village button in its own panel, shown
+    // or hidden; the avatar info's five traits and a colour for each reputation level.
+    public static void Lobby(LobbyController lobby)
     {
-        LobbyController lobby = hq.lobbyController;
+        lobby.conversationTools.speechBubbles = new[] { lobby.speechBubble };
         for (int i = 0; i < lobby.clientGameObjects.Length; i++)
         {
             int client = i;
@@ -214,6 +215,9 @@ public static class TownScene
             new GameObject("Speech Bubble Position").transform.SetParent(slot.transform, false);
             lobby.clientGameObjects[i] = slot.gameObject;
         }
+        // The office button, shown once a client is chosen, takes that client to the office.
+        lobby.toHotseatButton.AddComponent<Image>();
+        lobby.toHotseatButton.AddComponent<Button>().onClick.AddListener(lobby.TakeClientToOffice);
         lobby.characterPrefab = EngineHost.CreatePrefab("Lobby Character", typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
         LocationScenes.Rig(lobby.characterPrefab.GetComponent<CharacterVisuals>());
         lobby.newVillageButton.transform.SetParent(Child<RectTransform>(lobby, "New Village").transform, false);
@@ -228,6 +232,23 @@ public static class TownScene
         Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
+        // The tap-to-continue button moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a
+        // button for each number of bottles and one that turns the offer down.
+        lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
+        UIChoiceButton[] offers = { lobby.buyOne, lobby.buyTwo, lobby.buyThree, lobby.buyFour };
+        for (int i = 0; i < offers.Length; i++)
+        {
+            int bottles = i + 1;
+            offers[i].transform.SetParent(lobby.lovePotionOptions.transform, false);
+            offers[i].gameObject.AddComponent<Button>().onClick.AddListener(() => lobby.PurchaseLovePotion(bottles));
+        }
+        Child<Button>(lobby.lovePotionOptions, "No Thanks").onClick.AddListener(() => lobby.PurchaseLovePotion(0));
+        lobby.lovePotionOptions.gameObject.SetActive(false);
+    }
+
+    static void Lobby(KittyHQScreen hq)
+    {
+        Lobby(hq.lobbyController);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
         NewApplicationsScreen book = hq.blackBookScreen.newApplications;
         UIApplicationsItem letter = EngineHost.CreatePrefab("Application Letter", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIApplicationsItem)).GetComponent<UIApplicationsItem>();
