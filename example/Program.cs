@@ -96,6 +96,8 @@ public static class Program
             top.kittyPauseButton.gameObject.AddComponent<RectTransform>();
             top.kittyPauseButton.gameObject.AddComponent<Image>();
             top.kittyPauseButton.gameObject.AddComponent<Button>().onClick.AddListener(top.ShowPauseMenu);
+            // A tap anywhere behind kitty's message (its background button, shown while the message waits for one) reads on.
+            top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
             TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
             AddVocalTools(title);
             // The title's buttons, shown once the saves are read: Start (its label reads Continue when there is a save) and Credits.
@@ -204,8 +206,8 @@ public static class Program
                 item.name = "Website " + item.stereoType;
                 item.GetComponent<Button>().onClick.AddListener(item.Pressed);
             }
-            // Its confirm button shows over the bought website's page (the shop's page, not the list) and confirms it.
-            websites.confirmButton.transform.SetParent(websites.GetComponentInParent<ShopScreen>().transform, false);
+            // Its confirm button shows over the bought website's page (the shop's type page, not the list) and confirms it.
+            websites.confirmButton.transform.SetParent(websites.GetComponentInParent<ShopScreen>().stereotypeSubpage.transform, false);
             websites.confirmButton.name = "Confirm Website";
             websites.confirmButton.AddComponent<Button>().onClick.AddListener(websites.ConfirmPurchase);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");

@@ -117,6 +117,13 @@ public static class TownScene
         }
         Lobby(town.kittyHQScreen);
         Profile(town.characterOverviewScreen);
+        Shop(town);
+        // The eviction screen's buttons (shown once the couple has walked in): evict, with its cost, and cancel.
+        EvictCoupleScreen eviction = town.evictCoupleScreen;
+        Button evictButton = Child<Image>(eviction.buttonsParentRT, "Evict Button").gameObject.AddComponent<Button>();
+        evictButton.onClick.AddListener(eviction.EvictButtonClicked);
+        eviction.kickCostText.transform.SetParent(evictButton.transform, false);
+        Child<Image>(eviction.buttonsParentRT, "Cancel Evict Button").gameObject.AddComponent<Button>().onClick.AddListener(eviction.CancelButtonClicked);
         // The build area's settings panel, shown by a chosen tile: its rotate and next-road buttons, and the confirm and
         // cancel buttons that the house, place and abandoned building screens share.
         KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
@@ -142,6 +149,8 @@ public static class TownScene
         Object.DestroyImmediate(tutorials.fastForwardButton.gameObject);
         tutorials.shopButton = clock.shopButton;
         tutorials.fastForwardButton = clock.fastForwardButton.GetComponent<Button>();
+        Object.DestroyImmediate(tutorials.buildingShopButton.gameObject);
+        tutorials.buildingShopButton = town.shopScreen.buildLocationButton;
         tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
         tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
@@ -220,6 +229,23 @@ public static class TownScene
         info.weeklyMissionsTabButton.name = "Missions Tab";
         info.weeklyMissionsTabButton.transform.SetParent(info.tabControl.transform, false);
         Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
+        // The lobby's black book button (Kitty Towers' own, which the lobby shows, hides and locks) opens the black book,
+        // its leaderboard button the friends leaderboard.
+        Object.DestroyImmediate(hq.blackBookButton.gameObject);
+        hq.blackBookButton = lobby.blackBookButton;
+        lobby.blackBookButton.onClick.AddListener(hq.BlackBookButtonPressed);
+        lobby.friendsLeaderboardButton.onClick.AddListener(lobby.ShowFriendsLeaderboard);
+        // The avatar info's online button opens the online page, whose enable and disable buttons (with their note) sit in
+        // the panel that it shows or hides, and whose back button returns to the info.
+        Child<Image>(avatar.mainInfoGameObject.transform, "Online Button").gameObject.AddComponent<Button>().onClick.AddListener(avatar.OnlineButtonClicked);
+        UIOnlineOverview online = avatar.onlineOverview;
+        foreach (Component part in new Component[] { online.enableOnlineButton, online.disableOnlineButton, online.enableDisableInfoText })
+        {
+            part.transform.SetParent(online.enableDisableParentRT, false);
+        }
+        online.enableOnlineButton.onClick.AddListener(online.EnableOnlineButtonPressed);
+        online.disableOnlineButton.onClick.AddListener(online.DisableOnlineButtonPressed);
+        online.backButton.onClick.AddListener(online.BackButtonClicked);
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
@@ -231,6 +257,63 @@ public static class TownScene
         letter.stars1Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Star " + i)).ToArray();
         letter.stars2Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Partner Star " + i)).ToArray();
         book.mailItemPrefab = letter.gameObject;
+        // The black book's page holds its online and refresh buttons; its back button steps back a page.
+        BlackBookScreen blackBook = hq.blackBookScreen;
+        blackBook.onlineButton.transform.SetParent(blackBook.blackBookRT, false);
+        blackBook.refreshButton.transform.SetParent(blackBook.blackBookRT, false);
+        blackBook.onlineButton.onClick.AddListener(blackBook.ShowOnlineScreen);
+        blackBook.refreshButton.onClick.AddListener(blackBook.RefreshBlackBook);
+        blackBook.backButton.onClick.AddListener(blackBook.BackButtonClicked);
+    }
+
+    // The shop screen: its front page's buttons (houses, places, utilities, the gift shop), each opening its page, and its
+    // back button; the building shop (the estate agency) is its page: the BuildingShopScreen on the shop screen's own
+    // object (shown, it shows the shop, which it finds as its parent and sets up for its page), its list, sort buttons and
+    // divider in the shop's building page, each of its houses or places a button that picks it; the utilities shop's
+    // items, each a button that opens its pop-up; the pop-ups' buy buttons; the utility pop-up hidden until one opens.
+    static void Shop(KittyvilleSceneRoot town)
+    {
+        ShopScreen shop = town.shopScreen;
+        foreach (Component front in new Component[] { shop.houseShopButton, shop.buildLocationButton, shop.giftShopButton })
+        {
+            front.transform.SetParent(shop.frontpageRT, false);
+        }
+        shop.houseShopButton.onClick.AddListener(shop.BuildHousePressed);
+        shop.buildLocationButton.onClick.AddListener(shop.BuildPlaceOfInterestPressed);
+        shop.giftShopButton.onClick.AddListener(shop.GiftShopButtonPressed);
+        Button utilities = Child<Image>(shop.frontpageRT, "Utilities Button").gameObject.AddComponent<Button>();
+        utilities.onClick.AddListener(shop.UtilitiesButtonPressed);
+        shop.newUtilitiesIconRT.SetParent(utilities.transform, false);
+        shop.backButton.AddComponent<Image>();
+        shop.backButton.AddComponent<Button>().onClick.AddListener(shop.BackButtonPressed);
+        shop.buildingPopUp.buyButton.onClick.AddListener(shop.buildingPopUp.OnBuildButtonPressed);
+        shop.utilityPopUp.buyButton.onClick.AddListener(shop.utilityPopUp.BuyButtonPressed);
+        shop.utilityPopUp.gameObject.SetActive(false);
+
+        BuildingShopScreen list = town.buildingShopScreen;
+        BuildingShopScreen agency = shop.gameObject.AddComponent<BuildingShopScreen>();
+        foreach (FieldInfo f in typeof(BuildingShopScreen).GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            f.SetValue(agency, f.GetValue(list));
+        }
+        foreach (Transform part in list.transform.Cast<Transform>().ToArray())
+        {
+            part.SetParent(shop.buildingShopRT, false);
+        }
+        agency.lockedDivider.transform.SetParent(agency.scrollRect.content, false);
+        Object.DestroyImmediate(list.gameObject);
+        town.buildingShopScreen = agency;
+        agency.shopItemPrefab.button.name = "Shop Item Button";
+        agency.shopItemPrefab.button.onClick.AddListener(agency.shopItemPrefab.Selected);
+
+        UtilitiesShop utilityShop = town.utilityShopScreen;
+        utilityShop.recruitmentButton.button.onClick.AddListener(utilityShop.BuildRecruitmentCenterButtonPressed);
+        utilityShop.salonButton.button.onClick.AddListener(utilityShop.BuildSalonButtonPressed);
+        utilityShop.roadButton.button.onClick.AddListener(utilityShop.BuildRoadPressed);
+        utilityShop.expandMapButton.button.onClick.AddListener(utilityShop.ExpandMapButtonPressed);
+        utilityShop.giftShopButton.button.onClick.AddListener(utilityShop.GiftShopButtonPressed);
+        utilityShop.moodFiltersButton.button.onClick.AddListener(utilityShop.MoodFiltersButtonPressed);
+        utilityShop.jobFiltersButton.button.onClick.AddListener(utilityShop.JobFiltersButtonPressed);
     }
 
     // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs

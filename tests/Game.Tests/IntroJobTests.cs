@@ -129,5 +129,22 @@ namespace Game.Tests
             Assert.True(clock.shopButton.interactable);
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void TheShopsPlacesOpenBeforeTheFirstPlaceIsBuilt()
+        {
+            CreateTheAvatar();
+            BuyTheFirstType();
+            MoveTheApplicantsIn();
+
+            // The map's tutorial ends on the clock's shop button; the shop's places button opens the places on sale on the
+            // shop's page, its back button hidden until the first place is built (#tutBuildPOI2 not yet seen).
+            Run("wait 2", "click backgroundButton", "wait 1", "click backgroundButton", "wait 1", "click tutorialButton", "wait 1",
+                "click buildLocationButton", "wait 1");
+            ShopScreen shop = UnityEngine.Object.FindObjectOfType<ShopScreen>();
+            Assert.True(shop.buildingShopRT.gameObject.activeInHierarchy);
+            Assert.False(shop.backButton.activeSelf);
+            Assert.Empty(exceptions);
+        }
     }
 }
