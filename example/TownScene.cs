@@ -239,11 +239,7 @@ public static class TownScene
         info.weeklyMissionsTabButton.name = "Missions Tab";
         info.weeklyMissionsTabButton.transform.SetParent(info.tabControl.transform, false);
         Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
-        // The lobby's black book button (Kitty Towers' own, which the lobby shows, hides and locks) opens the black book,
-        // its leaderboard button the friends leaderboard.
-        Object.DestroyImmediate(hq.blackBookButton.gameObject);
-        hq.blackBookButton = lobby.blackBookButton;
-        lobby.blackBookButton.onClick.AddListener(hq.BlackBookButtonPressed);
+        // Its leaderboard button opens the friends leaderboard.
         lobby.friendsLeaderboardButton.onClick.AddListener(lobby.ShowFriendsLeaderboard);
         // The avatar info's online button opens the online page, whose enable and disable buttons (with their note) sit in
         // the panel that it shows or hides, and whose back button returns to the info.
@@ -275,6 +271,10 @@ public static class TownScene
     static void Lobby(KittyHQScreen hq)
     {
         Lobby(hq.lobbyController);
+        // The lobby's black book button (Kitty Towers' own, which the lobby shows, hides and locks) opens the black book.
+        Object.DestroyImmediate(hq.blackBookButton.gameObject);
+        hq.blackBookButton = hq.lobbyController.blackBookButton;
+        hq.blackBookButton.onClick.AddListener(hq.BlackBookButtonPressed);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
         NewApplicationsScreen book = hq.blackBookScreen.newApplications;
         UIApplicationsItem letter = EngineHost.CreatePrefab("Application Letter", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIApplicationsItem)).GetComponent<UIApplicationsItem>();
