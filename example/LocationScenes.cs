@@ -230,14 +230,15 @@ public static class LocationScenes
         root.weddingController.giftHandler = Shared(root.weddingController.giftHandler);
         root.happyEverAfterController.giftHandler = Shared(root.happyEverAfterController.giftHandler);
 
-        // The town inspection: its story, and its own date picker for the next inspection, with its schedule page as the
-        // town's.
+        // The town inspection: its story, and its own date picker for the next inspection (hidden until its node shows it),
+        // with its schedule page as the town's.
         root.townInspectionController.storyName = "town inspection";
         root.townInspectionController.schedulePicker = Under<SceneSchedulePickerHandler>(root.townInspectionController, "schedulePicker");
         UIScheduleDatePicker picker = root.townInspectionController.schedulePicker.scheduleDatePicker;
         TownScene.SchedulePage(picker.uiSchedulePage);
         picker.confirmDateRT = Under<UnityEngine.UI.Image>(picker, "Confirm Date").rectTransform;
         picker.otherCharacterHeaderRT = Under<UnityEngine.UI.Image>(picker, "Other Character Header").rectTransform;
+        picker.gameObject.SetActive(false);
     }
 
     // The love meters that a story's love change slides in (the client's and the other character's, as the slots
