@@ -290,8 +290,10 @@ public static class MiniGamePrefabs
         game.cheatButtonPrefab.AddComponent<Button>();
     }
 
+    // Each peg and bin points at the machine's own game (not a game of its own).
     static void PachinkoBoard(GameObject board, params int[] goodBins)
     {
+        PachinkoGame game = board.GetComponentInParent<PachinkoGame>();
         for (int row = 0; row < 6; row++)
         {
             for (int column = 0; column < 5 - row % 2; column++)
@@ -299,6 +301,8 @@ public static class MiniGamePrefabs
                 GameObject peg = Filled(board, "Peg " + (row + 1) + " " + (column + 1), typeof(UIImage), typeof(CircleCollider2D), typeof(PachinkoPeg));
                 peg.transform.localPosition = new Vector3(-1.6f + 0.8f * column + 0.4f * (row % 2), 1.6f - 0.6f * row, 0f);
                 peg.GetComponent<CircleCollider2D>().radius = 0.08f;
+                UnityEngine.Object.DestroyImmediate(peg.GetComponent<PachinkoPeg>().game.gameObject);
+                peg.GetComponent<PachinkoPeg>().game = game;
             }
         }
         for (int i = 0; i < 5; i++)
@@ -308,6 +312,8 @@ public static class MiniGamePrefabs
             area.isTrigger = true;
             area.points = Box(new Vector2(-1.98f + 0.8f * i, -2.6f), new Vector2(-1.22f + 0.8f * i, -2.2f));
             bin.isGoodBin = goodBins.Contains(i);
+            UnityEngine.Object.DestroyImmediate(bin.game.gameObject);
+            bin.game = game;
         }
         for (int i = 0; i <= 5; i++)
         {
