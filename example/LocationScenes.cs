@@ -271,11 +271,12 @@ public static class LocationScenes
         conversation.gameObject.AddComponent<SceneFruitMachineHandler>().fruitMachine = root.friendReconciliationController.fruitMachine;
         BingoMachine(root.partnerChatController.bingoBallsHandler.bingoBalls);
         Wheel(root.commonUI.wheelOfFortune);
-        // The partner chat's date picker (for hypnotherapy) is made as the office's.
+        // The partner chat's date picker (for hypnotherapy) is made as the office's, hidden until its node shows it.
         UIScheduleDatePicker picker = root.partnerChatController.schedulePicker.scheduleDatePicker;
         TownScene.SchedulePage(picker.uiSchedulePage);
         picker.confirmDateRT = Under<UnityEngine.UI.Image>(picker, "Confirm Date").rectTransform;
         picker.otherCharacterHeaderRT = Under<UnityEngine.UI.Image>(picker, "Other Character Header").rectTransform;
+        picker.gameObject.SetActive(false);
     }
 
     // The town inspection's picks: three characters, or three couples (two figures each), each a choice button (a tap picks

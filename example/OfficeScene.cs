@@ -51,6 +51,12 @@ public static class OfficeScene
             {
                 CaseFileProblems(problems);
             }
+            // Each location picker's item is a button that picks its place.
+            foreach (UILocationPicker picker in root.GetComponentsInChildren<UILocationPicker>(true))
+            {
+                picker.prefab.name = "Location Item";
+                picker.prefab.gameObject.AddComponent<Button>().onClick.AddListener(picker.prefab.Selected);
+            }
             // The information overlay's social timeline holds its post templates as plain GameObjects, each with its post component.
             foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
             {

@@ -154,6 +154,8 @@ public static class TownScene
         tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
         tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
+        // The clock's event button (shown while an event blocks the hour) takes the player to it.
+        clock.eventButton.onClick.AddListener(clock.MainButtonPressed);
         tutorials.fastForwardButton.onClick.AddListener(clock.FastforwardButtonPressed);
         tutorials.kittyFeedButton.onClick.AddListener(clock.KittyfeedButtonPressed);
         tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
