@@ -106,8 +106,9 @@ public static class OfficeScene
             foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
             {
                 shop.tabControl = TabStrip(Under<UITabControl>(shop, "tabControl"), 2);
-                // The gift picker's list, as the town's gift shop.
+                // The gift picker's list and its details' give button, as the town's gift shop.
                 TownScene.GiftShopList(shop.itemsPage);
+                shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
             }
             // A friends list's row template is a prefab holding the row's component.
             foreach (UIFriendsList list in root.GetComponentsInChildren<UIFriendsList>(true))

@@ -163,12 +163,13 @@ public static class TownScene
         tutorials.tutorialController.gameObject.SetActive(false);
         Ground(town);
         Bonuses(town);
-        // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
+        // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars); its details' buy button.
         foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
         {
             shop.tabControl.gameObject.AddComponent<HorizontalLayoutGroup>();
             shop.tabControl.buttons = Enumerable.Range(0, 4).Select(rarity => Child<Image>(shop.tabControl, "Tab " + rarity).gameObject.AddComponent<Button>()).ToArray();
             GiftShopList(shop.itemsPage);
+            shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
         }
         // The help screen's list: four entries, each a button (its backing pink or grey) that takes its event to its
         // location, and a compare button.
@@ -196,7 +197,7 @@ public static class TownScene
     }
 
     // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to
-    // three stars.
+    // three stars and is a button that opens its gift's details.
     public static void GiftShopList(UIGiftShopItemsPage page)
     {
         FixedItemSizePooledScrollRect list = page.scrollRect;
@@ -205,6 +206,7 @@ public static class TownScene
         list.bottomLayout.transform.SetParent(list.content, false);
         UIGiftShopItem row = EngineHost.CreatePrefab("Gift Shop Item", typeof(RectTransform), typeof(UIGiftShopItem)).GetComponent<UIGiftShopItem>();
         page.itemPrefab = row;
+        row.gameObject.AddComponent<Button>().onClick.AddListener(row.Pressed);
         row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
         // The count of a gift owned sits in its badge, which the row shows or hides.
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
