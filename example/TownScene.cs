@@ -154,6 +154,8 @@ public static class TownScene
         tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
         tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
+        // The couple comparison's move-in button moves the chosen couple in (or opens the estate agency to build a house).
+        town.coupleComparisonScreen.moveInButton.onClick.AddListener(town.coupleComparisonScreen.MoveInButtonPressed);
         // The clock's event button (shown while an event blocks the hour) takes the player to it.
         clock.eventButton.onClick.AddListener(clock.MainButtonPressed);
         tutorials.fastForwardButton.onClick.AddListener(clock.FastforwardButtonPressed);
@@ -256,6 +258,13 @@ public static class TownScene
         online.enableOnlineButton.onClick.AddListener(online.EnableOnlineButtonPressed);
         online.disableOnlineButton.onClick.AddListener(online.DisableOnlineButtonPressed);
         online.backButton.onClick.AddListener(online.BackButtonClicked);
+        // The player's badge opens the avatar info; the online page's confirmation of Disable Online and its result panel
+        // hold their buttons; the friends leaderboard's log-in panel its log-in button.
+        lobby.nameBadgeParent.gameObject.AddComponent<Button>().onClick.AddListener(lobby.OpenAvatarInfo);
+        Child<Button>(online.confirmDisableOnlineParentRT, "Confirm Delete").onClick.AddListener(online.ConfirmDeleteOnline);
+        Child<Button>(online.confirmDisableOnlineParentRT, "Cancel Delete").onClick.AddListener(online.CancelDisableOnline);
+        Child<Button>(online.resultParentRT, "Result Continue").onClick.AddListener(online.ResultContinueButtonClicked);
+        Child<Button>(lobby.friendLeaderboardScreen.loginParentRT, "Login Button").onClick.AddListener(lobby.friendLeaderboardScreen.LoginButtonClicked);
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
         // The tap-to-continue button moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a
@@ -295,6 +304,16 @@ public static class TownScene
         blackBook.onlineButton.onClick.AddListener(blackBook.ShowOnlineScreen);
         blackBook.refreshButton.onClick.AddListener(blackBook.RefreshBlackBook);
         blackBook.backButton.onClick.AddListener(blackBook.BackButtonClicked);
+        // Its online page's two imports; the matchmaker import's import, OK (after a failure), choose and cancel buttons; the
+        // friend import's log-in button.
+        Child<Button>(blackBook.onlineRT, "Matchmaker Import").onClick.AddListener(blackBook.ShowMatchmakerImportScreen);
+        Child<Button>(blackBook.onlineRT, "Friend Import").onClick.AddListener(blackBook.ShowFriendImportScreen);
+        MatchmakerImportScreen import = blackBook.matchmakerImportScreen;
+        Child<Button>(import.detailsParentRT, "Import Button").onClick.AddListener(import.ImportButtonClicked);
+        Child<Button>(import.importFailedRT, "Failed OK").onClick.AddListener(import.FailedOKButtonClicked);
+        Child<Button>(import.importedParentRT, "Choose Import").onClick.AddListener(import.ChooseImportButtonClicked);
+        Child<Button>(import.importedParentRT, "Cancel Import").onClick.AddListener(import.CancelImportButtonClicked);
+        Child<Button>(blackBook.friendImportScreen.loginParentRT, "Login Button").onClick.AddListener(blackBook.friendImportScreen.LoginButtonClicked);
     }
 
     // The shop screen: its front page's buttons (houses, places, utilities, the gift shop), each opening its page, and its
