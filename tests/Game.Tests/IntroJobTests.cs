@@ -9,43 +9,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class IntroJobTests : IDisposable
+    public class IntroJobTests : GameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "intro-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
-
-        public IntroJobTests()
-        {
-            Application.logMessageReceived += OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
-
         private static void Run(params string[] lines)
         {
             foreach (string line in lines)

@@ -11,47 +11,21 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LocationFlows2JobTests : IDisposable
+    public class LocationFlows2JobTests : GameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "location-flows2-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
         private readonly HashSet<string> gamesPlayed = new HashSet<string>();
         private readonly List<string> logs = new List<string>();
 
-        public LocationFlows2JobTests()
+        public LocationFlows2JobTests() : base(11)
         {
-            Application.logMessageReceived += OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            UnityEngine.Random.InitState(11);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
             Program.Run("call TitleSceneRoot.StartGame");
             Program.Wait(20f);
         }
 
-        private void OnLog(string text, string stackTrace, LogType type)
+        protected override void OnLog(string text, string stackTrace, LogType type)
         {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text);
-            }
+            base.OnLog(text, stackTrace, type);
             logs.Add(text);
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
         }
 
         private static DateTime Now

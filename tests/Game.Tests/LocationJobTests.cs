@@ -10,45 +10,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LocationJobTests : IDisposable
+    public class LocationJobTests : GameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "location-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
         private bool playedBlackjack;
 
-        public LocationJobTests()
+        public LocationJobTests() : base(11)
         {
-            Application.logMessageReceived += OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            UnityEngine.Random.InitState(11);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
             Program.Run("call TitleSceneRoot.StartGame");
             Program.Wait(20f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
         }
 
         // A couple from the applicants, moved into a house: the first into the town's empty house, a later one into a

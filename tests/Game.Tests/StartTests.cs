@@ -11,48 +11,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class StartTests : IDisposable
+    public class StartTests : GameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
-
-        public StartTests()
-        {
-            Application.logMessageReceived += OnLog;
-            Boot();
-        }
-
-        private void Boot()
-        {
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
-
         [Fact]
         public void TopBuildsANewGameAndStartGameOpensTheTownIntro()
         {

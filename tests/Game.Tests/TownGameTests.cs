@@ -10,17 +10,13 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public abstract class TownGameTests : IDisposable
+    public abstract class TownGameTests : GameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "town-tests-" + Guid.NewGuid().ToString("N"));
-        protected readonly List<string> exceptions = new List<string>();
         protected readonly KittyvilleSceneRoot town;
         protected readonly CharacterCouple couple;
 
         protected TownGameTests()
         {
-            Application.logMessageReceived += OnLog;
-            Boot();
             Program.Run("call TitleSceneRoot.StartGame");
             Program.Wait(20f);
             GameState state = GameWorld.GameState;
@@ -42,37 +38,6 @@ namespace Game.Tests
                 Program.Wait(2f);
             }
             couple = GameWorld.GameState.couples[0];
-        }
-
-        private void Boot()
-        {
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text + "\n" + stackTrace);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
         }
     }
 }

@@ -10,47 +10,12 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class WeeklyJobTests : IDisposable
+    public class WeeklyJobTests : GameTests
     {
         // A game on the last day of its first week (Sunday noon) at level 2, with one couple in a house.
         private const string SundayConfig = "{\"game\":{\"days_elapsed\":6,\"unlocks\":\"skip\"},\"player\":{\"level\":2}," +
             "\"town\":{\"houses\":[{\"name\":\"h1\",\"data\":{\"key\":\"#house001\",\"pos_x\":3,\"pos_y\":5}}]}," +
             "\"couples\":[{\"character1\":{},\"character2\":{},\"house\":\"h1\",\"rel_level\":2}]}";
-
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "weekly-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
-
-        public WeeklyJobTests()
-        {
-            Application.logMessageReceived += OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text + "\n" + stackTrace);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
 
         private static void Run(params string[] lines)
         {
