@@ -102,6 +102,10 @@ public static class Program
             top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
             TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
             AddVocalTools(title);
+            // The landing page is one button: a tap anywhere on it ("Click to continue") starts the title screen.
+            Button landing = Child(title.landingContent, "Landing Button", typeof(Image), typeof(Button)).GetComponent<Button>();
+            title.tapText.transform.SetParent(landing.transform, false);
+            landing.onClick.AddListener(title.StartTitleScene);
             // The title's buttons, shown once the saves are read: Start (its label reads Continue when there is a save) and Credits.
             Button start = Child(title.titleContent, "Start Button", typeof(Image), typeof(Button)).GetComponent<Button>();
             title.startGameText.transform.SetParent(start.transform, false);

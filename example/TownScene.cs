@@ -86,6 +86,10 @@ public static class TownScene
         kittyItem.blockingIndicatorRT = Child<Image>(kittyItem, "Blocking Alert").rectTransform;
         kittyEntry.GetComponent<Button>().onClick.AddListener(kittyItem.PMButtonPressed);
         kittyEntry.SetActive(true);
+        // The feed panel's two tabs, each opening its page (or, open, closing the panel).
+        UISocialTimelineOverlay panel = town.uiKittyvilleOverlay.socialTimeline;
+        panel.kittybookTabButton.onClick.AddListener(panel.KittybookTabButtonPressed);
+        panel.directoryTabButton.onClick.AddListener(panel.DirectoryTabButtonPressed);
         foreach (UISchedulePage page in root.GetComponentsInChildren<UISchedulePage>(true))
         {
             SchedulePage(page);
@@ -158,6 +162,22 @@ public static class TownScene
         tutorials.kittyFeedButton.onClick.AddListener(clock.KittyfeedButtonPressed);
         tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
+        // The buttons that its invite tutorials highlight are kitty's directory entry and the two invite buttons (the private
+        // messages' and the profile's), each inviting the client to the office.
+        UIPrivateMessages messages = root.GetComponentInChildren<UIPrivateMessages>(true);
+        CharacterOverviewScreen overview = town.characterOverviewScreen;
+        Object.DestroyImmediate(tutorials.kittyPMButton.gameObject);
+        Object.DestroyImmediate(tutorials.privateMessageInviteButton.gameObject);
+        Object.DestroyImmediate(tutorials.overviewInviteButton.gameObject);
+        tutorials.kittyPMButton = kittyEntry.GetComponent<Button>();
+        tutorials.privateMessageInviteButton = messages.inviteToOfficeButton;
+        tutorials.overviewInviteButton = overview.inviteToOfficeButton;
+        messages.inviteToOfficeButton.onClick.AddListener(messages.BringClientIntoOffice);
+        overview.inviteToOfficeButton.onClick.AddListener(overview.InviteToOfficeButtonPressed);
+        overview.salonButton.onClick.AddListener(overview.InviteToSalonButtonPressed);
+        // The progression screen's fullscreen button (shown while kitty's intro message waits for a tap) reads on.
+        ProgressionScreen progression = root.GetComponentInChildren<ProgressionScreen>(true);
+        progression.fullscreenButton.onClick.AddListener(progression.FullscreenButtonPressed);
         tutorials.tutorialController.gameObject.SetActive(false);
         Ground(town);
         Bonuses(town);
