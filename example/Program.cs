@@ -162,7 +162,8 @@ public static class Program
             TownScene.Fill(root);
             // A car that leaves the map goes in a puff of sprite particles.
             root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.disappearSpritePFXPrefab = EngineHost.CreatePrefab("Car Disappear", typeof(SpriteParticleSystem));
-            // The avatar's name fields report each change of text, and check the name when an edit ends.
+            // The avatar's name fields report each change of text, and check the name when an edit ends; its next and back
+            // buttons step through its screens.
             CreateScreenName names = root.GetComponentInChildren<CreateScreenName>(true);
             names.firstNameInput.onValueChanged.AddListener(text => names.InputBoxValueChanged());
             names.lastNameInput.onValueChanged.AddListener(text => names.InputBoxValueChanged());
@@ -185,15 +186,39 @@ public static class Program
                 Child(button.gameObject, "tick");
             };
             CreateCharacterFlow avatar = root.GetComponentInChildren<CreateCharacterFlow>(true);
+            avatar.nextButton.onClick.AddListener(avatar.NextScreen);
+            avatar.backButton.onClick.AddListener(avatar.LastScreen);
             avatar.screenStereotype.stereotypeButtons = Items(avatar.screenStereotype, "Type", 10, choice);
             avatar.screenInnerType.stereotypeButtons = Items(avatar.screenInnerType, "Type", 10, choice);
             avatar.screenChoice.characterBody = Items<UICharacterVisuals>(avatar.screenChoice, "Look", 3, Figure);
             avatar.screenChoice.characterButton = Items(avatar.screenChoice, "Look Button", 3, choice);
-            Child(avatar.createPersonality.buttonLeft.gameObject, "tick");
-            Child(avatar.createPersonality.buttonRight.gameObject, "tick");
+            // Each type button and look button picks its own; the beliefs' answers and the quiz's two answers are buttons.
+            for (int i = 0; i < 10; i++)
+            {
+                int type = i;
+                avatar.screenStereotype.stereotypeButtons[i].GetComponent<Button>().onClick.AddListener(() => avatar.screenStereotype.SelectStereotype(type));
+                avatar.screenInnerType.stereotypeButtons[i].GetComponent<Button>().onClick.AddListener(() => avatar.screenInnerType.SelectStereotype(type));
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                int look = i;
+                avatar.screenChoice.characterButton[i].GetComponent<Button>().onClick.AddListener(() => avatar.screenChoice.SelectCharacter(look));
+            }
+            CreateScreenBeliefs beliefs = avatar.screenBeliefs;
+            beliefs.vegetarianNoButton.gameObject.AddComponent<Button>().onClick.AddListener(beliefs.VegetarianNoPressed);
+            beliefs.vegetarianYesButton.gameObject.AddComponent<Button>().onClick.AddListener(beliefs.VegetarianYesPressed);
+            beliefs.horoscopeNoButton.gameObject.AddComponent<Button>().onClick.AddListener(beliefs.HoroscopeNoPressed);
+            beliefs.horoscopeYesButton.gameObject.AddComponent<Button>().onClick.AddListener(beliefs.HoroscopeYesPressed);
+            choice(avatar.createPersonality.buttonLeft);
+            choice(avatar.createPersonality.buttonRight);
+            avatar.createPersonality.buttonLeft.GetComponent<Button>().onClick.AddListener(avatar.createPersonality.ChooseLeft);
+            avatar.createPersonality.buttonRight.GetComponent<Button>().onClick.AddListener(avatar.createPersonality.ChooseRight);
             avatar.createPersonality.personalityBar.segments = Items<CreateCharacterProgressBarSegment>(avatar.createPersonality.personalityBar, "Segment", 5, null);
             avatar.screenAreYouSure.personality = Items<UIImage>(avatar.screenAreYouSure, "Trait", 5, null);
             avatar.screenAreYouSure.personalityLabels = Items<TMPro.TextMeshProUGUI>(avatar.screenAreYouSure, "Trait Label", 5, null);
+            // Its summary asks "Is this you?": a yes button that goes on, a no button that goes back.
+            Child(avatar.screenAreYouSure.gameObject, "Yes Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(avatar.screenAreYouSure.Continue);
+            Child(avatar.screenAreYouSure.gameObject, "No Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(avatar.screenAreYouSure.Back);
             foreach (UIBio bio in root.GetComponentsInChildren<UIBio>(true))
             {
                 Bio(bio);

@@ -254,8 +254,21 @@ public static class TownScene
         avatar.personality = Enumerable.Range(1, 5).Select(i => Under<UIImage>(avatar, "Trait " + i)).ToArray();
         avatar.personalityLabels = Enumerable.Range(1, 5).Select(i => Child<TMPro.TextMeshProUGUI>(avatar, "Trait Label " + i)).ToArray();
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
-        // The player info's tabs: stats, weekly missions (its own button, shown once missions are unlocked) and rent.
+        // The lobby's back button and player info button; the player info's avatar and close buttons; the avatar info's
+        // edit and delete buttons on its bio, each confirm panel's confirm and cancel buttons, and its close button.
         PlayerInfoScreen info = lobby.playerInfoScreen;
+        Wire(lobby.backButton, lobby.BackToMap);
+        Wire(lobby.playerInfoButton, lobby.ShowStats);
+        Wire(Child<Image>(info, "Avatar Button").gameObject, lobby.OpenAvatarInfo);
+        Wire(Child<Image>(info, "Close Button").gameObject, lobby.CloseStats);
+        Wire(Child<Image>(avatar.bioParent.transform, "Edit Button").gameObject, avatar.OnEditButtonPressed);
+        Wire(Child<Image>(avatar.bioParent.transform, "Delete Button").gameObject, avatar.OnDeleteButtonPressed);
+        Wire(Child<Image>(avatar.confirmEditParent.transform, "Confirm Edit").gameObject, avatar.ConfirmEdit);
+        Wire(Child<Image>(avatar.confirmEditParent.transform, "Cancel Edit").gameObject, avatar.CancelEdit);
+        Wire(Child<Image>(avatar.confirmDeleteParent.transform, "Confirm Delete").gameObject, avatar.ConfirmDelete);
+        Wire(Child<Image>(avatar.confirmDeleteParent.transform, "Cancel Delete").gameObject, avatar.CancelDelete);
+        Wire(Child<Image>(avatar, "Close Avatar Info").gameObject, lobby.CloseAvatarInfo);
+        // The player info's tabs: stats, weekly missions (its own button, shown once missions are unlocked) and rent.
         info.weeklyMissionsTabButton.name = "Missions Tab";
         info.weeklyMissionsTabButton.transform.SetParent(info.tabControl.transform, false);
         Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
@@ -477,6 +490,16 @@ public static class TownScene
         UIScheduleItem item = Object.Instantiate(schedule.itemPrefab, Child<CanvasGroup>(schedule.scrollRect.content, "Items").transform);
         item.gameObject.SetActive(false);
         schedule.itemPrefab = item;
+    }
+
+    // A part of a screen that is a button (an image that takes taps) running a handler.
+    static void Wire(GameObject part, UnityEngine.Events.UnityAction handler)
+    {
+        if (part.GetComponent<Image>() == null)
+        {
+            part.AddComponent<Image>();
+        }
+        (part.GetComponent<Button>() ?? part.AddComponent<Button>()).onClick.AddListener(handler);
     }
 
     static CharacterVisuals Figure(Component parent, string name)
