@@ -235,9 +235,9 @@ public static class LocationScenes
         root.townInspectionController.storyName = "town inspection";
         root.townInspectionController.schedulePicker = Under<SceneSchedulePickerHandler>(root.townInspectionController, "schedulePicker");
         UIScheduleDatePicker picker = root.townInspectionController.schedulePicker.scheduleDatePicker;
+        picker.gameObject.SetActive(false);   // hidden until its story node shows it
         TownScene.SchedulePage(picker.uiSchedulePage);
-        picker.confirmDateRT = Under<UnityEngine.UI.Image>(picker, "Confirm Date").rectTransform;
-        picker.otherCharacterHeaderRT = Under<UnityEngine.UI.Image>(picker, "Other Character Header").rectTransform;
+        TownScene.DatePicker(picker);
     }
 
     // The love meters that a story's love change slides in (the client's and the other character's, as the slots
@@ -272,9 +272,9 @@ public static class LocationScenes
         Wheel(root.commonUI.wheelOfFortune);
         // The partner chat's date picker (for hypnotherapy) is made as the office's.
         UIScheduleDatePicker picker = root.partnerChatController.schedulePicker.scheduleDatePicker;
+        picker.gameObject.SetActive(false);   // hidden until its story node shows it
         TownScene.SchedulePage(picker.uiSchedulePage);
-        picker.confirmDateRT = Under<UnityEngine.UI.Image>(picker, "Confirm Date").rectTransform;
-        picker.otherCharacterHeaderRT = Under<UnityEngine.UI.Image>(picker, "Other Character Header").rectTransform;
+        TownScene.DatePicker(picker);
     }
 
     // The town inspection's picks: three characters, or three couples (two figures each), each a choice button (a tap picks

@@ -20,6 +20,9 @@ public static class TownScene
         indicator.pipImageArray = Enumerable.Range(1, 5).Select(pip => Child<Image>(indicator, "Pip " + pip)).ToArray();
         indicator.oddNumberPositions = new[] { 0f, -20f, 20f, -40f, 40f }.Select(x => new Vector2(x, 0f)).ToArray();
         indicator.evenNumberPositions = new[] { -10f, 10f, -30f, 30f, 50f }.Select(x => new Vector2(x, 0f)).ToArray();
+        // A location's indicator is a button that opens its building's events (the alarm on the map).
+        indicator.name = "Location Indicator";
+        Wire(indicator.gameObject, indicator.OpenBuildingEvents);
         foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
         {
             timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
@@ -94,12 +97,9 @@ public static class TownScene
         {
             SchedulePage(page);
         }
-        // The date picker's confirmation panel and other character's header are its children (the filler gives a
-        // RectTransform field the owner's own, as the picker takes its own with GetComponent).
         foreach (UIScheduleDatePicker picker in root.GetComponentsInChildren<UIScheduleDatePicker>(true))
         {
-            picker.confirmDateRT = Child<Image>(picker, "Confirm Date").rectTransform;
-            picker.otherCharacterHeaderRT = Child<Image>(picker, "Other Character Header").rectTransform;
+            DatePicker(picker);
         }
         // A car pulling away puffs smoke (a particle system).
         root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.smokePFXPrefab.AddComponent<ParticleSystem>();
@@ -158,12 +158,18 @@ public static class TownScene
         tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
         tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
+        // The clock's main button (Kitty Towers, or the alert that blocks the clock) and its play button; the time skip's
+        // overlay, hidden until a skip shows it, is a button that hurries it on or, at its end, goes on.
+        clock.eventButton.onClick.AddListener(clock.MainButtonPressed);
+        clock.playButton.GetComponent<Button>().onClick.AddListener(clock.PlayButtonPressed);
+        clock.timeSkipOverlay.mainButton.onClick.AddListener(clock.timeSkipOverlay.MainButtonPressed);
+        clock.timeSkipOverlay.gameObject.SetActive(false);
         tutorials.fastForwardButton.onClick.AddListener(clock.FastforwardButtonPressed);
         tutorials.kittyFeedButton.onClick.AddListener(clock.KittyfeedButtonPressed);
         tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
         // The buttons that its invite tutorials highlight are kitty's directory entry and the two invite buttons (the private
-        // messages' and the profile's), each inviting the client to the office.
+        // messages' and the profile's, each holding its label), each inviting the client to the office.
         UIPrivateMessages messages = root.GetComponentInChildren<UIPrivateMessages>(true);
         CharacterOverviewScreen overview = town.characterOverviewScreen;
         Object.DestroyImmediate(tutorials.kittyPMButton.gameObject);
@@ -175,6 +181,8 @@ public static class TownScene
         messages.inviteToOfficeButton.onClick.AddListener(messages.BringClientIntoOffice);
         overview.inviteToOfficeButton.onClick.AddListener(overview.InviteToOfficeButtonPressed);
         overview.salonButton.onClick.AddListener(overview.InviteToSalonButtonPressed);
+        overview.inviteToOfficeText.transform.SetParent(overview.inviteToOfficeButton.transform, false);
+        overview.inviteToSalonText.transform.SetParent(overview.salonButton.transform, false);
         // The progression screen's fullscreen button (shown while kitty's intro message waits for a tap) reads on.
         ProgressionScreen progression = root.GetComponentInChildren<ProgressionScreen>(true);
         progression.fullscreenButton.onClick.AddListener(progression.FullscreenButtonPressed);
@@ -500,6 +508,18 @@ public static class TownScene
             part.AddComponent<Image>();
         }
         (part.GetComponent<Button>() ?? part.AddComponent<Button>()).onClick.AddListener(handler);
+    }
+
+    // A date picker's confirmation panel and other character's header are its children (the filler gives a RectTransform
+    // field the owner's own, as the picker takes its own with GetComponent); the panel, shown once an hour is chosen,
+    // holds the buttons that confirm that hour or choose again, and the picker a button that cancels.
+    public static void DatePicker(UIScheduleDatePicker picker)
+    {
+        picker.confirmDateRT = Child<Image>(picker, "Confirm Date").rectTransform;
+        picker.otherCharacterHeaderRT = Child<Image>(picker, "Other Character Header").rectTransform;
+        Wire(Child<Image>(picker.confirmDateRT, "Confirm Date Button").gameObject, picker.ConfirmDate);
+        Wire(Child<Image>(picker.confirmDateRT, "Cancel Date Button").gameObject, picker.CancelDate);
+        Wire(Child<Image>(picker, "Cancel Button").gameObject, picker.CancelPressed);
     }
 
     static CharacterVisuals Figure(Component parent, string name)
