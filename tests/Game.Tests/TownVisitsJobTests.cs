@@ -18,13 +18,15 @@ namespace Game.Tests
             Program.Run("call UIGameClock.KittyTowersButtonPressed");
             Program.Wait(3f);
             Assert.Equal(KittyvilleSceneFlow.KittyTowers, town.CurrentScreenFlow);
-            Program.Run("call LobbyController.OpenAvatarInfo");
+            // Its player info button, then the info's avatar button.
+            Program.Run("click playerInfoButton");
+            Program.Run("click Avatar Button");
             UIAvatarInfo info = town.kittyHQScreen.lobbyController.avatarInfo;
             Assert.Equal(GameWorld.GameState.player.avatar.GetDisplayName(), info.characterName.text);
 
             // Its delete button and the confirmation start a new game from the intro.
-            Program.Run("call UIAvatarInfo.OnDeleteButtonPressed");
-            Program.Run("call UIAvatarInfo.ConfirmDelete");
+            Program.Run("click Delete Button");
+            Program.Run("click Confirm Delete");
             Program.Wait(20f);
             KittyvilleSceneRoot newTown = Object.FindObjectOfType<KittyvilleSceneRoot>();
             Assert.Equal(KittyvilleSceneFlow.Progression, newTown.CurrentScreenFlow);
