@@ -75,6 +75,12 @@ public static class LocationScenes
             impression.anim = impression.gameObject.AddComponent<AnimationPlayer>();
             Clips(impression.anim, "Show Impression", "Hide Impression", "Impression Changed");
             root.salonController.storyName = "salon";
+            // The home's framed portraits hold the couple's figures.
+            HomePictureFrameController frames = root.pictureFrameController;
+            frames.client = FrameFigure(frames.client);
+            frames.partner = FrameFigure(frames.partner);
+            frames.client2 = FrameFigure(frames.client2);
+            frames.partner2 = FrameFigure(frames.partner2);
             foreach ((Type controller, string story) panic in PartnerPanics)
             {
                 Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;
@@ -382,6 +388,16 @@ public static class LocationScenes
         UnityEngine.Object.DestroyImmediate(plain.gameObject);
         Program.Figure(go.GetComponent<UICharacterVisuals>());
         return go.GetComponent<UICharacterVisuals>();
+    }
+
+    // A figure in the home's framed portrait, in place of the plain object the frame holds.
+    static GameObject FrameFigure(GameObject plain)
+    {
+        GameObject go = EngineHost.CreateSceneObject(plain.name, typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        go.transform.SetParent(plain.transform.parent, false);
+        UnityEngine.Object.DestroyImmediate(plain);
+        Program.Figure(go.GetComponent<UICharacterVisuals>());
+        return go;
     }
 
     // The location mini-games' prefabs beyond their filled fields; registered after the plain prefabs, so these win.
