@@ -98,6 +98,22 @@ public static class Program
             top.kittyPauseButton.gameObject.AddComponent<RectTransform>();
             top.kittyPauseButton.gameObject.AddComponent<Image>();
             top.kittyPauseButton.gameObject.AddComponent<Button>().onClick.AddListener(top.ShowPauseMenu);
+            // The pause menu's buttons (those it shows, on its main screen): resume, options, quit, the privacy policy and
+            // the rating; the options' and the quit screen's back buttons return to the menu, the quit screen's own button quits.
+            PauseMenu pause = top.pauseMenu;
+            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton })
+            {
+                part.transform.SetParent(pause.pauseScreen.transform, false);
+            }
+            Child(pause.mobileButtons, "Resume Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.UnPaused);
+            Child(pause.mobileButtons, "Options Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.OptionsScreen);
+            pause.quitGameButton.transform.SetParent(pause.mobileButtons.transform, false);
+            pause.quitGameButton.onClick.AddListener(pause.QuitGameScreen);
+            pause.privacyPolicyButton.onClick.AddListener(pause.PrivacyPolicy);
+            pause.rateGameButton.onClick.AddListener(pause.RateGame);
+            Child(pause.optionsScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.optionsScreen.BackToPauseMenu);
+            Child(pause.quitGameScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.BackToPauseMenu);
+            Child(pause.quitGameScreen.gameObject, "Quit Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.QuitGame);
             // A tap anywhere behind kitty's message (its background button, shown while the message waits for one) reads on.
             top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
             TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");

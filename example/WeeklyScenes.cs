@@ -51,6 +51,9 @@ public static class WeeklyScenes
             Clips(results.resultsTotals, "resultsTotalsAnimateIn", "resultsTotalsAnimateAboveCard");
             Clips(results.resultsBoard, "resultsBoardAnimateIn", "resultsBoardAnimateOut");
             Clips(results.nameBadge, "namebadgeAnimateIn");
+            // Its continue button, and the tap that reads kitty's messages on.
+            results.continueButton.onClick.AddListener(results.ContinueButtonPressed);
+            results.tapToContinueButton.onClick.AddListener(results.TapToContinueButtonPressed);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }
