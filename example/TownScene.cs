@@ -20,6 +20,9 @@ public static class TownScene
         indicator.pipImageArray = Enumerable.Range(1, 5).Select(pip => Child<Image>(indicator, "Pip " + pip)).ToArray();
         indicator.oddNumberPositions = new[] { 0f, -20f, 20f, -40f, 40f }.Select(x => new Vector2(x, 0f)).ToArray();
         indicator.evenNumberPositions = new[] { -10f, 10f, -30f, 30f, 50f }.Select(x => new Vector2(x, 0f)).ToArray();
+        // A location's indicator is a button that opens its building's events (the alarm on the map).
+        indicator.name = "Location Indicator";
+        Wire(indicator.gameObject, indicator.OpenBuildingEvents);
         foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
         {
             timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
@@ -86,16 +89,17 @@ public static class TownScene
         kittyItem.blockingIndicatorRT = Child<Image>(kittyItem, "Blocking Alert").rectTransform;
         kittyEntry.GetComponent<Button>().onClick.AddListener(kittyItem.PMButtonPressed);
         kittyEntry.SetActive(true);
+        // The feed panel's two tabs, each opening its page (or, open, closing the panel).
+        UISocialTimelineOverlay panel = town.uiKittyvilleOverlay.socialTimeline;
+        panel.kittybookTabButton.onClick.AddListener(panel.KittybookTabButtonPressed);
+        panel.directoryTabButton.onClick.AddListener(panel.DirectoryTabButtonPressed);
         foreach (UISchedulePage page in root.GetComponentsInChildren<UISchedulePage>(true))
         {
             SchedulePage(page);
         }
-        // The date picker's confirmation panel and other character's header are its children (the filler gives a
-        // RectTransform field the owner's own, as the picker takes its own with GetComponent).
         foreach (UIScheduleDatePicker picker in root.GetComponentsInChildren<UIScheduleDatePicker>(true))
         {
-            picker.confirmDateRT = Child<Image>(picker, "Confirm Date").rectTransform;
-            picker.otherCharacterHeaderRT = Child<Image>(picker, "Other Character Header").rectTransform;
+            DatePicker(picker);
         }
         // A car pulling away puffs smoke (a particle system).
         root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.smokePFXPrefab.AddComponent<ParticleSystem>();
@@ -156,12 +160,34 @@ public static class TownScene
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
         // The couple comparison's move-in button moves the chosen couple in (or opens the estate agency to build a house).
         town.coupleComparisonScreen.moveInButton.onClick.AddListener(town.coupleComparisonScreen.MoveInButtonPressed);
-        // The clock's event button (shown while an event blocks the hour) takes the player to it.
+        // The clock's main button (Kitty Towers, or the alert that blocks the clock) and its play button; the time skip's
+        // overlay, hidden until a skip shows it, is a button that hurries it on or, at its end, goes on.
         clock.eventButton.onClick.AddListener(clock.MainButtonPressed);
+        clock.playButton.GetComponent<Button>().onClick.AddListener(clock.PlayButtonPressed);
+        clock.timeSkipOverlay.mainButton.onClick.AddListener(clock.timeSkipOverlay.MainButtonPressed);
+        clock.timeSkipOverlay.gameObject.SetActive(false);
         tutorials.fastForwardButton.onClick.AddListener(clock.FastforwardButtonPressed);
         tutorials.kittyFeedButton.onClick.AddListener(clock.KittyfeedButtonPressed);
         tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
+        // The buttons that its invite tutorials highlight are kitty's directory entry and the two invite buttons (the private
+        // messages' and the profile's, each holding its label), each inviting the client to the office.
+        UIPrivateMessages messages = root.GetComponentInChildren<UIPrivateMessages>(true);
+        CharacterOverviewScreen overview = town.characterOverviewScreen;
+        Object.DestroyImmediate(tutorials.kittyPMButton.gameObject);
+        Object.DestroyImmediate(tutorials.privateMessageInviteButton.gameObject);
+        Object.DestroyImmediate(tutorials.overviewInviteButton.gameObject);
+        tutorials.kittyPMButton = kittyEntry.GetComponent<Button>();
+        tutorials.privateMessageInviteButton = messages.inviteToOfficeButton;
+        tutorials.overviewInviteButton = overview.inviteToOfficeButton;
+        messages.inviteToOfficeButton.onClick.AddListener(messages.BringClientIntoOffice);
+        overview.inviteToOfficeButton.onClick.AddListener(overview.InviteToOfficeButtonPressed);
+        overview.salonButton.onClick.AddListener(overview.InviteToSalonButtonPressed);
+        overview.inviteToOfficeText.transform.SetParent(overview.inviteToOfficeButton.transform, false);
+        overview.inviteToSalonText.transform.SetParent(overview.salonButton.transform, false);
+        // The progression screen's fullscreen button (shown while kitty's intro message waits for a tap) reads on.
+        ProgressionScreen progression = root.GetComponentInChildren<ProgressionScreen>(true);
+        progression.fullscreenButton.onClick.AddListener(progression.FullscreenButtonPressed);
         tutorials.tutorialController.gameObject.SetActive(false);
         Ground(town);
         Bonuses(town);
@@ -240,8 +266,21 @@ public static class TownScene
         avatar.personality = Enumerable.Range(1, 5).Select(i => Under<UIImage>(avatar, "Trait " + i)).ToArray();
         avatar.personalityLabels = Enumerable.Range(1, 5).Select(i => Child<TMPro.TextMeshProUGUI>(avatar, "Trait Label " + i)).ToArray();
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
-        // The player info's tabs: stats, weekly missions (its own button, shown once missions are unlocked) and rent.
+        // The lobby's back button and player info button; the player info's avatar and close buttons; the avatar info's
+        // edit and delete buttons on its bio, each confirm panel's confirm and cancel buttons, and its close button.
         PlayerInfoScreen info = lobby.playerInfoScreen;
+        Wire(lobby.backButton, lobby.BackToMap);
+        Wire(lobby.playerInfoButton, lobby.ShowStats);
+        Wire(Child<Image>(info, "Avatar Button").gameObject, lobby.OpenAvatarInfo);
+        Wire(Child<Image>(info, "Close Button").gameObject, lobby.CloseStats);
+        Wire(Child<Image>(avatar.bioParent.transform, "Edit Button").gameObject, avatar.OnEditButtonPressed);
+        Wire(Child<Image>(avatar.bioParent.transform, "Delete Button").gameObject, avatar.OnDeleteButtonPressed);
+        Wire(Child<Image>(avatar.confirmEditParent.transform, "Confirm Edit").gameObject, avatar.ConfirmEdit);
+        Wire(Child<Image>(avatar.confirmEditParent.transform, "Cancel Edit").gameObject, avatar.CancelEdit);
+        Wire(Child<Image>(avatar.confirmDeleteParent.transform, "Confirm Delete").gameObject, avatar.ConfirmDelete);
+        Wire(Child<Image>(avatar.confirmDeleteParent.transform, "Cancel Delete").gameObject, avatar.CancelDelete);
+        Wire(Child<Image>(avatar, "Close Avatar Info").gameObject, lobby.CloseAvatarInfo);
+        // The player info's tabs: stats, weekly missions (its own button, shown once missions are unlocked) and rent.
         info.weeklyMissionsTabButton.name = "Missions Tab";
         info.weeklyMissionsTabButton.transform.SetParent(info.tabControl.transform, false);
         Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
@@ -258,9 +297,8 @@ public static class TownScene
         online.enableOnlineButton.onClick.AddListener(online.EnableOnlineButtonPressed);
         online.disableOnlineButton.onClick.AddListener(online.DisableOnlineButtonPressed);
         online.backButton.onClick.AddListener(online.BackButtonClicked);
-        // The player's badge opens the avatar info; the online page's confirmation of Disable Online and its result panel
-        // hold their buttons; the friends leaderboard's log-in panel its log-in button.
-        lobby.nameBadgeParent.gameObject.AddComponent<Button>().onClick.AddListener(lobby.OpenAvatarInfo);
+        // The online page's confirmation of Disable Online and its result panel hold their buttons; the friends
+        // leaderboard's log-in panel its log-in button.
         Child<Button>(online.confirmDisableOnlineParentRT, "Confirm Delete").onClick.AddListener(online.ConfirmDeleteOnline);
         Child<Button>(online.confirmDisableOnlineParentRT, "Cancel Delete").onClick.AddListener(online.CancelDisableOnline);
         Child<Button>(online.resultParentRT, "Result Continue").onClick.AddListener(online.ResultContinueButtonClicked);
@@ -481,6 +519,28 @@ public static class TownScene
         UIScheduleItem item = Object.Instantiate(schedule.itemPrefab, Child<CanvasGroup>(schedule.scrollRect.content, "Items").transform);
         item.gameObject.SetActive(false);
         schedule.itemPrefab = item;
+    }
+
+    // A part of a screen that is a button (an image that takes taps) running a handler.
+    static void Wire(GameObject part, UnityEngine.Events.UnityAction handler)
+    {
+        if (part.GetComponent<Image>() == null)
+        {
+            part.AddComponent<Image>();
+        }
+        (part.GetComponent<Button>() ?? part.AddComponent<Button>()).onClick.AddListener(handler);
+    }
+
+    // A date picker's confirmation panel and other character's header are its children (the filler gives a RectTransform
+    // field the owner's own, as the picker takes its own with GetComponent); the panel, shown once an hour is chosen,
+    // holds the buttons that confirm that hour or choose again, and the picker a button that cancels.
+    public static void DatePicker(UIScheduleDatePicker picker)
+    {
+        picker.confirmDateRT = Child<Image>(picker, "Confirm Date").rectTransform;
+        picker.otherCharacterHeaderRT = Child<Image>(picker, "Other Character Header").rectTransform;
+        Wire(Child<Image>(picker.confirmDateRT, "Confirm Date Button").gameObject, picker.ConfirmDate);
+        Wire(Child<Image>(picker.confirmDateRT, "Cancel Date Button").gameObject, picker.CancelDate);
+        Wire(Child<Image>(picker, "Cancel Button").gameObject, picker.CancelPressed);
     }
 
     static CharacterVisuals Figure(Component parent, string name)
