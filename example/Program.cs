@@ -98,10 +98,30 @@ public static class Program
             top.kittyPauseButton.gameObject.AddComponent<RectTransform>();
             top.kittyPauseButton.gameObject.AddComponent<Image>();
             top.kittyPauseButton.gameObject.AddComponent<Button>().onClick.AddListener(top.ShowPauseMenu);
+            // The pause menu's buttons (those it shows, on its main screen): resume, options, quit, the privacy policy and
+            // the rating; the options' and the quit screen's back buttons return to the menu, the quit screen's own button quits.
+            PauseMenu pause = top.pauseMenu;
+            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton })
+            {
+                part.transform.SetParent(pause.pauseScreen.transform, false);
+            }
+            Child(pause.mobileButtons, "Resume Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.UnPaused);
+            Child(pause.mobileButtons, "Options Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.OptionsScreen);
+            pause.quitGameButton.transform.SetParent(pause.mobileButtons.transform, false);
+            pause.quitGameButton.onClick.AddListener(pause.QuitGameScreen);
+            pause.privacyPolicyButton.onClick.AddListener(pause.PrivacyPolicy);
+            pause.rateGameButton.onClick.AddListener(pause.RateGame);
+            Child(pause.optionsScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.optionsScreen.BackToPauseMenu);
+            Child(pause.quitGameScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.BackToPauseMenu);
+            Child(pause.quitGameScreen.gameObject, "Quit Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.QuitGame);
             // A tap anywhere behind kitty's message (its background button, shown while the message waits for one) reads on.
             top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
             TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
             AddVocalTools(title);
+            // The landing page is one button: a tap anywhere on it ("Click to continue") starts the title screen.
+            Button landing = Child(title.landingContent, "Landing Button", typeof(Image), typeof(Button)).GetComponent<Button>();
+            title.tapText.transform.SetParent(landing.transform, false);
+            landing.onClick.AddListener(title.StartTitleScene);
             // The title's buttons, shown once the saves are read: Start (its label reads Continue when there is a save) and Credits.
             Button start = Child(title.titleContent, "Start Button", typeof(Image), typeof(Button)).GetComponent<Button>();
             title.startGameText.transform.SetParent(start.transform, false);
@@ -158,7 +178,8 @@ public static class Program
             TownScene.Fill(root);
             // A car that leaves the map goes in a puff of sprite particles.
             root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.disappearSpritePFXPrefab = EngineHost.CreatePrefab("Car Disappear", typeof(SpriteParticleSystem));
-            // The avatar's name fields report each change of text, and check the name when an edit ends.
+            // The avatar's name fields report each change of text, and check the name when an edit ends; its next and back
+            // buttons step through its screens.
             CreateScreenName names = root.GetComponentInChildren<CreateScreenName>(true);
             names.firstNameInput.onValueChanged.AddListener(text => names.InputBoxValueChanged());
             names.lastNameInput.onValueChanged.AddListener(text => names.InputBoxValueChanged());
@@ -181,15 +202,39 @@ public static class Program
                 Child(button.gameObject, "tick");
             };
             CreateCharacterFlow avatar = root.GetComponentInChildren<CreateCharacterFlow>(true);
+            avatar.nextButton.onClick.AddListener(avatar.NextScreen);
+            avatar.backButton.onClick.AddListener(avatar.LastScreen);
             avatar.screenStereotype.stereotypeButtons = Items(avatar.screenStereotype, "Type", 10, choice);
             avatar.screenInnerType.stereotypeButtons = Items(avatar.screenInnerType, "Type", 10, choice);
             avatar.screenChoice.characterBody = Items<UICharacterVisuals>(avatar.screenChoice, "Look", 3, Figure);
             avatar.screenChoice.characterButton = Items(avatar.screenChoice, "Look Button", 3, choice);
-            Child(avatar.createPersonality.buttonLeft.gameObject, "tick");
-            Child(avatar.createPersonality.buttonRight.gameObject, "tick");
+            // Each type button and look button picks its own; the beliefs' answers and the quiz's two answers are buttons.
+            for (int i = 0; i < 10; i++)
+            {
+                int type = i;
+                avatar.screenStereotype.stereotypeButtons[i].GetComponent<Button>().onClick.AddListener(() => avatar.screenStereotype.SelectStereotype(type));
+                avatar.screenInnerType.stereotypeButtons[i].GetComponent<Button>().onClick.AddListener(() => avatar.screenInnerType.SelectStereotype(type));
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                int look = i;
+                avatar.screenChoice.characterButton[i].GetComponent<Button>().onClick.AddListener(() => avatar.screenChoice.SelectCharacter(look));
+            }
+            CreateScreenBeliefs beliefs = avatar.screenBeliefs;
+            beliefs.vegetarianNoButton.gameObject.AddComponent<Button>().onClick.AddListener(beliefs.VegetarianNoPressed);
+            beliefs.vegetarianYesButton.gameObject.AddComponent<Button>().onClick.AddListener(beliefs.VegetarianYesPressed);
+            beliefs.horoscopeNoButton.gameObject.AddComponent<Button>().onClick.AddListener(beliefs.HoroscopeNoPressed);
+            beliefs.horoscopeYesButton.gameObject.AddComponent<Button>().onClick.AddListener(beliefs.HoroscopeYesPressed);
+            choice(avatar.createPersonality.buttonLeft);
+            choice(avatar.createPersonality.buttonRight);
+            avatar.createPersonality.buttonLeft.GetComponent<Button>().onClick.AddListener(avatar.createPersonality.ChooseLeft);
+            avatar.createPersonality.buttonRight.GetComponent<Button>().onClick.AddListener(avatar.createPersonality.ChooseRight);
             avatar.createPersonality.personalityBar.segments = Items<CreateCharacterProgressBarSegment>(avatar.createPersonality.personalityBar, "Segment", 5, null);
             avatar.screenAreYouSure.personality = Items<UIImage>(avatar.screenAreYouSure, "Trait", 5, null);
             avatar.screenAreYouSure.personalityLabels = Items<TMPro.TextMeshProUGUI>(avatar.screenAreYouSure, "Trait Label", 5, null);
+            // Its summary asks "Is this you?": a yes button that goes on, a no button that goes back.
+            Child(avatar.screenAreYouSure.gameObject, "Yes Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(avatar.screenAreYouSure.Continue);
+            Child(avatar.screenAreYouSure.gameObject, "No Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(avatar.screenAreYouSure.Back);
             foreach (UIBio bio in root.GetComponentsInChildren<UIBio>(true))
             {
                 Bio(bio);
