@@ -98,10 +98,11 @@ public static class Program
             top.kittyPauseButton.gameObject.AddComponent<RectTransform>();
             top.kittyPauseButton.gameObject.AddComponent<Image>();
             top.kittyPauseButton.gameObject.AddComponent<Button>().onClick.AddListener(top.ShowPauseMenu);
-            // The pause menu's buttons (those it shows, on its main screen): resume, options, quit, the privacy policy and
-            // the rating; the options' and the quit screen's back buttons return to the menu, the quit screen's own button quits.
+            // The pause menu's buttons (those it shows, on its main screen): resume, options, quit, the privacy policy, the
+            // rating and the large-text toggle; the options' and the quit screen's back buttons return to the menu, the quit
+            // screen's own button quits.
             PauseMenu pause = top.pauseMenu;
-            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton })
+            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton, pause.largeTextToggle })
             {
                 part.transform.SetParent(pause.pauseScreen.transform, false);
             }
@@ -109,6 +110,7 @@ public static class Program
             Child(pause.mobileButtons, "Options Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.OptionsScreen);
             pause.quitGameButton.transform.SetParent(pause.mobileButtons.transform, false);
             pause.quitGameButton.onClick.AddListener(pause.QuitGameScreen);
+            pause.largeTextToggle.onValueChanged.AddListener(isOn => pause.ToggleLargeTextMode());
             pause.privacyPolicyButton.onClick.AddListener(pause.PrivacyPolicy);
             pause.rateGameButton.onClick.AddListener(pause.RateGame);
             Child(pause.optionsScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.optionsScreen.BackToPauseMenu);
@@ -235,6 +237,8 @@ public static class Program
             // Its summary asks "Is this you?": a yes button that goes on, a no button that goes back.
             Child(avatar.screenAreYouSure.gameObject, "Yes Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(avatar.screenAreYouSure.Continue);
             Child(avatar.screenAreYouSure.gameObject, "No Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(avatar.screenAreYouSure.Back);
+            // The online screen's toggle opts in or out.
+            avatar.createOnline.toggle.onValueChanged.AddListener(avatar.createOnline.OnToggleChanged);
             foreach (UIBio bio in root.GetComponentsInChildren<UIBio>(true))
             {
                 Bio(bio);
