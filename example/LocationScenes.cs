@@ -141,7 +141,7 @@ public static class LocationScenes
     }
 
     // What the player presses in a conversation: the next button reads on, each choice is a button that answers it.
-    static void ConversationPresses(SceneConversationHandler conversation)
+    public static void ConversationPresses(SceneConversationHandler conversation)
     {
         conversation.conversationTools.nextButton.onClick.AddListener(conversation.conversationTools.NextButtonPressed);
         UIChoiceBubble bubble = conversation.choiceBubble;

@@ -32,6 +32,8 @@ public static class OfficeScene
             {
                 button.gameObject.AddComponent<RectTransform>();
             }
+            // Its next button and its choice buttons take presses as a location's do.
+            LocationScenes.ConversationPresses(conversation);
             OfficeSceneRoot root = EngineHost.CreateSceneObject<OfficeSceneRoot>(typeof(OfficeSceneRoot).Name);
             EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
             foreach (UIMoodRelationshipBar bar in root.GetComponentsInChildren<UIMoodRelationshipBar>(true))
@@ -118,15 +120,14 @@ public static class OfficeScene
             // The schedule talk's activity row (a UI element shown inside a choice button).
             root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab =
                 EngineHost.CreatePrefab("Friend Activity Item", typeof(RectTransform), typeof(UIFriendScheduleActivityItem)).GetComponent<UIFriendScheduleActivityItem>();
-            // The date picker: its schedule page as the town's; its confirmation panel and other character's header.
+            // The date picker: its schedule page, its confirmation panel (with its buttons) and other character's header as the town's.
             foreach (UISchedulePage page in root.GetComponentsInChildren<UISchedulePage>(true))
             {
                 TownScene.SchedulePage(page);
             }
             foreach (UIScheduleDatePicker picker in root.GetComponentsInChildren<UIScheduleDatePicker>(true))
             {
-                picker.confirmDateRT = Under<Image>(picker, "Confirm Date").rectTransform;
-                picker.otherCharacterHeaderRT = Under<Image>(picker, "Other Character Header").rectTransform;
+                TownScene.DatePicker(picker);
             }
             // The office's own lobby, shown after an interview while other clients wait, is built as the town's, with its
             // own conversation (it puts its clients in the conversation's slots) and the salesman's own offer; its player
