@@ -337,6 +337,65 @@ public static class LocationScenes
         ball.gameObject.AddComponent<CanvasGroup>();
         ball.revealEffect.gameObject.AddComponent<CanvasGroup>();
         ball.button.onClick.AddListener(ball.OnEggButtonPressed);
+        BingoDrum(machine);
+    }
+
+    // The bingo machine's physics, in the canvas's pixels (a hundredth of a world unit): the drum, a ring of radius 300
+    // that turns on its own kinematic body, round the balls' places; each ball a body with a circle of radius 50. Right of
+    // the drum the chute, a tube between two walls (the slide), whose entry at its top faces down into it; across it, from
+    // the bottom up, the blockers of the three choices' places, the reserve's blocker, the return's blocker; the triggers
+    // that take a ball into the chosen balls' parent (the tube's top), that hold its rotation (the tube below it), that
+    // send a ball back (under the tube) through the entry above the drum, and the drum's middle.
+    static void BingoDrum(BingoBallsMachine machine)
+    {
+        machine.transform.localScale = Vector3.one * 0.01f;
+        GameObject basket = machine.basket.gameObject;
+        UnityEngine.Object.DestroyImmediate(basket.GetComponent<Collider2D>());
+        EdgeCollider2D ring = basket.AddComponent<EdgeCollider2D>();
+        ring.points = Enumerable.Range(0, 33).Select(i => (Vector2)(Quaternion.Euler(0f, 0f, i * 360f / 32f) * Vector3.up * 300f)).ToArray();
+        machine.basket.collider = ring;
+        (basket.GetComponent<Rigidbody2D>() ?? basket.AddComponent<Rigidbody2D>()).bodyType = RigidbodyType2D.Kinematic;
+        BingoBall ball = machine.bingoBallPrefab;
+        UnityEngine.Object.DestroyImmediate(ball.collider.gameObject);
+        UnityEngine.Object.DestroyImmediate(ball.rigidbody2D.gameObject);
+        ball.collider = ball.gameObject.AddComponent<CircleCollider2D>();
+        ball.collider.radius = 50f;
+        ball.rigidbody2D = ball.gameObject.AddComponent<Rigidbody2D>();
+        ball.button.name = "Bingo Ball Button";
+        machine.slideEntryTransform.localPosition = new Vector3(450f, 350f, 0f);
+        machine.slideEntryTransform.localEulerAngles = new Vector3(0f, 0f, 180f);
+        machine.ballEntryTransform.localPosition = new Vector3(0f, 380f, 0f);
+        machine.ballEntryTransform.localEulerAngles = new Vector3(0f, 0f, 180f);
+        foreach (Collider2D plain in new[] { machine.reserveEggsBlocker, machine.ballReturnBlocker, machine.changeParentTrigger, machine.freezeRotationTrigger, machine.ballReturnTrigger, machine.basketTrigger })
+        {
+            UnityEngine.Object.DestroyImmediate(plain.gameObject);
+        }
+        machine.slideColliders = new[] { 390f, 510f }.Select(x => BingoEdge(machine, "Slide Wall", new Vector2(x, 400f), new Vector2(x, -600f))).ToArray();
+        machine.eggBlockingColliders = new[] { -350f, -250f, -150f }.Select(y => BingoEdge(machine, "Choice Blocker", new Vector2(390f, y), new Vector2(510f, y))).ToArray();
+        machine.reserveEggsBlocker = BingoEdge(machine, "Reserve Blocker", new Vector2(390f, -50f), new Vector2(510f, -50f));
+        machine.ballReturnBlocker = BingoEdge(machine, "Return Blocker", new Vector2(390f, -420f), new Vector2(510f, -420f));
+        machine.changeParentTrigger = BingoBox(machine, "Chute Top", new Vector2(390f, 300f), new Vector2(510f, 400f));
+        machine.freezeRotationTrigger = BingoBox(machine, "Chute", new Vector2(390f, -400f), new Vector2(510f, 300f));
+        machine.ballReturnTrigger = BingoBox(machine, "Chute Bottom", new Vector2(390f, -560f), new Vector2(510f, -480f));
+        CircleCollider2D middle = Child(machine.gameObject, "Drum Middle", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>();
+        middle.radius = 200f;
+        middle.isTrigger = true;
+        machine.basketTrigger = middle;
+    }
+
+    static Collider2D BingoEdge(BingoBallsMachine machine, string name, Vector2 from, Vector2 to)
+    {
+        EdgeCollider2D edge = Child(machine.gameObject, name, typeof(EdgeCollider2D)).GetComponent<EdgeCollider2D>();
+        edge.points = new[] { from, to };
+        return edge;
+    }
+
+    static Collider2D BingoBox(BingoBallsMachine machine, string name, Vector2 min, Vector2 max)
+    {
+        PolygonCollider2D box = Child(machine.gameObject, name, typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
+        box.points = new[] { min, new Vector2(min.x, max.y), max, new Vector2(max.x, min.y) };
+        box.isTrigger = true;
+        return box;
     }
 
     // The wheel (of misfortune, of destiny): its entry clip; twelve segments and six larger ones on the turning pivot,

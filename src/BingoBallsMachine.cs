@@ -643,7 +643,7 @@ public class BingoBallsMachine : MonoBehaviour
 			loveEggs.Remove(egg);
 			egg.onTriggerEntered = EggEnteredTrigger;
 			movingEgg = egg;
-			egg.rigidbody2D.bodyType = RigidbodyType2D.Static;
+			egg.rigidbody2D.bodyType = RigidbodyType2D.Kinematic;
 			egg.IgnoreCollider(basket.collider, true);
 			
 			for (int i = 0; i < slideColliders.Length; i++)

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): 2D physics bodies and colliders, with the smallest simulation the
-// game's code needs: each fixed step, a dynamic body whose object holds a circle collider falls under gravity and is
+// game's code needs: each fixed step, a kinematic body moves by its velocity and turns by its angular velocity (nothing
+// stops it); a dynamic body whose object holds a circle collider falls under gravity and is
 // pushed out of the solid colliders it meets (the part of its velocity into them is taken away, as with Unity's
 // default material, which does not bounce); a contact that begins sends OnCollisionEnter2D to the scripts of both
 // objects. Physics2D queries hit nothing. Triggers are found from the colliders' shapes where
@@ -317,6 +318,19 @@ namespace UnityEngine
             s_Colliders.RemoveAll(c => c.m_Destroyed);
             List<Collider2D> colliders = s_Colliders.FindAll(c => c.enabled && !c.isTrigger && !c.gameObject.m_IsPrefab && c.gameObject.activeInHierarchy);
             HashSet<KeyValuePair<Collider2D, Collider2D>> contacts = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
+            HashSet<Rigidbody2D> kinematic = new HashSet<Rigidbody2D>();
+            foreach (Collider2D c in colliders)
+            {
+                Rigidbody2D body = c.GetComponent<Rigidbody2D>();
+                if (body != null && body.bodyType == RigidbodyType2D.Kinematic && kinematic.Add(body))
+                {
+                    body.transform.position += (Vector3)(body.velocity * dt);
+                    if ((body.constraints & RigidbodyConstraints2D.FreezeRotation) == 0)
+                    {
+                        body.transform.Rotate(0f, 0f, body.angularVelocity * dt);
+                    }
+                }
+            }
             foreach (Collider2D c in colliders)
             {
                 CircleCollider2D ball = c as CircleCollider2D;

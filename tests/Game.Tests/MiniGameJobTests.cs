@@ -141,6 +141,25 @@ namespace Game.Tests
             Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
         }
 
+        // The bingo machine as the player works it: the middle button starts the drum (once kitty has been read), the
+        // draw brings three balls down the chute, and a tap takes the ball of that topic once they have settled.
+        private static bool TakeBingoBall(string topic)
+        {
+            BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
+            if (machine != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+            {
+                Program.Run("click middleButton");
+                return true;
+            }
+            int ball = machine == null ? -1 : Array.FindIndex(machine.GetComponentsInChildren<BingoBall>(), b => b.topic == topic && b.button.interactable);
+            if (ball < 0)
+            {
+                return false;
+            }
+            Program.Run("click Bingo Ball Button " + ball);
+            return true;
+        }
+
         // The game was won once: it is tracked at the partner's difficulty.
         private static void AssertWonOnce()
         {
@@ -433,18 +452,13 @@ namespace Game.Tests
             CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
             int clientLove = couple.character1.Relationships.loveScore;
             int partnerLove = couple.character2.Relationships.loveScore;
-            // The bingo machine: the player starts the drum and takes the interests ball (the drum's physics, which
-            // draws balls into the chute, is not run headless: the ball is taken through its own button); then picks
-            // an interest that the client has.
+            // The bingo machine: the player starts the drum and takes the interests ball once the draw has brought it
+            // into the chute; then picks an interest that the client has.
             string said = null;
             PlayUntil("Kittyville", () =>
             {
-                BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
-                BingoBall interests = machine == null ? null : Array.Find(machine.GetComponentsInChildren<BingoBall>(), ball => ball.topic == "interests");
-                if (interests != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+                if (TakeBingoBall("interests"))
                 {
-                    machine.StartButtonPressed();
-                    interests.OnEggButtonPressed();
                     return true;
                 }
                 UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
@@ -469,6 +483,8 @@ namespace Game.Tests
         [Fact]
         public void ALieAboutTheChoresIsSpunOnTheWheelOfMisfortuneAndItsOutcomeMovesLove()
         {
+            // The draw whose three balls in the chute hold the chores.
+            UnityEngine.Random.InitState(12);
             GameWorld.GameState.doPanicScenarioList.Add(false);
             CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
             int partnerLove = couple.character2.Relationships.loveScore;
@@ -478,12 +494,8 @@ namespace Game.Tests
             bool? won = null;
             PlayUntil("Kittyville", () =>
             {
-                BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
-                BingoBall chores = machine == null ? null : Array.Find(machine.GetComponentsInChildren<BingoBall>(), ball => ball.topic == "chores");
-                if (chores != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+                if (TakeBingoBall("chores"))
                 {
-                    machine.StartButtonPressed();
-                    chores.OnEggButtonPressed();
                     return true;
                 }
                 UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
