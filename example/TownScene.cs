@@ -117,6 +117,13 @@ public static class TownScene
         }
         Lobby(town.kittyHQScreen);
         Profile(town.characterOverviewScreen);
+        Shop(town);
+        // The eviction screen's buttons (shown once the couple has walked in): evict, with its cost, and cancel.
+        EvictCoupleScreen eviction = town.evictCoupleScreen;
+        Button evictButton = Child<Image>(eviction.buttonsParentRT, "Evict Button").gameObject.AddComponent<Button>();
+        evictButton.onClick.AddListener(eviction.EvictButtonClicked);
+        eviction.kickCostText.transform.SetParent(evictButton.transform, false);
+        Child<Image>(eviction.buttonsParentRT, "Cancel Evict Button").gameObject.AddComponent<Button>().onClick.AddListener(eviction.CancelButtonClicked);
         // The build area's settings panel, shown by a chosen tile: its rotate and next-road buttons, and the confirm and
         // cancel buttons that the house, place and abandoned building screens share.
         KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
@@ -142,6 +149,8 @@ public static class TownScene
         Object.DestroyImmediate(tutorials.fastForwardButton.gameObject);
         tutorials.shopButton = clock.shopButton;
         tutorials.fastForwardButton = clock.fastForwardButton.GetComponent<Button>();
+        Object.DestroyImmediate(tutorials.buildingShopButton.gameObject);
+        tutorials.buildingShopButton = town.shopScreen.buildLocationButton;
         tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
         tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
@@ -199,12 +208,13 @@ public static class TownScene
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
     }
 
-    // Kitty Towers' lobby: three client slots, each a button that chooses its client, with the spot its speech bubble
-    // takes; the character that stands in a slot (a character's rig, its animator and animation); the new-village button
-    // in its own panel, shown or hidden; the avatar info's five traits and a colour for each reputation level.
-    static void Lobby(KittyHQScreen hq)
+    // Kitty Towers' lobby (the town's, the office's): three client slots, each a button that chooses its client, with the
+    // spot its speech bubble takes; its one speech bubble, which its conversation speaks through; the character that
+    // stands in a slot (a character's rig, its animator and animation); the new-village button in its own panel, shown
+    // or hidden; the avatar info's five traits and a colour for each reputation level.
+    public static void Lobby(LobbyController lobby)
     {
-        LobbyController lobby = hq.lobbyController;
+        lobby.conversationTools.speechBubbles = new[] { lobby.speechBubble };
         for (int i = 0; i < lobby.clientGameObjects.Length; i++)
         {
             int client = i;
@@ -214,6 +224,9 @@ public static class TownScene
             new GameObject("Speech Bubble Position").transform.SetParent(slot.transform, false);
             lobby.clientGameObjects[i] = slot.gameObject;
         }
+        // The office button, shown once a client is chosen, takes that client to the office.
+        lobby.toHotseatButton.AddComponent<Image>();
+        lobby.toHotseatButton.AddComponent<Button>().onClick.AddListener(lobby.TakeClientToOffice);
         lobby.characterPrefab = EngineHost.CreatePrefab("Lobby Character", typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
         LocationScenes.Rig(lobby.characterPrefab.GetComponent<CharacterVisuals>());
         lobby.newVillageButton.transform.SetParent(Child<RectTransform>(lobby, "New Village").transform, false);
@@ -226,8 +239,42 @@ public static class TownScene
         info.weeklyMissionsTabButton.name = "Missions Tab";
         info.weeklyMissionsTabButton.transform.SetParent(info.tabControl.transform, false);
         Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
+        // Its leaderboard button opens the friends leaderboard.
+        lobby.friendsLeaderboardButton.onClick.AddListener(lobby.ShowFriendsLeaderboard);
+        // The avatar info's online button opens the online page, whose enable and disable buttons (with their note) sit in
+        // the panel that it shows or hides, and whose back button returns to the info.
+        Child<Image>(avatar.mainInfoGameObject.transform, "Online Button").gameObject.AddComponent<Button>().onClick.AddListener(avatar.OnlineButtonClicked);
+        UIOnlineOverview online = avatar.onlineOverview;
+        foreach (Component part in new Component[] { online.enableOnlineButton, online.disableOnlineButton, online.enableDisableInfoText })
+        {
+            part.transform.SetParent(online.enableDisableParentRT, false);
+        }
+        online.enableOnlineButton.onClick.AddListener(online.EnableOnlineButtonPressed);
+        online.disableOnlineButton.onClick.AddListener(online.DisableOnlineButtonPressed);
+        online.backButton.onClick.AddListener(online.BackButtonClicked);
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
+        // The tap-to-continue button moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a
+        // button for each number of bottles and one that turns the offer down.
+        lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
+        UIChoiceButton[] offers = { lobby.buyOne, lobby.buyTwo, lobby.buyThree, lobby.buyFour };
+        for (int i = 0; i < offers.Length; i++)
+        {
+            int bottles = i + 1;
+            offers[i].transform.SetParent(lobby.lovePotionOptions.transform, false);
+            offers[i].gameObject.AddComponent<Button>().onClick.AddListener(() => lobby.PurchaseLovePotion(bottles));
+        }
+        Child<Button>(lobby.lovePotionOptions, "No Thanks").onClick.AddListener(() => lobby.PurchaseLovePotion(0));
+        lobby.lovePotionOptions.gameObject.SetActive(false);
+    }
+
+    static void Lobby(KittyHQScreen hq)
+    {
+        Lobby(hq.lobbyController);
+        // The lobby's black book button (Kitty Towers' own, which the lobby shows, hides and locks) opens the black book.
+        Object.DestroyImmediate(hq.blackBookButton.gameObject);
+        hq.blackBookButton = hq.lobbyController.blackBookButton;
+        hq.blackBookButton.onClick.AddListener(hq.BlackBookButtonPressed);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
         NewApplicationsScreen book = hq.blackBookScreen.newApplications;
         UIApplicationsItem letter = EngineHost.CreatePrefab("Application Letter", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIApplicationsItem)).GetComponent<UIApplicationsItem>();
@@ -237,6 +284,63 @@ public static class TownScene
         letter.stars1Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Star " + i)).ToArray();
         letter.stars2Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Partner Star " + i)).ToArray();
         book.mailItemPrefab = letter.gameObject;
+        // The black book's page holds its online and refresh buttons; its back button steps back a page.
+        BlackBookScreen blackBook = hq.blackBookScreen;
+        blackBook.onlineButton.transform.SetParent(blackBook.blackBookRT, false);
+        blackBook.refreshButton.transform.SetParent(blackBook.blackBookRT, false);
+        blackBook.onlineButton.onClick.AddListener(blackBook.ShowOnlineScreen);
+        blackBook.refreshButton.onClick.AddListener(blackBook.RefreshBlackBook);
+        blackBook.backButton.onClick.AddListener(blackBook.BackButtonClicked);
+    }
+
+    // The shop screen: its front page's buttons (houses, places, utilities, the gift shop), each opening its page, and its
+    // back button; the building shop (the estate agency) is its page: the BuildingShopScreen on the shop screen's own
+    // object (shown, it shows the shop, which it finds as its parent and sets up for its page), its list, sort buttons and
+    // divider in the shop's building page, each of its houses or places a button that picks it; the utilities shop's
+    // items, each a button that opens its pop-up; the pop-ups' buy buttons; the utility pop-up hidden until one opens.
+    static void Shop(KittyvilleSceneRoot town)
+    {
+        ShopScreen shop = town.shopScreen;
+        foreach (Component front in new Component[] { shop.houseShopButton, shop.buildLocationButton, shop.giftShopButton })
+        {
+            front.transform.SetParent(shop.frontpageRT, false);
+        }
+        shop.houseShopButton.onClick.AddListener(shop.BuildHousePressed);
+        shop.buildLocationButton.onClick.AddListener(shop.BuildPlaceOfInterestPressed);
+        shop.giftShopButton.onClick.AddListener(shop.GiftShopButtonPressed);
+        Button utilities = Child<Image>(shop.frontpageRT, "Utilities Button").gameObject.AddComponent<Button>();
+        utilities.onClick.AddListener(shop.UtilitiesButtonPressed);
+        shop.newUtilitiesIconRT.SetParent(utilities.transform, false);
+        shop.backButton.AddComponent<Image>();
+        shop.backButton.AddComponent<Button>().onClick.AddListener(shop.BackButtonPressed);
+        shop.buildingPopUp.buyButton.onClick.AddListener(shop.buildingPopUp.OnBuildButtonPressed);
+        shop.utilityPopUp.buyButton.onClick.AddListener(shop.utilityPopUp.BuyButtonPressed);
+        shop.utilityPopUp.gameObject.SetActive(false);
+
+        BuildingShopScreen list = town.buildingShopScreen;
+        BuildingShopScreen agency = shop.gameObject.AddComponent<BuildingShopScreen>();
+        foreach (FieldInfo f in typeof(BuildingShopScreen).GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            f.SetValue(agency, f.GetValue(list));
+        }
+        foreach (Transform part in list.transform.Cast<Transform>().ToArray())
+        {
+            part.SetParent(shop.buildingShopRT, false);
+        }
+        agency.lockedDivider.transform.SetParent(agency.scrollRect.content, false);
+        Object.DestroyImmediate(list.gameObject);
+        town.buildingShopScreen = agency;
+        agency.shopItemPrefab.button.name = "Shop Item Button";
+        agency.shopItemPrefab.button.onClick.AddListener(agency.shopItemPrefab.Selected);
+
+        UtilitiesShop utilityShop = town.utilityShopScreen;
+        utilityShop.recruitmentButton.button.onClick.AddListener(utilityShop.BuildRecruitmentCenterButtonPressed);
+        utilityShop.salonButton.button.onClick.AddListener(utilityShop.BuildSalonButtonPressed);
+        utilityShop.roadButton.button.onClick.AddListener(utilityShop.BuildRoadPressed);
+        utilityShop.expandMapButton.button.onClick.AddListener(utilityShop.ExpandMapButtonPressed);
+        utilityShop.giftShopButton.button.onClick.AddListener(utilityShop.GiftShopButtonPressed);
+        utilityShop.moodFiltersButton.button.onClick.AddListener(utilityShop.MoodFiltersButtonPressed);
+        utilityShop.jobFiltersButton.button.onClick.AddListener(utilityShop.JobFiltersButtonPressed);
     }
 
     // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs
