@@ -120,6 +120,17 @@ public static class MiniGamePrefabs
             SmoothieMaker game = go.GetComponent<SmoothieMaker>();
             Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Smoothie Show");
             game.ingedientButtons = Enumerable.Range(1, 3).Select(i => Child(game.buttonsParent, "Ingredient " + i, typeof(Image), typeof(Button))).ToArray();
+            // Each ingredient's button pours while it is held: pressed, it pours; let go, it stops.
+            for (int i = 0; i < game.ingedientButtons.Length; i++)
+            {
+                int index = i;
+                SmoothieMaker maker = game;
+                EventTrigger pour = game.ingedientButtons[i].AddComponent<EventTrigger>();
+                pour.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerDown });
+                pour.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerUp });
+                pour.triggers[0].callback.AddListener(_ => maker.OnIngredientPressed(index));
+                pour.triggers[1].callback.AddListener(_ => maker.OnIngredientReleased(index));
+            }
             game.ingredientIcons = game.ingedientButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
             game.ingredientText = game.ingedientButtons.Select(button => Child(button, "Name", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>()).ToArray();
             game.fillItemPrefab = EngineHost.CreatePrefab("Smoothie Layer", typeof(RectTransform), typeof(SmoothieIngredient)).GetComponent<RectTransform>();

@@ -340,8 +340,8 @@ namespace Game.Tests
         public void ASmoothieIsPouredToTheRecipeCard()
         {
             PartnerPanic("panic - smoothie");
-            // The blender: the player reads the card ("3 parts banana"), then holds each ingredient's button for its
-            // share of the jar, the last until the jar is full.
+            // The blender: the player reads the card ("3 parts banana"), then presses and holds each ingredient's button
+            // for its share of the jar (the press itself runs a frame), the last until the jar is full, and lets go.
             bool poured = false;
             PlayUntil("Kittyville", () =>
             {
@@ -358,13 +358,9 @@ namespace Game.Tests
                 {
                     string name = lines[i].Split(new[] { ' ' }, 3)[2];
                     int button = Array.FindIndex(game.ingredientText, text => text.text == name);
-                    game.OnIngredientPressed(button);
-                    int frames = Mathf.RoundToInt(parts[i] / (float)total / game.fillSpeed * 60f) + (i == lines.Length - 1 ? 30 : 0);
-                    for (int frame = 0; frame < frames; frame++)
-                    {
-                        EngineHost.Step(1f / 60f);
-                    }
-                    game.OnIngredientReleased(button);
+                    Program.Run("press Ingredient " + (button + 1));
+                    Program.Wait(parts[i] / (float)total / game.fillSpeed - 1f / 30f + (i == lines.Length - 1 ? 0.5f : 0f));
+                    Program.Run("release");
                 }
                 poured = true;
                 return true;
