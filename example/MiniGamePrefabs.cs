@@ -13,7 +13,7 @@ public static class MiniGamePrefabs
     public static void Register()
     {
         // Pipe problems: the grid of tiles (straight and corner pieces with their openings, the buttons that rotate
-        // them), three answer buttons each holding its section of pipe; a UI prefab, laid out in RectTransforms.
+        // them), three answer buttons each holding its section of pipe (a tap picks it), the intro's button; a UI prefab, laid out in RectTransforms.
         EngineHost.RegisterPrefab("Pipe Problems Game", go =>
         {
             PipeProblems game = go.GetComponent<PipeProblems>();
@@ -27,6 +27,13 @@ public static class MiniGamePrefabs
             game.cheatButtonPrefab.AddComponent<Button>();
             game.pipeButtons = Enumerable.Range(0, 3).Select(i => Child(go, "Pipe Button " + (i + 1), typeof(Image), typeof(CanvasGroup), typeof(Button)).GetComponent<Button>()).ToArray();
             game.buttonPipeParents = game.pipeButtons.Select(button => Child(button.gameObject, "Pipes")).ToArray();
+            for (int i = 0; i < game.pipeButtons.Length; i++)
+            {
+                int choice = i;
+                PipeProblems pipes = game;
+                game.pipeButtons[i].onClick.AddListener(() => pipes.SectionPipeButtonClicked(choice));
+            }
+            game.fullscreenButton.onClick.AddListener(game.IntroButtonPressed);
         }, typeof(RectTransform), typeof(PipeProblems));
         // The phone lock: the phone's show clip, its four signal bars, four digit boxes each with its digit.
         EngineHost.RegisterPrefab("Phone", go =>
@@ -81,7 +88,7 @@ public static class MiniGamePrefabs
         }, typeof(RectTransform), typeof(JarOpener));
         // Hidden insects: for each difficulty a room of furniture (each piece covering its two resting spots, the
         // table with its decoration) and the insects (a collider, the animated sprite, a health bar); the backdrop,
-        // the results' backing, the spray cloud, the cheat button; the game catches the presses itself.
+        // the results' backing, the spray cloud, the cheat button, the start button; the game catches the presses itself.
         EngineHost.RegisterPrefab("Hidden Insects Game", go =>
         {
             HiddenInsectsGame game = go.GetComponent<HiddenInsectsGame>();
@@ -112,6 +119,7 @@ public static class MiniGamePrefabs
             game.sprayPrefab.AddComponent<Image>();
             game.sprayPrefab.AddComponent<HiddenInsectsSprayCloud>();
             game.cheatButtonPrefab.AddComponent<Button>();
+            game.startGameButton.onClick.AddListener(game.StartGameButton);
         }, typeof(RectTransform), typeof(HiddenInsectsGame), typeof(InputDetection));
         // The smoothie maker: three ingredient buttons (icon, name), the layer poured into the jar (its three
         // images), the accuracy meter's five bars, the blender's clips, the game's show clip, the cheat button.
@@ -143,11 +151,18 @@ public static class MiniGamePrefabs
             }
             game.cheatButtonPrefab.AddComponent<Button>();
         }, typeof(RectTransform), typeof(SmoothieMaker));
-        // The cups game: three cups in the cups' group (each a button), the cheat button.
+        // The cups game: three cups in the cups' group (each a button that picks its cup), the intro's button, the cheat
+        // button.
         EngineHost.RegisterPrefab("Shell Game", go =>
         {
             ShellGame game = go.GetComponent<ShellGame>();
             game.cupsRTArray = Enumerable.Range(1, 3).Select(i => Child(game.cupsCanvasGroup.gameObject, "Cup " + i, typeof(Image), typeof(Button)).GetComponent<RectTransform>()).ToArray();
+            UnityEngine.Events.UnityAction[] cupPressed = { game.Cup1Pressed, game.Cup2Pressed, game.Cup3Pressed };
+            for (int i = 0; i < 3; i++)
+            {
+                game.cupsRTArray[i].GetComponent<Button>().onClick.AddListener(cupPressed[i]);
+            }
+            game.fullscreenButton.onClick.AddListener(game.IntroButtonPressed);
             game.cheatButtonPrefab.AddComponent<Button>();
         }, typeof(RectTransform), typeof(ShellGame));
         // Hypnotherapy (mastermind): six symbols to pick from, three places for the current guess and three for the

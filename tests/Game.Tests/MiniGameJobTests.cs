@@ -289,7 +289,7 @@ namespace Game.Tests
                 }
                 if (game.startGameButton.gameObject.activeSelf)
                 {
-                    Program.Run("call HiddenInsectsGame.StartGameButton");
+                    Program.Run("click startGameButton");
                     return true;
                 }
                 if (!game.sprayCursor.activeSelf)
@@ -421,14 +421,14 @@ namespace Game.Tests
                 }
                 if (game.fullscreenButton.gameObject.activeInHierarchy)
                 {
-                    Program.Run("call ShellGame.IntroButtonPressed");
+                    Program.Run("click fullscreenButton");
                     return true;
                 }
                 if (!game.cupsCanvasGroup.interactable || ballCup < 0)
                 {
                     return false;
                 }
-                Program.Run("call ShellGame.Cup" + (ballCup + 1) + "Pressed");
+                Program.Run("click Cup " + (ballCup + 1));
                 ballCup = -1;
                 picks++;
                 return true;
@@ -561,7 +561,7 @@ namespace Game.Tests
                 {
                     return false;
                 }
-                Program.Run("call PipeProblems.SectionPipeButtonClicked " + picks++ % 3);
+                Program.Run("click Pipe Button " + (picks++ % 3 + 1));
                 return true;
             });
 
