@@ -92,6 +92,8 @@ public static class MiniGamePrefabs
         EngineHost.RegisterPrefab("Hidden Insects Game", go =>
         {
             HiddenInsectsGame game = go.GetComponent<HiddenInsectsGame>();
+            // The game's canvas is drawn by the location's camera: a hundredth of a world unit a pixel.
+            go.transform.localScale = Vector3.one * 0.01f;
             foreach (GameObject room in new[] { game.easyDifficultyParent, game.mediumDifficultyParent, game.hardDifficultyParent })
             {
                 GameObject insects = Child(room, "Insects");

@@ -296,8 +296,6 @@ namespace Game.Tests
                 {
                     return false;
                 }
-                InputDetection pad = game.GetComponent<InputDetection>();
-                UnityEngine.EventSystems.PointerEventData press = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
                 Vector3[] before = Array.ConvertAll(game.bug, insect => insect.transform.position);
                 bool spraying = false;
                 for (int frame = 0; frame < 30 && game.gameObject.activeInHierarchy; frame++)
@@ -307,27 +305,33 @@ namespace Game.Tests
                         && insect.transform.position != before[Array.IndexOf(game.bug, insect)]
                         && !Array.Exists(game.obstacle, piece => Mathf.Abs(insect.transform.localPosition.x - piece.transform.localPosition.x) < 115f
                             && Mathf.Abs(insect.transform.localPosition.y - piece.transform.localPosition.y) < 65f));
+                    Vector3[] now = Array.ConvertAll(game.bug, insect => insect.transform.position);
                     if (target >= 0)
                     {
-                        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(game.bug[target].transform.position * 2f - before[target]));
+                        // Through the host: the room pressed, the pointer dragged to where the insect will be.
+                        Vector3 at = Camera.main.WorldToScreenPoint(now[target] * 2f - before[target]);
                         if (!spraying)
                         {
-                            pad.OnPointerDown(press);
+                            Program.Run("press " + game.name);
                         }
+                        Program.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1}", at.x, at.y));
                         spraying = true;
                         sprayedFrames++;
                     }
-                    else if (spraying)
+                    else
                     {
-                        pad.OnPointerUp(press);
+                        if (spraying)
+                        {
+                            Program.Run("release");
+                        }
                         spraying = false;
+                        EngineHost.Step(1f / 30f);
                     }
-                    before = Array.ConvertAll(game.bug, insect => insect.transform.position);
-                    EngineHost.Step(1f / 30f);
+                    before = now;
                 }
                 if (spraying)
                 {
-                    pad.OnPointerUp(press);
+                    Program.Run("release");
                 }
                 return true;
             });
