@@ -3,8 +3,6 @@
 // each line, takes the first choice and plays the mini-game through its own handlers until the game reaches its
 // result and the scene goes back to the town.
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,44 +10,12 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MiniGameJobTests : IDisposable
+    public class MiniGameJobTests : GameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "minigame2-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
-
-        public MiniGameJobTests()
+        public MiniGameJobTests() : base(11)
         {
-            Application.logMessageReceived += OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            UnityEngine.Random.InitState(11);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
             Program.Run("call TitleSceneRoot.StartGame");
             Program.Wait(20f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
         }
 
         // A couple from the applicants, moved into the town's empty house, and the location scene with the flow.
