@@ -274,11 +274,11 @@ namespace Game.Tests
                     Vector3[] now = Array.ConvertAll(game.bug, insect => insect.transform.position);
                     if (target >= 0)
                     {
-                        // Through the host: the room pressed, the pointer dragged to where the insect will be.
+                        // Through the host: the insect pressed, the pointer dragged to where it will be.
                         Vector3 at = Camera.main.WorldToScreenPoint(now[target] * 2f - before[target]);
                         if (!spraying)
                         {
-                            Program.Run("press " + game.name);
+                            Program.Run("press " + game.bug[target].name);
                         }
                         Program.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1}", at.x, at.y));
                         spraying = true;
