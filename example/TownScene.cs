@@ -158,6 +158,8 @@ public static class TownScene
         tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
         tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
+        // The couple comparison's move-in button moves the chosen couple in (or opens the estate agency to build a house).
+        town.coupleComparisonScreen.moveInButton.onClick.AddListener(town.coupleComparisonScreen.MoveInButtonPressed);
         // The clock's main button (Kitty Towers, or the alert that blocks the clock) and its play button; the time skip's
         // overlay, hidden until a skip shows it, is a button that hurries it on or, at its end, goes on.
         clock.eventButton.onClick.AddListener(clock.MainButtonPressed);
@@ -189,12 +191,13 @@ public static class TownScene
         tutorials.tutorialController.gameObject.SetActive(false);
         Ground(town);
         Bonuses(town);
-        // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars).
+        // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars); its details' buy button.
         foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
         {
             shop.tabControl.gameObject.AddComponent<HorizontalLayoutGroup>();
             shop.tabControl.buttons = Enumerable.Range(0, 4).Select(rarity => Child<Image>(shop.tabControl, "Tab " + rarity).gameObject.AddComponent<Button>()).ToArray();
             GiftShopList(shop.itemsPage);
+            shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
         }
         // The help screen's list: four entries, each a button (its backing pink or grey) that takes its event to its
         // location, and a compare button.
@@ -222,7 +225,7 @@ public static class TownScene
     }
 
     // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to
-    // three stars.
+    // three stars and is a button that opens its gift's details.
     public static void GiftShopList(UIGiftShopItemsPage page)
     {
         FixedItemSizePooledScrollRect list = page.scrollRect;
@@ -231,6 +234,7 @@ public static class TownScene
         list.bottomLayout.transform.SetParent(list.content, false);
         UIGiftShopItem row = EngineHost.CreatePrefab("Gift Shop Item", typeof(RectTransform), typeof(UIGiftShopItem)).GetComponent<UIGiftShopItem>();
         page.itemPrefab = row;
+        row.gameObject.AddComponent<Button>().onClick.AddListener(row.Pressed);
         row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
         // The count of a gift owned sits in its badge, which the row shows or hides.
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
@@ -293,6 +297,12 @@ public static class TownScene
         online.enableOnlineButton.onClick.AddListener(online.EnableOnlineButtonPressed);
         online.disableOnlineButton.onClick.AddListener(online.DisableOnlineButtonPressed);
         online.backButton.onClick.AddListener(online.BackButtonClicked);
+        // The online page's confirmation of Disable Online and its result panel hold their buttons; the friends
+        // leaderboard's log-in panel its log-in button.
+        Child<Button>(online.confirmDisableOnlineParentRT, "Confirm Delete").onClick.AddListener(online.ConfirmDeleteOnline);
+        Child<Button>(online.confirmDisableOnlineParentRT, "Cancel Delete").onClick.AddListener(online.CancelDisableOnline);
+        Child<Button>(online.resultParentRT, "Result Continue").onClick.AddListener(online.ResultContinueButtonClicked);
+        Child<Button>(lobby.friendLeaderboardScreen.loginParentRT, "Login Button").onClick.AddListener(lobby.friendLeaderboardScreen.LoginButtonClicked);
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
         // The tap-to-continue button moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a
@@ -332,6 +342,16 @@ public static class TownScene
         blackBook.onlineButton.onClick.AddListener(blackBook.ShowOnlineScreen);
         blackBook.refreshButton.onClick.AddListener(blackBook.RefreshBlackBook);
         blackBook.backButton.onClick.AddListener(blackBook.BackButtonClicked);
+        // Its online page's two imports; the matchmaker import's import, OK (after a failure), choose and cancel buttons; the
+        // friend import's log-in button.
+        Child<Button>(blackBook.onlineRT, "Matchmaker Import").onClick.AddListener(blackBook.ShowMatchmakerImportScreen);
+        Child<Button>(blackBook.onlineRT, "Friend Import").onClick.AddListener(blackBook.ShowFriendImportScreen);
+        MatchmakerImportScreen import = blackBook.matchmakerImportScreen;
+        Child<Button>(import.detailsParentRT, "Import Button").onClick.AddListener(import.ImportButtonClicked);
+        Child<Button>(import.importFailedRT, "Failed OK").onClick.AddListener(import.FailedOKButtonClicked);
+        Child<Button>(import.importedParentRT, "Choose Import").onClick.AddListener(import.ChooseImportButtonClicked);
+        Child<Button>(import.importedParentRT, "Cancel Import").onClick.AddListener(import.CancelImportButtonClicked);
+        Child<Button>(blackBook.friendImportScreen.loginParentRT, "Login Button").onClick.AddListener(blackBook.friendImportScreen.LoginButtonClicked);
     }
 
     // The shop screen: its front page's buttons (houses, places, utilities, the gift shop), each opening its page, and its
@@ -387,9 +407,10 @@ public static class TownScene
     // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs
     // (partner, friends, enemies, acquaintances) and its case file's (problems, advice), each tab strip a row of buttons
     // with its separator; the case file's problem rows, the unknown-problems row (a template that the page copies) showing
-    // the problem game's three strikes as crosses.
+    // the problem game's three strikes as crosses; its help button (shown while the resident needs help now) goes to them.
     static void Profile(CharacterOverviewScreen profile)
     {
+        profile.helpButton.onClick.AddListener(profile.HelpButtonPressed);
         Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
         Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
         Tabs(profile.caseFile.tabControl, profile.caseFile.tabControlSeparator, "Problems Tab", "Advice Tab");
