@@ -3,8 +3,6 @@
 // each line, takes the first choice and plays the mini-game through its own handlers until the game reaches its
 // result and the scene goes back to the town.
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,44 +10,12 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MiniGameJobTests : IDisposable
+    public class MiniGameJobTests : GameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "minigame2-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
-
-        public MiniGameJobTests()
+        public MiniGameJobTests() : base(11)
         {
-            Application.logMessageReceived += OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            UnityEngine.Random.InitState(11);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
             Program.Run("call TitleSceneRoot.StartGame");
             Program.Wait(20f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
         }
 
         // A couple from the applicants, moved into the town's empty house, and the location scene with the flow.
@@ -139,6 +105,25 @@ namespace Game.Tests
                 Program.Wait(1f);
             }
             Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
+        }
+
+        // The bingo machine as the player works it: the middle button starts the drum (once kitty has been read), the
+        // draw brings three balls down the chute, and a tap takes the ball of that topic once they have settled.
+        private static bool TakeBingoBall(string topic)
+        {
+            BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
+            if (machine != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+            {
+                Program.Run("click middleButton");
+                return true;
+            }
+            int ball = machine == null ? -1 : Array.FindIndex(machine.GetComponentsInChildren<BingoBall>(), b => b.topic == topic && b.button.interactable);
+            if (ball < 0)
+            {
+                return false;
+            }
+            Program.Run("click Bingo Ball Button " + ball);
+            return true;
         }
 
         // The game was won once: it is tracked at the partner's difficulty.
@@ -270,15 +255,13 @@ namespace Game.Tests
                 }
                 if (game.startGameButton.gameObject.activeSelf)
                 {
-                    Program.Run("call HiddenInsectsGame.StartGameButton");
+                    Program.Run("click startGameButton");
                     return true;
                 }
                 if (!game.sprayCursor.activeSelf)
                 {
                     return false;
                 }
-                InputDetection pad = game.GetComponent<InputDetection>();
-                UnityEngine.EventSystems.PointerEventData press = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
                 Vector3[] before = Array.ConvertAll(game.bug, insect => insect.transform.position);
                 bool spraying = false;
                 for (int frame = 0; frame < 30 && game.gameObject.activeInHierarchy; frame++)
@@ -288,27 +271,33 @@ namespace Game.Tests
                         && insect.transform.position != before[Array.IndexOf(game.bug, insect)]
                         && !Array.Exists(game.obstacle, piece => Mathf.Abs(insect.transform.localPosition.x - piece.transform.localPosition.x) < 115f
                             && Mathf.Abs(insect.transform.localPosition.y - piece.transform.localPosition.y) < 65f));
+                    Vector3[] now = Array.ConvertAll(game.bug, insect => insect.transform.position);
                     if (target >= 0)
                     {
-                        EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(game.bug[target].transform.position * 2f - before[target]));
+                        // Through the host: the insect pressed, the pointer dragged to where it will be.
+                        Vector3 at = Camera.main.WorldToScreenPoint(now[target] * 2f - before[target]);
                         if (!spraying)
                         {
-                            pad.OnPointerDown(press);
+                            Program.Run("press " + game.bug[target].name);
                         }
+                        Program.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1}", at.x, at.y));
                         spraying = true;
                         sprayedFrames++;
                     }
-                    else if (spraying)
+                    else
                     {
-                        pad.OnPointerUp(press);
+                        if (spraying)
+                        {
+                            Program.Run("release");
+                        }
                         spraying = false;
+                        EngineHost.Step(1f / 30f);
                     }
-                    before = Array.ConvertAll(game.bug, insect => insect.transform.position);
-                    EngineHost.Step(1f / 30f);
+                    before = now;
                 }
                 if (spraying)
                 {
-                    pad.OnPointerUp(press);
+                    Program.Run("release");
                 }
                 return true;
             });
@@ -321,8 +310,8 @@ namespace Game.Tests
         public void ASmoothieIsPouredToTheRecipeCard()
         {
             PartnerPanic("panic - smoothie");
-            // The blender: the player reads the card ("3 parts banana"), then holds each ingredient's button for its
-            // share of the jar, the last until the jar is full.
+            // The blender: the player reads the card ("3 parts banana"), then presses and holds each ingredient's button
+            // for its share of the jar (the press itself runs a frame), the last until the jar is full, and lets go.
             bool poured = false;
             PlayUntil("Kittyville", () =>
             {
@@ -339,13 +328,9 @@ namespace Game.Tests
                 {
                     string name = lines[i].Split(new[] { ' ' }, 3)[2];
                     int button = Array.FindIndex(game.ingredientText, text => text.text == name);
-                    game.OnIngredientPressed(button);
-                    int frames = Mathf.RoundToInt(parts[i] / (float)total / game.fillSpeed * 60f) + (i == lines.Length - 1 ? 30 : 0);
-                    for (int frame = 0; frame < frames; frame++)
-                    {
-                        EngineHost.Step(1f / 60f);
-                    }
-                    game.OnIngredientReleased(button);
+                    Program.Run("press Ingredient " + (button + 1));
+                    Program.Wait(parts[i] / (float)total / game.fillSpeed - 1f / 30f + (i == lines.Length - 1 ? 0.5f : 0f));
+                    Program.Run("release");
                 }
                 poured = true;
                 return true;
@@ -406,14 +391,14 @@ namespace Game.Tests
                 }
                 if (game.fullscreenButton.gameObject.activeInHierarchy)
                 {
-                    Program.Run("call ShellGame.IntroButtonPressed");
+                    Program.Run("click fullscreenButton");
                     return true;
                 }
                 if (!game.cupsCanvasGroup.interactable || ballCup < 0)
                 {
                     return false;
                 }
-                Program.Run("call ShellGame.Cup" + (ballCup + 1) + "Pressed");
+                Program.Run("click Cup " + (ballCup + 1));
                 ballCup = -1;
                 picks++;
                 return true;
@@ -433,18 +418,13 @@ namespace Game.Tests
             CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
             int clientLove = couple.character1.Relationships.loveScore;
             int partnerLove = couple.character2.Relationships.loveScore;
-            // The bingo machine: the player starts the drum and takes the interests ball (the drum's physics, which
-            // draws balls into the chute, is not run headless: the ball is taken through its own button); then picks
-            // an interest that the client has.
+            // The bingo machine: the player starts the drum and takes the interests ball once the draw has brought it
+            // into the chute; then picks an interest that the client has.
             string said = null;
             PlayUntil("Kittyville", () =>
             {
-                BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
-                BingoBall interests = machine == null ? null : Array.Find(machine.GetComponentsInChildren<BingoBall>(), ball => ball.topic == "interests");
-                if (interests != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+                if (TakeBingoBall("interests"))
                 {
-                    machine.StartButtonPressed();
-                    interests.OnEggButtonPressed();
                     return true;
                 }
                 UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
@@ -469,6 +449,8 @@ namespace Game.Tests
         [Fact]
         public void ALieAboutTheChoresIsSpunOnTheWheelOfMisfortuneAndItsOutcomeMovesLove()
         {
+            // The draw whose three balls in the chute hold the chores.
+            UnityEngine.Random.InitState(12);
             GameWorld.GameState.doPanicScenarioList.Add(false);
             CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
             int partnerLove = couple.character2.Relationships.loveScore;
@@ -478,12 +460,8 @@ namespace Game.Tests
             bool? won = null;
             PlayUntil("Kittyville", () =>
             {
-                BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
-                BingoBall chores = machine == null ? null : Array.Find(machine.GetComponentsInChildren<BingoBall>(), ball => ball.topic == "chores");
-                if (chores != null && machine.middleButton.interactable && UnityEngine.Object.FindObjectOfType<TopKittyMessage>() == null)
+                if (TakeBingoBall("chores"))
                 {
-                    machine.StartButtonPressed();
-                    chores.OnEggButtonPressed();
                     return true;
                 }
                 UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
@@ -553,7 +531,7 @@ namespace Game.Tests
                 {
                     return false;
                 }
-                Program.Run("call PipeProblems.SectionPipeButtonClicked " + picks++ % 3);
+                Program.Run("click Pipe Button " + (picks++ % 3 + 1));
                 return true;
             });
 
