@@ -198,6 +198,15 @@ public static class LocationScenes
         }
     }
 
+    // The compromise game's stop button, which stops the indicator (taking presses while its round lets it), and its
+    // cheat button, which widens the good zones for coins.
+    public static void CompromiseButtons(CompromiseGame compromise)
+    {
+        Under<UnityEngine.UI.Image>(compromise, "Stop Button").gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(compromise.StopIndicatorPressed);
+        compromise.cheatButton.AddComponent<UnityEngine.UI.Image>();
+        compromise.cheatButton.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(compromise.Cheat);
+    }
+
     // The location events that the office books or the simulation raises (intervention, affair resolution, town
     // inspection): each controller's story and the parts of its games that the filler can't guess.
     static void LocationEvents(LocationSceneRoot root)
@@ -207,6 +216,7 @@ public static class LocationScenes
         CompromiseGame compromise = root.interventionController.compromiseGame;
         compromise.golfMeter.barRT.sizeDelta = compromise.golfMeter.innerAreaRT.sizeDelta = new Vector2(600f, 40f);
         compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<UnityEngine.UI.Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
+        CompromiseButtons(compromise);
         // The mood points fly from the scene's love meter into the game's own results bar.
         compromise.miniGameBarUpdater.resultBar = compromise.miniGameResultsBar;
         compromise.miniGameBarUpdater.loveScoreController = root.commonUI.loveScoreController;

@@ -67,10 +67,11 @@ public static class OfficeScene
                 timeline.timelineJobAdvertPrefab = EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert));
                 timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
             }
-            // The compromise game: a meter bar 600 wide whose indicator sweeps its inner area, and nine point pips.
+            // The compromise game: a meter bar 600 wide whose indicator sweeps its inner area, nine point pips, its buttons.
             CompromiseGame compromise = root.characterInterviewController.problemsController.compromiseGame;
             compromise.golfMeter.barRT.sizeDelta = compromise.golfMeter.innerAreaRT.sizeDelta = new Vector2(600f, 40f);
             compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
+            LocationScenes.CompromiseButtons(compromise);
             // The information overlay moves the conversation's click-to-continue prompt, a UI element.
             root.characterInterviewController.informationOverlay.conversationClickToContinue.gameObject.AddComponent<RectTransform>();
             // The bios (the friend picker's, the overlay's) are made as the town's are.

@@ -98,7 +98,7 @@ namespace Game.Tests
                 {
                     EngineHost.Step(1f / 30f);
                 }
-                Program.Run("call CompromiseGame.StopIndicatorPressed");
+                Program.Run("click Stop Button");
                 return true;
             }
             TownInspectionObjects picks = UnityEngine.Object.FindObjectOfType<TownInspectionObjects>();

@@ -133,9 +133,12 @@ namespace Game.Tests
             Program.Wait(5f);
             CompromiseGame game = office.characterInterviewController.problemsController.compromiseGame;
             Assert.True(game.gameObject.activeInHierarchy);
+            // Kitty's first-game tutorial is read, then the meter is stopped in each round.
+            Program.Run("click backgroundButton");
+            Program.Wait(2f);
             for (int round = 0; round < 3; round++)
             {
-                Program.Run("call CompromiseGame.StopIndicatorPressed");
+                Program.Run("click Stop Button");
                 Program.Wait(5f);
             }
             Program.Wait(10f);
