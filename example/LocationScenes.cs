@@ -286,6 +286,8 @@ public static class LocationScenes
         conversation.gameObject.AddComponent<SceneFruitMachineHandler>().fruitMachine = root.friendReconciliationController.fruitMachine;
         BingoMachine(root.partnerChatController.bingoBallsHandler.bingoBalls);
         Wheel(root.commonUI.wheelOfFortune);
+        // The food topic's dish picture, a UI element that its choice button holds.
+        root.partnerChatController.foodChatSubController.foodImagePrefab.gameObject.AddComponent<RectTransform>();
         // The partner chat's date picker (for hypnotherapy) is made as the office's.
         UIScheduleDatePicker picker = root.partnerChatController.schedulePicker.scheduleDatePicker;
         picker.gameObject.SetActive(false);   // hidden until its story node shows it
