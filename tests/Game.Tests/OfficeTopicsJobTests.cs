@@ -11,43 +11,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class OfficeTopicsJobTests : IDisposable
+    public class OfficeTopicsJobTests : GameTests
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "office-topics-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> exceptions = new List<string>();
-
-        public OfficeTopicsJobTests()
-        {
-            Application.logMessageReceived += OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-            Program.RegisterScenes();
-            EngineHost.LoadScene("Title Scene");
-            Program.Wait(1f);
-        }
-
-        private void OnLog(string text, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-            {
-                exceptions.Add(text);
-            }
-        }
-
-        public void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-            try
-            {
-                Directory.Delete(dataPath, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
-
         // The player's tap on the shown choice whose option id is that.
         private static void Pick(string option)
         {
