@@ -1,9 +1,12 @@
 // What the job tests share: each test a game of its own (a new data folder), the engine stand-in reset and the title
-// scene loaded as the program starts it; each exception the game logs is kept, with its stack, for the test to check.
+// scene loaded as the program starts it; each exception the game logs is kept, with its stack, for the test to check;
+// a location entered as the help screen enters it.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -40,6 +43,20 @@ namespace Game.Tests
             {
                 exceptions.Add(text + "\n" + stackTrace);
             }
+        }
+
+        // As HelpCharacterScreen.EventButtonClicked: the client and the other character, the flow, then the scene.
+        protected static void GoToLocation(Character client, Character other, LocationSceneFlow flow)
+        {
+            GameWorld.GameState.client = client;
+            GameWorld.GameState.otherCharacter = other;
+            Top.Instance.innerFlow = (int)flow;
+            Top.Instance.ChangeScene("Location");
+            for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
+            {
+                Program.Wait(1f);
+            }
+            Assert.Equal("Location", SceneManager.GetActiveScene().name);
         }
 
         public void Dispose()

@@ -23,20 +23,6 @@ namespace Game.Tests
             get { return GameWorld.GameTime.CurrentDateTime; }
         }
 
-        // As HelpCharacterScreen.EventButtonClicked: the client and the other character, the flow, then the scene.
-        private static void GoToLocation(Character client, Character other, LocationSceneFlow flow)
-        {
-            GameWorld.GameState.client = client;
-            GameWorld.GameState.otherCharacter = other;
-            Top.Instance.innerFlow = (int)flow;
-            Top.Instance.ChangeScene("Location");
-            for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
-            {
-                Program.Wait(1f);
-            }
-            Assert.Equal("Location", SceneManager.GetActiveScene().name);
-        }
-
         // From the town: the player opens the help screen at the building where the event is due and takes its first entry.
         private static void FromTown(Building building)
         {

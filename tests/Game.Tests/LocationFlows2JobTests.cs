@@ -55,20 +55,6 @@ namespace Game.Tests
             return couple;
         }
 
-        // As HelpCharacterScreen.EventButtonClicked: the client and the other character, the flow, then the scene.
-        private static void GoToLocation(Character client, Character other, LocationSceneFlow flow)
-        {
-            GameWorld.GameState.client = client;
-            GameWorld.GameState.otherCharacter = other;
-            Top.Instance.innerFlow = (int)flow;
-            Top.Instance.ChangeScene("Location");
-            for (int i = 0; i < 30 && SceneManager.GetActiveScene().name != "Location"; i++)
-            {
-                Program.Wait(1f);
-            }
-            Assert.Equal("Location", SceneManager.GetActiveScene().name);
-        }
-
         // The player: plays the mini-game on the screen, closes kitty's messages, continues from the results, reads on
         // and answers, until the scene is the one expected.
         private void PlayUntil(string sceneName)
