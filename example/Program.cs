@@ -50,15 +50,21 @@ public static class Program
         EngineHost.LoadScene("Title Scene");
         Wait(FirstFrames);
 
-        List<string> lines = Console.IsInputRedirected ? ReadLines() : new List<string>();
-        if (lines.Count == 0)
+        // Each command runs as its line arrives, so a player can read the screen before typing the next.
+        int count = 0;
+        string line;
+        while (Console.IsInputRedirected && (line = Console.In.ReadLine()) != null)
         {
-            lines.Add("wait " + DefaultSeconds.ToString(CultureInfo.InvariantCulture));
+            if (line.Trim().Length > 0)
+            {
+                count++;
+                Console.WriteLine("> " + line);
+                Run(line.Trim());
+            }
         }
-        foreach (string line in lines)
+        if (count == 0)
         {
-            Console.WriteLine("> " + line);
-            Run(line.Trim());
+            Run("wait " + DefaultSeconds.ToString(CultureInfo.InvariantCulture));
         }
         return 0;
     }
@@ -423,20 +429,6 @@ public static class Program
             AddVocalTools(EngineHost.CreateSceneObject<T>(typeof(T).Name));
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
-    }
-
-    static List<string> ReadLines()
-    {
-        List<string> lines = new List<string>();
-        string line;
-        while ((line = Console.In.ReadLine()) != null)
-        {
-            if (line.Trim().Length > 0)
-            {
-                lines.Add(line);
-            }
-        }
-        return lines;
     }
 
     public static void Run(string line)
