@@ -67,7 +67,8 @@ public static class TownScene
         Image empty = Child<Image>(popup, "Empty Location");
         popup.emptyLocationText.transform.SetParent(empty.transform, false);
         popup.emptyLocationApplicantsButton.transform.SetParent(empty.transform, false);
-        // A directory entry's unread count sits in a badge (the count's parent), which the entry shows or hides.
+        // A directory entry's unread count sits in a badge (the count's parent), which the entry shows or hides; its message
+        // button opens the resident's messages.
         foreach (UIDirectory list in root.GetComponentsInChildren<UIDirectory>(true))
         {
             foreach (UIDirectoryItem entry in new[] { list.itemPrefab, list.coupleItemPrefab?.directoryItem1, list.coupleItemPrefab?.directoryItem2 })
@@ -75,6 +76,7 @@ public static class TownScene
                 if (entry != null)
                 {
                     entry.newMessagesCountText.transform.SetParent(Child<Image>(entry, "Badge").transform, false);
+                    entry.privateMessageButton.onClick.AddListener(entry.PrivateMessageButtonPressed);
                 }
             }
         }
