@@ -173,7 +173,8 @@ public static class TownScene
         tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
         // The buttons that its invite tutorials highlight are kitty's directory entry and the two invite buttons (the private
-        // messages' and the profile's, each holding its label), each inviting the client to the office.
+        // messages' and the profile's, each holding its label), each inviting the client to the office; the messages' results
+        // button (shown in place of the invite while a resident's unanswered level change holds the clock) shows its result.
         UIPrivateMessages messages = root.GetComponentInChildren<UIPrivateMessages>(true);
         CharacterOverviewScreen overview = town.characterOverviewScreen;
         Object.DestroyImmediate(tutorials.kittyPMButton.gameObject);
@@ -183,6 +184,7 @@ public static class TownScene
         tutorials.privateMessageInviteButton = messages.inviteToOfficeButton;
         tutorials.overviewInviteButton = overview.inviteToOfficeButton;
         messages.inviteToOfficeButton.onClick.AddListener(messages.BringClientIntoOffice);
+        messages.resultsButton.onClick.AddListener(messages.ResultsButtonPressed);
         overview.inviteToOfficeButton.onClick.AddListener(overview.InviteToOfficeButtonPressed);
         overview.salonButton.onClick.AddListener(overview.InviteToSalonButtonPressed);
         overview.inviteToOfficeText.transform.SetParent(overview.inviteToOfficeButton.transform, false);
