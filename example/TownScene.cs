@@ -185,6 +185,17 @@ public static class TownScene
         tutorials.overviewInviteButton = overview.inviteToOfficeButton;
         messages.inviteToOfficeButton.onClick.AddListener(messages.BringClientIntoOffice);
         messages.resultsButton.onClick.AddListener(messages.ResultsButtonPressed);
+        // The result it shows sits on the overlay (the feed panel is hidden while it shows), hidden until shown: the couple,
+        // each figure a character's rig, their love meters, the player's badge and its continue button.
+        RelationshipUpdateScreen update = messages.relationshipUpdateScreen;
+        update.transform.SetParent(town.uiKittyvilleOverlay.transform, false);
+        LocationScenes.Rig(update.clientVisuals);
+        LocationScenes.Rig(update.candidateVisuals);
+        OfficeScene.LoveMeter(update.clientRelationshipBar);
+        OfficeScene.LoveMeter(update.candidateRelationshipBar);
+        WeeklyScenes.Badge(update.nameBadgeAnim.nameBadge);
+        update.continueButton.onClick.AddListener(update.ContinueButtonPressed);
+        update.gameObject.SetActive(false);
         overview.inviteToOfficeButton.onClick.AddListener(overview.InviteToOfficeButtonPressed);
         overview.salonButton.onClick.AddListener(overview.InviteToSalonButtonPressed);
         overview.inviteToOfficeText.transform.SetParent(overview.inviteToOfficeButton.transform, false);
