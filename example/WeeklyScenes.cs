@@ -34,6 +34,8 @@ public static class WeeklyScenes
             EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
             WeeklyResultsScreen results = root.weeklyResultsScreen;
             Badge(results.nameBadge);
+            // The badge's animation, which moves its reputation after the week's rewards and penalties.
+            results.nameBadge.gameObject.AddComponent<NameBadgeAnimation>().nameBadge = results.nameBadge;
             results.resultsBoard.itemPrefab.gameObject.AddComponent<RectTransform>();
             // The board's figures (coins, rep, xp) each show their value.
             foreach (GameObject info in new[] { results.resultsBoard.coinsInfoPrefab, results.resultsBoard.repInfoPrefab, results.resultsBoard.xpInfoPrefab })

@@ -90,6 +90,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWeekWithAFailedEngagementTakesItsReputationAndGoesBackToTown()
+        {
+            NewGameFromConfig(SundayConfig);
+            GameWorld.GameState.weeklyProgress.partnersFailedEngagements.Add(new WeeklyProgressCharacterPair(1, 1, 2, 1));
+
+            RunToEndOfWeek();
+            Run("wait 20");
+            Assert.True(Find<WeeklyResultsScreen>().continueButton.gameObject.activeInHierarchy);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void FromLevelThreeTheNewWeekSetsMissionsAndAFinishedOnePaysItsBonus()
         {
             NewGameFromConfig(SundayConfig.Replace("\"level\":2", "\"level\":3"));
