@@ -67,7 +67,8 @@ public static class TownScene
         Image empty = Child<Image>(popup, "Empty Location");
         popup.emptyLocationText.transform.SetParent(empty.transform, false);
         popup.emptyLocationApplicantsButton.transform.SetParent(empty.transform, false);
-        // A directory entry's unread count sits in a badge (the count's parent), which the entry shows or hides.
+        // A directory entry's unread count sits in a badge (the count's parent), which the entry shows or hides; its
+        // messages button opens the resident's messages, its invite button the resident's case file.
         foreach (UIDirectory list in root.GetComponentsInChildren<UIDirectory>(true))
         {
             foreach (UIDirectoryItem entry in new[] { list.itemPrefab, list.coupleItemPrefab?.directoryItem1, list.coupleItemPrefab?.directoryItem2 })
@@ -75,6 +76,8 @@ public static class TownScene
                 if (entry != null)
                 {
                     entry.newMessagesCountText.transform.SetParent(Child<Image>(entry, "Badge").transform, false);
+                    entry.privateMessageButton.onClick.AddListener(entry.PrivateMessageButtonPressed);
+                    entry.inviteButton.onClick.AddListener(entry.InviteButtonPressed);
                 }
             }
         }
@@ -93,6 +96,8 @@ public static class TownScene
         UISocialTimelineOverlay panel = town.uiKittyvilleOverlay.socialTimeline;
         panel.kittybookTabButton.onClick.AddListener(panel.KittybookTabButtonPressed);
         panel.directoryTabButton.onClick.AddListener(panel.DirectoryTabButtonPressed);
+        // The kitty box's back button: from a resident's messages back to the directory.
+        panel.directory.backButton.onClick.AddListener(panel.directory.BackButtonPressed);
         foreach (UISchedulePage page in root.GetComponentsInChildren<UISchedulePage>(true))
         {
             SchedulePage(page);
@@ -407,10 +412,12 @@ public static class TownScene
     // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs
     // (partner, friends, enemies, acquaintances) and its case file's (problems, advice), each tab strip a row of buttons
     // with its separator; the case file's problem rows, the unknown-problems row (a template that the page copies) showing
-    // the problem game's three strikes as crosses; its help button (shown while the resident needs help now) goes to them.
+    // the problem game's three strikes as crosses; its help button (shown while the resident needs help now) goes to them;
+    // its back button goes back to the map.
     static void Profile(CharacterOverviewScreen profile)
     {
         profile.helpButton.onClick.AddListener(profile.HelpButtonPressed);
+        Wire(Child<Image>(profile, "Back Button").gameObject, profile.BackButtonPressed);
         Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
         Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
         Tabs(profile.caseFile.tabControl, profile.caseFile.tabControlSeparator, "Problems Tab", "Advice Tab");
