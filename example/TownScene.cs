@@ -365,7 +365,8 @@ public static class TownScene
     // back button; the building shop (the estate agency) is its page: the BuildingShopScreen on the shop screen's own
     // object (shown, it shows the shop, which it finds as its parent and sets up for its page), its list, sort buttons and
     // divider in the shop's building page, each of its houses or places a button that picks it; the utilities shop's
-    // items, each a button that opens its pop-up; the pop-ups' buy buttons; the utility pop-up hidden until one opens.
+    // items, each a button that opens its pop-up; the pop-ups' buy buttons; the utility pop-up and the gift shop hidden until
+    // one opens (the houses' page, opened straight from a couple's move-in, leaves the gift shop as it is).
     static void Shop(KittyvilleSceneRoot town)
     {
         ShopScreen shop = town.shopScreen;
@@ -384,6 +385,7 @@ public static class TownScene
         shop.buildingPopUp.buyButton.onClick.AddListener(shop.buildingPopUp.OnBuildButtonPressed);
         shop.utilityPopUp.buyButton.onClick.AddListener(shop.utilityPopUp.BuyButtonPressed);
         shop.utilityPopUp.gameObject.SetActive(false);
+        shop.giftShop.gameObject.SetActive(false);
 
         BuildingShopScreen list = town.buildingShopScreen;
         BuildingShopScreen agency = shop.gameObject.AddComponent<BuildingShopScreen>();
