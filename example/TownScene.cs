@@ -428,6 +428,17 @@ public static class TownScene
         foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
         {
             item.crosses = Enumerable.Range(1, 3).Select(i => Child<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+            // The problem's indicator: its five icons, and its arrow that plays one of its two clips.
+            item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => EngineHost.CreateSceneObject<UIImage>("Icon " + i)).ToArray();
+            foreach (UIImage icon in item.problemIndicator.icons)
+            {
+                icon.transform.SetParent(item.problemIndicator.transform, false);
+            }
+            Animation arrow = item.problemIndicator.problemSizeChangedArrowImage.gameObject.AddComponent<Animation>();
+            foreach (string clip in new[] { "ProblemLevelUp", "ProblemLevelDown" })
+            {
+                arrow.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+            }
         }
     }
 
