@@ -125,6 +125,8 @@ public static class LocationScenes
             OfficeScene.LoveMeter(results.clientRelationshipBar);
             OfficeScene.LoveMeter(results.candidateRelationshipBar);
             WeeklyScenes.Badge(results.nameBadgeAnim.nameBadge);
+            // The results' continue button is the root's (it ends the results and goes back to the town).
+            results.continueButton.onClick.AddListener(root.ContinueButtonPressed);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
 

@@ -69,7 +69,7 @@ namespace Game.Tests
                 }
                 else if (results != null && results.continueButton.gameObject.activeInHierarchy)
                 {
-                    Program.Run("call CharacterResultsSceneRoot.ContinueButtonPressed");
+                    Program.Run("click continueButton");
                 }
                 else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
                 {
