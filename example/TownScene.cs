@@ -147,6 +147,9 @@ public static class TownScene
         }
         town.buildHouseScreen.confirmHouseButton = town.buildLocationScreen.confirmHouseButton = town.abandonedBuildingScreen.confirmBuildButton = confirm;
         town.buildHouseScreen.cancelHouseButton = town.buildLocationScreen.cancelHouseButton = town.abandonedBuildingScreen.cancelBuildButton = cancel;
+        // The house and place screens' own cancel (shown while no tile is chosen, and between road rounds) leaves build mode.
+        town.buildHouseScreen.cancelBuildingButton.onClick.AddListener(town.buildHouseScreen.CancelButtonPressed);
+        town.buildLocationScreen.cancelBuildingButton.onClick.AddListener(town.buildLocationScreen.CancelBuilding);
         // The utilities shop is a page of the shop screen, shown when the shop opens it.
         town.utilityShopScreen.transform.SetParent(town.shopScreen.transform, false);
         town.utilityShopScreen.gameObject.SetActive(false);
