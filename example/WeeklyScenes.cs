@@ -34,6 +34,16 @@ public static class WeeklyScenes
             EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
             WeeklyResultsScreen results = root.weeklyResultsScreen;
             Badge(results.nameBadge);
+            // The badge animates the reputation and the XP that the week brings.
+            results.nameBadge.gameObject.AddComponent<NameBadgeAnimation>().nameBadge = results.nameBadge;
+            // The week's pictures: three frames that fade in, each with its two figures, its backdrop (one plain look) and kitty's line.
+            results.picturesParentRT.gameObject.AddComponent<WeeklyResultsPictureConfigurator>().configs = new[] { new WeeklyResultsPictureConfigurator.ImageConfigData() };
+            results.picturesArray = Program.Items<UIWeeklyResultsPicture>(results.picturesParentRT, "Picture", 3, picture =>
+            {
+                picture.gameObject.AddComponent<CanvasGroup>();
+                picture.leftCharacterVisuals = PictureFigure(picture.leftCharacterVisuals);
+                picture.rightCharacterVisuals = PictureFigure(picture.rightCharacterVisuals);
+            });
             results.resultsBoard.itemPrefab.gameObject.AddComponent<RectTransform>();
             // The board's figures (coins, rep, xp) each show their value.
             foreach (GameObject info in new[] { results.resultsBoard.coinsInfoPrefab, results.resultsBoard.repInfoPrefab, results.resultsBoard.xpInfoPrefab })
@@ -84,6 +94,16 @@ public static class WeeklyScenes
         kitty.fullKittySpriteCollection.sprites = names.Select(name => new Sprite { name = name }).ToArray();
         kitty.bodySR.sprite = kitty.fullKittySpriteCollection.sprites[0];
         kitty.headSR.sprite = kitty.fullKittySpriteCollection.sprites.First(sprite => sprite.name == "neutral_1");
+    }
+
+    // A figure in a week's picture, animated (its expression changes): in place of the plain one.
+    static UICharacterVisuals PictureFigure(UICharacterVisuals plain)
+    {
+        GameObject go = EngineHost.CreateSceneObject(plain.name, typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+        go.transform.SetParent(plain.transform.parent, false);
+        UnityEngine.Object.DestroyImmediate(plain.gameObject);
+        Program.Figure(go.GetComponent<UICharacterVisuals>());
+        return go.GetComponent<UICharacterVisuals>();
     }
 
     // A name badge: its figure's image layers, and a colour for each of the five reputation levels.

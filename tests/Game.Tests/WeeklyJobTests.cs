@@ -90,6 +90,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWeekWithAnEngagementRaisesTheReputationOnTheBadge()
+        {
+            NewGameFromConfig(SundayConfig);
+            CharacterCouple couple = GameWorld.GameState.couples[0];
+            GameWorld.GameState.weeklyProgress.partnerEngagements.Add(new WeeklyProgressCharacterPair(couple.character1.GetCharacterID(), 1, couple.character2.GetCharacterID(), 1));
+            int reputationBefore = GameWorld.GameState.player.reputationTotal;
+
+            RunToEndOfWeek();
+            Program.Wait(20f);
+            Assert.True(GameWorld.GameState.player.reputationTotal > reputationBefore);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void FromLevelThreeTheNewWeekSetsMissionsAndAFinishedOnePaysItsBonus()
         {
             NewGameFromConfig(SundayConfig.Replace("\"level\":2", "\"level\":3"));
