@@ -176,7 +176,8 @@ public static class TownScene
         tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
         // The buttons that its invite tutorials highlight are kitty's directory entry and the two invite buttons (the private
-        // messages' and the profile's, each holding its label), each inviting the client to the office.
+        // messages' and the profile's, each holding its label), each inviting the client to the office; the messages' results
+        // button (shown in place of the invite while a resident's unanswered level change holds the clock) shows its result.
         UIPrivateMessages messages = root.GetComponentInChildren<UIPrivateMessages>(true);
         CharacterOverviewScreen overview = town.characterOverviewScreen;
         Object.DestroyImmediate(tutorials.kittyPMButton.gameObject);
@@ -186,6 +187,18 @@ public static class TownScene
         tutorials.privateMessageInviteButton = messages.inviteToOfficeButton;
         tutorials.overviewInviteButton = overview.inviteToOfficeButton;
         messages.inviteToOfficeButton.onClick.AddListener(messages.BringClientIntoOffice);
+        messages.resultsButton.onClick.AddListener(messages.ResultsButtonPressed);
+        // The result it shows sits on the overlay (the feed panel is hidden while it shows), hidden until shown: the couple,
+        // each figure a character's rig, their love meters, the player's badge and its continue button.
+        RelationshipUpdateScreen update = messages.relationshipUpdateScreen;
+        update.transform.SetParent(town.uiKittyvilleOverlay.transform, false);
+        LocationScenes.Rig(update.clientVisuals);
+        LocationScenes.Rig(update.candidateVisuals);
+        OfficeScene.LoveMeter(update.clientRelationshipBar);
+        OfficeScene.LoveMeter(update.candidateRelationshipBar);
+        WeeklyScenes.Badge(update.nameBadgeAnim.nameBadge);
+        update.continueButton.onClick.AddListener(update.ContinueButtonPressed);
+        update.gameObject.SetActive(false);
         overview.inviteToOfficeButton.onClick.AddListener(overview.InviteToOfficeButtonPressed);
         overview.salonButton.onClick.AddListener(overview.InviteToSalonButtonPressed);
         overview.inviteToOfficeText.transform.SetParent(overview.inviteToOfficeButton.transform, false);
@@ -428,6 +441,17 @@ public static class TownScene
         foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
         {
             item.crosses = Enumerable.Range(1, 3).Select(i => Child<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+            // The problem's indicator: its five icons, and its arrow that plays one of its two clips.
+            item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => EngineHost.CreateSceneObject<UIImage>("Icon " + i)).ToArray();
+            foreach (UIImage icon in item.problemIndicator.icons)
+            {
+                icon.transform.SetParent(item.problemIndicator.transform, false);
+            }
+            Animation arrow = item.problemIndicator.problemSizeChangedArrowImage.gameObject.AddComponent<Animation>();
+            foreach (string clip in new[] { "ProblemLevelUp", "ProblemLevelDown" })
+            {
+                arrow.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+            }
         }
     }
 
