@@ -147,6 +147,9 @@ public static class TownScene
         }
         town.buildHouseScreen.confirmHouseButton = town.buildLocationScreen.confirmHouseButton = town.abandonedBuildingScreen.confirmBuildButton = confirm;
         town.buildHouseScreen.cancelHouseButton = town.buildLocationScreen.cancelHouseButton = town.abandonedBuildingScreen.cancelBuildButton = cancel;
+        // The house and place screens' own cancel (shown while no tile is chosen, and between road rounds) leaves build mode.
+        town.buildHouseScreen.cancelBuildingButton.onClick.AddListener(town.buildHouseScreen.CancelButtonPressed);
+        town.buildLocationScreen.cancelBuildingButton.onClick.AddListener(town.buildLocationScreen.CancelBuilding);
         // The utilities shop is a page of the shop screen, shown when the shop opens it.
         town.utilityShopScreen.transform.SetParent(town.shopScreen.transform, false);
         town.utilityShopScreen.gameObject.SetActive(false);
@@ -378,7 +381,8 @@ public static class TownScene
     // back button; the building shop (the estate agency) is its page: the BuildingShopScreen on the shop screen's own
     // object (shown, it shows the shop, which it finds as its parent and sets up for its page), its list, sort buttons and
     // divider in the shop's building page, each of its houses or places a button that picks it; the utilities shop's
-    // items, each a button that opens its pop-up; the pop-ups' buy buttons; the utility pop-up hidden until one opens.
+    // items, each a button that opens its pop-up; the pop-ups' buy buttons; the utility pop-up and the gift shop hidden until
+    // one opens (the houses' page, opened straight from a couple's move-in, leaves the gift shop as it is).
     static void Shop(KittyvilleSceneRoot town)
     {
         ShopScreen shop = town.shopScreen;
@@ -397,6 +401,7 @@ public static class TownScene
         shop.buildingPopUp.buyButton.onClick.AddListener(shop.buildingPopUp.OnBuildButtonPressed);
         shop.utilityPopUp.buyButton.onClick.AddListener(shop.utilityPopUp.BuyButtonPressed);
         shop.utilityPopUp.gameObject.SetActive(false);
+        shop.giftShop.gameObject.SetActive(false);
 
         BuildingShopScreen list = town.buildingShopScreen;
         BuildingShopScreen agency = shop.gameObject.AddComponent<BuildingShopScreen>();
@@ -441,6 +446,17 @@ public static class TownScene
         foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
         {
             item.crosses = Enumerable.Range(1, 3).Select(i => Child<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+            // The problem's indicator: its five icons, and its arrow that plays one of its two clips.
+            item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => EngineHost.CreateSceneObject<UIImage>("Icon " + i)).ToArray();
+            foreach (UIImage icon in item.problemIndicator.icons)
+            {
+                icon.transform.SetParent(item.problemIndicator.transform, false);
+            }
+            Animation arrow = item.problemIndicator.problemSizeChangedArrowImage.gameObject.AddComponent<Animation>();
+            foreach (string clip in new[] { "ProblemLevelUp", "ProblemLevelDown" })
+            {
+                arrow.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+            }
         }
     }
 

@@ -90,14 +90,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AWeekWithAFailedEngagementTakesItsReputationAndGoesBackToTown()
+        public void AWeekWithAnEngagementRaisesTheReputationOnTheBadge()
         {
             NewGameFromConfig(SundayConfig);
-            GameWorld.GameState.weeklyProgress.partnersFailedEngagements.Add(new WeeklyProgressCharacterPair(1, 1, 2, 1));
+            CharacterCouple couple = GameWorld.GameState.couples[0];
+            GameWorld.GameState.weeklyProgress.partnerEngagements.Add(new WeeklyProgressCharacterPair(couple.character1.GetCharacterID(), 1, couple.character2.GetCharacterID(), 1));
+            int reputationBefore = GameWorld.GameState.player.reputationTotal;
 
             RunToEndOfWeek();
-            Run("wait 20");
-            Assert.True(Find<WeeklyResultsScreen>().continueButton.gameObject.activeInHierarchy);
+            Program.Wait(20f);
+            Assert.True(GameWorld.GameState.player.reputationTotal > reputationBefore);
             Assert.Empty(exceptions);
         }
 
