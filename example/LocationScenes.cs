@@ -351,8 +351,8 @@ public static class LocationScenes
         Clips(machine.animPlayer, "LoveEggsEnter", "LoveEggsExit");
         machine.middleButtonLight.gameObject.AddComponent<UnityEngine.UI.Image>();
         machine.middleButton.onClick.AddListener(machine.StartButtonPressed);
-        machine.leftCharacterVisuals = BingoFigure(machine.leftCharacterVisuals);
-        machine.rightCharacterVisuals = BingoFigure(machine.rightCharacterVisuals);
+        machine.leftCharacterVisuals = AnimatedFigure(machine.leftCharacterVisuals);
+        machine.rightCharacterVisuals = AnimatedFigure(machine.rightCharacterVisuals);
         BingoBall ball = machine.bingoBallPrefab;
         ball.gameObject.AddComponent<CanvasGroup>();
         ball.revealEffect.gameObject.AddComponent<CanvasGroup>();
@@ -453,8 +453,8 @@ public static class LocationScenes
         return Enumerable.Range(1, count).Select(i => Under<WheelOfFortuneSegment>(ring.transform, "Segment " + i)).ToArray();
     }
 
-    // A figure drawn in the machine, animated: in place of the plain one.
-    static UICharacterVisuals BingoFigure(UICharacterVisuals plain)
+    // An animated figure (its expression changes: the bingo machine's, a week's picture's), in place of the plain one.
+    public static UICharacterVisuals AnimatedFigure(UICharacterVisuals plain)
     {
         GameObject go = EngineHost.CreateSceneObject(plain.name, typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
         go.transform.SetParent(plain.transform.parent, false);

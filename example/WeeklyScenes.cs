@@ -41,8 +41,8 @@ public static class WeeklyScenes
             results.picturesArray = Program.Items<UIWeeklyResultsPicture>(results.picturesParentRT, "Picture", 3, picture =>
             {
                 picture.gameObject.AddComponent<CanvasGroup>();
-                picture.leftCharacterVisuals = PictureFigure(picture.leftCharacterVisuals);
-                picture.rightCharacterVisuals = PictureFigure(picture.rightCharacterVisuals);
+                picture.leftCharacterVisuals = LocationScenes.AnimatedFigure(picture.leftCharacterVisuals);
+                picture.rightCharacterVisuals = LocationScenes.AnimatedFigure(picture.rightCharacterVisuals);
             });
             results.resultsBoard.itemPrefab.gameObject.AddComponent<RectTransform>();
             // The board's figures (coins, rep, xp) each show their value.
@@ -94,16 +94,6 @@ public static class WeeklyScenes
         kitty.fullKittySpriteCollection.sprites = names.Select(name => new Sprite { name = name }).ToArray();
         kitty.bodySR.sprite = kitty.fullKittySpriteCollection.sprites[0];
         kitty.headSR.sprite = kitty.fullKittySpriteCollection.sprites.First(sprite => sprite.name == "neutral_1");
-    }
-
-    // A figure in a week's picture, animated (its expression changes): in place of the plain one.
-    static UICharacterVisuals PictureFigure(UICharacterVisuals plain)
-    {
-        GameObject go = EngineHost.CreateSceneObject(plain.name, typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
-        go.transform.SetParent(plain.transform.parent, false);
-        UnityEngine.Object.DestroyImmediate(plain.gameObject);
-        Program.Figure(go.GetComponent<UICharacterVisuals>());
-        return go.GetComponent<UICharacterVisuals>();
     }
 
     // A name badge: its figure's image layers, and a colour for each of the five reputation levels.
