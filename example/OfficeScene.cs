@@ -72,6 +72,17 @@ public static class OfficeScene
             compromise.golfMeter.barRT.sizeDelta = compromise.golfMeter.innerAreaRT.sizeDelta = new Vector2(600f, 40f);
             compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
             LocationScenes.CompromiseButtons(compromise);
+            // The client's love meter is the interview's, with its slide clip and hearts and clouds: the conversation slides
+            // it in, and the compromise game's mood points fly from it into the game's own results bar.
+            CharacterInterviewController interview = root.characterInterviewController;
+            SceneCharacterLoveScoreItems clientLove = new SceneCharacterLoveScoreItems { identifier = "client", loveMeter = interview.loveScoreBar,
+                positiveEffects = interview.clientPositiveEffects, negativeEffects = interview.clientNegativeEffects };
+            Animation loveSlide = interview.loveScoreBar.gameObject.AddComponent<AnimationPlayer>().GetComponent<Animation>();
+            loveSlide.clip = new AnimationClip { name = clientLove.loveMeterAnimationSlideInName, length = 0.5f };
+            loveSlide.AddClip(loveSlide.clip, loveSlide.clip.name);
+            conversation.loveScoreController.characterLoveScoreItemsArray = new[] { clientLove };
+            compromise.miniGameBarUpdater.resultBar = compromise.miniGameResultsBar;
+            compromise.miniGameBarUpdater.loveScoreController = conversation.loveScoreController;
             // The information overlay moves the conversation's click-to-continue prompt, a UI element.
             root.characterInterviewController.informationOverlay.conversationClickToContinue.gameObject.AddComponent<RectTransform>();
             // The bios (the friend picker's, the overlay's) are made as the town's are.

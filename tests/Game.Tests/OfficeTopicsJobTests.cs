@@ -91,6 +91,8 @@ namespace Game.Tests
         public void ACompromiseIsPlayedOutForTheClientsOwnProblem()
         {
             (CharacterProblem problem, OfficeSceneRoot office) = ClientInOfficeWithProblem(ProblemStatus.SharedWithPlayer);
+            // A client in a very good mood: its mood points fly from the love meter into the game's results bar.
+            GameWorld.GameState.client.Relationships.SetLoveScore(Thresholds.VeryGoodLoveScore());
             Program.Run("call UICaseFileProblemItemButton.Pressed");
             Program.Wait(3f);
             Pick("compromise");
