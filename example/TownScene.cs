@@ -431,15 +431,16 @@ public static class TownScene
 
     // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs
     // (partner, friends, enemies, acquaintances) and its case file's (problems, advice), each tab strip a row of buttons
-    // with its separator; the case file's problem rows, the unknown-problems row (a template that the page copies) showing
-    // the problem game's three strikes as crosses; its help button (shown while the resident needs help now) goes to them;
-    // its back button to the town.
+    // with its separator; the contacts list's row template (a prefab holding the row's parts); the case file's problem
+    // rows, the unknown-problems row (a template that the page copies) showing the problem game's three strikes as
+    // crosses; its help button (shown while the resident needs help now) goes to them; its back button to the town.
     static void Profile(CharacterOverviewScreen profile)
     {
         profile.helpButton.onClick.AddListener(profile.HelpButtonPressed);
         Child<Image>(profile, "Profile Back Button").gameObject.AddComponent<Button>().onClick.AddListener(profile.BackButtonPressed);
         Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
         Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
+        profile.contactsPage.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
         Tabs(profile.caseFile.tabControl, profile.caseFile.tabControlSeparator, "Problems Tab", "Advice Tab");
         UICaseFileProblems problems = profile.caseFile.problemsPage;
         problems.unknownProblemsItem.gameObject.SetActive(false);

@@ -60,5 +60,23 @@ namespace Game.Tests
             Assert.Same(residents[1].character, state.client);
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void AResidentsAcquaintanceIsListedOnTheProfilesContactsPage()
+        {
+            GameState state = GameWorld.GameState;
+            CharacterCouple neighbours = new CreateCharacters().MakeNewApplicantCouple(state);
+            state.MoveCoupleIntoBuilding(neighbours, state.AddBuildingToKittyville(5, 5, new Vector2(1f, 1f), BuildingType.House, "#house001", true));
+            new CharacterRelationshipUpdater().MakeAcquaintances(state, couple.character1, neighbours.character1, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
+
+            Program.Run("call UIGameClock.KittyboxButtonPressed");
+            UnityEngine.Object.FindObjectsOfType<UIDirectoryItem>().First(e => e.CharacterID == couple.character1.GetCharacterID()).PrivateMessageButtonPressed();
+            Program.Run("call UIPrivateMessages.ShowCharacterOverviewScreen");
+            Program.Run("click Contacts Tab");
+            Program.Run("click Acquaintances Tab");
+            UIFriendsList.FriendUIInfo row = Assert.Single(town.characterOverviewScreen.contactsPage.friendsList.friendUIInfoList.ToList());
+            Assert.Same(neighbours.character1, row.uiItem.friendCharacter);
+            Assert.Empty(exceptions);
+        }
     }
 }
