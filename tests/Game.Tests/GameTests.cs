@@ -1,6 +1,6 @@
 // What the job tests share: each test a game of its own (a new data folder), the engine stand-in reset and the title
 // scene loaded as the program starts it; each exception the game logs is kept, with its stack, for the test to check;
-// a location entered as the help screen enters it.
+// a location entered as the help screen enters it, a couple moved in, and the player playing on to a scene.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,6 +57,63 @@ namespace Game.Tests
                 Program.Wait(1f);
             }
             Assert.Equal("Location", SceneManager.GetActiveScene().name);
+        }
+
+        // A couple from the applicants (the edgy and vintage types unlocked), moved into a house: the first into the town's
+        // empty house, a later one into a new house.
+        protected static CharacterCouple MoveCoupleIn(GameState gameState)
+        {
+            gameState.player.progression.StereotypeUnlocked(StereoType.Edgy);
+            gameState.player.progression.StereotypeUnlocked(StereoType.Vintage);
+            CharacterCouple couple = new CreateCharacters().MakeCoupleWithCompatibility(gameState, 2);
+            new CreateCharacters().SetupCoupleForMoveIn(gameState, couple);
+            Building house = null;
+            for (int i = 0; i < gameState.map.buildings.size && house == null; i++)
+            {
+                Building building = gameState.map.buildings[i];
+                if (building.buildingType == BuildingType.House && building.couple == null)
+                {
+                    house = building;
+                }
+            }
+            house = house ?? gameState.AddBuildingToKittyville(5, 5, Vector2.one, BuildingType.House, "#house001", true);
+            gameState.MoveCoupleIntoBuilding(couple, house);
+            return couple;
+        }
+
+        // The player, once a second: the mini-game's move where one waits for the player (its kitty hints stay up while
+        // the player plays); else closes kitty's messages, continues from the results, reads on and answers (the choice
+        // that choose picks, else the first); until the scene is the one expected.
+        protected static void PlayUntil(string sceneName, Func<bool> gameMove, Func<UIChoiceBubble, int> choose = null)
+        {
+            float end = Time.time + 300f;
+            while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
+            {
+                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
+                RelationshipUpdateScreen results = UnityEngine.Object.FindObjectOfType<RelationshipUpdateScreen>();
+                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+                if (gameMove())
+                {
+                }
+                else if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
+                {
+                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                }
+                else if (results != null && results.continueButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call CharacterResultsSceneRoot.ContinueButtonPressed");
+                }
+                else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
+                {
+                    Program.Run("call ConversationTools.NextButtonPressed");
+                }
+                else if (choice != null)
+                {
+                    Program.Run("call UIChoiceBubble.Button" + ((choose == null ? 0 : choose(choice)) + 1) + "Clicked");
+                }
+                Program.Wait(1f);
+            }
+            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
         }
 
         public void Dispose()

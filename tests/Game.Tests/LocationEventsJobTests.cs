@@ -36,41 +36,6 @@ namespace Game.Tests
             Assert.Equal("Location", SceneManager.GetActiveScene().name);
         }
 
-        // The player: plays the mini-game on the screen, closes kitty's messages, continues from the results, reads on and
-        // answers (the choice that choose picks, else the first), until the scene is the one expected.
-        private void PlayUntil(string sceneName, Func<UIChoiceBubble, int> choose = null)
-        {
-            float end = Time.time + 300f;
-            while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
-            {
-                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
-                RelationshipUpdateScreen results = UnityEngine.Object.FindObjectOfType<RelationshipUpdateScreen>();
-                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
-                if (PlayMiniGames())
-                {
-                    // A game's move first: its kitty hints stay up while the player plays.
-                }
-                else if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
-                {
-                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
-                }
-                else if (results != null && results.continueButton.gameObject.activeInHierarchy)
-                {
-                    Program.Run("call CharacterResultsSceneRoot.ContinueButtonPressed");
-                }
-                else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
-                {
-                    Program.Run("call ConversationTools.NextButtonPressed");
-                }
-                else if (choice != null)
-                {
-                    Program.Run("call UIChoiceBubble.Button" + ((choose == null ? 0 : choose(choice)) + 1) + "Clicked");
-                }
-                Program.Wait(1f);
-            }
-            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
-        }
-
         // A move in the mini-game on the screen, if one waits for the player.
         private bool PlayMiniGames()
         {
@@ -153,7 +118,7 @@ namespace Game.Tests
             int advice = partner.State.adviceTracking.currentAdviceList.size;
 
             FromTown(LocationHelper.GetHouseBuildingForCharacter(client));
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayMiniGames);
 
             Assert.Contains("compromise", gamesPlayed);
             Assert.Equal(advice + 1, partner.State.adviceTracking.currentAdviceList.size);
@@ -237,7 +202,7 @@ namespace Game.Tests
                 Program.Wait(1f);
             }
             Assert.Equal("gift002", reveal.presentImage.sprite.name);
-            PlayUntil("Character Results");
+            PlayUntil("Character Results", PlayMiniGames);
 
             Assert.Equal("", store.GetStringVariableValue("levelUpGift", StoryVariableHelper.stringString));
             Assert.Empty(exceptions);
@@ -272,7 +237,7 @@ namespace Game.Tests
             Application.LogCallback onLog = (text, stackTrace, type) => logs.Add(text);
             Application.logMessageReceived += onLog;
             FromTown(state.GetBuilding(inspection.locationKey));
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayMiniGames);
             Application.logMessageReceived -= onLog;
 
             Assert.Contains("residents", gamesPlayed);
@@ -314,7 +279,7 @@ namespace Game.Tests
             Character lover = MoveIn(state).character1;
             Affair(couple.character1, lover);
             GoToLocation(couple.character1, lover, LocationSceneFlow.AffairResolution);
-            PlayUntil("Kittyville", decide("endIt"));
+            PlayUntil("Kittyville", PlayMiniGames, decide("endIt"));
             Assert.Contains("thin ice", gamesPlayed);
             Assert.Equal(0, couple.character1.Relationships.affairID);
             Assert.Equal(0, couple.character1.Relationships.GetRelationshipWithCharacter(lover.GetCharacterID()).level);
@@ -325,7 +290,7 @@ namespace Game.Tests
             Character secondLover = MoveIn(state).character1;
             Affair(couple.character2, secondLover);
             GoToLocation(couple.character2, secondLover, LocationSceneFlow.AffairResolution);
-            PlayUntil("Kittyville", decide("together"));
+            PlayUntil("Kittyville", PlayMiniGames, decide("together"));
             Assert.Equal(5, pachinkoResults.Count);
             int wins = pachinkoResults.Count(result => result == "Success!");
             CharacterRelationship relationship = couple.character2.Relationships.GetRelationshipWithCharacter(secondLover.GetCharacterID());

@@ -33,63 +33,6 @@ namespace Game.Tests
             get { return GameWorld.GameTime.CurrentDateTime; }
         }
 
-        // A couple from the applicants, moved into a house: the first into the town's empty house, a later one into a
-        // new house.
-        private static CharacterCouple MoveCoupleIn(GameState gameState)
-        {
-            gameState.player.progression.StereotypeUnlocked(StereoType.Edgy);
-            gameState.player.progression.StereotypeUnlocked(StereoType.Vintage);
-            CharacterCouple couple = new CreateCharacters().MakeCoupleWithCompatibility(gameState, 2);
-            new CreateCharacters().SetupCoupleForMoveIn(gameState, couple);
-            Building house = null;
-            for (int i = 0; i < gameState.map.buildings.size && house == null; i++)
-            {
-                Building building = gameState.map.buildings[i];
-                if (building.buildingType == BuildingType.House && building.couple == null)
-                {
-                    house = building;
-                }
-            }
-            house = house ?? gameState.AddBuildingToKittyville(5, 5, Vector2.one, BuildingType.House, "#house001", true);
-            gameState.MoveCoupleIntoBuilding(couple, house);
-            return couple;
-        }
-
-        // The player: plays the mini-game on the screen, closes kitty's messages, continues from the results, reads on
-        // and answers, until the scene is the one expected.
-        private void PlayUntil(string sceneName)
-        {
-            float end = Time.time + 300f;
-            while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
-            {
-                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
-                RelationshipUpdateScreen results = UnityEngine.Object.FindObjectOfType<RelationshipUpdateScreen>();
-                UIChoiceBubble choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
-                if (PlayFruitMachine())
-                {
-                    // A game's move first: its kitty hints stay up while the player plays.
-                }
-                else if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
-                {
-                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
-                }
-                else if (results != null && results.continueButton.gameObject.activeInHierarchy)
-                {
-                    Program.Run("call CharacterResultsSceneRoot.ContinueButtonPressed");
-                }
-                else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
-                {
-                    Program.Run("call ConversationTools.NextButtonPressed");
-                }
-                else if (choice != null)
-                {
-                    Program.Run("call UIChoiceBubble.Button" + (ChoiceToTake(choice) + 1) + "Clicked");
-                }
-                Program.Wait(1f);
-            }
-            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
-        }
-
         // The answer the partner is looking for when the confrontation game asks (the game prints it as it sets the
         // question), the interviewer's liking at the job interview, the lie where kitty marks one; else the first.
         private int ChoiceToTake(UIChoiceBubble choice)
@@ -160,7 +103,7 @@ namespace Game.Tests
             new CharacterRelationshipUpdater().MakeAcquaintances(gameState, first.character1, second.character2, Now, ActivityHelper.characterScoring);
 
             GoToLocation(first.character1, second.character1, LocationSceneFlow.FriendChat);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayFruitMachine, ChoiceToTake);
 
             // The answer kitty marks as a lie costs the client a strike with the friend.
             CharacterRelationship friendsView = second.character1.Relationships.GetRelationshipWithCharacter(first.character1.GetCharacterID());
@@ -179,7 +122,7 @@ namespace Game.Tests
             friendsView.strike = 3;
 
             GoToLocation(first.character1, second.character1, LocationSceneFlow.FriendConfrontation);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayFruitMachine, ChoiceToTake);
 
             Assert.Equal(0, friendsView.strike);
             Assert.Equal(CharacterRelationshipType.Friend, friendsView.relationshipType);
@@ -195,7 +138,7 @@ namespace Game.Tests
             new CharacterRelationshipUpdater().MakeEnemies(gameState, first.character1, second.character1, Now, ActivityHelper.characterScoring);
 
             GoToLocation(first.character1, second.character1, LocationSceneFlow.FriendReconciliation);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayFruitMachine, ChoiceToTake);
 
             Assert.Contains("fruit machine", gamesPlayed);
             Assert.Equal(CharacterRelationshipType.Friend, second.character1.Relationships.GetRelationshipWithCharacter(first.character1.GetCharacterID()).relationshipType);
@@ -211,7 +154,7 @@ namespace Game.Tests
             CharacterCouple couple = MoveCoupleIn(gameState);
 
             GoToLocation(couple.character1, couple.character2, LocationSceneFlow.PartnerPersonalityReveal);
-            PlayUntil("Location");
+            PlayUntil("Location", PlayFruitMachine, ChoiceToTake);
             for (int i = 0; i < 60; i++)
             {
                 ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
@@ -251,7 +194,7 @@ namespace Game.Tests
             gameState.currentEvent = interview;
 
             GoToLocation(client, null, LocationSceneFlow.JobInterview);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayFruitMachine, ChoiceToTake);
 
             Assert.Contains("interview", gamesPlayed);
             Assert.True(job.taken);
@@ -268,9 +211,9 @@ namespace Game.Tests
             couple.character2.Relationships.SetLoveScore(-60);
 
             GoToLocation(couple.character1, couple.character2, LocationSceneFlow.Confrontation);
-            PlayUntil("Character Results");
+            PlayUntil("Character Results", PlayFruitMachine, ChoiceToTake);
             Assert.Equal((int)CharacterResultsSceneFlow.SavedRelationship, Top.Instance.innerFlow);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayFruitMachine, ChoiceToTake);
 
             Assert.Contains("confrontation", gamesPlayed);
             Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.totalRelationshipsSaved));

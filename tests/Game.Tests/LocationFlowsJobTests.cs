@@ -21,67 +21,11 @@ namespace Game.Tests
             Program.Wait(20f);
         }
 
-        // A couple from the applicants, moved into a house: the first into the town's empty house, a later one into a
-        // new house.
-        private static CharacterCouple MoveCoupleIn(GameState gameState)
-        {
-            gameState.player.progression.StereotypeUnlocked(StereoType.Edgy);
-            gameState.player.progression.StereotypeUnlocked(StereoType.Vintage);
-            CharacterCouple couple = new CreateCharacters().MakeCoupleWithCompatibility(gameState, 2);
-            new CreateCharacters().SetupCoupleForMoveIn(gameState, couple);
-            Building house = null;
-            for (int i = 0; i < gameState.map.buildings.size && house == null; i++)
-            {
-                Building building = gameState.map.buildings[i];
-                if (building.buildingType == BuildingType.House && building.couple == null)
-                {
-                    house = building;
-                }
-            }
-            house = house ?? gameState.AddBuildingToKittyville(5, 5, Vector2.one, BuildingType.House, "#house001", true);
-            gameState.MoveCoupleIntoBuilding(couple, house);
-            return couple;
-        }
-
         // The couple's partner relationship at that level on both sides, as a past proposal or wedding left it.
         private static void SetPartnerLevel(CharacterCouple couple, int level)
         {
             couple.character1.Relationships.PartnerRelationship.level = level;
             couple.character2.Relationships.PartnerRelationship.level = level;
-        }
-
-        // The player: closes kitty's messages, reads on, takes the first choice, plays the mini-games and continues
-        // from the results, until the scene is the one expected.
-        private void PlayUntil(string sceneName)
-        {
-            float end = Time.time + 300f;
-            while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
-            {
-                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
-                RelationshipUpdateScreen results = UnityEngine.Object.FindObjectOfType<RelationshipUpdateScreen>();
-                if (PlayMiniGames())
-                {
-                    // A game's move first: its kitty hint stays up while the player plays.
-                }
-                else if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
-                {
-                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
-                }
-                else if (results != null && results.continueButton.gameObject.activeInHierarchy)
-                {
-                    Program.Run("click continueButton");
-                }
-                else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
-                {
-                    Program.Run("call ConversationTools.NextButtonPressed");
-                }
-                else if (UnityEngine.Object.FindObjectOfType<UIChoiceBubble>() != null)
-                {
-                    Program.Run("call UIChoiceBubble.Button1Clicked");
-                }
-                Program.Wait(1f);
-            }
-            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
         }
 
         // A move in the mini-game on the screen, if one waits for the player.
@@ -130,8 +74,8 @@ namespace Game.Tests
             SetPartnerLevel(couple, 2);
 
             GoToLocation(couple.character1, couple.character2, LocationSceneFlow.HappyEverAfter);
-            PlayUntil("Character Results");
-            PlayUntil("Kittyville");
+            PlayUntil("Character Results", PlayMiniGames);
+            PlayUntil("Kittyville", PlayMiniGames);
 
             Assert.Contains("dreams", gamesPlayed);
             Assert.Equal(1, couple.character1.Relationships.PartnerRelationship.levelUpAttempts);
@@ -148,7 +92,7 @@ namespace Game.Tests
             client.innerTypeNumber = couple.character2.outerTypeNumber;
 
             GoToLocation(client, couple.character2, LocationSceneFlow.ComingOut);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayMiniGames);
 
             Assert.True(client.Personality.hasRevealedInnerType);
             Assert.Contains(couple.character2.GetCharacterID(), client.State.charactersCameOutToo);
@@ -163,9 +107,9 @@ namespace Game.Tests
             SetPartnerLevel(couple, 1);
 
             GoToLocation(couple.character1, couple.character2, LocationSceneFlow.Wedding);
-            PlayUntil("Character Results");
+            PlayUntil("Character Results", PlayMiniGames);
             Assert.Equal(2, couple.character1.Relationships.PartnerRelationship.level);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayMiniGames);
 
             Assert.Contains("vows", gamesPlayed);
             Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.totalMarriages));

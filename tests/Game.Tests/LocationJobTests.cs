@@ -20,62 +20,17 @@ namespace Game.Tests
             Program.Wait(20f);
         }
 
-        // A couple from the applicants, moved into a house: the first into the town's empty house, a later one into a
-        // new house.
-        private static CharacterCouple MoveCoupleIn(GameState gameState)
+        // Blackjack, when its buttons wait for the player: hits below 17, else stands.
+        private bool PlayBlackjack()
         {
-            gameState.player.progression.StereotypeUnlocked(StereoType.Edgy);
-            gameState.player.progression.StereotypeUnlocked(StereoType.Vintage);
-            CharacterCouple couple = new CreateCharacters().MakeCoupleWithCompatibility(gameState, 2);
-            new CreateCharacters().SetupCoupleForMoveIn(gameState, couple);
-            Building house = null;
-            for (int i = 0; i < gameState.map.buildings.size && house == null; i++)
+            BlackjackGame blackjack = UnityEngine.Object.FindObjectOfType<BlackjackGame>();
+            if (blackjack == null || !blackjack.buttonsCanvasGroup.interactable)
             {
-                Building building = gameState.map.buildings[i];
-                if (building.buildingType == BuildingType.House && building.couple == null)
-                {
-                    house = building;
-                }
+                return false;
             }
-            house = house ?? gameState.AddBuildingToKittyville(5, 5, Vector2.one, BuildingType.House, "#house001", true);
-            gameState.MoveCoupleIntoBuilding(couple, house);
-            return couple;
-        }
-
-        // The player: closes kitty's messages, reads on, takes the first choice, plays blackjack (hits below 17) and
-        // continues from the results, until the scene is the one expected.
-        private void PlayUntil(string sceneName)
-        {
-            float end = Time.time + 120f;
-            while (Time.time < end && SceneManager.GetActiveScene().name != sceneName)
-            {
-                ConversationTools tools = UnityEngine.Object.FindObjectOfType<ConversationTools>();
-                RelationshipUpdateScreen results = UnityEngine.Object.FindObjectOfType<RelationshipUpdateScreen>();
-                BlackjackGame blackjack = UnityEngine.Object.FindObjectOfType<BlackjackGame>();
-                if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
-                {
-                    Program.Run("call TopKittyMessage.ContinueButtonPressed");
-                }
-                else if (results != null && results.continueButton.gameObject.activeInHierarchy)
-                {
-                    Program.Run("call CharacterResultsSceneRoot.ContinueButtonPressed");
-                }
-                else if (tools != null && tools.nextButton.gameObject.activeInHierarchy)
-                {
-                    Program.Run("call ConversationTools.NextButtonPressed");
-                }
-                else if (UnityEngine.Object.FindObjectOfType<UIChoiceBubble>() != null)
-                {
-                    Program.Run("call UIChoiceBubble.Button1Clicked");
-                }
-                else if (blackjack != null)
-                {
-                    playedBlackjack = true;
-                    Program.Run(blackjack.PlayerTotal < 17 ? "call BlackjackGame.HitButtonPressed" : "call BlackjackGame.StandButtonPressed");
-                }
-                Program.Wait(1f);
-            }
-            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
+            playedBlackjack = true;
+            Program.Run(blackjack.PlayerTotal < 17 ? "call BlackjackGame.HitButtonPressed" : "call BlackjackGame.StandButtonPressed");
+            return true;
         }
 
         [Fact]
@@ -88,7 +43,7 @@ namespace Game.Tests
             gameState.potentialPanicScenario.Add("panic - argument");
 
             GoToLocation(couple.character1, couple.character2, LocationSceneFlow.PartnerChat);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayBlackjack);
 
             Assert.True(playedBlackjack);
             Assert.Equal("panic - argument", gameState.lastPanicScenario);
@@ -106,7 +61,7 @@ namespace Game.Tests
             Assert.Equal(0, relationship.level);
 
             GoToLocation(first.character1, second.character1, LocationSceneFlow.MakeFriends);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayBlackjack);
 
             Assert.Equal(1, relationship.level);
             Assert.Empty(exceptions);
@@ -121,9 +76,9 @@ namespace Game.Tests
             Assert.Equal(0, relationship.level);
 
             GoToLocation(couple.character1, couple.character2, LocationSceneFlow.Engagement);
-            PlayUntil("Character Results");
+            PlayUntil("Character Results", PlayBlackjack);
             Assert.Equal(1, relationship.level);
-            PlayUntil("Kittyville");
+            PlayUntil("Kittyville", PlayBlackjack);
 
             Assert.True(gameState.player.xpTotal > 0);
             Assert.Empty(exceptions);

@@ -19,25 +19,6 @@ namespace Game.Tests
             Program.Wait(20f);
         }
 
-        // A couple from the applicants, moved into the town's empty house.
-        private static CharacterCouple MoveCoupleIn(GameState gameState)
-        {
-            CharacterCouple couple = new CreateCharacters().MakeCoupleWithCompatibility(gameState, 2);
-            new CreateCharacters().SetupCoupleForMoveIn(gameState, couple);
-            Building house = null;
-            for (int i = 0; i < gameState.map.buildings.size && house == null; i++)
-            {
-                Building building = gameState.map.buildings[i];
-                if (building.buildingType == BuildingType.House && building.couple == null)
-                {
-                    house = building;
-                }
-            }
-            house = house ?? gameState.AddBuildingToKittyville(5, 5, Vector2.one, BuildingType.House, "#house001", true);
-            gameState.MoveCoupleIntoBuilding(couple, house);
-            return couple;
-        }
-
         // The player reads on (and closes kitty's messages) until the salon's home screen shows.
         private static void ReadUntilTheSalonOpens()
         {
