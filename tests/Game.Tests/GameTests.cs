@@ -116,6 +116,17 @@ namespace Game.Tests
             Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
         }
 
+        // The player's tap on the shown choice whose option id is that.
+        protected static void Pick(string option)
+        {
+            UIChoiceBubble bubble = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+            Assert.NotNull(bubble);
+            int index = Array.FindIndex(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == option);
+            Assert.True(index >= 0, "no choice " + option);
+            Program.Run("call UIChoiceBubble.Button" + (index + 1) + "Clicked");
+            Program.Wait(3f);
+        }
+
         public void Dispose()
         {
             Application.logMessageReceived -= OnLog;

@@ -14,17 +14,6 @@ namespace Game.Tests
 {
     public class OfficeJobTests : GameTests
     {
-        // The player's tap on the shown choice whose option id is that.
-        private static void Pick(string option)
-        {
-            UIChoiceBubble bubble = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
-            Assert.NotNull(bubble);
-            int index = Array.FindIndex(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == option);
-            Assert.True(index >= 0, "no choice " + option);
-            Program.Run("call UIChoiceBubble.Button" + (index + 1) + "Clicked");
-            Program.Wait(3f);
-        }
-
         [Fact]
         public void AClientInterviewTalksThroughAProblemTakesTheAdviceAndLeavesTheOffice()
         {

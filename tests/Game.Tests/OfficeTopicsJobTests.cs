@@ -13,17 +13,6 @@ namespace Game.Tests
 {
     public class OfficeTopicsJobTests : GameTests
     {
-        // The player's tap on the shown choice whose option id is that.
-        private static void Pick(string option)
-        {
-            UIChoiceBubble bubble = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
-            Assert.NotNull(bubble);
-            int index = Array.FindIndex(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == option);
-            Assert.True(index >= 0, "no choice " + option);
-            Program.Run("call UIChoiceBubble.Button" + (index + 1) + "Clicked");
-            Program.Wait(3f);
-        }
-
         // A new game, a client with a house problem in that state and an office appointment, taken into the office
         // and into the problems talk.
         private static (CharacterProblem problem, OfficeSceneRoot office) ClientInOfficeWithProblem(ProblemStatus status)
