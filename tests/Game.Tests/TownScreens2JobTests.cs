@@ -87,7 +87,12 @@ namespace Game.Tests
             Assert.Equal(new Vector2(movedX, movedY), new Vector2(placed.gridPositionX, placed.gridPositionY));
             Assert.NotEqual(new Vector2(x, y), new Vector2(movedX, movedY));
 
-            // Its pop-up's demolish button and the confirm: the place is gone, half its price refunded.
+            // Its pop-up's demolish button and the confirm, at an hour when no resident is there: the place is gone, half
+            // its price refunded.
+            for (int i = 0; i < 600 && state.GetFullListOfCharacters().ToList().Any(c => c.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour)?.location == placed.townKey); i++)
+            {
+                Program.Wait(5f);
+            }
             town.kittyvilleController.OpenBuildingIndicator(town.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(placed));
             Program.Run("call UILocationPopup.DemolishButtonPressed");
             Assert.Equal(KittyvilleSceneFlow.DemolishBuilding, town.CurrentScreenFlow);
