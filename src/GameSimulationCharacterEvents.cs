@@ -1,4 +1,5 @@
 using System;
+using FullSerializer;
 using UnityEngine;
 
 /// <summary>
@@ -76,8 +77,8 @@ public class GameSimulationBirthdayEvent : GameSimulationEventBase
 public class GameSimulationChoresCancelledByPlayerEvent : GameSimulationEventBase
 {
     public int characterID;
-    private ScheduleActivity oldActivity;
-    private ScheduleActivity newActivity;
+    [fsProperty] private ScheduleActivity oldActivity;
+    [fsProperty] private ScheduleActivity newActivity;
 
     /// <summary>
     /// The new activity is the calendar event that replaced the chores; the old activity names the
