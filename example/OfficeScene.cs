@@ -96,11 +96,7 @@ public static class OfficeScene
             foreach (UIContactsPage contacts in root.GetComponentsInChildren<UIContactsPage>(true))
             {
                 contacts.tabControl = TabStrip(Under<UITabControl>(contacts, "tabControl"), 4);
-                // A friend's row lists the plans with that friend and their totals: prefabs holding those rows' parts.
-                contacts.plannedActivityInfoPrefab = EngineHost.CreatePrefab("Planned Activity", typeof(RectTransform), typeof(UIFriendsListPlannedActivityItem));
-                contacts.plannedActivityTotalsPrefab = EngineHost.CreatePrefab("Planned Activity Totals", typeof(RectTransform), typeof(UIFriendsListActivityTotals));
-                UIFriendsListStrikeUI strikes = contacts.plannedActivityTotalsPrefab.GetComponent<UIFriendsListActivityTotals>().strikes;
-                strikes.strikes = Enumerable.Range(1, 3).Select(i => Under<Image>(strikes, "Strike " + i)).ToArray();
+                TownScene.FriendPlans(contacts);
             }
             foreach (UICaseFile caseFile in root.GetComponentsInChildren<UICaseFile>(true))
             {
@@ -113,10 +109,10 @@ public static class OfficeScene
                 TownScene.GiftShopList(shop.itemsPage);
                 shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
             }
-            // A friends list's row template is a prefab holding the row's component.
+            // A friends list's row template, as the town's.
             foreach (UIFriendsList list in root.GetComponentsInChildren<UIFriendsList>(true))
             {
-                list.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
+                list.friendItemPrefab = TownScene.FriendRow();
             }
             // The schedule talk's activity row (a UI element shown inside a choice button).
             root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab =

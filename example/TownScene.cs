@@ -263,6 +263,23 @@ public static class TownScene
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
     }
 
+    // A friends list's row template: a prefab holding the row's parts, whose selection button chooses the row's character.
+    public static GameObject FriendRow()
+    {
+        UIFriendsListItem row = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem)).GetComponent<UIFriendsListItem>();
+        row.selectionButton.onClick.AddListener(row.ViewDelegatePressed);
+        return row.gameObject;
+    }
+
+    // A contacts page's friend row lists the plans with that friend and their totals: prefabs holding those rows' parts.
+    public static void FriendPlans(UIContactsPage contacts)
+    {
+        contacts.plannedActivityInfoPrefab = EngineHost.CreatePrefab("Planned Activity", typeof(RectTransform), typeof(UIFriendsListPlannedActivityItem));
+        contacts.plannedActivityTotalsPrefab = EngineHost.CreatePrefab("Planned Activity Totals", typeof(RectTransform), typeof(UIFriendsListActivityTotals));
+        UIFriendsListStrikeUI strikes = contacts.plannedActivityTotalsPrefab.GetComponent<UIFriendsListActivityTotals>().strikes;
+        strikes.strikes = Enumerable.Range(1, 3).Select(i => Under<Image>(strikes, "Strike " + i)).ToArray();
+    }
+
     // Kitty Towers' lobby (the town's, the office's): three client slots, each a button that chooses its client, with the
     // spot its speech bubble takes; its one speech bubble, which its conversation speaks through; the character that
     // stands in a slot (a character's rig, its animator and animation); the new-village button in its own panel, shown
@@ -431,16 +448,18 @@ public static class TownScene
 
     // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs
     // (partner, friends, enemies, acquaintances) and its case file's (problems, advice), each tab strip a row of buttons
-    // with its separator; the contacts list's row template (a prefab holding the row's parts); the case file's problem
-    // rows, the unknown-problems row (a template that the page copies) showing the problem game's three strikes as
-    // crosses; its help button (shown while the resident needs help now) goes to them; its back button to the town.
+    // with its separator; the contacts list's row template and a friend row's plans (prefabs holding their parts); the
+    // case file's problem rows, the unknown-problems row (a template that the page copies) showing the problem game's
+    // three strikes as crosses; its help button (shown while the resident needs help now) goes to them; its back button
+    // to the town.
     static void Profile(CharacterOverviewScreen profile)
     {
         profile.helpButton.onClick.AddListener(profile.HelpButtonPressed);
         Child<Image>(profile, "Profile Back Button").gameObject.AddComponent<Button>().onClick.AddListener(profile.BackButtonPressed);
         Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
         Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
-        profile.contactsPage.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
+        profile.contactsPage.friendsList.friendItemPrefab = FriendRow();
+        FriendPlans(profile.contactsPage);
         Tabs(profile.caseFile.tabControl, profile.caseFile.tabControlSeparator, "Problems Tab", "Advice Tab");
         UICaseFileProblems problems = profile.caseFile.problemsPage;
         problems.unknownProblemsItem.gameObject.SetActive(false);

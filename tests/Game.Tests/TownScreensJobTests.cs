@@ -64,19 +64,47 @@ namespace Game.Tests
         [Fact]
         public void AResidentsAcquaintanceIsListedOnTheProfilesContactsPage()
         {
+            CharacterCouple neighbours = MoveNeighboursIn();
+            new CharacterRelationshipUpdater().MakeAcquaintances(GameWorld.GameState, couple.character1, neighbours.character1, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
+
+            UIFriendsList.FriendUIInfo row = Assert.Single(ContactsTab("Acquaintances Tab"));
+            Assert.Same(neighbours.character1, row.uiItem.friendCharacter);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AResidentsFriendIsListedWithTheirWeeklyPlanOnTheProfilesFriendsTab()
+        {
+            CharacterCouple neighbours = MoveNeighboursIn();
+            Character client = couple.character1;
+            new CharacterRelationshipUpdater().MakeFriends(GameWorld.GameState, client, neighbours.character1, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
+            client.State.plannedActivities.Add(new PlannedActivity { activityKey = "#activityName02", associatedKey = client.Personality.hobbies[0], activityType = ScheduleActivityType.Interest,
+                clientCharacterID = client.GetCharacterID(), otherCharacterID = neighbours.character1.GetCharacterID(), dayOfWeek = DayOfWeek.Thursday, hour = 17 });
+
+            UIFriendsList.FriendUIInfo row = Assert.Single(ContactsTab("Friends Tab"));
+            Assert.Same(neighbours.character1, row.uiItem.friendCharacter);
+            Assert.Single(row.uiItem.additionalInfoRT.GetComponentsInChildren<UIFriendsListPlannedActivityItem>());
+            Assert.Single(row.uiItem.additionalInfoRT.GetComponentsInChildren<UIFriendsListActivityTotals>());
+            Assert.Empty(exceptions);
+        }
+
+        private CharacterCouple MoveNeighboursIn()
+        {
             GameState state = GameWorld.GameState;
             CharacterCouple neighbours = new CreateCharacters().MakeNewApplicantCouple(state);
             state.MoveCoupleIntoBuilding(neighbours, state.AddBuildingToKittyville(5, 5, new Vector2(1f, 1f), BuildingType.House, "#house001", true));
-            new CharacterRelationshipUpdater().MakeAcquaintances(state, couple.character1, neighbours.character1, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
+            return neighbours;
+        }
 
+        // The first resident's profile opened from the directory, at its contacts page's tab: the rows listed.
+        private List<UIFriendsList.FriendUIInfo> ContactsTab(string tab)
+        {
             Program.Run("call UIGameClock.KittyboxButtonPressed");
             UnityEngine.Object.FindObjectsOfType<UIDirectoryItem>().First(e => e.CharacterID == couple.character1.GetCharacterID()).PrivateMessageButtonPressed();
             Program.Run("call UIPrivateMessages.ShowCharacterOverviewScreen");
             Program.Run("click Contacts Tab");
-            Program.Run("click Acquaintances Tab");
-            UIFriendsList.FriendUIInfo row = Assert.Single(town.characterOverviewScreen.contactsPage.friendsList.friendUIInfoList.ToList());
-            Assert.Same(neighbours.character1, row.uiItem.friendCharacter);
-            Assert.Empty(exceptions);
+            Program.Run("click " + tab);
+            return town.characterOverviewScreen.contactsPage.friendsList.friendUIInfoList.ToList();
         }
     }
 }
