@@ -223,8 +223,9 @@ public static class LocationScenes
         compromise.miniGameBarUpdater.resultBar = compromise.miniGameResultsBar;
         compromise.miniGameBarUpdater.loveScoreController = root.commonUI.loveScoreController;
         // The partner's case file slides in with its one clip and shows the new advice on its advice page, an advice row
-        // fading as a group.
+        // fading as a group; its problems page (which it fills first) as the office's.
         InterventionConversationController intervention = root.interventionController;
+        OfficeScene.CaseFileProblems(intervention.caseFile.problemsPage);
         intervention.caseFileAnimation = intervention.caseFile.gameObject.AddComponent<AnimationPlayer>();
         Clips(intervention.caseFileAnimation, "Case File Slide");
         UICurrentAdviceItem row = intervention.caseFileAdvice.adviceOverview.itemPrefab;

@@ -150,6 +150,8 @@ namespace Game.Tests
             problem.ActionTaken(CharacterProblem.ProblemActionType.SpeakWithOtherCharacter, client.Relationships.loveScore, relationship.level, Now);
             state.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = partner.GetCharacterID(),
                 specificDate = Now, locationKey = LocationHelper.GetHouseKeyForCharacter(client), eventType = PlannedEventType.PartnerIntervention });
+            // The partner has a problem of their own not yet found, which their case file lists as unknown.
+            partner.Relationships.problems.AddNewProblem(OpinionHelper.UpdateHouseOpinion(partner, LocationHelper.homeString, -60f, Now), partner.Relationships.loveScore, 1, Now);
             int advice = partner.State.adviceTracking.currentAdviceList.size;
 
             FromTown(LocationHelper.GetHouseBuildingForCharacter(client));
