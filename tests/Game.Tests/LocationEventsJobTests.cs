@@ -159,6 +159,8 @@ namespace Game.Tests
 
             Assert.Contains("compromise", gamesPlayed);
             Assert.Equal(advice + 1, partner.State.adviceTracking.currentAdviceList.size);
+            // The case file names the advice the partner took on.
+            Assert.DoesNotContain("ERROR", AdviceHelper.GetAdviceDisplayText(partner.State.adviceTracking.currentAdviceList[advice], partner));
             Assert.Equal(CharacterProblem.ProblemActionType.AdviceFollowedByOtherCharacter, problem.GetLastActionTaken().actionType);
             Assert.DoesNotContain(state.plannedEvents, e => e.eventType == PlannedEventType.PartnerIntervention);
             Assert.Empty(exceptions);
