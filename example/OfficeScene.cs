@@ -113,10 +113,13 @@ public static class OfficeScene
                 TownScene.GiftShopList(shop.itemsPage);
                 shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
             }
-            // A friends list's row template is a prefab holding the row's component.
+            // A friends list's row template is a prefab holding the row's component; its selection button opens the row's
+            // character (the pickers take them by it).
             foreach (UIFriendsList list in root.GetComponentsInChildren<UIFriendsList>(true))
             {
                 list.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
+                UIFriendsListItem item = list.friendItemPrefab.GetComponent<UIFriendsListItem>();
+                item.selectionButton.onClick.AddListener(item.ViewDelegatePressed);
             }
             // The schedule talk's activity row (a UI element shown inside a choice button).
             root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab =
