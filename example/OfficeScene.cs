@@ -109,7 +109,8 @@ public static class OfficeScene
                 TownScene.GiftShopList(shop.itemsPage);
                 shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
             }
-            // A friends list's row template, as the town's.
+            // A friends list's row template, as the town's: its selection button opens the row's character (the pickers
+            // take them by it).
             foreach (UIFriendsList list in root.GetComponentsInChildren<UIFriendsList>(true))
             {
                 list.friendItemPrefab = TownScene.FriendRow();

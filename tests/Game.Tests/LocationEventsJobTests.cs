@@ -115,6 +115,8 @@ namespace Game.Tests
             problem.ActionTaken(CharacterProblem.ProblemActionType.SpeakWithOtherCharacter, client.Relationships.loveScore, relationship.level, Now);
             state.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = partner.GetCharacterID(),
                 specificDate = Now, locationKey = LocationHelper.GetHouseKeyForCharacter(client), eventType = PlannedEventType.PartnerIntervention });
+            // The partner has a problem of their own not yet found, which their case file lists as unknown.
+            partner.Relationships.problems.AddNewProblem(OpinionHelper.UpdateHouseOpinion(partner, LocationHelper.homeString, -60f, Now), partner.Relationships.loveScore, 1, Now);
             int advice = partner.State.adviceTracking.currentAdviceList.size;
 
             FromTown(LocationHelper.GetHouseBuildingForCharacter(client));
@@ -122,6 +124,8 @@ namespace Game.Tests
 
             Assert.Contains("compromise", gamesPlayed);
             Assert.Equal(advice + 1, partner.State.adviceTracking.currentAdviceList.size);
+            // The case file names the advice the partner took on.
+            Assert.DoesNotContain("ERROR", AdviceHelper.GetAdviceDisplayText(partner.State.adviceTracking.currentAdviceList[advice], partner));
             Assert.Equal(CharacterProblem.ProblemActionType.AdviceFollowedByOtherCharacter, problem.GetLastActionTaken().actionType);
             Assert.DoesNotContain(state.plannedEvents, e => e.eventType == PlannedEventType.PartnerIntervention);
             Assert.Empty(exceptions);
