@@ -13,17 +13,6 @@ namespace Game.Tests
 {
     public class OfficeTopics2JobTests : GameTests
     {
-        // The player's tap on the shown choice whose option id is that.
-        private static void Pick(string option)
-        {
-            UIChoiceBubble bubble = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
-            Assert.NotNull(bubble);
-            int index = Array.FindIndex(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == option);
-            Assert.True(index >= 0, "no choice " + option);
-            Program.Run("call UIChoiceBubble.Button" + (index + 1) + "Clicked");
-            Program.Wait(3f);
-        }
-
         // A new game and a couple moved into a house.
         private static Character MoveIn()
         {
@@ -63,8 +52,8 @@ namespace Game.Tests
             new CharacterRelationshipUpdater().MakeAcquaintances(GameWorld.GameState, client, acquaintance, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
             ToOffice(client);
             Pick("friends");
-            // The acquaintance's row in the contacts list, then the first activity, then tomorrow at 18:00.
-            UnityEngine.Object.FindObjectsOfType<UIFriendsListItem>().First(i => i.GetComponentInParent<UIFriendsList>() != null).ViewDelegatePressed();
+            // The acquaintance's row's selection button in the contacts list, then the first activity, then tomorrow at 18:00.
+            UnityEngine.Object.FindObjectsOfType<UIFriendsListItem>().First(i => i.GetComponentInParent<UIFriendsList>() != null).selectionButton.onClick.Invoke();
             Program.Wait(3f);
             Program.Run("call UIChoiceBubble.Button1Clicked");
             Program.Wait(5f);
@@ -188,8 +177,8 @@ namespace Game.Tests
             problem.problemStatus = ProblemStatus.SharedWithPlayer;
             ToOffice(client);
             Pick("repressed");
-            // The friend's row in the contact picker, then tomorrow.
-            UnityEngine.Object.FindObjectsOfType<UIFriendsListItem>().First(i => i.GetComponentInParent<UIFriendsList>() != null).ViewDelegatePressed();
+            // The friend's row's selection button in the contact picker, then tomorrow.
+            UnityEngine.Object.FindObjectsOfType<UIFriendsListItem>().First(i => i.GetComponentInParent<UIFriendsList>() != null).selectionButton.onClick.Invoke();
             Program.Wait(3f);
             Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 1");
             int hour = HourAlone(1, client, friend);
