@@ -49,6 +49,10 @@ public static class OfficeScene
             problemsController.caseFileExitButton.transform.SetParent(problemsController.caseFile.transform, false);
             problemsController.caseFileExitButton.AddComponent<Image>();
             problemsController.caseFileExitButton.AddComponent<Button>().onClick.AddListener(problemsController.CancelCaseFileSelection);
+            // The case file's new advice row fades as a group (the controller reads the row's own canvas group).
+            UICurrentAdviceItem adviceRow = problemsController.caseFile.advicePage.adviceOverview.itemPrefab;
+            UnityEngine.Object.DestroyImmediate(adviceRow.group.gameObject);
+            adviceRow.group = adviceRow.gameObject.AddComponent<CanvasGroup>();
             foreach (UICaseFileProblems problems in root.GetComponentsInChildren<UICaseFileProblems>(true))
             {
                 CaseFileProblems(problems);
