@@ -230,6 +230,8 @@ public static class LocationScenes
         UICurrentAdviceItem row = intervention.caseFileAdvice.adviceOverview.itemPrefab;
         UnityEngine.Object.DestroyImmediate(row.group.gameObject);
         row.group = row.gameObject.AddComponent<CanvasGroup>();
+        // Its problems page, whose rows (the partner's problems, solved ones shown) are made as the office case file's.
+        OfficeScene.CaseFileProblems(intervention.caseFile.problemsPage);
 
         root.affairController.storyName = "affair resolution";
 
