@@ -53,5 +53,52 @@ namespace Game.Tests
             Assert.Contains(problem, client.Relationships.problems.problemList);
             Assert.Empty(exceptions);
         }
+
+        // A compromise won in the office: the client's house problem, the advice "make the house feel more like home", the
+        // meter stopped at the middle of each sweep (the scoring zones sit about it); the case file then shows the new
+        // advice and the talk goes on, so the client can leave.
+        [Fact]
+        public void AWonCompromiseAddsTheAdviceToTheCaseFileAndTheTalkGoesOn()
+        {
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            GameState state = GameWorld.GameState;
+            Character client = MoveCoupleIn(state).character1;
+            CharacterOpinion opinion = OpinionHelper.UpdateHouseOpinion(client, LocationHelper.homeString, -10f, GameWorld.GameTime.CurrentDateTime);
+            client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime).problemStatus = ProblemStatus.SharedWithPlayer;
+            state.client = client;
+            Top.Instance.innerFlow = 1;
+            Top.Instance.ChangeScene("Office", true);
+            Program.Wait(10f);
+
+            Pick("problems");
+            Program.Run("call UICaseFileProblemItemButton.Pressed");
+            Program.Wait(3f);
+            Pick("compromise");
+            Program.Run("click Choice 1");
+            UnityEngine.UI.Button stop = UnityEngine.Object.FindObjectOfType<CompromiseGame>().GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == "Stop Button");
+            for (int round = 0; round < 3; round++)
+            {
+                for (int i = 0; i < 400 && !stop.IsInteractable(); i++)
+                {
+                    if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
+                    {
+                        Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                    }
+                    Program.Wait(0.05f);
+                }
+                Program.Wait(round < 2 ? 0.775f : 0.725f);
+                Program.Run("click Stop Button");
+            }
+            Program.Wait(8f);
+
+            Assert.Contains(client.State.adviceTracking.currentAdviceList, a => a.Category == AdviceCategory.House);
+            Program.Run("call OfficeProblemsController.CancelCaseFileSelection");
+            Program.Wait(3f);
+            Pick("leave");
+            Program.Wait(10f);
+            Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+            Assert.Empty(exceptions);
+        }
     }
 }
