@@ -115,6 +115,8 @@ namespace Game.Tests
             problem.ActionTaken(CharacterProblem.ProblemActionType.SpeakWithOtherCharacter, client.Relationships.loveScore, relationship.level, Now);
             state.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = partner.GetCharacterID(),
                 specificDate = Now, locationKey = LocationHelper.GetHouseKeyForCharacter(client), eventType = PlannedEventType.PartnerIntervention });
+            // The partner's own problem, a row of the partner's case file that shows the new advice.
+            partner.Relationships.problems.AddNewProblem(OpinionHelper.UpdateHouseOpinion(partner, LocationHelper.homeString, -10f, Now), partner.Relationships.loveScore, relationship.level, Now).problemStatus = ProblemStatus.SharedWithPlayer;
             int advice = partner.State.adviceTracking.currentAdviceList.size;
 
             FromTown(LocationHelper.GetHouseBuildingForCharacter(client));
