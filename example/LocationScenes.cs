@@ -223,15 +223,14 @@ public static class LocationScenes
         compromise.miniGameBarUpdater.resultBar = compromise.miniGameResultsBar;
         compromise.miniGameBarUpdater.loveScoreController = root.commonUI.loveScoreController;
         // The partner's case file slides in with its one clip and shows the new advice on its advice page, an advice row
-        // fading as a group.
+        // fading as a group; its problems page (which it fills first) as the office's.
         InterventionConversationController intervention = root.interventionController;
+        OfficeScene.CaseFileProblems(intervention.caseFile.problemsPage);
         intervention.caseFileAnimation = intervention.caseFile.gameObject.AddComponent<AnimationPlayer>();
         Clips(intervention.caseFileAnimation, "Case File Slide");
         UICurrentAdviceItem row = intervention.caseFileAdvice.adviceOverview.itemPrefab;
         UnityEngine.Object.DestroyImmediate(row.group.gameObject);
         row.group = row.gameObject.AddComponent<CanvasGroup>();
-        // Its problems page, whose rows (the partner's problems, solved ones shown) are made as the office case file's.
-        OfficeScene.CaseFileProblems(intervention.caseFile.problemsPage);
 
         root.affairController.storyName = "affair resolution";
 
