@@ -96,6 +96,10 @@ public static class TownScene
         UISocialTimelineOverlay panel = town.uiKittyvilleOverlay.socialTimeline;
         panel.kittybookTabButton.onClick.AddListener(panel.KittybookTabButtonPressed);
         panel.directoryTabButton.onClick.AddListener(panel.DirectoryTabButtonPressed);
+        // The feed sits in a page of its own (the timeline's parent, which the panel shows for the feed tab and hides).
+        GameObject feedPage = new GameObject("Kittybook Page", typeof(RectTransform));
+        feedPage.transform.SetParent(panel.transform, false);
+        panel.timeline.transform.SetParent(feedPage.transform, false);
         // The directory's back button (shown on a resident's messages) back to the list.
         panel.directory.backButton.onClick.AddListener(panel.directory.BackButtonPressed);
         foreach (UISchedulePage page in root.GetComponentsInChildren<UISchedulePage>(true))

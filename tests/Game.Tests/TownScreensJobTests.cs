@@ -62,6 +62,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClockHeldByAnInactionMessageIsFreedFromItsEventButtonAfterFastForward()
+        {
+            // A worried message left unanswered: its inaction message holds the clock, with the event button shown.
+            new CharacterRelationshipUpdater().SendRelationshipInactionPM(couple.character1, couple.character2, false, GameWorld.GameTime.CurrentDateTime);
+            Program.Run("call UIGameClock.FastforwardButtonPressed");
+            Program.Wait(2f);
+            Assert.True(town.gameSimulationController.IsPaused);
+
+            // Fast forward closed the panel; the event button opens its directory, the resident's Results ends the hold.
+            Program.Run("click eventButton");
+            Assert.True(town.uiKittyvilleOverlay.socialTimeline.gameObject.activeInHierarchy);
+            UnityEngine.Object.FindObjectsOfType<UIDirectoryItem>().First(e => e.CharacterID == couple.character1.GetCharacterID()).privateMessageButton.onClick.Invoke();
+            Program.Run("click resultsButton");
+            Assert.False(GameWorld.GameState.privateMessageInbox.DoesInboxContainBlockingMessage());
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void AResidentsAcquaintanceIsListedOnTheProfilesContactsPage()
         {
             CharacterCouple neighbours = MoveNeighboursIn();
