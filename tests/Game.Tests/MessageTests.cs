@@ -123,5 +123,33 @@ namespace Game.Tests
             Assert.NotNull(message);
             Assert.DoesNotContain("ERROR", message.GetText());
         }
+
+        [Fact]
+        public void ACancelledChoresPostStillToComeWhenTheGameSavesIsPostedInTheLoadedGame()
+        {
+            GameState gameState = NewGame();
+            Character character = MoveInCouple(gameState).character1;
+            DateTime postTime = gameState.gameTime.CurrentDateTime.AddMinutes(2);
+            ScheduleActivity chores = new ScheduleActivity(postTime.Hour, 1);
+            chores.scheduleType = ScheduleActivityType.Chores;
+            chores.eventOwnerID = character.GetCharacterID();
+            ScheduleActivity appointment = new ScheduleActivity(postTime.Hour, 1);
+            appointment.scheduleType = ScheduleActivityType.PlannedEvent;
+            appointment.activityKey = "#activityOfficeAppointment";
+            gameState.gameSimulation.AddSimulationEvent(new GameSimulationChoresCancelledByPlayerEvent(postTime, character.GetCharacterID(), appointment, chores));
+
+            // Save and load the game state with the post still to come (its two activities are private fields).
+            FullSerializer.fsData data;
+            Assert.True(new FullSerializer.fsSerializer().TrySerialize(gameState, out data).Succeeded);
+            GameState loaded = null;
+            Assert.True(new FullSerializer.fsSerializer().TryDeserialize(data, ref loaded).Succeeded);
+
+            // As the continued game runs on: the loaded state in place, the simulation up to the post's time.
+            GameWorld.SetNewGameState(loaded);
+            loaded.gameSimulation.UpdateSimulation(postTime);
+            DBAccess access = new DBAccess(loaded.database);
+            access.DoTimelineUpdate(postTime.AddHours(-1), postTime.AddHours(1), 10, true);
+            Assert.Contains(access.nodes, n => n.Data.Contains("No time for chores today. I have an appointment."));
+        }
     }
 }
