@@ -22,20 +22,7 @@ namespace Game.Tests
         private static CharacterCouple CoupleAtLocation(LocationSceneFlow flow)
         {
             GameState gameState = GameWorld.GameState;
-            gameState.player.progression.StereotypeUnlocked(StereoType.Edgy);
-            gameState.player.progression.StereotypeUnlocked(StereoType.Vintage);
-            CharacterCouple couple = new CreateCharacters().MakeCoupleWithCompatibility(gameState, 2);
-            new CreateCharacters().SetupCoupleForMoveIn(gameState, couple);
-            Building house = null;
-            for (int i = 0; i < gameState.map.buildings.size && house == null; i++)
-            {
-                Building building = gameState.map.buildings[i];
-                if (building.buildingType == BuildingType.House && building.couple == null)
-                {
-                    house = building;
-                }
-            }
-            gameState.MoveCoupleIntoBuilding(couple, house);
+            CharacterCouple couple = MoveCoupleIn(gameState);
             gameState.client = couple.character1;
             gameState.otherCharacter = couple.character2;
             if (flow == LocationSceneFlow.NPCLocationChat)
