@@ -200,13 +200,18 @@ public static class LocationScenes
         }
     }
 
-    // The compromise game's stop button, which stops the indicator (taking presses while its round lets it), and its
-    // cheat button, which widens the good zones for coins.
-    public static void CompromiseButtons(CompromiseGame compromise)
+    // The compromise game (the office's, an intervention's): a meter bar 600 wide whose indicator sweeps its inner area,
+    // nine point pips, its stop and cheat buttons, and its mood points flying from the scene's love meter into the game's
+    // own results bar.
+    public static void Compromise(CompromiseGame compromise, SceneLoveScoreController loveScores)
     {
+        compromise.golfMeter.barRT.sizeDelta = compromise.golfMeter.innerAreaRT.sizeDelta = new Vector2(600f, 40f);
+        compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<UnityEngine.UI.Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
         Under<UnityEngine.UI.Image>(compromise, "Stop Button").gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(compromise.StopIndicatorPressed);
         compromise.cheatButton.AddComponent<UnityEngine.UI.Image>();
         compromise.cheatButton.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(compromise.Cheat);
+        compromise.miniGameBarUpdater.resultBar = compromise.miniGameResultsBar;
+        compromise.miniGameBarUpdater.loveScoreController = loveScores;
     }
 
     // The location events that the office books or the simulation raises (intervention, affair resolution, town
@@ -214,23 +219,14 @@ public static class LocationScenes
     static void LocationEvents(LocationSceneRoot root)
     {
         root.interventionController.storyName = "intervention";
-        // The compromise game as the office's: a meter bar 600 wide whose indicator sweeps its inner area, nine point pips.
-        CompromiseGame compromise = root.interventionController.compromiseGame;
-        compromise.golfMeter.barRT.sizeDelta = compromise.golfMeter.innerAreaRT.sizeDelta = new Vector2(600f, 40f);
-        compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<UnityEngine.UI.Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
-        CompromiseButtons(compromise);
-        // The mood points fly from the scene's love meter into the game's own results bar.
-        compromise.miniGameBarUpdater.resultBar = compromise.miniGameResultsBar;
-        compromise.miniGameBarUpdater.loveScoreController = root.commonUI.loveScoreController;
+        Compromise(root.interventionController.compromiseGame, root.commonUI.loveScoreController);
         // The partner's case file slides in with its one clip and shows the new advice on its advice page, an advice row
         // fading as a group; its problems page (which it fills first) as the office's.
         InterventionConversationController intervention = root.interventionController;
         OfficeScene.CaseFileProblems(intervention.caseFile.problemsPage);
         intervention.caseFileAnimation = intervention.caseFile.gameObject.AddComponent<AnimationPlayer>();
         Clips(intervention.caseFileAnimation, "Case File Slide");
-        UICurrentAdviceItem row = intervention.caseFileAdvice.adviceOverview.itemPrefab;
-        UnityEngine.Object.DestroyImmediate(row.group.gameObject);
-        row.group = row.gameObject.AddComponent<CanvasGroup>();
+        OfficeScene.AdviceRowFades(intervention.caseFileAdvice.adviceOverview.itemPrefab);
 
         root.affairController.storyName = "affair resolution";
 
@@ -574,7 +570,7 @@ public static class LocationScenes
     }
 
     // An animation player with its clips (half a second each; nothing is drawn).
-    static void Clips(AnimationPlayer player, params string[] names)
+    public static void Clips(AnimationPlayer player, params string[] names)
     {
         Animation animation = player.GetComponent<Animation>() ?? player.gameObject.AddComponent<Animation>();
         foreach (string name in names)

@@ -17,8 +17,8 @@ public static class MiniGamePrefabs
         EngineHost.RegisterPrefab("Pipe Problems Game", go =>
         {
             PipeProblems game = go.GetComponent<PipeProblems>();
-            Clips(game.gridAnimation, "Pipe Grid");
-            Clips(game.sectionButtonsAnimation, "Pipe Section Buttons");
+            LocationScenes.Clips(game.gridAnimation, "Pipe Grid");
+            LocationScenes.Clips(game.sectionButtonsAnimation, "Pipe Section Buttons");
             game.buttonTilePrefab.gameObject.AddComponent<Button>();
             game.straightTilePrefab.connections = new[] { true, false, true, false };
             game.cornerTilePrefab.connections = new[] { true, false, false, true };
@@ -39,7 +39,7 @@ public static class MiniGamePrefabs
         EngineHost.RegisterPrefab("Phone", go =>
         {
             Phone phone = go.GetComponent<Phone>();
-            Clips(phone.phoneAnim.gameObject.AddComponent<AnimationPlayer>(), "Phone Show");
+            LocationScenes.Clips(phone.phoneAnim.gameObject.AddComponent<AnimationPlayer>(), "Phone Show");
             phone.signalBars = Enumerable.Range(1, 4).Select(i => Child(go, "Signal " + i, typeof(Image)).GetComponent<Image>()).ToArray();
             phone.boxes = Enumerable.Range(1, 4).Select(i => Child(phone.boxesParent, "Box " + i)).ToArray();
             phone.digits = phone.boxes.Select(box => Child(box, "Digit", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>()).ToArray();
@@ -64,14 +64,14 @@ public static class MiniGamePrefabs
             tile.GetComponent<Button>().onClick.AddListener(() => tile.ButtonClicked(true));
             game.buttonTilePrefab = tile;
             game.cheatButton.AddComponent<Button>().onClick.AddListener(game.CheatButtonPressed);
-            Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Treasure Hunt Show");
+            LocationScenes.Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Treasure Hunt Show");
         }, typeof(RectTransform), typeof(TreasureHunt));
         // The jar opener: the jar's show clip, a light for each of up to five numbers (its slot, its glow, its result),
         // the sound window's cover, the cheat button.
         EngineHost.RegisterPrefab("Jar Opener Game", go =>
         {
             JarOpener game = go.GetComponent<JarOpener>();
-            Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Jar Opener Show");
+            LocationScenes.Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Jar Opener Show");
             JarOpenerLights lights = game.lights;
             lights.lights = Enumerable.Range(1, 5).Select(i => Child(lights.gameObject, "Light " + i)).ToArray();
             lights.onLights = lights.lights.Select(light => Child(light, "On", typeof(Image)).GetComponent<Image>()).ToArray();
@@ -128,7 +128,7 @@ public static class MiniGamePrefabs
         EngineHost.RegisterPrefab("Smoothie Maker Game", go =>
         {
             SmoothieMaker game = go.GetComponent<SmoothieMaker>();
-            Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Smoothie Show");
+            LocationScenes.Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Smoothie Show");
             game.ingedientButtons = Enumerable.Range(1, 3).Select(i => Child(game.buttonsParent, "Ingredient " + i, typeof(Image), typeof(Button))).ToArray();
             // Each ingredient's button pours while it is held: pressed, it pours; let go, it stops.
             for (int i = 0; i < game.ingedientButtons.Length; i++)
@@ -179,7 +179,7 @@ public static class MiniGamePrefabs
             game.lastGuessBackgrounds = game.previousGuessLocations.Select(place => Child(place.gameObject, "Result", typeof(Image)).GetComponent<Image>()).ToArray();
             game.lastGuessIcons = game.lastGuessBackgrounds.Select(result => Child(result.gameObject, "Icon", typeof(Image)).GetComponent<Image>()).ToArray();
             game.crosses = Enumerable.Range(1, 3).Select(i => Child(go, "Cross " + i, typeof(Image)).GetComponent<Image>()).ToArray();
-            Clips(game.animPlayer, "wheelEnter");
+            LocationScenes.Clips(game.animPlayer, "wheelEnter");
             MastermindGuessItem guess = game.guessItemPrefab;
             guess.newChoicesButtons = Enumerable.Range(0, 6).Select(i => Child(guess.newChoicesBackground.gameObject, "Choice " + (i + 1), typeof(Image), typeof(Button))).ToArray();
             guess.newChoicesImages = guess.newChoicesButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
@@ -302,7 +302,7 @@ public static class MiniGamePrefabs
     static void PachinkoMachine(GameObject go)
     {
         PachinkoGame game = go.GetComponent<PachinkoGame>();
-        Clips(go.AddComponent<AnimationPlayer>(), "pachinkoEnter");
+        LocationScenes.Clips(go.AddComponent<AnimationPlayer>(), "pachinkoEnter");
         game.dropperObject.transform.localPosition = new Vector3(0f, 2.8f, 0f);
         game.ballSpawnTransform.SetParent(game.dropperObject.transform, false);
         game.dropperPosMinX = -1.6f;
@@ -323,7 +323,7 @@ public static class MiniGamePrefabs
         PachinkoBoard(game.hardDifficultyParent, 2);
         game.hitObjectPrefab = EngineHost.CreatePrefab("Peg Hit", typeof(RectTransform), typeof(Image));
         game.coinBonusObjectPrefab = EngineHost.CreatePrefab("Bonus Coin", typeof(RectTransform), typeof(CanvasGroup), typeof(PachinkoBonusCoin));
-        Clips(game.cheatCoinAnimationPlayer, "pachinkoCheatCoinEnter", "pachinkoCheatCoinDrop");
+        LocationScenes.Clips(game.cheatCoinAnimationPlayer, "pachinkoCheatCoinEnter", "pachinkoCheatCoinDrop");
         game.cheatButtonPrefab.AddComponent<Button>();
     }
 
@@ -407,17 +407,6 @@ public static class MiniGamePrefabs
             .Select(name => new Sprite { name = name }).ToArray();
         game.suspenseMusicController.suspenseMusicSoundGroup = "sfx_thinice_suspense";
         game.cheatButtonPrefab.AddComponent<Button>();
-    }
-
-    // An animation player with its clips (half a second each; nothing is drawn).
-    static void Clips(AnimationPlayer player, params string[] names)
-    {
-        Animation animation = player.GetComponent<Animation>() ?? player.gameObject.AddComponent<Animation>();
-        foreach (string name in names)
-        {
-            animation.AddClip(new AnimationClip { name = name, length = 0.5f }, name);
-        }
-        animation.clip = animation.clip ?? animation[names[0]].clip;
     }
 
     // A part of the prefab holding that component, filled as the prefab holds it.

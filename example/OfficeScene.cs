@@ -49,10 +49,7 @@ public static class OfficeScene
             problemsController.caseFileExitButton.transform.SetParent(problemsController.caseFile.transform, false);
             problemsController.caseFileExitButton.AddComponent<Image>();
             problemsController.caseFileExitButton.AddComponent<Button>().onClick.AddListener(problemsController.CancelCaseFileSelection);
-            // The case file's new advice row fades as a group (the controller reads the row's own canvas group).
-            UICurrentAdviceItem adviceRow = problemsController.caseFile.advicePage.adviceOverview.itemPrefab;
-            UnityEngine.Object.DestroyImmediate(adviceRow.group.gameObject);
-            adviceRow.group = adviceRow.gameObject.AddComponent<CanvasGroup>();
+            AdviceRowFades(problemsController.caseFile.advicePage.adviceOverview.itemPrefab);
             foreach (UICaseFileProblems problems in root.GetComponentsInChildren<UICaseFileProblems>(true))
             {
                 CaseFileProblems(problems);
@@ -71,22 +68,14 @@ public static class OfficeScene
                 timeline.timelineJobAdvertPrefab = EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert));
                 timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
             }
-            // The compromise game: a meter bar 600 wide whose indicator sweeps its inner area, nine point pips, its buttons.
-            CompromiseGame compromise = root.characterInterviewController.problemsController.compromiseGame;
-            compromise.golfMeter.barRT.sizeDelta = compromise.golfMeter.innerAreaRT.sizeDelta = new Vector2(600f, 40f);
-            compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
-            LocationScenes.CompromiseButtons(compromise);
             // The client's love meter is the interview's, with its slide clip and hearts and clouds: the conversation slides
-            // it in, and the compromise game's mood points fly from it into the game's own results bar.
+            // it in, and the compromise game's mood points fly from it.
             CharacterInterviewController interview = root.characterInterviewController;
             SceneCharacterLoveScoreItems clientLove = new SceneCharacterLoveScoreItems { identifier = "client", loveMeter = interview.loveScoreBar,
                 positiveEffects = interview.clientPositiveEffects, negativeEffects = interview.clientNegativeEffects };
-            Animation loveSlide = interview.loveScoreBar.gameObject.AddComponent<AnimationPlayer>().GetComponent<Animation>();
-            loveSlide.clip = new AnimationClip { name = clientLove.loveMeterAnimationSlideInName, length = 0.5f };
-            loveSlide.AddClip(loveSlide.clip, loveSlide.clip.name);
+            LocationScenes.Clips(interview.loveScoreBar.gameObject.AddComponent<AnimationPlayer>(), clientLove.loveMeterAnimationSlideInName);
             conversation.loveScoreController.characterLoveScoreItemsArray = new[] { clientLove };
-            compromise.miniGameBarUpdater.resultBar = compromise.miniGameResultsBar;
-            compromise.miniGameBarUpdater.loveScoreController = conversation.loveScoreController;
+            LocationScenes.Compromise(interview.problemsController.compromiseGame, conversation.loveScoreController);
             // The information overlay moves the conversation's click-to-continue prompt, a UI element.
             root.characterInterviewController.informationOverlay.conversationClickToContinue.gameObject.AddComponent<RectTransform>();
             // The bios (the friend picker's, the overlay's) are made as the town's are.
@@ -153,6 +142,13 @@ public static class OfficeScene
             TownScene.Lobby(root.lobbyController);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
+    }
+
+    // A case file's new advice row fades as a group (the controllers read the row's own canvas group).
+    public static void AdviceRowFades(UICurrentAdviceItem row)
+    {
+        UnityEngine.Object.DestroyImmediate(row.group.gameObject);
+        row.group = row.gameObject.AddComponent<CanvasGroup>();
     }
 
     // A problem's row in a case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons and a
