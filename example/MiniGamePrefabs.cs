@@ -94,21 +94,25 @@ public static class MiniGamePrefabs
             HiddenInsectsGame game = go.GetComponent<HiddenInsectsGame>();
             // The game's canvas is drawn by the location's camera: a hundredth of a world unit a pixel.
             go.transform.localScale = Vector3.one * 0.01f;
-            foreach (GameObject room in new[] { game.easyDifficultyParent, game.mediumDifficultyParent, game.hardDifficultyParent })
+            GameObject[] rooms = { game.easyDifficultyParent, game.mediumDifficultyParent, game.hardDifficultyParent };
+            for (int r = 0; r < rooms.Length; r++)
             {
+                GameObject room = rooms[r];
                 GameObject insects = Child(room, "Insects");
                 GameObject furniture = Child(room, "Furniture");
-                for (int i = 0; i < 6; i++)
+                // 4, 5, 6 insects and 3, 4, 4 pieces, as each difficulty plays them; each drawn by its picture.
+                for (int i = 0; i < 4 + r; i++)
                 {
                     GameObject insect = Child(insects, "Insect " + (i + 1), typeof(CircleCollider2D));
                     insect.GetComponent<CircleCollider2D>().radius = 10f;
-                    Child(insect, "Sprite", typeof(Image), typeof(Animator));
+                    Child(insect, "Sprite", typeof(Image), typeof(Animator)).GetComponent<Image>().sprite = new Sprite { name = "insect" };
                     Part<Slider>(insect, "Health");
                 }
                 Vector2[] places = { new Vector2(-300f, -150f), new Vector2(0f, 150f), new Vector2(300f, -150f), new Vector2(0f, -250f) };
-                for (int i = 0; i < places.Length; i++)
+                for (int i = 0; i < (r == 0 ? 3 : 4); i++)
                 {
                     GameObject piece = Child(furniture, "Furniture " + (i + 1), typeof(Image), typeof(PolygonCollider2D));
+                    piece.GetComponent<Image>().sprite = new Sprite { name = "furniture" };
                     piece.transform.localPosition = places[i];
                     piece.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-100f, -50f), new Vector2(-100f, 50f), new Vector2(100f, 50f), new Vector2(100f, -50f) };
                     Child(piece, "Spot A").transform.localPosition = new Vector3(-60f, 0f, 0f);
@@ -274,6 +278,18 @@ public static class MiniGamePrefabs
             game.cornerTilePrefab.isCornerPiece = true;
             game.endPointPrefab.connections = new[] { false, false, true, false };
             game.blockerTilePrefab.canBeMoved = false;
+            // The wires skin draws each piece at each of its four turns with a picture named for the sides its wire runs
+            // to (lit: "_correct"), the blocker with one picture; the blank cells show none.
+            string[] sides = { "left", "up", "right", "down" };
+            foreach (RotateTile piece in new[] { game.straightTilePrefab, game.cornerTilePrefab, game.endPointPrefab, game.blockerTilePrefab })
+            {
+                RotateTile tile = piece;
+                string[] names = Enumerable.Range(0, 4).Select(turns => tile.canBeMoved
+                    ? "wire" + string.Concat(Enumerable.Range(0, 4).Where(side => tile.connections[(side + 4 - turns) % 4]).Select(side => "_" + sides[side]))
+                    : "blocker").ToArray();
+                piece.skins = new[] { new RotateTile.TileSkin { skinName = "wires", spriteNames = names } };
+                piece.image.collection.sprites = names.Distinct().SelectMany(name => new[] { name, name + "_correct" }).Select(name => new Sprite { name = name }).ToArray();
+            }
             Child(game.ratingBox, "Rating Yes", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.YesRatingPressed);
             Child(game.ratingBox, "Rating No", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.NoRatingPressed);
             game.cheatButtonPrefab.AddComponent<Button>();

@@ -4,7 +4,8 @@
 //
 // Scene files also wire buttons to public handler methods; that wiring is scene data that isn't written, so
 // the host delivers a click as the engine would. Commands, one a line on standard input:
-//   screen [filter]                     what the player sees: the active scene, its active buttons and texts
+//   screen [filter]                     what the player sees: the active scene, its active buttons and texts (with
+//                                       a filter, those that hold it and the pictures that do)
 //   click <object name> [n]             a pointer click on the active object of that name (a Button's onClick, a
 //                                       map object's scene button), or on the n-th of them (0-based, hierarchy order)
 //   tile <x> <y>                        a tap on the town map's tile at grid x,y, through the engine's input
@@ -528,7 +529,8 @@ public static class Program
     }
 
     // What the player sees, as text: the active scene's name, each active button and each active text that isn't empty,
-    // in hierarchy order; with a filter, only those whose path or text holds it.
+    // in hierarchy order; with a filter, only those whose path or text holds it, and the active pictures (an image or a
+    // sprite renderer with a sprite) whose path or sprite holds it: the sprite, its turn, where the screen shows it.
     public static void ShowScreen(string filter)
     {
         Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
@@ -547,6 +549,16 @@ public static class Program
             if (!string.IsNullOrWhiteSpace(text) && (holds(path) || holds(text)))
             {
                 Console.WriteLine("  text " + go.name + ": " + string.Join(" / ", text.Trim().Split('\n').Select(l => l.Trim())));
+            }
+            Image image = go.GetComponent<Image>();
+            SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
+            Sprite picture = image != null && image.isActiveAndEnabled ? image.sprite : sprite != null && sprite.enabled ? sprite.sprite : null;
+            if (filter.Length > 0 && picture != null && (holds(path) || holds(picture.name)))
+            {
+                int turn = Mathf.RoundToInt(go.transform.eulerAngles.z) % 360;
+                Vector2 at = ScreenPoint(go);
+                Console.WriteLine("  image " + go.name + ": " + picture.name + (turn == 0 ? string.Empty : " turned " + turn)
+                    + "  at " + at.x.ToString("0", CultureInfo.InvariantCulture) + " " + at.y.ToString("0", CultureInfo.InvariantCulture));
             }
         }
     }
