@@ -264,6 +264,13 @@ public static class MiniGamePrefabs
                 grid.gameObject.AddComponent<GridLayoutGroup>();
                 ((RectTransform)grid).sizeDelta = new Vector2(500f, 500f);
             }
+            // The wire's two ends: a column of five caps on each side of the grid, one of them its end.
+            foreach (Transform ends in new[] { game.startPointGrid, game.endPointGrid })
+            {
+                ends.gameObject.AddComponent<GridLayoutGroup>();
+                ((RectTransform)ends).sizeDelta = new Vector2(100f, 500f);
+                ends.localPosition = new Vector3(ends == game.startPointGrid ? -300f : 300f, 0f, 0f);
+            }
             RotateTile button = game.buttonTilePrefab;
             button.name = "Wire Button";
             button.gameObject.AddComponent<Image>();
