@@ -34,6 +34,10 @@ public static class MiniGamePrefabs
                 game.pipeButtons[i].onClick.AddListener(() => pipes.SectionPipeButtonClicked(choice));
             }
             game.fullscreenButton.onClick.AddListener(game.IntroButtonPressed);
+            // While the pipes move, an image the screen's size over the whole game takes every tap.
+            game.blockInput.AddComponent<Image>();
+            ((RectTransform)game.blockInput.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            game.blockInput.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(PipeProblems));
         // The phone lock: the phone's show clip, its four signal bars, four digit boxes each with its digit.
         EngineHost.RegisterPrefab("Phone", go =>

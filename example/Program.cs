@@ -6,7 +6,8 @@
 // the host delivers a click as the engine would. Commands, one a line on standard input:
 //   screen [filter]                     what the player sees: the active scene, its active buttons and texts
 //   click <object name> [n]             a pointer click on the active object of that name (a Button's onClick, a
-//                                       map object's scene button), or on the n-th of them (0-based, hierarchy order)
+//                                       map object's scene button), or on the n-th of them (0-based, hierarchy order);
+//                                       a full-screen panel drawn over it takes the tap instead
 //   tile <x> <y>                        a tap on the town map's tile at grid x,y, through the engine's input
 //   press <object name> [n]            the pointer held down on that object (the n-th of that name), through the
 //                                       engine's input and event system
@@ -558,6 +559,16 @@ public static class Program
         {
             return;
         }
+        // the tap goes to what the raycast finds topmost where the object shows
+        GameObject hit = Raycast(go);
+        GameObject taker = Handler<IPointerClickHandler>(hit);
+        if (hit != go && (taker == null || taker != Handler<IPointerClickHandler>(go)))
+        {
+            Console.WriteLine(go.name + " is covered by " + hit.name);
+            Send<IPointerClickHandler>(hit, h => h.OnPointerClick(new PointerEventData(EventSystem.current)));
+            EngineHost.Step(FrameTime);
+            return;
+        }
         PointerEventData data = new PointerEventData(EventSystem.current);
         foreach (IPointerClickHandler handler in go.GetComponents<IPointerClickHandler>())
         {
@@ -716,6 +727,26 @@ public static class Program
         Canvas canvas = go.GetComponentInParent<Canvas>();
         Camera camera = canvas == null ? Camera.main : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
         return camera == null ? (Vector2)go.transform.position : (Vector2)camera.WorldToScreenPoint(go.transform.position);
+    }
+
+    // What the engine's raycast finds topmost where the screen shows an object: the last raycast target drawn after it
+    // (later in the hierarchy) that covers it, or the object itself. The scene files' layout isn't here, so a graphic
+    // covers another only where its rect holds the whole screen (a full-screen panel).
+    static GameObject Raycast(GameObject go)
+    {
+        List<GameObject> drawn = Hierarchy().ToList();
+        return drawn.Skip(drawn.IndexOf(go) + 1).LastOrDefault(o =>
+        {
+            Graphic graphic = o.GetComponent<Graphic>();
+            Rect rect = graphic == null ? new Rect() : graphic.rectTransform.rect;
+            bool target = graphic != null && graphic.isActiveAndEnabled && graphic.raycastTarget && rect.width >= Screen.width && rect.height >= Screen.height;
+            for (Transform t = o.transform; target && t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                target = group == null || !group.enabled || group.blocksRaycasts;   // a canvas group may let raycasts through
+            }
+            return target;
+        }) ?? go;
     }
 
     // The first object from this one up that has an enabled handler of that kind.

@@ -249,6 +249,11 @@ public static class TownScene
         // The feed's panel is 600 high, its clock messages take the top 80 of it and a post 120.
         feed.GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 600f);
         Field<Transform>(feed, "clockMessageRegion").GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 80f);
+        // The time skip's overlay hides the whole town: its button is an image the screen's size, drawn over the town's
+        // other UI.
+        clock.timeSkipOverlay.mainButton.gameObject.AddComponent<Image>();
+        ((RectTransform)clock.timeSkipOverlay.mainButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+        clock.timeSkipOverlay.transform.SetParent(town.uiKittyvilleOverlay.transform, false);
     }
 
     // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to
