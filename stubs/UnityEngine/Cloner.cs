@@ -93,6 +93,7 @@ namespace UnityEngine
             GameObject copy = new GameObject(source.name);
             map[source] = copy;
             copy.m_ActiveSelf = source.m_ActiveSelf;
+            GameObject.s_HierarchyChanges++;
             copy.tag = source.tag;
             copy.layer = source.layer;
             if (source.transform is RectTransform)
@@ -121,6 +122,7 @@ namespace UnityEngine
             {
                 GameObject childCopy = CopyTree(child.gameObject, map);
                 childCopy.transform.m_Parent = copy.transform;
+                GameObject.s_HierarchyChanges++;
                 copy.transform.m_Children.Add(childCopy.transform);
             }
             return copy;

@@ -15,7 +15,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> s_PendingDestroys = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_Methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
         internal static readonly List<AsyncOperation> s_PendingOperations = new List<AsyncOperation>();
         internal static float s_LevelLoadTime;
 
@@ -77,7 +77,7 @@ namespace UnityEngine
 
         static MethodInfo FindMethod(Type type, string name, int parameterCount)
         {
-            KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name + "/" + parameterCount);
+            (Type, string, int) key = (type, name, parameterCount);
             MethodInfo found;
             if (s_Methods.TryGetValue(key, out found))
             {
@@ -276,13 +276,13 @@ namespace UnityEngine
 
         static bool Runs(MonoBehaviour mb)
         {
-            return !mb.m_Destroyed && mb.m_Enabled && mb.m_Awoken && mb.gameObject != null && mb.gameObject.activeInHierarchy;
+            return !mb.m_Destroyed && mb.m_Enabled && mb.m_Awoken && !ReferenceEquals(mb.m_GameObject, null) && mb.m_GameObject.activeInHierarchy;
         }
 
         // Start is sent once, before the behaviour's first Update; behaviours made while starting are started too.
         static void RunStarts()
         {
-            bool any = true;
+            bool any = s_Behaviours.Exists(mb => !mb.m_Started && Runs(mb));
             while (any)
             {
                 any = false;
@@ -365,6 +365,7 @@ namespace UnityEngine
             {
                 parent.m_Children.Remove(go.transform);
                 go.transform.m_Parent = null;
+                GameObject.s_HierarchyChanges++;
             }
         }
 
@@ -387,8 +388,10 @@ namespace UnityEngine
                     s_Behaviours.Remove(mb);
                 }
                 c.m_Destroyed = true;
+                GameObject.s_HierarchyChanges++;
             }
             go.m_Destroyed = true;
+            GameObject.s_HierarchyChanges++;
             s_GameObjects.Remove(go);
         }
 
@@ -637,7 +640,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in s_GameObjects.ToArray())
             {
-                if (go.m_Destroyed || !go.activeInHierarchy)
+                if (go.m_Destroyed || !go.activeInHierarchy || !go.m_Components.Exists(c => c is Animation))
                 {
                     continue;
                 }

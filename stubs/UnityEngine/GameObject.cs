@@ -16,6 +16,12 @@ namespace UnityEngine
         internal bool m_IsPrefab;
         string m_Tag = "Untagged";
 
+        // activeInHierarchy is kept until the next change of any object's active state, parent, transform or life
+        // (each such change counts s_HierarchyChanges up).
+        internal static int s_HierarchyChanges;
+        int m_ActiveCounted = -1;
+        bool m_ActiveInHierarchy;
+
         public GameObject() : this("New Game Object")
         {
         }
@@ -32,6 +38,7 @@ namespace UnityEngine
             if (Engine.s_MakingPrefab > 0)
             {
                 m_IsPrefab = true;
+                s_HierarchyChanges++;
             }
             else
             {
@@ -99,12 +106,13 @@ namespace UnityEngine
         {
             get
             {
-                if (m_Destroyed || !m_ActiveSelf || m_IsPrefab)
+                if (m_ActiveCounted != s_HierarchyChanges)
                 {
-                    return false;
+                    m_ActiveInHierarchy = !m_Destroyed && m_ActiveSelf && !m_IsPrefab
+                        && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy);
+                    m_ActiveCounted = s_HierarchyChanges;
                 }
-                Transform p = m_Transform.m_Parent;
-                return p == null || p.gameObject.activeInHierarchy;
+                return m_ActiveInHierarchy;
             }
         }
 
@@ -116,6 +124,7 @@ namespace UnityEngine
             }
             bool wasActive = activeInHierarchy;
             m_ActiveSelf = value;
+            s_HierarchyChanges++;
             bool isActive = activeInHierarchy;
             if (wasActive == isActive)
             {
@@ -181,6 +190,7 @@ namespace UnityEngine
             m_Transform = rt;
             old.m_GameObject = null;
             old.m_Destroyed = true;
+            s_HierarchyChanges++;
             return rt;
         }
 

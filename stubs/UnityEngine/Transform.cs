@@ -30,6 +30,7 @@ namespace UnityEngine
             {
                 c.m_Parent = other;
             }
+            GameObject.s_HierarchyChanges++;
             if (m_Parent != null)
             {
                 int i = m_Parent.m_Children.IndexOf(this);
@@ -100,6 +101,7 @@ namespace UnityEngine
                 m_Parent.m_Children.Remove(this);
             }
             m_Parent = parent;
+            GameObject.s_HierarchyChanges++;
             if (parent != null)
             {
                 parent.m_Children.Add(this);
