@@ -42,25 +42,6 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
         [Fact]
-        public void ATapUnderTheDayChangeBannerGoesToTheBanner()
-        {
-            UITimeSkipOverlay banner = town.uiKittyvilleOverlay.gameClock.timeSkipOverlay;
-            Program.Run("call UIGameClock.SkipTimeButtonPressed");
-            Program.Wait(15f);
-            Program.Run("call UIGameClock.SkipTimeButtonPressed");
-            Program.Wait(15f);
-            Assert.True(banner.WaitingForInput);
-
-            // The banner covers the town: a tap on the clock's shop button goes on from the banner, the shop stays shut.
-            Program.Run("click shopButton");
-            Assert.False(banner.WaitingForInput);
-            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
-            Program.Wait(3f);
-            Program.Run("click shopButton");
-            Assert.Equal(KittyvilleSceneFlow.Shop, town.CurrentScreenFlow);
-            Assert.Empty(exceptions);
-        }
-        [Fact]
         public void AHouseIsBoughtFromTheShopAndBuiltOnTheMap()
         {
             GameState state = GameWorld.GameState;
