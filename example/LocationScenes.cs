@@ -212,6 +212,8 @@ public static class LocationScenes
         compromise.cheatButton.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(compromise.Cheat);
         compromise.miniGameBarUpdater.resultBar = compromise.miniGameResultsBar;
         compromise.miniGameBarUpdater.loveScoreController = loveScores;
+        // Hidden until an advice is chosen (the game shows itself as it fills).
+        compromise.gameObject.SetActive(false);
     }
 
     // The location events that the office books or the simulation raises (intervention, affair resolution, town
