@@ -481,6 +481,8 @@ public static class LocationScenes
         {
             WeddingVowsGame game = go.GetComponent<WeddingVowsGame>();
             Clips(game.itemsAnimPlayer, "hideProposalGameItems");
+            // The button over the whole screen turns the cards over (the prefab's click, as the gift unlock's).
+            game.fullscreenButton.onClick.AddListener(game.DoIntro);
             game.itemsArray = Enumerable.Range(1, 8).Select(i =>
             {
                 GameObject card = EngineHost.CreatePrefab("Vow " + i, typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(Animation), typeof(AnimationPlayer), typeof(WeddingVowsGameItem));
@@ -488,6 +490,8 @@ public static class LocationScenes
                 // Half-way through the flip the card turns its icon side up (or down, played back).
                 Clips(card.GetComponent<AnimationPlayer>(), "Vow Flip");
                 card.GetComponent<Animation>().clip.events = new[] { new AnimationEvent { time = 0.25f, functionName = "ToggleIcon" } };
+                // A click on a card chooses it (the prefab's click).
+                card.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(card.GetComponent<WeddingVowsGameItem>().Selected);
                 return card.GetComponent<WeddingVowsGameItem>();
             }).ToArray();
         }, typeof(RectTransform), typeof(WeddingVowsGame));
