@@ -37,14 +37,14 @@ namespace Game.Tests
                 gamesPlayed.Add("vows");
                 if (vows.fullscreenButton.gameObject.activeInHierarchy)
                 {
-                    Program.Run("call WeddingVowsGame.DoIntro");
+                    vows.fullscreenButton.onClick.Invoke();
                     return true;
                 }
                 foreach (WeddingVowsGameItem item in vows.itemsArray)
                 {
                     if (item.gameObject.activeInHierarchy && item.GetComponent<UnityEngine.UI.Button>().interactable && item.topic == vows.CurrentTopic)
                     {
-                        item.Selected();
+                        item.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
                         return true;
                     }
                 }
