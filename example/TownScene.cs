@@ -29,6 +29,8 @@ public static class TownScene
             timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
             timeline.timelineJobAdvertPrefab = EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert));
             timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
+            timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(UITimelinePictureContent));
+            timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
         }
         foreach (KittyvilleBuildingPrefabPair pair in root.GetComponentInChildren<KittyvilleBuildArea>(true).buildingPrefabPairs)
         {
