@@ -388,7 +388,6 @@ namespace UnityEngine
                     s_Behaviours.Remove(mb);
                 }
                 c.m_Destroyed = true;
-                GameObject.s_HierarchyChanges++;
             }
             go.m_Destroyed = true;
             GameObject.s_HierarchyChanges++;
