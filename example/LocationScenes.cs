@@ -492,6 +492,8 @@ public static class LocationScenes
                 card.GetComponent<Animation>().clip.events = new[] { new AnimationEvent { time = 0.25f, functionName = "ToggleIcon" } };
                 // A click on a card chooses it (the prefab's click).
                 card.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(card.GetComponent<WeddingVowsGameItem>().Selected);
+                // The topics' icons, blank and named as the card asks for them, so a face-up card shows its topic.
+                card.GetComponent<WeddingVowsGameItem>().iconImage.collection.sprites = Enum.GetValues(typeof(WeddingVowsGameTopic)).Cast<WeddingVowsGameTopic>().Select(WeddingVowsGameItem.GetIconSpriteName).Where(name => name.Length > 0).Distinct().Select(name => new Sprite { name = name }).ToArray();
                 return card.GetComponent<WeddingVowsGameItem>();
             }).ToArray();
         }, typeof(RectTransform), typeof(WeddingVowsGame));
