@@ -269,6 +269,9 @@ public static class Program
             websites.confirmButton.transform.SetParent(websites.GetComponentInParent<ShopScreen>().stereotypeSubpage.transform, false);
             websites.confirmButton.name = "Confirm Website";
             websites.confirmButton.AddComponent<Button>().onClick.AddListener(websites.ConfirmPurchase);
+            // The buy bubble's yes and no over a locked website.
+            Child(websites.buyBubble, "Buy Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnConfirmPurchase);
+            Child(websites.buyBubble, "Cancel Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnCancelPurchase);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
         OfficeScene.Register();
