@@ -67,6 +67,9 @@ public static class OfficeScene
                 timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
                 timeline.timelineJobAdvertPrefab = EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert));
                 timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
+                // A post's picture: its placeholder in the post, and the dish picture it shows.
+                timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
+                timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
             }
             // The client's love meter is the interview's, with its slide clip and hearts and clouds: the conversation slides
             // it in, and the compromise game's mood points fly from it.
