@@ -38,6 +38,8 @@ public static class MiniGamePrefabs
             game.blockInput.AddComponent<Image>();
             ((RectTransform)game.blockInput.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             game.blockInput.transform.SetAsLastSibling();
+            // The intro's button (shown with the blocker, it starts the pipes) lies over it.
+            game.fullscreenButton.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(PipeProblems));
         // The phone lock: the phone's show clip, its four signal bars, four digit boxes each with its digit.
         EngineHost.RegisterPrefab("Phone", go =>
