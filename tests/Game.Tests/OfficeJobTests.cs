@@ -100,5 +100,35 @@ namespace Game.Tests
             Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
             Assert.Empty(exceptions);
         }
+
+        // A client whose compromise slots are full (one slot before a partner level; a chores advice already in it) is not
+        // offered a compromise for the house problem (the case file would have no row to show the new advice in).
+        [Fact]
+        public void AClientWithNoFreeCompromiseSlotIsNotOfferedACompromise()
+        {
+            Program.Run("call TitleSceneRoot.StartGame");
+            Program.Wait(20f);
+            GameState state = GameWorld.GameState;
+            Character client = MoveCoupleIn(state).character1;
+            DateTime now = GameWorld.GameTime.CurrentDateTime;
+            Advice advice = ProblemHelper.GetAdviceForProblem(client, client, client.Relationships.PartnerRelationship.opinions.UpdateOpinion(client, "domestic", OpinionType.Chores, -10f, now));
+            advice.startDate = now;
+            advice.endDate = now.AddDays(3);
+            client.State.adviceTracking.currentAdviceList.Add(advice);
+            CharacterOpinion opinion = OpinionHelper.UpdateHouseOpinion(client, LocationHelper.homeString, -10f, now);
+            client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, now).problemStatus = ProblemStatus.SharedWithPlayer;
+            state.client = client;
+            Top.Instance.innerFlow = 1;
+            Top.Instance.ChangeScene("Office", true);
+            Program.Wait(10f);
+
+            Pick("problems");
+            Program.Run("call UICaseFileProblemItemButton.Pressed");
+            Program.Wait(3f);
+            UIChoiceBubble bubble = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+            Assert.Contains(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == "doNothing");
+            Assert.DoesNotContain(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == "compromise");
+            Assert.Empty(exceptions);
+        }
     }
 }
