@@ -59,6 +59,22 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
 
+        // A client who has made three problem-game mistakes won't discuss unknown problems again today: the unknown row,
+        // pressed again, is refused and the case file comes back (the game, started at its strike limit, never ended).
+        [Fact]
+        public void AfterThreeMistakesTheUnknownProblemsAreNotDiscussedAgain()
+        {
+            (CharacterProblem problem, OfficeSceneRoot office) = ClientInOfficeWithProblem(ProblemStatus.Undiscovered);
+            GameWorld.GameState.client.State.mistakesMadeInProblemGame = 3;
+            office.characterInterviewController.problemsController.caseFile.problemsPage.unknownProblemsItem.GetComponent<UICaseFileProblemItemButton>().Pressed();
+            Program.Wait(5f);
+
+            Assert.False(office.characterInterviewController.problemsController.problemGameController.strikeCounter.gameObject.activeSelf);
+            Assert.True(office.characterInterviewController.problemsController.caseFile.gameObject.activeSelf);
+            Assert.Equal(ProblemStatus.Undiscovered, problem.problemStatus);
+            Assert.Empty(exceptions);
+        }
+
         [Fact]
         public void AProblemLeftWithDoNothingAsksForAdviceAgainWhenReopened()
         {
