@@ -57,13 +57,15 @@ namespace Game.Tests
         // A compromise won in the office: the client's house problem, the advice "make the house feel more like home", the
         // meter stopped at the middle of each sweep (the scoring zones sit about it); the case file then shows the new
         // advice and the talk goes on, so the client can leave.
-        [Fact]
-        public void AWonCompromiseAddsTheAdviceToTheCaseFileAndTheTalkGoesOn()
+        // A new game, a couple moved in, the client (set up further by setUp) with a house problem shared with the player,
+        // taken into the office's problems talk and that problem pressed in the case file.
+        private static Character ClientWithHouseProblemPressedInOffice(Action<Character> setUp)
         {
             Program.Run("call TitleSceneRoot.StartGame");
             Program.Wait(20f);
             GameState state = GameWorld.GameState;
             Character client = MoveCoupleIn(state).character1;
+            setUp(client);
             CharacterOpinion opinion = OpinionHelper.UpdateHouseOpinion(client, LocationHelper.homeString, -10f, GameWorld.GameTime.CurrentDateTime);
             client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime).problemStatus = ProblemStatus.SharedWithPlayer;
             state.client = client;
@@ -74,6 +76,13 @@ namespace Game.Tests
             Pick("problems");
             Program.Run("call UICaseFileProblemItemButton.Pressed");
             Program.Wait(3f);
+            return client;
+        }
+
+        [Fact]
+        public void AWonCompromiseAddsTheAdviceToTheCaseFileAndTheTalkGoesOn()
+        {
+            Character client = ClientWithHouseProblemPressedInOffice(c => { });
             Pick("compromise");
             Program.Run("click Choice 1");
             UnityEngine.UI.Button stop = UnityEngine.Object.FindObjectOfType<CompromiseGame>().GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == "Stop Button");
@@ -106,25 +115,14 @@ namespace Game.Tests
         [Fact]
         public void AClientWithNoFreeCompromiseSlotIsNotOfferedACompromise()
         {
-            Program.Run("call TitleSceneRoot.StartGame");
-            Program.Wait(20f);
-            GameState state = GameWorld.GameState;
-            Character client = MoveCoupleIn(state).character1;
-            DateTime now = GameWorld.GameTime.CurrentDateTime;
-            Advice advice = ProblemHelper.GetAdviceForProblem(client, client, client.Relationships.PartnerRelationship.opinions.UpdateOpinion(client, "domestic", OpinionType.Chores, -10f, now));
-            advice.startDate = now;
-            advice.endDate = now.AddDays(3);
-            client.State.adviceTracking.currentAdviceList.Add(advice);
-            CharacterOpinion opinion = OpinionHelper.UpdateHouseOpinion(client, LocationHelper.homeString, -10f, now);
-            client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, now).problemStatus = ProblemStatus.SharedWithPlayer;
-            state.client = client;
-            Top.Instance.innerFlow = 1;
-            Top.Instance.ChangeScene("Office", true);
-            Program.Wait(10f);
-
-            Pick("problems");
-            Program.Run("call UICaseFileProblemItemButton.Pressed");
-            Program.Wait(3f);
+            ClientWithHouseProblemPressedInOffice(client =>
+            {
+                DateTime now = GameWorld.GameTime.CurrentDateTime;
+                Advice advice = ProblemHelper.GetAdviceForProblem(client, client, client.Relationships.PartnerRelationship.opinions.UpdateOpinion(client, "domestic", OpinionType.Chores, -10f, now));
+                advice.startDate = now;
+                advice.endDate = now.AddDays(3);
+                client.State.adviceTracking.currentAdviceList.Add(advice);
+            });
             UIChoiceBubble bubble = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
             Assert.Contains(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == "doNothing");
             Assert.DoesNotContain(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == "compromise");
