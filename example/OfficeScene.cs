@@ -112,9 +112,10 @@ public static class OfficeScene
             foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
             {
                 shop.tabControl = TabStrip(Under<UITabControl>(shop, "tabControl"), 2);
-                // The gift picker's list and its details' give button, as the town's gift shop.
+                // The gift picker's list and its details' give and back buttons, as the town's gift shop.
                 TownScene.GiftShopList(shop.itemsPage);
                 shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
+                TownScene.GiftBackButton(shop.detailsPage);
             }
             // A friends list's row template, as the town's: its selection button opens the row's character (the pickers
             // take them by it).

@@ -219,13 +219,14 @@ public static class TownScene
         tutorials.tutorialController.gameObject.SetActive(false);
         Ground(town);
         Bonuses(town);
-        // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars); its details' buy button.
+        // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars); its details' buy and back buttons.
         foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
         {
             shop.tabControl.gameObject.AddComponent<HorizontalLayoutGroup>();
             shop.tabControl.buttons = Enumerable.Range(0, 4).Select(rarity => Child<Image>(shop.tabControl, "Tab " + rarity).gameObject.AddComponent<Button>()).ToArray();
             GiftShopList(shop.itemsPage);
             shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
+            GiftBackButton(shop.detailsPage);
         }
         // The help screen's list: four entries, each a button (its backing pink or grey) that takes its event to its
         // location, and a compare button.
@@ -649,6 +650,12 @@ public static class TownScene
         T c = EngineHost.CreateSceneObject<T>(name);
         c.transform.SetParent(parent.transform, false);
         return c;
+    }
+
+    // A gift's details page's back button: back to the gift list.
+    public static void GiftBackButton(UIGiftShopDetailsPage page)
+    {
+        Child<Image>(page, "Gift Back Button").gameObject.AddComponent<Button>().onClick.AddListener(page.BackButtonPressed);
     }
 
     static T Child<T>(Component parent, string name) where T : Component
