@@ -155,9 +155,10 @@ public static class OfficeScene
         row.group = row.gameObject.AddComponent<CanvasGroup>();
     }
 
-    // A problem's row in a case file is a button (UICaseFileProblemItemButton.Pressed) with five severity icons and a
-    // size-change arrow. The unknown-problems row is a hidden template in its own area (which is hidden when there is
-    // no unknown problem), in the problems' layout (hidden when there is no problem): the case file shows a copy of it.
+    // A problem's row in a case file is a button (UICaseFileProblemItemButton.Pressed; the row's own button, which the row
+    // turns off after three problem-game mistakes) with five severity icons and a size-change arrow. The unknown-problems
+    // row is a hidden template in its own area (which is hidden when there is no unknown problem), in the problems'
+    // layout (hidden when there is no problem): the case file shows a copy of it.
     public static void CaseFileProblems(UICaseFileProblems problems)
     {
         problems.unknownProblemsRT.SetParent(problems.problemsLayoutRT, false);
@@ -166,7 +167,8 @@ public static class OfficeScene
         foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
         {
             UICaseFileProblemItemButton itemButton = item.gameObject.AddComponent<UICaseFileProblemItemButton>();
-            item.gameObject.AddComponent<Button>().onClick.AddListener(itemButton.Pressed);
+            item.button = item.gameObject.AddComponent<Button>();
+            item.button.onClick.AddListener(itemButton.Pressed);
             item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => Under<UIImage>(item.problemIndicator, "Icon " + i)).ToArray();
             // The arrow plays one of its two clips.
             Animation arrow = item.problemIndicator.problemSizeChangedArrowImage.gameObject.AddComponent<Animation>();
