@@ -167,6 +167,7 @@ public static class OfficeScene
         foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
         {
             UICaseFileProblemItemButton itemButton = item.gameObject.AddComponent<UICaseFileProblemItemButton>();
+            UnityEngine.Object.DestroyImmediate(item.button.gameObject);
             item.button = item.gameObject.AddComponent<Button>();
             item.button.onClick.AddListener(itemButton.Pressed);
             item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => Under<UIImage>(item.problemIndicator, "Icon " + i)).ToArray();

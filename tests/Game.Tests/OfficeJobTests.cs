@@ -54,9 +54,6 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
 
-        // A compromise won in the office: the client's house problem, the advice "make the house feel more like home", the
-        // meter stopped at the middle of each sweep (the scoring zones sit about it); the case file then shows the new
-        // advice and the talk goes on, so the client can leave.
         // A new game, a couple moved in, the client (set up further by setUp) with a house problem shared with the player,
         // taken into the office's problems talk and that problem pressed in the case file.
         private static Character ClientWithHouseProblemPressedInOffice(Action<Character> setUp)
@@ -79,6 +76,9 @@ namespace Game.Tests
             return client;
         }
 
+        // A compromise won in the office: the client's house problem, the advice "make the house feel more like home", the
+        // meter stopped at the middle of each sweep (the scoring zones sit about it); the case file then shows the new
+        // advice and the talk goes on, so the client can leave.
         [Fact]
         public void AWonCompromiseAddsTheAdviceToTheCaseFileAndTheTalkGoesOn()
         {
