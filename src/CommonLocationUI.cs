@@ -50,8 +50,8 @@ public class CommonLocationUI : MonoBehaviour
         string st;
         string month = string.Empty;
 
-        // Only days 1 to 3 get special suffixes, so the 21st shows "21TH".
-        switch (dateTime.Day)
+        // The 1st, 2nd and 3rd of each ten get their own suffixes; the 11th to the 13th take "TH".
+        switch (dateTime.Day / 10 == 1 ? 0 : dateTime.Day % 10)
         {
             case 1:
                 st = "ST";
