@@ -294,6 +294,8 @@ public static class LocationScenes
         picker.gameObject.SetActive(false);   // hidden until its story node shows it
         TownScene.SchedulePage(picker.uiSchedulePage);
         TownScene.DatePicker(picker);
+        // Its "Hypnotherapy" header box, which every chat fills, is a part of that picker and shows with it.
+        root.partnerChatController.scheduleInfoMessageBox.transform.SetParent(picker.transform, false);
     }
 
     // The town inspection's picks: three characters, or three couples (two figures each), each a choice button (a tap picks

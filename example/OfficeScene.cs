@@ -179,6 +179,8 @@ public static class OfficeScene
             }
             // The unknown-problems row shows the problem game's three strikes as crosses.
             item.crosses = Enumerable.Range(1, 3).Select(i => Under<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+            // The "Solved" label is a part of the solved look, shown on a solved problem's row only.
+            item.solvedText.transform.SetParent(item.solvedRT, false);
         }
     }
 

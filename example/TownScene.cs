@@ -479,6 +479,7 @@ public static class TownScene
         foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
         {
             item.crosses = Enumerable.Range(1, 3).Select(i => Child<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
+            item.solvedText.transform.SetParent(item.solvedRT, false);   // shown on a solved problem's row only
             // The problem's indicator: its five icons, and its arrow that plays one of its two clips.
             item.problemIndicator.icons = Enumerable.Range(1, 5).Select(i => EngineHost.CreateSceneObject<UIImage>("Icon " + i)).ToArray();
             foreach (UIImage icon in item.problemIndicator.icons)
