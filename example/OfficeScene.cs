@@ -105,6 +105,9 @@ public static class OfficeScene
                 contacts.tabControl = TabStrip(Under<UITabControl>(contacts, "tabControl"), 4);
                 TownScene.FriendPlans(contacts);
             }
+            // The friends topic's picker has its exit button, which backs out of the choice (the story's cancel).
+            SelectAquaintenceScreen friendPicker = root.characterInterviewController.scheduleActivityController.selectAcquaintenceScreen;
+            Under<Image>(friendPicker, "Friend Picker Exit Button").gameObject.AddComponent<Button>().onClick.AddListener(friendPicker.ExitButtonPressed);
             foreach (UICaseFile caseFile in root.GetComponentsInChildren<UICaseFile>(true))
             {
                 caseFile.tabControl = TabStrip(Under<UITabControl>(caseFile, "tabControl"), 2);
