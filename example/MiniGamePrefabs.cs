@@ -17,6 +17,20 @@ public static class MiniGamePrefabs
         EngineHost.RegisterPrefab("Pipe Problems Game", go =>
         {
             PipeProblems game = go.GetComponent<PipeProblems>();
+            // Drawn at the screen's scale, as Rotate'n'Fix is; the grid of pipes and the grid of buttons over it are five
+            // columns of cells laid out by their groups, with a column of caps on each side, one of them the pipe's end.
+            go.transform.localScale = Vector3.one * 0.01f;
+            foreach (Transform grid in new[] { game.grid, game.buttonsParent })
+            {
+                grid.gameObject.AddComponent<GridLayoutGroup>();
+                ((RectTransform)grid).sizeDelta = new Vector2(500f, 500f);
+            }
+            foreach (Transform ends in new[] { game.startPointGrid, game.endPointGrid })
+            {
+                ends.gameObject.AddComponent<GridLayoutGroup>();
+                ((RectTransform)ends).sizeDelta = new Vector2(100f, 500f);
+                ends.localPosition = new Vector3(ends == game.startPointGrid ? -300f : 300f, 0f, 0f);
+            }
             LocationScenes.Clips(game.gridAnimation, "Pipe Grid");
             LocationScenes.Clips(game.sectionButtonsAnimation, "Pipe Section Buttons");
             game.buttonTilePrefab.gameObject.AddComponent<Button>();
@@ -24,6 +38,17 @@ public static class MiniGamePrefabs
             game.cornerTilePrefab.connections = new[] { true, false, false, true };
             game.cornerTilePrefab.isCornerPiece = true;
             game.endPointPrefab.connections = new[] { false, false, true, false };
+            // The pipes skin draws each piece at each of its four turns with a picture named for the sides its pipe runs
+            // to (lit: "_correct"), as the wires skin does; the blank cells show none.
+            string[] sides = { "left", "up", "right", "down" };
+            foreach (RotateTile piece in new[] { game.straightTilePrefab, game.cornerTilePrefab, game.endPointPrefab })
+            {
+                RotateTile tile = piece;
+                string[] names = Enumerable.Range(0, 4).Select(turns => "pipe"
+                    + string.Concat(Enumerable.Range(0, 4).Where(side => tile.connections[(side + 4 - turns) % 4]).Select(side => "_" + sides[side]))).ToArray();
+                piece.skins = new[] { new RotateTile.TileSkin { skinName = "pipes", spriteNames = names } };
+                piece.image.collection.sprites = names.Distinct().SelectMany(name => new[] { name, name + "_correct" }).Select(name => new Sprite { name = name }).ToArray();
+            }
             game.cheatButtonPrefab.AddComponent<Button>();
             game.pipeButtons = Enumerable.Range(0, 3).Select(i => Child(go, "Pipe Button " + (i + 1), typeof(Image), typeof(CanvasGroup), typeof(Button)).GetComponent<Button>()).ToArray();
             game.buttonPipeParents = game.pipeButtons.Select(button => Child(button.gameObject, "Pipes")).ToArray();
