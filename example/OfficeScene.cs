@@ -26,11 +26,14 @@ public static class OfficeScene
                 bubble.nameIdentifier = bubble.name.Split(' ')[0];
                 bubble.gameObject.SetActive(false);
             }
-            // The choice buttons are UI elements (the problem game's pointer reads a button's rect).
+            // The choice buttons are UI elements in a column (the problem game's pointer reads a button's rect), each
+            // drawn where it stands.
+            conversation.choiceBubble.gameObject.AddComponent<VerticalLayoutGroup>();
             conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
             foreach (UIChoiceButton button in conversation.choiceBubble.buttons)
             {
-                button.gameObject.AddComponent<RectTransform>();
+                button.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 80f);
+                button.gameObject.AddComponent<Image>().sprite = new Sprite { name = "choice" };
             }
             // Its next button and its choice buttons take presses as a location's do.
             LocationScenes.ConversationPresses(conversation);
@@ -46,6 +49,10 @@ public static class OfficeScene
             slide.AddClip(slide.clip, slide.clip.name);
             // The case file's exit button, on the case file, closes it.
             OfficeProblemsController problemsController = root.characterInterviewController.problemsController;
+            // Kitty's pointer at the right answer after two strikes, hidden until it points.
+            UIPointer pointer = problemsController.problemGameController.pointer;
+            pointer.pointerRT.gameObject.AddComponent<Image>().sprite = new Sprite { name = "pointer" };
+            pointer.gameObject.SetActive(false);
             problemsController.caseFileExitButton.transform.SetParent(problemsController.caseFile.transform, false);
             problemsController.caseFileExitButton.AddComponent<Image>();
             problemsController.caseFileExitButton.AddComponent<Button>().onClick.AddListener(problemsController.CancelCaseFileSelection);
