@@ -212,6 +212,14 @@ public static class MiniGamePrefabs
             game.currentGuessLocations = Enumerable.Range(1, 3).Select(i => Child(game.guessesParent, "Guess Place " + i).transform).ToArray();
             game.previousGuessLocations = Enumerable.Range(1, 3).Select(i => Child(game.previousGuessesParent, "Last Guess Place " + i).transform).ToArray();
             game.lastGuessBackgrounds = game.previousGuessLocations.Select(place => Child(place.gameObject, "Result", typeof(Image)).GetComponent<Image>()).ToArray();
+            // A result's backing is tinted for the guess's symbol: grey wrong, yellow in the code but in another place, green right.
+            foreach (Image result in game.lastGuessBackgrounds)
+            {
+                result.sprite = new Sprite { name = "result" };
+            }
+            game.wrongColor = Color.grey;
+            game.partiallyRightColor = Color.yellow;
+            game.totallyRightColor = Color.green;
             game.lastGuessIcons = game.lastGuessBackgrounds.Select(result => Child(result.gameObject, "Icon", typeof(Image)).GetComponent<Image>()).ToArray();
             game.crosses = Enumerable.Range(1, 3).Select(i => Child(go, "Cross " + i, typeof(Image)).GetComponent<Image>()).ToArray();
             LocationScenes.Clips(game.animPlayer, "wheelEnter");

@@ -561,10 +561,25 @@ public static class Program
             {
                 int turn = Mathf.RoundToInt(go.transform.eulerAngles.z) % 360;
                 Vector2 at = ScreenPoint(go);
+                Color tint = image != null && image.isActiveAndEnabled ? image.color : sprite.color;
                 Console.WriteLine("  image " + go.name + ": " + picture.name + (turn == 0 ? string.Empty : " turned " + turn)
+                    + (tint == Color.white ? string.Empty : " tinted " + ColourName(tint))
                     + "  at " + at.x.ToString("0", CultureInfo.InvariantCulture) + " " + at.y.ToString("0", CultureInfo.InvariantCulture));
             }
         }
+    }
+
+    // A tint as the player reads it: the engine's named colour that it is, else its red, green and blue in hex.
+    static string ColourName(Color c)
+    {
+        foreach (PropertyInfo named in typeof(Color).GetProperties(BindingFlags.Public | BindingFlags.Static).Where(p => p.PropertyType == typeof(Color)))
+        {
+            if ((Color)named.GetValue(null) == c)
+            {
+                return named.Name;
+            }
+        }
+        return "#" + string.Concat(new[] { c.r, c.g, c.b }.Select(v => Mathf.RoundToInt(v * 255f).ToString("X2")));
     }
 
     public static void Click(string text)
