@@ -131,6 +131,36 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
 
+        // The partner's compromise slots filled since the office booked the intervention (an advice of their own in each):
+        // the client lets it wait, with no compromise (the partner's case file would have no row for the new advice).
+        [Fact]
+        public void AnInterventionWithThePartnersCompromiseSlotsFullEndsWithoutACompromise()
+        {
+            Character client = couple.character1;
+            Character partner = couple.character2;
+            CharacterRelationship relationship = client.Relationships.GetRelationshipWithCharacter(partner.GetCharacterID());
+            CharacterOpinion opinion = OpinionHelper.UpdateChoresOpinion(client, partner, relationship, -60f, Now);
+            client.Relationships.problems.AddNewProblem(opinion, client.Relationships.loveScore, relationship.level, Now)
+                .ActionTaken(CharacterProblem.ProblemActionType.SpeakWithOtherCharacter, client.Relationships.loveScore, relationship.level, Now);
+            GameWorld.GameState.plannedEvents.Add(new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = partner.GetCharacterID(),
+                specificDate = Now, locationKey = LocationHelper.GetHouseKeyForCharacter(client), eventType = PlannedEventType.PartnerIntervention });
+            while (partner.GetAvailableCompromiseSlots() > 0)
+            {
+                Advice own = ProblemHelper.GetAdviceForProblem(partner, partner, partner.Relationships.PartnerRelationship.opinions.UpdateOpinion(partner, "domestic", OpinionType.Chores, -10f, Now));
+                own.startDate = Now;
+                own.endDate = Now.AddDays(3);
+                partner.State.adviceTracking.currentAdviceList.Add(own);
+            }
+            int advice = partner.State.adviceTracking.currentAdviceList.size;
+
+            FromTown(LocationHelper.GetHouseBuildingForCharacter(client));
+            PlayUntil("Kittyville", PlayMiniGames);
+
+            Assert.DoesNotContain("compromise", gamesPlayed);
+            Assert.Equal(advice, partner.State.adviceTracking.currentAdviceList.size);
+            Assert.Empty(exceptions);
+        }
+
         [Fact]
         public void AnEventAtTheCouplesHouseTakesPlaceInTheirFurnishedHouse()
         {
