@@ -17,20 +17,8 @@ public static class MiniGamePrefabs
         EngineHost.RegisterPrefab("Pipe Problems Game", go =>
         {
             PipeProblems game = go.GetComponent<PipeProblems>();
-            // Drawn at the screen's scale, as Rotate'n'Fix is; the grid of pipes and the grid of buttons over it are five
-            // columns of cells laid out by their groups, with a column of caps on each side, one of them the pipe's end.
-            go.transform.localScale = Vector3.one * 0.01f;
-            foreach (Transform grid in new[] { game.grid, game.buttonsParent })
-            {
-                grid.gameObject.AddComponent<GridLayoutGroup>();
-                ((RectTransform)grid).sizeDelta = new Vector2(500f, 500f);
-            }
-            foreach (Transform ends in new[] { game.startPointGrid, game.endPointGrid })
-            {
-                ends.gameObject.AddComponent<GridLayoutGroup>();
-                ((RectTransform)ends).sizeDelta = new Vector2(100f, 500f);
-                ends.localPosition = new Vector3(ends == game.startPointGrid ? -300f : 300f, 0f, 0f);
-            }
+            // Its grids of pipes and buttons and the pipe's ends, as Rotate'n'Fix's.
+            PieceGrids(go, game.grid, game.buttonsParent, game.startPointGrid, game.endPointGrid);
             LocationScenes.Clips(game.gridAnimation, "Pipe Grid");
             LocationScenes.Clips(game.sectionButtonsAnimation, "Pipe Section Buttons");
             game.buttonTilePrefab.gameObject.AddComponent<Button>();
@@ -295,21 +283,7 @@ public static class MiniGamePrefabs
         EngineHost.RegisterPrefab("Rotate'n'Fix Game", go =>
         {
             RotateNFix game = go.GetComponent<RotateNFix>();
-            // Drawn at the screen's scale, as its canvas is: a point a pixel, where the scene's camera shows a hundred
-            // pixels a unit.
-            go.transform.localScale = Vector3.one * 0.01f;
-            foreach (Transform grid in new[] { game.grid, game.buttonsParent })
-            {
-                grid.gameObject.AddComponent<GridLayoutGroup>();
-                ((RectTransform)grid).sizeDelta = new Vector2(500f, 500f);
-            }
-            // The wire's two ends: a column of five caps on each side of the grid, one of them its end.
-            foreach (Transform ends in new[] { game.startPointGrid, game.endPointGrid })
-            {
-                ends.gameObject.AddComponent<GridLayoutGroup>();
-                ((RectTransform)ends).sizeDelta = new Vector2(100f, 500f);
-                ends.localPosition = new Vector3(ends == game.startPointGrid ? -300f : 300f, 0f, 0f);
-            }
+            PieceGrids(go, game.grid, game.buttonsParent, game.startPointGrid, game.endPointGrid);
             RotateTile button = game.buttonTilePrefab;
             button.name = "Wire Button";
             button.gameObject.AddComponent<Image>();
@@ -487,6 +461,25 @@ public static class MiniGamePrefabs
         UICharacterVisuals figure = go.GetComponent<UICharacterVisuals>();
         Program.Figure(figure);
         return figure;
+    }
+
+    // A grid of pieces drawn at the screen's scale, as its canvas is (a point a pixel, where the scene's camera shows a
+    // hundred pixels a unit): the grid of pieces and the grid of buttons over it (five columns of cells each, laid out by
+    // their groups), and the line's two ends, a column of five caps on each side of the grid, one of them its end.
+    static void PieceGrids(GameObject go, Transform grid, Transform buttonsParent, Transform startPointGrid, Transform endPointGrid)
+    {
+        go.transform.localScale = Vector3.one * 0.01f;
+        foreach (Transform cells in new[] { grid, buttonsParent })
+        {
+            cells.gameObject.AddComponent<GridLayoutGroup>();
+            ((RectTransform)cells).sizeDelta = new Vector2(500f, 500f);
+        }
+        foreach (Transform ends in new[] { startPointGrid, endPointGrid })
+        {
+            ends.gameObject.AddComponent<GridLayoutGroup>();
+            ((RectTransform)ends).sizeDelta = new Vector2(100f, 500f);
+            ends.localPosition = new Vector3(ends == startPointGrid ? -300f : 300f, 0f, 0f);
+        }
     }
 
     static GameObject Child(GameObject parent, string name, params Type[] components)
