@@ -142,10 +142,12 @@ public static class LocationScenes
         EngineHost.RegisterPrefab("Gift Unlock", GiftUnlockPrefab, typeof(RectTransform), typeof(GiftUnlock));
     }
 
-    // What the player presses in a conversation: the next button reads on, each choice is a button that answers it.
+    // What the player presses in a conversation: the next button reads on (hidden until a held line shows it), each
+    // choice is a button that answers it.
     public static void ConversationPresses(SceneConversationHandler conversation)
     {
         conversation.conversationTools.nextButton.onClick.AddListener(conversation.conversationTools.NextButtonPressed);
+        conversation.conversationTools.nextButton.gameObject.SetActive(false);
         UIChoiceBubble bubble = conversation.choiceBubble;
         UnityEngine.Events.UnityAction[] answers = { bubble.Button1Clicked, bubble.Button2Clicked, bubble.Button3Clicked, bubble.Button4Clicked, bubble.Button5Clicked, bubble.Button6Clicked };
         for (int i = 0; i < answers.Length; i++)
