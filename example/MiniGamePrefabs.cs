@@ -61,6 +61,12 @@ public static class MiniGamePrefabs
             phone.phoneButtons[11].onClick.AddListener(phone.Cancel);
             phone.cheatButton.onClick.AddListener(phone.Cheat);
         }, typeof(RectTransform), typeof(Phone));
+        // Find the item: its paid hint's button buys the hint (Cheat).
+        EngineHost.RegisterPrefab("Locate the Item Game", go =>
+        {
+            LocateTheItemGame game = go.GetComponent<LocateTheItemGame>();
+            game.cheatButton.onClick.AddListener(game.Cheat);
+        }, typeof(RectTransform), typeof(LocateTheItemGame));
         // Scratch the itch: the back's tiles (a button each, its cover, detail and frame), the game's show clip.
         EngineHost.RegisterPrefab("Treasure Hunt Game", go =>
         {
