@@ -284,9 +284,12 @@ public static class TownScene
         return row.gameObject;
     }
 
-    // A contacts page's friend row lists the plans with that friend and their totals: prefabs holding those rows' parts.
+    // A contacts page's partner row stands in the partner's part and its empty-list line in the list's (each shown on its
+    // own tabs); its friend row lists the plans with that friend and their totals: prefabs holding those rows' parts.
     public static void FriendPlans(UIContactsPage contacts)
     {
+        contacts.partnerItem.transform.SetParent(contacts.partnerRT, false);
+        contacts.emptyListText.transform.SetParent(contacts.friendsList.transform, false);
         contacts.plannedActivityInfoPrefab = EngineHost.CreatePrefab("Planned Activity", typeof(RectTransform), typeof(UIFriendsListPlannedActivityItem));
         contacts.plannedActivityTotalsPrefab = EngineHost.CreatePrefab("Planned Activity Totals", typeof(RectTransform), typeof(UIFriendsListActivityTotals));
         UIFriendsListStrikeUI strikes = contacts.plannedActivityTotalsPrefab.GetComponent<UIFriendsListActivityTotals>().strikes;
