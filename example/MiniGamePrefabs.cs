@@ -26,17 +26,8 @@ public static class MiniGamePrefabs
             game.cornerTilePrefab.connections = new[] { true, false, false, true };
             game.cornerTilePrefab.isCornerPiece = true;
             game.endPointPrefab.connections = new[] { false, false, true, false };
-            // The pipes skin draws each piece at each of its four turns with a picture named for the sides its pipe runs
-            // to (lit: "_correct"), as the wires skin does; the blank cells show none.
-            string[] sides = { "left", "up", "right", "down" };
-            foreach (RotateTile piece in new[] { game.straightTilePrefab, game.cornerTilePrefab, game.endPointPrefab })
-            {
-                RotateTile tile = piece;
-                string[] names = Enumerable.Range(0, 4).Select(turns => "pipe"
-                    + string.Concat(Enumerable.Range(0, 4).Where(side => tile.connections[(side + 4 - turns) % 4]).Select(side => "_" + sides[side]))).ToArray();
-                piece.skins = new[] { new RotateTile.TileSkin { skinName = "pipes", spriteNames = names } };
-                piece.image.collection.sprites = names.Distinct().SelectMany(name => new[] { name, name + "_correct" }).Select(name => new Sprite { name = name }).ToArray();
-            }
+            // Its pieces drawn as Rotate'n'Fix's wires are, each picture named for the sides its pipe runs to.
+            PieceSkin("pipes", "pipe", game.straightTilePrefab, game.cornerTilePrefab, game.endPointPrefab);
             game.cheatButtonPrefab.AddComponent<Button>();
             game.pipeButtons = Enumerable.Range(0, 3).Select(i => Child(go, "Pipe Button " + (i + 1), typeof(Image), typeof(CanvasGroup), typeof(Button)).GetComponent<Button>()).ToArray();
             game.buttonPipeParents = game.pipeButtons.Select(button => Child(button.gameObject, "Pipes")).ToArray();
@@ -304,18 +295,7 @@ public static class MiniGamePrefabs
             game.cornerTilePrefab.isCornerPiece = true;
             game.endPointPrefab.connections = new[] { false, false, true, false };
             game.blockerTilePrefab.canBeMoved = false;
-            // The wires skin draws each piece at each of its four turns with a picture named for the sides its wire runs
-            // to (lit: "_correct"), the blocker with one picture; the blank cells show none.
-            string[] sides = { "left", "up", "right", "down" };
-            foreach (RotateTile piece in new[] { game.straightTilePrefab, game.cornerTilePrefab, game.endPointPrefab, game.blockerTilePrefab })
-            {
-                RotateTile tile = piece;
-                string[] names = Enumerable.Range(0, 4).Select(turns => tile.canBeMoved
-                    ? "wire" + string.Concat(Enumerable.Range(0, 4).Where(side => tile.connections[(side + 4 - turns) % 4]).Select(side => "_" + sides[side]))
-                    : "blocker").ToArray();
-                piece.skins = new[] { new RotateTile.TileSkin { skinName = "wires", spriteNames = names } };
-                piece.image.collection.sprites = names.Distinct().SelectMany(name => new[] { name, name + "_correct" }).Select(name => new Sprite { name = name }).ToArray();
-            }
+            PieceSkin("wires", "wire", game.straightTilePrefab, game.cornerTilePrefab, game.endPointPrefab, game.blockerTilePrefab);
             Child(game.ratingBox, "Rating Yes", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.YesRatingPressed);
             Child(game.ratingBox, "Rating No", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.NoRatingPressed);
             game.cheatButtonPrefab.AddComponent<Button>();
@@ -485,6 +465,22 @@ public static class MiniGamePrefabs
             ends.gameObject.AddComponent<GridLayoutGroup>();
             ((RectTransform)ends).sizeDelta = new Vector2(100f, 500f);
             ends.localPosition = new Vector3(ends == startPointGrid ? -300f : 300f, 0f, 0f);
+        }
+    }
+
+    // A skin that draws each piece at each of its four turns with a picture named for the sides its line runs to (e.g.
+    // "wire_left_down"; lit: "_correct"), a piece that can't be moved (the blocker) with one picture; the blank cells
+    // show none.
+    static void PieceSkin(string skinName, string line, params RotateTile[] pieces)
+    {
+        string[] sides = { "left", "up", "right", "down" };
+        foreach (RotateTile piece in pieces)
+        {
+            string[] names = Enumerable.Range(0, 4).Select(turns => piece.canBeMoved
+                ? line + string.Concat(Enumerable.Range(0, 4).Where(side => piece.connections[(side + 4 - turns) % 4]).Select(side => "_" + sides[side]))
+                : "blocker").ToArray();
+            piece.skins = new[] { new RotateTile.TileSkin { skinName = skinName, spriteNames = names } };
+            piece.image.collection.sprites = names.Distinct().SelectMany(name => new[] { name, name + "_correct" }).Select(name => new Sprite { name = name }).ToArray();
         }
     }
 
