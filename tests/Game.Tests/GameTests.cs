@@ -81,6 +81,15 @@ namespace Game.Tests
             return couple;
         }
 
+        // One of the character's compromise slots taken by an advice of their own (chores, three days from now).
+        protected static void FillACompromiseSlot(Character character, DateTime now)
+        {
+            Advice advice = ProblemHelper.GetAdviceForProblem(character, character, character.Relationships.PartnerRelationship.opinions.UpdateOpinion(character, "domestic", OpinionType.Chores, -10f, now));
+            advice.startDate = now;
+            advice.endDate = now.AddDays(3);
+            character.State.adviceTracking.currentAdviceList.Add(advice);
+        }
+
         // The player, once a second: the mini-game's move where one waits for the player (its kitty hints stay up while
         // the player plays); else closes kitty's messages, continues from the results, reads on and answers (the choice
         // that choose picks, else the first); until the scene is the one expected.

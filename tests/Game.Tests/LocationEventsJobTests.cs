@@ -146,10 +146,7 @@ namespace Game.Tests
                 specificDate = Now, locationKey = LocationHelper.GetHouseKeyForCharacter(client), eventType = PlannedEventType.PartnerIntervention });
             while (partner.GetAvailableCompromiseSlots() > 0)
             {
-                Advice own = ProblemHelper.GetAdviceForProblem(partner, partner, partner.Relationships.PartnerRelationship.opinions.UpdateOpinion(partner, "domestic", OpinionType.Chores, -10f, Now));
-                own.startDate = Now;
-                own.endDate = Now.AddDays(3);
-                partner.State.adviceTracking.currentAdviceList.Add(own);
+                FillACompromiseSlot(partner, Now);
             }
             int advice = partner.State.adviceTracking.currentAdviceList.size;
 

@@ -115,14 +115,7 @@ namespace Game.Tests
         [Fact]
         public void AClientWithNoFreeCompromiseSlotIsNotOfferedACompromise()
         {
-            ClientWithHouseProblemPressedInOffice(client =>
-            {
-                DateTime now = GameWorld.GameTime.CurrentDateTime;
-                Advice advice = ProblemHelper.GetAdviceForProblem(client, client, client.Relationships.PartnerRelationship.opinions.UpdateOpinion(client, "domestic", OpinionType.Chores, -10f, now));
-                advice.startDate = now;
-                advice.endDate = now.AddDays(3);
-                client.State.adviceTracking.currentAdviceList.Add(advice);
-            });
+            ClientWithHouseProblemPressedInOffice(client => FillACompromiseSlot(client, GameWorld.GameTime.CurrentDateTime));
             UIChoiceBubble bubble = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
             Assert.Contains(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == "doNothing");
             Assert.DoesNotContain(bubble.buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == "compromise");
