@@ -167,6 +167,8 @@ public static class MiniGamePrefabs
             UIAccuracyMeter meter = game.accuracyMeter;
             meter.GetType().GetField("accuracyBars", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(meter, Enumerable.Range(1, 5).Select(i => Child(meter.gameObject, "Bar " + i, typeof(Image)).GetComponent<Image>()).ToArray());
+            // The meter sits in its holder, which the game hides until the jar is full and then slides in with the score.
+            meter.transform.SetParent(game.accuracyMeterHolder.transform, false);
             foreach (string clip in new[] { "mixer idle", "mixer" })
             {
                 game.jarTopAnimation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
