@@ -207,7 +207,14 @@ public static class LocationScenes
     // own results bar.
     public static void Compromise(CompromiseGame compromise, SceneLoveScoreController loveScores)
     {
-        compromise.golfMeter.barRT.sizeDelta = compromise.golfMeter.innerAreaRT.sizeDelta = new Vector2(600f, 40f);
+        CompromiseGameGolfMeter meter = compromise.golfMeter;
+        meter.barRT.sizeDelta = meter.innerAreaRT.sizeDelta = meter.redAreaRT.sizeDelta = new Vector2(600f, 40f);
+        // The meter's pictures: the bar, red under it all, the areas that the game sizes and centres on one place each
+        // round, and the indicator.
+        foreach (RectTransform part in new[] { meter.barRT, meter.redAreaRT, meter.orangeAreaRT, meter.yellowAreaRT, meter.greenAreaRT, meter.pinkAreaRT, meter.indicatorRT })
+        {
+            part.gameObject.AddComponent<UnityEngine.UI.Image>().sprite = new Sprite { name = part.name };
+        }
         compromise.miniGameResultsBar.pointImages = Enumerable.Range(1, 9).Select(i => Under<UnityEngine.UI.Image>(compromise.miniGameResultsBar, "Point " + i)).ToArray();
         Under<UnityEngine.UI.Image>(compromise, "Stop Button").gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(compromise.StopIndicatorPressed);
         compromise.cheatButton.AddComponent<UnityEngine.UI.Image>();
