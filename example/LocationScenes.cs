@@ -210,7 +210,9 @@ public static class LocationScenes
         CompromiseGameGolfMeter meter = compromise.golfMeter;
         meter.barRT.sizeDelta = meter.innerAreaRT.sizeDelta = meter.redAreaRT.sizeDelta = new Vector2(600f, 40f);
         // The meter's pictures: the bar, red under it all, the areas that the game sizes and centres on one place each
-        // round, and the indicator.
+        // round, and the indicator; the game draws on a canvas over the screen, its units the screen's (a location's
+        // camera would make them 150 times as wide).
+        compromise.gameObject.AddComponent<Canvas>();
         foreach (RectTransform part in new[] { meter.barRT, meter.redAreaRT, meter.orangeAreaRT, meter.yellowAreaRT, meter.greenAreaRT, meter.pinkAreaRT, meter.indicatorRT })
         {
             part.gameObject.AddComponent<UnityEngine.UI.Image>().sprite = new Sprite { name = part.name };
