@@ -175,15 +175,18 @@ public static class MiniGamePrefabs
             }
             game.cheatButtonPrefab.AddComponent<Button>();
         }, typeof(RectTransform), typeof(SmoothieMaker));
-        // The cups game: three cups in the cups' group (each a button that picks its cup), the intro's button, the cheat
-        // button.
+        // The cups game: three cups in the cups' group (each a picture and a button that picks its cup), the intro's
+        // button, the cheat button.
         EngineHost.RegisterPrefab("Shell Game", go =>
         {
             ShellGame game = go.GetComponent<ShellGame>();
+            // The game's canvas is drawn by the location's camera: a hundredth of a world unit a pixel.
+            go.transform.localScale = Vector3.one * 0.01f;
             game.cupsRTArray = Enumerable.Range(1, 3).Select(i => Child(game.cupsCanvasGroup.gameObject, "Cup " + i, typeof(Image), typeof(Button)).GetComponent<RectTransform>()).ToArray();
             UnityEngine.Events.UnityAction[] cupPressed = { game.Cup1Pressed, game.Cup2Pressed, game.Cup3Pressed };
             for (int i = 0; i < 3; i++)
             {
+                game.cupsRTArray[i].GetComponent<Image>().sprite = new Sprite { name = "cup" };
                 game.cupsRTArray[i].GetComponent<Button>().onClick.AddListener(cupPressed[i]);
             }
             game.fullscreenButton.onClick.AddListener(game.IntroButtonPressed);
