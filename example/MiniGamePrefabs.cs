@@ -233,15 +233,19 @@ public static class MiniGamePrefabs
             Child(game.buttonsCanvasGroup.gameObject, "Hit", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.HitButtonPressed);
             Child(game.buttonsCanvasGroup.gameObject, "Stand", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.StandButtonPressed);
         }, typeof(RectTransform), typeof(BlackjackGame));
-        // Customer feedback: the two rows of envelopes (in the envelopes' part), each row laid out by its group; the envelope (a button that
-        // picks it, its back, its front with the sprite's pivot, the card inside); the feedback bar (faded as a
-        // group) with a slot for each of the three rounds and a result with its point for each; the cheat button.
+        // Customer feedback: the two rows of envelopes (in the envelopes' part, the top row over the bottom one), each row
+        // laid out by its group; the envelope (a button that picks it, its back, its front with the sprite's pivot and its
+        // open and closed pictures, the card inside); the feedback bar (faded as a group) with a slot for each of the three
+        // rounds and a result with its point for each; the cheat button.
         EngineHost.RegisterPrefab("Customer Feedback Game", go =>
         {
             CustomerFeedbackGame game = go.GetComponent<CustomerFeedbackGame>();
+            // The game's canvas is drawn by the location's camera: a hundredth of a world unit a pixel.
+            go.transform.localScale = Vector3.one * 0.01f;
             foreach (RectTransform row in new[] { game.envelopeTopRowRT, game.envelopeBottomRowRT })
             {
                 row.SetParent(game.envelopesRT, false);
+                row.localPosition = new Vector3(0f, row == game.envelopeTopRowRT ? 100f : -100f, 0f);
                 row.gameObject.AddComponent<HorizontalLayoutGroup>();
             }
             CustomerFeedbackEnvelope envelope = game.envelopePrefab;
@@ -249,6 +253,7 @@ public static class MiniGamePrefabs
             envelope.gameObject.AddComponent<Image>();
             envelope.gameObject.AddComponent<Button>().onClick.AddListener(envelope.Selected);
             envelope.envelopeFrontImage.gameObject.AddComponent<UISpritePivot>();
+            envelope.envelopeFrontImage.collection.sprites = new[] { "open_envelope_top", "closed_envelope" }.Select(name => new Sprite { name = name }).ToArray();
             CustomerFeedbackBar bar = game.feedbackBar;
             bar.gameObject.AddComponent<CanvasGroup>();
             bar.feedbackBarSlotArray = Enumerable.Range(1, 3).Select(i => (RectTransform)Child(bar.gameObject, "Slot " + i).transform).ToArray();
