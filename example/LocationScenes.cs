@@ -180,7 +180,7 @@ public static class LocationScenes
 
     // The gift found at a place: the box (closed and open), the gift on its pivot, its name, its rarity's label (a
     // gradient for each of the three rarities) and stars, the glow and its rays, the button over the whole screen.
-    static void GiftUnlockPrefab(GameObject go)
+    public static void GiftUnlockPrefab(GameObject go)
     {
         GiftUnlock gift = go.GetComponent<GiftUnlock>();
         gift.rarityTextGradientArray = Enumerable.Range(1, 3).Select(i => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()).ToArray();

@@ -44,6 +44,11 @@ public static class WeeklyScenes
                 picture.leftCharacterVisuals = LocationScenes.AnimatedFigure(picture.leftCharacterVisuals);
                 picture.rightCharacterVisuals = LocationScenes.AnimatedFigure(picture.rightCharacterVisuals);
             });
+            // The gift unlock's sponsor: a figure whose expression changes.
+            WeeklyResultsGiftUnlock giftUnlock = results.GetComponent<WeeklyResultsGiftUnlock>();
+            giftUnlock.sponsorCharacter = LocationScenes.AnimatedFigure(giftUnlock.sponsorCharacter);
+            // and its gift's box, as a gift found at a place.
+            LocationScenes.GiftUnlockPrefab(giftUnlock.giftUnlock.gameObject);
             results.resultsBoard.itemPrefab.gameObject.AddComponent<RectTransform>();
             // The board's figures (coins, rep, xp) each show their value.
             foreach (GameObject info in new[] { results.resultsBoard.coinsInfoPrefab, results.resultsBoard.repInfoPrefab, results.resultsBoard.xpInfoPrefab })
