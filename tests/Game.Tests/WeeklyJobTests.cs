@@ -90,6 +90,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWeeksGiftOfEachRarityComesFromAPlaceTheTownHas()
+        {
+            // A town whose only place is the restaurant, the first place the shop offers: the gift that one, two or three
+            // missions unlock is one of the restaurant's.
+            NewGameFromConfig(SundayConfig);
+            GameWorld.GameState.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, "#location017", true);
+            RunToEndOfWeek();
+            WeeklyResultsGiftUnlock giftUnlock = Find<WeeklyResultsGiftUnlock>();
+            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            for (int missionsComplete = 1; missionsComplete <= 3; missionsComplete++)
+            {
+                typeof(WeeklyResultsGiftUnlock).GetMethod("ChooseGiftToUnlock", hidden).Invoke(giftUnlock, new object[] { missionsComplete });
+                Assert.Equal("#location017", typeof(WeeklyResultsGiftUnlock).GetField("giftLocation", hidden).GetValue(giftUnlock));
+            }
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void AWeekWithAnEngagementRaisesTheReputationOnTheBadge()
         {
             NewGameFromConfig(SundayConfig);
