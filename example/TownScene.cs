@@ -173,9 +173,12 @@ public static class TownScene
         tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
         tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
-        // The couple comparison's move-in button moves the chosen couple in (or opens the estate agency to build a house);
-        // the move-in screen's cancel button, shown while a house is picked, goes back.
+        // The couple comparison's move-in button moves the chosen couple in (or opens the estate agency to build a house),
+        // its back button (shown once a couple lives in town) goes back; the move-in screen's cancel button, shown while a
+        // house is picked, goes back.
         town.coupleComparisonScreen.moveInButton.onClick.AddListener(town.coupleComparisonScreen.MoveInButtonPressed);
+        GameObject comparisonBack = town.coupleComparisonScreen.backButton;
+        (comparisonBack.GetComponent<Button>() ?? comparisonBack.AddComponent<Button>()).onClick.AddListener(town.coupleComparisonScreen.BackButtonClicked);
         town.moveInScreen.cancelMoveInButton.onClick.AddListener(town.moveInScreen.CancelMoveInPressed);
         // The clock's main button (Kitty Towers, or the alert that blocks the clock) and its play button; the time skip's
         // overlay, hidden until a skip shows it, is a button that hurries it on or, at its end, goes on.
