@@ -97,7 +97,7 @@ public static class MiniGamePrefabs
             game.cheatButtonPrefab.AddComponent<Button>();
             // The lid takes the pointer: pressed, it is held and turns with the pointer; let go, it stops. It is drawn by its
             // picture, so its turn shows.
-            (game.jar.GetComponent<Image>() ?? game.jar.gameObject.AddComponent<Image>()).sprite = new Sprite { name = "lid" };
+            game.jar.gameObject.AddComponent<Image>().sprite = new Sprite { name = "lid" };
             UnityEngine.EventSystems.EventTrigger lid = game.jar.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
             lid.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerDown });
             lid.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerUp });

@@ -177,8 +177,7 @@ public static class TownScene
         // its back button (shown once a couple lives in town) goes back; the move-in screen's cancel button, shown while a
         // house is picked, goes back.
         town.coupleComparisonScreen.moveInButton.onClick.AddListener(town.coupleComparisonScreen.MoveInButtonPressed);
-        GameObject comparisonBack = town.coupleComparisonScreen.backButton;
-        (comparisonBack.GetComponent<Button>() ?? comparisonBack.AddComponent<Button>()).onClick.AddListener(town.coupleComparisonScreen.BackButtonClicked);
+        town.coupleComparisonScreen.backButton.AddComponent<Button>().onClick.AddListener(town.coupleComparisonScreen.BackButtonClicked);
         town.moveInScreen.cancelMoveInButton.onClick.AddListener(town.moveInScreen.CancelMoveInPressed);
         // The clock's main button (Kitty Towers, or the alert that blocks the clock) and its play button; the time skip's
         // overlay, hidden until a skip shows it, is a button that hurries it on or, at its end, goes on.
