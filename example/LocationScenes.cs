@@ -540,12 +540,14 @@ public static class LocationScenes
         game.topRowButtonArray = Enumerable.Range(1, 3).Select(i => DreamButton(game.itemLayoutTopRowRT, "Dream " + i)).ToArray();
         game.bottomRowButtonArray = Enumerable.Range(4, 2).Select(i => DreamButton(game.itemLayoutBottomRowRT, "Dream " + i)).ToArray();
         game.cheatButtonPrefab.AddComponent<UnityEngine.UI.Button>();
+        game.confirmButton.onClick.AddListener(game.ConfirmButtonPressed);
     }
 
     static DreamsGameButton DreamButton(Transform row, string name)
     {
         GameObject button = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(UIButtonStateController), typeof(DreamsGameButton));
         button.transform.SetParent(row, false);
+        button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(button.GetComponent<DreamsGameButton>().Selected);
         return button.GetComponent<DreamsGameButton>();
     }
 
