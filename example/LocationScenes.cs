@@ -532,7 +532,10 @@ public static class LocationScenes
     static void DreamsGamePrefab(GameObject go)
     {
         DreamsGame game = go.GetComponent<DreamsGame>();
+        // The game's canvas is drawn by the location's camera: a hundredth of a world unit a pixel.
+        go.transform.localScale = Vector3.one * 0.01f;
         game.cloudPrefab = EngineHost.CreatePrefab("Dream Cloud", typeof(RectTransform), typeof(DreamsGameCloudItem));
+        game.cloudPrefab.GetComponent<DreamsGameCloudItem>().iconImage.collection.sprites = DreamIcons();
         game.spawnPosMin = new Vector2(-300f, -700f);
         game.spawnPosMax = new Vector2(300f, -500f);
         game.endPositionY = 700f;
@@ -548,8 +551,13 @@ public static class LocationScenes
         GameObject button = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(UIButtonStateController), typeof(DreamsGameButton));
         button.transform.SetParent(row, false);
         button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(button.GetComponent<DreamsGameButton>().Selected);
+        button.GetComponent<DreamsGameButton>().iconImage.collection.sprites = DreamIcons();
         return button.GetComponent<DreamsGameButton>();
     }
+
+    // A blank picture for each dream the happy-ever-after talk offers (HappyEverAfterConversationController's topics).
+    static Sprite[] DreamIcons() => new[] { "trophy", "internal", "globe", "training", "breakthrough", "establish", "house", "money" }
+        .Select(name => new Sprite { name = "ambitions_" + name + "_icon" }).ToArray();
 
     // The fruit machine: three reels behind its window, each a wheel of reusable topic cells, and the lever that
     // spins them.

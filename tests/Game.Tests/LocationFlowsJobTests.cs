@@ -53,13 +53,14 @@ namespace Game.Tests
             if (dreams != null && dreams.uiParentRT.gameObject.activeInHierarchy && dreams.confirmButton.gameObject.activeInHierarchy)
             {
                 gamesPlayed.Add("dreams");
+                // A dream is picked and confirmed as a player clicks them.
                 if (dreams.confirmButton.interactable)
                 {
-                    Program.Run("call DreamsGame.ConfirmButtonPressed");
+                    Program.Run("click confirmButton");
                 }
                 else
                 {
-                    Array.Find(dreams.topRowButtonArray, button => button.gameObject.activeInHierarchy).Selected();
+                    Program.Run("click " + Array.Find(dreams.topRowButtonArray, button => button.gameObject.activeInHierarchy).name);
                 }
                 return true;
             }
