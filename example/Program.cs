@@ -562,8 +562,15 @@ public static class Program
                 int turn = Mathf.RoundToInt(go.transform.eulerAngles.z) % 360;
                 Vector2 at = ScreenPoint(go);
                 Color tint = image != null && image.isActiveAndEnabled ? image.color : sprite.color;
+                // Its size beside its like: the scales it is drawn at, the screen's hundredth aside (a cloud grown or shrunk).
+                float size = 1f;
+                for (Transform t = go.transform; t != null; t = t.parent)
+                {
+                    size *= Mathf.Approximately(t.localScale.x, 0.01f) ? 1f : Mathf.Abs(t.localScale.x);
+                }
                 Console.WriteLine("  image " + go.name + ": " + picture.name + (turn == 0 ? string.Empty : " turned " + turn)
                     + (tint == Color.white ? string.Empty : " tinted " + ColourName(tint))
+                    + (Mathf.Abs(size - 1f) < 0.01f ? string.Empty : " scaled " + size.ToString("0.##", CultureInfo.InvariantCulture))
                     + "  at " + at.x.ToString("0", CultureInfo.InvariantCulture) + " " + at.y.ToString("0", CultureInfo.InvariantCulture));
             }
         }
