@@ -550,9 +550,10 @@ public static class LocationScenes
     {
         GameObject button = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(UnityEngine.UI.Button), typeof(UIButtonStateController), typeof(DreamsGameButton));
         button.transform.SetParent(row, false);
-        button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(button.GetComponent<DreamsGameButton>().Selected);
-        button.GetComponent<DreamsGameButton>().iconImage.collection.sprites = DreamIcons();
-        return button.GetComponent<DreamsGameButton>();
+        DreamsGameButton dream = button.GetComponent<DreamsGameButton>();
+        button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(dream.Selected);
+        dream.iconImage.collection.sprites = DreamIcons();
+        return dream;
     }
 
     // A blank picture for each dream the happy-ever-after talk offers (HappyEverAfterConversationController's topics).
