@@ -110,6 +110,19 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
 
+        // A client with a success-3 job (an engineer) plays the compromise at difficulty 3, the table's last level: its
+        // normal and its paid weights are read, and the game opens with its Stop Button.
+        [Fact]
+        public void ACompromiseOpensForAClientWithASuccessThreeJob()
+        {
+            ClientWithHouseProblemPressedInOffice(client => client.Occupation.successLevel = 3);
+            Pick("compromise");
+            Program.Run("click Choice 1");
+            Program.Wait(1f);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<CompromiseGame>());
+            Assert.Empty(exceptions);
+        }
+
         // A client whose compromise slots are full (one slot before a partner level; a chores advice already in it) is not
         // offered a compromise for the house problem (the case file would have no row to show the new advice in).
         [Fact]
