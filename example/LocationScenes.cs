@@ -536,6 +536,8 @@ public static class LocationScenes
         go.transform.localScale = Vector3.one * 0.01f;
         game.cloudPrefab = EngineHost.CreatePrefab("Dream Cloud", typeof(RectTransform), typeof(DreamsGameCloudItem));
         game.cloudPrefab.GetComponent<DreamsGameCloudItem>().iconImage.collection.sprites = DreamIcons();
+        // A cloud the round doesn't resize keeps this, the default size: the largest/smallest rounds set only the others.
+        game.cloudPrefab.transform.localScale = Vector3.one * game.defaultCloudScale;
         game.spawnPosMin = new Vector2(-300f, -700f);
         game.spawnPosMax = new Vector2(300f, -500f);
         game.endPositionY = 700f;

@@ -14,6 +14,8 @@ namespace Game.Tests
     public class LocationFlowsJobTests : GameTests
     {
         private readonly HashSet<string> gamesPlayed = new HashSet<string>();
+        // The size a dream cloud is spawned at, before its round resizes it.
+        private float dreamCloudScale;
 
         public LocationFlowsJobTests() : base(11)
         {
@@ -53,6 +55,7 @@ namespace Game.Tests
             if (dreams != null && dreams.uiParentRT.gameObject.activeInHierarchy && dreams.confirmButton.gameObject.activeInHierarchy)
             {
                 gamesPlayed.Add("dreams");
+                dreamCloudScale = dreams.cloudPrefab.transform.localScale.x;
                 // A dream is picked and confirmed as a player clicks them.
                 if (dreams.confirmButton.interactable)
                 {
@@ -79,6 +82,8 @@ namespace Game.Tests
             PlayUntil("Kittyville", PlayMiniGames);
 
             Assert.Contains("dreams", gamesPlayed);
+            // A cloud that its round doesn't resize is smaller than the largest (1) and larger than the smallest (0.6).
+            Assert.Equal(0.8f, dreamCloudScale, 3);
             Assert.Equal(1, couple.character1.Relationships.PartnerRelationship.levelUpAttempts);
             Assert.Empty(exceptions);
         }
