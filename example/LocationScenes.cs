@@ -67,6 +67,10 @@ public static class LocationScenes
             root.friendConfrontationController.storyName = "friend confrontation";
             root.friendReconciliationController.storyName = "friend reconciliation";
             root.confrontationController.storyName = "confrontation";
+            // The save-relationship quiz's hint button shows while its answers do, with its price on it.
+            ConfrontationGame quiz = root.confrontationController.confrontationGame;
+            quiz.cheatButtonObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(quiz.Cheat);
+            quiz.cheatButtonCostText.transform.SetParent(quiz.cheatButtonObject.transform, false);
             root.partnerPersonalityController.storyName = "partner personality reveal";
             root.jobInterviewController.storyName = "job interview";
             // The interviewer's impression face plays its own clips.

@@ -366,13 +366,15 @@ public static class TownScene
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
         // The tap-to-continue button moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a
-        // button for each number of bottles and one that turns the offer down.
+        // button for each number of bottles, with its price on it, and one that turns the offer down.
         lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
         UIChoiceButton[] offers = { lobby.buyOne, lobby.buyTwo, lobby.buyThree, lobby.buyFour };
+        TMPro.TextMeshProUGUI[] prices = { lobby.buyOneCostText, lobby.buyTwoCostText, lobby.buyThreeCostText, lobby.buyFourCostText };
         for (int i = 0; i < offers.Length; i++)
         {
             int bottles = i + 1;
             offers[i].transform.SetParent(lobby.lovePotionOptions.transform, false);
+            prices[i].transform.SetParent(offers[i].transform, false);
             offers[i].gameObject.AddComponent<Button>().onClick.AddListener(() => lobby.PurchaseLovePotion(bottles));
         }
         Child<Button>(lobby.lovePotionOptions, "No Thanks").onClick.AddListener(() => lobby.PurchaseLovePotion(0));
@@ -475,6 +477,8 @@ public static class TownScene
     static void Profile(CharacterOverviewScreen profile)
     {
         profile.helpButton.onClick.AddListener(profile.HelpButtonPressed);
+        // The developers' readout (love scores, relationship levels as numbers) is not shown to the player.
+        profile.debugScreen.gameObject.SetActive(false);
         Child<Image>(profile, "Profile Back Button").gameObject.AddComponent<Button>().onClick.AddListener(profile.BackButtonPressed);
         Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
         Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");

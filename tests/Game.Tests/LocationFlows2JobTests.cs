@@ -15,6 +15,8 @@ namespace Game.Tests
     {
         private readonly HashSet<string> gamesPlayed = new HashSet<string>();
         private readonly List<string> logs = new List<string>();
+        // What the confrontation's hint cost when the player pressed it.
+        private uint hintPaid;
 
         public LocationFlows2JobTests() : base(11)
         {
@@ -40,6 +42,14 @@ namespace Game.Tests
             if (UnityEngine.Object.FindObjectOfType<ConfrontationGame>() != null)
             {
                 gamesPlayed.Add("confrontation");
+                // The first question's hint is bought with the host's click; the question is asked again.
+                if (hintPaid == 0 && GameObject.Find("cheatButtonObject") != null)
+                {
+                    uint coins = GameWorld.GameState.player.coins;
+                    Program.Run("click cheatButtonObject");
+                    Program.Wait(1f);
+                    hintPaid = coins - GameWorld.GameState.player.coins;
+                }
                 // The newest line printed that names one of the buttons on screen (other lines may come after it).
                 for (int i = logs.Count - 1; i >= 0; i--)
                 {
@@ -209,6 +219,7 @@ namespace Game.Tests
             GameState gameState = GameWorld.GameState;
             CharacterCouple couple = MoveCoupleIn(gameState);
             couple.character2.Relationships.SetLoveScore(-60);
+            gameState.player.coins = 100;
 
             GoToLocation(couple.character1, couple.character2, LocationSceneFlow.Confrontation);
             PlayUntil("Character Results", PlayFruitMachine, ChoiceToTake);
@@ -216,6 +227,7 @@ namespace Game.Tests
             PlayUntil("Kittyville", PlayFruitMachine, ChoiceToTake);
 
             Assert.Contains("confrontation", gamesPlayed);
+            Assert.Equal(15u, hintPaid);
             Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.totalRelationshipsSaved));
             Assert.Empty(exceptions);
         }

@@ -54,6 +54,8 @@ namespace Game.Tests
             Program.Run("call UIGameClock.KittyTowersButtonPressed");
             Program.Wait(3f);
             TalkToTheSalesman(2);
+            // The four-bottle offer, and so its price, is for a later love-juice level.
+            Assert.Null(GameObject.Find("buyFourCostText"));
             Program.Run("click buyTwo");
             Program.Wait(1f);
             Program.Run("click tapToContinueButton");
