@@ -660,11 +660,10 @@ public class ConfrontationGame : MonoBehaviour
 
                 if ( !ToolBox.StringCompare( newLocationKey, LocationHelper.outOfTownLocationKey ) )
                 {
-                    // These entries use the untranslated key plus a translated string without "the
-                    // ". The Contains check compares against display text, so it may not catch a
-                    // duplicate.
+                    // These entries are the translated string without "the ", so a place already
+                    // shown is looked up by that text.
                     if ( !scoredLocations.Contains( newLocationKey ) &&
-                         !currentDataset.Contains( newLocationKey ) )
+                         !currentDataset.Contains( GameText.GetString( newLocationKey ) ) )
                     {
                         currentDataset.Add( GameText.GetString( newLocationKey ) );
                         createdAnswerCount++;
