@@ -662,10 +662,11 @@ public class ConfrontationGame : MonoBehaviour
                 {
                     // These entries are the translated string without "the ", so a place already
                     // shown is looked up by that text.
+                    var newLocationName = GameText.GetString( newLocationKey );
                     if ( !scoredLocations.Contains( newLocationKey ) &&
-                         !currentDataset.Contains( GameText.GetString( newLocationKey ) ) )
+                         !currentDataset.Contains( newLocationName ) )
                     {
-                        currentDataset.Add( GameText.GetString( newLocationKey ) );
+                        currentDataset.Add( newLocationName );
                         createdAnswerCount++;
                     }
                 }
