@@ -331,8 +331,9 @@ public static class MiniGamePrefabs
     // Pachinko (the affair's new couple): a machine 4 units wide in world units, where its ball falls under the engine's
     // gravity. Its enter clip; the dropper sweeping along the top, the ball spawning under it, the drop button; the ball (a circle on a
     // body); the frame's walls and floor (bumpers); for each difficulty a board: six staggered rows of pegs (circles),
-    // five bins along the bottom (triggers: the easy board has three good ones, the medium two, the hard one) with
-    // separators (solid) between them; the peg's hit flash, the bonus coin, the cheat coin's clips, the cheat button.
+    // five bins along the bottom (triggers: the easy board has three good ones, the medium two, the hard one; each shows
+    // a heart, or a broken heart when it is bad, on a backing that lights) with separators (solid) between them; the pegs'
+    // and bins' pictures; the peg's hit flash, the bonus coin, the cheat coin's clips, the cheat button.
     static void PachinkoMachine(GameObject go)
     {
         PachinkoGame game = go.GetComponent<PachinkoGame>();
@@ -342,8 +343,10 @@ public static class MiniGamePrefabs
         game.dropperPosMinX = -1.6f;
         game.dropperPosMaxX = 1.6f;
         game.dropperMovementCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+        game.dropperObject.AddComponent<Image>().sprite = new Sprite { name = "dropper" };
         game.dropBallButton.name = "Drop Heart";
         game.dropBallButton.onClick.AddListener(game.DropButtonPressed);
+        game.ballObject.AddComponent<Image>().sprite = new Sprite { name = "ball" };
         game.ballObject.AddComponent<Rigidbody2D>();
         game.ballObject.AddComponent<CircleCollider2D>().radius = 0.12f;
         GameObject frame = Child(go, "Frame");
@@ -372,6 +375,7 @@ public static class MiniGamePrefabs
                 GameObject peg = Filled(board, "Peg " + (row + 1) + " " + (column + 1), typeof(UIImage), typeof(CircleCollider2D), typeof(PachinkoPeg));
                 peg.transform.localPosition = new Vector3(-1.6f + 0.8f * column + 0.4f * (row % 2), 1.6f - 0.6f * row, 0f);
                 peg.GetComponent<CircleCollider2D>().radius = 0.08f;
+                peg.GetComponent<UIImage>().collection.sprites = Sprites("peg_gold", "peg_static", "peg_rings_0", "peg_rings_1", "peg_rings_2");
                 UnityEngine.Object.DestroyImmediate(peg.GetComponent<PachinkoPeg>().game.gameObject);
                 peg.GetComponent<PachinkoPeg>().game = game;
             }
@@ -383,6 +387,10 @@ public static class MiniGamePrefabs
             area.isTrigger = true;
             area.points = Box(new Vector2(-1.98f + 0.8f * i, -2.6f), new Vector2(-1.22f + 0.8f * i, -2.2f));
             bin.isGoodBin = goodBins.Contains(i);
+            bin.iconImage.collection.sprites = Sprites("heart", "heart_broken");
+            bin.iconImage.sprite = bin.iconImage.collection.sprites[bin.isGoodBin ? 0 : 1];
+            bin.backingLightImage.collection.sprites = Sprites("face_back", "face_back_lit");
+            bin.iconImage.transform.localPosition = bin.backingLightImage.transform.localPosition = new Vector3(-1.6f + 0.8f * i, -2.4f, 0f);
             UnityEngine.Object.DestroyImmediate(bin.game.gameObject);
             bin.game = game;
         }
@@ -390,6 +398,12 @@ public static class MiniGamePrefabs
         {
             Solid(board, "Separator " + (i + 1), new Vector2(-2.02f + 0.8f * i, -2.6f), new Vector2(-1.98f + 0.8f * i, -1.9f), typeof(PachinkoBinSeparator));
         }
+    }
+
+    // Blank pictures of those names, as a sprite collection holds them.
+    static Sprite[] Sprites(params string[] names)
+    {
+        return names.Select(name => new Sprite { name = name }).ToArray();
     }
 
     // A part of the prefab holding those components, filled as the prefab holds it.

@@ -66,9 +66,15 @@ namespace Game.Tests
             PachinkoGame pachinko = UnityEngine.Object.FindObjectOfType<PachinkoGame>();
             if (pachinko != null && pachinko.canvasGroup.interactable && pachinko.dropBallButton.interactable)
             {
-                // The player drops the heart as the dropper passes (or continues after a lost round) and watches it fall.
+                // The player drops the heart as the dropper passes over a bin that shows a heart (or continues after a lost
+                // round) and watches it fall.
                 gamesPlayed.Add("pachinko");
                 bool drop = pachinko.dropBallText.text.StartsWith("Drop");
+                float target = pachinko.GetComponentsInChildren<PachinkoBin>().First(bin => bin.iconImage.sprite.name == "heart").iconImage.transform.position.x;
+                for (int frame = 0; drop && frame < 300 && Math.Abs(pachinko.dropperObject.transform.position.x - target) > 0.05f; frame++)
+                {
+                    EngineHost.Step(1f / 30f);
+                }
                 Program.Run("click Drop Heart");
                 for (int frame = 0; drop && frame < 300 && !pachinko.resultsText.gameObject.activeInHierarchy; frame++)
                 {

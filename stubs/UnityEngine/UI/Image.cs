@@ -7,8 +7,9 @@ namespace UnityEngine.UI
         // Pixels per unit of a canvas (Canvas.referencePixelsPerUnit), Unity's default of 100.
         const float ReferencePixelsPerUnit = 100f;
 
-        Sprite m_Sprite;
-        float m_FillAmount = 1f;
+        // Serialized, as Unity's are, so a copy of a game's own image (a UIImage) keeps them.
+        [SerializeField] Sprite m_Sprite;
+        [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite
         {
