@@ -72,7 +72,7 @@ public static class OfficeScene
             {
                 timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
                 timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
-                timeline.timelineJobAdvertPrefab = EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert));
+                timeline.timelineJobAdvertPrefab = TownScene.JobAdvert(EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert)).GetComponent<UISocialTimelineJobAdvert>()).gameObject;
                 timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
                 // A post's picture: its placeholder in the post, and the dish picture it shows.
                 timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));

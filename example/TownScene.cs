@@ -27,7 +27,7 @@ public static class TownScene
         {
             timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
             timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
-            timeline.timelineJobAdvertPrefab = EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert));
+            timeline.timelineJobAdvertPrefab = JobAdvert(EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert)).GetComponent<UISocialTimelineJobAdvert>()).gameObject;
             timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
             // A post's picture: its placeholder in the post, and the dish picture it shows.
             timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
@@ -252,7 +252,7 @@ public static class TownScene
         UILiveFeed feed = root.GetComponentInChildren<UILiveFeed>(true);
         SetField(feed, "timelinePostPrefab", FeedItem<UISocialTimelineCharacterPost>("Live Feed Post"));
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
-        SetField(feed, "timelineJobAdvertPrefab", FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert"));
+        SetField(feed, "timelineJobAdvertPrefab", JobAdvert(FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert")));
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
         // The feed's panel is 600 high, its clock messages take the top 80 of it and a post 120.
         feed.GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 600f);
@@ -281,6 +281,14 @@ public static class TownScene
     }
 
     // A friends list's row template: a prefab holding the row's parts, whose selection button chooses the row's character.
+    // A job advert (the recruitment centre's, in the feeds) shows its job's three stars and has its apply button.
+    public static UISocialTimelineJobAdvert JobAdvert(UISocialTimelineJobAdvert advert)
+    {
+        advert.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(advert, "Job Star " + star)).ToArray();
+        advert.applyForJobButton.onClick.AddListener(advert.JobButtonClicked);
+        return advert;
+    }
+
     public static GameObject FriendRow()
     {
         UIFriendsListItem row = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem)).GetComponent<UIFriendsListItem>();
