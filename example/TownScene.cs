@@ -66,6 +66,14 @@ public static class TownScene
         {
             resident.gameObject.AddComponent<Button>().onClick.AddListener(resident.Pressed);
         }
+        // Its buttons: move the couple or the place, upgrade, kick, info, demolish, and the empty house's applicants.
+        Field<Button>(popup, "moveButton").onClick.AddListener(popup.MoveCoupleButtonPressed);
+        Field<Button>(popup, "movePOIButton").onClick.AddListener(popup.MovePOIButtonPressed);
+        Field<Button>(popup, "upgradeButton").onClick.AddListener(popup.UpgradeHouseButtonPressed);
+        Field<Button>(popup, "kickButton").onClick.AddListener(popup.KickButtonPressed);
+        Field<Button>(popup, "infoButton").onClick.AddListener(popup.InfoButtonPressed);
+        popup.demolishButton.onClick.AddListener(popup.DemolishButtonPressed);
+        popup.emptyLocationApplicantsButton.onClick.AddListener(popup.ViewApplicantsButtonPressed);
         // Its empty-location note (the text's parent, shown or hidden) holds the text and the applicants button.
         Image empty = Child<Image>(popup, "Empty Location");
         popup.emptyLocationText.transform.SetParent(empty.transform, false);
