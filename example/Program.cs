@@ -365,6 +365,9 @@ public static class Program
         bio.bioBasics.jobStarImageArray = Parts<Image>(bio.bioBasics, "Job Star", 3);
         bio.bioLikes.hobbyTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioLikes, "Hobby", 3);
         bio.bioLikes.hobbyBackingImage = Parts<Image>(bio.bioLikes, "Hobby Backing", 3);
+        // The likes page's colour swatches are buttons that name the preferred colour in the bio's pop-up.
+        bio.bioLikes.eyePreferenceImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.EyeColourPreferenceClicked);
+        bio.bioLikes.hairPreferenceImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.HairColourPreferenceClicked);
         bio.bioHabits.hTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioHabits, "Habit", 2);
         bio.bioHabits.hBackingImage = Parts<Image>(bio.bioHabits, "Habit Backing", 2);
         bio.bioGuiltyPleasures.gpTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioGuiltyPleasures, "Guilty Pleasure", 3);

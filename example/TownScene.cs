@@ -288,7 +288,6 @@ public static class TownScene
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
     }
 
-    // A friends list's row template: a prefab holding the row's parts, whose selection button chooses the row's character.
     // A job advert (the recruitment centre's, in the feeds) shows its job's three stars and has its apply button.
     public static UISocialTimelineJobAdvert JobAdvert(UISocialTimelineJobAdvert advert)
     {
@@ -296,6 +295,8 @@ public static class TownScene
         advert.applyForJobButton.onClick.AddListener(advert.JobButtonClicked);
         return advert;
     }
+
+    // A friends list's row template: a prefab holding the row's parts, whose selection button chooses the row's character.
 
     public static GameObject FriendRow()
     {

@@ -155,6 +155,14 @@ namespace Game.Tests
             Program.Wait(3f);
             Assert.NotNull(state.GetBuilding(key));
             Assert.Equal(coins - PriceHelper.GetPrice(key + PriceHelper.COST_SUFFIX_STR), state.player.coins);
+
+            // The centre posts a job, as the simulation does; the feed shows the advert with its apply button.
+            Job job = new Job { id = state.GenerateID(), createdDate = GameWorld.GameTime.CurrentDateTime, activeTimeInDays = 3f, occupationKey = "#occupation002", shift = "day" };
+            job.postingCharacterId = state.GetPlaceOfInterestCharacter(key).GetCharacterID();
+            state.AddPotentialJob(job);
+            new GameSimulationPostJobAdEvent { job = job, dateTime = GameWorld.GameTime.CurrentDateTime }.ProcessEvent(state);
+            Program.Run("call UIGameClock.KittyfeedButtonPressed");
+            Assert.NotNull(GameObject.Find("applyForJobButton"));
             Assert.Empty(exceptions);
         }
 

@@ -35,6 +35,11 @@ namespace Game.Tests
             Program.Run("call UIPrivateMessages.ShowCharacterOverviewScreen");
             Assert.Equal(KittyvilleSceneFlow.CharacterOverview, town.CurrentScreenFlow);
             Assert.Equal(entries[0].CharacterID, state.client.GetCharacterID());
+            // Its likes page: a tap on the eye colour swatch names, in the bio's pop-up, the eye colour the character likes
+            // (a colour's name, not its table key).
+            Program.Run("click Tab 2 0");
+            Program.Run("click eyePreferenceImage 0");
+            Assert.Matches("^[a-z]+ eyes$", UnityEngine.Object.FindObjectsOfType<UIBio>().Single(bio => bio.popUpGroup.alpha > 0f).popUpText.text);
             Program.Run("call CharacterOverviewScreen.BackButtonPressed");
 
             // An entry's invite button opens the profile at its case file.
