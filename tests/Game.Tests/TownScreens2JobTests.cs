@@ -167,6 +167,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACoupleMovesIntoAnEmptyHouseFromTheirHousesPopUp()
+        {
+            GameState state = GameWorld.GameState;
+            // Moving house is unlocked (at level 5), and an empty house stands in the town.
+            state.player.progression.unlocked.Add("houseMove");
+            IntVector2 tile = state.map.GetAvailableMapLocations().ToList().Last();
+            Building empty = state.AddBuildingToKittyville(tile.x, tile.y, Vector2.one, BuildingType.House, "#house002", true);
+            Top.Instance.ChangeScene("Kittyville", true);
+            Program.Wait(10f);
+            KittyvilleSceneRoot reloaded = UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>();
+
+            // The couple's house pop-up's move button, then the empty house: the couple moves in.
+            Program.Run("click #house001(Clone)");
+            Program.Run("click moveButton");
+            Assert.Equal(KittyvilleSceneFlow.MoveIn, reloaded.CurrentScreenFlow);
+            Program.Run("click #house002(Clone)");
+            Program.Wait(5f);
+            Assert.Same(couple, empty.couple);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void TheMusicIsTurnedDownFromThePauseMenusOptions()
         {
             float volume = PlayerPrefs.GetFloat("MusicVolume", 1f);
