@@ -610,10 +610,7 @@ public static class Program
             return;
         }
         PointerEventData data = new PointerEventData(EventSystem.current);
-        foreach (IPointerClickHandler handler in go.GetComponents<IPointerClickHandler>())
-        {
-            handler.OnPointerClick(data);
-        }
+        Send<IPointerClickHandler>(go, h => h.OnPointerClick(data), false);
         // a tap on a map object: the scene's input presses and releases its scene button
         SceneButton sceneButton = go.GetComponent<SceneButton>();
         if (sceneButton != null)

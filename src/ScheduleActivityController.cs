@@ -473,21 +473,28 @@ public class ScheduleActivityController : MonoBehaviour
         int daysTillEvent = (int)(dateTime.Date - GameWorld.GameTime.CurrentDateTime.Date).TotalDays;
 
 		// Clears whatever holds the event hour on both schedules. Chores also get
-		// ActivityWasCancelled, so they count as cancelled rather than just moved.
+		// ActivityWasCancelled, so they count as cancelled rather than just moved. The hour is
+		// already empty when the plan removed above held it (the same weekday and hour).
 		ScheduleDay existingPlansDay = client.schedule.GetDayByDate(dateTime.Date);
         ScheduleActivity activityToRemove = existingPlansDay.GetScheduleActivityForHour(dateTime.Hour);
-        existingPlansDay.RemoveAndResolveActivity(activityToRemove, dateTime.Hour);
-        if (activityToRemove.scheduleType == ScheduleActivityType.Chores)
+        if (activityToRemove != null)
         {
-            existingPlansDay.ActivityWasCancelled(activityToRemove);
+            existingPlansDay.RemoveAndResolveActivity(activityToRemove, dateTime.Hour);
+            if (activityToRemove.scheduleType == ScheduleActivityType.Chores)
+            {
+                existingPlansDay.ActivityWasCancelled(activityToRemove);
+            }
         }
 
 		ScheduleDay currentFriendsDay = chosenCharacter.schedule.GetDayByDate(dateTime.Date);
 		activityToRemove = currentFriendsDay.GetScheduleActivityForHour(dateTime.Hour);
-		currentFriendsDay.RemoveAndResolveActivity(activityToRemove, dateTime.Hour);
-        if (activityToRemove.scheduleType == ScheduleActivityType.Chores)
+        if (activityToRemove != null)
         {
-            currentFriendsDay.ActivityWasCancelled(activityToRemove);
+            currentFriendsDay.RemoveAndResolveActivity(activityToRemove, dateTime.Hour);
+            if (activityToRemove.scheduleType == ScheduleActivityType.Chores)
+            {
+                currentFriendsDay.ActivityWasCancelled(activityToRemove);
+            }
         }
 
         // Clears other clashes on that day for both characters, keeping activities they were

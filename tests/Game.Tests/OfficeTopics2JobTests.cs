@@ -68,6 +68,26 @@ namespace Game.Tests
             Assert.Equal(18, plan.hour);
             Assert.Equal(GameWorld.GameTime.CurrentDateTime.AddDays(1).DayOfWeek, plan.dayOfWeek);
             Assert.Contains(GameWorld.GameState.plannedEvents, e => e.eventType == PlannedEventType.MakeFriends && e.otherCharacterID == acquaintance.GetCharacterID());
+
+            // The visit ends; their meeting takes place and makes them friends (set up here).
+            Program.Run("call UIChoiceBubble.Button1Clicked");
+            Program.Wait(10f);
+            GameWorld.GameState.plannedEvents.Remove(GameWorld.GameState.plannedEvents.ToList().Single(e => e.eventType == PlannedEventType.MakeFriends));
+            new CharacterRelationshipUpdater().MakeFriends(GameWorld.GameState, client, acquaintance, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
+            // At the next visit, the friend and the same activity booked again at the same hour of the same day: the
+            // earlier plan gives way to the new one (its removal emptied that hour, which the booking then cleared).
+            ToOffice(client);
+            Pick("friends");
+            Program.Run("click Tab 2 2");
+            UnityEngine.Object.FindObjectsOfType<UIFriendsListItem>().First(i => i.GetComponentInParent<UIFriendsList>() != null).selectionButton.onClick.Invoke();
+            Program.Wait(3f);
+            Program.Run("call UIChoiceBubble.Button1Clicked");
+            Program.Wait(5f);
+            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 1");
+            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[18].Button.onClick.Invoke();
+            Program.Run("call UIScheduleDatePicker.ConfirmDate");
+            Program.Wait(5f);
+            Assert.Equal(18, Assert.Single(client.State.plannedActivities).hour);
             Assert.Empty(exceptions);
         }
         // An hour on that day when neither of the two shares an activity with someone else (booking over a shared
