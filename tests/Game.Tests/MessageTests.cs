@@ -125,6 +125,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AChoreReadsInItsPlainFormInTheFeedsPlansAndInItsIngFormInTheDirectory()
+        {
+            GameState gameState = NewGame();
+            Character character = MoveInCouple(gameState).character1;
+            // A chore as the schedule planner gives it: the activities table's chores row, the chore's key.
+            ScheduleActivity chores = new ScheduleActivity(10, 1) { scheduleType = ScheduleActivityType.Chores, associatedKey = "#chore002",
+                activityKey = SpreadsheetDatabase.Instance.GetTable("activities").GetRowWithColumnValue("Category", "chores").GetValueFromColumnIndex(0) };
+
+            // The feed's line for a put-off chore (as GetReplacedActivityPrefix fills it) and the directory's activity.
+            Assert.Equal("I will hoover later.", ActivityHelper.ReplaceActivityStringsInText("I will @activity_inf later.", chores.activityKey, chores.associatedKey));
+            Assert.Equal("hoovering", UICharacterActivity.GetActivityText(chores, character));
+        }
+
+        [Fact]
         public void ACancelledChoresPostStillToComeWhenTheGameSavesIsPostedInTheLoadedGame()
         {
             GameState gameState = NewGame();
