@@ -28,7 +28,9 @@ public class RelationshipThresholdMessage : PrivateSubjectActionMessage
         messageSendDateTime = dateTime;
 
         this.isPositiveMessage = isPositiveMessage;
-        relationshipScore = sender.Relationships.loveScore;
+        // The love score that crossed the threshold: the sender's for a next step, the subject's for a
+        // falling out (the partner sends that message about them).
+        relationshipScore = (isPositiveMessage ? sender : subject).Relationships.loveScore;
         relationshipLevel = sender.Relationships.GetRelationshipWithCharacter(subjectCharacterID).level;
     }
 

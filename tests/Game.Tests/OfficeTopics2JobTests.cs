@@ -126,6 +126,29 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
         [Fact]
+        public void ASaveIsBookedAtHomeFromTheFallingOutMessage()
+        {
+            Character client = NewGameWithClient();
+            Character partner = GameWorld.GameState.GetCharacterByID(client.Relationships.partnerID);
+            // The partner's love has fallen to the bottom; the client writes that they keep falling out.
+            partner.Relationships.SetLoveScore(Thresholds.VeryBadLoveScore());
+            new CharacterRelationshipUpdater().SendRelationshipThresholdPM(client, partner, false, GameWorld.GameTime.CurrentDateTime);
+            ToOffice(client);
+            Pick("confrontation");
+            // The client's home, the day after tomorrow; the client answers as for a save, not a next step.
+            Program.Run("call UILocationPickerItem.Selected");
+            Program.Wait(3f);
+            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 2");
+            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[HourAlone(2, client, partner)].Button.onClick.Invoke();
+            Program.Run("call UIScheduleDatePicker.ConfirmDate");
+            Program.Wait(2f);
+
+            Assert.Contains("Thank you. I hope we can sort things out.", UnityEngine.Object.FindObjectsOfType<UISpeechBubble>().Select(bubble => bubble.speechText.text));
+            Assert.Single(GameWorld.GameState.plannedEvents, e => e.eventType == PlannedEventType.RelationshipDown && e.otherCharacterID == partner.GetCharacterID());
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void HypnotherapyWithTheRightSymbolsCuresTheBadHabit()
         {
             Character client = NewGameWithClient();
