@@ -255,7 +255,7 @@ public static class MiniGamePrefabs
             envelope.gameObject.AddComponent<Image>();
             envelope.gameObject.AddComponent<Button>().onClick.AddListener(envelope.Selected);
             envelope.envelopeFrontImage.gameObject.AddComponent<UISpritePivot>();
-            envelope.envelopeFrontImage.collection.sprites = new[] { "open_envelope_top", "closed_envelope" }.Select(name => new Sprite { name = name }).ToArray();
+            envelope.envelopeFrontImage.collection.sprites = Sprites("open_envelope_top", "closed_envelope");
             CustomerFeedbackBar bar = game.feedbackBar;
             bar.gameObject.AddComponent<CanvasGroup>();
             bar.feedbackBarSlotArray = Enumerable.Range(1, 3).Select(i => (RectTransform)Child(bar.gameObject, "Slot " + i).transform).ToArray();
@@ -451,8 +451,7 @@ public static class MiniGamePrefabs
         game.endZoneRT.localPosition = new Vector3(350f, 0f, 0f);
         game.overlayImageArray = Enumerable.Range(1, 8).Select(i => Child(go, "Overlay " + i, typeof(Image)).GetComponent<Image>()).ToArray();
         game.moveArrowRTArray = Enumerable.Range(1, 8).Select(i => Child(go, "Arrow " + i, typeof(Image)).GetComponent<RectTransform>()).ToArray();
-        game.gameSpriteCollection.sprites = new[] { "ice_tile", "ice_tile_broken", "ice_tile_1", "ice_tile_2", "ice_tile_3", "ice_cracked" }
-            .Select(name => new Sprite { name = name }).ToArray();
+        game.gameSpriteCollection.sprites = Sprites("ice_tile", "ice_tile_broken", "ice_tile_1", "ice_tile_2", "ice_tile_3", "ice_cracked");
         game.suspenseMusicController.suspenseMusicSoundGroup = "sfx_thinice_suspense";
         game.cheatButtonPrefab.AddComponent<Button>();
     }

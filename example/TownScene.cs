@@ -297,7 +297,6 @@ public static class TownScene
     }
 
     // A friends list's row template: a prefab holding the row's parts, whose selection button chooses the row's character.
-
     public static GameObject FriendRow()
     {
         UIFriendsListItem row = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem)).GetComponent<UIFriendsListItem>();
