@@ -52,16 +52,19 @@ namespace Game.Tests
             new CharacterRelationshipUpdater().MakeAcquaintances(GameWorld.GameState, client, acquaintance, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
             ToOffice(client);
             Pick("friends");
-            // The acquaintance's row's selection button in the contacts list, then the first activity, then tomorrow at 18:00.
-            UnityEngine.Object.FindObjectsOfType<UIFriendsListItem>().First(i => i.GetComponentInParent<UIFriendsList>() != null).selectionButton.onClick.Invoke();
-            Program.Wait(3f);
-            Program.Run("call UIChoiceBubble.Button1Clicked");
-            Program.Wait(5f);
-            UIScheduleDatePicker picker = UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>();
-            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 1");
-            picker.uiSchedulePage.uiSchedule.slots[18].Button.onClick.Invoke();
-            Program.Run("call UIScheduleDatePicker.ConfirmDate");
-            Program.Wait(5f);
+            // The row's selection button in the contacts list, then the first activity, then tomorrow at 18:00.
+            void BookTheFirstActivityTomorrowAt18()
+            {
+                UnityEngine.Object.FindObjectsOfType<UIFriendsListItem>().First(i => i.GetComponentInParent<UIFriendsList>() != null).selectionButton.onClick.Invoke();
+                Program.Wait(3f);
+                Program.Run("call UIChoiceBubble.Button1Clicked");
+                Program.Wait(5f);
+                Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 1");
+                UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[18].Button.onClick.Invoke();
+                Program.Run("call UIScheduleDatePicker.ConfirmDate");
+                Program.Wait(5f);
+            }
+            BookTheFirstActivityTomorrowAt18();
 
             PlannedActivity plan = Assert.Single(client.State.plannedActivities);
             Assert.Equal(acquaintance.GetCharacterID(), plan.otherCharacterID);
@@ -79,14 +82,7 @@ namespace Game.Tests
             ToOffice(client);
             Pick("friends");
             Program.Run("click Tab 2 2");
-            UnityEngine.Object.FindObjectsOfType<UIFriendsListItem>().First(i => i.GetComponentInParent<UIFriendsList>() != null).selectionButton.onClick.Invoke();
-            Program.Wait(3f);
-            Program.Run("call UIChoiceBubble.Button1Clicked");
-            Program.Wait(5f);
-            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 1");
-            UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[18].Button.onClick.Invoke();
-            Program.Run("call UIScheduleDatePicker.ConfirmDate");
-            Program.Wait(5f);
+            BookTheFirstActivityTomorrowAt18();
             Assert.Equal(18, Assert.Single(client.State.plannedActivities).hour);
             Assert.Empty(exceptions);
         }
