@@ -571,9 +571,9 @@ public class GameMap
             }
             obstacles.Clear();
 
-            // Abandoned buildings stand where the town's expansion reaches, so a grown town finds them.
+            // Abandoned buildings stand on the land that the town's first expansion takes in, so a grown town finds them.
             int placed = 0;
-            int townHalfSize = GetHalfSize(maxMapLevel);
+            int townHalfSize = GetHalfSize(2);
             int abandonedSize = obstacleSizes[obstacleSizes.Length - 1].x;
             for (int attempt = 0; attempt < 200 && placed < abandonedBuildingCount; attempt++)
             {
@@ -599,13 +599,16 @@ public class GameMap
 
     /// <summary>
     /// Obstacles go only on free land outside the starting town, and not beside a road, so no
-    /// road or building entrance is ever cut off.
+    /// road or building entrance is ever cut off. Small ones also keep off the ring of tiles around
+    /// the starting town; an abandoned building may stand on it, as that ring and the next are all
+    /// the first expansion takes in.
     /// </summary>
     private bool TryPlaceObstacle(IntVector2 position, int index)
     {
         IntVector2 obstacleSize = obstacleSizes[index];
-        int startMin = -GetHalfSize(1);
-        int startMax = GetHalfSize(1) - 1;
+        int margin = (index == obstacleSizes.Length - 1) ? 0 : 1;
+        int startMin = -GetHalfSize(1) - margin;
+        int startMax = GetHalfSize(1) - 1 + margin;
 
         for (int i = 0; i < obstacleSize.x; i++)
         {
@@ -617,7 +620,7 @@ public class GameMap
                 {
                     return false;
                 }
-                if (tile.x >= startMin - 1 && tile.x <= startMax + 1 && tile.y >= startMin - 1 && tile.y <= startMax + 1)
+                if (tile.x >= startMin && tile.x <= startMax && tile.y >= startMin && tile.y <= startMax)
                 {
                     return false;
                 }

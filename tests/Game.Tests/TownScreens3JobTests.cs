@@ -60,10 +60,8 @@ namespace Game.Tests
             Assert.Equal(coins - PriceHelper.GetPrice("#cost_demolish_obstacle"), state.player.coins);
             Assert.False(small.gameObject.activeInHierarchy);
 
-            // The town grown to its largest holds the abandoned buildings that the map scattered: a tap on one opens its
-            // screen; convert to a house and the confirm build the mansion on its tiles.
-            map.SetMapSizeToLevel(5, true);
-            Program.Wait(1f);
+            // The town grown a level holds the abandoned buildings that the map scattered: a tap on one opens its screen;
+            // convert to a house and the confirm build the mansion on its tiles.
             KittyvilleObstacle abandoned = ObstacleAt(o => o.isBuilding && map.IsPositionInBounds(o.GetComponent<IsoTools.IsoObject>().tilePositionXY));
             Assert.NotNull(abandoned);
             IntVector2 corner = (IntVector2)abandoned.GetComponent<IsoTools.IsoObject>().tilePositionXY;
