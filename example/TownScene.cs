@@ -535,8 +535,8 @@ public static class TownScene
 
     // The town's ground (KittyvilleGrassGen, found by its type) on the town's iso world: the fence templates, tiles with
     // their art (three looks for each of the two slopes), that it lays along the map's edges; the shade over the land
-    // outside the town; the obstacles on that land: three small ones (a rock, a tree, a bush) and the abandoned
-    // building (2 by 2 tiles), which can become the abandoned mansion or a mansion.
+    // outside the town; the obstacles on that land, each with its blank picture: three small ones (a rock, a tree, a
+    // bush) and the abandoned building (2 by 2 tiles), which can become the abandoned mansion or a mansion.
     static void Ground(KittyvilleSceneRoot town)
     {
         KittyvilleGrassGen ground = EngineHost.CreateSceneObject<KittyvilleGrassGen>("Ground");
@@ -555,7 +555,9 @@ public static class TownScene
         ground.obstaclePrefabs = new[] { "Rock", "Tree", "Bush", "Abandoned Building" }.Select(name =>
         {
             GameObject obstacle = EngineHost.CreatePrefab(name, typeof(IsoTools.IsoObject), typeof(SceneButton), typeof(KittyvilleObstacle));
-            new GameObject("Art", typeof(SpriteRenderer)).transform.SetParent(obstacle.transform, false);
+            GameObject art = new GameObject("Art", typeof(SpriteRenderer));
+            art.GetComponent<SpriteRenderer>().sprite = new Sprite { name = name };
+            art.transform.SetParent(obstacle.transform, false);
             return obstacle.GetComponent<IsoTools.IsoObject>();
         }).ToArray();
         KittyvilleObstacle abandoned = ground.obstaclePrefabs[3].GetComponent<KittyvilleObstacle>();
