@@ -120,7 +120,11 @@ namespace Game.Tests
             town.buildLocationScreen.cancelHouseButton.onClick.Invoke();
             town.Flow(KittyvilleSceneFlow.Kittyville);
 
-            // The house's pop-up's evict button and the evict button: the couple leaves the town.
+            // The house's pop-up's evict button, once no car is on the road, and the evict button: the couple leaves the town.
+            for (int i = 0; i < 600 && town.kittyvilleController.traffic.areCarsMoving; i++)
+            {
+                Program.Wait(1f);
+            }
             town.kittyvilleController.OpenBuildingIndicator(town.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(state.GetBuilding(LocationHelper.GetHouseKeyForCharacter(couple.character1))));
             Program.Run("call UILocationPopup.KickButtonPressed");
             Assert.Equal(KittyvilleSceneFlow.EvictCouple, town.CurrentScreenFlow);
