@@ -319,7 +319,8 @@ public static class TownScene
     // Kitty Towers' lobby (the town's, the office's): three client slots, each a button that chooses its client, with the
     // spot its speech bubble takes; its one speech bubble, which its conversation speaks through; the character that
     // stands in a slot (a character's rig, its animator and animation); the new-village button in its own panel, shown
-    // or hidden; the avatar info's five traits and a colour for each reputation level.
+    // or hidden, which opens kitty's question, and her pop-up's buttons that start a new town or keep this one; the
+    // avatar info's five traits and a colour for each reputation level.
     public static void Lobby(LobbyController lobby)
     {
         lobby.conversationTools.speechBubbles = new[] { lobby.speechBubble };
@@ -338,6 +339,9 @@ public static class TownScene
         lobby.characterPrefab = EngineHost.CreatePrefab("Lobby Character", typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
         LocationScenes.Rig(lobby.characterPrefab.GetComponent<CharacterVisuals>());
         lobby.newVillageButton.transform.SetParent(Child<RectTransform>(lobby, "New Village").transform, false);
+        lobby.newVillageButton.onClick.AddListener(lobby.NewVillageKittyMessage);
+        Wire(Child<Image>(lobby.newVillagePopupRT, "Start New Village").gameObject, lobby.StartNewVillage);
+        Wire(Child<Image>(lobby.newVillagePopupRT, "Cancel New Village").gameObject, lobby.CancelNewVillage);
         UIAvatarInfo avatar = lobby.avatarInfo;
         avatar.personality = Enumerable.Range(1, 5).Select(i => Under<UIImage>(avatar, "Trait " + i)).ToArray();
         avatar.personalityLabels = Enumerable.Range(1, 5).Select(i => Child<TMPro.TextMeshProUGUI>(avatar, "Trait Label " + i)).ToArray();

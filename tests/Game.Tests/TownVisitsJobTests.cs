@@ -36,6 +36,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADoneTownsLobbyStartsANewTownAndKittysMessagesNameTheOldOne()
+        {
+            // The town inspection passed (the end of the game): Kitty Towers' lobby offers a new town.
+            GameState state = GameWorld.GameState;
+            string oldTown = state.townName;
+            state.endGameScenarioComplete = true;
+            Program.Run("call UIGameClock.KittyTowersButtonPressed");
+            Program.Wait(3f);
+
+            // Its new-village button, kitty's two messages tapped on, her pop-up's start button: the weekly update's
+            // final messages name the town that is done.
+            foreach (string tap in new[] { "newVillageButton", "backgroundButton", "backgroundButton", "Start New Village" })
+            {
+                Program.Run("click " + tap);
+                Program.Wait(2f);
+            }
+            WeeklyResultsScreen results = null;
+            for (int second = 0; second < 40 && (results == null || !results.tapToContinueButton.gameObject.activeInHierarchy); second++)
+            {
+                Program.Wait(1f);
+                results = Object.FindObjectOfType<WeeklyResultsScreen>();
+            }
+            Assert.Equal(oldTown + " is all set, and its couples are happy.", results.kittyMessageHorizontalFinal.speechText.text);
+            Program.Run("click tapToContinueButton");
+            Program.Wait(2f);
+            Assert.Equal("Another town needs a matchmaker. Let us pack our bags!", results.kittyMessageHorizontalFinal.speechText.text);
+
+            // The last tap starts the new town, where kitty greets the player.
+            Program.Run("click tapToContinueButton");
+            Program.Wait(10f);
+            Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+            Assert.NotEqual(oldTown, GameWorld.GameState.townName);
+            Assert.Equal("A new town is waiting for you.", Object.FindObjectOfType<KittyvilleSceneRoot>().progressionScreen.kittySpeechBubble.speechText.text);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void APartnerChatAtTheHouseIsTakenFromTheHelpScreenToItsLocation()
         {
             GameState state = GameWorld.GameState;
