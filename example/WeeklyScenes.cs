@@ -26,6 +26,23 @@ public static class WeeklyScenes
             {
                 line.AddComponent<TMPro.TextMeshProUGUI>();
             }
+            // The tap to continue, shown once the credits end, goes on from them.
+            root.tapToContinue.gameObject.AddComponent<UnityEngine.UI.Image>();
+            root.tapToContinue.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(root.ContinuePressed);
+            // The figure that steps in beside the credits: a character's rig, its animator and animation.
+            GameObject figure = EngineHost.CreateSceneObject("Credits Character", typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
+            figure.transform.SetParent(credits.transform, false);
+            LocationScenes.Rig(figure.GetComponent<CharacterVisuals>());
+            credits.characterVisualsArray = new[] { figure.GetComponent<CharacterVisuals>() };
+            // The end of the game's backdrop: its two scrolling layers each recycle two chunks of scenery.
+            foreach (CreditsBackgroundScrollLayer layer in new[] { root.creditsBackground.foregroundScrollLayer, root.creditsBackground.backgroundScrollLayer })
+            {
+                layer.chunks = Enumerable.Range(1, 2).Select(i => new GameObject("Chunk " + i)).ToArray();
+                foreach (GameObject chunk in layer.chunks)
+                {
+                    chunk.transform.SetParent(layer.transform, false);
+                }
+            }
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
         EngineHost.RegisterScene("Weekly Update", scene =>

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -17,6 +18,7 @@ namespace Game.Tests
         private readonly HashSet<string> gamesPlayed = new HashSet<string>();
         private readonly List<string> logs = new List<string>();
         private readonly List<string> pachinkoResults = new List<string>();
+        private bool inspectorsRight;
 
         private static DateTime Now
         {
@@ -60,7 +62,7 @@ namespace Game.Tests
                 gamesPlayed.Add("residents");
                 UIChoiceButton[] buttons = picks.chooseCharacterRT.gameObject.activeInHierarchy ? picks.characterButtons : picks.coupleButtons;
                 string answer = logs.Last(line => buttons.Any(button => button.displayText.text.Contains(line.Split(" : ")[0]))).Split(" : ")[0];
-                Program.Run("click " + buttons.First(button => !button.displayText.text.Contains(answer)).name);
+                Program.Run("click " + buttons.First(button => button.displayText.text.Contains(answer) == inspectorsRight).name);
                 return true;
             }
             PachinkoGame pachinko = UnityEngine.Object.FindObjectOfType<PachinkoGame>();
@@ -244,8 +246,8 @@ namespace Game.Tests
             Assert.Equal("", store.GetStringVariableValue("levelUpGift", StoryVariableHelper.stringString));
             Assert.Empty(exceptions);
         }
-        [Fact]
-        public void KittyBooksTheTownInspectorsAndIsAssessedAgainAfterFailing()
+        // The town inspection that kitty books in the office, at the library this hour.
+        private static PlannedEvent BookTheInspection()
         {
             GameState state = GameWorld.GameState;
             Character kitty = state.kitty;
@@ -268,6 +270,14 @@ namespace Game.Tests
             Assert.Equal(Now.Date.AddHours(Now.Hour), inspection.specificDate);
             Assert.DoesNotContain(state.plannedEvents, e => e.eventType == PlannedEventType.OfficeAppointment);
             Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
+            return inspection;
+        }
+
+        [Fact]
+        public void KittyBooksTheTownInspectorsAndIsAssessedAgainAfterFailing()
+        {
+            GameState state = GameWorld.GameState;
+            PlannedEvent inspection = BookTheInspection();
 
             // The inspection, taken from the help screen at the library: the statistics questions answered with the first
             // answer, every resident picked wrong, so the town fails and the inspectors are booked to come back.
@@ -284,6 +294,44 @@ namespace Game.Tests
             Assert.True(again.specificDate.Date >= Now.Date.AddDays(4));
             Assert.Empty(exceptions);
         }
+        [Fact]
+        public void KittyPassesTheTownInspectionAndTheEndCreditsRollBackToTheDoneTown()
+        {
+            GameState state = GameWorld.GameState;
+            PlannedEvent inspection = BookTheInspection();
+
+            // The inspection answered right: each statistic as the inspector holds it, each resident the game names.
+            inspectorsRight = true;
+            Application.LogCallback onLog = (text, stackTrace, type) => logs.Add(text);
+            Application.logMessageReceived += onLog;
+            FromTown(state.GetBuilding(inspection.locationKey));
+            object stats = typeof(TownInspectionController).GetField("statsHandler", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(UnityEngine.Object.FindObjectOfType<TownInspectionController>());
+            FieldInfo answer = typeof(TownInspectionControllerBaseHandler).GetField("correctAnswer", BindingFlags.NonPublic | BindingFlags.Instance);
+            PlayUntil("Credits", PlayMiniGames, bubble => Math.Max(0, Array.FindIndex(bubble.buttons, button => (button.tag as string) == (string)answer.GetValue(stats))));
+            Application.logMessageReceived -= onLog;
+            Assert.False(state.hasFailedEndGameScenario);
+
+            // The end credits, the town's name on their leaving sign, roll to their tap to continue, back to the town, where
+            // kitty's congratulations end the game: the lobby offers a new town.
+            CreditsSceneRoot credits = UnityEngine.Object.FindObjectOfType<CreditsSceneRoot>();
+            Assert.True(credits.isEndOfGame);
+            Assert.Equal(state.townName, credits.creditsBackground.oldTownNameText.text);
+            for (int second = 0; second < 120 && !credits.tapToContinue.gameObject.activeInHierarchy; second++)
+            {
+                Program.Wait(1f);
+            }
+            Program.Run("click tapToContinue");
+            for (int second = 0; second < 30 && !state.endGameScenarioComplete; second++)
+            {
+                Program.Wait(1f);
+            }
+            Program.Wait(3f);
+            Assert.Equal("The town passed the inspection. What a result!", UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>().progressionScreen.kittySpeechBubble.speechText.text);
+            Assert.True(state.endGameScenarioComplete);
+            Assert.Empty(exceptions);
+        }
+
         // A couple from the applicants, moved into a new house on the first free tile.
         private static CharacterCouple MoveIn(GameState state)
         {

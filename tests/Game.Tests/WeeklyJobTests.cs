@@ -66,7 +66,7 @@ namespace Game.Tests
             Assert.Equal("Thanks for watching the credits!", credits.controller.thanksForPlayingText.text);
             Assert.True(credits.tapToContinue.gameObject.activeInHierarchy);
 
-            Run("call CreditsSceneRoot.ContinuePressed", "wait 10");
+            Run("click tapToContinue", "wait 10");
             Assert.Equal("Title Scene", SceneManager.GetActiveScene().name);
             Assert.Empty(exceptions);
         }
