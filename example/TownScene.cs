@@ -162,6 +162,17 @@ public static class TownScene
         }
         town.buildHouseScreen.confirmHouseButton = town.buildLocationScreen.confirmHouseButton = town.abandonedBuildingScreen.confirmBuildButton = confirm;
         town.buildHouseScreen.cancelHouseButton = town.buildLocationScreen.cancelHouseButton = town.abandonedBuildingScreen.cancelBuildButton = cancel;
+        // The abandoned building screen's choices (demolish, the landmark place, a house) and its cancel, in its content
+        // (hidden while the new building is placed on the old one's tiles).
+        AbandonedBuildingScreen abandoned = town.abandonedBuildingScreen;
+        foreach (UIChoiceButton choice in new[] { abandoned.demolishButton, abandoned.convertToPOIButton, abandoned.convertToHouseButton })
+        {
+            choice.transform.SetParent(abandoned.content.transform, false);
+        }
+        Wire(abandoned.demolishButton.gameObject, abandoned.DemolishButtonPressed);
+        Wire(abandoned.convertToPOIButton.gameObject, abandoned.ConvertToPOIButtonPressed);
+        Wire(abandoned.convertToHouseButton.gameObject, abandoned.ConvertToHouseButtonPressed);
+        Child<Image>(abandoned.content.transform, "Cancel Abandoned Button").gameObject.AddComponent<Button>().onClick.AddListener(abandoned.CancelButtonClicked);
         // The house and place screens' own cancel (shown while no tile is chosen, and between road rounds) leaves build mode.
         town.buildHouseScreen.cancelBuildingButton.onClick.AddListener(town.buildHouseScreen.CancelButtonPressed);
         town.buildLocationScreen.cancelBuildingButton.onClick.AddListener(town.buildLocationScreen.CancelBuilding);

@@ -68,7 +68,7 @@ namespace Game.Tests
             Tap(abandoned);
             Assert.Equal(KittyvilleSceneFlow.AbandonedBuilding, town.CurrentScreenFlow);
             Assert.Equal(PriceHelper.GetPrice("#cost_convert_mansion_to_house").ToString(), town.abandonedBuildingScreen.houseCostText.text);
-            Program.Run("call AbandonedBuildingScreen.ConvertToHouseButtonPressed");
+            Program.Run("click convertToHouseButton");
             coins = state.player.coins;
             town.abandonedBuildingScreen.confirmBuildButton.onClick.Invoke();
             Program.Wait(2f);
