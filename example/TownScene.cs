@@ -173,6 +173,9 @@ public static class TownScene
         Wire(abandoned.convertToPOIButton.gameObject, abandoned.ConvertToPOIButtonPressed);
         Wire(abandoned.convertToHouseButton.gameObject, abandoned.ConvertToHouseButtonPressed);
         Child<Image>(abandoned.content.transform, "Cancel Abandoned Button").gameObject.AddComponent<Button>().onClick.AddListener(abandoned.CancelButtonClicked);
+        // The demolish screen's confirm and cancel.
+        Wire(Child<Image>(town.demolishBuildingScreen, "Confirm Demolish").gameObject, town.demolishBuildingScreen.ConfirmButtonClicked);
+        Wire(Child<Image>(town.demolishBuildingScreen, "Cancel Demolish").gameObject, town.demolishBuildingScreen.CancelButtonClicked);
         // The house and place screens' own cancel (shown while no tile is chosen, and between road rounds) leaves build mode.
         town.buildHouseScreen.cancelBuildingButton.onClick.AddListener(town.buildHouseScreen.CancelButtonPressed);
         town.buildLocationScreen.cancelBuildingButton.onClick.AddListener(town.buildLocationScreen.CancelBuilding);

@@ -97,7 +97,7 @@ namespace Game.Tests
             Program.Run("call UILocationPopup.DemolishButtonPressed");
             Assert.Equal(KittyvilleSceneFlow.DemolishBuilding, town.CurrentScreenFlow);
             uint beforeDemolish = state.player.coins;
-            Program.Run("call DemolishBuildingScreen.ConfirmButtonClicked");
+            Program.Run("click Confirm Demolish");
             Program.Wait(2f);
             Assert.Null(state.GetBuilding(placed.spreadsheetKey));
             Assert.Equal(beforeDemolish + PriceHelper.GetPrice(placed.spreadsheetKey + PriceHelper.COST_SUFFIX_STR) / 2, state.player.coins);

@@ -54,7 +54,7 @@ namespace Game.Tests
             Tap(small);
             Assert.Equal(KittyvilleSceneFlow.DemolishBuilding, town.CurrentScreenFlow);
             coins = state.player.coins;
-            Program.Run("call DemolishBuildingScreen.ConfirmButtonClicked");
+            Program.Run("click Confirm Demolish");
             Program.Wait(2f);
             Assert.Null(map.GetObstacleAtPosition(tile));
             Assert.Equal(coins - PriceHelper.GetPrice("#cost_demolish_obstacle"), state.player.coins);
