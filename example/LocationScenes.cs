@@ -566,8 +566,8 @@ public static class LocationScenes
     static Sprite[] DreamIcons() => new[] { "trophy", "internal", "globe", "training", "breakthrough", "establish", "house", "money" }
         .Select(name => new Sprite { name = "ambitions_" + name + "_icon" }).ToArray();
 
-    // The fruit machine: three reels behind its window, each a wheel of reusable topic cells, and the lever that
-    // spins them.
+    // The fruit machine: three reels behind its window, each a wheel of reusable topic cells with its hold and nudge
+    // buttons, and the lever that spins them.
     static void FruitMachineReels(FruitMachine machine, Camera camera)
     {
         Transform window = Child(machine.gameObject, "Window").transform;
@@ -583,7 +583,8 @@ public static class LocationScenes
             wheel.panel = window;
             wheel.itemPrefab = cell;
             wheel.holdButton.gameObject.AddComponent<UnityEngine.UI.Image>();
-            wheel.holdButton.gameObject.AddComponent<UnityEngine.UI.Button>();
+            wheel.holdButton.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(wheel.HoldButtonPressed);
+            wheel.downButton.onClick.AddListener(wheel.MoveDown);
             machine.wheel[i] = reel.transform;
             machine.wheelClass[i] = wheel;
         }
@@ -591,6 +592,9 @@ public static class LocationScenes
         machine.buttonSelected = new int[3];
         machine.wheelStopInterval = new[] { 1f, 0.5f, 0.5f };
         machine.wheelStartVelocity = 10f;
+        // Its continue button (after the result) and its paid extra spin.
+        machine.continueButton.onClick.AddListener(machine.ContinueButtonPressed);
+        machine.cheatButton.onClick.AddListener(machine.CheatButtonPressed);
         // The lever is dragged through the scene's input, on the scene's camera.
         machine.lever.fruitMachine = machine;
         machine.lever.gameObject.AddComponent<Collider>();

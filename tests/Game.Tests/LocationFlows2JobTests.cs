@@ -86,7 +86,7 @@ namespace Game.Tests
             gamesPlayed.Add("fruit machine");
             if (machine.continueButton.gameObject.activeInHierarchy)
             {
-                Program.Run("call FruitMachine.ContinueButtonPressed");
+                machine.continueButton.onClick.Invoke();
             }
             else if (machine.lever.GetComponent<Collider>().enabled && machine.GetRemainingSpins() > 0)
             {
@@ -97,7 +97,7 @@ namespace Game.Tests
             else if (machine.GetRemainingSpins() == 0 && machine.GetRemainingNudges() > 0 && !machine.enabled)
             {
                 // The last spin's nudges: the first reel's nudge button.
-                machine.wheelClass[0].MoveDown();
+                machine.wheelClass[0].downButton.onClick.Invoke();
             }
             return true;
         }

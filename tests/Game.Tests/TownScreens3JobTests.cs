@@ -118,7 +118,7 @@ namespace Game.Tests
             ring.Pressed();
             Assert.Equal("2 owned", shop.detailsPage.amountOwnedText.text);
             coins = state.player.coins;
-            Program.Run("call UIGiftShopDetailsPage.SellOneButtonPressed");
+            Program.Run("click sellOneButton");
             Assert.Equal(coins + RewardHelper.GetReward("#sellTwoStarGift", 1), state.player.coins);
             Assert.Equal(1, state.player.gifts.ownedGiftsDict["#gift004"]);
             Assert.Equal("1 owned", shop.detailsPage.amountOwnedText.text);
