@@ -368,6 +368,18 @@ public static class Program
         // The likes page's colour swatches are buttons that name the preferred colour in the bio's pop-up.
         bio.bioLikes.eyePreferenceImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.EyeColourPreferenceClicked);
         bio.bioLikes.hairPreferenceImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.HairColourPreferenceClicked);
+        // So are the basics' shift, horoscope belief and vegetarian mark (the pop-up stands over its icon) and the five
+        // personality traits; the type reveal's button buys the reveal.
+        Child(bio.bioBasics.vegetarianBackingImage.gameObject, "Vegetarian Icon", typeof(Image));
+        bio.bioBasics.shiftBackingImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.ShiftButtonClicked);
+        bio.bioBasics.horoscopeBeliefBackingImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.HoroscopeBeliefButtonClicked);
+        bio.bioBasics.vegetarianBackingImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.VegetarianButtonClicked);
+        bio.bioPersonality.activeRelaxedImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.PersonalityARButtonClicked);
+        bio.bioPersonality.controlCarefreeImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.PersonalityCFButtonClicked);
+        bio.bioPersonality.introExtraImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.PersonalityIEButtonClicked);
+        bio.bioPersonality.oldNewImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.PersonalityONButtonClicked);
+        bio.bioPersonality.romSpicyImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.PersonalityRSButtonClicked);
+        bio.bioTypeReveal.revealButton.onClick.AddListener(bio.bioTypeReveal.RevealButtonPressed);
         bio.bioHabits.hTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioHabits, "Habit", 2);
         bio.bioHabits.hBackingImage = Parts<Image>(bio.bioHabits, "Habit Backing", 2);
         bio.bioGuiltyPleasures.gpTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioGuiltyPleasures, "Guilty Pleasure", 3);

@@ -28,6 +28,8 @@ public static class SalonScene
             UnityEngine.Object.DestroyImmediate(salon.bioPartnerBio.gameObject);
             salon.bioPartnerBio = bio.GetComponent<UIBio>();
             Program.Bio(salon.bioPartnerBio);
+            // The salon's own type reveal, whose button buys the reveal as the bio's does.
+            salon.bioTypeReveal.revealButton.onClick.AddListener(salon.bioTypeReveal.RevealButtonPressed);
             UIBioTabs tabs = bio.GetComponent<UIBioTabs>();
             tabs.tabControl.buttons = Enumerable.Range(1, 5).Select(i => Under(tabs.tabControl, "Tab " + i, typeof(Button)).GetComponent<Button>()).ToArray();
 

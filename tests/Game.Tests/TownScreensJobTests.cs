@@ -31,6 +31,8 @@ namespace Game.Tests
             Program.Run("call UISidebarDirectory.BackButtonPressed");
             UIDirectoryItem[] entries = UnityEngine.Object.FindObjectsOfType<UIDirectoryItem>();
             Assert.Equal(new[] { couple.character1.GetCharacterID(), couple.character2.GetCharacterID() }.OrderBy(id => id), entries.Select(e => e.CharacterID).OrderBy(id => id));
+            // (This one's type not yet known to the player.)
+            state.GetCharacterByID(entries[0].CharacterID).Personality.outerTypeRevealed = false;
             entries[0].PrivateMessageButtonPressed();
             Program.Run("call UIPrivateMessages.ShowCharacterOverviewScreen");
             Assert.Equal(KittyvilleSceneFlow.CharacterOverview, town.CurrentScreenFlow);
@@ -40,6 +42,12 @@ namespace Game.Tests
             Program.Run("click Tab 2 0");
             Program.Run("click eyePreferenceImage 0");
             Assert.Matches("^[a-z]+ eyes$", UnityEngine.Object.FindObjectsOfType<UIBio>().Single(bio => bio.popUpGroup.alpha > 0f).popUpText.text);
+            // Its type reveal's button buys the reveal of the character's type.
+            state.AddCoins(100, false);
+            uint coins = state.player.coins;
+            Program.Run("click revealButton 0");
+            Assert.True(state.client.Personality.outerTypeRevealed);
+            Assert.Equal(coins - PriceHelper.GetPrice("#cost_reveal_stereotype"), state.player.coins);
             Program.Run("call CharacterOverviewScreen.BackButtonPressed");
 
             // An entry's invite button opens the profile at its case file.
