@@ -32,6 +32,10 @@ public static class TownScene
             // A post's picture: its placeholder in the post, and the dish picture it shows.
             timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
             timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
+            // Its buttons that bring in the new posts, and page to newer or older ones.
+            timeline.refreshButton.onClick.AddListener(timeline.RefreshButtonPressed);
+            timeline.loadNewerPostsButton.onClick.AddListener(timeline.NewerPostsButtonPressed);
+            timeline.loadOlderPostsButton.onClick.AddListener(timeline.OlderPostsButtonPressed);
         }
         foreach (KittyvilleBuildingPrefabPair pair in root.GetComponentInChildren<KittyvilleBuildArea>(true).buildingPrefabPairs)
         {
@@ -74,6 +78,10 @@ public static class TownScene
         Field<Button>(popup, "infoButton").onClick.AddListener(popup.InfoButtonPressed);
         popup.demolishButton.onClick.AddListener(popup.DemolishButtonPressed);
         popup.emptyLocationApplicantsButton.onClick.AddListener(popup.ViewApplicantsButtonPressed);
+        // The salon's appointment button, and the page buttons through the residents at a place.
+        popup.appointmentButton.onClick.AddListener(popup.MakeAppointmentButtonPressed);
+        popup.pageUpButton.onClick.AddListener(popup.PageUp);
+        popup.pageDownButton.onClick.AddListener(popup.PageDown);
         // Its empty-location note (the text's parent, shown or hidden) holds the text and the applicants button.
         Image empty = Child<Image>(popup, "Empty Location");
         popup.emptyLocationText.transform.SetParent(empty.transform, false);
