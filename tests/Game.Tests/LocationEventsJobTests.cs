@@ -313,7 +313,7 @@ namespace Game.Tests
             Assert.False(state.hasFailedEndGameScenario);
 
             // The end credits, the town's name on their leaving sign, roll to their tap to continue, back to the town, where
-            // kitty's congratulations end the game: the lobby offers a new town.
+            // kitty's congratulations end the game (the lobby then offers a new town: TownVisitsJobTests).
             CreditsSceneRoot credits = UnityEngine.Object.FindObjectOfType<CreditsSceneRoot>();
             Assert.True(credits.isEndOfGame);
             Assert.Equal(state.townName, credits.creditsBackground.oldTownNameText.text);
