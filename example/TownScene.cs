@@ -180,7 +180,7 @@ public static class TownScene
         Wire(abandoned.demolishButton.gameObject, abandoned.DemolishButtonPressed);
         Wire(abandoned.convertToPOIButton.gameObject, abandoned.ConvertToPOIButtonPressed);
         Wire(abandoned.convertToHouseButton.gameObject, abandoned.ConvertToHouseButtonPressed);
-        Child<Image>(abandoned.content.transform, "Cancel Abandoned Button").gameObject.AddComponent<Button>().onClick.AddListener(abandoned.CancelButtonClicked);
+        Wire(Child<Image>(abandoned.content.transform, "Cancel Abandoned Button").gameObject, abandoned.CancelButtonClicked);
         // The demolish screen's confirm and cancel.
         Wire(Child<Image>(town.demolishBuildingScreen, "Confirm Demolish").gameObject, town.demolishBuildingScreen.ConfirmButtonClicked);
         Wire(Child<Image>(town.demolishBuildingScreen, "Cancel Demolish").gameObject, town.demolishBuildingScreen.CancelButtonClicked);
