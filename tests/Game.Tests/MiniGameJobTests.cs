@@ -123,7 +123,7 @@ namespace Game.Tests
         public void ALockedPhoneIsOpenedByTypingTheCodeThatTheCluesGive()
         {
             PartnerPanic("panic - open lock");
-            // The phone: the player types the code the clues spelt out and accepts it.
+            // The phone: the player types a wrong code first (one of three tries), then the code the clues spelt out.
             int entries = 0;
             PlayUntil("Kittyville", () =>
             {
@@ -134,14 +134,14 @@ namespace Game.Tests
                 }
                 foreach (int digit in phone.desiredSeries)
                 {
-                    Program.Run("click Phone Key " + digit);
+                    Program.Run("click Phone Key " + (entries == 0 ? (digit + 1) % 10 : digit));
                 }
                 Program.Run("click Phone Accept");
                 entries++;
                 return true;
             });
 
-            Assert.Equal(1, entries);
+            Assert.Equal(2, entries);
             Assert.Equal("panic - open lock", GameWorld.GameState.lastPanicScenario);
             AssertWonOnce();
             Assert.Empty(exceptions);
