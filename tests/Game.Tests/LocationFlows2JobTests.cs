@@ -42,13 +42,16 @@ namespace Game.Tests
             if (UnityEngine.Object.FindObjectOfType<ConfrontationGame>() != null)
             {
                 gamesPlayed.Add("confrontation");
-                // The first question's hint is bought with the host's click; the question is asked again.
+                // The first question's hint is bought with the host's click; another question is asked in its place.
                 if (hintPaid == 0 && GameObject.Find("cheatButtonObject") != null)
                 {
                     uint coins = GameWorld.GameState.player.coins;
+                    string asked = choice.titleText.text;
                     Program.Run("click cheatButtonObject");
                     Program.Wait(1f);
                     hintPaid = coins - GameWorld.GameState.player.coins;
+                    choice = UnityEngine.Object.FindObjectOfType<UIChoiceBubble>();
+                    Assert.NotEqual(asked, choice.titleText.text);
                 }
                 // The newest line printed that names one of the buttons on screen (other lines may come after it).
                 for (int i = logs.Count - 1; i >= 0; i--)
