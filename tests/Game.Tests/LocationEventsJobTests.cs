@@ -19,6 +19,8 @@ namespace Game.Tests
         private readonly List<string> logs = new List<string>();
         private readonly List<string> pachinkoResults = new List<string>();
         private bool inspectorsRight;
+        // What kitty said as each of the inspector's questions on residents was shown.
+        private readonly List<string> kittySaid = new List<string>();
 
         private static DateTime Now
         {
@@ -60,6 +62,7 @@ namespace Game.Tests
                 // The inspector's pick of residents: the game prints the answer's name as it sets the question; the player
                 // picks another.
                 gamesPlayed.Add("residents");
+                kittySaid.AddRange(UnityEngine.Object.FindObjectsOfType<KittyMessage>().Select(message => message.speechText.text));
                 UIChoiceButton[] buttons = picks.chooseCharacterRT.gameObject.activeInHierarchy ? picks.characterButtons : picks.coupleButtons;
                 string answer = logs.Last(line => buttons.Any(button => button.displayText.text.Contains(line.Split(" : ")[0]))).Split(" : ")[0];
                 Program.Run("click " + buttons.First(button => button.displayText.text.Contains(answer) == inspectorsRight).name);
@@ -284,10 +287,17 @@ namespace Game.Tests
             Application.LogCallback onLog = (text, stackTrace, type) => logs.Add(text);
             Application.logMessageReceived += onLog;
             FromTown(state.GetBuilding(inspection.locationKey));
+            // The town has too few residents for a question on their hobbies: the inspector's first is on a former one's.
+            object residents = typeof(TownInspectionController).GetField("residentsHandler", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(UnityEngine.Object.FindObjectOfType<TownInspectionController>());
+            BetterList<string> topics = (BetterList<string>)typeof(TownInspectionControllerBaseHandler).GetField("topics", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(residents);
+            topics.Remove("previousInterest");
+            topics.Add("previousInterest");
             PlayUntil("Kittyville", PlayMiniGames);
             Application.logMessageReceived -= onLog;
 
             Assert.Contains("residents", gamesPlayed);
+            Assert.Contains("Which former resident likes this?", kittySaid);
             Assert.True(state.hasFailedEndGameScenario);
             PlannedEvent again = Assert.Single(state.plannedEvents, e => e.eventType == PlannedEventType.TownInspection);
             Assert.Equal(inspection.locationKey, again.locationKey);
