@@ -75,7 +75,16 @@ namespace Game.Tests
             Assert.Equal(coins - PriceHelper.GetPrice(key + PriceHelper.COST_SUFFIX_STR), state.player.coins);
             Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
 
-            // Its pop-up's move button: the place goes to another free tile.
+            // Its pop-up's move button: with a resident there this hour, kitty says so; else the place goes to another free tile.
+            town.kittyvilleController.OpenBuildingIndicator(town.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(placed));
+            ScheduleActivity hour = couple.character1.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
+            string was = hour.location;
+            hour.location = placed.townKey;
+            Program.Run("call UILocationPopup.MovePOIButtonPressed");
+            Program.Wait(1f);
+            Assert.Contains("Someone is using this place right now.", UnityEngine.Object.FindObjectsOfType<KittyMessage>().Select(message => message.speechText.text));
+            hour.location = was;
+            Program.Run("call TopKittyMessage.ContinueButtonPressed");
             town.kittyvilleController.OpenBuildingIndicator(town.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(placed));
             Program.Run("call UILocationPopup.MovePOIButtonPressed");
             Assert.Equal(KittyvilleSceneFlow.MoveLocation, town.CurrentScreenFlow);
