@@ -195,6 +195,13 @@ public static class Program
             names.lastNameInput.onValueChanged.AddListener(text => names.InputBoxValueChanged());
             names.firstNameInput.onEndEdit.AddListener(names.CheckFirstName);
             names.lastNameInput.onEndEdit.AddListener(names.CheckSurname);
+            // Its birthday's day and month and its gender are steppers, an up and a down button each.
+            Child(names.gameObject, "Day Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeDayUp);
+            Child(names.gameObject, "Day Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeDayDown);
+            Child(names.gameObject, "Month Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeMonthUp);
+            Child(names.gameObject, "Month Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeMonthDown);
+            Child(names.gameObject, "Gender Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeGenderUp);
+            Child(names.gameObject, "Gender Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeGenderDown);
             // The town's figures drawn in the UI hold their image layers. The avatar screens' lists: ten type buttons on
             // each type screen, three looks to pick from, each button (and the quiz's two) with its tick; five segments on the personality
             // bar, five traits on the summary.
@@ -214,6 +221,16 @@ public static class Program
             CreateCharacterFlow avatar = root.GetComponentInChildren<CreateCharacterFlow>(true);
             avatar.nextButton.onClick.AddListener(avatar.NextScreen);
             avatar.backButton.onClick.AddListener(avatar.LastScreen);
+            // The likes screen's steppers: who the avatar likes, and the liked eye and hair colours.
+            CreateScreenGenderSex likes = avatar.screenGenderSex;
+            Child(likes.gameObject, "Likes Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.LikesUp);
+            Child(likes.gameObject, "Likes Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.LikesDown);
+            Child(likes.gameObject, "Eye Colour Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.EyeColourUp);
+            Child(likes.gameObject, "Eye Colour Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.EyeColourDown);
+            Child(likes.gameObject, "Hair Colour Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.HairColourUp);
+            Child(likes.gameObject, "Hair Colour Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.HairColourDown);
+            // The quiz's skip (shown when the avatar is edited) goes straight to the summary.
+            avatar.screenPersonalityStart.skipButton.onClick.AddListener(avatar.screenPersonalityStart.Skip);
             avatar.screenStereotype.stereotypeButtons = Items(avatar.screenStereotype, "Type", 10, choice);
             avatar.screenInnerType.stereotypeButtons = Items(avatar.screenInnerType, "Type", 10, choice);
             avatar.screenChoice.characterBody = Items<UICharacterVisuals>(avatar.screenChoice, "Look", 3, Figure);
