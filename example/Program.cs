@@ -100,8 +100,15 @@ public static class Program
             top.spriteMaker.currentRTex = new RenderTexture(512, 512, 24);
             top.spriteMaker.currentRTexAsTex2D = null;
             Loading(top.loadingScreen);
-            // The options screen's music, effects and voice volume steppers.
-            EngineHost.CreateSceneObject<UIAudioControl>("Audio Control").transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
+            // The options screen's music, effects and voice volume steppers, each an up and a down button beside its level.
+            UIAudioControl audio = EngineHost.CreateSceneObject<UIAudioControl>("Audio Control");
+            audio.transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
+            Child(audio.gameObject, "Music Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.MusicUp);
+            Child(audio.gameObject, "Music Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.MusicDown);
+            Child(audio.gameObject, "Sound Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.SfxUp);
+            Child(audio.gameObject, "Sound Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.SfxDown);
+            Child(audio.gameObject, "Voice Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.VoxUp);
+            Child(audio.gameObject, "Voice Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.VoxDown);
             // The pause button is a button that opens the pause menu.
             top.kittyPauseButton.gameObject.AddComponent<RectTransform>();
             top.kittyPauseButton.gameObject.AddComponent<Image>();
@@ -110,7 +117,7 @@ public static class Program
             // rating and the large-text toggle; the options' and the quit screen's back buttons return to the menu, the quit
             // screen's own button quits.
             PauseMenu pause = top.pauseMenu;
-            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton, pause.largeTextToggle })
+            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton, pause.largeTextToggle, pause.tipCategoryLabel })
             {
                 part.transform.SetParent(pause.pauseScreen.transform, false);
             }
@@ -124,6 +131,10 @@ public static class Program
             Child(pause.optionsScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.optionsScreen.BackToPauseMenu);
             Child(pause.quitGameScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.BackToPauseMenu);
             Child(pause.quitGameScreen.gameObject, "Quit Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.QuitGame);
+            // Kitty's tips on the pause menu: the next tip, and the tip category's up and down (all tips, or one category).
+            Child(pause.pauseScreen, "Next Tip", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.NextTip);
+            Child(pause.pauseScreen, "Tip Category Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.ChangeTipCategoryUp);
+            Child(pause.pauseScreen, "Tip Category Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.ChangeTipCategoryDown);
             // A tap anywhere behind kitty's message (its background button, shown while the message waits for one) reads on.
             top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
             TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");

@@ -208,9 +208,9 @@ namespace Game.Tests
 
             // The pause button opens the pause menu; its options screen's music stepper turns the music bus down a step
             // and keeps the volume; closing the menu goes back to the town.
-            Program.Run("call Top.ShowPauseMenu");
-            Program.Run("call PauseMenu.OptionsScreen");
-            Program.Run("call UIAudioControl.MusicDown");
+            Program.Run("click kittyPauseButton");
+            Program.Run("click Options Button");
+            Program.Run("click Music Down");
             Assert.Equal(volume - 0.1f, DarkTonic.MasterAudio.MasterAudio.GrabBusByName("MusicBus").volume, 3);
             Assert.Equal(volume - 0.1f, PlayerPrefs.GetFloat("MusicVolume", 1f), 3);
             Program.Run("call OptionsPauseScreen.BackToPauseMenu");
