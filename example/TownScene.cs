@@ -184,6 +184,9 @@ public static class TownScene
         // The demolish screen's confirm and cancel.
         Wire(Child<Image>(town.demolishBuildingScreen, "Confirm Demolish").gameObject, town.demolishBuildingScreen.ConfirmButtonClicked);
         Wire(Child<Image>(town.demolishBuildingScreen, "Cancel Demolish").gameObject, town.demolishBuildingScreen.CancelButtonClicked);
+        // The question box's confirm and cancel (a house's upgrade: "Upgrade", "Cancel").
+        Wire(Child<Image>(town.questionBoxScreen, "Confirm Question").gameObject, town.questionBoxScreen.ConfirmButtonClicked);
+        Wire(Child<Image>(town.questionBoxScreen, "Cancel Question").gameObject, town.questionBoxScreen.CancelButtonClicked);
         // The house and place screens' own cancel (shown while no tile is chosen, and between road rounds) leaves build mode.
         town.buildHouseScreen.cancelBuildingButton.onClick.AddListener(town.buildHouseScreen.CancelButtonPressed);
         town.buildLocationScreen.cancelBuildingButton.onClick.AddListener(town.buildLocationScreen.CancelBuilding);

@@ -75,5 +75,27 @@ namespace Game.Tests
             Assert.Equal(500u - PriceHelper.GetPrice(built.spreadsheetKey + PriceHelper.COST_SUFFIX_STR), state.player.coins);
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void TheStarterHouseIsUpgradedThroughTheQuestionBox()
+        {
+            GameState state = GameWorld.GameState;
+            state.player.progression.unlocked.AddRange(new[] { "houseUpgrade", "house tier 2" });
+            state.AddCoins(500, false);
+            Building house = state.map.buildings.ToList().First(b => b.couple == couple);
+
+            // The house's pop-up's upgrade button asks in the question box; its cancel goes back to the town, its confirm
+            // buys the bigger house.
+            Program.Run("click #house001(Clone)");
+            Program.Run("click upgradeButton");
+            Program.Run("click Cancel Question");
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+            Program.Run("click upgradeButton");
+            Program.Run("click Confirm Question");
+            Program.Wait(3f);
+            Assert.Equal("#house002", house.spreadsheetKey);
+            Assert.Equal(500u - LocationHelper.GetUpgradeCostForHouse("#house001"), state.player.coins);
+            Assert.Empty(exceptions);
+        }
     }
 }
