@@ -149,6 +149,8 @@ public class CreateCharacterFlow : KittyvilleScreenBase
                 }
                 break;
             case 1:
+                // Copies the name screen's gender first, which the likes screen reads.
+                FillPlayerDetails();
                 screenGenderSex.Populate();
                 SceneToolbox.SetActive(screenGenderSex.gameObject, true);
                 {

@@ -27,9 +27,10 @@ namespace Game.Tests
             const string next = "call CreateCharacterFlow.NextScreen";
             Run("call TitleSceneRoot.StartGame", "wait 20", tap, "wait 1", tap, "wait 1");
 
-            // The avatar: name and birthday (Feb 2), likes (green eyes), beliefs, outer and inner type, a look, the fifteen
-            // questions, the card.
-            Run("type firstNameInput anna", "type lastNameInput lee", "click Month Up", "click Day Up", next, "click Eye Colour Up", next,
+            // The avatar: name, birthday (Feb 2) and gender (a man), likes (men, green eyes), beliefs, outer and inner type, a
+            // look, the fifteen questions, the card.
+            Run("type firstNameInput anna", "type lastNameInput lee", "click Month Up", "click Day Up", "click Gender Up", next,
+                "click Likes Down", "click Eye Colour Up", next,
                 "call CreateScreenBeliefs.VegetarianNoPressed", "call CreateScreenBeliefs.HoroscopeNoPressed", next,
                 "call CreateScreenStereotype.SelectStereotype 2", next, "call CreateScreenInnerType.SelectStereotype 3", next,
                 "call CreateScreenChoice.SelectCharacter 0", next, next);
@@ -62,6 +63,7 @@ namespace Game.Tests
             Assert.Equal(2, player.avatar.outerTypeNumber);
             Assert.Equal(3, player.avatar.innerTypeNumber);
             Assert.Equal(new[] { 2, 2, 2 }, new[] { player.avatar.birthdayMonth, player.avatar.birthdayDay, player.avatar.Personality.eyeColourPreference });
+            Assert.Equal(LikesGender.Men, player.avatar.GetLikesGender());
             Assert.True(player.coins > 0);
 
             BuyTheFirstType();
