@@ -518,6 +518,8 @@ public class CreateCharacterFlow : KittyvilleScreenBase
     public void JumpToAreYouSureScreen()
     {
         screenNumber = 31;
+        // The summary scores the quiz's last category from its answers: the skipped ones are the kept trait.
+        pAnswers[4, 0] = pAnswers[4, 1] = pAnswers[4, 2] = playerPersonality[4];
         ScreenFlow();
         DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget("gui_continue_default", volumePercentage: 1f);
     }

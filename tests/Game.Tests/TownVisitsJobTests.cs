@@ -24,6 +24,18 @@ namespace Game.Tests
             UIAvatarInfo info = town.kittyHQScreen.lobbyController.avatarInfo;
             Assert.Equal(GameWorld.GameState.player.avatar.GetDisplayName(), info.characterName.text);
 
+            // Its edit button goes through the avatar's screens again; the quiz's skip keeps the personality.
+            GameWorld.GameState.player.avatar.Personality.pRom = true;
+            foreach (string tap in new[] { "Edit Button", "Confirm Edit", "nextButton", "nextButton", "nextButton", "nextButton",
+                "nextButton", "nextButton", "skipButton", "Yes Button", "nextButton" })
+            {
+                Program.Run("click " + tap);
+                Program.Wait(2f);
+            }
+            Assert.True(GameWorld.GameState.player.avatar.Personality.pRom);
+            Program.Run("click playerInfoButton");
+            Program.Run("click Avatar Button");
+
             // Its delete button and the confirmation start a new game from the intro.
             Program.Run("click Delete Button");
             Program.Run("click Confirm Delete");
