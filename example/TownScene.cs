@@ -253,6 +253,9 @@ public static class TownScene
         // The progression screen's fullscreen button (shown while kitty's intro message waits for a tap) reads on.
         ProgressionScreen progression = root.GetComponentInChildren<ProgressionScreen>(true);
         progression.fullscreenButton.onClick.AddListener(progression.FullscreenButtonPressed);
+        // Its weekly missions panel holds the week's list of three missions.
+        progression.weeklyMissionsList.transform.SetParent(progression.weeklyMissionsParentRT, false);
+        progression.weeklyMissionsList.items = Program.Items<UIWeeklyMissionsItem>(progression.weeklyMissionsList, "Mission", 3, null);
         tutorials.tutorialController.gameObject.SetActive(false);
         Ground(town);
         Bonuses(town);
@@ -392,6 +395,14 @@ public static class TownScene
         info.weeklyMissionsTabButton.name = "Missions Tab";
         info.weeklyMissionsTabButton.transform.SetParent(info.tabControl.transform, false);
         Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
+        // The missions tab's page holds the list that it makes from its template, three missions; the stats tab's page its
+        // town name, residents permit and love juice (the other tabs showed them too).
+        info.weeklyMissionsListParent.SetParent(info.missionsContent.transform, false);
+        foreach (Component part in new Component[] { info.townNameText, info.residentsPermit, info.loveJuiceCount, info.loveJuiceLabel, info.loveJuiceImage, info.loveJuiceMembershipCardImage })
+        {
+            part.transform.SetParent(info.statsContent.transform, false);
+        }
+        info.weeklyMissionsListPrefab.items = Program.Items<UIWeeklyMissionsItem>(info.weeklyMissionsListPrefab, "Mission", 3, null);
         // Its leaderboard button opens the friends leaderboard.
         lobby.friendsLeaderboardButton.onClick.AddListener(lobby.ShowFriendsLeaderboard);
         // The avatar info's online button opens the online page, whose enable and disable buttons (with their note) sit in

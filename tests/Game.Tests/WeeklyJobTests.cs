@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -134,6 +135,13 @@ namespace Game.Tests
             Assert.Equal(0, missions.NumberOfMissionsComplete());
             KittyvilleSceneRoot town = Find<KittyvilleSceneRoot>();
             Assert.Equal(KittyvilleSceneFlow.Progression, town.CurrentScreenFlow);
+            // Kitty's progression screen lists the three missions.
+            string[] headers = missions.missionList.ToArray().Select(m => GameText.GetString(m.key)).ToArray();
+            for (int i = 0; i < 5 && !town.progressionScreen.weeklyMissionsParentRT.gameObject.activeInHierarchy; i++)
+            {
+                Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
+            }
+            Assert.Equal(headers, town.progressionScreen.weeklyMissionsList.items.Where(m => m.gameObject.activeInHierarchy).Select(m => m.headerText.text));
             for (int i = 0; i < 5 && town.CurrentScreenFlow == KittyvilleSceneFlow.Progression; i++)
             {
                 Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
@@ -151,6 +159,12 @@ namespace Game.Tests
             Program.Wait(5f);
             uint bonus = uint.Parse(SpreadsheetDatabase.Instance.GetTable("weekly_missions").GetValue(missions.missionList[0].key, "bonus"));
             Assert.Equal(coins + bonus, GameWorld.GameState.player.coins);
+            // The player info's missions tab lists them too, the first one complete.
+            Run("call UIGameClock.KittyTowersButtonPressed", "wait 5", "click playerInfoButton", "wait 1", "click Missions Tab", "wait 1");
+            UIWeeklyMissionsItem[] shown = Array.FindAll(UnityEngine.Object.FindObjectsOfType<UIWeeklyMissionsItem>(), m => m.gameObject.activeInHierarchy);
+            Assert.Equal(headers, shown.Select(m => m.headerText.text));
+            Assert.True(shown[0].completeImage.gameObject.activeSelf);
+            Assert.False(Find<PlayerInfoScreen>().townNameText.gameObject.activeInHierarchy);
             Assert.Empty(exceptions);
         }
 
