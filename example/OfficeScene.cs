@@ -53,6 +53,9 @@ public static class OfficeScene
             UIPointer pointer = problemsController.problemGameController.pointer;
             pointer.pointerRT.gameObject.AddComponent<Image>().sprite = new Sprite { name = "pointer" };
             pointer.gameObject.SetActive(false);
+            // The problem game's strikes (the interview's counter, the scene's one): three crosses, as the case file's.
+            UIStrikesCounter strikes = problemsController.problemGameController.strikeCounter;
+            strikes.strikeImages = Enumerable.Range(1, 3).Select(i => Under<Image>(strikes, "Strike " + i)).ToArray();
             problemsController.caseFileExitButton.transform.SetParent(problemsController.caseFile.transform, false);
             problemsController.caseFileExitButton.AddComponent<Image>();
             problemsController.caseFileExitButton.AddComponent<Button>().onClick.AddListener(problemsController.CancelCaseFileSelection);

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -46,7 +47,9 @@ namespace Game.Tests
             // The case file's unknown-problems row starts the problem game.
             office.characterInterviewController.problemsController.caseFile.problemsPage.unknownProblemsItem.GetComponent<UICaseFileProblemItemButton>().Pressed();
             Program.Wait(3f);
-            Pick("partner");   // a wrong guess: one strike
+            Pick("partner");   // a wrong guess: one strike, the first of the three shown
+            Image[] strikes = office.characterInterviewController.problemsController.problemGameController.strikeCounter.strikeImages;
+            Assert.Equal(new[] { 1f, 0.2f, 0.2f }, strikes.Select(s => s.color.a));
             Pick("home");
             Program.Run("call ConversationTools.NextButtonPressed");
             Program.Wait(2f);
