@@ -91,6 +91,21 @@ public static class OfficeScene
             LocationScenes.Compromise(interview.problemsController.compromiseGame, conversation.loveScoreController);
             // The information overlay moves the conversation's click-to-continue prompt, a UI element.
             root.characterInterviewController.informationOverlay.conversationClickToContinue.gameObject.AddComponent<RectTransform>();
+            // Its feed (the timeline, in its own page) and its bio page (the bio, its tabs and the figure on its pivot) sit in the
+            // layout that it slides on and off the screen; each tab opens its page, and the close button closes it.
+            UIOfficeInformationOverlay overlay = root.characterInterviewController.informationOverlay;
+            overlay.timeline.transform.SetParent(Under<RectTransform>(overlay.layoutRT, "Feed Page"), false);
+            overlay.bioRT.SetParent(overlay.layoutRT, false);
+            overlay.bioCharacterBodyPivotTransform.SetParent(overlay.bioRT, false);
+            overlay.characterBio.transform.SetParent(overlay.bioRT, false);
+            overlay.bioTabs.transform.SetParent(overlay.bioRT, false);
+            overlay.bioCharacterVisuals.transform.SetParent(overlay.bioCharacterBodyPivotTransform, false);
+            overlay.bioCharacterVisuals = LocationScenes.AnimatedFigure(overlay.bioCharacterVisuals);
+            overlay.kittybookTabButton.onClick.AddListener(overlay.KittybookTabButtonPressed);
+            overlay.bioTabButton.onClick.AddListener(overlay.BioTabButtonPressed);
+            overlay.closePopupButton.onClick.AddListener(overlay.CloseAllTabs);
+            // The bio tab slides the client's mood bar in with the bar's own player and clip (the filler gave it the strikes' player).
+            LocationScenes.Clips(Field(overlay, "moodBarAnimation", overlay.clientMoodRelationshipBar.gameObject.AddComponent<AnimationPlayer>()), "clientMoodBarSlideIn");
             // The bios (the friend picker's, the overlay's) are made as the town's are.
             foreach (UIBio bio in root.GetComponentsInChildren<UIBio>(true))
             {

@@ -62,6 +62,25 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
 
+        // The problem game's information overlay: its tabs open its feed or its bio page (one at a time), its close button
+        // closes them.
+        [Fact]
+        public void TheProblemGamesOverlayTabsOpenTheFeedOrTheBio()
+        {
+            (CharacterProblem problem, OfficeSceneRoot office) = ClientInOfficeWithProblem(ProblemStatus.Undiscovered);
+            office.characterInterviewController.problemsController.caseFile.problemsPage.unknownProblemsItem.GetComponent<UICaseFileProblemItemButton>().Pressed();
+            Program.Wait(3f);
+            UIOfficeInformationOverlay overlay = office.characterInterviewController.informationOverlay;
+            Func<bool[]> shown = () => new[] { overlay.timeline.gameObject.activeInHierarchy, overlay.characterBio.gameObject.activeInHierarchy };
+            Assert.Equal(new[] { false, false }, shown());
+            foreach ((string tab, bool[] pages) in new[] { ("kittybookTabButton", new[] { true, false }), ("bioTabButton", new[] { false, true }), ("closePopupButton", new[] { false, false }) })
+            {
+                Program.Run("click " + tab);
+                Assert.Equal(pages, shown());
+            }
+            Assert.Empty(exceptions);
+        }
+
         // A client who has made three problem-game mistakes won't discuss unknown problems again today: the unknown row,
         // pressed again, is refused and the case file comes back (the game, started at its strike limit, never ended).
         [Fact]
