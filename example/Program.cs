@@ -619,7 +619,8 @@ public static class Program
         }
     }
 
-    // A tint as the player reads it: the engine's named colour that it is, else its red, green and blue in hex.
+    // A tint as the player reads it: the engine's named colour that it is, else its red, green and blue in hex (and its
+    // alpha where it is see-through, as a faded strike is).
     static string ColourName(Color c)
     {
         foreach (PropertyInfo named in typeof(Color).GetProperties(BindingFlags.Public | BindingFlags.Static).Where(p => p.PropertyType == typeof(Color)))
@@ -629,7 +630,7 @@ public static class Program
                 return named.Name;
             }
         }
-        return "#" + string.Concat(new[] { c.r, c.g, c.b }.Select(v => Mathf.RoundToInt(v * 255f).ToString("X2")));
+        return "#" + string.Concat((c.a < 1f ? new[] { c.r, c.g, c.b, c.a } : new[] { c.r, c.g, c.b }).Select(v => Mathf.RoundToInt(v * 255f).ToString("X2")));
     }
 
     public static void Click(string text)
