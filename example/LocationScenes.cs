@@ -79,12 +79,20 @@ public static class LocationScenes
             impression.anim = impression.gameObject.AddComponent<AnimationPlayer>();
             Clips(impression.anim, "Show Impression", "Hide Impression", "Impression Changed");
             root.salonController.storyName = "salon";
-            // The home's framed portraits hold the couple's figures.
+            // The home's framed portraits hold the couple's figures: the single portrait (its scale, its zoom, the two
+            // figures) and the dual one (its scale, a zoom for each figure), hidden until a home's wall shows one.
             HomePictureFrameController frames = root.pictureFrameController;
-            frames.client = FrameFigure(frames.client);
-            frames.partner = FrameFigure(frames.partner);
-            frames.client2 = FrameFigure(frames.client2);
-            frames.partner2 = FrameFigure(frames.partner2);
+            frames.client = FrameFigure(frames.client, frames.zoomParent);
+            frames.partner = FrameFigure(frames.partner, frames.zoomParent);
+            frames.client2 = FrameFigure(frames.client2, frames.clientZoom);
+            frames.partner2 = FrameFigure(frames.partner2, frames.partnerZoom);
+            frames.zoomParent.transform.SetParent(frames.singlePortraitScaleRT, false);
+            frames.singlePortraitScaleRT.SetParent(frames.singlePortrait.transform, false);
+            frames.clientZoom.transform.SetParent(frames.dualPortraitScaleRT, false);
+            frames.partnerZoom.transform.SetParent(frames.dualPortraitScaleRT, false);
+            frames.dualPortraitScaleRT.SetParent(frames.dualPortrait.transform, false);
+            frames.singlePortrait.SetActive(false);
+            frames.dualPortrait.SetActive(false);
             foreach ((Type controller, string story) panic in PartnerPanics)
             {
                 Under<LocationConversationController>(root.partnerChatController, panic.story, panic.controller).storyName = panic.story;
@@ -479,11 +487,11 @@ public static class LocationScenes
         return go.GetComponent<UICharacterVisuals>();
     }
 
-    // A figure in the home's framed portrait, in place of the plain object the frame holds.
-    static GameObject FrameFigure(GameObject plain)
+    // A figure in the home's framed portrait, in place of the plain object the frame holds, under its zoom.
+    static GameObject FrameFigure(GameObject plain, GameObject zoom)
     {
         GameObject go = EngineHost.CreateSceneObject(plain.name, typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
-        go.transform.SetParent(plain.transform.parent, false);
+        go.transform.SetParent(zoom.transform, false);
         UnityEngine.Object.DestroyImmediate(plain);
         Program.Figure(go.GetComponent<UICharacterVisuals>());
         return go;
@@ -649,7 +657,7 @@ public static class LocationScenes
         return go.GetComponent<CharacterVisuals>();
     }
 
-    // A character's rig holds one sprite renderer a part, as many of each kind as its code draws.
+    // A character's rig holds one sprite renderer a part, as many of each kind as its code draws, and the character art.
     public static void Rig(CharacterVisuals visuals)
     {
         GameObject go = visuals.gameObject;
@@ -660,6 +668,10 @@ public static class LocationScenes
         visuals.makeupSprites = Parts(go, "makeup", 2);
         visuals.clothesSprites = Parts(go, "clothes", 3);
         visuals.headWearSprites = Parts(go, "headWear", 3);
+        foreach (SpriteCollection art in new[] { visuals.baseSpriteCollection, visuals.maleSpriteCollection, visuals.femaleSpriteCollection, visuals.eyesCollection, visuals.hatsCollection })
+        {
+            art.sprites = Program.CharacterArt();
+        }
     }
 
     static SpriteRenderer[] Parts(GameObject rig, string part, int count)

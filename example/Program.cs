@@ -446,7 +446,7 @@ public static class Program
     // for it: each name in the character tables and the eyes' frames and pupils, with frames (_01 to _20) and masks.
     static Sprite[] s_CharacterArt;
 
-    static Sprite[] CharacterArt()
+    public static Sprite[] CharacterArt()
     {
         if (s_CharacterArt == null)
         {

@@ -624,6 +624,9 @@ namespace Game.Tests
                     return false;
                 }
                 Character runaway = game.uiCharacterVisuals.character;
+                // The runaway ran across the screen drawn in their look's own art, the body as on the photofit.
+                CharacterVisuals rig = UnityEngine.Object.FindObjectOfType<SceneConversationHandler>().GetConversationCharacter(runaway.GetCharacterID()).GetComponent<CharacterVisuals>();
+                Assert.Equal(game.uiCharacterVisuals.skinImages[0].sprite.name, rig.skinSprites[0].sprite.name);
                 for (int i = 0; i < game.uiCategoryArray.Length; i++)
                 {
                     UIPhotofitGameCategory category = game.uiCategoryArray[i];
