@@ -574,24 +574,36 @@ public static class LocationScenes
     static Sprite[] DreamIcons() => new[] { "trophy", "internal", "globe", "training", "breakthrough", "establish", "house", "money" }
         .Select(name => new Sprite { name = "ambitions_" + name + "_icon" }).ToArray();
 
-    // The fruit machine: three reels behind its window, each a wheel of reusable topic cells with its hold and nudge
-    // buttons, and the lever that spins them.
+    // The fruit machine, drawn in pixels (a hundredth of a world unit, as the bingo machine): three reels side by side
+    // behind its window, each a wheel of reusable topic cells (a cell's topic icon and fruit, blank pictures named as the
+    // reels ask for them) with its hold and nudge buttons, and the lever that spins them.
     static void FruitMachineReels(FruitMachine machine, Camera camera)
     {
+        machine.transform.localScale = Vector3.one * 0.01f;
         Transform window = Child(machine.gameObject, "Window").transform;
         GameObject cell = EngineHost.CreatePrefab("Fruit Machine Item", typeof(RectTransform), typeof(Collider), typeof(FruitMachineItem));
+        FruitMachineItem item = cell.GetComponent<FruitMachineItem>();
+        item.sprite.collection.sprites = new[] { "interest", "occupation", "horoscope", "hair_style", "clothing", "facial_hair", "pleasure", "personality", "activity",
+            "controlled", "extrovert", "experimental", "spicy", "bad_habits", "weather", "memory_vehicle", "ambitions_house_icon", "memory_nature", "memory_adventure" }
+            .Select(name => new Sprite { name = name }).ToArray();
+        item.fruitSprite.collection.sprites = new[] { "apple", "banana", "orange", "strawberry", "grapes", "blueberry" }.Select(name => new Sprite { name = "fruit_" + name }).ToArray();
         machine.wheel = new Transform[3];
         machine.wheelClass = new FruitMachineWheel[3];
         for (int i = 0; i < 3; i++)
         {
             GameObject reel = Child(machine.gameObject, "Reel " + (i + 1));
+            reel.transform.localPosition = new Vector3((i - 1) * 120f, 0f, 0f);
             FruitMachineWheel wheel = Under<FruitMachineWheel>(reel.transform, "Wheel " + (i + 1));
             wheel.fruitMachine = machine;
             wheel.parentObject = reel.transform;
             wheel.panel = window;
             wheel.itemPrefab = cell;
+            // The hold is a button of its own beside the nudge (the filler put it on the nudge's object).
+            UnityEngine.Object.DestroyImmediate(wheel.holdButton);
+            wheel.holdButton = Under<UIButtonStateController>(wheel, "Hold " + (i + 1));
             wheel.holdButton.gameObject.AddComponent<UnityEngine.UI.Image>();
-            wheel.holdButton.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(wheel.HoldButtonPressed);
+            wheel.holdButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(wheel.HoldButtonPressed);
+            wheel.downButton.name = "Nudge " + (i + 1);
             wheel.downButton.onClick.AddListener(wheel.MoveDown);
             machine.wheel[i] = reel.transform;
             machine.wheelClass[i] = wheel;
@@ -603,9 +615,20 @@ public static class LocationScenes
         // Its continue button (after the result) and its paid extra spin.
         machine.continueButton.onClick.AddListener(machine.ContinueButtonPressed);
         machine.cheatButton.onClick.AddListener(machine.CheatButtonPressed);
-        // The lever is dragged through the scene's input, on the scene's camera.
+        // The lever (a blank picture) is pressed, pulled down and let go; it reads the pointer through the scene's input,
+        // on the scene's camera.
         machine.lever.fruitMachine = machine;
+        machine.lever.transform.SetParent(Child(machine.gameObject, "Lever Base").transform, false);   // the lever's reset sizes its parent
         machine.lever.gameObject.AddComponent<Collider>();
+        machine.lever.gameObject.AddComponent<UnityEngine.UI.Image>().sprite = new Sprite { name = "lever" };
+        EventTrigger pull = machine.lever.gameObject.AddComponent<EventTrigger>();
+        foreach (EventTriggerType type in new[] { EventTriggerType.PointerDown, EventTriggerType.Drag, EventTriggerType.PointerUp })
+        {
+            pull.triggers.Add(new EventTrigger.Entry { eventID = type });
+        }
+        pull.triggers[0].callback.AddListener(e => machine.lever.OnPress(true));
+        pull.triggers[1].callback.AddListener(e => machine.lever.OnDrag());
+        pull.triggers[2].callback.AddListener(e => machine.lever.OnPress(false));
         UnityEngine.Object.DestroyImmediate(machine.lever.sceneInput.gameObject);
         machine.lever.sceneInput = camera.GetComponent<SceneInput>() ?? camera.gameObject.AddComponent<SceneInput>();
     }

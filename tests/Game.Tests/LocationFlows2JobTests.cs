@@ -77,8 +77,8 @@ namespace Game.Tests
             return Math.Max(lie, 0);
         }
 
-        // The fruit machine: pulls the lever down while it can, nudges the first reel with the nudges left after the last
-        // spin, then continues from the result.
+        // The fruit machine: pulls the lever down while it can (holding the first reel after the first spin), nudges the
+        // first reel with the nudges left after the last spin, then continues from the result.
         private bool PlayFruitMachine()
         {
             FruitMachine machine = UnityEngine.Object.FindObjectOfType<FruitMachine>();
@@ -93,14 +93,22 @@ namespace Game.Tests
             }
             else if (machine.lever.GetComponent<Collider>().enabled && machine.GetRemainingSpins() > 0)
             {
-                EngineHost.SetMousePosition(Vector3.zero);
-                Program.Wait(0.1f);
-                Program.Run("call FruitMachineLever.OnDrag");
+                // After a spin the first reel's fruit is held; the lever, where the screen shows it, is pulled down.
+                if (machine.wheelClass[0].holdButton.interactable && !machine.wheelClass[0].hold)
+                {
+                    Assert.StartsWith("fruit_", machine.wheelClass[0].GetSelectedItem().fruitSprite.sprite.name);
+                    Program.Run("click Hold 1");
+                    gamesPlayed.Add(machine.wheelClass[0].hold ? "hold" : "no hold");
+                }
+                Vector3 lever = Camera.main.WorldToScreenPoint(machine.lever.transform.position);
+                Program.Run("press lever");
+                Program.Run("drag " + (int)lever.x + " " + (int)(lever.y - 250f));
+                Program.Run("release");
             }
             else if (machine.GetRemainingSpins() == 0 && machine.GetRemainingNudges() > 0 && !machine.enabled)
             {
                 // The last spin's nudges: the first reel's nudge button.
-                machine.wheelClass[0].downButton.onClick.Invoke();
+                Program.Run("click Nudge 1");
             }
             return true;
         }
@@ -154,6 +162,7 @@ namespace Game.Tests
             PlayUntil("Kittyville", PlayFruitMachine, ChoiceToTake);
 
             Assert.Contains("fruit machine", gamesPlayed);
+            Assert.Contains("hold", gamesPlayed);
             Assert.Equal(CharacterRelationshipType.Friend, second.character1.Relationships.GetRelationshipWithCharacter(first.character1.GetCharacterID()).relationshipType);
             Assert.Empty(exceptions);
         }
