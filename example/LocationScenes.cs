@@ -444,7 +444,7 @@ public static class LocationScenes
 
     // The wheel (of misfortune, of destiny): its entry clip; twelve segments and six larger ones on the turning pivot,
     // a peg on the rim at each segment's edge (a unit and a half from the centre, as the arrow's reach is counted in
-    // world units); the arrow above the top peg, a trigger on its own body, that the pegs tick past.
+    // world units); the arrow above the top peg, a trigger on its own body, that the pegs tick past; its buttons.
     static void Wheel(WheelOfFortune wheel)
     {
         Clips(wheel.gameObject.AddComponent<AnimationPlayer>(), "Wheel Enter");
@@ -469,6 +469,11 @@ public static class LocationScenes
         wheel.arrow.gameObject.AddComponent<CircleCollider2D>().radius = 0.3f;
         wheel.arrow.GetComponent<CircleCollider2D>().isTrigger = true;
         wheel.arrow.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        // Its buttons: Spin (its label's own object), continue (after the result), back (before the spin), the paid respin.
+        wheel.spinButtonText.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(wheel.SpinWheelButton);
+        wheel.continueButton.onClick.AddListener(wheel.ContinueButtonPressed);
+        wheel.backButton.onClick.AddListener(wheel.BackButtonPressed);
+        wheel.cheatButton.onClick.AddListener(wheel.CheatButtonPressed);
     }
 
     static WheelOfFortuneSegment[] Segments(Transform pivot, int count)

@@ -730,7 +730,7 @@ public static class Program
     }
 
     // The pointer moved to a screen position in a straight line, a step a frame; held down, its drag begins once it is
-    // far enough from the press, and each step after is a drag.
+    // far enough from the press, and each step after is a drag (its raycast's screen position where the pointer is).
     public static void Drag(string text)
     {
         string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -751,6 +751,7 @@ public static class Program
             if (s_Pointer != null)
             {
                 s_Pointer.position = at;
+                s_Pointer.pointerCurrentRaycast = new RaycastResult { gameObject = s_Pointer.pointerCurrentRaycast.gameObject, screenPosition = at };
                 if (s_Dragged != null && !s_Dragging && (at - s_Pointer.pressPosition).sqrMagnitude >= DragThreshold * DragThreshold)
                 {
                     Send<IBeginDragHandler>(s_Dragged, h => h.OnBeginDrag(s_Pointer), false);

@@ -443,7 +443,7 @@ namespace Game.Tests
             CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
             int partnerLove = couple.character2.Relationships.loveScore;
             // The chores ball (taken as in the chat about interests), the lie, then the wheel: the player drags it round
-            // a quarter turn a second and lets go, and goes on from its result.
+            // and lets go, and goes on from its result.
             bool spun = false;
             bool? won = null;
             PlayUntil("Kittyville", () =>
@@ -467,30 +467,20 @@ namespace Game.Tests
                 if (wheel.continueButton.gameObject.activeSelf)
                 {
                     won = wheel.wheelCenterLampImage.color == wheel.goodColor || wheel.wheelCenterLampImage.color == wheel.fabulousColor;
-                    Program.Run("call WheelOfFortune.ContinueButtonPressed");
+                    Program.Run("click continueButton");
                     return true;
                 }
                 if (spun || !wheel.wheel.enabled)
                 {
                     return false;
                 }
-                WheelOfFortuneWheel face = wheel.wheel;
-                Func<float, UnityEngine.EventSystems.PointerEventData> at = angle => new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)
-                {
-                    pointerCurrentRaycast = new UnityEngine.EventSystems.RaycastResult
-                    {
-                        gameObject = face.gameObject,
-                        screenPosition = Camera.main.WorldToScreenPoint(face.transform.position + Quaternion.Euler(0f, 0f, angle) * Vector3.up),
-                    },
-                };
-                face.OnPointerDown(at(0f));
-                for (int frame = 1; frame <= 6; frame++)
-                {
-                    EngineHost.Step(1f / 30f);
-                    ((UnityEngine.EventSystems.IDragHandler)face).OnDrag(at(-20f * frame));
-                }
-                face.OnPointerUp(at(-120f));
-                spun = true;
+                // Pressed at its middle (960 540), pulled out a unit up and swung round a quarter turn to the right.
+                Program.Run("press wheel");
+                Program.Run("drag 960 700");
+                Program.Run("drag 1073 653");
+                Program.Run("drag 1120 540");
+                Program.Run("release");
+                spun = wheel.SpinVelocity != 0f;
                 return true;
             });
 
