@@ -540,6 +540,9 @@ public static class TownScene
         profile.debugScreen.gameObject.SetActive(false);
         Child<Image>(profile, "Profile Back Button").gameObject.AddComponent<Button>().onClick.AddListener(profile.BackButtonPressed);
         Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
+        // The partner's bio and its tabs are the compare view's, shown with it.
+        profile.characterPartnerBio.transform.SetParent(profile.characterCompareRT, false);
+        profile.characterPartnerBioTabs.transform.SetParent(profile.characterCompareRT, false);
         Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
         profile.contactsPage.friendsList.friendItemPrefab = FriendRow();
         FriendPlans(profile.contactsPage);
