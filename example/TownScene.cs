@@ -23,6 +23,9 @@ public static class TownScene
         // A location's indicator is a button that opens its building's events (the alarm on the map).
         indicator.name = "Location Indicator";
         Wire(indicator.gameObject, indicator.OpenBuildingEvents);
+        // A profile's timeline tab holds its own timeline (not the feed panel's).
+        CharacterOverviewScreen profile = root.GetComponent<KittyvilleSceneRoot>().characterOverviewScreen;
+        profile.socialTimeline = Under<UISocialTimeline>(profile, "socialTimeline");
         foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
         {
             timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
