@@ -89,8 +89,11 @@ public static class TownScene
         Image empty = Child<Image>(popup, "Empty Location");
         popup.emptyLocationText.transform.SetParent(empty.transform, false);
         popup.emptyLocationApplicantsButton.transform.SetParent(empty.transform, false);
+        // The booking screen's client list is a directory of its own (not the feed panel's).
+        SetField(town.scheduleEventScreen, "directory", Under<UIDirectory>(town.scheduleEventScreen, "directory"));
         // A directory entry's unread count sits in a badge (the count's parent), which the entry shows or hides; its messages
-        // button opens the resident's messages, its invite button the resident's case file.
+        // button opens the resident's messages, its invite button the resident's case file; the entry itself is a button that
+        // picks its resident (the booking's client, elsewhere the resident's profile).
         foreach (UIDirectory list in root.GetComponentsInChildren<UIDirectory>(true))
         {
             foreach (UIDirectoryItem entry in new[] { list.itemPrefab, list.coupleItemPrefab?.directoryItem1, list.coupleItemPrefab?.directoryItem2 })
@@ -100,6 +103,7 @@ public static class TownScene
                     entry.newMessagesCountText.transform.SetParent(Child<Image>(entry, "Badge").transform, false);
                     entry.privateMessageButton.onClick.AddListener(entry.PrivateMessageButtonPressed);
                     entry.inviteButton.onClick.AddListener(entry.InviteButtonPressed);
+                    Wire(entry.gameObject, entry.DirectoryButtonPressed);
                 }
             }
         }
@@ -132,6 +136,8 @@ public static class TownScene
         {
             DatePicker(picker);
         }
+        // The booking screen's job header (shown for a job interview) holds the job's three stars.
+        town.scheduleEventScreen.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform, "Job Star " + star)).ToArray();
         // A car pulling away puffs smoke (a particle system).
         root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.smokePFXPrefab.AddComponent<ParticleSystem>();
         // The eviction screen's two figures: each a character's rig with its animator and animation.

@@ -175,7 +175,25 @@ namespace Game.Tests
             state.AddPotentialJob(job);
             new GameSimulationPostJobAdEvent { job = job, dateTime = GameWorld.GameTime.CurrentDateTime }.ProcessEvent(state);
             Program.Run("call UIGameClock.KittyfeedButtonPressed");
-            Assert.NotNull(GameObject.Find("applyForJobButton"));
+            // Its apply button books the interview (a resident from the booking's list, an hour the centre is open); at that
+            // hour the centre's help screen takes the interview to its location.
+            Program.Run("click applyForJobButton");
+            Program.Run("click itemPrefab(Clone)");
+            UIScheduleSlot[] slots = UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots;
+            Program.Run("click Slot(Clone) " + Array.FindIndex(slots, slot => slot.Button.interactable));
+            Program.Run("click Confirm Date Button");
+            PlannedEvent interview = Assert.Single(state.plannedEvents.ToList(), e => e.eventType == PlannedEventType.JobInterview);
+            Assert.Equal(key, interview.locationKey);
+            for (int i = 0; i < 100 && GameWorld.GameTime.CurrentDateTime < interview.specificDate; i++)
+            {
+                Program.Wait(1f);
+            }
+            state.currentBuilding = state.GetBuilding(key);
+            town.Flow(KittyvilleSceneFlow.HelpCharacter);
+            Program.Run("click Help Entry 1");
+            Program.Wait(15f);
+            Assert.Equal("Location", SceneManager.GetActiveScene().name);
+            Assert.Equal(LocationSceneFlow.JobInterview, (LocationSceneFlow)Top.Instance.innerFlow);
             Assert.Empty(exceptions);
         }
 
