@@ -39,6 +39,16 @@ public static class TownScene
             timeline.refreshButton.onClick.AddListener(timeline.RefreshButtonPressed);
             timeline.loadNewerPostsButton.onClick.AddListener(timeline.NewerPostsButtonPressed);
             timeline.loadOlderPostsButton.onClick.AddListener(timeline.OlderPostsButtonPressed);
+            // Its filters, shown once bought (the timeline shows its mood filters and job filter): good, neutral and bad
+            // posts, and job adverts; the filter changer sits in the filters' row, which the timeline shows with them.
+            UIFilterChanger filters = timeline.filterChanger;
+            filters.transform.SetParent(timeline.filtersObject.transform, false);
+            Wire(filters.goodPostsImage.gameObject, filters.OnGoodPostsButtonPressed);
+            Wire(filters.neutralPostsImage.gameObject, filters.OnNeutralPostsButtonPressed);
+            Wire(filters.badPostsImage.gameObject, filters.OnBadPostsButtonPressed);
+            Wire(filters.jobAdvertsImage.gameObject, filters.OnJobAdvertsButtonPressed);
+            timeline.moodFilters = new[] { filters.goodPostsImage.gameObject, filters.neutralPostsImage.gameObject, filters.badPostsImage.gameObject };
+            timeline.jobAdvertFilter = filters.jobAdvertsImage.gameObject;
         }
         foreach (KittyvilleBuildingPrefabPair pair in root.GetComponentInChildren<KittyvilleBuildArea>(true).buildingPrefabPairs)
         {
@@ -104,8 +114,17 @@ public static class TownScene
                     entry.privateMessageButton.onClick.AddListener(entry.PrivateMessageButtonPressed);
                     entry.inviteButton.onClick.AddListener(entry.InviteButtonPressed);
                     Wire(entry.gameObject, entry.DirectoryButtonPressed);
+                    // Its timeline field, which the game never reads, holds no feed (the filler's ran one in each entry, whose
+                    // filters threw in the couples' entries, below the depth that parts are filled to).
+                    Object.DestroyImmediate(entry.socialTimeline.gameObject);
                 }
             }
+            // Its sort buttons: by name, place, mood, couple and unread messages (the sort in use again turns its order round).
+            Wire(list.nameSortButton.gameObject, list.NameSortButtonPressed);
+            Wire(list.locationSortButton.gameObject, list.LocationSortButtonPressed);
+            Wire(list.moodSortButton.gameObject, list.MoodSortButtonPressed);
+            Wire(list.couplesSortButton.gameObject, list.CouplesSortButtonPressed);
+            Wire(list.messagesSortButton.gameObject, list.MessagesSortButtonPressed);
         }
         // The directory's first entry is the kitty's own, whose badge (the count's parent) and blocking alert it shows.
         UIDirectory directory = town.uiKittyvilleOverlay.socialTimeline.directory.directory;

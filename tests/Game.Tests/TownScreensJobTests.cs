@@ -21,6 +21,13 @@ namespace Game.Tests
             int unread = state.privateMessageInbox.CountInboxUnreadMessages();
             Assert.True(kittyThread.CountUnreadMessages() > 0);
 
+            // Once the mood filters are bought, the kittyfeed button's feed shows them: the bad posts' filter is chosen.
+            state.player.progression.hasUnlockedMoodFilters = true;
+            Program.Run("call UIGameClock.KittyfeedButtonPressed");
+            Program.Run("click badPostsImage");
+            Assert.Equal("Filter: Bad Posts", town.uiKittyvilleOverlay.socialTimeline.timeline.filterChanger.filterNameText.text);
+            Program.Run("call UIGameClock.KittyfeedButtonPressed");
+
             // The clock's kittybox button opens the directory; the kitty's entry opens its messages, which are read.
             Program.Run("call UIGameClock.KittyboxButtonPressed");
             Program.Run("click Kitty Directory Item");
@@ -29,6 +36,10 @@ namespace Game.Tests
 
             // Back to the directory: one entry a resident; an entry's messages lead to the character's profile.
             Program.Run("call UISidebarDirectory.BackButtonPressed");
+            // Its sort buttons: by couple (the couple one entry), then by name again.
+            Program.Run("click couplesSortButton");
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<UIDirectoryCoupleItem>());
+            Program.Run("click nameSortButton");
             UIDirectoryItem[] entries = UnityEngine.Object.FindObjectsOfType<UIDirectoryItem>();
             Assert.Equal(new[] { couple.character1.GetCharacterID(), couple.character2.GetCharacterID() }.OrderBy(id => id), entries.Select(e => e.CharacterID).OrderBy(id => id));
             // (This one's type not yet known to the player.)
