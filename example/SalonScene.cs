@@ -1,7 +1,8 @@
 // The host's part for the "Salon" scene (loaded additively over the salon's conversation): the scene data that its
 // scene file would hold and that the filler can't guess (EngineHost.RegisterScene). Its camera; the client in the
 // chair and the mannequin, each a character's rig; the partner's bio; the styles screen's three looks with their
-// prices and info labels and its ten type buttons; the colourist's colour buttons; the confirm screen's figure.
+// prices and info labels and its ten type buttons; the colourist's colour buttons; the confirm screen's figure; the
+// screens' buttons (the stylists' unlocks with kitty's question, the stylists, the exit, the types, the looks, the confirm).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -32,6 +33,23 @@ public static class SalonScene
             salon.bioTypeReveal.revealButton.onClick.AddListener(salon.bioTypeReveal.RevealButtonPressed);
             UIBioTabs tabs = bio.GetComponent<UIBioTabs>();
             tabs.tabControl.buttons = Enumerable.Range(1, 5).Select(i => Under(tabs.tabControl, "Tab " + i, typeof(Button)).GetComponent<Button>()).ToArray();
+            // The home screen's stylist unlocks (each beside its price) ask kitty's question, whose Unlock and Cancel buy the
+            // stylist or go back; its exit leaves the salon.
+            TownScene.Wire(salon.hairStyleButton.unlockButton, salon.UnlockHairstyleFunction);
+            TownScene.Wire(salon.facialButton.unlockButton, salon.UnlockFacialFunction);
+            TownScene.Wire(salon.outfitButton.unlockButton, salon.UnlockOutfitFunction);
+            TownScene.Wire(Under(salon.questionBox, "Confirm Question"), salon.questionBox.ConfirmButtonClicked);
+            TownScene.Wire(Under(salon.questionBox, "Cancel Question"), salon.questionBox.CancelButtonClicked);
+            TownScene.Wire(salon.exitButton, salon.ExitButtonPressed);
+            // The stylists' buttons are the home screen's (hidden with it while a style is chosen); a hired stylist's button
+            // opens its styles.
+            foreach (SalonItemButton stylist in new[] { salon.hairStyleButton, salon.facialButton, salon.outfitButton })
+            {
+                stylist.transform.SetParent(salon.homeScreenRT, false);
+            }
+            salon.hairStyleButton.button.onClick.AddListener(salon.ShowHairstyleOptions);
+            salon.facialButton.button.onClick.AddListener(salon.ShowFacialStyleOptions);
+            salon.outfitButton.button.onClick.AddListener(salon.ShowClothesStyleOptions);
 
             SalonStylesScreen styles = salon.stylesScreen;
             // The screen's two pages (the looks, the type grid) are its children, not the screen itself.
@@ -42,16 +60,22 @@ public static class SalonScene
             {
                 UICharacterVisuals look = Under(styles.mainRT, "Look " + i, typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
                 Program.Figure(look);
+                TownScene.Wire(look.gameObject, () => styles.Choice(i - 1));
                 return look;
             }).ToArray();
             styles.costTextArray = Labels(styles.mainRT, "Cost", 3);
             styles.infoTextArray = Enumerable.Range(1, 3).Select(i => Labels(Under(styles.mainRT, "Info " + i).transform, "Info Text", 1)[0]).ToArray();
-            // The type grid's ten buttons, each naming its type.
+            // The type grid's confirm shows the chosen type's three looks, each a button that picks it; the screen's back and
+            // skip buttons. The type grid's ten buttons, each naming its type, choose the type.
+            styles.confirmButton.onClick.AddListener(styles.ConfirmButtonPressed);
+            styles.backButton.onClick.AddListener(styles.BackButtonPressed);
+            styles.skipButton.onClick.AddListener(styles.Skip);
             styles.salonStereotypeButtons = Enumerable.Range(0, 10).Select(type =>
             {
                 SalonStereotypeButton button = (SalonStereotypeButton)EngineHost.CreateSceneObject(typeof(SalonStereotypeButton), "Type " + type);
                 button.transform.SetParent(styles.stereotypeGridRT, false);
                 button.stereotypeKey = "#stereo0" + type;
+                TownScene.Wire(button.gameObject, () => styles.ChangeStereotype(type));
                 return button;
             }).ToArray();
 
@@ -64,6 +88,10 @@ public static class SalonScene
                 return button;
             }).ToArray();
             salon.confirmScreen.characterVisuals = Rig(salon.confirmScreen, salon.confirmScreen.characterVisuals);
+            // The chosen look's confirm screen: pay for it (or, planning, go on), or back to the looks.
+            salon.confirmScreen.confirmButton.onClick.AddListener(salon.confirmScreen.Confirm);
+            salon.confirmScreen.continueButton.onClick.AddListener(salon.confirmScreen.Continue);
+            TownScene.Wire(Under(salon.confirmScreen, "Cancel Style"), salon.confirmScreen.Cancel);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }

@@ -95,6 +95,8 @@ public static class TownScene
         popup.appointmentButton.onClick.AddListener(popup.MakeAppointmentButtonPressed);
         popup.pageUpButton.onClick.AddListener(popup.PageUp);
         popup.pageDownButton.onClick.AddListener(popup.PageDown);
+        // The appointment screen's back button (its resident list's and its date picker's) leaves it.
+        Wire(town.scheduleEventScreen.scheduleBackButtonGO, town.scheduleEventScreen.OnCancelPressed);
         // Its empty-location note (the text's parent, shown or hidden) holds the text and the applicants button.
         Image empty = Child<Image>(popup, "Empty Location");
         popup.emptyLocationText.transform.SetParent(empty.transform, false);
@@ -697,7 +699,7 @@ public static class TownScene
     }
 
     // A part of a screen that is a button (an image that takes taps) running a handler.
-    static void Wire(GameObject part, UnityEngine.Events.UnityAction handler)
+    public static void Wire(GameObject part, UnityEngine.Events.UnityAction handler)
     {
         if (part.GetComponent<Image>() == null)
         {

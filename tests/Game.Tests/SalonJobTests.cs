@@ -41,15 +41,15 @@ namespace Game.Tests
             Assert.True(salon != null && salon.homeScreenRT.gameObject.activeInHierarchy);
         }
 
-        // A salon button's handler, after closing kitty's tutorial message if one is up.
-        private static void Press(string handler)
+        // A salon button pressed (the player's command), after closing kitty's tutorial message if one is up.
+        private static void Press(string command)
         {
             if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
             {
                 Program.Run("call TopKittyMessage.ContinueButtonPressed");
                 Program.Wait(1f);
             }
-            Program.Run("call " + handler);
+            Program.Run(command);
             Program.Wait(1f);
         }
 
@@ -90,20 +90,22 @@ namespace Game.Tests
             Top.Instance.ChangeScene("Location");
             ReadUntilTheSalonOpens();
 
-            Press("SalonScreenController.UnlockHairstyleFunction");
-            Press("QuestionBox.ConfirmButtonClicked");
+            // The player hires the hair stylist (kitty's question asks first), picks the client's type and the first look,
+            // pays for it and leaves, each by its button.
+            Press("click unlockButton 0");
+            Press("click Confirm Question");
             Assert.True(gameState.player.progression.salonUnlocks[0]);
             Assert.Equal(500u - PriceHelper.GetPrice("#cost_salon_unlock_hairstyle"), gameState.player.coins);
-            Press("SalonScreenController.ShowHairstyleOptions");
-            Press("SalonStylesScreen.ChangeStereotype " + client.outerTypeNumber);
-            Press("SalonStylesScreen.ConfirmButtonPressed");
-            Press("SalonStylesScreen.Choice 0");
+            Press("click button 0");
+            Press("click Type " + client.outerTypeNumber);
+            Press("click confirmButton");
+            Press("click Look 1");
             SalonConfirmScreen confirm = UnityEngine.Object.FindObjectOfType<SalonConfirmScreen>();
             int newHairstyle = confirm.characterVisuals.character.Appearance.hairstyle;
             uint coins = gameState.player.coins;
-            Press("SalonConfirmScreen.Confirm");
+            Press("click confirmButton");
             Assert.Equal(coins - uint.Parse(confirm.costText.text), gameState.player.coins);
-            Press("SalonScreenController.ExitButtonPressed");
+            Press("click exitButton");
             ReadUntilTown();
 
             Assert.NotEqual(hairstyle, newHairstyle);

@@ -75,6 +75,13 @@ namespace Game.Tests
             Assert.Equal(UISocialTimelineOverlay.PopoutTab.Kittybook, town.uiKittyvilleOverlay.socialTimeline.showingTab);
             Program.Run("call UIGameClock.KittyfeedButtonPressed");
 
+            // A salon's appointment button (its pop-up's) opens the appointment screen, whose back button leaves it.
+            UnityEngine.Object.FindObjectOfType<KittyvilleMapOverlay>().uiLocationPopup.MakeAppointmentButtonPressed();
+            Assert.Equal(KittyvilleSceneFlow.ScheduleEvent, town.CurrentScreenFlow);
+            Program.Run("click scheduleBackButtonGO");
+            Program.Wait(1f);
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+
             // A tap on the couple's house opens its pop-up with the residents; an entry opens that character's profile.
             Program.Run("click #house001(Clone)");
             UILocationPopupCharacter[] residents = UnityEngine.Object.FindObjectsOfType<UILocationPopupCharacter>();
