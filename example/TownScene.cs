@@ -358,18 +358,29 @@ public static class TownScene
     }
 
     // A friends list's row template: a prefab holding the row's parts, whose selection button chooses the row's character.
-    public static GameObject FriendRow()
+    public static GameObject FriendRow(bool profile = false)
     {
         UIFriendsListItem row = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem)).GetComponent<UIFriendsListItem>();
-        row.selectionButton.onClick.AddListener(row.ViewDelegatePressed);
+        FriendRowButtons(row, row.ViewDelegatePressed, profile);
         return row.gameObject;
+    }
+
+    // A friend row's buttons: its selection; its filter, which filters the contacts' plans by that friend; its compare, which
+    // shows the friend beside the client (in a profile by the profile itself, in a picker by the picker).
+    static void FriendRowButtons(UIFriendsListItem row, UnityEngine.Events.UnityAction select, bool profile)
+    {
+        row.selectionButton.onClick.AddListener(select);
+        row.filterButton.onClick.AddListener(row.CombineButtonPressed);
+        Wire(Child<Image>(row, "Compare Button").gameObject, profile ? row.CompareButtonPressed : row.CompareDelegatePressed);
     }
 
     // A contacts page's partner row stands in the partner's part and its empty-list line in the list's (each shown on its
     // own tabs); its friend row lists the plans with that friend and their totals: prefabs holding those rows' parts.
-    public static void FriendPlans(UIContactsPage contacts)
+    public static void FriendPlans(UIContactsPage contacts, bool profile = false)
     {
         contacts.partnerItem.transform.SetParent(contacts.partnerRT, false);
+        // The partner row's buttons are a friend row's; its selection opens the partner (a profile's, in the profile itself).
+        FriendRowButtons(contacts.partnerItem, profile ? contacts.partnerItem.ViewButtonPressed : contacts.partnerItem.ViewDelegatePressed, profile);
         contacts.emptyListText.transform.SetParent(contacts.friendsList.transform, false);
         contacts.plannedActivityInfoPrefab = EngineHost.CreatePrefab("Planned Activity", typeof(RectTransform), typeof(UIFriendsListPlannedActivityItem));
         contacts.plannedActivityTotalsPrefab = EngineHost.CreatePrefab("Planned Activity Totals", typeof(RectTransform), typeof(UIFriendsListActivityTotals));
@@ -457,6 +468,8 @@ public static class TownScene
         // The tap-to-continue button moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a
         // button for each number of bottles, with its price on it, and one that turns the offer down.
         lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
+        // Its conversation's next button shows only for a line that waits for it, which the lobby's talk never has.
+        lobby.conversationTools.nextButton.gameObject.SetActive(false);
         UIChoiceButton[] offers = { lobby.buyOne, lobby.buyTwo, lobby.buyThree, lobby.buyFour };
         TMPro.TextMeshProUGUI[] prices = { lobby.buyOneCostText, lobby.buyTwoCostText, lobby.buyThreeCostText, lobby.buyFourCostText };
         for (int i = 0; i < offers.Length; i++)
@@ -574,8 +587,8 @@ public static class TownScene
         profile.characterPartnerBio.transform.SetParent(profile.characterCompareRT, false);
         profile.characterPartnerBioTabs.transform.SetParent(profile.characterCompareRT, false);
         Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
-        profile.contactsPage.friendsList.friendItemPrefab = FriendRow();
-        FriendPlans(profile.contactsPage);
+        profile.contactsPage.friendsList.friendItemPrefab = FriendRow(true);
+        FriendPlans(profile.contactsPage, true);
         Tabs(profile.caseFile.tabControl, profile.caseFile.tabControlSeparator, "Problems Tab", "Advice Tab");
         UICaseFileProblems problems = profile.caseFile.problemsPage;
         problems.unknownProblemsItem.gameObject.SetActive(false);

@@ -59,6 +59,14 @@ namespace Game.Tests
             Program.Run("click revealButton 0");
             Assert.True(state.client.Personality.outerTypeRevealed);
             Assert.Equal(coins - PriceHelper.GetPrice("#cost_reveal_stereotype"), state.player.coins);
+            // The partner's row on its contacts page puts the partner's bio beside the client's by its compare button.
+            Program.Run("click Contacts Tab");
+            Program.Run("click Partner Tab");
+            Program.Run("click Compare Button");
+            CharacterOverviewScreen profile = UnityEngine.Object.FindObjectOfType<CharacterOverviewScreen>();
+            Assert.True(profile.characterCompareRT.gameObject.activeInHierarchy);
+            Character partner = state.client == couple.character1 ? couple.character2 : couple.character1;
+            Assert.StartsWith(partner.GetDisplayName(), profile.characterPartnerBio.characterNameText.text);
             Program.Run("call CharacterOverviewScreen.BackButtonPressed");
 
             // An entry's invite button opens the profile at its case file.
