@@ -103,12 +103,12 @@ public static class Program
             // The options screen's music, effects and voice volume steppers, each an up and a down button beside its level.
             UIAudioControl audio = EngineHost.CreateSceneObject<UIAudioControl>("Audio Control");
             audio.transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
-            Child(audio.gameObject, "Music Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.MusicUp);
-            Child(audio.gameObject, "Music Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.MusicDown);
-            Child(audio.gameObject, "Sound Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.SfxUp);
-            Child(audio.gameObject, "Sound Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.SfxDown);
-            Child(audio.gameObject, "Voice Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.VoxUp);
-            Child(audio.gameObject, "Voice Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(audio.VoxDown);
+            TownScene.Wire(Child(audio.gameObject, "Music Up"), audio.MusicUp);
+            TownScene.Wire(Child(audio.gameObject, "Music Down"), audio.MusicDown);
+            TownScene.Wire(Child(audio.gameObject, "Sound Up"), audio.SfxUp);
+            TownScene.Wire(Child(audio.gameObject, "Sound Down"), audio.SfxDown);
+            TownScene.Wire(Child(audio.gameObject, "Voice Up"), audio.VoxUp);
+            TownScene.Wire(Child(audio.gameObject, "Voice Down"), audio.VoxDown);
             // The pause button is a button that opens the pause menu.
             top.kittyPauseButton.gameObject.AddComponent<RectTransform>();
             top.kittyPauseButton.gameObject.AddComponent<Image>();
@@ -132,9 +132,9 @@ public static class Program
             Child(pause.quitGameScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.BackToPauseMenu);
             Child(pause.quitGameScreen.gameObject, "Quit Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.QuitGame);
             // Kitty's tips on the pause menu: the next tip, and the tip category's up and down (all tips, or one category).
-            Child(pause.pauseScreen, "Next Tip", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.NextTip);
-            Child(pause.pauseScreen, "Tip Category Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.ChangeTipCategoryUp);
-            Child(pause.pauseScreen, "Tip Category Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.ChangeTipCategoryDown);
+            TownScene.Wire(Child(pause.pauseScreen, "Next Tip"), pause.NextTip);
+            TownScene.Wire(Child(pause.pauseScreen, "Tip Category Up"), pause.ChangeTipCategoryUp);
+            TownScene.Wire(Child(pause.pauseScreen, "Tip Category Down"), pause.ChangeTipCategoryDown);
             // A tap anywhere behind kitty's message (its background button, shown while the message waits for one) reads on.
             top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
             TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
@@ -207,12 +207,12 @@ public static class Program
             names.firstNameInput.onEndEdit.AddListener(names.CheckFirstName);
             names.lastNameInput.onEndEdit.AddListener(names.CheckSurname);
             // Its birthday's day and month and its gender are steppers, an up and a down button each.
-            Child(names.gameObject, "Day Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeDayUp);
-            Child(names.gameObject, "Day Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeDayDown);
-            Child(names.gameObject, "Month Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeMonthUp);
-            Child(names.gameObject, "Month Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeMonthDown);
-            Child(names.gameObject, "Gender Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeGenderUp);
-            Child(names.gameObject, "Gender Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(names.ChangeGenderDown);
+            TownScene.Wire(Child(names.gameObject, "Day Up"), names.ChangeDayUp);
+            TownScene.Wire(Child(names.gameObject, "Day Down"), names.ChangeDayDown);
+            TownScene.Wire(Child(names.gameObject, "Month Up"), names.ChangeMonthUp);
+            TownScene.Wire(Child(names.gameObject, "Month Down"), names.ChangeMonthDown);
+            TownScene.Wire(Child(names.gameObject, "Gender Up"), names.ChangeGenderUp);
+            TownScene.Wire(Child(names.gameObject, "Gender Down"), names.ChangeGenderDown);
             // The town's figures drawn in the UI hold their image layers. The avatar screens' lists: ten type buttons on
             // each type screen, three looks to pick from, each button (and the quiz's two) with its tick; five segments on the personality
             // bar, five traits on the summary.
@@ -234,12 +234,12 @@ public static class Program
             avatar.backButton.onClick.AddListener(avatar.LastScreen);
             // The likes screen's steppers: who the avatar likes, and the liked eye and hair colours.
             CreateScreenGenderSex likes = avatar.screenGenderSex;
-            Child(likes.gameObject, "Likes Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.LikesUp);
-            Child(likes.gameObject, "Likes Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.LikesDown);
-            Child(likes.gameObject, "Eye Colour Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.EyeColourUp);
-            Child(likes.gameObject, "Eye Colour Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.EyeColourDown);
-            Child(likes.gameObject, "Hair Colour Up", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.HairColourUp);
-            Child(likes.gameObject, "Hair Colour Down", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(likes.HairColourDown);
+            TownScene.Wire(Child(likes.gameObject, "Likes Up"), likes.LikesUp);
+            TownScene.Wire(Child(likes.gameObject, "Likes Down"), likes.LikesDown);
+            TownScene.Wire(Child(likes.gameObject, "Eye Colour Up"), likes.EyeColourUp);
+            TownScene.Wire(Child(likes.gameObject, "Eye Colour Down"), likes.EyeColourDown);
+            TownScene.Wire(Child(likes.gameObject, "Hair Colour Up"), likes.HairColourUp);
+            TownScene.Wire(Child(likes.gameObject, "Hair Colour Down"), likes.HairColourDown);
             // The quiz's skip (shown when the avatar is edited) goes straight to the summary.
             avatar.screenPersonalityStart.skipButton.onClick.AddListener(avatar.screenPersonalityStart.Skip);
             avatar.screenStereotype.stereotypeButtons = Items(avatar.screenStereotype, "Type", 10, choice);
