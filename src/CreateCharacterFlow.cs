@@ -467,6 +467,8 @@ public class CreateCharacterFlow : KittyvilleScreenBase
 
             playerLikesEyes = character.Personality.eyeColourPreference;
             playerLikesHair = character.Personality.hairColourPreference;
+            screenGenderSex.likeEyeColour = playerLikesEyes;
+            screenGenderSex.likeHairColour = playerLikesHair;
         }
         else
         {

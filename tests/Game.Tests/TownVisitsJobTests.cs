@@ -24,15 +24,20 @@ namespace Game.Tests
             UIAvatarInfo info = town.kittyHQScreen.lobbyController.avatarInfo;
             Assert.Equal(GameWorld.GameState.player.avatar.GetDisplayName(), info.characterName.text);
 
-            // Its edit button goes through the avatar's screens again; the quiz's skip keeps the personality.
-            GameWorld.GameState.player.avatar.Personality.pRom = true;
+            // Its edit button goes through the avatar's screens again; the quiz's skip keeps the personality, and the likes
+            // screen the liked eye and hair colours (green, blonde).
+            CharacterPersonality personality = GameWorld.GameState.player.avatar.Personality;
+            personality.pRom = true;
+            personality.eyeColourPreference = personality.hairColourPreference = 3;
             foreach (string tap in new[] { "Edit Button", "Confirm Edit", "nextButton", "nextButton", "nextButton", "nextButton",
                 "nextButton", "nextButton", "skipButton", "Yes Button", "nextButton" })
             {
                 Program.Run("click " + tap);
                 Program.Wait(2f);
             }
-            Assert.True(GameWorld.GameState.player.avatar.Personality.pRom);
+            personality = GameWorld.GameState.player.avatar.Personality;
+            Assert.True(personality.pRom);
+            Assert.Equal(new[] { 3, 3 }, new[] { personality.eyeColourPreference, personality.hairColourPreference });
             Program.Run("click playerInfoButton");
             Program.Run("click Avatar Button");
 
