@@ -240,6 +240,70 @@ public static class Program
             TownScene.Wire(Child(likes.gameObject, "Eye Colour Down"), likes.EyeColourDown);
             TownScene.Wire(Child(likes.gameObject, "Hair Colour Up"), likes.HairColourUp);
             TownScene.Wire(Child(likes.gameObject, "Hair Colour Down"), likes.HairColourDown);
+            // The choice screen's edit (the five appearance screens, from the look picked or the first) and its new looks.
+            CreateScreenChoice looks = avatar.screenChoice;
+            TownScene.Wire(Child(looks.gameObject, "Edit Look"), looks.EditCharacter);
+            TownScene.Wire(Child(looks.gameObject, "New Looks"), looks.GenerateButton);
+            // The appearance screens' steppers, an up and a down button each (a colour's beside its item, shown with it), the
+            // remove buttons and each screen's new look; the progress bar's five segments, each a jump to its screen.
+            CreateScreenFace face = avatar.screenFace;
+            TownScene.Wire(Child(face.gameObject, "Face Up"), face.FaceUp);
+            TownScene.Wire(Child(face.gameObject, "Face Down"), face.FaceDown);
+            TownScene.Wire(Child(face.gameObject, "Nose Up"), face.NoseUp);
+            TownScene.Wire(Child(face.gameObject, "Nose Down"), face.NoseDown);
+            TownScene.Wire(Child(face.gameObject, "Mouth Up"), face.MouthUp);
+            TownScene.Wire(Child(face.gameObject, "Mouth Down"), face.MouthDown);
+            TownScene.Wire(Child(face.gameObject, "Skin Colour Up"), face.SkinColourUp);
+            TownScene.Wire(Child(face.gameObject, "Skin Colour Down"), face.SkinColourDown);
+            TownScene.Wire(Child(face.gameObject, "New Look"), face.GenerateButton);
+            CreateScreenHair hair = avatar.screenHair;
+            TownScene.Wire(Child(hair.gameObject, "Hair Length Up"), hair.ChangeHairLengthUp);
+            TownScene.Wire(Child(hair.gameObject, "Hair Length Down"), hair.ChangeHairLengthDown);
+            TownScene.Wire(Child(hair.gameObject, "Hair Style Up"), hair.HairStyleUp);
+            TownScene.Wire(Child(hair.gameObject, "Hair Style Down"), hair.HairStyleDown);
+            TownScene.Wire(Child(hair.gameObject, "Hair Colour Up"), hair.HairColourUp);
+            TownScene.Wire(Child(hair.gameObject, "Hair Colour Down"), hair.HairColourDown);
+            TownScene.Wire(Child(hair.gameObject, "New Look"), hair.GenerateButton);
+            CreateScreenEyes eyes = avatar.screenEyes;
+            TownScene.Wire(Child(eyes.gameObject, "Eyebrows Up"), eyes.EyebrowsUp);
+            TownScene.Wire(Child(eyes.gameObject, "Eyebrows Down"), eyes.EyebrowsDown);
+            TownScene.Wire(Child(eyes.gameObject, "Eye Type Up"), eyes.EyeTypeUp);
+            TownScene.Wire(Child(eyes.gameObject, "Eye Type Down"), eyes.EyeTypeDown);
+            TownScene.Wire(Child(eyes.gameObject, "Eye Colour Up"), eyes.EyeColourUp);
+            TownScene.Wire(Child(eyes.gameObject, "Eye Colour Down"), eyes.EyeColourDown);
+            TownScene.Wire(Child(eyes.gameObject, "New Look"), eyes.GenerateButton);
+            CreateScreenHeadDecor decor = avatar.screenHeadDecor;
+            TownScene.Wire(Child(decor.gameObject, "Glasses Up"), decor.GlassesUp);
+            TownScene.Wire(Child(decor.gameObject, "Glasses Down"), decor.GlassesDown);
+            TownScene.Wire(Child(decor.glassesColourControl, "Glasses Colour Up"), decor.GlassesColourUp);
+            TownScene.Wire(Child(decor.glassesColourControl, "Glasses Colour Down"), decor.GlassesColourDown);
+            TownScene.Wire(decor.removeGlassesButton, decor.RemoveGlasses);
+            TownScene.Wire(Child(decor.gameObject, "Earring Up"), decor.EarringUp);
+            TownScene.Wire(Child(decor.gameObject, "Earring Down"), decor.EarringDown);
+            TownScene.Wire(Child(decor.earringColourControl, "Earring Colour Up"), decor.EarringColourUp);
+            TownScene.Wire(Child(decor.earringColourControl, "Earring Colour Down"), decor.EarringColourDown);
+            TownScene.Wire(decor.removeEaringButton, decor.RemoveEarrings);
+            TownScene.Wire(Child(decor.gameObject, "Facial Up"), decor.FacialUp);
+            TownScene.Wire(Child(decor.gameObject, "Facial Down"), decor.FacialDown);
+            TownScene.Wire(Child(decor.gameObject, "Remove Facial"), decor.RemoveFacial);
+            TownScene.Wire(Child(decor.gameObject, "New Look"), decor.GenerateButton);
+            CreateScreenClothes clothes = avatar.screenClothes;
+            TownScene.Wire(Child(clothes.gameObject, "Inner Up"), clothes.InnerUp);
+            TownScene.Wire(Child(clothes.gameObject, "Inner Down"), clothes.InnerDown);
+            TownScene.Wire(Child(clothes.gameObject, "Inner Colour Up"), clothes.InnerColourUp);
+            TownScene.Wire(Child(clothes.gameObject, "Inner Colour Down"), clothes.InnerColourDown);
+            TownScene.Wire(Child(clothes.gameObject, "Outer Up"), clothes.OuterUp);
+            TownScene.Wire(Child(clothes.gameObject, "Outer Down"), clothes.OuterDown);
+            TownScene.Wire(Child(clothes.outerColourControl, "Outer Colour Up"), clothes.OuterColourUp);
+            TownScene.Wire(Child(clothes.outerColourControl, "Outer Colour Down"), clothes.OuterColourDown);
+            TownScene.Wire(clothes.removeOuterButton, clothes.RemoveOuter);
+            TownScene.Wire(Child(clothes.gameObject, "New Look"), clothes.GenerateButton);
+            avatar.appearanceProgressBar.segments = Items<CreateCharacterProgressBarSegment>(avatar.appearanceProgressBar, "Appearance Segment", 5, segment => TownScene.Wire(segment.gameObject, segment.ButtonPress));
+            for (int i = 0; i < 5; i++)
+            {
+                avatar.appearanceProgressBar.segments[i].screenNumber = 8 + i;
+                avatar.appearanceProgressBar.segments[i].name = "Appearance Segment " + (i + 1);
+            }
             // The quiz's skip (shown when the avatar is edited) goes straight to the summary.
             avatar.screenPersonalityStart.skipButton.onClick.AddListener(avatar.screenPersonalityStart.Skip);
             avatar.screenStereotype.stereotypeButtons = Items(avatar.screenStereotype, "Type", 10, choice);

@@ -28,12 +28,12 @@ namespace Game.Tests
             Run("call TitleSceneRoot.StartGame", "wait 20", tap, "wait 1", tap, "wait 1");
 
             // The avatar: name, birthday (Feb 2) and gender (a man), likes (men, green eyes), beliefs, outer and inner type, a
-            // look, the fifteen questions, the card.
+            // look edited (its facial hair removed on the fourth appearance screen), the fifteen questions, the card.
             Run("type firstNameInput anna", "type lastNameInput lee", "click Month Up", "click Day Up", "click Gender Up", next,
                 "click Likes Down", "click Eye Colour Up", next,
                 "call CreateScreenBeliefs.VegetarianNoPressed", "call CreateScreenBeliefs.HoroscopeNoPressed", next,
                 "call CreateScreenStereotype.SelectStereotype 2", next, "call CreateScreenInnerType.SelectStereotype 3", next,
-                "call CreateScreenChoice.SelectCharacter 0", next, next);
+                "call CreateScreenChoice.SelectCharacter 0", "click Edit Look", next, next, next, "click Remove Facial", next, next, next);
             for (int question = 0; question < 15; question++)
             {
                 Run("call CreateScreenPersonality.ChooseLeft", next);
@@ -79,6 +79,7 @@ namespace Game.Tests
             Assert.True(SaveHelper.LoadGame("GameA", out saved));
             Assert.True(saved.gameState.player.progression.hasCompletedInitialSetup);
             Assert.Equal("Anna Lee", saved.gameState.player.avatar.GetDisplayName());
+            Assert.Equal(1, saved.gameState.player.avatar.Appearance.facial_hair);
             Assert.Equal(couple.character1.GetDisplayName(), saved.gameState.couples[0].character1.GetDisplayName());
             Assert.Empty(exceptions);
         }
