@@ -240,6 +240,11 @@ public static class Program
             TownScene.Wire(Child(likes.gameObject, "Eye Colour Down"), likes.EyeColourDown);
             TownScene.Wire(Child(likes.gameObject, "Hair Colour Up"), likes.HairColourUp);
             TownScene.Wire(Child(likes.gameObject, "Hair Colour Down"), likes.HairColourDown);
+            // The gender and likes pictures (the name screen's, the likes screen's, the summary's) show a man, a woman or both.
+            foreach (UIImage picture in new[] { names.genderSprite, likes.likesSprite, avatar.screenAreYouSure.genderSprite, avatar.screenAreYouSure.sexualitySprite })
+            {
+                picture.collection.sprites = new[] { "male", "female", "both_gender" }.Select(name => new Sprite { name = name }).ToArray();
+            }
             // The choice screen's edit (the five appearance screens, from the look picked or the first) and its new looks.
             CreateScreenChoice looks = avatar.screenChoice;
             TownScene.Wire(Child(looks.gameObject, "Edit Look"), looks.EditCharacter);

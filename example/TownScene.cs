@@ -418,6 +418,11 @@ public static class TownScene
         avatar.personality = Enumerable.Range(1, 5).Select(i => Under<UIImage>(avatar, "Trait " + i)).ToArray();
         avatar.personalityLabels = Enumerable.Range(1, 5).Select(i => Child<TMPro.TextMeshProUGUI>(avatar, "Trait Label " + i)).ToArray();
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
+        // Its gender and likes pictures show a man, a woman or both.
+        foreach (UIImage picture in new[] { avatar.genderSprite, avatar.sexualitySprite })
+        {
+            picture.collection.sprites = new[] { "male", "female", "both_gender" }.Select(name => new Sprite { name = name }).ToArray();
+        }
         // The lobby's back button and player info button; the player info's avatar and close buttons; the avatar info's
         // edit and delete buttons on its bio, each confirm panel's confirm and cancel buttons, and its close button.
         PlayerInfoScreen info = lobby.playerInfoScreen;
