@@ -342,8 +342,9 @@ public static class Program
             // Its summary asks "Is this you?": a yes button that goes on, a no button that goes back.
             Child(avatar.screenAreYouSure.gameObject, "Yes Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(avatar.screenAreYouSure.Continue);
             Child(avatar.screenAreYouSure.gameObject, "No Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(avatar.screenAreYouSure.Back);
-            // The online screen's toggle opts in or out.
+            // The online screen's toggle opts in or out; its privacy policy button opens the policy.
             avatar.createOnline.toggle.onValueChanged.AddListener(avatar.createOnline.OnToggleChanged);
+            TownScene.Wire(Child(avatar.createOnline.gameObject, "Privacy Policy"), avatar.createOnline.PrivacyPolicy);
             foreach (UIBio bio in root.GetComponentsInChildren<UIBio>(true))
             {
                 Bio(bio);
