@@ -10,8 +10,8 @@
 //                                       map object's scene button), or on the n-th of them (0-based, hierarchy order);
 //                                       a full-screen panel drawn over it takes the tap instead
 //   tile <x> <y>                        a tap on the town map's tile at grid x,y, through the engine's input
-//   press <object name> [n]            the pointer held down on that object (the n-th of that name), through the
-//                                       engine's input and event system
+//   press <object name> [n] | <x> <y>   the pointer held down on that object (the n-th of that name) or at that screen
+//                                       position, through the engine's input and event system
 //   drag <x> <y>                        the pointer (held or not) moved to that screen position, a step a frame
 //   release                             the held pointer let go
 //   call <Component>.<Method> [args]    the public handler a scene's button calls, on the active component
@@ -774,8 +774,9 @@ public static class Program
     const float DragThreshold = 10f;   // pixels that the pointer moves from the press before a drag begins
     const float DragStep = 20f;        // pixels that the pointer moves a frame
 
-    // The pointer pressed on an object (where the screen shows it) and held: the engine's input reports the button down
-    // and the event system hands the press to the first object up from it that takes presses (or clicks).
+    // The pointer pressed on an object (where the screen shows it) or at a screen position, and held: the engine's input
+    // reports the button down and the event system hands the press to the first object up from the object that takes
+    // presses (or clicks); at a position, only the engine's input has it (as the town map reads it).
     public static void Press(string text)
     {
         if (s_Pointer != null)
@@ -783,19 +784,23 @@ public static class Program
             Console.WriteLine("The pointer is held down already");
             return;
         }
-        GameObject go = FindActive(text);
-        if (go == null)
+        string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        float x = 0f, y = 0f;
+        bool point = words.Length == 2 && float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+            && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+        GameObject go = point ? null : FindActive(text);
+        if (!point && go == null)
         {
             return;
         }
-        Vector2 at = ScreenPoint(go);
+        Vector2 at = point ? new Vector2(x, y) : ScreenPoint(go);
         EngineHost.SetMousePosition(at);
         EngineHost.SetMouseButton(0, true);
         s_Pointer = new PointerEventData(EventSystem.current) { position = at, pressPosition = at, pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = at } };
         s_Pressed = Send<IPointerDownHandler>(go, h => h.OnPointerDown(s_Pointer)) ?? Handler<IPointerClickHandler>(go);
         s_Dragged = Handler<IDragHandler>(go);
         s_Dragging = false;
-        Console.WriteLine("Pressed " + go.name + " at " + at.x.ToString("0", CultureInfo.InvariantCulture) + " " + at.y.ToString("0", CultureInfo.InvariantCulture));
+        Console.WriteLine("Pressed " + (point ? string.Empty : go.name + " ") + "at " + at.x.ToString("0", CultureInfo.InvariantCulture) + " " + at.y.ToString("0", CultureInfo.InvariantCulture));
         EngineHost.Step(FrameTime);
     }
 
@@ -870,11 +875,14 @@ public static class Program
     }
 
     // Where the screen shows an object: a UI object's place on its canvas (through the canvas's camera, or as it is on
-    // an overlay), any other object's through the main camera.
+    // an overlay), any other object's through the main camera, or in the town (whose camera isn't the main one) through
+    // the town camera, which draws the map.
     static Vector2 ScreenPoint(GameObject go)
     {
         Canvas canvas = go.GetComponentInParent<Canvas>();
-        Camera camera = canvas == null ? Camera.main : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+        IsoTools.IsoWorld map = UnityEngine.Object.FindObjectOfType<IsoTools.IsoWorld>();
+        Camera camera = canvas == null ? Camera.main ?? (map == null ? null : map.GetComponent<Camera>())
+            : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
         return camera == null ? (Vector2)go.transform.position : (Vector2)camera.WorldToScreenPoint(go.transform.position);
     }
 

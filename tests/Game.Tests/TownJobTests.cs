@@ -97,5 +97,31 @@ namespace Game.Tests
             Assert.Equal(500u - LocationHelper.GetUpgradeCostForHouse("#house001"), state.player.coins);
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void TheMapIsDraggedToATileOffTheScreen()
+        {
+            // The town grown a level, the camera's zoom kept, reaches past the screen's right edge: its free tile farthest
+            // right can't be tapped until the map, pressed and dragged left, pans the town camera right.
+            GameState state = GameWorld.GameState;
+            state.map.SetMapSizeToLevel(2, true);
+            Bounds bounds = state.map.GetBounds();
+            Vector2 far = Enumerable.Range((int)bounds.min.x, (int)bounds.size.x + 1)
+                .SelectMany(x => Enumerable.Range((int)bounds.min.y, (int)bounds.size.y + 1).Select(y => new Vector2(x, y)))
+                .Where(town.kittyvilleBuilder.IsBuildableTile).OrderBy(t => t.y - t.x).First();
+            Transform camera = town.kittyvilleInput.dragCamera.transform;
+            float x0 = camera.position.x;
+            Program.Run("tile " + far.x + " " + far.y);
+            Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
+
+            Program.Run("press 960 540");
+            Program.Run("drag 400 540");
+            Program.Run("release");
+            Assert.True(camera.position.x > x0 + 3f);
+            Program.Run("tile " + far.x + " " + far.y);
+            Assert.Equal(KittyvilleSceneFlow.Shop, town.CurrentScreenFlow);
+            Assert.Equal(far, town.BuildLocation);
+            Assert.Empty(exceptions);
+        }
     }
 }
