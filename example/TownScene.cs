@@ -95,6 +95,13 @@ public static class TownScene
         popup.appointmentButton.onClick.AddListener(popup.MakeAppointmentButtonPressed);
         popup.pageUpButton.onClick.AddListener(popup.PageUp);
         popup.pageDownButton.onClick.AddListener(popup.PageDown);
+        // Its close button; the road pop-up's demolish button (holding its cost, shown for a road that can go) and its close
+        // button.
+        Wire(Child<Image>(popup, "Close Popup").gameObject, popup.HideButtonPressed);
+        UIRoadPopup road = root.GetComponentInChildren<KittyvilleMapOverlay>(true).uiRoadPopup;
+        road.demolishCostText.transform.SetParent(road.demolishButton.transform, false);
+        road.demolishButton.onClick.AddListener(road.DemolishButtonPressed);
+        Wire(Child<Image>(road, "Close Popup").gameObject, road.HideButtonPressed);
         // The appointment screen's back button (its resident list's and its date picker's) leaves it.
         Wire(town.scheduleEventScreen.scheduleBackButtonGO, town.scheduleEventScreen.OnCancelPressed);
         // Its empty-location note (the text's parent, shown or hidden) holds the text and the applicants button.
@@ -495,6 +502,8 @@ public static class TownScene
         Object.DestroyImmediate(hq.blackBookButton.gameObject);
         hq.blackBookButton = hq.lobbyController.blackBookButton;
         hq.blackBookButton.onClick.AddListener(hq.BlackBookButtonPressed);
+        // Its shop button, in the lobby's part of the screen (hidden with it while the black book shows), opens the shop.
+        Wire(Child<Image>(hq.lobbyUIRT, "Shop Button").gameObject, hq.ShopButtonPressed);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
         NewApplicationsScreen book = hq.blackBookScreen.newApplications;
         UIApplicationsItem letter = EngineHost.CreatePrefab("Application Letter", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIApplicationsItem)).GetComponent<UIApplicationsItem>();
@@ -526,9 +535,10 @@ public static class TownScene
     // The shop screen: its front page's buttons (houses, places, utilities, the gift shop), each opening its page, and its
     // back button; the building shop (the estate agency) is its page: the BuildingShopScreen on the shop screen's own
     // object (shown, it shows the shop, which it finds as its parent and sets up for its page), its list, sort buttons and
-    // divider in the shop's building page, each of its houses or places a button that picks it; the utilities shop's
-    // items, each a button that opens its pop-up; the pop-ups' buy buttons; the utility pop-up and the gift shop hidden until
-    // one opens (the houses' page, opened straight from a couple's move-in, leaves the gift shop as it is).
+    // divider in the shop's building page, each of its houses or places a button that picks it, each sort button (by name,
+    // cost, size) a button that sorts it; the utilities shop's items, each a button that opens its pop-up; the pop-ups' buy
+    // buttons; the utility pop-up and the gift shop hidden until one opens (the houses' page, opened straight from a
+    // couple's move-in, leaves the gift shop as it is).
     static void Shop(KittyvilleSceneRoot town)
     {
         ShopScreen shop = town.shopScreen;
@@ -564,6 +574,9 @@ public static class TownScene
         town.buildingShopScreen = agency;
         agency.shopItemPrefab.button.name = "Shop Item Button";
         agency.shopItemPrefab.button.onClick.AddListener(agency.shopItemPrefab.Selected);
+        Wire(agency.sortAlphabeticalButton.gameObject, agency.SortAlphabetical);
+        Wire(agency.sortCostButton.gameObject, agency.SortCost);
+        Wire(agency.sortSizeButton.gameObject, agency.SortSize);
 
         UtilitiesShop utilityShop = town.utilityShopScreen;
         utilityShop.recruitmentButton.button.onClick.AddListener(utilityShop.BuildRecruitmentCenterButtonPressed);
