@@ -49,6 +49,16 @@ public static class TownScene
             Wire(filters.jobAdvertsImage.gameObject, filters.OnJobAdvertsButtonPressed);
             timeline.moodFilters = new[] { filters.goodPostsImage.gameObject, filters.neutralPostsImage.gameObject, filters.badPostsImage.gameObject };
             timeline.jobAdvertFilter = filters.jobAdvertsImage.gameObject;
+            // A resident's post opens the resident, its text the resident tagged in it; a comment opens its resident, and its
+            // coin (in the holder that the comment shows while its reward is uncollected, with the amount) collects it.
+            UISocialTimelineCharacterPost post = timeline.timelinePostPrefab.GetComponent<UISocialTimelineCharacterPost>();
+            Wire(post.gameObject, post.PostButtonPressed);
+            post.mainText.gameObject.AddComponent<Button>().onClick.AddListener(post.ContentTextPressed);
+            UISocialTimelineComment comment = timeline.commentPrefab;
+            Wire(comment.gameObject, comment.CommentButtonPressed);
+            comment.coinButton.transform.SetParent(comment.coinHolder.transform, false);
+            comment.coinText.transform.SetParent(comment.coinHolder.transform, false);
+            Wire(comment.coinButton, comment.CoinButtonPressed);
         }
         foreach (KittyvilleBuildingPrefabPair pair in root.GetComponentInChildren<KittyvilleBuildArea>(true).buildingPrefabPairs)
         {
@@ -150,6 +160,8 @@ public static class TownScene
         UISocialTimelineOverlay panel = town.uiKittyvilleOverlay.socialTimeline;
         panel.kittybookTabButton.onClick.AddListener(panel.KittybookTabButtonPressed);
         panel.directoryTabButton.onClick.AddListener(panel.DirectoryTabButtonPressed);
+        // Its new message pop-up (shown for a moment as a message comes in) opens the messages in the directory.
+        Wire(panel.popUpGroup.gameObject, panel.ShowMessagesInDirectory);
         // The feed sits in a page of its own (the timeline's parent, which the panel shows for the feed tab and hides).
         GameObject feedPage = new GameObject("Kittybook Page", typeof(RectTransform));
         feedPage.transform.SetParent(panel.transform, false);
@@ -330,6 +342,11 @@ public static class TownScene
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
         SetField(feed, "timelineJobAdvertPrefab", JobAdvert(FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert")));
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
+        // Its comment's timeline is the feed panel's (the filler had run one in the comment, whose buttons and filter showed
+        // in each comment of the live feed).
+        UISocialTimelineComment liveComment = Field<UISocialTimelineComment>(feed, "timelineCommentPrefab");
+        Object.DestroyImmediate(liveComment.socialTimeline.gameObject);
+        liveComment.socialTimeline = panel.timeline;
         // The feed's panel is 600 high, its clock messages take the top 80 of it and a post 120.
         feed.GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 600f);
         Field<Transform>(feed, "clockMessageRegion").GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 80f);

@@ -145,6 +145,23 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
 
+        [Fact]
+        public void AnEventCommentsCoinsAreCollectedFromTheFeedByItsCoinButton()
+        {
+            // The couple's level up, which the client's friend comments on in the feed: the comment carries 10 coins.
+            CharacterCouple neighbours = MoveNeighboursIn();
+            DateTime now = GameWorld.GameTime.CurrentDateTime;
+            new CharacterRelationshipUpdater().MakeFriends(GameWorld.GameState, couple.character1, neighbours.character1, now, ActivityHelper.characterScoring);
+            new CharacterRelationshipUpdater().HandlePartnerLevelUpAttempt(couple.character1, couple.character2, true, now);
+            Program.Wait(20f);
+            uint coins = GameWorld.GameState.player.coins;
+
+            Program.Run("click kittyFeedButton");
+            Program.Run("click coinButton");
+            Assert.Equal(coins + 10, GameWorld.GameState.player.coins);
+            Assert.Empty(exceptions);
+        }
+
         private CharacterCouple MoveNeighboursIn()
         {
             GameState state = GameWorld.GameState;
