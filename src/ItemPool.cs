@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A list screen's pool of row items made from one prefab. An item is free while its GameObject is
-/// inactive: GetItemFromPool hands out the first free item in the pool's order (making a new one
-/// beside the prefab when none is free) and switches it on; ResetPool and ReturnItemToPool switch
+/// inactive: GetItemFromPool hands out the first free item in the pool's order, beside the prefab (making a new one
+/// there when none is free) and switches it on; ResetPool and ReturnItemToPool switch
 /// items off again. Items are never destroyed, so the pool grows to the longest list shown.
 /// </summary>
 public class ItemPool<T> where T : Component
@@ -32,6 +32,8 @@ public class ItemPool<T> where T : Component
             T pooled = itemPool[i];
             if (pooled != null && !pooled.gameObject.activeSelf)
             {
+                // Back beside the prefab: a free item may still sit in the entry that last held it (a comment in its post).
+                pooled.transform.SetParent(prefab.transform.parent, false);
                 pooled.gameObject.SetActive(true);
                 return pooled;
             }
