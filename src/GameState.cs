@@ -923,6 +923,8 @@ public class GameState
         public void RemoveFullyLevelledCoupleFromTown(CharacterCouple couple)
         {
             RemoveCoupleFromTown(couple);
+            couple.character1.History.happyEverAfter = true;
+            couple.character2.History.happyEverAfter = true;
         }
 
         /// <summary>

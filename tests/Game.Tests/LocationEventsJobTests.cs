@@ -308,6 +308,21 @@ namespace Game.Tests
         public void KittyPassesTheTownInspectionAndTheEndCreditsRollBackToTheDoneTown()
         {
             GameState state = GameWorld.GameState;
+            // Four couples of the level-20 town's types have lived in town and left at their happy ever after, a day apart, as
+            // the weekly update lets them go.
+            foreach (StereoType type in Enum.GetValues(typeof(StereoType)))
+            {
+                state.player.progression.StereotypeUnlocked(type);
+            }
+            for (int day = 0; day < 4; day++)
+            {
+                CharacterCouple happy = MoveIn(state);
+                new CharacterRelationshipUpdater().HandleFullyLevelledCouple(happy.character1, happy.character2, Now);
+                Program.Run("call UIGameClock.SkipTimeButtonPressed");
+                Program.Wait(15f);
+                Program.Run("call UIGameClock.SkipTimeButtonPressed");
+                Program.Wait(15f);
+            }
             PlannedEvent inspection = BookTheInspection();
 
             // The inspection answered right: each statistic as the inspector holds it, each resident the game names.
