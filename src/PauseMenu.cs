@@ -208,6 +208,7 @@ public class PauseMenu : MonoBehaviour
 		if(GameWorld.GameState.player.GetLevel() != tipLevel)
 		{
 			tipDictionary.Clear();
+			tipCategoryList.Clear();
 
 			int count = table.arrayData.Length;
 			for(int i = 1; i < count; i++)

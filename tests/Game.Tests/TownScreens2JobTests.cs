@@ -226,7 +226,21 @@ namespace Game.Tests
 
             // The pause button opens the pause menu; its options screen's music stepper turns the music bus down a step
             // and keeps the volume; closing the menu goes back to the town.
+            // After a level-up (the XP for level 2, as the game's level-up gives it) the tips list each category once, and all
+            // tips are kitty's tips, not the categories' labels.
+            Player player = GameWorld.GameState.player;
+            player.UpdateXP(player.GetLevelXP(2) - player.xpTotal);
             Program.Run("click kittyPauseButton");
+            PauseMenu pause = Top.Instance.pauseMenu;
+            Program.Run("click Tip Category Up");
+            Program.Run("click Tip Category Up");
+            Program.Run("click Tip Category Up");
+            Assert.Equal("All tips", pause.tipCategoryLabel.text);
+            for (int tip = 0; tip < pause.table.arrayData.Length; tip++)
+            {
+                Program.Run("click Next Tip");
+                Assert.DoesNotContain(pause.kitty.speechText.text, new[] { "Town", "Couples" });
+            }
             Program.Run("click Options Button");
             Program.Run("click Music Down");
             Assert.Equal(volume - 0.1f, DarkTonic.MasterAudio.MasterAudio.GrabBusByName("MusicBus").volume, 3);
