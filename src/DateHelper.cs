@@ -49,7 +49,7 @@ public static class DateHelper {
     }
 
     /// <summary>
-    /// 0 gives "12am", 12 gives "12pm" and 13 gives "1pm".
+    /// 0 and 24 give "12am", 12 gives "12pm" and 13 gives "1pm".
     /// </summary>
     public static string Convert24HourToStandardString(int hour) {
         int convertedTime = hour % 12;
@@ -57,7 +57,7 @@ public static class DateHelper {
         if (convertedTime == 0) {
             convertedTime = 12;
         }
-        string hourString = convertedTime.ToString() + (hour < 12 ? "am" : "pm");
+        string hourString = convertedTime.ToString() + (hour % 24 < 12 ? "am" : "pm");
         return hourString;
     }
     public static int Convert24HourToStandard(int hour) {

@@ -54,13 +54,15 @@ namespace Game.Tests
             KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
             int x = 0, y = 0;
 
-            // Shop, places, a place on sale and its pop-up's buy button start the build mode; a free tile and the
-            // confirm button build it.
+            // Shop, places, a place on sale (the cinema, which the geeky residents' site brings, open until midnight) and its
+            // pop-up's buy button start the build mode; a free tile and the confirm button build it.
+            state.player.progression.StereotypeUnlocked(StereoType.Geeky);
             Program.Run("call UIGameClock.KittyShopButtonPressed");
             Program.Run("call ShopScreen.BuildPlaceOfInterestPressed");
             Assert.Equal(KittyvilleSceneFlow.BuildLocation, town.CurrentScreenFlow);
-            UnityEngine.Object.FindObjectsOfType<UIBuildingShopItem>().First(i => i.gameObject.activeInHierarchy && i.button.interactable).Selected();
+            UnityEngine.Object.FindObjectsOfType<UIBuildingShopItem>().First(i => i.gameObject.activeInHierarchy && i.button.interactable && i.itemText.text == "Cinema").Selected();
             string label = UnityEngine.Object.FindObjectOfType<BuildingPopUp>().buildingLabel.text;
+            Assert.Equal("11am - 12am", UnityEngine.Object.FindObjectOfType<BuildingPopUp>().openingTimesText.text);
             Program.Run("call BuildingPopUp.OnBuildButtonPressed");
             SpreadsheetTable places = SpreadsheetDatabase.Instance.GetTable("places");
             string key = places.arrayData.Skip(1).Select(row => row[0]).First(place => LocationHelper.GetLocationNameFromKey(place) == label);
