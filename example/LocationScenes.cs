@@ -43,6 +43,8 @@ public static class LocationScenes
                 bubble.gameObject.SetActive(false);
             }
             conversation.choiceBubble.buttons = Enumerable.Range(1, 6).Select(i => Under<UIChoiceButton>(conversation.choiceBubble, "Choice " + i)).ToArray();
+            // An answer's picture: a mood, a personality trait's end, or a sign.
+            Program.Icons(Program.Moods.Concat(Program.Traits).Concat(Program.Horoscopes), conversation.choiceBubble.buttons.Select(button => button.answerImage).ToArray());
             ConversationPresses(conversation);
             // The label that marks an answer as the truth or a lie.
             conversation.choiceBubble.truthOrLieItemPrefab = EngineHost.CreatePrefab("Truth Or Lie", typeof(RectTransform), typeof(UIChoiceBubbleTruthOrLie));
@@ -199,6 +201,7 @@ public static class LocationScenes
         gift.rarityStarArray = Enumerable.Range(1, 3).Select(i => Child(gift.rarityParentRT.gameObject, "Star " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         gift.rayImageArray = Enumerable.Range(1, 4).Select(i => Child(gift.boxOpenParentRT.gameObject, "Ray " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         gift.fullscreenButton.name = "Gift Unlock Button";
+        Program.Icons(Program.Column("gifts", 5), gift.giftItemPivot.giftImage);
         gift.fullscreenButton.onClick.AddListener(gift.FullscreenButtonPressed);
     }
 
@@ -377,6 +380,7 @@ public static class LocationScenes
         machine.middleButton.onClick.AddListener(machine.StartButtonPressed);
         machine.leftCharacterVisuals = AnimatedFigure(machine.leftCharacterVisuals);
         machine.rightCharacterVisuals = AnimatedFigure(machine.rightCharacterVisuals);
+        Program.Icons(Program.Relationships, machine.relationshipLevelImage);
         BingoBall ball = machine.bingoBallPrefab;
         ball.gameObject.AddComponent<CanvasGroup>();
         ball.revealEffect.gameObject.AddComponent<CanvasGroup>();
@@ -454,6 +458,9 @@ public static class LocationScenes
         wheel.neutralColor = new Color(1f, 0.9f, 0.2f);
         wheel.poorColor = new Color(1f, 0.6f, 0.2f);
         wheel.badColor = new Color(0.9f, 0.2f, 0.2f);
+        // Its centre icon for the segment's prize (coins) or content (the lie wheel's, the wheel of destiny's).
+        Program.Icons(new[] { "coin", "good_icon", "bad_icon", "kick", "heart_wheel_segment", "heart_broken", "wheel_green_icon", "wheel_orange_icon",
+            "wheel_nudge_icon", "wheel_purple_icon", "wheel_red_icon" }, wheel.wheelCenterIconImage);
         wheel.wheel.wheel = wheel;
         Transform pivot = wheel.wheel.pivot;
         wheel.segmentArray = Segments(pivot, 12);
@@ -524,6 +531,7 @@ public static class LocationScenes
                 card.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(card.GetComponent<WeddingVowsGameItem>().Selected);
                 // The topics' icons, blank and named as the card asks for them, so a face-up card shows its topic.
                 card.GetComponent<WeddingVowsGameItem>().iconImage.collection.sprites = Enum.GetValues(typeof(WeddingVowsGameTopic)).Cast<WeddingVowsGameTopic>().Select(WeddingVowsGameItem.GetIconSpriteName).Where(name => name.Length > 0).Distinct().Select(name => new Sprite { name = name }).ToArray();
+                Program.Icons(Enumerable.Range(1, 4).Select(paper => "paper0" + paper), card.GetComponent<WeddingVowsGameItem>().paperImage);
                 return card.GetComponent<WeddingVowsGameItem>();
             }).ToArray();
         }, typeof(RectTransform), typeof(WeddingVowsGame));

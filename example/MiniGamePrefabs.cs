@@ -77,6 +77,7 @@ public static class MiniGamePrefabs
             TreasureHunt game = go.GetComponent<TreasureHunt>();
             TreasureTile tile = EngineHost.CreatePrefab("Treasure Tile", typeof(RectTransform), typeof(Button), typeof(TreasureTile)).GetComponent<TreasureTile>();
             tile.potentialDetailImages = new[] { "", "back_freckle", "back_mole", "back_hair" };
+            Program.Icons(tile.potentialDetailImages.Where(detail => detail.Length > 0), tile.detailImage);
             tile.GetComponent<Button>().onClick.AddListener(() => tile.ButtonClicked(true));
             game.buttonTilePrefab = tile;
             game.cheatButton.AddComponent<Button>().onClick.AddListener(game.CheatButtonPressed);
@@ -166,6 +167,9 @@ public static class MiniGamePrefabs
             game.ingredientIcons = game.ingedientButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
             game.ingredientText = game.ingedientButtons.Select(button => Child(button, "Name", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>()).ToArray();
             game.fillItemPrefab = EngineHost.CreatePrefab("Smoothie Layer", typeof(RectTransform), typeof(SmoothieIngredient)).GetComponent<RectTransform>();
+            // A layer's three parts show its ingredient's pictures (the table's sprite names, each part's own).
+            SmoothieIngredient layer = game.fillItemPrefab.GetComponent<SmoothieIngredient>();
+            Program.Icons(Program.Column("smoothie_maker", 4).SelectMany(name => new[] { name + "_top", name + "_middle", name + "_bottom" }), layer.topImage, layer.middleImage, layer.bottomImage);
             UIAccuracyMeter meter = game.accuracyMeter;
             meter.GetType().GetField("accuracyBars", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(meter, Enumerable.Range(1, 5).Select(i => Child(meter.gameObject, "Bar " + i, typeof(Image)).GetComponent<Image>()).ToArray());
@@ -256,6 +260,7 @@ public static class MiniGamePrefabs
             envelope.gameObject.AddComponent<Button>().onClick.AddListener(envelope.Selected);
             envelope.envelopeFrontImage.gameObject.AddComponent<UISpritePivot>();
             envelope.envelopeFrontImage.collection.sprites = Sprites("open_envelope_top", "closed_envelope");
+            envelope.emoticonImage.collection.sprites = Sprites("happy_1", "angry_1");
             CustomerFeedbackBar bar = game.feedbackBar;
             bar.gameObject.AddComponent<CanvasGroup>();
             bar.feedbackBarSlotArray = Enumerable.Range(1, 3).Select(i => (RectTransform)Child(bar.gameObject, "Slot " + i).transform).ToArray();
@@ -401,7 +406,7 @@ public static class MiniGamePrefabs
     }
 
     // Blank pictures of those names, as a sprite collection holds them.
-    static Sprite[] Sprites(params string[] names)
+    public static Sprite[] Sprites(params string[] names)
     {
         return names.Select(name => new Sprite { name = name }).ToArray();
     }

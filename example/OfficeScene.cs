@@ -35,6 +35,8 @@ public static class OfficeScene
                 button.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 80f);
                 button.gameObject.AddComponent<Image>().sprite = new Sprite { name = "choice" };
             }
+            // An answer's picture: a mood, or a personality trait's end.
+            Program.Icons(Program.Moods.Concat(Program.Traits), conversation.choiceBubble.buttons.Select(button => button.answerImage).ToArray());
             // Its next button and its choice buttons take presses as a location's do.
             LocationScenes.ConversationPresses(conversation);
             OfficeSceneRoot root = EngineHost.CreateSceneObject<OfficeSceneRoot>(typeof(OfficeSceneRoot).Name);
@@ -80,6 +82,7 @@ public static class OfficeScene
                 // A post's picture: its placeholder in the post, and the dish picture it shows.
                 timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
                 timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
+                TownScene.TimelinePictures(timeline);
             }
             // The client's love meter is the interview's, with its slide clip and hearts and clouds: the conversation slides
             // it in, and the compromise game's mood points fly from it.
@@ -228,6 +231,7 @@ public static class OfficeScene
         UIImage image = Under<UIImage>(pip.transform, "Pip");
         image.transform.SetAsFirstSibling();
         Under<UIImage>(image, "Glow").transform.SetAsFirstSibling();
+        Program.Icons(Program.Relationships, Field<UIImage>(meter, "loveScoreIcon"));
     }
 
     static T Field<T>(object owner, string name, T value = null) where T : class

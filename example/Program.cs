@@ -92,6 +92,9 @@ public static class Program
             // The mission and achievement popups are hidden until one has something to show.
             top.weeklyMissionsPopup.gameObject.SetActive(false);
             top.achievementPopup.gameObject.SetActive(false);
+            // The achievement's trophy and the large-text toggles' tick show by name.
+            Icons(new[] { "trophy_bronze", "trophy_silver", "trophy_gold", "trophy_platinum" }, top.achievementPopup.trophyImage);
+            Icons(Ticks, top.pauseMenu.largeTextIcon, top.pauseMenu.optionsScreen.largeTextIcon);
             // The difficulty banner's three job stars.
             top.difficultyPopup.jobStarImageArray = Items<UIImage>(top.difficultyPopup, "Star", 3, null);
             // The portrait maker's character is rigged like every character in a scene.
@@ -241,10 +244,7 @@ public static class Program
             TownScene.Wire(Child(likes.gameObject, "Hair Colour Up"), likes.HairColourUp);
             TownScene.Wire(Child(likes.gameObject, "Hair Colour Down"), likes.HairColourDown);
             // The gender and likes pictures (the name screen's, the likes screen's, the summary's) show a man, a woman or both.
-            foreach (UIImage picture in new[] { names.genderSprite, likes.likesSprite, avatar.screenAreYouSure.genderSprite, avatar.screenAreYouSure.sexualitySprite })
-            {
-                picture.collection.sprites = new[] { "male", "female", "both_gender" }.Select(name => new Sprite { name = name }).ToArray();
-            }
+            Icons(new[] { "male", "female", "both_gender" }, names.genderSprite, likes.likesSprite, avatar.screenAreYouSure.genderSprite, avatar.screenAreYouSure.sexualitySprite);
             // The choice screen's edit (the five appearance screens, from the look picked or the first) and its new looks.
             CreateScreenChoice looks = avatar.screenChoice;
             TownScene.Wire(Child(looks.gameObject, "Edit Look"), looks.EditCharacter);
@@ -337,6 +337,14 @@ public static class Program
             avatar.createPersonality.buttonLeft.GetComponent<Button>().onClick.AddListener(avatar.createPersonality.ChooseLeft);
             avatar.createPersonality.buttonRight.GetComponent<Button>().onClick.AddListener(avatar.createPersonality.ChooseRight);
             avatar.createPersonality.personalityBar.segments = Items<CreateCharacterProgressBarSegment>(avatar.createPersonality.personalityBar, "Segment", 5, null);
+            // The pictures that the avatar's screens show by name: the sign, the beliefs' ticks, the quiz's two answers and the
+            // bar's icons (a category's, then its answer's), kitty's face.
+            Icons(Horoscopes, names.horoscopeSprite, avatar.screenAreYouSure.horoscopeSprite);
+            Icons(Ticks, avatar.screenAreYouSure.horoscopeTick, avatar.screenAreYouSure.vegetarianTick);
+            Icons(Traits, avatar.createPersonality.spriteLeft, avatar.createPersonality.spriteRight);
+            avatar.createPersonality.personalityBar.guiAtlas.sprites = MiniGamePrefabs.Sprites(Traits);
+            avatar.createPersonality.personalityBar.gameshowAtlas.sprites = MiniGamePrefabs.Sprites("activity", "controlled", "extrovert", "experimental", "spicy");
+            Face(avatar.createPersonality.kittyFace);
             avatar.screenAreYouSure.personality = Items<UIImage>(avatar.screenAreYouSure, "Trait", 5, null);
             avatar.screenAreYouSure.personalityLabels = Items<TMPro.TextMeshProUGUI>(avatar.screenAreYouSure, "Trait Label", 5, null);
             // Its summary asks "Is this you?": a yes button that goes on, a no button that goes back.
@@ -366,6 +374,7 @@ public static class Program
             // Its confirm button shows over the bought website's page (the shop's type page, not the list) and confirms it.
             websites.confirmButton.transform.SetParent(websites.GetComponentInParent<ShopScreen>().stereotypeSubpage.transform, false);
             websites.confirmButton.name = "Confirm Website";
+            Icons(Types, websites.buyTypeIcon, websites.GetComponentInParent<ShopScreen>().stereotypeSubpage.typeIcon);
             websites.confirmButton.AddComponent<Button>().onClick.AddListener(websites.ConfirmPurchase);
             // The buy bubble's yes and no over a locked website.
             Child(websites.buyBubble, "Buy Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnConfirmPurchase);
@@ -434,6 +443,7 @@ public static class Program
         loading.progressHearts = Parts<Image>(loading.clientDetailsScreen.transform, "Progress Heart", 3).Select(heart => heart.gameObject).ToArray();
         loading.mainWindow.cover.gameObject.AddComponent<Image>();
         loading.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
+        Icons(Relationships, loading.relationshipLevelImage);
     }
 
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
@@ -478,6 +488,7 @@ public static class Program
         bio.bioPersonality.oldNewImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.PersonalityONButtonClicked);
         bio.bioPersonality.romSpicyImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.PersonalityRSButtonClicked);
         bio.bioTypeReveal.revealButton.onClick.AddListener(bio.bioTypeReveal.RevealButtonPressed);
+        Icons(Types, bio.bioTypeReveal.stereotypeIconImage, bio.bioGuiltyPleasures.innerTypeImage);
         bio.bioHabits.hTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioHabits, "Habit", 2);
         bio.bioHabits.hBackingImage = Parts<Image>(bio.bioHabits, "Habit Backing", 2);
         bio.bioGuiltyPleasures.gpTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioGuiltyPleasures, "Guilty Pleasure", 3);
@@ -532,6 +543,35 @@ public static class Program
         }
         return s_CharacterArt;
     }
+
+    // The pictures that the code shows by name (UIImage.ChangeSprite looks the name up in the image's sprite collection):
+    // blank ones of those names join each image's collection (its own, or its scene's, which several images share).
+    public static void Icons(IEnumerable<string> names, params UIImage[] images)
+    {
+        foreach (SpriteCollection collection in images.Select(image => image.collection))
+        {
+            collection.sprites = collection.sprites.Concat(MiniGamePrefabs.Sprites(names.Except(collection.sprites.Select(sprite => sprite.name)).ToArray())).ToArray();
+        }
+    }
+
+    // Kitty's face (the quiz's) shows her faces by name (five of each mood, her silly one, none).
+    public static void Face(KittyFace face)
+    {
+        Icons(new[] { "neutral", "positive", "super_positive", "negative", "super_negative" }.SelectMany(mood => Enumerable.Range(1, 5).Select(i => mood + "_" + i))
+            .Concat(new[] { "stupid_1", "blank" }), face.faceImage);
+    }
+
+    // Their names that several screens share: moods, ticks, relationship levels, the signs, each personality trait's two
+    // ends, the types' icons, the places' and houses' pictures; and a column of a table's rows.
+    public static readonly string[] Moods = { "happy_2", "happy_1", "neutral", "angry_1", "angry_2" };
+    public static readonly string[] Ticks = { "accept", "cancel" };
+    public static readonly string[] Relationships = { "relationship_partner", "relationship_engaged", "relationship_married", "relationship_best_friend" };
+    public static readonly string[] Horoscopes = "Aries Taurus Gemini Cancer Leo Virgo Libra Scorpio Sagittarius Capricorn Aquarius Pisces".Split(' ');
+    public static readonly string[] Traits = "active relaxed control free introvert extrovert oldschool experimental romantic spicy".Split(' ');
+    public static IEnumerable<string> Types => Enum.GetNames(typeof(StereoType)).Select(type => type.ToLower() + "_icon");
+    public static IEnumerable<string> Locations => Column("houses", 2).Concat(Column("places", 2));
+
+    public static IEnumerable<string> Column(string table, int column) => SpreadsheetDatabase.Instance.GetTable(table).arrayData.Skip(1).Select(row => row[column]);
 
     static GameObject Child(GameObject parent, string name, params Type[] components)
     {

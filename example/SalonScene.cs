@@ -56,6 +56,7 @@ public static class SalonScene
             styles.mainRT = (RectTransform)Under(styles, "Looks").transform;
             styles.stereotypeGridRT = (RectTransform)Under(styles, "Type Grid").transform;
             styles.confirmButton.transform.SetParent(styles.stereotypeGridRT, false);
+            Program.Icons(Program.Types, styles.currentStereotypeImage);
             styles.characterVisualsArray = Enumerable.Range(1, 3).Select(i =>
             {
                 UICharacterVisuals look = Under(styles.mainRT, "Look " + i, typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();

@@ -35,6 +35,7 @@ public static class TownScene
             // A post's picture: its placeholder in the post, and the dish picture it shows.
             timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
             timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
+            TimelinePictures(timeline);
             // Its buttons that bring in the new posts, and page to newer or older ones.
             timeline.refreshButton.onClick.AddListener(timeline.RefreshButtonPressed);
             timeline.loadNewerPostsButton.onClick.AddListener(timeline.NewerPostsButtonPressed);
@@ -136,7 +137,12 @@ public static class TownScene
                     // Its timeline field, which the game never reads, holds no feed (the filler's ran one in each entry, whose
                     // filters threw in the couples' entries, below the depth that parts are filled to).
                     Object.DestroyImmediate(entry.socialTimeline.gameObject);
+                    Program.Icons(Program.Moods, entry.moodIconImage);
                 }
+            }
+            if (list.coupleItemPrefab != null)
+            {
+                Program.Icons(Program.Relationships, list.coupleItemPrefab.relationshipImage);
             }
             // Its sort buttons: by name, place, mood, couple and unread messages (the sort in use again turns its order round).
             Wire(list.nameSortButton.gameObject, list.NameSortButtonPressed);
@@ -255,6 +261,7 @@ public static class TownScene
         tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
         tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
+        Program.Icons(new[] { "fast_forward_icon", "play_icon" }, clock.advanceTimeIconImage);
         // The couple comparison's move-in button moves the chosen couple in (or opens the estate agency to build a house),
         // its back button (shown once a couple lives in town) goes back; the move-in screen's cancel button, shown while a
         // house is picked, goes back.
@@ -330,6 +337,7 @@ public static class TownScene
             entry.button = backing.gameObject.AddComponent<Button>();
             entry.button.onClick.AddListener(entry.EventButtonClicked);
             entry.compareButton.onClick.AddListener(entry.ShowComparisonButtonClicked);
+            Program.Icons(new[] { "appointment_icon" }, entry.eventIconImage);
         });
         for (int i = 0; i < town.helpCharacterScreen.entryArray.Length; i++)
         {
@@ -371,6 +379,8 @@ public static class TownScene
         row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
         // The count of a gift owned sits in its badge, which the row shows or hides.
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
+        Program.Icons(Program.Column("gifts", 5), row.imagePivot.giftImage);
+        Program.Icons(Program.Locations, row.infoBuildingImage);
     }
 
     // A job advert (the recruitment centre's, in the feeds) shows its job's three stars and has its apply button.
@@ -378,6 +388,7 @@ public static class TownScene
     {
         advert.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(advert, "Job Star " + star)).ToArray();
         advert.applyForJobButton.onClick.AddListener(advert.JobButtonClicked);
+        Program.Icons(Program.Locations, advert.locationImage);
         return advert;
     }
 
@@ -443,10 +454,9 @@ public static class TownScene
         avatar.personalityLabels = Enumerable.Range(1, 5).Select(i => Child<TMPro.TextMeshProUGUI>(avatar, "Trait Label " + i)).ToArray();
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
         // Its gender and likes pictures show a man, a woman or both.
-        foreach (UIImage picture in new[] { avatar.genderSprite, avatar.sexualitySprite })
-        {
-            picture.collection.sprites = new[] { "male", "female", "both_gender" }.Select(name => new Sprite { name = name }).ToArray();
-        }
+        Program.Icons(new[] { "male", "female", "both_gender" }, avatar.genderSprite, avatar.sexualitySprite);
+        Program.Icons(Program.Horoscopes, avatar.horoscopeSprite);
+        Program.Icons(Program.Ticks, avatar.horoscopeTick, avatar.vegetarianTick);
         // The lobby's back button and player info button; the player info's avatar and close buttons; the avatar info's
         // edit and delete buttons on its bio, each confirm panel's confirm and cancel buttons, and its close button.
         PlayerInfoScreen info = lobby.playerInfoScreen;
@@ -473,6 +483,8 @@ public static class TownScene
             part.transform.SetParent(info.statsContent.transform, false);
         }
         info.weeklyMissionsListPrefab.items = Program.Items<UIWeeklyMissionsItem>(info.weeklyMissionsListPrefab, "Mission", 3, null);
+        // The rent list's row shows its house's picture.
+        Program.Icons(Program.Locations, Field<UIImage>(Field<UIIncomeEntry>(info.incomeScreen, "incomePrefab"), "houseImage"));
         // Its leaderboard button opens the friends leaderboard.
         lobby.friendsLeaderboardButton.onClick.AddListener(lobby.ShowFriendsLeaderboard);
         // The avatar info's online button opens the online page, whose enable and disable buttons (with their note) sit in
@@ -806,10 +818,21 @@ public static class TownScene
         return c;
     }
 
-    // A gift's details page's back button: back to the gift list.
+    // A gift's details page's back button: back to the gift list; the page shows its gift's and its sponsor place's pictures.
     public static void GiftBackButton(UIGiftShopDetailsPage page)
     {
         Child<Image>(page, "Gift Back Button").gameObject.AddComponent<Button>().onClick.AddListener(page.BackButtonPressed);
+        Program.Icons(Program.Column("gifts", 5), page.imagePivot.giftImage);
+        Program.Icons(Program.Locations, page.locationImage);
+    }
+
+    // A timeline's place posts and dish pictures (the dish tables' pictures, on a bowl or a plate) show their pictures by name.
+    public static void TimelinePictures(UISocialTimeline timeline)
+    {
+        Program.Icons(Program.Locations, timeline.timelineLocationPostPrefab.GetComponent<UISocialTimelineLocationPost>().locationImage);
+        UITimelineFoodPicture food = timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab.GetComponent<UITimelineFoodPicture>();
+        Program.Icons(Enumerable.Range(0, 15).SelectMany(country => Program.Column(FoodHelper.GetFoodCountrySpreadsheetByNumber(country), 2)), food.foodImage);
+        Program.Icons(new[] { "Plates-bowl", "Plates-plates" }, food.plateImage);
     }
 
     static T Child<T>(Component parent, string name) where T : Component

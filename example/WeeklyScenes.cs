@@ -64,6 +64,7 @@ public static class WeeklyScenes
             // The gift unlock's sponsor: a figure whose expression changes.
             WeeklyResultsGiftUnlock giftUnlock = results.GetComponent<WeeklyResultsGiftUnlock>();
             giftUnlock.sponsorCharacter = LocationScenes.AnimatedFigure(giftUnlock.sponsorCharacter);
+            Program.Icons(Program.Locations, giftUnlock.sponsorLocationImage);
             // and its gift's box, as a gift found at a place.
             LocationScenes.GiftUnlockPrefab(giftUnlock.giftUnlock.gameObject);
             results.resultsBoard.itemPrefab.gameObject.AddComponent<RectTransform>();

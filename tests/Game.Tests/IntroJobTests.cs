@@ -64,6 +64,9 @@ namespace Game.Tests
             Assert.Equal(3, player.avatar.innerTypeNumber);
             Assert.Equal(new[] { 2, 2, 2 }, new[] { player.avatar.birthdayMonth, player.avatar.birthdayDay, player.avatar.Personality.eyeColourPreference });
             Assert.Equal(LikesGender.Men, player.avatar.GetLikesGender());
+            // Its summary showed the sign and the beliefs' ticks (neither vegetarian nor a believer) by their pictures.
+            CreateScreenAreYouSure summary = UnityEngine.Object.FindObjectsOfType<CreateScreenAreYouSure>(true)[0];
+            Assert.Equal(new[] { "Aquarius", "cancel", "cancel" }, Array.ConvertAll(new[] { summary.horoscopeSprite, summary.horoscopeTick, summary.vegetarianTick }, image => image.sprite?.name));
             Assert.True(player.coins > 0);
 
             BuyTheFirstType();

@@ -192,6 +192,7 @@ namespace Game.Tests
             }
             state.currentBuilding = state.GetBuilding(key);
             town.Flow(KittyvilleSceneFlow.HelpCharacter);
+            Assert.Equal("appointment_icon", town.helpCharacterScreen.entryArray[0].eventIconImage.sprite?.name);
             Program.Run("click Help Entry 1");
             Program.Wait(15f);
             Assert.Equal("Location", SceneManager.GetActiveScene().name);
