@@ -231,7 +231,9 @@ public static class OfficeScene
         UIImage image = Under<UIImage>(pip.transform, "Pip");
         image.transform.SetAsFirstSibling();
         Under<UIImage>(image, "Glow").transform.SetAsFirstSibling();
-        Program.Icons(Program.Relationships, Field<UIImage>(meter, "loveScoreIcon"));
+        // Its relationship level's icon is its own picture (the salon's had the styles screen's type picture).
+        UIImage icon = Field(meter, "loveScoreIcon", Program.Own(Field<UIImage>(meter, "loveScoreIcon"), meter, "loveScoreIcon"));
+        Program.Icons(Program.Relationships, icon);
     }
 
     static T Field<T>(object owner, string name, T value = null) where T : class

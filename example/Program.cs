@@ -82,10 +82,12 @@ public static class Program
             // The kitty message's glitzy frame goes back to the message it sits in when it is detached.
             KittyMessageGlitzyBubble glitzy = top.GetComponentInChildren<KittyMessageGlitzyBubble>(true);
             glitzy.originalParent = glitzy.transform.parent.gameObject.AddComponent<RectTransform>();
-            // Each kitty bubble's "click to continue" label sits on its own strip, which the bubble shows or hides.
+            // Each kitty bubble's "click to continue" label sits on its own strip, which the bubble shows or hides; it shows
+            // kitty's face.
             foreach (KittyMessage message in top.GetComponentsInChildren<KittyMessage>(true))
             {
                 message.tapToContinueText.transform.SetParent(Child(message.gameObject, "Tap To Continue").transform, false);
+                Face(message.kittyFace);
             }
             // The glitzy frame's lamps: enough for its longest walls (13 lamps each, 3 on each short wall).
             Items<UIImage>(glitzy.lightsParentGO.transform, "Lamp", 32, null);
@@ -444,6 +446,9 @@ public static class Program
         loading.mainWindow.cover.gameObject.AddComponent<Image>();
         loading.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
         Icons(Relationships, loading.relationshipLevelImage);
+        // Its profile pictures' moods are pictures of their own (they had its relationship picture, and set it to a mood).
+        loading.clientProfilePic.emoticonImage = Own(loading.clientProfilePic.emoticonImage, loading.clientProfilePic, "emoticonImage");
+        loading.partnerProfilePic.emoticonImage = Own(loading.partnerProfilePic.emoticonImage, loading.partnerProfilePic, "emoticonImage");
     }
 
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
@@ -554,9 +559,15 @@ public static class Program
         }
     }
 
-    // Kitty's face (the quiz's) shows her faces by name (five of each mood, her silly one, none).
+    // A part's own picture, under it (the filler gives a picture field the scene's one picture when there is only one, so
+    // kitty's faces had the loading screen's relationship picture).
+    public static UIImage Own(UIImage image, Component part, string name) => image.transform.parent == part.transform ? image : Items<UIImage>(part, name, 1, null)[0];
+
+    // Kitty's face (a message's, the quiz's): a picture of its own, showing her faces by name (five of each mood, her silly
+    // one, none).
     public static void Face(KittyFace face)
     {
+        face.faceImage = Own(face.faceImage, face, "faceImage");
         Icons(new[] { "neutral", "positive", "super_positive", "negative", "super_negative" }.SelectMany(mood => Enumerable.Range(1, 5).Select(i => mood + "_" + i))
             .Concat(new[] { "stupid_1", "blank" }), face.faceImage);
     }

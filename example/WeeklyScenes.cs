@@ -64,7 +64,13 @@ public static class WeeklyScenes
             // The gift unlock's sponsor: a figure whose expression changes.
             WeeklyResultsGiftUnlock giftUnlock = results.GetComponent<WeeklyResultsGiftUnlock>();
             giftUnlock.sponsorCharacter = LocationScenes.AnimatedFigure(giftUnlock.sponsorCharacter);
+            // Its sponsor's place and kitty's faces are pictures of their own (they had the gift's picture).
+            giftUnlock.sponsorLocationImage = Program.Own(giftUnlock.sponsorLocationImage, giftUnlock, "sponsorLocationImage");
             Program.Icons(Program.Locations, giftUnlock.sponsorLocationImage);
+            foreach (KittyMessage message in root.GetComponentsInChildren<KittyMessage>(true))
+            {
+                Program.Face(message.kittyFace);
+            }
             // and its gift's box, as a gift found at a place.
             LocationScenes.GiftUnlockPrefab(giftUnlock.giftUnlock.gameObject);
             results.resultsBoard.itemPrefab.gameObject.AddComponent<RectTransform>();

@@ -105,6 +105,7 @@ namespace Game.Tests
             Program.Wait(3f);
             Assert.True(Top.Instance.loadingScreen.gameObject.activeSelf);
             Assert.Equal(couple.character1.GetDisplayName(), Top.Instance.loadingScreen.clientName.text);
+            Assert.Equal("relationship_partner", Top.Instance.loadingScreen.relationshipLevelImage.sprite?.name);
             Program.Wait(10f);
             Assert.Equal("Location", SceneManager.GetActiveScene().name);
             Assert.False(Top.Instance.loadingScreen.gameObject.activeSelf);
