@@ -482,7 +482,7 @@ public static class Program
         bio.bioLikes.eyePreferenceImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.EyeColourPreferenceClicked);
         bio.bioLikes.hairPreferenceImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.HairColourPreferenceClicked);
         // So are the basics' shift, horoscope belief and vegetarian mark (the pop-up stands over its icon) and the five
-        // personality traits; the type reveal's button buys the reveal.
+        // personality traits; the type reveal's button (its price on it) buys the reveal, which shows the type's name and icon.
         Child(bio.bioBasics.vegetarianBackingImage.gameObject, "Vegetarian Icon", typeof(Image));
         bio.bioBasics.shiftBackingImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.ShiftButtonClicked);
         bio.bioBasics.horoscopeBeliefBackingImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.HoroscopeBeliefButtonClicked);
@@ -494,6 +494,9 @@ public static class Program
         bio.bioPersonality.romSpicyImage.gameObject.AddComponent<Button>().onClick.AddListener(bio.PersonalityRSButtonClicked);
         bio.bioTypeReveal.revealButton.onClick.AddListener(bio.bioTypeReveal.RevealButtonPressed);
         Icons(Types, bio.bioTypeReveal.stereotypeIconImage, bio.bioGuiltyPleasures.innerTypeImage);
+        bio.bioTypeReveal.costText.transform.SetParent(bio.bioTypeReveal.revealButton.transform, false);
+        bio.bioTypeReveal.stereotypeText.transform.SetParent(bio.bioTypeReveal.revealedRT, false);
+        bio.bioTypeReveal.stereotypeIconImage.transform.SetParent(bio.bioTypeReveal.revealedRT, false);
         bio.bioHabits.hTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioHabits, "Habit", 2);
         bio.bioHabits.hBackingImage = Parts<Image>(bio.bioHabits, "Habit Backing", 2);
         bio.bioGuiltyPleasures.gpTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioGuiltyPleasures, "Guilty Pleasure", 3);

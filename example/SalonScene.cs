@@ -29,8 +29,8 @@ public static class SalonScene
             UnityEngine.Object.DestroyImmediate(salon.bioPartnerBio.gameObject);
             salon.bioPartnerBio = bio.GetComponent<UIBio>();
             Program.Bio(salon.bioPartnerBio);
-            // The salon's own type reveal, whose button buys the reveal as the bio's does.
-            salon.bioTypeReveal.revealButton.onClick.AddListener(salon.bioTypeReveal.RevealButtonPressed);
+            // The salon's type reveal is the partner bio's (the filler gave it the bio's that was replaced above).
+            salon.bioTypeReveal = salon.bioPartnerBio.bioTypeReveal;
             UIBioTabs tabs = bio.GetComponent<UIBioTabs>();
             tabs.tabControl.buttons = Enumerable.Range(1, 5).Select(i => Under(tabs.tabControl, "Tab " + i, typeof(Button)).GetComponent<Button>()).ToArray();
             // The home screen's stylist unlocks (each beside its price) ask kitty's question, whose Unlock and Cancel buy the

@@ -55,8 +55,9 @@ namespace Game.Tests
             Program.Run("click Tab 2 0");
             Program.Run("click eyePreferenceImage 0");
             Assert.Matches("^[a-z]+ eyes$", UnityEngine.Object.FindObjectsOfType<UIBio>().Single(bio => bio.popUpGroup.alpha > 0f).popUpText.text);
-            // Its type reveal's button buys the reveal of the character's type.
+            // Its type reveal's button buys the reveal of the character's type (whose name doesn't show before).
             state.AddCoins(100, false);
+            Assert.False(UnityEngine.Object.FindObjectOfType<CharacterOverviewScreen>().characterBio.bioTypeReveal.stereotypeText.gameObject.activeInHierarchy);
             uint coins = state.player.coins;
             Program.Run("click revealButton 0");
             Assert.True(state.client.Personality.outerTypeRevealed);
