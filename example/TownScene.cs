@@ -476,8 +476,9 @@ public static class TownScene
         info.weeklyMissionsTabButton.transform.SetParent(info.tabControl.transform, false);
         Tabs(info.tabControl, info.tabControlDetailSeparator, "Stats Tab", "Missions Tab", "Rent Tab");
         // The missions tab's page holds the list that it makes from its template, three missions; the stats tab's page its
-        // town name, residents permit and love juice (the other tabs showed them too).
+        // town name, residents permit and love juice (the other tabs showed them too); the rent tab's page its rent list.
         info.weeklyMissionsListParent.SetParent(info.missionsContent.transform, false);
+        info.incomeScreen.transform.SetParent(info.rentalContent.transform, false);
         foreach (Component part in new Component[] { info.townNameText, info.residentsPermit, info.loveJuiceCount, info.loveJuiceLabel, info.loveJuiceImage, info.loveJuiceMembershipCardImage })
         {
             part.transform.SetParent(info.statsContent.transform, false);

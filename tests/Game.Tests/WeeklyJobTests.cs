@@ -165,6 +165,7 @@ namespace Game.Tests
             Assert.Equal(headers, shown.Select(m => m.headerText.text));
             Assert.True(shown[0].completeImage.gameObject.activeSelf);
             Assert.False(Find<PlayerInfoScreen>().townNameText.gameObject.activeInHierarchy);
+            Assert.False(Find<PlayerInfoScreen>().incomeScreen.gameObject.activeInHierarchy);
             Assert.Empty(exceptions);
         }
 
