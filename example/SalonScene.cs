@@ -33,7 +33,7 @@ public static class SalonScene
             salon.bioTypeReveal = salon.bioPartnerBio.bioTypeReveal;
             UIBioTabs tabs = bio.GetComponent<UIBioTabs>();
             tabs.tabControl.buttons = Enumerable.Range(1, 5).Select(i => Under(tabs.tabControl, "Tab " + i, typeof(Button)).GetComponent<Button>()).ToArray();
-            // The home screen's stylist unlocks (each beside its price) ask kitty's question, whose Unlock and Cancel buy the
+            // The home screen's stylist unlocks (each with its price) ask kitty's question, whose Unlock and Cancel buy the
             // stylist or go back; its exit leaves the salon.
             TownScene.Wire(salon.hairStyleButton.unlockButton, salon.UnlockHairstyleFunction);
             TownScene.Wire(salon.facialButton.unlockButton, salon.UnlockFacialFunction);
@@ -41,11 +41,12 @@ public static class SalonScene
             TownScene.Wire(Under(salon.questionBox, "Confirm Question"), salon.questionBox.ConfirmButtonClicked);
             TownScene.Wire(Under(salon.questionBox, "Cancel Question"), salon.questionBox.CancelButtonClicked);
             TownScene.Wire(salon.exitButton, salon.ExitButtonPressed);
-            // The stylists' buttons are the home screen's (hidden with it while a style is chosen); a hired stylist's button
-            // opens its styles.
+            // The stylists' buttons are the home screen's (hidden with it while a style is chosen), each unlock holding its
+            // price (hidden with it once hired); a hired stylist's button opens its styles.
             foreach (SalonItemButton stylist in new[] { salon.hairStyleButton, salon.facialButton, salon.outfitButton })
             {
                 stylist.transform.SetParent(salon.homeScreenRT, false);
+                stylist.unlockCostText.transform.SetParent(stylist.unlockButton.transform, false);
             }
             salon.hairStyleButton.button.onClick.AddListener(salon.ShowHairstyleOptions);
             salon.facialButton.button.onClick.AddListener(salon.ShowFacialStyleOptions);

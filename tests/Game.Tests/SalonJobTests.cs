@@ -96,6 +96,7 @@ namespace Game.Tests
             Press("click Confirm Question");
             Assert.True(gameState.player.progression.salonUnlocks[0]);
             Assert.Equal(500u - PriceHelper.GetPrice("#cost_salon_unlock_hairstyle"), gameState.player.coins);
+            Assert.False(UnityEngine.Object.FindObjectOfType<SalonScreenController>().hairStyleButton.unlockCostText.gameObject.activeInHierarchy);
             Press("click button 0");
             Press("click Type " + client.outerTypeNumber);
             Press("click confirmButton");
