@@ -474,6 +474,7 @@ namespace Game.Tests
                 {
                     return false;
                 }
+                Assert.All(wheel.segmentArray, s => Assert.Equal(s.segmentData.coins > 0, s.GetComponentInChildren<WheelOfFortuneSegmentContent>().coinsText.gameObject.activeInHierarchy));
                 // Pressed at its middle (960 540), pulled out a unit up and swung round a quarter turn to the right.
                 Program.Run("press wheel");
                 Program.Run("drag 960 700");
