@@ -594,7 +594,7 @@ public static class LocationScenes
 
     // The fruit machine, drawn in pixels (a hundredth of a world unit, as the bingo machine): three reels side by side
     // behind its window, each a wheel of reusable topic cells (a cell's topic icon and fruit, blank pictures named as the
-    // reels ask for them) with its hold and nudge buttons, and the lever that spins them.
+    // reels ask for them) with its hold and nudge buttons below the window, and the lever that spins them.
     static void FruitMachineReels(FruitMachine machine, Camera camera)
     {
         machine.transform.localScale = Vector3.one * 0.01f;
@@ -625,6 +625,14 @@ public static class LocationScenes
             wheel.downButton.onClick.AddListener(wheel.MoveDown);
             machine.wheel[i] = reel.transform;
             machine.wheelClass[i] = wheel;
+        }
+        // Each reel's hold and nudge stand below its window, the nudge under the hold, on the machine (the reel scrolls).
+        for (int i = 0; i < 3; i++)
+        {
+            machine.wheelClass[i].holdButton.transform.SetParent(machine.transform, false);
+            machine.wheelClass[i].downButton.transform.SetParent(machine.transform, false);
+            machine.wheelClass[i].holdButton.transform.localPosition = new Vector3((i - 1) * 120f, -170f, 0f);
+            machine.wheelClass[i].downButton.transform.localPosition = new Vector3((i - 1) * 120f, -230f, 0f);
         }
         machine.wheelSpun = new bool[3];
         machine.buttonSelected = new int[3];

@@ -107,7 +107,8 @@ namespace Game.Tests
             }
             else if (machine.GetRemainingSpins() == 0 && machine.GetRemainingNudges() > 0 && !machine.enabled)
             {
-                // The last spin's nudges: the first reel's nudge button.
+                // The last spin's nudges: the first reel's nudge button, below the reels.
+                Assert.InRange(Camera.main.WorldToScreenPoint(machine.wheelClass[0].downButton.transform.position).y, 0f, 540f);
                 Program.Run("click Nudge 1");
             }
             return true;
