@@ -83,6 +83,8 @@ public static class OfficeScene
                 timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
                 timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
                 TownScene.TimelinePictures(timeline);
+                // Its filter changer sits in the filters' row, which the timeline shows once filters are bought (as the town's).
+                timeline.filterChanger.transform.SetParent(timeline.filtersObject.transform, false);
             }
             // The client's love meter is the interview's, with its slide clip and hearts and clouds: the conversation slides
             // it in, and the compromise game's mood points fly from it.

@@ -77,6 +77,7 @@ namespace Game.Tests
             {
                 Program.Run("click " + tab);
                 Assert.Equal(pages, shown());
+                Assert.False(overlay.timeline.filterChanger.filterNameText.gameObject.activeInHierarchy);   // no filter bought
             }
             Assert.Empty(exceptions);
         }
