@@ -222,7 +222,8 @@ public static class MiniGamePrefabs
             MastermindGuessItem guess = game.guessItemPrefab;
             guess.newChoicesButtons = Enumerable.Range(0, 6).Select(i => Child(guess.newChoicesBackground.gameObject, "Choice " + (i + 1), typeof(Image), typeof(Button))).ToArray();
             guess.newChoicesImages = guess.newChoicesButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
-            // The guess's button opens its choices, a choice sets it; the submit button sends the guess.
+            // The guess's button opens its choices, a choice sets it; the submit button sends the guess; the paid hint (shown
+            // after a wrong guess) buys a guess back.
             guess.button.onClick.AddListener(guess.OnPressed);
             for (int i = 0; i < guess.newChoicesButtons.Length; i++)
             {
@@ -231,6 +232,7 @@ public static class MiniGamePrefabs
                 button.onClick.AddListener(() => button.GetComponentInParent<MastermindGuessItem>().OnNewChoicePressed(choice));
             }
             game.submitButton.onClick.AddListener(game.OnSubmitButtonPressed);
+            TownScene.Wire(game.cheatButton, game.OnCheatButtonPressed);
         }, typeof(RectTransform), typeof(Mastermind));
         // Blackjack: the hit and stand buttons.
         EngineHost.RegisterPrefab("Blackjack Game", go =>

@@ -144,32 +144,62 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
 
-        [Fact]
-        public void HypnotherapyWithTheRightSymbolsCuresTheBadHabit()
+        // The client's hypnotherapy, booked for now, taken in the office; its game shown.
+        private static PlannedEvent Hypnotherapy(Character client)
         {
-            Character client = NewGameWithClient();
             PlannedEvent therapy = new PlannedEvent { clientCharacterID = client.GetCharacterID(), otherCharacterID = client.Relationships.partnerID,
                 locationKey = LocationHelper.kittyTowers, eventType = PlannedEventType.Hypnotherapy, specificDate = GameWorld.GameTime.CurrentDateTime };
             GameWorld.GameState.plannedEvents.Add(therapy);
             ToOffice(client);
             Pick("doHypno");
             Program.Wait(5f);
-            // The player sets each of the three guesses to its symbol and submits.
+            return therapy;
+        }
+
+        // The player sets each of the three guesses to its symbol (the n-th of the code shifted by that) and submits.
+        private static Mastermind Guess(int shift)
+        {
             Mastermind game = UnityEngine.Object.FindObjectOfType<Mastermind>();
             MastermindGuessItem[] guesses = game.guessesParent.GetComponentsInChildren<MastermindGuessItem>();
             Assert.Equal(3, guesses.Length);
             for (int i = 0; i < 3; i++)
             {
                 guesses[i].OnPressed();
-                guesses[i].OnNewChoicePressed(game.correctSequence[i]);
+                guesses[i].OnNewChoicePressed(game.correctSequence[(i + shift) % 3]);
             }
             Program.Run("call Mastermind.OnSubmitButtonPressed");
             Program.Wait(20f);
+            return game;
+        }
+
+        [Fact]
+        public void HypnotherapyWithTheRightSymbolsCuresTheBadHabit()
+        {
+            Character client = NewGameWithClient();
+            PlannedEvent therapy = Hypnotherapy(client);
+            Mastermind game = Guess(0);
 
             Assert.True(client.State.stoppedDoingBadHabit);
             Assert.Equal(100f, client.Personality.habitControl);
             Assert.DoesNotContain(therapy, GameWorld.GameState.plannedEvents);
             Assert.False(game.gameObject.activeSelf);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AfterAWrongGuessInHypnotherapyThePaidHintGivesTheGuessBack()
+        {
+            Character client = NewGameWithClient();
+            Hypnotherapy(client);
+            Mastermind game = Guess(1);
+            Assert.Equal(2, game.GuessesLeft);
+            GameWorld.GameState.AddCoins(15);
+            uint coins = GameWorld.GameState.player.coins;
+            Program.Run("click cheatButton");
+
+            Assert.Equal(3, game.GuessesLeft);
+            Assert.Equal(coins - 15, GameWorld.GameState.player.coins);
+            Assert.False(game.cheatButton.activeSelf);
             Assert.Empty(exceptions);
         }
         [Fact]
