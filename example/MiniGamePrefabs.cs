@@ -84,7 +84,7 @@ public static class MiniGamePrefabs
             LocationScenes.Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Treasure Hunt Show");
         }, typeof(RectTransform), typeof(TreasureHunt));
         // The jar opener: the jar's show clip, a light for each of up to five numbers (its slot, its glow, its result),
-        // the sound window's cover, the cheat button.
+        // the sound window's cover, the cheat button, the reset button (back to the first number).
         EngineHost.RegisterPrefab("Jar Opener Game", go =>
         {
             JarOpener game = go.GetComponent<JarOpener>();
@@ -104,6 +104,7 @@ public static class MiniGamePrefabs
             lid.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerUp });
             lid.triggers[0].callback.AddListener(game.OnJarPressed);
             lid.triggers[1].callback.AddListener(game.OnJarReleased);
+            TownScene.Wire(Child(go, "Jar Reset"), game.ResetButtonPressed);
         }, typeof(RectTransform), typeof(JarOpener));
         // Hidden insects: for each difficulty a room of furniture (each piece covering its two resting spots, the
         // table with its decoration) and the insects (a collider, the animated sprite, a health bar); the backdrop,
@@ -146,12 +147,15 @@ public static class MiniGamePrefabs
             game.cheatButtonPrefab.AddComponent<Button>();
             game.startGameButton.onClick.AddListener(game.StartGameButton);
         }, typeof(RectTransform), typeof(HiddenInsectsGame), typeof(InputDetection));
-        // The smoothie maker: three ingredient buttons (icon, name), the layer poured into the jar (its three
-        // images), the accuracy meter's five bars, the blender's clips, the game's show clip, the cheat button.
+        // The smoothie maker: three ingredient buttons (icon, name) and the reset button (it empties the jar), the layer
+        // poured into the jar (its three images), the accuracy meter's five bars, the blender's clips, the game's show clip,
+        // the cheat button.
         EngineHost.RegisterPrefab("Smoothie Maker Game", go =>
         {
             SmoothieMaker game = go.GetComponent<SmoothieMaker>();
             LocationScenes.Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Smoothie Show");
+            // The reset button comes first among the buttons: the game shuffles the ingredients into the places after it.
+            TownScene.Wire(Child(game.buttonsParent, "Smoothie Reset"), game.ResetButtonPressed);
             game.ingedientButtons = Enumerable.Range(1, 3).Select(i => Child(game.buttonsParent, "Ingredient " + i, typeof(Image), typeof(Button))).ToArray();
             // Each ingredient's button pours while it is held: pressed, it pours; let go, it stops.
             for (int i = 0; i < game.ingedientButtons.Length; i++)
