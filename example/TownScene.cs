@@ -489,8 +489,10 @@ public static class TownScene
         // Its leaderboard button opens the friends leaderboard.
         lobby.friendsLeaderboardButton.onClick.AddListener(lobby.ShowFriendsLeaderboard);
         // The avatar info's online button opens the online page, whose enable and disable buttons (with their note) sit in
-        // the panel that it shows or hides, and whose back button returns to the info.
+        // the panel that it shows or hides, and whose back button returns to the info; its achievements button opens the
+        // platform's achievements.
         Child<Image>(avatar.mainInfoGameObject.transform, "Online Button").gameObject.AddComponent<Button>().onClick.AddListener(avatar.OnlineButtonClicked);
+        Wire(Child<Image>(avatar.mainInfoGameObject.transform, "Achievements Button").gameObject, avatar.AchievementsButtonClicked);
         UIOnlineOverview online = avatar.onlineOverview;
         foreach (Component part in new Component[] { online.enableOnlineButton, online.disableOnlineButton, online.enableDisableInfoText })
         {
