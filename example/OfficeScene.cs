@@ -72,19 +72,10 @@ public static class OfficeScene
                 picker.prefab.name = "Location Item";
                 picker.prefab.gameObject.AddComponent<Button>().onClick.AddListener(picker.prefab.Selected);
             }
-            // The information overlay's social timeline holds its post templates as plain GameObjects, each with its post component.
+            // The information overlay's social timeline, as the town's: its post templates, page buttons and filters.
             foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
             {
-                timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
-                timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
-                timeline.timelineJobAdvertPrefab = TownScene.JobAdvert(EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert)).GetComponent<UISocialTimelineJobAdvert>()).gameObject;
-                timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
-                // A post's picture: its placeholder in the post, and the dish picture it shows.
-                timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
-                timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
-                TownScene.TimelinePictures(timeline);
-                // Its filter changer sits in the filters' row, which the timeline shows once filters are bought (as the town's).
-                timeline.filterChanger.transform.SetParent(timeline.filtersObject.transform, false);
+                TownScene.Timeline(timeline);
             }
             // The client's love meter is the interview's, with its slide clip and hearts and clouds: the conversation slides
             // it in, and the compromise game's mood points fly from it.

@@ -28,28 +28,7 @@ public static class TownScene
         profile.socialTimeline = Under<UISocialTimeline>(profile, "socialTimeline");
         foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
         {
-            timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
-            timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
-            timeline.timelineJobAdvertPrefab = JobAdvert(EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert)).GetComponent<UISocialTimelineJobAdvert>()).gameObject;
-            timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
-            // A post's picture: its placeholder in the post, and the dish picture it shows.
-            timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
-            timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
-            TimelinePictures(timeline);
-            // Its buttons that bring in the new posts, and page to newer or older ones.
-            timeline.refreshButton.onClick.AddListener(timeline.RefreshButtonPressed);
-            timeline.loadNewerPostsButton.onClick.AddListener(timeline.NewerPostsButtonPressed);
-            timeline.loadOlderPostsButton.onClick.AddListener(timeline.OlderPostsButtonPressed);
-            // Its filters, shown once bought (the timeline shows its mood filters and job filter): good, neutral and bad
-            // posts, and job adverts; the filter changer sits in the filters' row, which the timeline shows with them.
-            UIFilterChanger filters = timeline.filterChanger;
-            filters.transform.SetParent(timeline.filtersObject.transform, false);
-            Wire(filters.goodPostsImage.gameObject, filters.OnGoodPostsButtonPressed);
-            Wire(filters.neutralPostsImage.gameObject, filters.OnNeutralPostsButtonPressed);
-            Wire(filters.badPostsImage.gameObject, filters.OnBadPostsButtonPressed);
-            Wire(filters.jobAdvertsImage.gameObject, filters.OnJobAdvertsButtonPressed);
-            timeline.moodFilters = new[] { filters.goodPostsImage.gameObject, filters.neutralPostsImage.gameObject, filters.badPostsImage.gameObject };
-            timeline.jobAdvertFilter = filters.jobAdvertsImage.gameObject;
+            Timeline(timeline);
             // A resident's post opens the resident, its text the resident tagged in it; a comment opens its resident, and its
             // coin (in the holder that the comment shows while its reward is uncollected, with the amount) collects it.
             UISocialTimelineCharacterPost post = timeline.timelinePostPrefab.GetComponent<UISocialTimelineCharacterPost>();
@@ -829,13 +808,35 @@ public static class TownScene
         Program.Icons(Program.Locations, page.locationImage);
     }
 
-    // A timeline's place posts and dish pictures (the dish tables' pictures, on a bowl or a plate) show their pictures by name.
-    public static void TimelinePictures(UISocialTimeline timeline)
+    // A feed (the town's, a profile's, the office's): its post templates, its page buttons and its filters.
+    public static void Timeline(UISocialTimeline timeline)
     {
+        timeline.timelinePostPrefab = EngineHost.CreatePrefab("Timeline Post", typeof(RectTransform), typeof(UISocialTimelineCharacterPost));
+        timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
+        timeline.timelineJobAdvertPrefab = JobAdvert(EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert)).GetComponent<UISocialTimelineJobAdvert>()).gameObject;
+        timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
+        // A post's picture: its placeholder in the post, and the dish picture it shows.
+        timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
+        timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
+        // Its place posts and dish pictures (the dish tables' pictures, on a bowl or a plate) show their pictures by name.
         Program.Icons(Program.Locations, timeline.timelineLocationPostPrefab.GetComponent<UISocialTimelineLocationPost>().locationImage);
         UITimelineFoodPicture food = timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab.GetComponent<UITimelineFoodPicture>();
         Program.Icons(Enumerable.Range(0, 15).SelectMany(country => Program.Column(FoodHelper.GetFoodCountrySpreadsheetByNumber(country), 2)), food.foodImage);
         Program.Icons(new[] { "Plates-bowl", "Plates-plates" }, food.plateImage);
+        // Its buttons that bring in the new posts, and page to newer or older ones.
+        timeline.refreshButton.onClick.AddListener(timeline.RefreshButtonPressed);
+        timeline.loadNewerPostsButton.onClick.AddListener(timeline.NewerPostsButtonPressed);
+        timeline.loadOlderPostsButton.onClick.AddListener(timeline.OlderPostsButtonPressed);
+        // Its filters, shown once bought (the timeline shows its mood filters and job filter): good, neutral and bad
+        // posts, and job adverts; the filter changer sits in the filters' row, which the timeline shows with them.
+        UIFilterChanger filters = timeline.filterChanger;
+        filters.transform.SetParent(timeline.filtersObject.transform, false);
+        Wire(filters.goodPostsImage.gameObject, filters.OnGoodPostsButtonPressed);
+        Wire(filters.neutralPostsImage.gameObject, filters.OnNeutralPostsButtonPressed);
+        Wire(filters.badPostsImage.gameObject, filters.OnBadPostsButtonPressed);
+        Wire(filters.jobAdvertsImage.gameObject, filters.OnJobAdvertsButtonPressed);
+        timeline.moodFilters = new[] { filters.goodPostsImage.gameObject, filters.neutralPostsImage.gameObject, filters.badPostsImage.gameObject };
+        timeline.jobAdvertFilter = filters.jobAdvertsImage.gameObject;
     }
 
     static T Child<T>(Component parent, string name) where T : Component
