@@ -22,6 +22,8 @@ public static class TownScene
         indicator.evenNumberPositions = new[] { -10f, 10f, -30f, 30f, 50f }.Select(x => new Vector2(x, 0f)).ToArray();
         // A location's indicator is a button that opens its building's events (the alarm on the map).
         indicator.name = "Location Indicator";
+        // Its minor event's picture is in the minor event's icon, shown with it.
+        indicator.minorEventImage.transform.SetParent(indicator.minorEventIconRT, false);
         Wire(indicator.gameObject, indicator.OpenBuildingEvents);
         // A profile's timeline tab holds its own timeline (not the feed panel's).
         CharacterOverviewScreen profile = root.GetComponent<KittyvilleSceneRoot>().characterOverviewScreen;
