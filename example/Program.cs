@@ -91,9 +91,10 @@ public static class Program
             }
             // The glitzy frame's lamps: enough for its longest walls (13 lamps each, 3 on each short wall).
             Items<UIImage>(glitzy.lightsParentGO.transform, "Lamp", 32, null);
-            // The mission and achievement popups are hidden until one has something to show.
+            // The mission, achievement and difficulty popups are hidden until one has something to show.
             top.weeklyMissionsPopup.gameObject.SetActive(false);
             top.achievementPopup.gameObject.SetActive(false);
+            top.difficultyPopup.gameObject.SetActive(false);
             // The achievement's trophy and the large-text toggles' tick show by name.
             Icons(new[] { "trophy_bronze", "trophy_silver", "trophy_gold", "trophy_platinum" }, top.achievementPopup.trophyImage);
             Icons(Ticks, top.pauseMenu.largeTextIcon, top.pauseMenu.optionsScreen.largeTextIcon);
