@@ -129,6 +129,14 @@ public static class OfficeScene
             // The friends topic's picker has its exit button, which backs out of the choice (the story's cancel).
             SelectAquaintenceScreen friendPicker = root.characterInterviewController.scheduleActivityController.selectAcquaintenceScreen;
             Under<Image>(friendPicker, "Friend Picker Exit Button").gameObject.AddComponent<Button>().onClick.AddListener(friendPicker.ExitButtonPressed);
+            // The contact picker (a friend in a problem's advice, in coming out) has its exit button too.
+            Under<Image>(contactPicker, "Contact Picker Exit Button").gameObject.AddComponent<Button>().onClick.AddListener(contactPicker.ExitButtonPressed);
+            // Each picker's compare view has its hide button, and its up and down buttons (in the scroller that it shows with two
+            // or more residents on the tab) that step through them.
+            friendPicker.hidePartnerButton.onClick.AddListener(friendPicker.HideComparisonButtonPressed);
+            PickerScroller(friendPicker, friendPicker.ScrollCharacterUp, friendPicker.ScrollCharacterDown);
+            contactPicker.hidePartnerButton.onClick.AddListener(contactPicker.HideComparisonButtonPressed);
+            PickerScroller(contactPicker, contactPicker.ScrollCharacterUp, contactPicker.ScrollCharacterDown);
             foreach (UICaseFile caseFile in root.GetComponentsInChildren<UICaseFile>(true))
             {
                 caseFile.tabControl = TabStrip(Under<UITabControl>(caseFile, "tabControl"), 2);
@@ -205,6 +213,20 @@ public static class OfficeScene
             item.crosses = Enumerable.Range(1, 3).Select(i => Under<Image>(item.crossesParent.transform, "Cross " + i)).ToArray();
             // The "Solved" label is a part of the solved look, shown on a solved problem's row only.
             item.solvedText.transform.SetParent(item.solvedRT, false);
+        }
+    }
+
+    // A picker's scroller holds its up and down buttons and its count; each button steps to the next resident.
+    static void PickerScroller(Component picker, UnityEngine.Events.UnityAction up, UnityEngine.Events.UnityAction down)
+    {
+        Transform scroller = Field<GameObject>(picker, "scrollCharactersObject").transform;
+        GameObject upButton = Field<GameObject>(picker, "scrollCharactersUpButton");
+        GameObject downButton = Field<GameObject>(picker, "scrollCharactersDownButton");
+        TownScene.Wire(upButton, up);
+        TownScene.Wire(downButton, down);
+        foreach (Component part in new Component[] { upButton.transform, downButton.transform, Field<TMPro.TextMeshProUGUI>(picker, "characterIndexText") })
+        {
+            part.transform.SetParent(scroller, false);
         }
     }
 

@@ -272,6 +272,8 @@ public static class TownScene
         tutorials.overviewInviteButton = overview.inviteToOfficeButton;
         messages.inviteToOfficeButton.onClick.AddListener(messages.BringClientIntoOffice);
         messages.resultsButton.onClick.AddListener(messages.ResultsButtonPressed);
+        // The resident's picture at the top of the messages opens the resident's profile.
+        Wire(messages.profilePic.gameObject, messages.ShowCharacterOverviewScreen);
         // The result it shows sits on the overlay (the feed panel is hidden while it shows), hidden until shown: the couple,
         // each figure a character's rig, their love meters, the player's badge and its continue button.
         RelationshipUpdateScreen update = messages.relationshipUpdateScreen;
@@ -400,6 +402,12 @@ public static class TownScene
         contacts.emptyListText.transform.SetParent(contacts.friendsList.transform, false);
         contacts.plannedActivityInfoPrefab = EngineHost.CreatePrefab("Planned Activity", typeof(RectTransform), typeof(UIFriendsListPlannedActivityItem));
         contacts.plannedActivityTotalsPrefab = EngineHost.CreatePrefab("Planned Activity Totals", typeof(RectTransform), typeof(UIFriendsListActivityTotals));
+        // A plan's cancel button (shown on the client's own plans) asks "Cancel this shared activity?", whose yes and no are
+        // buttons on their labels.
+        UIFriendsListPlannedActivityItem plan = contacts.plannedActivityInfoPrefab.GetComponent<UIFriendsListPlannedActivityItem>();
+        Wire(plan.cancelButton, plan.OnCancelButtonPressed);
+        Field<TMPro.TextMeshProUGUI>(contacts.confirmChoiceScreen, "confirmText").gameObject.AddComponent<Button>().onClick.AddListener(contacts.confirmChoiceScreen.OnConfirmButtonPressed);
+        Field<TMPro.TextMeshProUGUI>(contacts.confirmChoiceScreen, "cancelText").gameObject.AddComponent<Button>().onClick.AddListener(contacts.confirmChoiceScreen.OnCancelButtonPressed);
         UIFriendsListStrikeUI strikes = contacts.plannedActivityTotalsPrefab.GetComponent<UIFriendsListActivityTotals>().strikes;
         strikes.strikes = Enumerable.Range(1, 3).Select(i => Under<Image>(strikes, "Strike " + i)).ToArray();
     }
@@ -614,9 +622,15 @@ public static class TownScene
         profile.debugScreen.gameObject.SetActive(false);
         Child<Image>(profile, "Profile Back Button").gameObject.AddComponent<Button>().onClick.AddListener(profile.BackButtonPressed);
         Tabs(profile.tabControlDetailView, profile.tabControlDetailSeparator, "Timeline Tab", "Contacts Tab", "Case File Tab", "Schedule Tab");
-        // The partner's bio and its tabs are the compare view's, shown with it.
+        // The partner's bio and its tabs are the compare view's, shown with it; its hide button puts it away, its schedule
+        // button shows the two schedules side by side.
         profile.characterPartnerBio.transform.SetParent(profile.characterCompareRT, false);
         profile.characterPartnerBioTabs.transform.SetParent(profile.characterCompareRT, false);
+        profile.hidePartnerButton.onClick.AddListener(profile.HideComparisonButtonPressed);
+        Wire(profile.showScheduleButton, profile.ShowComparedScheduledButtonPressed);
+        // Its up and down buttons (shown where there is a resident before or after) step through the residents.
+        Wire(Field<GameObject>(profile, "scrollCharacterUpButton"), profile.ScrollCharacterUp);
+        Wire(Field<GameObject>(profile, "scrollCharacterDownButton"), profile.ScrollCharacterDown);
         Tabs(profile.contactsPage.tabControl, profile.contactsPage.tabControlSeparator, "Partner Tab", "Friends Tab", "Enemies Tab", "Acquaintances Tab");
         profile.contactsPage.friendsList.friendItemPrefab = FriendRow(true);
         FriendPlans(profile.contactsPage, true);
