@@ -100,6 +100,9 @@ public static class OfficeScene
             overlay.kittybookTabButton.onClick.AddListener(overlay.KittybookTabButtonPressed);
             overlay.bioTabButton.onClick.AddListener(overlay.BioTabButtonPressed);
             overlay.closePopupButton.onClick.AddListener(overlay.CloseAllTabs);
+            // Its character changer's two buttons (the client and the other resident) show each one's feed and bio.
+            TownScene.Wire(overlay.characterChanger.character1ButtonImage.gameObject, overlay.characterChanger.Character1ButtonPressed);
+            TownScene.Wire(overlay.characterChanger.character2ButtonImage.gameObject, overlay.characterChanger.Character2ButtonPressed);
             // The bio tab slides the client's mood bar in with the bar's own player and clip (the filler gave it the strikes' player).
             LocationScenes.Clips(Field(overlay, "moodBarAnimation", overlay.clientMoodRelationshipBar.gameObject.AddComponent<AnimationPlayer>()), "clientMoodBarSlideIn");
             // The bios (the friend picker's, the overlay's) are made as the town's are.
@@ -144,8 +147,10 @@ public static class OfficeScene
             foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
             {
                 shop.tabControl = TabStrip(Under<UITabControl>(shop, "tabControl"), 2);
-                // The gift picker's list and its details' give and back buttons, as the town's gift shop.
+                // The gift picker's list and its details' give and back buttons, as the town's gift shop; its own back button
+                // goes on without a gift.
                 TownScene.GiftShopList(shop.itemsPage);
+                shop.backButton.onClick.AddListener(shop.ContinueWithoutGiftPressed);
                 shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
                 TownScene.GiftBackButton(shop.detailsPage);
             }

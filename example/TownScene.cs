@@ -364,6 +364,11 @@ public static class TownScene
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
         Program.Icons(Program.Column("gifts", 5), row.imagePivot.giftImage);
         Program.Icons(Program.Locations, row.infoBuildingImage);
+        // The shop's sort buttons order the rows by name, by number owned and by place (the sort in use again turns its order
+        // round); its rarity sort is never shown.
+        Wire(page.giftShop.alphabetSortButton.gameObject, page.SortNameButtonPressed);
+        Wire(page.giftShop.amountSortButton.gameObject, page.SortAmountButtonPressed);
+        Wire(page.giftShop.locationSortButton.gameObject, page.SortLocationButtonPressed);
     }
 
     // A job advert (the recruitment centre's, in the feeds) shows its job's three stars and has its apply button.
@@ -579,6 +584,8 @@ public static class TownScene
         shop.utilityPopUp.buyButton.onClick.AddListener(shop.utilityPopUp.BuyButtonPressed);
         shop.utilityPopUp.gameObject.SetActive(false);
         shop.giftShop.gameObject.SetActive(false);
+        // The gift shop's own back button is the shop's.
+        shop.giftShop.backButton.onClick.AddListener(shop.BackButtonPressed);
 
         BuildingShopScreen list = town.buildingShopScreen;
         BuildingShopScreen agency = shop.gameObject.AddComponent<BuildingShopScreen>();
