@@ -134,6 +134,18 @@ public static class OfficeScene
             Under<Image>(friendPicker, "Friend Picker Exit Button").gameObject.AddComponent<Button>().onClick.AddListener(friendPicker.ExitButtonPressed);
             // The contact picker (a friend in a problem's advice, in coming out) has its exit button too.
             Under<Image>(contactPicker, "Contact Picker Exit Button").gameObject.AddComponent<Button>().onClick.AddListener(contactPicker.ExitButtonPressed);
+            // Each picker's client is the office's client figure (the one its conversation puts the client in); its compare view
+            // holds the compared resident's figure (a character's rig, its animator and animation), bio and bio tabs.
+            foreach (Component picker in new Component[] { friendPicker, contactPicker })
+            {
+                RectTransform compare = Field<RectTransform>(picker, "characterCompareRT");
+                UnityEngine.Object.DestroyImmediate(Field<CharacterVisuals>(picker, "characterVisuals").gameObject);
+                Field(picker, "characterVisuals", client.GetComponent<CharacterVisuals>());
+                UnityEngine.Object.DestroyImmediate(Field<CharacterVisuals>(picker, "characterPartnerVisuals").gameObject);
+                Field(picker, "characterPartnerVisuals", TownScene.Figure(compare, "characterPartnerVisuals"));
+                Field<UIBio>(picker, "characterPartnerBio").transform.SetParent(compare, false);
+                Field<UIBioTabs>(picker, "characterPartnerBioTabs").transform.SetParent(compare, false);
+            }
             // Each picker's compare view has its hide button, and its up and down buttons (in the scroller that it shows with two
             // or more residents on the tab) that step through them.
             friendPicker.hidePartnerButton.onClick.AddListener(friendPicker.HideComparisonButtonPressed);

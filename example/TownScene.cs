@@ -405,6 +405,12 @@ public static class TownScene
         // The partner row's buttons are a friend row's; its selection opens the partner (a profile's, in the profile itself).
         FriendRowButtons(contacts.partnerItem, profile ? contacts.partnerItem.ViewButtonPressed : contacts.partnerItem.ViewDelegatePressed, profile);
         contacts.emptyListText.transform.SetParent(contacts.friendsList.transform, false);
+        // The friends, enemies and acquaintances counts each sit in a badge on their tab, which the page hides while it is none.
+        TMPro.TextMeshProUGUI[] counts = { contacts.friendsCountText, contacts.enemiesCountText, contacts.acquaintancesCountText };
+        for (int i = 0; i < counts.Length; i++)
+        {
+            counts[i].transform.SetParent(Child<Image>(contacts.tabControl.buttons[i + 1], "Count Badge").transform, false);
+        }
         contacts.plannedActivityInfoPrefab = EngineHost.CreatePrefab("Planned Activity", typeof(RectTransform), typeof(UIFriendsListPlannedActivityItem));
         contacts.plannedActivityTotalsPrefab = EngineHost.CreatePrefab("Planned Activity Totals", typeof(RectTransform), typeof(UIFriendsListActivityTotals));
         // A plan's cancel button (shown on the client's own plans) asks "Cancel this shared activity?", whose yes and no are
@@ -785,7 +791,8 @@ public static class TownScene
         Wire(Child<Image>(picker, "Cancel Button").gameObject, picker.CancelPressed);
     }
 
-    static CharacterVisuals Figure(Component parent, string name)
+    // A character's figure (its rig, animator and animation) under a parent.
+    public static CharacterVisuals Figure(Component parent, string name)
     {
         GameObject figure = EngineHost.CreateSceneObject(name, typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
         figure.transform.SetParent(parent.transform, false);

@@ -81,7 +81,7 @@ namespace Game.Tests
             // earlier plan gives way to the new one (its removal emptied that hour, which the booking then cleared).
             ToOffice(client);
             Pick("friends");
-            Program.Run("click Tab 2 2");
+            Program.Run("click Tab 2 1");
             BookTheFirstActivityTomorrowAt18();
             Assert.Equal(18, Assert.Single(client.State.plannedActivities).hour);
             Assert.Empty(exceptions);
