@@ -620,6 +620,14 @@ public static class TownScene
         utilityShop.giftShopButton.button.onClick.AddListener(utilityShop.GiftShopButtonPressed);
         utilityShop.moodFiltersButton.button.onClick.AddListener(utilityShop.MoodFiltersButtonPressed);
         utilityShop.jobFiltersButton.button.onClick.AddListener(utilityShop.JobFiltersButtonPressed);
+        // Each item's (the building shop's, the utilities') price sits in its coin cost, its reason in its can't-build note
+        // and its unlock level in its lock, each part shown or hidden by the item.
+        foreach (UIBuildingShopItem item in town.GetComponentsInChildren<UIBuildingShopItem>(true).Append(agency.shopItemPrefab))
+        {
+            item.costText.transform.SetParent(item.coinCost.transform, false);
+            item.cantBuildText.transform.SetParent(item.cantBuild.transform, false);
+            item.unlockText.transform.SetParent(item.unlockObject.transform, false);
+        }
     }
 
     // A character's profile: its detail view's tabs (timeline, contacts, case file, schedule), its contacts page's tabs

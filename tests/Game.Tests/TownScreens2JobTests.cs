@@ -60,6 +60,7 @@ namespace Game.Tests
             Program.Run("call UIGameClock.KittyShopButtonPressed");
             Program.Run("call ShopScreen.BuildPlaceOfInterestPressed");
             Assert.Equal(KittyvilleSceneFlow.BuildLocation, town.CurrentScreenFlow);
+            Assert.All(UnityEngine.Object.FindObjectsOfType<UIBuildingShopItem>().Where(i => i.gameObject.activeInHierarchy && !i.button.interactable), i => Assert.False(i.costText.gameObject.activeInHierarchy));
             UnityEngine.Object.FindObjectsOfType<UIBuildingShopItem>().First(i => i.gameObject.activeInHierarchy && i.button.interactable && i.itemText.text == "Cinema").Selected();
             string label = UnityEngine.Object.FindObjectOfType<BuildingPopUp>().buildingLabel.text;
             Assert.Equal("11am - 12am", UnityEngine.Object.FindObjectOfType<BuildingPopUp>().openingTimesText.text);
