@@ -578,6 +578,9 @@ public static class TownScene
         {
             front.transform.SetParent(shop.frontpageRT, false);
         }
+        // The front page and the header are the shop's web page, which the gift shop hides.
+        shop.frontpageRT.SetParent(shop.webpageRT, false);
+        shop.shopHeaderText.transform.SetParent(shop.webpageRT, false);
         shop.houseShopButton.onClick.AddListener(shop.BuildHousePressed);
         shop.buildLocationButton.onClick.AddListener(shop.BuildPlaceOfInterestPressed);
         shop.giftShopButton.onClick.AddListener(shop.GiftShopButtonPressed);

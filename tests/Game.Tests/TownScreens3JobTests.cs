@@ -104,6 +104,7 @@ namespace Game.Tests
             Program.Run("call ShopScreen.GiftShopButtonPressed");
             Program.Wait(0.5f);
             UIGiftShop shop = town.shopScreen.giftShop;
+            Assert.False(town.shopScreen.frontpageRT.gameObject.activeInHierarchy);
             UIGiftShopItem coinGift = UnityEngine.Object.FindObjectsOfType<UIGiftShopItem>().First(i => i.gameObject.activeInHierarchy);
             Assert.Equal("50", coinGift.costText.text);
             coinGift.Pressed();
