@@ -111,11 +111,12 @@ public static class OfficeScene
                 Program.Bio(bio);
             }
             // Each tab strip is its owner's own, a row of tab buttons: the lobby's player info (which takes its strip's
-            // events from its Awake) keeps the one made first; the bios (five tabs), contacts pages (partner, friends,
-            // enemies, acquaintances), case file (problems, advice) and gift shop get theirs.
+            // events from its Awake) keeps the one made first (the filler's, in the gift shop), which moves into it; the bios
+            // (five tabs), contacts pages (partner, friends, enemies, acquaintances), case file (problems, advice) and gift shop
+            // get theirs.
             foreach (PlayerInfoScreen info in root.GetComponentsInChildren<PlayerInfoScreen>(true))
             {
-                TabStrip(info.tabControl, 3);
+                info.tabControl.transform.SetParent(info.transform, false);
             }
             foreach (UIBioTabs tabs in root.GetComponentsInChildren<UIBioTabs>(true))
             {

@@ -221,6 +221,7 @@ namespace Game.Tests
             UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[hour].Button.onClick.Invoke();
             Program.Run("call UIScheduleDatePicker.ConfirmDate");
             Program.Wait(8f);
+            Assert.Single(UnityEngine.Object.FindObjectOfType<UIGiftShop>().GetComponentsInChildren<UITabControl>(true));
             UnityEngine.Object.FindObjectOfType<UIGiftShop>().tabControl.ChangeTab(1);
             Program.Wait(1f);
             UnityEngine.Object.FindObjectsOfType<UIGiftShopItem>().Single(item => item.gameObject.activeInHierarchy && item.nameText.text == "bunch of roses").Pressed();
