@@ -80,6 +80,7 @@ public static class LocationScenes
             impression.gameObject.AddComponent<Animation>();
             impression.anim = impression.gameObject.AddComponent<AnimationPlayer>();
             Clips(impression.anim, "Show Impression", "Hide Impression", "Impression Changed");
+            Program.Icons(Program.Moods, impression.faceImage);
             root.salonController.storyName = "salon";
             // The home's framed portraits hold the couple's figures: the single portrait (its scale, its zoom, the two
             // figures) and the dual one (its scale, a zoom for each figure), hidden until a home's wall shows one.
@@ -117,6 +118,8 @@ public static class LocationScenes
                 machine.gameObject.SetActive(false);
             }
             HideGameMachines(scene);
+            // The residents' moods on its profile pictures (the case file's, the date picker's).
+            Program.MoodFaces(root.gameObject);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
 

@@ -465,6 +465,7 @@ public static class MiniGamePrefabs
         game.gameSpriteCollection.sprites = Sprites("ice_tile", "ice_tile_broken", "ice_tile_1", "ice_tile_2", "ice_tile_3", "ice_cracked");
         game.suspenseMusicController.suspenseMusicSoundGroup = "sfx_thinice_suspense";
         game.cheatButtonPrefab.AddComponent<Button>();
+        Program.MoodFaces(go);
     }
 
     // A part of the prefab holding that component, filled as the prefab holds it.

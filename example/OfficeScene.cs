@@ -176,6 +176,7 @@ public static class OfficeScene
             // The schedule talk's activity row (a UI element shown inside a choice button).
             root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab =
                 EngineHost.CreatePrefab("Friend Activity Item", typeof(RectTransform), typeof(UIFriendScheduleActivityItem)).GetComponent<UIFriendScheduleActivityItem>();
+            Program.MoodFaces(root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab.gameObject);
             // The date picker: its schedule page, its confirmation panel (with its buttons) and other character's header as the town's.
             foreach (UISchedulePage page in root.GetComponentsInChildren<UISchedulePage>(true))
             {
@@ -194,6 +195,8 @@ public static class OfficeScene
             badge.characterVisualsPrefab = EngineHost.CreatePrefab("Name Badge Avatar", typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
             WeeklyScenes.Badge(badge);
             TownScene.Lobby(root.lobbyController);
+            // The residents' moods on its profile pictures (the case file's, the date picker's, the contacts').
+            Program.MoodFaces(root.gameObject);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }

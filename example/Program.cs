@@ -106,6 +106,8 @@ public static class Program
             top.spriteMaker.currentRTex = new RenderTexture(512, 512, 24);
             top.spriteMaker.currentRTexAsTex2D = null;
             Loading(top.loadingScreen);
+            // The profile pictures' moods (the loading screen's, the difficulty banner's).
+            MoodFaces(top.gameObject);
             // The options screen's music, effects and voice volume steppers, each an up and a down button beside its level.
             UIAudioControl audio = EngineHost.CreateSceneObject<UIAudioControl>("Audio Control");
             audio.transform.SetParent(top.pauseMenu.optionsScreen.transform, false);
@@ -450,6 +452,7 @@ public static class Program
         // Its profile pictures' moods are pictures of their own (they had its relationship picture, and set it to a mood).
         loading.clientProfilePic.emoticonImage = Own(loading.clientProfilePic.emoticonImage, loading.clientProfilePic, "emoticonImage");
         loading.partnerProfilePic.emoticonImage = Own(loading.partnerProfilePic.emoticonImage, loading.partnerProfilePic, "emoticonImage");
+        MoodFaces(loading.friendsList.friendItemPrefab);
     }
 
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
@@ -562,6 +565,10 @@ public static class Program
             collection.sprites = collection.sprites.Concat(MiniGamePrefabs.Sprites(names.Except(collection.sprites.Select(sprite => sprite.name)).ToArray())).ToArray();
         }
     }
+
+    // The residents' moods, which the profile pictures and activities under these parts show by name.
+    public static void MoodFaces(params GameObject[] parts) => Icons(Moods, parts.SelectMany(part => part.GetComponentsInChildren<UIProfilePicture>(true)
+        .Select(picture => picture.emoticonImage).Concat(part.GetComponentsInChildren<UICharacterActivity>(true).Select(activity => activity.emoticonImage))).ToArray());
 
     // A part's own picture, under it (the filler gives a picture field the scene's one picture when there is only one, so
     // kitty's faces had the loading screen's relationship picture).

@@ -75,6 +75,7 @@ public static class TownScene
         {
             resident.gameObject.AddComponent<Button>().onClick.AddListener(resident.Pressed);
         }
+        Program.MoodFaces(Field<GameObject>(popup, "characterEntryPrefab"), shared.gameObject);
         // Its buttons: move the couple or the place, upgrade, kick, info, demolish, and the empty house's applicants.
         Field<Button>(popup, "moveButton").onClick.AddListener(popup.MoveCoupleButtonPressed);
         Field<Button>(popup, "movePOIButton").onClick.AddListener(popup.MovePOIButtonPressed);
@@ -119,6 +120,7 @@ public static class TownScene
                     // filters threw in the couples' entries, below the depth that parts are filled to).
                     Object.DestroyImmediate(entry.socialTimeline.gameObject);
                     Program.Icons(Program.Moods, entry.moodIconImage);
+                    Program.MoodFaces(entry.gameObject);
                 }
             }
             if (list.coupleItemPrefab != null)
@@ -338,6 +340,7 @@ public static class TownScene
         UISocialTimelineComment liveComment = Field<UISocialTimelineComment>(feed, "timelineCommentPrefab");
         Object.DestroyImmediate(liveComment.socialTimeline.gameObject);
         liveComment.socialTimeline = panel.timeline;
+        Program.MoodFaces(liveComment.gameObject);
         // The feed's panel is 600 high, its clock messages take the top 80 of it and a post 120.
         feed.GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 600f);
         Field<Transform>(feed, "clockMessageRegion").GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 80f);
@@ -346,6 +349,8 @@ public static class TownScene
         clock.timeSkipOverlay.mainButton.gameObject.AddComponent<Image>();
         ((RectTransform)clock.timeSkipOverlay.mainButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         clock.timeSkipOverlay.transform.SetParent(town.uiKittyvilleOverlay.transform, false);
+        // The residents' moods on the town's profile pictures and activities.
+        Program.MoodFaces(root);
     }
 
     // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to
@@ -385,6 +390,7 @@ public static class TownScene
     {
         UIFriendsListItem row = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem)).GetComponent<UIFriendsListItem>();
         FriendRowButtons(row, row.ViewDelegatePressed, profile);
+        Program.MoodFaces(row.gameObject);
         return row.gameObject;
     }
 
@@ -820,6 +826,7 @@ public static class TownScene
     {
         GameObject item = EngineHost.CreatePrefab(name, typeof(RectTransform), typeof(LayoutElement), typeof(CanvasGroup), typeof(UILiveFeedElement), typeof(T));
         item.GetComponent<UILiveFeedElement>().content.sizeDelta = new Vector2(320f, 120f);
+        Program.MoodFaces(item);
         return item.GetComponent<T>();
     }
 
@@ -859,7 +866,9 @@ public static class TownScene
         // A post's picture: its placeholder in the post, and the dish picture it shows.
         timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
         timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
-        // Its place posts and dish pictures (the dish tables' pictures, on a bowl or a plate) show their pictures by name.
+        // Its place posts and dish pictures (the dish tables' pictures, on a bowl or a plate) show their pictures by name, as do
+        // its posts' and comments' profile pictures their residents' moods.
+        Program.MoodFaces(timeline.timelinePostPrefab, timeline.timelineEventPrefab, timeline.timelineJobAdvertPrefab, timeline.commentPrefab.gameObject);
         Program.Icons(Program.Locations, timeline.timelineLocationPostPrefab.GetComponent<UISocialTimelineLocationPost>().locationImage);
         UITimelineFoodPicture food = timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab.GetComponent<UITimelineFoodPicture>();
         Program.Icons(Enumerable.Range(0, 15).SelectMany(country => Program.Column(FoodHelper.GetFoodCountrySpreadsheetByNumber(country), 2)), food.foodImage);

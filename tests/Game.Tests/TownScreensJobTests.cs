@@ -42,8 +42,8 @@ namespace Game.Tests
             Program.Run("click nameSortButton");
             UIDirectoryItem[] entries = UnityEngine.Object.FindObjectsOfType<UIDirectoryItem>();
             Assert.Equal(new[] { couple.character1.GetCharacterID(), couple.character2.GetCharacterID() }.OrderBy(id => id), entries.Select(e => e.CharacterID).OrderBy(id => id));
-            // Each entry shows its resident's mood by its face's picture.
-            Assert.All(entries, e => Assert.Contains(e.moodIconImage.sprite?.name, new[] { "happy_2", "happy_1", "neutral", "angry_1", "angry_2" }));
+            // Each entry shows its resident's mood by its face's picture, as does its profile picture.
+            Assert.All(entries.SelectMany(e => new[] { e.moodIconImage, e.profilePic.emoticonImage }), image => Assert.Contains(image.sprite?.name, new[] { "happy_2", "happy_1", "neutral", "angry_1", "angry_2" }));
             // (This one's type not yet known to the player.)
             state.GetCharacterByID(entries[0].CharacterID).Personality.outerTypeRevealed = false;
             entries[0].PrivateMessageButtonPressed();
