@@ -100,6 +100,7 @@ public static class Program
             Icons(Ticks, top.pauseMenu.largeTextIcon, top.pauseMenu.optionsScreen.largeTextIcon);
             // The difficulty banner's three job stars.
             top.difficultyPopup.jobStarImageArray = Items<UIImage>(top.difficultyPopup, "Star", 3, null);
+            Icons(Stars, top.difficultyPopup.jobStarImageArray);
             // The portrait maker's character is rigged like every character in a scene.
             LocationScenes.Rig(top.characterPictureMaker.characterPortraitPrefab);
             // The sprite maker's camera draws into its render texture; the texture it reads that back into is made at run time.
@@ -351,6 +352,7 @@ public static class Program
             avatar.createPersonality.personalityBar.gameshowAtlas.sprites = MiniGamePrefabs.Sprites("activity", "controlled", "extrovert", "experimental", "spicy");
             Face(avatar.createPersonality.kittyFace);
             avatar.screenAreYouSure.personality = Items<UIImage>(avatar.screenAreYouSure, "Trait", 5, null);
+            Icons(Traits, avatar.screenAreYouSure.personality);
             avatar.screenAreYouSure.personalityLabels = Items<TMPro.TextMeshProUGUI>(avatar.screenAreYouSure, "Trait Label", 5, null);
             // Its summary asks "Is this you?": a yes button that goes on, a no button that goes back.
             Child(avatar.screenAreYouSure.gameObject, "Yes Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(avatar.screenAreYouSure.Continue);
@@ -501,6 +503,10 @@ public static class Program
         bio.bioTypeReveal.costText.transform.SetParent(bio.bioTypeReveal.revealButton.transform, false);
         bio.bioTypeReveal.stereotypeText.transform.SetParent(bio.bioTypeReveal.revealedRT, false);
         bio.bioTypeReveal.stereotypeIconImage.transform.SetParent(bio.bioTypeReveal.revealedRT, false);
+        // Its gender and likes, an imported resident's globe, the job's shift and stars, the sign and the belief in it, and the
+        // traits (a hidden one a question mark).
+        Icons(new[] { "male", "female", "both_gender", "imported_globe_m", "imported_globe", "shift_day_icon", "shift_night_icon", "shift_early_icon",
+            "shift_late_icon", "shift_mixed_icon", "Question" }.Concat(Stars).Concat(Horoscopes).Concat(Ticks).Concat(Traits), bio.commonUISpriteCollection);
         bio.bioHabits.hTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioHabits, "Habit", 2);
         bio.bioHabits.hBackingImage = Parts<Image>(bio.bioHabits, "Habit Backing", 2);
         bio.bioGuiltyPleasures.gpTextArray = Parts<TMPro.TextMeshProUGUI>(bio.bioGuiltyPleasures, "Guilty Pleasure", 3);
@@ -558,9 +564,12 @@ public static class Program
 
     // The pictures that the code shows by name (UIImage.ChangeSprite looks the name up in the image's sprite collection):
     // blank ones of those names join each image's collection (its own, or its scene's, which several images share).
-    public static void Icons(IEnumerable<string> names, params UIImage[] images)
+    public static void Icons(IEnumerable<string> names, params UIImage[] images) => Icons(names, images.Select(image => image.collection).ToArray());
+
+    // The same for the collections that the code looks its pictures up in itself.
+    public static void Icons(IEnumerable<string> names, params SpriteCollection[] collections)
     {
-        foreach (SpriteCollection collection in images.Select(image => image.collection))
+        foreach (SpriteCollection collection in collections)
         {
             collection.sprites = collection.sprites.Concat(MiniGamePrefabs.Sprites(names.Except(collection.sprites.Select(sprite => sprite.name)).ToArray())).ToArray();
         }
@@ -583,10 +592,11 @@ public static class Program
             .Concat(new[] { "stupid_1", "blank" }), face.faceImage);
     }
 
-    // Their names that several screens share: moods, ticks, relationship levels, the signs, each personality trait's two
+    // Their names that several screens share: moods, ticks, job stars, relationship levels, the signs, each personality trait's two
     // ends, the types' icons, the places' and houses' pictures; and a column of a table's rows.
     public static readonly string[] Moods = { "happy_2", "happy_1", "neutral", "angry_1", "angry_2" };
     public static readonly string[] Ticks = { "accept", "cancel" };
+    public static readonly string[] Stars = { "star", "star_empty" };
     public static readonly string[] Relationships = { "relationship_partner", "relationship_engaged", "relationship_married", "relationship_best_friend" };
     public static readonly string[] Horoscopes = "Aries Taurus Gemini Cancer Leo Virgo Libra Scorpio Sagittarius Capricorn Aquarius Pisces".Split(' ');
     public static readonly string[] Traits = "active relaxed control free introvert extrovert oldschool experimental romantic spicy".Split(' ');

@@ -167,6 +167,7 @@ public static class TownScene
         }
         // The booking screen's job header (shown for a job interview) holds the job's three stars.
         town.scheduleEventScreen.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform, "Job Star " + star)).ToArray();
+        Program.Icons(Program.Stars, Field<SpriteCollection>(town.scheduleEventScreen, "commonUISpriteCollection"));
         // A car pulling away puffs smoke (a particle system).
         root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.smokePFXPrefab.AddComponent<ParticleSystem>();
         // The eviction screen's two figures: each a character's rig with its animator and animation.
@@ -382,6 +383,7 @@ public static class TownScene
         advert.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(advert, "Job Star " + star)).ToArray();
         advert.applyForJobButton.onClick.AddListener(advert.JobButtonClicked);
         Program.Icons(Program.Locations, advert.locationImage);
+        Program.Icons(Program.Stars, advert.commonUISpriteCollection);
         return advert;
     }
 
@@ -457,6 +459,7 @@ public static class TownScene
         Wire(Child<Image>(lobby.newVillagePopupRT, "Cancel New Village").gameObject, lobby.CancelNewVillage);
         UIAvatarInfo avatar = lobby.avatarInfo;
         avatar.personality = Enumerable.Range(1, 5).Select(i => Under<UIImage>(avatar, "Trait " + i)).ToArray();
+        Program.Icons(Program.Traits, avatar.personality);
         avatar.personalityLabels = Enumerable.Range(1, 5).Select(i => Child<TMPro.TextMeshProUGUI>(avatar, "Trait Label " + i)).ToArray();
         avatar.levelColour = lobby.nameBadgePrefab.levelColour;
         // Its gender and likes pictures show a man, a woman or both.

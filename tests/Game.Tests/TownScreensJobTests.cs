@@ -50,6 +50,7 @@ namespace Game.Tests
             Program.Run("call UIPrivateMessages.ShowCharacterOverviewScreen");
             Assert.Equal(KittyvilleSceneFlow.CharacterOverview, town.CurrentScreenFlow);
             Assert.Equal(entries[0].CharacterID, state.client.GetCharacterID());
+            Assert.Equal(state.client.genderNumber == 0 ? "male" : "female", town.characterOverviewScreen.characterBio.genderImage.sprite?.name);
             // Its likes page: a tap on the eye colour swatch names, in the bio's pop-up, the eye colour the character likes
             // (a colour's name, not its table key).
             Program.Run("click Tab 2 0");
