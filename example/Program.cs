@@ -592,12 +592,15 @@ public static class Program
             .Concat(new[] { "stupid_1", "blank" }), face.faceImage);
     }
 
-    // Their names that several screens share: moods, ticks, job stars, relationship levels, the signs, each personality trait's two
-    // ends, the types' icons, the places' and houses' pictures; and a column of a table's rows.
+    // Their names that several screens share: moods, ticks, job stars, relationship levels (a couple's, then a friendship's
+    // or enmity's), the signs, each personality trait's two ends, the types' icons, the places' and houses' pictures; and a
+    // column of a table's rows.
     public static readonly string[] Moods = { "happy_2", "happy_1", "neutral", "angry_1", "angry_2" };
     public static readonly string[] Ticks = { "accept", "cancel" };
     public static readonly string[] Stars = { "star", "star_empty" };
     public static readonly string[] Relationships = { "relationship_partner", "relationship_engaged", "relationship_married", "relationship_best_friend" };
+    public static readonly string[] Friendships = { "relationship_acquaintance", "relationship_friend", "relationship_close_friend", "relationship_enemy",
+        "relationship_sworn_enemy", "relationship_arch_enemy" };
     public static readonly string[] Horoscopes = "Aries Taurus Gemini Cancer Leo Virgo Libra Scorpio Sagittarius Capricorn Aquarius Pisces".Split(' ');
     public static readonly string[] Traits = "active relaxed control free introvert extrovert oldschool experimental romantic spicy".Split(' ');
     public static IEnumerable<string> Types => Enum.GetNames(typeof(StereoType)).Select(type => type.ToLower() + "_icon");

@@ -334,6 +334,7 @@ public static class TownScene
         UILiveFeed feed = root.GetComponentInChildren<UILiveFeed>(true);
         SetField(feed, "timelinePostPrefab", FeedItem<UISocialTimelineCharacterPost>("Live Feed Post"));
         SetField(feed, "timelineEventPrefab", FeedItem<UISocialTimelineEvent>("Live Feed Event"));
+        Program.Icons(EventIcons, Field<UISocialTimelineEvent>(feed, "timelineEventPrefab").iconImage);
         SetField(feed, "timelineJobAdvertPrefab", JobAdvert(FeedItem<UISocialTimelineJobAdvert>("Live Feed Job Advert")));
         SetField(feed, "clockMessagePrefab", FeedItem<UIClockMessage>("Live Feed Clock Message").gameObject);
         // Its comment's timeline is the feed panel's (the filler had run one in the comment, whose buttons and filter showed
@@ -859,6 +860,11 @@ public static class TownScene
         Program.Icons(Program.Locations, page.locationImage);
     }
 
+    // An event's icon: a relationship's level (or its end), a move in or a level's change, a resident kicked out, a secret or a
+    // trait revealed.
+    static readonly string[] EventIcons = Program.Relationships.Concat(Program.Friendships).Concat(new[] { "heart_broken", "shop_radio", "kittyfeed_icon",
+        "level_heart", "kick", "lie", "truth", "guilty_pleasure", "horoscope", "active_relaxed", "control_carefree", "intro_extro", "old_new", "rom_spicy" }).ToArray();
+
     // A feed (the town's, a profile's, the office's): its post templates, its page buttons and its filters.
     public static void Timeline(UISocialTimeline timeline)
     {
@@ -866,12 +872,21 @@ public static class TownScene
         timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
         timeline.timelineJobAdvertPrefab = JobAdvert(EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert)).GetComponent<UISocialTimelineJobAdvert>()).gameObject;
         timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
-        // A post's picture: its placeholder in the post, and the dish picture it shows.
+        // A post's picture: its placeholder in the post, and the dish picture it shows; a parent's comment's picture.
         timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
         timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
+        timeline.GetComponent<UISocialTimelinePicturePrefabs>().parentProfilePicturePrefab = EngineHost.CreatePrefab("Timeline Parent Picture", typeof(RectTransform), typeof(UITimelineParentProfilePicture));
         // Its place posts and dish pictures (the dish tables' pictures, on a bowl or a plate) show their pictures by name, as do
-        // its posts' and comments' profile pictures their residents' moods.
+        // its posts' and comments' profile pictures their residents' moods and its events their icons.
         Program.MoodFaces(timeline.timelinePostPrefab, timeline.timelineEventPrefab, timeline.timelineJobAdvertPrefab, timeline.commentPrefab.gameObject);
+        Program.Icons(EventIcons, timeline.timelineEventPrefab.GetComponent<UISocialTimelineEvent>().iconImage);
+        // Its filters' backgrounds, green for the one in use.
+        UIFilterChanger filters = timeline.filterChanger;
+        Program.Icons(new[] { "background", "background_green" }, filters.goodPostsImage, filters.neutralPostsImage, filters.badPostsImage, filters.jobAdvertsImage);
+        // A parent's picture: a pattern behind a thing it likes.
+        UITimelineParentProfilePicture parent = timeline.GetComponent<UISocialTimelinePicturePrefabs>().parentProfilePicturePrefab.GetComponent<UITimelineParentProfilePicture>();
+        Program.Icons(new[] { "bg_burst", "bg_cross", "bg_dot", "bg_hearths", "bg_horizontal", "bg_shine", "bg_vertical" }, parent.backgroundImage);
+        Program.Icons(new[] { "ball", "bicycle", "car", "computer", "flower", "food", "gift", "glasses", "horse", "kitten", "peers", "puppy", "sun" }, parent.subjectImage);
         Program.Icons(Program.Locations, timeline.timelineLocationPostPrefab.GetComponent<UISocialTimelineLocationPost>().locationImage);
         UITimelineFoodPicture food = timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab.GetComponent<UITimelineFoodPicture>();
         Program.Icons(Enumerable.Range(0, 15).SelectMany(country => Program.Column(FoodHelper.GetFoodCountrySpreadsheetByNumber(country), 2)), food.foodImage);
@@ -882,7 +897,6 @@ public static class TownScene
         timeline.loadOlderPostsButton.onClick.AddListener(timeline.OlderPostsButtonPressed);
         // Its filters, shown once bought (the timeline shows its mood filters and job filter): good, neutral and bad
         // posts, and job adverts; the filter changer sits in the filters' row, which the timeline shows with them.
-        UIFilterChanger filters = timeline.filterChanger;
         filters.transform.SetParent(timeline.filtersObject.transform, false);
         Wire(filters.goodPostsImage.gameObject, filters.OnGoodPostsButtonPressed);
         Wire(filters.neutralPostsImage.gameObject, filters.OnNeutralPostsButtonPressed);

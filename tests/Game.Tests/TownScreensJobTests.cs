@@ -26,6 +26,7 @@ namespace Game.Tests
             Program.Run("call UIGameClock.KittyfeedButtonPressed");
             Program.Run("click badPostsImage");
             Assert.Equal("Filter: Bad Posts", town.uiKittyvilleOverlay.socialTimeline.timeline.filterChanger.filterNameText.text);
+            Assert.Equal("background_green", town.uiKittyvilleOverlay.socialTimeline.timeline.filterChanger.badPostsImage.sprite?.name);
             Program.Run("call UIGameClock.KittyfeedButtonPressed");
 
             // The clock's kittybox button opens the directory; the kitty's entry opens its messages, which are read.
