@@ -48,6 +48,7 @@ public static class LocationScenes
             ConversationPresses(conversation);
             // The label that marks an answer as the truth or a lie.
             conversation.choiceBubble.truthOrLieItemPrefab = EngineHost.CreatePrefab("Truth Or Lie", typeof(RectTransform), typeof(UIChoiceBubbleTruthOrLie));
+            Program.Icons(new[] { "truth_icon", "lie_icon" }, conversation.choiceBubble.truthOrLieItemPrefab.GetComponent<UIChoiceBubbleTruthOrLie>().iconImage);
 
             LocationSceneRoot root = EngineHost.CreateSceneObject<LocationSceneRoot>(typeof(LocationSceneRoot).Name);
             EngineHost.CreateSceneObject<VocalTools>("VocalTools").transform.SetParent(root.transform, false);
@@ -141,6 +142,8 @@ public static class LocationScenes
             root.characterAnimator2 = results.candidateVisuals.GetComponent<CharacterAnimator>();
             OfficeScene.LoveMeter(results.clientRelationshipBar);
             OfficeScene.LoveMeter(results.candidateRelationshipBar);
+            // The level's change shows the relationship's new level (or its end).
+            Program.Icons(Program.Relationships.Concat(Program.Friendships).Append("heart_broken"), results.topLevelIndicator.iconImage, results.bottomLevelIndicator.iconImage);
             WeeklyScenes.Badge(results.nameBadgeAnim.nameBadge);
             // The results' continue button is the root's (it ends the results and goes back to the town).
             results.continueButton.onClick.AddListener(root.ContinueButtonPressed);
@@ -310,6 +313,7 @@ public static class LocationScenes
         lie.wheelOfFortune = root.commonUI.wheelOfFortune;
         SceneScenarioHandler scenario = conversation.conversationTools.gameObject.AddComponent<SceneScenarioHandler>();
         scenario.scenarioScoringBar = root.commonUI.scenarioScoringBar;
+        Program.Icons(new[] { "point_red", "point_orange" }, scenario.scenarioScoringBar.penaltyPipObject);
         scenario.wheelOfDestiny = root.commonUI.wheelOfFortune;
         scenario.loveScoreController = love;
         Under<ScenePinballMachineHandler>(root, "Pinball");
@@ -338,6 +342,7 @@ public static class LocationScenes
         objects.coupleButtons = Enumerable.Range(1, 3).Select(i => Pick(objects, objects.chooseCoupleRT, "Couple " + i, i - 1)).ToArray();
         objects.coupleButtonIcons = objects.coupleButtons.Select(button => Part<UIImage>(button.transform, "Icon")).ToArray();
         objects.coupleVisuals = Enumerable.Range(1, 6).Select(i => PictureFigure(objects.chooseCoupleRT, "Couple Figure " + i)).ToArray();
+        Program.Icons(Program.Ticks, objects.characterButtonIcons.Concat(objects.coupleButtonIcons).ToArray());
     }
 
     // A choice button that picks the index'th.
@@ -386,6 +391,9 @@ public static class LocationScenes
         Program.Icons(Program.Relationships, machine.relationshipLevelImage);
         BingoBall ball = machine.bingoBallPrefab;
         ball.gameObject.AddComponent<CanvasGroup>();
+        // A ball shows its topic's picture.
+        Program.Icons(new[] { "chores_icon", "interest", "occupation", "horoscope", "hair_style", "clothing", "facial_hair", "inner_type_gameshow", "pleasure",
+            "personality", "activity", "controlled", "extrovert", "experimental", "spicy", "lie", "weather", "food_icon" }, ball.image);
         ball.revealEffect.gameObject.AddComponent<CanvasGroup>();
         ball.button.onClick.AddListener(ball.OnEggButtonPressed);
         BingoDrum(machine);
@@ -669,6 +677,7 @@ public static class LocationScenes
         icons.backingImages = traits.Select(trait => Child(trait, "Backing", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         icons.glowImages = traits.Select(trait => Child(trait, "Glow", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         icons.iconImages = traits.Select(trait => Child(trait, "Icon", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
+        Program.Icons(Program.Traits.Append("Question"), icons.uiSpriteCollection);
     }
 
     // An animation player with its clips (half a second each; nothing is drawn).

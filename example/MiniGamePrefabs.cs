@@ -94,6 +94,8 @@ public static class MiniGamePrefabs
             lights.onLights = lights.lights.Select(light => Child(light, "On", typeof(Image)).GetComponent<Image>()).ToArray();
             lights.lightSlots = lights.lights.Select(light => Part<UIImage>(light, "Slot")).ToArray();
             lights.lightResults = lights.lights.Select(light => Part<UIImage>(light, "Result")).ToArray();
+            Program.Icons(new[] { "point_slot", "point_slot_green", "point_slot_red" }, lights.lightSlots);
+            Program.Icons(new[] { "point_green", "point_red" }, lights.lightResults);
             game.audioWindow.cover.gameObject.AddComponent<Image>();
             game.cheatButtonPrefab.AddComponent<Button>();
             // The lid takes the pointer: pressed, it is held and turns with the pointer; let go, it stops. It is drawn by its
@@ -169,6 +171,7 @@ public static class MiniGamePrefabs
                 pour.triggers[1].callback.AddListener(_ => maker.OnIngredientReleased(index));
             }
             game.ingredientIcons = game.ingedientButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
+            Program.Icons(Program.Column("smoothie_maker", 2), game.ingredientIcons);
             game.ingredientText = game.ingedientButtons.Select(button => Child(button, "Name", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>()).ToArray();
             game.fillItemPrefab = EngineHost.CreatePrefab("Smoothie Layer", typeof(RectTransform), typeof(SmoothieIngredient)).GetComponent<RectTransform>();
             // A layer's three parts show its ingredient's pictures (the table's sprite names, each part's own).
@@ -226,6 +229,8 @@ public static class MiniGamePrefabs
             MastermindGuessItem guess = game.guessItemPrefab;
             guess.newChoicesButtons = Enumerable.Range(0, 6).Select(i => Child(guess.newChoicesBackground.gameObject, "Choice " + (i + 1), typeof(Image), typeof(Button))).ToArray();
             guess.newChoicesImages = guess.newChoicesButtons.Select(button => Part<UIImage>(button, "Icon")).ToArray();
+            // A guess and its choices show the symbols (an empty guess a question mark).
+            Program.Icons(game.possibleItems.Select(item => item.icon).Append("Question"), guess.newChoicesImages.Append(guess.icon).ToArray());
             // The guess's button opens its choices, a choice sets it; the submit button sends the guess; the paid hint (shown
             // after a wrong guess) buys a guess back.
             guess.button.onClick.AddListener(guess.OnPressed);
@@ -267,6 +272,7 @@ public static class MiniGamePrefabs
             envelope.envelopeFrontImage.gameObject.AddComponent<UISpritePivot>();
             envelope.envelopeFrontImage.collection.sprites = Sprites("open_envelope_top", "closed_envelope");
             envelope.emoticonImage.collection.sprites = Sprites("happy_1", "angry_1");
+            Program.Icons(new[] { "hygiene", "facilities", "staff", "fun", "size", "recommend", "suggestion" }.SelectMany(topic => new[] { topic + "_good", topic + "_bad" }), envelope.iconImage);
             CustomerFeedbackBar bar = game.feedbackBar;
             bar.gameObject.AddComponent<CanvasGroup>();
             bar.feedbackBarSlotArray = Enumerable.Range(1, 3).Select(i => (RectTransform)Child(bar.gameObject, "Slot " + i).transform).ToArray();
@@ -291,6 +297,9 @@ public static class MiniGamePrefabs
                 category.rightButton.name = "Photofit Right " + (i + 1);
                 category.rightButton.onClick.AddListener(category.UpButtonPressed);
                 category.optionsLightImageArray = Enumerable.Range(1, 4).Select(n => Child(category.gameObject, "Light " + n, typeof(Image)).GetComponent<Image>()).ToArray();
+                // Its icon, from the collection that the category picks.
+                Program.Icons(new[] { "hair_style", "hair_accessories", "facial_hair", "clothing" }, category.gameShowCollection);
+                Program.Icons(new[] { "hair_color", "eye_color_swatch" }, category.commonUICollection);
             }
             game.confirmButton.name = "Photofit Confirm";
             game.confirmButton.onClick.AddListener(game.ConfirmButtonPressed);

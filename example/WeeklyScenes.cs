@@ -60,6 +60,7 @@ public static class WeeklyScenes
                 picture.gameObject.AddComponent<CanvasGroup>();
                 picture.leftCharacterVisuals = LocationScenes.AnimatedFigure(picture.leftCharacterVisuals);
                 picture.rightCharacterVisuals = LocationScenes.AnimatedFigure(picture.rightCharacterVisuals);
+                Program.Icons(Program.Moods, picture.iconImage);
             });
             // The gift unlock's sponsor: a figure whose expression changes.
             WeeklyResultsGiftUnlock giftUnlock = results.GetComponent<WeeklyResultsGiftUnlock>();

@@ -315,6 +315,7 @@ namespace Game.Tests
                 {
                     string name = lines[i].Split(new[] { ' ' }, 3)[2];
                     int button = Array.FindIndex(game.ingredientText, text => text.text == name);
+                    Assert.StartsWith("icon_", game.ingredientIcons[button].sprite?.name);   // its button shows its picture
                     Program.Run("press Ingredient " + (button + 1));
                     Assert.False(game.accuracyMeter.gameObject.activeInHierarchy);   // the score's meter waits for a full jar
                     Program.Wait(parts[i] / (float)total / game.fillSpeed - 1f / 30f + (i == lines.Length - 1 ? 0.5f : 0f));
