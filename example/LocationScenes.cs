@@ -119,8 +119,9 @@ public static class LocationScenes
                 machine.gameObject.SetActive(false);
             }
             HideGameMachines(scene);
-            // The residents' moods on its profile pictures (the case file's, the date picker's).
+            // The residents' moods on its profile pictures (the case file's, the date picker's); the case file's pictures.
             Program.MoodFaces(root.gameObject);
+            OfficeScene.CaseFilePictures(root.gameObject);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
 

@@ -71,6 +71,7 @@ public static class OfficeScene
             {
                 picker.prefab.name = "Location Item";
                 picker.prefab.gameObject.AddComponent<Button>().onClick.AddListener(picker.prefab.Selected);
+                Program.Icons(Program.Locations, picker.buildingSpriteCollection);
             }
             // The information overlay's social timeline, as the town's: its post templates, page buttons and filters.
             foreach (UISocialTimeline timeline in root.GetComponentsInChildren<UISocialTimeline>(true))
@@ -176,7 +177,11 @@ public static class OfficeScene
             // The schedule talk's activity row (a UI element shown inside a choice button).
             root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab =
                 EngineHost.CreatePrefab("Friend Activity Item", typeof(RectTransform), typeof(UIFriendScheduleActivityItem)).GetComponent<UIFriendScheduleActivityItem>();
-            Program.MoodFaces(root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab.gameObject);
+            UIFriendScheduleActivityItem activity = root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab;
+            Program.MoodFaces(activity.gameObject);
+            // Its place's picture, or the appointment's icon.
+            Program.Icons(Program.Locations, activity.uiBuildingSpriteCollection);
+            Program.Icons(new[] { "appointment_icon" }, activity.uiSpriteCollection);
             // The date picker: its schedule page, its confirmation panel (with its buttons) and other character's header as the town's.
             foreach (UISchedulePage page in root.GetComponentsInChildren<UISchedulePage>(true))
             {
@@ -195,8 +200,10 @@ public static class OfficeScene
             badge.characterVisualsPrefab = EngineHost.CreatePrefab("Name Badge Avatar", typeof(RectTransform), typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
             WeeklyScenes.Badge(badge);
             TownScene.Lobby(root.lobbyController);
-            // The residents' moods on its profile pictures (the case file's, the date picker's, the contacts').
+            // The residents' moods on its profile pictures (the case file's, the date picker's, the contacts'); the case file's
+            // pictures.
             Program.MoodFaces(root.gameObject);
+            CaseFilePictures(root.gameObject);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }
@@ -251,6 +258,31 @@ public static class OfficeScene
         }
     }
 
+    // A case file's pictures by name: a problem row's pips (open, advised on, solved), its severity faces and its size arrow;
+    // a problem's place or house, or the job's, the inner type's or a question mark's icon; an advice's place, or its icon (a
+    // question mark, the chores', a stop, a taxi).
+    public static void CaseFilePictures(GameObject root)
+    {
+        string[] states = { "", "_orange", "_green" };
+        foreach (UICaseFileProblems problems in root.GetComponentsInChildren<UICaseFileProblems>(true))
+        {
+            foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
+            {
+                Program.Icons(states.Select(state => "problem_pip" + state), item.problemPip);
+                Program.Icons(states.Select(state => "problem_pip_glow" + state), item.problemPipGlow);
+                Program.Icons(new[] { "angry_2", "neutral" }, item.problemIndicator.icons);
+                Program.Icons(new[] { "arrow_down_chart", "arrow_up_chart" }, item.problemIndicator.problemSizeChangedArrowImage);
+            }
+            Program.Icons(Program.Locations, problems.uiBuildingSpriteCollection);
+            Program.Icons(new[] { "occupation", "inner_type", "Question" }, problems.commonUISpriteCollection);
+        }
+        foreach (UIAdviceOverview advice in root.GetComponentsInChildren<UIAdviceOverview>(true))
+        {
+            Program.Icons(Program.Column("places", 2), advice.buildingUISpriteCollection);
+            Program.Icons(new[] { "Question", "options", "cancel", "taxi" }, advice.commonUISpriteCollection);
+        }
+    }
+
     // The love meter: five coloured bands and a problem pip template (its pip image and the pip's glow).
     static UITabControl TabStrip(UITabControl strip, int tabs)
     {
@@ -266,7 +298,11 @@ public static class OfficeScene
         GameObject pip = Field<GameObject>(meter, "problemIndicator");
         UIImage image = Under<UIImage>(pip.transform, "Pip");
         image.transform.SetAsFirstSibling();
-        Under<UIImage>(image, "Glow").transform.SetAsFirstSibling();
+        UIImage glow = Under<UIImage>(image, "Glow");
+        glow.transform.SetAsFirstSibling();
+        // The pip and its glow show a problem not yet advised on, or advised on (orange).
+        Program.Icons(new[] { "problem_pip", "problem_pip_orange" }, image);
+        Program.Icons(new[] { "problem_pip_glow", "problem_pip_glow_orange" }, glow);
         // Its relationship level's icon is its own picture (the salon's had the styles screen's type picture).
         UIImage icon = Field(meter, "loveScoreIcon", Program.Own(Field<UIImage>(meter, "loveScoreIcon"), meter, "loveScoreIcon"));
         Program.Icons(Program.Relationships, icon);

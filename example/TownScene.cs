@@ -25,6 +25,8 @@ public static class TownScene
         // Its minor event's picture is in the minor event's icon, shown with it.
         indicator.minorEventImage.transform.SetParent(indicator.minorEventIconRT, false);
         Wire(indicator.gameObject, indicator.OpenBuildingEvents);
+        // Its alarm for a resident's event there.
+        Program.Icons(new[] { "panic_button_icon_2" }, indicator.uiSpriteCollection);
         // A profile's timeline tab holds its own timeline (not the feed panel's).
         CharacterOverviewScreen profile = root.GetComponent<KittyvilleSceneRoot>().characterOverviewScreen;
         profile.socialTimeline = Under<UISocialTimeline>(profile, "socialTimeline");
@@ -55,6 +57,9 @@ public static class TownScene
             shop.sortAlphabeticalArrows = Arrows(shop.sortAlphabeticalButton);
             shop.sortCostArrows = Arrows(shop.sortCostButton);
             shop.sortSizeArrows = Arrows(shop.sortSizeButton);
+            // Its houses' and places' pictures, and its sort buttons' backgrounds (green for the sort in use).
+            Program.Icons(Program.Locations, shop.shopItemPrefab.spriteCollection);
+            Program.Icons(new[] { "background", "background_green" }, shop.sortAlphabeticalButton, shop.sortCostButton, shop.sortSizeButton);
         }
         // The overlay's canvas draws with the town's UI camera (the social timeline's pop-out reads it to centre the map).
         KittyvilleSceneRoot town = root.GetComponent<KittyvilleSceneRoot>();
@@ -351,8 +356,18 @@ public static class TownScene
         clock.timeSkipOverlay.mainButton.gameObject.AddComponent<Image>();
         ((RectTransform)clock.timeSkipOverlay.mainButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         clock.timeSkipOverlay.transform.SetParent(town.uiKittyvilleOverlay.transform, false);
-        // The residents' moods on the town's profile pictures and activities.
+        // The residents' moods on the town's profile pictures and activities; the profile's case file's pictures.
         Program.MoodFaces(root);
+        OfficeScene.CaseFilePictures(root);
+        // The level-up's unlocks show their pictures (the progression table's, a place's), kitty's figures her art; the
+        // applicants show their gender and job stars.
+        Program.Icons(Program.Column("progression", 10), town.progressionScreen.unlockScreen.uiSpriteCollection);
+        Program.Icons(Program.Locations, town.progressionScreen.unlockScreen.buildingSpriteCollection);
+        foreach (FullKitty kitty in town.progressionScreen.GetComponentsInChildren<FullKitty>(true))
+        {
+            WeeklyScenes.KittyArt(kitty);
+        }
+        Program.Icons(new[] { "male", "female" }.Concat(Program.Stars), town.uiSpriteCollection);
     }
 
     // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to
@@ -493,6 +508,7 @@ public static class TownScene
         {
             part.transform.SetParent(info.statsContent.transform, false);
         }
+        Program.Icons(new[] { "lovejuice_vip1", "lovejuice_vip2", "lovejuice_vip3" }, info.loveJuiceMembershipCardImage);
         info.weeklyMissionsListPrefab.items = Program.Items<UIWeeklyMissionsItem>(info.weeklyMissionsListPrefab, "Mission", 3, null);
         // The rent list's row shows its house's picture.
         Program.Icons(Program.Locations, Field<UIImage>(Field<UIIncomeEntry>(info.incomeScreen, "incomePrefab"), "houseImage"));
@@ -504,6 +520,7 @@ public static class TownScene
         Child<Image>(avatar.mainInfoGameObject.transform, "Online Button").gameObject.AddComponent<Button>().onClick.AddListener(avatar.OnlineButtonClicked);
         Wire(Child<Image>(avatar.mainInfoGameObject.transform, "Achievements Button").gameObject, avatar.AchievementsButtonClicked);
         UIOnlineOverview online = avatar.onlineOverview;
+        Program.Icons(Program.Ticks.Append("Question"), online.avatarDataImage, online.friendsDataImage, online.resultImage);
         foreach (Component part in new Component[] { online.enableOnlineButton, online.disableOnlineButton, online.enableDisableInfoText })
         {
             part.transform.SetParent(online.enableDisableParentRT, false);
@@ -601,6 +618,7 @@ public static class TownScene
         shop.backButton.AddComponent<Button>().onClick.AddListener(shop.BackButtonPressed);
         shop.buildingPopUp.buyButton.onClick.AddListener(shop.buildingPopUp.OnBuildButtonPressed);
         shop.utilityPopUp.buyButton.onClick.AddListener(shop.utilityPopUp.BuyButtonPressed);
+        Program.Icons(new[] { "build_road_icon", "expand_borders_icon", "gift_icon", "neutral", "occupation" }, shop.utilityPopUp.itemImage);
         shop.utilityPopUp.gameObject.SetActive(false);
         shop.giftShop.gameObject.SetActive(false);
         // The gift shop's own back button is the shop's.
@@ -778,6 +796,8 @@ public static class TownScene
         }
         page.separatorRT.SetParent(days, false);
         UISchedule schedule = page.uiSchedule;
+        // A plan's place (a home is named for its house's picture on the map).
+        Program.Icons(Program.Column("places", 2).Concat(Program.Column("houses", 0).Select(house => "UI_Buildings-" + house)), schedule.buildingUISpriteCollection);
         schedule.scrollRect.content = Child<VerticalLayoutGroup>(schedule.scrollRect, "Content").GetComponent<RectTransform>();
         GameObject slotPrefab = EngineHost.CreatePrefab("Slot", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIButtonStateController), typeof(UIScheduleSlot));
         schedule.slots = Enumerable.Range(0, 24).Select(hour => Object.Instantiate(slotPrefab, schedule.scrollRect.content).GetComponent<UIScheduleSlot>()).ToArray();

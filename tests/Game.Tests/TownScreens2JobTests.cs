@@ -61,6 +61,7 @@ namespace Game.Tests
             Program.Run("call ShopScreen.BuildPlaceOfInterestPressed");
             Assert.Equal(KittyvilleSceneFlow.BuildLocation, town.CurrentScreenFlow);
             Assert.All(UnityEngine.Object.FindObjectsOfType<UIBuildingShopItem>().Where(i => i.gameObject.activeInHierarchy && !i.button.interactable), i => Assert.False(i.costText.gameObject.activeInHierarchy));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<UIBuildingShopItem>(), i => i.itemText.text == "Cinema" && i.itemImage.sprite?.name == "cinema");
             UnityEngine.Object.FindObjectsOfType<UIBuildingShopItem>().First(i => i.gameObject.activeInHierarchy && i.button.interactable && i.itemText.text == "Cinema").Selected();
             string label = UnityEngine.Object.FindObjectOfType<BuildingPopUp>().buildingLabel.text;
             Assert.Equal("11am - 12am", UnityEngine.Object.FindObjectOfType<BuildingPopUp>().openingTimesText.text);
