@@ -324,28 +324,12 @@ public static class OfficeScene
     {
         GameObject go = EngineHost.CreateSceneObject(name, typeof(ConversationCharacter), typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
         go.transform.SetParent(conversation.transform, false);
-        CharacterVisuals visuals = go.GetComponent<CharacterVisuals>();
-        visuals.skinSprites = Parts(go, "skin", 4);
-        visuals.hairSprites = Parts(go, "hair", 3);
-        visuals.eyesSprites = Parts(go, "eyes", 7);
-        visuals.facialHairSprites = Parts(go, "facialHair", 1);
-        visuals.makeupSprites = Parts(go, "makeup", 2);
-        visuals.clothesSprites = Parts(go, "clothes", 3);
-        visuals.headWearSprites = Parts(go, "headWear", 3);
+        // Its figure is rigged with the character art, as a location's are (its collections held no art).
+        LocationScenes.Rig(go.GetComponent<CharacterVisuals>());
         ConversationCharacter slot = go.GetComponent<ConversationCharacter>();
         slot.nameIdentifier = name;
         go.SetActive(false);
         return slot;
-    }
-
-    static SpriteRenderer[] Parts(GameObject rig, string part, int count)
-    {
-        return Enumerable.Range(1, count).Select(i =>
-        {
-            GameObject go = new GameObject(part + " " + i, typeof(SpriteRenderer));
-            go.transform.SetParent(rig.transform, false);
-            return go.GetComponent<SpriteRenderer>();
-        }).ToArray();
     }
 
     // A scene object of that component, filled, under a parent.
