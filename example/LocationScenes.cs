@@ -122,6 +122,9 @@ public static class LocationScenes
             // The residents' moods on its profile pictures (the case file's, the date picker's); the case file's pictures.
             Program.MoodFaces(root.gameObject);
             OfficeScene.CaseFilePictures(root.gameObject);
+            // The choice buttons' backgrounds (the conversation's, the games').
+            Program.Icons(Program.ChoiceButtons, new Component[] { root, conversation }.SelectMany(part => part.GetComponentsInChildren<UIChoiceButton>(true))
+                .Select(button => button.uiSpriteCollection).ToArray());
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
 
@@ -344,6 +347,7 @@ public static class LocationScenes
         objects.coupleButtonIcons = objects.coupleButtons.Select(button => Part<UIImage>(button.transform, "Icon")).ToArray();
         objects.coupleVisuals = Enumerable.Range(1, 6).Select(i => PictureFigure(objects.chooseCoupleRT, "Couple Figure " + i)).ToArray();
         Program.Icons(Program.Ticks, objects.characterButtonIcons.Concat(objects.coupleButtonIcons).ToArray());
+        Program.Icons(Program.ChoiceButtons, go.GetComponentsInChildren<UIChoiceButton>(true).Select(button => button.uiSpriteCollection).ToArray());
     }
 
     // A choice button that picks the index'th.

@@ -204,6 +204,9 @@ public static class OfficeScene
             // pictures.
             Program.MoodFaces(root.gameObject);
             CaseFilePictures(root.gameObject);
+            // The choice buttons' backgrounds (the conversation's, the lobby's).
+            Program.Icons(Program.ChoiceButtons, new Component[] { root, conversation }.SelectMany(part => part.GetComponentsInChildren<UIChoiceButton>(true))
+                .Select(button => button.uiSpriteCollection).ToArray());
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }

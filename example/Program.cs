@@ -386,6 +386,8 @@ public static class Program
             // The buy bubble's yes and no over a locked website.
             Child(websites.buyBubble, "Buy Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnConfirmPurchase);
             Child(websites.buyBubble, "Cancel Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnCancelPurchase);
+            // The choice buttons' backgrounds (the avatar's screens').
+            Icons(ChoiceButtons, root.GetComponentsInChildren<UIChoiceButton>(true).Select(button => button.uiSpriteCollection).ToArray());
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
         OfficeScene.Register();
@@ -592,12 +594,14 @@ public static class Program
             .Concat(new[] { "stupid_1", "blank" }), face.faceImage);
     }
 
-    // Their names that several screens share: moods, ticks, job stars, relationship levels (a couple's, then a friendship's
+    // Their names that several screens share: moods, ticks, job stars, a choice button's backgrounds (normal, disabled,
+    // chosen, wrong), relationship levels (a couple's, then a friendship's
     // or enmity's), the signs, each personality trait's two ends, the types' icons, the places' and houses' pictures; and a
     // column of a table's rows.
     public static readonly string[] Moods = { "happy_2", "happy_1", "neutral", "angry_1", "angry_2" };
     public static readonly string[] Ticks = { "accept", "cancel" };
     public static readonly string[] Stars = { "star", "star_empty" };
+    public static readonly string[] ChoiceButtons = { "button_pink", "button_grey", "button_green", "button_red" };
     public static readonly string[] Relationships = { "relationship_partner", "relationship_engaged", "relationship_married", "relationship_best_friend" };
     public static readonly string[] Friendships = { "relationship_acquaintance", "relationship_friend", "relationship_close_friend", "relationship_enemy",
         "relationship_sworn_enemy", "relationship_arch_enemy" };

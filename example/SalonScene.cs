@@ -77,6 +77,7 @@ public static class SalonScene
                 SalonStereotypeButton button = (SalonStereotypeButton)EngineHost.CreateSceneObject(typeof(SalonStereotypeButton), "Type " + type);
                 button.transform.SetParent(styles.stereotypeGridRT, false);
                 button.stereotypeKey = "#stereo0" + type;
+                Program.Icons(new[] { "button_green", "button_pink" }, button.backgroundSprite);
                 TownScene.Wire(button.gameObject, () => styles.ChangeStereotype(type));
                 return button;
             }).ToArray();
@@ -87,6 +88,7 @@ public static class SalonScene
             {
                 SalonHairColourButton button = (SalonHairColourButton)EngineHost.CreateSceneObject(typeof(SalonHairColourButton), "Colour " + i);
                 button.transform.SetParent(colourist.transform, false);
+                Program.Icons(new[] { "button_green", "button_pink" }, button.backgroundImage);
                 return button;
             }).ToArray();
             salon.confirmScreen.characterVisuals = Rig(salon.confirmScreen, salon.confirmScreen.characterVisuals);

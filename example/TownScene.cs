@@ -329,6 +329,7 @@ public static class TownScene
             entry.button.onClick.AddListener(entry.EventButtonClicked);
             entry.compareButton.onClick.AddListener(entry.ShowComparisonButtonClicked);
             Program.Icons(new[] { "appointment_icon" }, entry.eventIconImage);
+            Program.Icons(new[] { "button_pink", "button_grey" }, backing);
         });
         for (int i = 0; i < town.helpCharacterScreen.entryArray.Length; i++)
         {
@@ -412,12 +413,14 @@ public static class TownScene
         return row.gameObject;
     }
 
-    // A friend row's buttons: its selection; its filter, which filters the contacts' plans by that friend; its compare, which
-    // shows the friend beside the client (in a profile by the profile itself, in a picker by the picker).
+    // A friend row's buttons: its selection; its filter, which filters the contacts' plans by that friend (its background
+    // green while it does); its compare, which shows the friend beside the client (in a profile by the profile itself, in a
+    // picker by the picker).
     static void FriendRowButtons(UIFriendsListItem row, UnityEngine.Events.UnityAction select, bool profile)
     {
         row.selectionButton.onClick.AddListener(select);
         row.filterButton.onClick.AddListener(row.CombineButtonPressed);
+        Program.Icons(new[] { "background", "background_green" }, row.uiSpriteCollection);
         Wire(Child<Image>(row, "Compare Button").gameObject, profile ? row.CompareButtonPressed : row.CompareDelegatePressed);
     }
 
