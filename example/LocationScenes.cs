@@ -123,8 +123,7 @@ public static class LocationScenes
             Program.MoodFaces(root.gameObject);
             OfficeScene.CaseFilePictures(root.gameObject);
             // The choice buttons' backgrounds (the conversation's, the games').
-            Program.Icons(Program.ChoiceButtons, new Component[] { root, conversation }.SelectMany(part => part.GetComponentsInChildren<UIChoiceButton>(true))
-                .Select(button => button.uiSpriteCollection).ToArray());
+            Program.ChoiceButtonBackgrounds(root.gameObject, conversation.gameObject);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
 
@@ -347,7 +346,7 @@ public static class LocationScenes
         objects.coupleButtonIcons = objects.coupleButtons.Select(button => Part<UIImage>(button.transform, "Icon")).ToArray();
         objects.coupleVisuals = Enumerable.Range(1, 6).Select(i => PictureFigure(objects.chooseCoupleRT, "Couple Figure " + i)).ToArray();
         Program.Icons(Program.Ticks, objects.characterButtonIcons.Concat(objects.coupleButtonIcons).ToArray());
-        Program.Icons(Program.ChoiceButtons, go.GetComponentsInChildren<UIChoiceButton>(true).Select(button => button.uiSpriteCollection).ToArray());
+        Program.ChoiceButtonBackgrounds(go);
     }
 
     // A choice button that picks the index'th.

@@ -205,8 +205,7 @@ public static class OfficeScene
             Program.MoodFaces(root.gameObject);
             CaseFilePictures(root.gameObject);
             // The choice buttons' backgrounds (the conversation's, the lobby's).
-            Program.Icons(Program.ChoiceButtons, new Component[] { root, conversation }.SelectMany(part => part.GetComponentsInChildren<UIChoiceButton>(true))
-                .Select(button => button.uiSpriteCollection).ToArray());
+            Program.ChoiceButtonBackgrounds(root.gameObject, conversation.gameObject);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }

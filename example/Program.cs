@@ -387,7 +387,7 @@ public static class Program
             Child(websites.buyBubble, "Buy Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnConfirmPurchase);
             Child(websites.buyBubble, "Cancel Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnCancelPurchase);
             // The choice buttons' backgrounds (the avatar's screens').
-            Icons(ChoiceButtons, root.GetComponentsInChildren<UIChoiceButton>(true).Select(button => button.uiSpriteCollection).ToArray());
+            ChoiceButtonBackgrounds(root);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
         OfficeScene.Register();
@@ -580,6 +580,10 @@ public static class Program
     // The residents' moods, which the profile pictures and activities under these parts show by name.
     public static void MoodFaces(params GameObject[] parts) => Icons(Moods, parts.SelectMany(part => part.GetComponentsInChildren<UIProfilePicture>(true)
         .Select(picture => picture.emoticonImage).Concat(part.GetComponentsInChildren<UICharacterActivity>(true).Select(activity => activity.emoticonImage))).ToArray());
+
+    // The backgrounds that the choice buttons under these parts show by name (normal, disabled, chosen, wrong).
+    public static void ChoiceButtonBackgrounds(params GameObject[] parts) => Icons(ChoiceButtons, parts.SelectMany(part => part.GetComponentsInChildren<UIChoiceButton>(true))
+        .Select(button => button.uiSpriteCollection).ToArray());
 
     // A part's own picture, under it (the filler gives a picture field the scene's one picture when there is only one, so
     // kitty's faces had the loading screen's relationship picture).
