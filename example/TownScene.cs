@@ -903,9 +903,6 @@ public static class TownScene
         // its posts' and comments' profile pictures their residents' moods and its events their icons.
         Program.MoodFaces(timeline.timelinePostPrefab, timeline.timelineEventPrefab, timeline.timelineJobAdvertPrefab, timeline.commentPrefab.gameObject);
         Program.Icons(EventIcons, timeline.timelineEventPrefab.GetComponent<UISocialTimelineEvent>().iconImage);
-        // Its filters' backgrounds, green for the one in use.
-        UIFilterChanger filters = timeline.filterChanger;
-        Program.Icons(new[] { "background", "background_green" }, filters.goodPostsImage, filters.neutralPostsImage, filters.badPostsImage, filters.jobAdvertsImage);
         // A parent's picture: a pattern behind a thing it likes.
         UITimelineParentProfilePicture parent = timeline.GetComponent<UISocialTimelinePicturePrefabs>().parentProfilePicturePrefab.GetComponent<UITimelineParentProfilePicture>();
         Program.Icons(new[] { "bg_burst", "bg_cross", "bg_dot", "bg_hearths", "bg_horizontal", "bg_shine", "bg_vertical" }, parent.backgroundImage);
@@ -919,8 +916,11 @@ public static class TownScene
         timeline.loadNewerPostsButton.onClick.AddListener(timeline.NewerPostsButtonPressed);
         timeline.loadOlderPostsButton.onClick.AddListener(timeline.OlderPostsButtonPressed);
         // Its filters, shown once bought (the timeline shows its mood filters and job filter): good, neutral and bad
-        // posts, and job adverts; the filter changer sits in the filters' row, which the timeline shows with them.
+        // posts, and job adverts, their backgrounds green for the one in use; the filter changer sits in the filters' row,
+        // which the timeline shows with them.
+        UIFilterChanger filters = timeline.filterChanger;
         filters.transform.SetParent(timeline.filtersObject.transform, false);
+        Program.Icons(new[] { "background", "background_green" }, filters.goodPostsImage, filters.neutralPostsImage, filters.badPostsImage, filters.jobAdvertsImage);
         Wire(filters.goodPostsImage.gameObject, filters.OnGoodPostsButtonPressed);
         Wire(filters.neutralPostsImage.gameObject, filters.OnNeutralPostsButtonPressed);
         Wire(filters.badPostsImage.gameObject, filters.OnBadPostsButtonPressed);
