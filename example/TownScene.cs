@@ -200,11 +200,13 @@ public static class TownScene
         evictButton.onClick.AddListener(eviction.EvictButtonClicked);
         eviction.kickCostText.transform.SetParent(evictButton.transform, false);
         Child<Image>(eviction.buttonsParentRT, "Cancel Evict Button").gameObject.AddComponent<Button>().onClick.AddListener(eviction.CancelButtonClicked);
-        // The build area's settings panel, shown by a chosen tile: its rotate and next-road buttons, and the confirm and
-        // cancel buttons that the house, place and abandoned building screens share.
+        // The build area's settings panel, shown by a chosen tile: its rotate (the next facing) and next-road (the next ghost
+        // road) buttons, and the confirm and cancel buttons that the house, place and abandoned building screens share.
         KittyvilleBuildArea area = town.kittyvilleBuilder.buildArea;
         area.buildSettingsRotateButton.transform.SetParent(area.buildSettingsRT, false);
         area.buildSettingsNextRoadButton.transform.SetParent(area.buildSettingsRT, false);
+        area.buildSettingsRotateButton.onClick.AddListener(area.RotateCurrentBuilding);
+        area.buildSettingsNextRoadButton.onClick.AddListener(area.ScrollToNextRoad);
         Button confirm = Child<Image>(area.buildSettingsRT, "Confirm Build").gameObject.AddComponent<Button>();
         Button cancel = Child<Image>(area.buildSettingsRT, "Cancel Build").gameObject.AddComponent<Button>();
         foreach (Button old in new[] { town.buildHouseScreen.confirmHouseButton, town.buildHouseScreen.cancelHouseButton, town.buildLocationScreen.confirmHouseButton,
