@@ -89,10 +89,18 @@ public static class TownScene
         Field<Button>(popup, "infoButton").onClick.AddListener(popup.InfoButtonPressed);
         popup.demolishButton.onClick.AddListener(popup.DemolishButtonPressed);
         popup.emptyLocationApplicantsButton.onClick.AddListener(popup.ViewApplicantsButtonPressed);
-        // The salon's appointment button, and the page buttons through the residents at a place.
+        // The salon's appointment button, and the page buttons through the residents at a place, with the page number, in the
+        // footer (which the pop-up hides while the residents fit on one page).
         popup.appointmentButton.onClick.AddListener(popup.MakeAppointmentButtonPressed);
         popup.pageUpButton.onClick.AddListener(popup.PageUp);
         popup.pageDownButton.onClick.AddListener(popup.PageDown);
+        foreach (Component part in new Component[] { popup.pageUpButton, popup.pageDownButton, popup.pageNumberText })
+        {
+            part.transform.SetParent(popup.footerRegion, false);
+        }
+        // Its bubble has a pop-up's size, which the camera's move on opening reads (the building and 0.4 of its height up): 3
+        // by 2 units, 450 by 300 pixels at the town's native zoom (3.6, 150 pixels a unit).
+        Field<RectTransform>(popup, "bubble").sizeDelta = new Vector2(3f, 2f);
         // Its close button; the road pop-up's demolish button (holding its cost, shown for a road that can go) and its close
         // button.
         Wire(Child<Image>(popup, "Close Popup").gameObject, popup.HideButtonPressed);
