@@ -549,9 +549,11 @@ public static class TownScene
         Child<Button>(lobby.friendLeaderboardScreen.loginParentRT, "Login Button").onClick.AddListener(lobby.friendLeaderboardScreen.LoginButtonClicked);
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
-        // The tap-to-continue button moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a
-        // button for each number of bottles, with its price on it, and one that turns the offer down.
+        // The tap-to-continue button (hidden until a salesman's line shows it) moves the salesman's talk on; his offer's bubble
+        // (hidden until he makes it) holds a button for each number of bottles, with its price on it, and one that turns the
+        // offer down.
         lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
+        lobby.tapToContinueButton.gameObject.SetActive(false);
         // Its conversation's next button shows only for a line that waits for it, which the lobby's talk never has.
         lobby.conversationTools.nextButton.gameObject.SetActive(false);
         UIChoiceButton[] offers = { lobby.buyOne, lobby.buyTwo, lobby.buyThree, lobby.buyFour };
