@@ -160,13 +160,11 @@ public static class OfficeScene
             }
             foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
             {
-                shop.tabControl = TabStrip(Under<UITabControl>(shop, "tabControl"), 2);
-                // The gift picker's list and its details' give and back buttons, as the town's gift shop; its own back button
-                // goes on without a gift.
-                TownScene.GiftShopList(shop.itemsPage);
+                // The gift picker's strip (a tab for each rarity), list and details' buttons, as the town's gift shop; its own
+                // back button goes on without a gift.
+                shop.tabControl = Under<UITabControl>(shop, "tabControl");
+                TownScene.GiftShop(shop);
                 shop.backButton.onClick.AddListener(shop.ContinueWithoutGiftPressed);
-                shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
-                TownScene.GiftBackButton(shop.detailsPage);
             }
             // A friends list's row template, as the town's: its selection button opens the row's character (the pickers
             // take them by it).

@@ -316,17 +316,9 @@ public static class TownScene
         tutorials.tutorialController.gameObject.SetActive(false);
         Ground(town);
         Bonuses(town);
-        // The gift shop's tab strip: a tab for each gift rarity (coin gifts, then one to three stars); its details' buy, sell
-        // (one, ten) and back buttons.
         foreach (UIGiftShop shop in root.GetComponentsInChildren<UIGiftShop>(true))
         {
-            shop.tabControl.gameObject.AddComponent<HorizontalLayoutGroup>();
-            shop.tabControl.buttons = Enumerable.Range(0, 4).Select(rarity => Child<Image>(shop.tabControl, "Tab " + rarity).gameObject.AddComponent<Button>()).ToArray();
-            GiftShopList(shop.itemsPage);
-            shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
-            shop.detailsPage.sellOneButton.onClick.AddListener(shop.detailsPage.SellOneButtonPressed);
-            shop.detailsPage.sellTenButton.onClick.AddListener(shop.detailsPage.SellTenButtonPressed);
-            GiftBackButton(shop.detailsPage);
+            GiftShop(shop);
         }
         // The help screen's list: four entries, each a button (its backing pink or grey) that takes its event to its
         // location, and a compare button.
@@ -379,6 +371,19 @@ public static class TownScene
             WeeklyScenes.KittyArt(kitty);
         }
         Program.Icons(new[] { "male", "female" }.Concat(Program.Stars), town.uiSpriteCollection);
+    }
+
+    // A gift shop (the town's, the office's gift picker): its tab strip, a tab for each gift rarity (coin gifts, then one to
+    // three stars); its list; its details' buy, sell (one, ten) and back buttons.
+    public static void GiftShop(UIGiftShop shop)
+    {
+        shop.tabControl.gameObject.AddComponent<HorizontalLayoutGroup>();
+        shop.tabControl.buttons = Enumerable.Range(0, 4).Select(rarity => Child<Image>(shop.tabControl, "Tab " + rarity).gameObject.AddComponent<Button>()).ToArray();
+        GiftShopList(shop.itemsPage);
+        shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
+        shop.detailsPage.sellOneButton.onClick.AddListener(shop.detailsPage.SellOneButtonPressed);
+        shop.detailsPage.sellTenButton.onClick.AddListener(shop.detailsPage.SellTenButtonPressed);
+        GiftBackButton(shop.detailsPage);
     }
 
     // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to

@@ -197,9 +197,9 @@ namespace Game.Tests
             GameState state = GameWorld.GameState;
             Character client = couple.character1;
             Character partner = couple.character2;
-            // The player owns a gift from the gift shop; the client's love has grown to where they message about the next step.
+            // The player owns a two-star gift; the client's love has grown to where they message about the next step.
             state.player.progression.hasGiftShop = true;
-            state.player.gifts.AddGift("#gift002");
+            state.player.gifts.AddGift("#gift004");
             RelationshipThresholdMessage message = new RelationshipThresholdMessage();
             message.Create(client, partner, true, Now);
             state.privateMessageInbox.AddMessageToThread(state.privateMessageInbox.GetThreadForCharacter(client.GetCharacterID()), message);
@@ -209,7 +209,7 @@ namespace Game.Tests
             Top.Instance.innerFlow = 1;
             Top.Instance.ChangeScene("Office", true);
             Program.Wait(10f);
-            // The proposal at the client's home, the day after tomorrow, then the gift: the one-star tab, its row, then give it.
+            // The proposal at the client's home, the day after tomorrow, then the gift: the two-star tab, its row, then give it.
             Program.Run("call UIChoiceBubble.Button" + (Array.FindIndex(UnityEngine.Object.FindObjectOfType<UIChoiceBubble>().buttons, b => b.gameObject.activeInHierarchy && (string)b.tag == "proposal") + 1) + "Clicked");
             Program.Wait(3f);
             Program.Run("call UILocationPickerItem.Selected");
@@ -222,14 +222,14 @@ namespace Game.Tests
             Program.Run("call UIScheduleDatePicker.ConfirmDate");
             Program.Wait(8f);
             Assert.Single(UnityEngine.Object.FindObjectOfType<UIGiftShop>().GetComponentsInChildren<UITabControl>(true));
-            UnityEngine.Object.FindObjectOfType<UIGiftShop>().tabControl.ChangeTab(1);
+            Program.Run("click Tab 2");
             Program.Wait(1f);
-            UnityEngine.Object.FindObjectsOfType<UIGiftShopItem>().Single(item => item.gameObject.activeInHierarchy && item.nameText.text == "bunch of roses").Pressed();
+            UnityEngine.Object.FindObjectsOfType<UIGiftShopItem>().Single(item => item.gameObject.activeInHierarchy && item.nameText.text == "silver ring").Pressed();
             Program.Run("call UIGiftShopDetailsPage.BuyButtonPressed");
             Program.Wait(5f);
             StoryDataStoreContainer store = state.storyManager.dataStore.GetCharacterContainer(client.GetCharacterID().ToString());
-            Assert.Equal("#gift002", store.GetStringVariableValue("levelUpGift", StoryVariableHelper.stringString));
-            Assert.False(state.player.gifts.ownedGiftsDict.ContainsKey("#gift002") && state.player.gifts.ownedGiftsDict["#gift002"] > 0);
+            Assert.Equal("#gift004", store.GetStringVariableValue("levelUpGift", StoryVariableHelper.stringString));
+            Assert.False(state.player.gifts.ownedGiftsDict.ContainsKey("#gift004") && state.player.gifts.ownedGiftsDict["#gift004"] > 0);
 
             // The proposal, as the help screen starts it when its time has come.
             GoToLocation(client, partner, LocationSceneFlow.Engagement);
@@ -244,7 +244,7 @@ namespace Game.Tests
                 }
                 Program.Wait(1f);
             }
-            Assert.Equal("gift002", reveal.presentImage.sprite.name);
+            Assert.Equal("gift004", reveal.presentImage.sprite.name);
             PlayUntil("Character Results", PlayMiniGames);
 
             Assert.Equal("", store.GetStringVariableValue("levelUpGift", StoryVariableHelper.stringString));
