@@ -400,6 +400,9 @@ public static class LocationScenes
             "personality", "activity", "controlled", "extrovert", "experimental", "spicy", "lie", "weather", "food_icon" }, ball.image);
         ball.revealEffect.gameObject.AddComponent<CanvasGroup>();
         ball.button.onClick.AddListener(ball.OnEggButtonPressed);
+        // The paid redraw (shown once the reserve is full) is a button with its price on it.
+        machine.cheatButton.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(machine.CheatButtonPressed);
+        machine.cheatText.transform.SetParent(machine.cheatButton.transform, false);
         BingoDrum(machine);
     }
 

@@ -407,12 +407,26 @@ namespace Game.Tests
             CharacterCouple couple = CoupleAtLocation(LocationSceneFlow.PartnerChat);
             int clientLove = couple.character1.Relationships.loveScore;
             int partnerLove = couple.character2.Relationships.loveScore;
-            // The bingo machine: the player starts the drum and takes the interests ball once the draw has brought it
-            // into the chute; then picks an interest that the client has.
+            // The bingo machine: the player starts the drum, pays for a redraw once the reserve is full (the balls in the
+            // chute go back for the reserve's), and takes the interests ball once the draw has brought it into the chute;
+            // then picks an interest that the client has.
             string said = null;
+            uint coins = 0;
+            uint coinsAfterRedraw = 0;
+            bool redrawn = false;
             PlayUntil("Kittyville", () =>
             {
-                if (TakeBingoBall("interests"))
+                BingoBallsMachine machine = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>();
+                if (!redrawn && machine != null && machine.cheatButton.activeInHierarchy)
+                {
+                    GameWorld.GameState.AddCoins(15);
+                    coins = GameWorld.GameState.player.coins;
+                    Program.Run("click cheatButton");
+                    coinsAfterRedraw = GameWorld.GameState.player.coins;
+                    redrawn = true;
+                    return true;
+                }
+                if (machine != null && (redrawn || machine.middleButton.interactable) && TakeBingoBall("interests"))
                 {
                     return true;
                 }
@@ -427,6 +441,8 @@ namespace Game.Tests
                 return true;
             });
 
+            Assert.True(redrawn);
+            Assert.Equal(coins - 15, coinsAfterRedraw);
             Assert.NotNull(said);
             Assert.Contains(said, couple.character1.Relationships.PartnerRelationship.topicsDiscussedInChat);
             Assert.True(couple.character1.Relationships.loveScore > clientLove);
