@@ -232,7 +232,7 @@ public static class MiniGamePrefabs
             // A guess and its choices show the symbols (an empty guess a question mark).
             Program.Icons(game.possibleItems.Select(item => item.icon).Append("Question"), guess.newChoicesImages.Append(guess.icon).ToArray());
             // The guess's button opens its choices, a choice sets it; the submit button sends the guess; the paid hint (shown
-            // after a wrong guess) buys a guess back.
+            // after a wrong guess, its price on it) buys a guess back.
             guess.button.onClick.AddListener(guess.OnPressed);
             for (int i = 0; i < guess.newChoicesButtons.Length; i++)
             {
@@ -242,6 +242,7 @@ public static class MiniGamePrefabs
             }
             game.submitButton.onClick.AddListener(game.OnSubmitButtonPressed);
             TownScene.Wire(game.cheatButton, game.OnCheatButtonPressed);
+            game.cheatCostText.transform.SetParent(game.cheatButton.transform, false);
         }, typeof(RectTransform), typeof(Mastermind));
         // Blackjack: the hit and stand buttons.
         EngineHost.RegisterPrefab("Blackjack Game", go =>
