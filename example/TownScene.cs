@@ -384,6 +384,21 @@ public static class TownScene
         shop.detailsPage.sellOneButton.onClick.AddListener(shop.detailsPage.SellOneButtonPressed);
         shop.detailsPage.sellTenButton.onClick.AddListener(shop.detailsPage.SellTenButtonPressed);
         GiftBackButton(shop.detailsPage);
+        // The details' bottom parts, of which Populate shows one: a coin gift's cost; an owned gift's count where it is given;
+        // else the count owned and the sell buttons, each with its amount. The buy button stands on the page, as the code
+        // shows it with the cost and with the count given.
+        UIGiftShopDetailsPage details = shop.detailsPage;
+        details.buyParentRT = Child<RectTransform>(details, "Buy Part");
+        details.chooseParentRT = Child<RectTransform>(details, "Choose Part");
+        details.ownedAndSellParentRT = Child<RectTransform>(details, "Owned And Sell Part");
+        details.costText.transform.SetParent(details.buyParentRT, false);
+        details.ownedText.transform.SetParent(details.chooseParentRT, false);
+        foreach (Component part in new Component[] { details.amountOwnedText, details.sellOneButton, details.sellTenButton })
+        {
+            part.transform.SetParent(details.ownedAndSellParentRT, false);
+        }
+        details.sellOneAmountText.transform.SetParent(details.sellOneButton.transform, false);
+        details.sellTenAmountText.transform.SetParent(details.sellTenButton.transform, false);
     }
 
     // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to

@@ -225,6 +225,8 @@ namespace Game.Tests
             Program.Run("click Tab 2");
             Program.Wait(1f);
             UnityEngine.Object.FindObjectsOfType<UIGiftShopItem>().Single(item => item.gameObject.activeInHierarchy && item.nameText.text == "silver ring").Pressed();
+            // Its details page gives it, with no sell button beside the give button.
+            Assert.False(UnityEngine.Object.FindObjectOfType<UIGiftShopDetailsPage>().sellOneButton.gameObject.activeInHierarchy);
             Program.Run("call UIGiftShopDetailsPage.BuyButtonPressed");
             Program.Wait(5f);
             StoryDataStoreContainer store = state.storyManager.dataStore.GetCharacterContainer(client.GetCharacterID().ToString());
