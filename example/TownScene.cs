@@ -907,10 +907,12 @@ public static class TownScene
         return c;
     }
 
-    // A gift's details page's back button: back to the gift list; the page shows its gift's and its sponsor place's pictures.
+    // A gift's details page's back button: back to the gift list; the page shows its gift's and its sponsor place's pictures,
+    // the place's name and picture only for a gift won at a place.
     public static void GiftBackButton(UIGiftShopDetailsPage page)
     {
         Child<Image>(page, "Gift Back Button").gameObject.AddComponent<Button>().onClick.AddListener(page.BackButtonPressed);
+        page.itemsToShowAtHeightWithLocation = new[] { page.locationText.gameObject, page.locationImage.gameObject };
         Program.Icons(Program.Column("gifts", 5), page.imagePivot.giftImage);
         Program.Icons(Program.Locations, page.locationImage);
     }
