@@ -289,6 +289,7 @@ public static class TownScene
         tutorials.privateMessageInviteButton = messages.inviteToOfficeButton;
         tutorials.overviewInviteButton = overview.inviteToOfficeButton;
         messages.inviteToOfficeButton.onClick.AddListener(messages.BringClientIntoOffice);
+        messages.inviteToOfficeButtonText.transform.SetParent(messages.inviteToOfficeButton.transform, false);
         messages.resultsButton.onClick.AddListener(messages.ResultsButtonPressed);
         // The resident's picture at the top of the messages opens the resident's profile.
         Wire(messages.profilePic.gameObject, messages.ShowCharacterOverviewScreen);
