@@ -50,6 +50,12 @@ public static class SalonScene
             }
             salon.hairStyleButton.button.onClick.AddListener(salon.ShowHairstyleOptions);
             salon.facialButton.button.onClick.AddListener(salon.ShowFacialStyleOptions);
+            // The facial stylist's button holds its label and its picture (the salon's facial image), which name facial hair or
+            // make-up by the client.
+            salon.facialButtonTextArray = Labels(salon.facialButton.button.transform, "Facial Label", 1);
+            salon.facialImage.transform.SetParent(salon.facialButton.button.transform, false);
+            salon.facialButtonImageArray = new[] { salon.facialImage };
+            Program.Icons(new[] { "facialhair_icon", "makeup_icon" }, salon.facialImage);
             salon.outfitButton.button.onClick.AddListener(salon.ShowClothesStyleOptions);
 
             SalonStylesScreen styles = salon.stylesScreen;
