@@ -463,6 +463,8 @@ public static class TownScene
         // The partner row's buttons are a friend row's; its selection opens the partner (a profile's, in the profile itself).
         FriendRowButtons(contacts.partnerItem, profile ? contacts.partnerItem.ViewButtonPressed : contacts.partnerItem.ViewDelegatePressed, profile);
         contacts.emptyListText.transform.SetParent(contacts.friendsList.transform, false);
+        // The list is the page's content, which the page hides while a plan's cancel question asks.
+        contacts.friendsList.transform.SetParent(contacts.content.transform, false);
         // The friends, enemies and acquaintances counts each sit in a badge on their tab, which the page hides while it is none.
         TMPro.TextMeshProUGUI[] counts = { contacts.friendsCountText, contacts.enemiesCountText, contacts.acquaintancesCountText };
         for (int i = 0; i < counts.Length; i++)
