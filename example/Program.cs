@@ -411,7 +411,8 @@ public static class Program
         LocationScenes.RegisterPrefabs();
         for (int level = 1; level <= 20; level++)
         {
-            EngineHost.RegisterPrefab("KittyTowers Level " + level, typeof(KittyvilleBuilding), typeof(SceneButton));
+            EngineHost.RegisterPrefab("KittyTowers Level " + level, tower => TownScene.Footprint(tower.GetComponent<KittyvilleBuilding>(), LocationHelper.kittyTowers),
+                typeof(KittyvilleBuilding), typeof(SceneButton));
         }
         for (int house = 1; house <= 4; house++)
         {

@@ -2,8 +2,8 @@
 // filler can't guess (EngineHost.RegisterScene): the social timelines' post templates, held by the timelines as
 // plain GameObjects, each with its post component; the map's location indicators' five people pips and their
 // positions in a row; the live feed's templates, each an element of the feed that grows in and fades out; the
-// building shop's up and down arrows of its three sort buttons; each building prefab's south-west view, its art and
-// its size on the map from its houses/places row (the other views are left out, so the building keeps that one).
+// building shop's up and down arrows of its three sort buttons; each building prefab's south-west view's art, and each
+// view's size on the map from its houses/places row (Kitty Towers' levels' too).
 // Also the ground (fences, the shade outside the town, the obstacles), the gift shop's tabs and list, the eviction
 // screen's walk clips, the location pop-up's resident buttons, the help screen's entries, Kitty Towers' lobby and a
 // profile's tabs and case file.
@@ -46,11 +46,8 @@ public static class TownScene
         }
         foreach (KittyvilleBuildingPrefabPair pair in root.GetComponentInChildren<KittyvilleBuildArea>(true).buildingPrefabPairs)
         {
-            SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable(pair.key.StartsWith("#house") ? "houses" : "places");
-            KittyvilleBuildingMapDefinition view = pair.prefab.facingSW;
-            view.buildingSprite = new Sprite { name = pair.key };
-            view.sizeX = view.footprintX = int.Parse(table.GetValue(pair.key, "Width"));
-            view.sizeY = view.footprintY = int.Parse(table.GetValue(pair.key, "Height"));
+            pair.prefab.facingSW.buildingSprite = new Sprite { name = pair.key };
+            Footprint(pair.prefab, pair.key);
         }
         foreach (BuildingShopScreen shop in root.GetComponentsInChildren<BuildingShopScreen>(true))
         {
@@ -846,6 +843,20 @@ public static class TownScene
         UIScheduleItem item = Object.Instantiate(schedule.itemPrefab, Child<CanvasGroup>(schedule.scrollRect.content, "Items").transform);
         item.gameObject.SetActive(false);
         schedule.itemPrefab = item;
+    }
+
+    // A building's views' size on the map, from its houses/places row: the south-west and north-east views stand on its
+    // width and height, the south-east and north-west views (its front on the other side) on them turned a quarter.
+    public static void Footprint(KittyvilleBuilding building, string key)
+    {
+        SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable(key.StartsWith("#house") ? "houses" : "places");
+        int width = int.Parse(table.GetValue(key, "Width")), height = int.Parse(table.GetValue(key, "Height"));
+        foreach (KittyvilleBuildingMapDefinition view in new[] { building.facingSW, building.facingNE, building.facingSE, building.facingNW })
+        {
+            bool turned = view == building.facingSE || view == building.facingNW;
+            view.sizeX = view.footprintX = turned ? height : width;
+            view.sizeY = view.footprintY = turned ? width : height;
+        }
     }
 
     // A part of a screen that is a button (an image that takes taps) running a handler.

@@ -148,6 +148,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStarterHousesOnlyRoadIsNotDemolished()
+        {
+            GameState state = GameWorld.GameState;
+            Building house = state.map.buildings.ToList().First(b => b.couple == couple);
+            IntVector2 road = Assert.Single(new[] { new IntVector2(-1, 0), new IntVector2(1, 0), new IntVector2(0, -1), new IntVector2(0, 1) }
+                .Select(side => house.position + side).Where(state.map.IsRoadTile));
+            uint coins = state.player.coins;
+
+            // A tap on the house's only road opens its pop-up with no demolish button; the road stays, no coin is paid.
+            Program.Run("tile " + road.x + " " + road.y);
+            UIRoadPopup popup = UnityEngine.Object.FindObjectOfType<UIRoadPopup>();
+            Assert.NotNull(popup);
+            Assert.False(popup.demolishButton.gameObject.activeInHierarchy);
+            Program.Run("click demolishButton");
+            Assert.True(state.map.IsRoadTile(road));
+            Assert.Equal(coins, state.player.coins);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void TheRecruitmentCentreCostsItsPriceOnce()
         {
             GameState state = GameWorld.GameState;
