@@ -607,8 +607,9 @@ public static class TownScene
         letter.stars1Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Star " + i)).ToArray();
         letter.stars2Array = Enumerable.Range(1, 3).Select(i => Child<Image>(letter, "Partner Star " + i)).ToArray();
         book.mailItemPrefab = letter.gameObject;
-        // The black book's page holds its online and refresh buttons; its back button steps back a page.
+        // The black book's page holds its letters and its online and refresh buttons; its back button steps back a page.
         BlackBookScreen blackBook = hq.blackBookScreen;
+        book.transform.SetParent(blackBook.blackBookRT, false);
         blackBook.onlineButton.transform.SetParent(blackBook.blackBookRT, false);
         blackBook.refreshButton.transform.SetParent(blackBook.blackBookRT, false);
         blackBook.onlineButton.onClick.AddListener(blackBook.ShowOnlineScreen);

@@ -165,6 +165,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFullBlackBookShowsItsLockedPageAndNoLetter()
+        {
+            // Level 2's permit for two couples: the black book's letters; one is opened and its couple moves into a new house.
+            GameState state = GameWorld.GameState;
+            state.player.progression.PlayerReachedNewLevel(state, 2);
+            state.AddCoins(500, false);
+            Program.Run("call KittyvilleSceneRoot.Flow KittyTowersWithBlackBook");
+            Program.Wait(1f);
+            Program.Run("click backgroundButton");
+            Program.Run("click Application Letter");
+            Program.Run("call CoupleComparisonScreen.MoveInButtonPressed");
+            Program.Wait(1f);
+            Program.Run("click Shop Item Button 0");
+            Program.Run("click buyButton");
+            Program.Run("tile 2 2");
+            Program.Run("click Confirm Build");
+            Program.Wait(5f);
+            Assert.Equal(2, state.couples.Count);
+
+            // The permit is full: the locked page, and no letter left to press.
+            Program.Run("call KittyvilleSceneRoot.Flow KittyTowersWithBlackBook");
+            Program.Wait(1f);
+            BlackBookScreen blackBook = UnityEngine.Object.FindObjectOfType<BlackBookScreen>();
+            Assert.True(blackBook.lockedRT.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<UIApplicationsItem>(), letter => letter.gameObject.activeInHierarchy);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void WithoutTheSettingEveryRequestFailsAtOnceAndTheGameAnswersOffline()
         {
             UIOnlineOverview page = OpenOnlinePage();
