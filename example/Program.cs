@@ -95,9 +95,10 @@ public static class Program
             top.weeklyMissionsPopup.gameObject.SetActive(false);
             top.achievementPopup.gameObject.SetActive(false);
             top.difficultyPopup.gameObject.SetActive(false);
-            // The achievement's trophy and the large-text toggles' tick show by name.
+            // The achievement's trophy and the large-text and options toggles' ticks show by name.
             Icons(new[] { "trophy_bronze", "trophy_silver", "trophy_gold", "trophy_platinum" }, top.achievementPopup.trophyImage);
-            Icons(Ticks, top.pauseMenu.largeTextIcon, top.pauseMenu.optionsScreen.largeTextIcon);
+            Icons(Ticks, top.pauseMenu.largeTextIcon, top.pauseMenu.optionsScreen.largeTextIcon, top.pauseMenu.optionsScreen.fullScreenIcon,
+                top.pauseMenu.optionsScreen.useVoiceOverIcon);
             // The difficulty banner's three job stars.
             top.difficultyPopup.jobStarImageArray = Items<UIImage>(top.difficultyPopup, "Star", 3, null);
             Icons(Stars, top.difficultyPopup.jobStarImageArray);
@@ -138,6 +139,19 @@ public static class Program
             pause.privacyPolicyButton.onClick.AddListener(pause.PrivacyPolicy);
             pause.rateGameButton.onClick.AddListener(pause.RateGame);
             Child(pause.optionsScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.optionsScreen.BackToPauseMenu);
+            // The options' toggles (full screen, large text, voice-over) run their handlers; its home buttons (hidden while the
+            // revert question asks) step the resolution and accept it, the revert question's countdown and buttons keep or revert it.
+            OptionsPauseScreen options = pause.optionsScreen;
+            options.checkBox.onValueChanged.AddListener(isOn => options.CheckBox());
+            options.largeTextCheckBox.onValueChanged.AddListener(isOn => options.CheckLargeTextBox());
+            options.useVoiceOverCheckBox.onValueChanged.AddListener(isOn => options.CheckUseVoiceOverTextBox());
+            TownScene.Wire(Child(options.homeButtons, "Resolution Up"), options.ResolutionUp);
+            TownScene.Wire(Child(options.homeButtons, "Resolution Down"), options.ResolutionDown);
+            options.acceptResolutionChangeButton.transform.SetParent(options.homeButtons.transform, false);
+            options.acceptResolutionChangeButton.GetComponent<Button>().onClick.AddListener(options.ApplySelectedResolution);
+            options.countdownLabel.transform.SetParent(options.revertButtons.transform, false);
+            TownScene.Wire(Child(options.revertButtons, "Keep Resolution"), options.KeepResolution);
+            TownScene.Wire(Child(options.revertButtons, "Revert Resolution"), options.RevertResolution);
             Child(pause.quitGameScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.BackToPauseMenu);
             Child(pause.quitGameScreen.gameObject, "Quit Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.quitGameScreen.QuitGame);
             // Kitty's tips on the pause menu: the next tip, and the tip category's up and down (all tips, or one category).
