@@ -3,7 +3,7 @@
 // stops it); a dynamic body whose object holds a circle collider falls under gravity and is
 // pushed out of the solid colliders it meets (the part of its velocity into them is taken away, as with Unity's
 // default material, which does not bounce); a contact that begins sends OnCollisionEnter2D to the scripts of both
-// objects. Physics2D queries hit nothing. Triggers are found from the colliders' shapes where
+// objects. A raycast hits the colliders that hold its origin (below). Triggers are found from the colliders' shapes where
 // their transforms put them: after each fixed step, a pair that has come to overlap (one a trigger, one on a body)
 // sends OnTriggerEnter2D to the scripts of both objects, as Unity's physics does.
 using System.Collections.Generic;
@@ -148,6 +148,13 @@ namespace UnityEngine
             get { return 0f; }
         }
 
+        // Whether the point is in the collider's shape (on its outline counts).
+        public bool OverlapPoint(Vector2 point)
+        {
+            Vector2[] outline = WorldOutline();
+            return (outline.Length > 2 && Closed && Inside(point, outline)) || PointToOutline(point, outline, Closed) <= Radius;
+        }
+
         static float PointToOutline(Vector2 p, Vector2[] outline, bool closed)
         {
             if (outline.Length == 1)
@@ -272,9 +279,22 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyValuePair<Collider2D, Collider2D>> s_Ignored = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
 
+        // The colliders that hold the ray's origin, as Unity's raycast finds them first (at distance 0): a camera's ray through
+        // a screen point runs along the view, so its 2D direction is zero and it hits only there; the colliders further along
+        // a 2D direction aren't looked for. Of several, the nearest to the camera (the lowest z) is hit, then the first made.
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            return new RaycastHit2D();
+            s_Colliders.RemoveAll(c => c.m_Destroyed);
+            Collider2D hit = null;
+            foreach (Collider2D c in s_Colliders)
+            {
+                if (c.enabled && !c.gameObject.m_IsPrefab && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0
+                    && c.OverlapPoint(origin) && (hit == null || c.transform.position.z < hit.transform.position.z))
+                {
+                    hit = c;
+                }
+            }
+            return new RaycastHit2D { collider = hit };
         }
 
         internal static readonly List<Collider2D> s_Colliders = new List<Collider2D>();
