@@ -198,12 +198,13 @@ public static class Program
                 road.gameObject.AddComponent<SpriteRenderer>();
                 road.gameObject.AddComponent<RoadTile>();
             }
-            // One building prefab per house and place key, as the build area's list holds them.
+            // One building prefab per house and place key, as the build area's list holds them, each with the polygon collider
+            // that its scene button's taps hit (shaped by its view, TownScene.Footprint).
             KittyvilleBuildArea area = root.GetComponentInChildren<KittyvilleBuildArea>(true);
             area.buildingPrefabPairs = new[] { "houses", "places" }
                 .SelectMany(table => SpreadsheetDatabase.Instance.GetTable(table).arrayData.Skip(1))
                 .Select(row => new KittyvilleBuildingPrefabPair { key = row[0], prefab = EngineHost.CreatePrefab(row[0],
-                    typeof(KittyvilleBuilding), typeof(SceneButton)).GetComponent<KittyvilleBuilding>() }).ToArray();
+                    typeof(KittyvilleBuilding), typeof(PolygonCollider2D), typeof(SceneButton)).GetComponent<KittyvilleBuilding>() }).ToArray();
             // The town's buildings stand beside the build area, whose overlay is hidden outside build mode.
             area.housesParent.transform.SetParent(area.transform.parent, false);
             // The map's move-in effect (a serialized private field) is a particle system.
@@ -426,7 +427,7 @@ public static class Program
         for (int level = 1; level <= 20; level++)
         {
             EngineHost.RegisterPrefab("KittyTowers Level " + level, tower => TownScene.Footprint(tower.GetComponent<KittyvilleBuilding>(), LocationHelper.kittyTowers),
-                typeof(KittyvilleBuilding), typeof(SceneButton));
+                typeof(KittyvilleBuilding), typeof(PolygonCollider2D), typeof(SceneButton));
         }
         for (int house = 1; house <= 4; house++)
         {
@@ -974,14 +975,18 @@ public static class Program
 
     // Where the screen shows an object: a UI object's place on its canvas (through the canvas's camera, or as it is on
     // an overlay), any other object's through the main camera, or in the town (whose camera isn't the main one) through
-    // the town camera, which draws the map.
+    // the town camera, which draws the map; a map building and its parts show over its shape, the middle of its polygon
+    // collider (its footprint, not the corner that the building stands at).
     static Vector2 ScreenPoint(GameObject go)
     {
         Canvas canvas = go.GetComponentInParent<Canvas>();
         IsoTools.IsoWorld map = UnityEngine.Object.FindObjectOfType<IsoTools.IsoWorld>();
         Camera camera = canvas == null ? Camera.main ?? (map == null ? null : map.GetComponent<Camera>())
             : canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
-        return camera == null ? (Vector2)go.transform.position : (Vector2)camera.WorldToScreenPoint(go.transform.position);
+        PolygonCollider2D shape = canvas == null ? go.GetComponentInParent<PolygonCollider2D>() : null;
+        Vector3 at = shape == null ? go.transform.position : shape.transform.TransformPoint(shape.offset
+            + new Vector2(shape.points.Min(p => p.x) + shape.points.Max(p => p.x), shape.points.Min(p => p.y) + shape.points.Max(p => p.y)) / 2f);
+        return camera == null ? (Vector2)at : (Vector2)camera.WorldToScreenPoint(at);
     }
 
     // What the engine's raycast finds topmost where the screen shows an object: the last raycast target drawn after it

@@ -3,7 +3,8 @@
 // plain GameObjects, each with its post component; the map's location indicators' five people pips and their
 // positions in a row; the live feed's templates, each an element of the feed that grows in and fades out; the
 // building shop's up and down arrows of its three sort buttons; each building prefab's south-west view's art, and each
-// view's size on the map from its houses/places row (Kitty Towers' levels' too).
+// view's size on the map and its collider's shape (the footprint that its taps hit) from its houses/places row (Kitty
+// Towers' levels' too).
 // Also the ground (fences, the shade outside the town, the obstacles), the gift shop's tabs and list, the eviction
 // screen's walk clips, the location pop-up's resident buttons, the help screen's entries, Kitty Towers' lobby and a
 // profile's tabs and case file.
@@ -809,6 +810,9 @@ public static class TownScene
         coins.kittyvilleCamera = town.kittyvilleInput.dragCamera.GetComponent<Camera>();
         KittyvilleRockCoinBonus rock = EngineHost.CreateSceneObject("Rock Bonus", typeof(IsoTools.IsoObject), typeof(CircleCollider2D), typeof(SceneButton), typeof(SpriteRenderer), typeof(KittyvilleRockCoinBonus)).GetComponent<KittyvilleRockCoinBonus>();
         rock.transform.SetParent(town.transform, false);
+        // Its collider covers the tile it stands on (from the tile's corner, where the map puts it; 0.5 by 0.25 on the screen).
+        rock.GetComponent<CircleCollider2D>().offset = new Vector2(0f, 0.125f);
+        rock.GetComponent<CircleCollider2D>().radius = 0.125f;
         rock.coinSprite.transform.SetParent(rock.coinParentGO.transform, false);
         rock.catGO.name = "Rock Cat";
         Object.DestroyImmediate(rock.catRenderer.gameObject);
@@ -847,7 +851,9 @@ public static class TownScene
     }
 
     // A building's views' size on the map, from its houses/places row: the south-west and north-east views stand on its
-    // width and height, the south-east and north-west views (its front on the other side) on them turned a quarter.
+    // width and height, the south-east and north-west views (its front on the other side) on them turned a quarter. Each
+    // view's collider (the building's polygon, which its scene button's taps hit) is its footprint's diamond from the
+    // building's corner, where the map puts it: a tile is 0.5 wide and 0.25 high on the screen (the town's iso world).
     public static void Footprint(KittyvilleBuilding building, string key)
     {
         SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable(key.StartsWith("#house") ? "houses" : "places");
@@ -857,6 +863,8 @@ public static class TownScene
             bool turned = view == building.facingSE || view == building.facingNW;
             view.sizeX = view.footprintX = turned ? height : width;
             view.sizeY = view.footprintY = turned ? width : height;
+            Vector2 alongX = new Vector2(0.5f, 0.25f) * view.footprintX, alongY = new Vector2(-0.5f, 0.25f) * view.footprintY;
+            view.colliderPoints = new[] { Vector2.zero, alongX, alongX + alongY, alongY };
         }
     }
 

@@ -156,6 +156,14 @@ namespace Game.Tests
                 .Select(side => house.position + side).Where(state.map.IsRoadTile));
             uint coins = state.player.coins;
 
+            // A tap where the screen shows the house opens its pop-up (the camera moves to it), which its close button closes.
+            Program.Run("press #house001(Clone)");
+            Program.Run("release");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<UILocationPopup>());
+            Assert.Equal(house, state.currentBuilding);
+            Program.Run("click Close Popup");
+            Program.Wait(2f);
+
             // A tap on the house's only road opens its pop-up with no demolish button; the road stays, no coin is paid.
             Program.Run("tile " + road.x + " " + road.y);
             UIRoadPopup popup = UnityEngine.Object.FindObjectOfType<UIRoadPopup>();
