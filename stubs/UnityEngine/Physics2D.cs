@@ -288,7 +288,7 @@ namespace UnityEngine
             Collider2D hit = null;
             foreach (Collider2D c in s_Colliders)
             {
-                if (c.enabled && !c.gameObject.m_IsPrefab && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0
+                if (InScene(c) && (layerMask & (1 << c.gameObject.layer)) != 0
                     && c.OverlapPoint(origin) && (hit == null || c.transform.position.z < hit.transform.position.z))
                 {
                     hit = c;
@@ -298,12 +298,18 @@ namespace UnityEngine
         }
 
         internal static readonly List<Collider2D> s_Colliders = new List<Collider2D>();
+
+        // A collider that the physics sees: enabled, on an active object of a scene (not a prefab).
+        static bool InScene(Collider2D c)
+        {
+            return c.enabled && !c.gameObject.m_IsPrefab && c.gameObject.activeInHierarchy;
+        }
         static readonly HashSet<KeyValuePair<Collider2D, Collider2D>> s_Touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
 
         internal static void SendTriggers()
         {
             s_Colliders.RemoveAll(c => c.m_Destroyed);
-            List<Collider2D> colliders = s_Colliders.FindAll(c => c.enabled && !c.gameObject.m_IsPrefab && c.gameObject.activeInHierarchy);
+            List<Collider2D> colliders = s_Colliders.FindAll(InScene);
             HashSet<KeyValuePair<Collider2D, Collider2D>> touching = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
             for (int i = 0; i < colliders.Count; i++)
             {
