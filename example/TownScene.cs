@@ -398,11 +398,13 @@ public static class TownScene
         }
         details.sellOneAmountText.transform.SetParent(details.sellOneButton.transform, false);
         details.sellTenAmountText.transform.SetParent(details.sellTenButton.transform, false);
+        // The sponsor place's name and picture show only for a gift won at a place.
+        details.itemsToShowAtHeightWithLocation = new[] { details.locationText.gameObject, details.locationImage.gameObject };
     }
 
     // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to
     // three stars and is a button that opens its gift's details.
-    public static void GiftShopList(UIGiftShopItemsPage page)
+    static void GiftShopList(UIGiftShopItemsPage page)
     {
         FixedItemSizePooledScrollRect list = page.scrollRect;
         list.content = Child<VerticalLayoutGroup>(list, "Content").GetComponent<RectTransform>();
@@ -930,12 +932,10 @@ public static class TownScene
         return c;
     }
 
-    // A gift's details page's back button: back to the gift list; the page shows its gift's and its sponsor place's pictures,
-    // the place's name and picture only for a gift won at a place.
-    public static void GiftBackButton(UIGiftShopDetailsPage page)
+    // A gift's details page's back button: back to the gift list; the page shows its gift's and its sponsor place's pictures.
+    static void GiftBackButton(UIGiftShopDetailsPage page)
     {
         Child<Image>(page, "Gift Back Button").gameObject.AddComponent<Button>().onClick.AddListener(page.BackButtonPressed);
-        page.itemsToShowAtHeightWithLocation = new[] { page.locationText.gameObject, page.locationImage.gameObject };
         Program.Icons(Program.Column("gifts", 5), page.imagePivot.giftImage);
         Program.Icons(Program.Locations, page.locationImage);
     }
