@@ -175,9 +175,21 @@ namespace UnityEngine
             get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; }
         }
 
+        // The sizes a 1920x1080 desktop display offers, smallest first.
         public static Resolution[] resolutions
         {
-            get { return new[] { currentResolution }; }
+            get
+            {
+                return new[]
+                {
+                    new Resolution { width = 800, height = 600, refreshRate = 60 },
+                    new Resolution { width = 1024, height = 768, refreshRate = 60 },
+                    new Resolution { width = 1280, height = 720, refreshRate = 60 },
+                    new Resolution { width = 1280, height = 1024, refreshRate = 60 },
+                    new Resolution { width = 1600, height = 900, refreshRate = 60 },
+                    new Resolution { width = 1920, height = 1080, refreshRate = 60 }
+                };
+            }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)
