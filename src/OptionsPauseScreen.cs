@@ -106,7 +106,7 @@ public class OptionsPauseScreen : MonoBehaviour
 
 		for (int i = 0; i < resolutions.size; ++i)
 		{
-			if(resolutions[i].width != lastWidth && resolutions[i].height == lastHeight)
+			if(resolutions[i].width != lastWidth || resolutions[i].height != lastHeight)
 			{
 				if (resolutions [i].width == width && resolutions [i].height == height)
 				{
