@@ -124,10 +124,10 @@ public static class Program
             top.kittyPauseButton.gameObject.AddComponent<Image>();
             top.kittyPauseButton.gameObject.AddComponent<Button>().onClick.AddListener(top.ShowPauseMenu);
             // The pause menu's buttons (those it shows, on its main screen): resume, options, quit, the privacy policy, the
-            // rating and the large-text toggle; the options' and the quit screen's back buttons return to the menu, the quit
-            // screen's own button quits.
+            // rating and the large-text toggle with its tick; the options' back button (one of its home buttons, hidden while
+            // the revert question asks) and the quit screen's return to the menu, the quit screen's own button quits.
             PauseMenu pause = top.pauseMenu;
-            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton, pause.largeTextToggle, pause.tipCategoryLabel })
+            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton, pause.largeTextToggle, pause.largeTextIcon, pause.tipCategoryLabel })
             {
                 part.transform.SetParent(pause.pauseScreen.transform, false);
             }
@@ -138,7 +138,7 @@ public static class Program
             pause.largeTextToggle.onValueChanged.AddListener(isOn => pause.ToggleLargeTextMode());
             pause.privacyPolicyButton.onClick.AddListener(pause.PrivacyPolicy);
             pause.rateGameButton.onClick.AddListener(pause.RateGame);
-            Child(pause.optionsScreen.gameObject, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.optionsScreen.BackToPauseMenu);
+            Child(pause.optionsScreen.homeButtons, "Back Button", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(pause.optionsScreen.BackToPauseMenu);
             // The options' toggles (full screen, large text, voice-over) run their handlers; its home buttons (hidden while the
             // revert question asks) step the resolution and accept it, the revert question's countdown and buttons keep or revert it.
             OptionsPauseScreen options = pause.optionsScreen;
