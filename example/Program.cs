@@ -398,7 +398,16 @@ public static class Program
             websites.confirmButton.name = "Confirm Website";
             Icons(Types, websites.buyTypeIcon, websites.GetComponentInParent<ShopScreen>().stereotypeSubpage.typeIcon);
             websites.confirmButton.AddComponent<Button>().onClick.AddListener(websites.ConfirmPurchase);
-            // The buy bubble's yes and no over a locked website.
+            // The buy screen (hidden until a locked website is picked) holds its background and the buy bubble, the bubble the
+            // website's icon, name and compatibility and its yes and no.
+            foreach (Component part in new Component[] { websites.buyBackground, websites.buyBubble.transform })
+            {
+                part.transform.SetParent(websites.buyScreen.transform, false);
+            }
+            foreach (Component part in new Component[] { websites.buyTypeIcon, websites.buyTypeText, websites.buyCompatibility })
+            {
+                part.transform.SetParent(websites.buyBubble.transform, false);
+            }
             Child(websites.buyBubble, "Buy Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnConfirmPurchase);
             Child(websites.buyBubble, "Cancel Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnCancelPurchase);
             // The choice buttons' backgrounds (the avatar's screens').
