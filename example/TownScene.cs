@@ -414,8 +414,9 @@ public static class TownScene
         page.itemPrefab = row;
         row.gameObject.AddComponent<Button>().onClick.AddListener(row.Pressed);
         row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
-        // The count of a gift owned sits in its badge, which the row shows or hides.
+        // The count of a gift owned sits in its badge, which the row shows or hides; a coin gift's price in its coins part.
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
+        row.costText.transform.SetParent(row.coinsParentRT, false);
         Program.Icons(Program.Column("gifts", 5), row.imagePivot.giftImage);
         Program.Icons(Program.Locations, row.infoBuildingImage);
         // The shop's sort buttons order the rows by name, by number owned and by place (the sort in use again turns its order
