@@ -417,7 +417,10 @@ public static class TownScene
         // The count of a gift owned sits in its badge, which the row shows or hides; a coin gift's price in its coins part.
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
         row.costText.transform.SetParent(row.coinsParentRT, false);
+        // The gift's picture is shrunk to fit the box it is laid out in.
         Program.Icons(Program.Column("gifts", 5), row.imagePivot.giftImage);
+        row.imagePivot.maxWidth = row.imagePivot.giftImage.rectTransform.rect.width;
+        row.imagePivot.maxHeight = row.imagePivot.giftImage.rectTransform.rect.height;
         Program.Icons(Program.Locations, row.infoBuildingImage);
         // The shop's sort buttons order the rows by name, by number owned and by place (the sort in use again turns its order
         // round); its rarity sort is never shown.
@@ -938,6 +941,8 @@ public static class TownScene
     {
         Child<Image>(page, "Gift Back Button").gameObject.AddComponent<Button>().onClick.AddListener(page.BackButtonPressed);
         Program.Icons(Program.Column("gifts", 5), page.imagePivot.giftImage);
+        page.imagePivot.maxWidth = page.imagePivot.giftImage.rectTransform.rect.width;
+        page.imagePivot.maxHeight = page.imagePivot.giftImage.rectTransform.rect.height;
         Program.Icons(Program.Locations, page.locationImage);
     }
 
