@@ -824,6 +824,10 @@ public static class TownScene
         Object.DestroyImmediate(rock.catRenderer.gameObject);
         rock.catRenderer = rock.catGO.AddComponent<SpriteRenderer>();
         rock.catGO.AddComponent<SceneButton>();
+        // The cat sits beside the rock (at its tile's side), its picture covered by a circle as big as the rock's, which its
+        // scene button's taps hit.
+        rock.catGO.transform.localPosition = new Vector3(0.25f, 0.125f, 0f);
+        rock.catGO.AddComponent<CircleCollider2D>().radius = 0.125f;
     }
 
     // A schedule page: its eight day buttons (yesterday and the next seven days, each with its label, each showing its
