@@ -245,18 +245,20 @@ public static class TownScene
         // The utilities shop is a page of the shop screen, shown when the shop opens it.
         town.utilityShopScreen.transform.SetParent(town.shopScreen.transform, false);
         town.utilityShopScreen.gameObject.SetActive(false);
-        // The tutorials highlight the clock's buttons: its shop and fast-forward buttons, and beside it the feed and box
-        // buttons; the tutorial's overlay (shown by a tutorial) passes a tap on its button to the button it highlights.
+        // The tutorials highlight the clock's shop and fast-forward buttons and the feed panel's two tabs (the feed and the
+        // box); the tutorial's overlay (shown by a tutorial) passes a tap on its button to the button it highlights.
         KittyvilleSceneTutorials tutorials = town.GetComponent<KittyvilleSceneTutorials>();
         UIGameClock clock = town.uiKittyvilleOverlay.gameClock;
         Object.DestroyImmediate(tutorials.shopButton.gameObject);
         Object.DestroyImmediate(tutorials.fastForwardButton.gameObject);
+        Object.DestroyImmediate(tutorials.kittyFeedButton.gameObject);
+        Object.DestroyImmediate(tutorials.kittyBoxButton.gameObject);
         tutorials.shopButton = clock.shopButton;
         tutorials.fastForwardButton = clock.fastForwardButton.GetComponent<Button>();
         Object.DestroyImmediate(tutorials.buildingShopButton.gameObject);
         tutorials.buildingShopButton = town.shopScreen.buildLocationButton;
-        tutorials.kittyFeedButton.transform.SetParent(clock.transform, false);
-        tutorials.kittyBoxButton.transform.SetParent(clock.transform, false);
+        tutorials.kittyFeedButton = panel.kittybookTabButton;
+        tutorials.kittyBoxButton = panel.directoryTabButton;
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
         Program.Icons(new[] { "fast_forward_icon", "play_icon" }, clock.advanceTimeIconImage);
         // The couple comparison's move-in button moves the chosen couple in (or opens the estate agency to build a house),
@@ -272,8 +274,6 @@ public static class TownScene
         clock.timeSkipOverlay.mainButton.onClick.AddListener(clock.timeSkipOverlay.MainButtonPressed);
         clock.timeSkipOverlay.gameObject.SetActive(false);
         tutorials.fastForwardButton.onClick.AddListener(clock.FastforwardButtonPressed);
-        tutorials.kittyFeedButton.onClick.AddListener(clock.KittyfeedButtonPressed);
-        tutorials.kittyBoxButton.onClick.AddListener(clock.KittyboxButtonPressed);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
         // The buttons that its invite tutorials highlight are kitty's directory entry and the two invite buttons (the private
         // messages' and the profile's, each holding its label), each inviting the client to the office; the messages' results

@@ -161,7 +161,7 @@ namespace Game.Tests
             Program.Wait(20f);
             uint coins = GameWorld.GameState.player.coins;
 
-            Program.Run("click kittyFeedButton");
+            Program.Run("click kittybookTabButton");
             Program.Run("click coinButton");
             Assert.Equal(coins + 10, GameWorld.GameState.player.coins);
             Assert.Empty(exceptions);
