@@ -393,6 +393,9 @@ public static class Program
                 item.name = "Website " + item.stereoType;
                 item.GetComponent<Button>().onClick.AddListener(item.Pressed);
             }
+            // Its back button is the shop screen's (hidden while a website must be chosen, and once confirm replaces it).
+            UnityEngine.Object.DestroyImmediate(websites.backButton);
+            websites.backButton = websites.GetComponentInParent<ShopScreen>().backButton;
             // Its confirm button shows over the bought website's page (the shop's type page, not the list) and confirms it.
             websites.confirmButton.transform.SetParent(websites.GetComponentInParent<ShopScreen>().stereotypeSubpage.transform, false);
             websites.confirmButton.name = "Confirm Website";
