@@ -644,6 +644,9 @@ public static class TownScene
     static void Shop(KittyvilleSceneRoot town)
     {
         ShopScreen shop = town.shopScreen;
+        // The shop draws on a canvas of its own over the screen, its units the screen's (the town's camera would make them
+        // 150 times as wide).
+        shop.gameObject.AddComponent<Canvas>();
         foreach (Component front in new Component[] { shop.houseShopButton, shop.buildLocationButton, shop.giftShopButton })
         {
             front.transform.SetParent(shop.frontpageRT, false);
