@@ -501,9 +501,10 @@ public static class LocationScenes
         wheel.arrow.gameObject.AddComponent<CircleCollider2D>().radius = 0.3f;
         wheel.arrow.GetComponent<CircleCollider2D>().isTrigger = true;
         wheel.arrow.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-        // Its buttons: Spin (its label's own object), continue (after the result), back (before the spin), the paid respin
-        // (after a loss, its price on it).
+        // Its buttons: Spin (its label's own object, in the spin button that the wheel hides), continue (after the result),
+        // back (before the spin), the paid respin (after a loss, its price on it).
         wheel.spinButtonText.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(wheel.SpinWheelButton);
+        wheel.spinButtonText.transform.SetParent(wheel.spinWheelButton.transform, false);
         wheel.continueButton.onClick.AddListener(wheel.ContinueButtonPressed);
         wheel.backButton.onClick.AddListener(wheel.BackButtonPressed);
         wheel.cheatButton.onClick.AddListener(wheel.CheatButtonPressed);
