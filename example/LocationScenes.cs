@@ -645,7 +645,7 @@ public static class LocationScenes
             wheel.holdButton.gameObject.AddComponent<UnityEngine.UI.Image>();
             wheel.holdButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(wheel.HoldButtonPressed);
             wheel.downButton.name = "Nudge " + (i + 1);
-            wheel.downButton.onClick.AddListener(wheel.MoveDown);
+            wheel.downButton.onClick.AddListener(wheel.MoveUp);
             machine.wheel[i] = reel.transform;
             machine.wheelClass[i] = wheel;
         }
@@ -661,9 +661,10 @@ public static class LocationScenes
         machine.buttonSelected = new int[3];
         machine.wheelStopInterval = new[] { 1f, 0.5f, 0.5f };
         machine.wheelStartVelocity = 10f;
-        // Its continue button (after the result) and its paid extra spin.
+        // Its continue button (after the result) and its paid extra spin (its price on it).
         machine.continueButton.onClick.AddListener(machine.ContinueButtonPressed);
         machine.cheatButton.onClick.AddListener(machine.CheatButtonPressed);
+        machine.cheatButtonCostText.transform.SetParent(machine.cheatButton.transform, false);
         // The lever (a blank picture) is pressed, pulled down and let go; it reads the pointer through the scene's input,
         // on the scene's camera.
         machine.lever.fruitMachine = machine;
