@@ -115,5 +115,40 @@ namespace Game.Tests
             Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.makeovers));
             Assert.Empty(exceptions);
         }
+
+        // The facial stylist (facial hair for a man, make-up for a woman) offers three looks for the edgy type, each a
+        // style of the table other than the client's own and the other looks'.
+        [Theory]
+        [InlineData(Gender.Male)]
+        [InlineData(Gender.Female)]
+        public void TheFacialStylistOffersThreeNewLooks(Gender gender)
+        {
+            GameState gameState = GameWorld.GameState;
+            CharacterCouple couple = MoveCoupleIn(gameState);
+            gameState.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, LocationHelper.salon, true);
+            Character client = couple.character1;
+            client.genderNumber = (int)gender;
+            client.Appearance.facial_hair = client.Appearance.make_up = 2;
+            gameState.player.coins = 500;
+
+            gameState.client = client;
+            gameState.otherCharacter = couple.character2;
+            Top.Instance.innerFlow = (int)LocationSceneFlow.Salon;
+            Top.Instance.ChangeScene("Location");
+            ReadUntilTheSalonOpens();
+            Press("click unlockButton 1");
+            Press("click Confirm Question");
+            Press("click button 0");
+            Press("click Type 0");
+            Press("click confirmButton");
+
+            HashSet<int> styles = new HashSet<int> { 2 };
+            foreach (UICharacterVisuals look in UnityEngine.Object.FindObjectOfType<SalonStylesScreen>().characterVisualsArray)
+            {
+                Assert.True(styles.Add(gender == Gender.Male ? look.character.Appearance.facial_hair : look.character.Appearance.make_up));
+            }
+            Assert.Equal(4, styles.Count);
+            Assert.Empty(exceptions);
+        }
     }
 }
