@@ -516,7 +516,7 @@ public class ScheduleEventScreen : KittyvilleScreenBase
         // if the picked date is for a DateTime after end of day, make user unpick it and try again
         if (pickedDate > endOfDay)
         {
-            var correctDay = availableDay.date.AddDays(1); // tell player the day at midnight (scheduled for midnight the day before)
+            var correctDay = availableDay.date; // tell player the free day
             Top.Instance.Kitty.ProcessString = (text) => {
                 // format day (like "Monday") with #id syntax for localisation
                 text = text.Replace("@scheduleDay", GameText.Hardcoded(correctDay.DayOfWeek.ToString()));
