@@ -41,6 +41,20 @@ namespace Game.Tests
             Assert.True(salon != null && salon.homeScreenRT.gameObject.activeInHierarchy);
         }
 
+        // A salon is built and the player has 500 coins; the couple's first resident is the client, as
+        // HelpCharacterScreen.EventButtonClicked sets it for a salon event, and the player reads on until the salon opens.
+        private static void OpenTheSalonFor(CharacterCouple couple)
+        {
+            GameState gameState = GameWorld.GameState;
+            gameState.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, LocationHelper.salon, true);
+            gameState.player.coins = 500;
+            gameState.client = couple.character1;
+            gameState.otherCharacter = couple.character2;
+            Top.Instance.innerFlow = (int)LocationSceneFlow.Salon;
+            Top.Instance.ChangeScene("Location");
+            ReadUntilTheSalonOpens();
+        }
+
         // A salon button pressed (the player's command), after closing kitty's tutorial message if one is up.
         private static void Press(string command)
         {
@@ -78,17 +92,9 @@ namespace Game.Tests
         {
             GameState gameState = GameWorld.GameState;
             CharacterCouple couple = MoveCoupleIn(gameState);
-            gameState.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, LocationHelper.salon, true);
             Character client = couple.character1;
             int hairstyle = client.Appearance.hairstyle;
-            gameState.player.coins = 500;
-
-            // As HelpCharacterScreen.EventButtonClicked for a salon event.
-            gameState.client = client;
-            gameState.otherCharacter = couple.character2;
-            Top.Instance.innerFlow = (int)LocationSceneFlow.Salon;
-            Top.Instance.ChangeScene("Location");
-            ReadUntilTheSalonOpens();
+            OpenTheSalonFor(couple);
 
             // The player hires the hair stylist (kitty's question asks first), picks the client's type and the first look,
             // pays for it and leaves, each by its button.
@@ -125,17 +131,10 @@ namespace Game.Tests
         {
             GameState gameState = GameWorld.GameState;
             CharacterCouple couple = MoveCoupleIn(gameState);
-            gameState.AddBuildingToKittyville(8, 8, Vector2.one, BuildingType.PlaceOfInterest, LocationHelper.salon, true);
             Character client = couple.character1;
             client.genderNumber = (int)gender;
             client.Appearance.facial_hair = client.Appearance.make_up = 2;
-            gameState.player.coins = 500;
-
-            gameState.client = client;
-            gameState.otherCharacter = couple.character2;
-            Top.Instance.innerFlow = (int)LocationSceneFlow.Salon;
-            Top.Instance.ChangeScene("Location");
-            ReadUntilTheSalonOpens();
+            OpenTheSalonFor(couple);
             Press("click unlockButton 1");
             Press("click Confirm Question");
             Press("click button 0");
