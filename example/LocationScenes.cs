@@ -210,9 +210,7 @@ public static class LocationScenes
         gift.rarityStarArray = Enumerable.Range(1, 3).Select(i => Child(gift.rarityParentRT.gameObject, "Star " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         gift.rayImageArray = Enumerable.Range(1, 4).Select(i => Child(gift.boxOpenParentRT.gameObject, "Ray " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         gift.fullscreenButton.name = "Gift Unlock Button";
-        Program.Icons(Program.Column("gifts", 5), gift.giftItemPivot.giftImage);
-        gift.giftItemPivot.maxWidth = gift.giftItemPivot.giftImage.rectTransform.rect.width;
-        gift.giftItemPivot.maxHeight = gift.giftItemPivot.giftImage.rectTransform.rect.height;
+        TownScene.GiftPicture(gift.giftItemPivot);
         gift.fullscreenButton.onClick.AddListener(gift.FullscreenButtonPressed);
     }
 

@@ -394,12 +394,13 @@ public static class Program
                 item.GetComponent<Button>().onClick.AddListener(item.Pressed);
             }
             // Its back button is the shop screen's (hidden while a website must be chosen, and once confirm replaces it).
+            ShopScreen shop = websites.GetComponentInParent<ShopScreen>();
             UnityEngine.Object.DestroyImmediate(websites.backButton);
-            websites.backButton = websites.GetComponentInParent<ShopScreen>().backButton;
+            websites.backButton = shop.backButton;
             // Its confirm button shows over the bought website's page (the shop's type page, not the list) and confirms it.
-            websites.confirmButton.transform.SetParent(websites.GetComponentInParent<ShopScreen>().stereotypeSubpage.transform, false);
+            websites.confirmButton.transform.SetParent(shop.stereotypeSubpage.transform, false);
             websites.confirmButton.name = "Confirm Website";
-            Icons(Types, websites.buyTypeIcon, websites.GetComponentInParent<ShopScreen>().stereotypeSubpage.typeIcon);
+            Icons(Types, websites.buyTypeIcon, shop.stereotypeSubpage.typeIcon);
             websites.confirmButton.AddComponent<Button>().onClick.AddListener(websites.ConfirmPurchase);
             // The buy screen (hidden until a locked website is picked) holds its background and the buy bubble, the bubble the
             // website's icon, name and compatibility and its yes and no.

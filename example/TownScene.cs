@@ -417,10 +417,7 @@ public static class TownScene
         // The count of a gift owned sits in its badge, which the row shows or hides; a coin gift's price in its coins part.
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
         row.costText.transform.SetParent(row.coinsParentRT, false);
-        // The gift's picture is shrunk to fit the box it is laid out in.
-        Program.Icons(Program.Column("gifts", 5), row.imagePivot.giftImage);
-        row.imagePivot.maxWidth = row.imagePivot.giftImage.rectTransform.rect.width;
-        row.imagePivot.maxHeight = row.imagePivot.giftImage.rectTransform.rect.height;
+        GiftPicture(row.imagePivot);
         Program.Icons(Program.Locations, row.infoBuildingImage);
         // The shop's sort buttons order the rows by name, by number owned and by place (the sort in use again turns its order
         // round); its rarity sort is never shown.
@@ -947,10 +944,16 @@ public static class TownScene
     static void GiftBackButton(UIGiftShopDetailsPage page)
     {
         Child<Image>(page, "Gift Back Button").gameObject.AddComponent<Button>().onClick.AddListener(page.BackButtonPressed);
-        Program.Icons(Program.Column("gifts", 5), page.imagePivot.giftImage);
-        page.imagePivot.maxWidth = page.imagePivot.giftImage.rectTransform.rect.width;
-        page.imagePivot.maxHeight = page.imagePivot.giftImage.rectTransform.rect.height;
+        GiftPicture(page.imagePivot);
         Program.Icons(Program.Locations, page.locationImage);
+    }
+
+    // A gift's picture, shown by the gift's name and shrunk to fit the box it is laid out in.
+    public static void GiftPicture(UIGiftItemPivot pivot)
+    {
+        Program.Icons(Program.Column("gifts", 5), pivot.giftImage);
+        pivot.maxWidth = pivot.giftImage.rectTransform.rect.width;
+        pivot.maxHeight = pivot.giftImage.rectTransform.rect.height;
     }
 
     // An event's icon: a relationship's level (or its end), a move in or a level's change, a resident kicked out, a secret or a
