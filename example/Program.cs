@@ -393,6 +393,10 @@ public static class Program
                 item.name = "Website " + item.stereoType;
                 item.GetComponent<Button>().onClick.AddListener(item.Pressed);
             }
+            // While a bought website's unlock runs, an image the screen's size over the shop takes every tap.
+            websites.inputCover.AddComponent<Image>();
+            ((RectTransform)websites.inputCover.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            websites.inputCover.transform.SetAsLastSibling();
             // Its back button is the shop screen's (hidden while a website must be chosen, and once confirm replaces it).
             ShopScreen shop = websites.GetComponentInParent<ShopScreen>();
             UnityEngine.Object.DestroyImmediate(websites.backButton);
