@@ -122,10 +122,12 @@ namespace UnityEngine
 
         public static bool isQuitting { get; private set; }
 
+        // As the player does: OnApplicationQuit to everyone, then the program ends.
         public static void Quit()
         {
             isQuitting = true;
             Engine.SendToEveryone("OnApplicationQuit");
+            Environment.Exit(0);
         }
 
         // No browser headless: the address is written to the log.
