@@ -738,6 +738,8 @@ public static class LocationScenes
         visuals.eyesSprites = Parts(go, "eyes", 7);
         visuals.facialHairSprites = Parts(go, "facialHair", 1);
         visuals.makeupSprites = Parts(go, "makeup", 2);
+        // The make-up parts draw the figure's own art (its code only tints and shows them): a blank sprite named as the part.
+        Array.ForEach(visuals.makeupSprites, part => part.sprite = new Sprite { name = part.name });
         visuals.clothesSprites = Parts(go, "clothes", 3);
         visuals.headWearSprites = Parts(go, "headWear", 3);
         foreach (SpriteCollection art in new[] { visuals.baseSpriteCollection, visuals.maleSpriteCollection, visuals.femaleSpriteCollection, visuals.eyesCollection, visuals.hatsCollection })
