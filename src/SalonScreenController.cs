@@ -774,7 +774,7 @@ public class SalonScreenController : MonoBehaviour
         {
             cost = PriceHelper.GetPrice("#cost_salon_unlock_makeup");
             salonArrayIndex = 2;
-            purchaseString = "Would you like to hire a make make-up artist for your salon?";
+            purchaseString = "Would you like to hire a make-up artist for your salon?";
         }
         questionBox.Populate(purchaseString, cost, delegate ()
         {
