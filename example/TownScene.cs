@@ -403,7 +403,8 @@ public static class TownScene
     }
 
     // A gift shop's list scrolls a content column that holds the spacers above and below the rows; a row shows up to
-    // three stars and is a button that opens its gift's details.
+    // three stars beside the place where its gift is found (both only for a star gift) and is a button that opens its
+    // gift's details.
     static void GiftShopList(UIGiftShopItemsPage page)
     {
         FixedItemSizePooledScrollRect list = page.scrollRect;
@@ -414,6 +415,7 @@ public static class TownScene
         page.itemPrefab = row;
         row.gameObject.AddComponent<Button>().onClick.AddListener(row.Pressed);
         row.infoStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(row.infoParentRT, "Star " + star)).ToArray();
+        row.infoBuildingImage.transform.SetParent(row.infoParentRT, false);
         // The count of a gift owned sits in its badge, which the row shows or hides; a coin gift's price in its coins part.
         row.ownedText.transform.SetParent(Child<Image>(row, "Owned Badge").transform, false);
         row.costText.transform.SetParent(row.coinsParentRT, false);
