@@ -509,10 +509,19 @@ public static class LocationScenes
         wheel.cheatCostText.transform.SetParent(wheel.cheatButton.transform, false);
     }
 
+    // Segment n turned clockwise by n - 1/2 segments (-15, -45, ... degrees on the twelve, -30, -90, ... on the six):
+    // the wheel's turn r brings it under the arrow for r from n - 1 to n segments, where GetSegmentIndexFromRotation
+    // (floor(r / 30), floor(r / 60)) names it, so the segment that the result names is the one drawn under the arrow.
     static WheelOfFortuneSegment[] Segments(Transform pivot, int count)
     {
         GameObject ring = Child(pivot.gameObject, count + " Segments");
-        return Enumerable.Range(1, count).Select(i => Under<WheelOfFortuneSegment>(ring.transform, "Segment " + i)).ToArray();
+        float size = 360f / count;
+        return Enumerable.Range(1, count).Select(i =>
+        {
+            WheelOfFortuneSegment segment = Under<WheelOfFortuneSegment>(ring.transform, "Segment " + i);
+            segment.transform.localEulerAngles = new Vector3(0f, 0f, -(size * (i - 1) + size / 2f));
+            return segment;
+        }).ToArray();
     }
 
     // An animated figure (its expression changes: the bingo machine's, a week's picture's), in place of the plain one.
