@@ -2,7 +2,8 @@
 // scene file would hold and that the filler can't guess (EngineHost.RegisterScene). Its camera; the client in the
 // chair and the mannequin, each a character's rig; the partner's bio; the styles screen's three looks with their
 // prices and info labels and its ten type buttons; the colourist's colour buttons; the confirm screen's figure; the
-// screens' buttons (the stylists' unlocks with kitty's question, the stylists, the exit, the types, the looks, the confirm).
+// screens' buttons (the stylists' unlocks with kitty's question, the stylists, the colourist, the exit, the types, the
+// looks, the colours, the confirms).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -57,6 +58,8 @@ public static class SalonScene
             salon.facialButtonImageArray = new[] { salon.facialImage };
             Program.Icons(new[] { "facialhair_icon", "makeup_icon" }, salon.facialImage);
             salon.outfitButton.button.onClick.AddListener(salon.ShowClothesStyleOptions);
+            // The colourist has no unlock: its button on the home screen opens its colours.
+            TownScene.Wire(Under(salon.homeScreenRT, "Colourist"), salon.ShowHairColourOptions);
 
             SalonStylesScreen styles = salon.stylesScreen;
             // The screen's two pages (the looks, the type grid) are its children, not the screen itself.
@@ -95,8 +98,14 @@ public static class SalonScene
                 SalonHairColourButton button = (SalonHairColourButton)EngineHost.CreateSceneObject(typeof(SalonHairColourButton), "Colour " + i);
                 button.transform.SetParent(colourist.transform, false);
                 Program.Icons(new[] { "button_green", "button_pink" }, button.backgroundImage);
+                TownScene.Wire(button.gameObject, button.ButtonPressed);
                 return button;
             }).ToArray();
+            // Its confirm takes the chosen colour to the confirm screen; its back returns to the home screen, its skip goes on
+            // unchanged.
+            TownScene.Wire(Under(colourist, "Confirm Colour"), colourist.ConfirmSelection);
+            colourist.backButton.onClick.AddListener(salon.GoToHomeScreen);
+            colourist.skipButton.onClick.AddListener(colourist.Skip);
             salon.confirmScreen.characterVisuals = Rig(salon.confirmScreen, salon.confirmScreen.characterVisuals);
             // The chosen look's confirm screen: pay for it (or, planning, go on), or back to the looks.
             salon.confirmScreen.confirmButton.onClick.AddListener(salon.confirmScreen.Confirm);

@@ -122,6 +122,32 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
 
+        // The colourist (hired from the start) is opened from the home screen; the player picks the second colour, confirms
+        // it and pays for it on the confirm screen, and the client's hair takes that colour.
+        [Fact]
+        public void TheColouristChangesTheClientsHairColourForItsPrice()
+        {
+            GameState gameState = GameWorld.GameState;
+            CharacterCouple couple = MoveCoupleIn(gameState);
+            Character client = couple.character1;
+            int colour = client.Appearance.colour_hair;
+            OpenTheSalonFor(couple);
+            SalonScreenController salon = UnityEngine.Object.FindObjectOfType<SalonScreenController>();
+
+            Press("click Colourist");
+            Press("click Colour 2");
+            int newColour = salon.colouristScreen.hairColourButtons[1].colourNumber;
+            Press("click Confirm Colour");
+            uint coins = gameState.player.coins;
+            Press("click confirmButton");
+
+            Assert.NotEqual(colour, newColour);
+            Assert.Equal(newColour, client.Appearance.colour_hair);
+            Assert.True(coins > gameState.player.coins);
+            Assert.Equal(coins - uint.Parse(salon.confirmScreen.costText.text), gameState.player.coins);
+            Assert.Empty(exceptions);
+        }
+
         // The facial stylist (facial hair for a man, make-up for a woman) offers three looks for the edgy type, each a
         // style of the table other than the client's own and the other looks'.
         [Theory]
