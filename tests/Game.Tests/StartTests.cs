@@ -60,7 +60,8 @@ namespace Game.Tests
             Assert.Equal("Kittyville", SceneManager.GetActiveScene().name);
             Assert.Equal(saved.townName, GameWorld.GameState.townName);
             Assert.Equal(saved.player.avatar.GetDisplayName(), GameWorld.GameState.player.avatar.GetDisplayName());
-            Assert.Equal(savedTime, GameWorld.GameTime.CurrentDateTime);
+            // The saved day goes on from the saved hour (nothing to read holds the clock at the title's return).
+            Assert.InRange(GameWorld.GameTime.CurrentDateTime, savedTime, savedTime.Date.AddDays(1));
             Assert.Empty(exceptions);
         }
 

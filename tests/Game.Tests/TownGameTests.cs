@@ -30,12 +30,11 @@ namespace Game.Tests
             Program.Run("call TitleSceneRoot.StartTitleScene");
             Program.Wait(10f);
             Program.Run("call TitleSceneRoot.StartGame");
-            Program.Wait(20f);
-            town = UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>();
-            for (int tap = 0; tap < 5 && town.CurrentScreenFlow == KittyvilleSceneFlow.Progression; tap++)
+            // The clock runs once the clouds give way to the map, so the jobs start there, near the saved hour.
+            for (int second = 0; second < 20 && town?.CurrentScreenFlow != KittyvilleSceneFlow.Kittyville; second++)
             {
-                Program.Run("call ProgressionScreen.FullscreenButtonPressed");
-                Program.Wait(2f);
+                Program.Wait(1f);
+                town = UnityEngine.Object.FindObjectOfType<KittyvilleSceneRoot>();
             }
             couple = GameWorld.GameState.couples[0];
         }
