@@ -892,11 +892,14 @@ public static class TownScene
 
     // A date picker's confirmation panel and other character's header are its children (the filler gives a RectTransform
     // field the owner's own, as the picker takes its own with GetComponent); the panel, shown once an hour is chosen,
-    // holds the buttons that confirm that hour or choose again, and the picker a button that cancels.
+    // holds that hour's date and description, the buttons that confirm it or choose again, and the picker a button that
+    // cancels.
     public static void DatePicker(UIScheduleDatePicker picker)
     {
         picker.confirmDateRT = Child<Image>(picker, "Confirm Date").rectTransform;
         picker.otherCharacterHeaderRT = Child<Image>(picker, "Other Character Header").rectTransform;
+        picker.dateText.transform.SetParent(picker.confirmDateRT, false);
+        picker.dateDescriptionText.transform.SetParent(picker.confirmDateRT, false);
         Wire(Child<Image>(picker.confirmDateRT, "Confirm Date Button").gameObject, picker.ConfirmDate);
         Wire(Child<Image>(picker.confirmDateRT, "Cancel Date Button").gameObject, picker.CancelDate);
         Wire(Child<Image>(picker, "Cancel Button").gameObject, picker.CancelPressed);
