@@ -160,6 +160,9 @@ public static class TownScene
         UISocialTimelineOverlay panel = town.uiKittyvilleOverlay.socialTimeline;
         panel.kittybookTabButton.onClick.AddListener(panel.KittybookTabButtonPressed);
         panel.directoryTabButton.onClick.AddListener(panel.DirectoryTabButtonPressed);
+        // Each tab's badge number sits in its count, which the panel hides when nothing is new.
+        panel.newMessagesPip.transform.SetParent(panel.newMessageCount.transform, false);
+        panel.newPostsPip.transform.SetParent(panel.newPostCount.transform, false);
         // Its new message pop-up (shown for a moment as a message comes in) opens the messages in the directory.
         Wire(panel.popUpGroup.gameObject, panel.ShowMessagesInDirectory);
         // The feed sits in a page of its own (the timeline's parent, which the panel shows for the feed tab and hides).
