@@ -99,6 +99,8 @@ public static class Program
             Icons(new[] { "trophy_bronze", "trophy_silver", "trophy_gold", "trophy_platinum" }, top.achievementPopup.trophyImage);
             Icons(Ticks, top.pauseMenu.largeTextIcon, top.pauseMenu.optionsScreen.largeTextIcon, top.pauseMenu.optionsScreen.fullScreenIcon,
                 top.pauseMenu.optionsScreen.useVoiceOverIcon);
+            // The full-screen tick starts unticked, as its box does (the options change it only when the box is clicked).
+            top.pauseMenu.optionsScreen.fullScreenIcon.ChangeSprite("cancel");
             // The difficulty banner's three job stars.
             top.difficultyPopup.jobStarImageArray = Items<UIImage>(top.difficultyPopup, "Star", 3, null);
             Icons(Stars, top.difficultyPopup.jobStarImageArray);
