@@ -994,6 +994,8 @@ public static class TownScene
         Program.Icons(new[] { "Plates-bowl", "Plates-plates" }, food.plateImage);
         // Its buttons that bring in the new posts, and page to newer or older ones.
         timeline.refreshButton.onClick.AddListener(timeline.RefreshButtonPressed);
+        // Its count of the posts waiting behind it sits in it (the timeline hides it once they are shown).
+        timeline.newPostCountPip.transform.SetParent(timeline.refreshButton.transform, false);
         timeline.loadNewerPostsButton.onClick.AddListener(timeline.NewerPostsButtonPressed);
         timeline.loadOlderPostsButton.onClick.AddListener(timeline.OlderPostsButtonPressed);
         // Its filters, shown once bought (the timeline shows its mood filters and job filter): good, neutral and bad
