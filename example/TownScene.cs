@@ -21,11 +21,13 @@ public static class TownScene
         indicator.pipImageArray = Enumerable.Range(1, 5).Select(pip => Child<Image>(indicator, "Pip " + pip)).ToArray();
         indicator.oddNumberPositions = new[] { 0f, -20f, 20f, -40f, 40f }.Select(x => new Vector2(x, 0f)).ToArray();
         indicator.evenNumberPositions = new[] { -10f, 10f, -30f, 30f, 50f }.Select(x => new Vector2(x, 0f)).ToArray();
-        // A location's indicator is a button that opens its building's events (the alarm on the map).
+        // A location's indicator counts the people there; its alarm, the major or minor event's icon (shown while the
+        // building has an event for the help screen), is a button that opens its building's events.
         indicator.name = "Location Indicator";
         // Its minor event's picture is in the minor event's icon, shown with it.
         indicator.minorEventImage.transform.SetParent(indicator.minorEventIconRT, false);
-        Wire(indicator.gameObject, indicator.OpenBuildingEvents);
+        Wire(indicator.majorEventIconRT.gameObject, indicator.OpenBuildingEvents);
+        Wire(indicator.minorEventIconRT.gameObject, indicator.OpenBuildingEvents);
         // Its alarm for a resident's event there.
         Program.Icons(new[] { "panic_button_icon_2" }, indicator.uiSpriteCollection);
         // A profile's timeline tab holds its own timeline (not the feed panel's).
