@@ -66,6 +66,14 @@ public static class TownScene
         Canvas canvas = town.uiKittyvilleOverlay.gameObject.AddComponent<Canvas>();
         canvas.renderMode = RenderMode.ScreenSpaceCamera;
         canvas.worldCamera = town.uiCamera;
+        // The town's other screens draw, as the shop does, on canvases of their own over the screen, their units the screen's
+        // (the town's camera would make them 150 times as wide and move them with the map).
+        foreach (Component screen in new Component[] { town.coupleComparisonScreen, town.buildHouseScreen, town.buildLocationScreen, town.moveInScreen,
+            town.characterOverviewScreen, town.kittyHQScreen, town.helpCharacterScreen, town.demolishBuildingScreen, town.scheduleEventScreen,
+            town.abandonedBuildingScreen, town.progressionScreen, town.evictCoupleScreen, town.avatarCreationFlow, town.questionBoxScreen })
+        {
+            screen.gameObject.AddComponent<Canvas>();
+        }
         foreach (UIMoodRelationshipBar bar in root.GetComponentsInChildren<UIMoodRelationshipBar>(true))
         {
             OfficeScene.LoveMeter(bar);
