@@ -483,9 +483,11 @@ public static class LocationScenes
         Transform pivot = wheel.wheel.pivot;
         wheel.segmentArray = Segments(pivot, 12);
         wheel.smallerSegmentArray = Segments(pivot, 6);
-        // Each segment content's coins label sits in its coins badge, which shows only where the segment pays.
+        // Each segment content is a UI object (laid out in its segment's contentRT, turned with it) and its coins label
+        // sits in its coins badge, which shows only where the segment pays.
         foreach (WheelOfFortuneSegmentContent content in wheel.segmentManager.GetComponentsInChildren<WheelOfFortuneSegmentContent>(true))
         {
+            content.gameObject.AddComponent<RectTransform>();
             content.coinsText.transform.SetParent(content.coinsParentRT, false);
         }
         for (int i = 0; i < 12; i++)
