@@ -860,7 +860,7 @@ public static class TownScene
             page.changeDayButtons[day + 1].onClick.AddListener(() => page.ChangeScheduleDayButtonPressed(offset));
         }
         // Today's button (the second: the days run from yesterday) keeps its own label, which SetButtonsText skips.
-        page.changeDayButtons[1].GetComponentInChildren<TMPro.TextMeshProUGUI>().text = "Today";
+        page.changeDayButtons[1].GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text = "Today";
         page.separatorRT.SetParent(days, false);
         UISchedule schedule = page.uiSchedule;
         // A plan's place (a home is named for its house's picture on the map).
