@@ -488,6 +488,8 @@ public static class LocationScenes
         foreach (WheelOfFortuneSegmentContent content in wheel.segmentManager.GetComponentsInChildren<WheelOfFortuneSegmentContent>(true))
         {
             content.gameObject.AddComponent<RectTransform>();
+            // It is its pool's template, hidden; the pool's copies show in the segments.
+            content.gameObject.SetActive(false);
             content.coinsText.transform.SetParent(content.coinsParentRT, false);
         }
         for (int i = 0; i < 12; i++)
