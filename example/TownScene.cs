@@ -746,6 +746,8 @@ public static class TownScene
         FriendPlans(profile.contactsPage, true);
         Tabs(profile.caseFile.tabControl, profile.caseFile.tabControlSeparator, "Problems Tab", "Advice Tab");
         UICaseFileProblems problems = profile.caseFile.problemsPage;
+        // The unknown problems' row sits in the problems' layout, hidden with it, as the office's does.
+        problems.unknownProblemsRT.SetParent(problems.problemsLayoutRT, false);
         problems.unknownProblemsItem.gameObject.SetActive(false);
         foreach (UICaseFileProblemItem item in new[] { problems.problemPrefab, problems.sovledProblemPrefab, problems.unknownProblemsItem })
         {
