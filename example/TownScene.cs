@@ -173,6 +173,9 @@ public static class TownScene
         // Each tab's badge number sits in its count, which the panel hides when nothing is new.
         panel.newMessagesPip.transform.SetParent(panel.newMessageCount.transform, false);
         panel.newPostsPip.transform.SetParent(panel.newPostCount.transform, false);
+        // Each count sits in its tab, shown once the feed or the box is unlocked.
+        panel.newPostCount.transform.SetParent(panel.kittybookTabButton.transform, false);
+        panel.newMessageCount.transform.SetParent(panel.directoryTabButton.transform, false);
         // Its new message pop-up (shown for a moment as a message comes in) opens the messages in the directory.
         Wire(panel.popUpGroup.gameObject, panel.ShowMessagesInDirectory);
         // The feed sits in a page of its own (the timeline's parent, which the panel shows for the feed tab and hides).
