@@ -877,7 +877,10 @@ public static class TownScene
         {
             slot.Button.onClick.AddListener(slot.ButtonPressed);
         }
-        UIScheduleItem item = Object.Instantiate(schedule.itemPrefab, Child<CanvasGroup>(schedule.scrollRect.content, "Items").transform);
+        // The activity items lie over the slots, from the content's top as the slots do, out of the slots' layout.
+        GameObject items = Child<CanvasGroup>(schedule.scrollRect.content, "Items").gameObject;
+        items.AddComponent<LayoutElement>().ignoreLayout = true;
+        UIScheduleItem item = Object.Instantiate(schedule.itemPrefab, items.transform);
         item.gameObject.SetActive(false);
         schedule.itemPrefab = item;
     }

@@ -1,5 +1,5 @@
 // Stand-in for Unity UI (UnityEngine.UI): LayoutElement, the sizes a layout group gives its object
-// (-1 = not set, as in Unity).
+// (-1 = not set, as in Unity), or that the group leaves it out (ignoreLayout).
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
@@ -7,6 +7,8 @@ namespace UnityEngine.UI
     {
         float m_PreferredWidth = -1f;
         float m_PreferredHeight = -1f;
+
+        public virtual bool ignoreLayout { get; set; }
 
         public virtual float preferredWidth
         {

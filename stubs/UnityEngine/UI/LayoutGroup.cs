@@ -29,7 +29,7 @@ namespace UnityEngine.UI
 
         public abstract void SetLayoutVertical();
 
-        // The active child rects, in sibling order.
+        // The active child rects, in sibling order, but those whose LayoutElement ignores the layout.
         protected List<RectTransform> rectChildren
         {
             get
@@ -39,7 +39,8 @@ namespace UnityEngine.UI
                 for (int i = 0; i < t.childCount; i++)
                 {
                     RectTransform child = t.GetChild(i) as RectTransform;
-                    if (child != null && child.gameObject.activeInHierarchy)
+                    LayoutElement element = child != null ? child.GetComponent<LayoutElement>() : null;
+                    if (child != null && child.gameObject.activeInHierarchy && !(element != null && element.enabled && element.ignoreLayout))
                     {
                         children.Add(child);
                     }
