@@ -129,7 +129,7 @@ public static class Program
             // rating and the large-text toggle with its tick; the options' back button (one of its home buttons, hidden while
             // the revert question asks) and the quit screen's return to the menu, the quit screen's own button quits.
             PauseMenu pause = top.pauseMenu;
-            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton, pause.largeTextToggle, pause.largeTextIcon, pause.tipCategoryLabel })
+            foreach (Component part in new Component[] { pause.mobileButtons.transform, pause.privacyPolicyButton, pause.rateGameButton, pause.largeTextToggle, pause.largeTextIcon, pause.tipCategoryLabel, pause.kitty })
             {
                 part.transform.SetParent(pause.pauseScreen.transform, false);
             }
