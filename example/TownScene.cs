@@ -66,11 +66,12 @@ public static class TownScene
         Canvas canvas = town.uiKittyvilleOverlay.gameObject.AddComponent<Canvas>();
         canvas.renderMode = RenderMode.ScreenSpaceCamera;
         canvas.worldCamera = town.uiCamera;
-        // The town's other screens draw, as the shop does, on canvases of their own over the screen, their units the screen's
-        // (the town's camera would make them 150 times as wide and move them with the map).
-        foreach (Component screen in new Component[] { town.coupleComparisonScreen, town.buildHouseScreen, town.buildLocationScreen, town.moveInScreen,
-            town.characterOverviewScreen, town.kittyHQScreen, town.helpCharacterScreen, town.demolishBuildingScreen, town.scheduleEventScreen,
-            town.abandonedBuildingScreen, town.progressionScreen, town.evictCoupleScreen, town.avatarCreationFlow, town.questionBoxScreen })
+        // The town's other screens (the shop among them) draw on canvases of their own over the screen, their units the
+        // screen's (the town's camera would make them 150 times as wide and move them with the map).
+        foreach (Component screen in new Component[] { town.shopScreen, town.coupleComparisonScreen, town.buildHouseScreen, town.buildLocationScreen,
+            town.moveInScreen, town.characterOverviewScreen, town.kittyHQScreen, town.helpCharacterScreen, town.demolishBuildingScreen,
+            town.scheduleEventScreen, town.abandonedBuildingScreen, town.progressionScreen, town.evictCoupleScreen, town.avatarCreationFlow,
+            town.questionBoxScreen })
         {
             screen.gameObject.AddComponent<Canvas>();
         }
@@ -659,9 +660,6 @@ public static class TownScene
     static void Shop(KittyvilleSceneRoot town)
     {
         ShopScreen shop = town.shopScreen;
-        // The shop draws on a canvas of its own over the screen, its units the screen's (the town's camera would make them
-        // 150 times as wide).
-        shop.gameObject.AddComponent<Canvas>();
         foreach (Component front in new Component[] { shop.houseShopButton, shop.buildLocationButton, shop.giftShopButton })
         {
             front.transform.SetParent(shop.frontpageRT, false);
