@@ -529,6 +529,12 @@ public static class TownScene
         lobby.newVillageButton.onClick.AddListener(lobby.NewVillageKittyMessage);
         Wire(Child<Image>(lobby.newVillagePopupRT, "Start New Village").gameObject, lobby.StartNewVillage);
         Wire(Child<Image>(lobby.newVillagePopupRT, "Cancel New Village").gameObject, lobby.CancelNewVillage);
+        // Its own buttons and name badge sit in its UI, which it hides while the player info, the avatar info or the friends
+        // leaderboard shows.
+        foreach (Component part in new Component[] { lobby.backButton.transform, lobby.playerInfoButton.transform, lobby.blackBookButton, lobby.friendsLeaderboardButton, lobby.newVillageButton.transform.parent, lobby.nameBadgeParent })
+        {
+            part.transform.SetParent(lobby.lobbyUI.transform, false);
+        }
         UIAvatarInfo avatar = lobby.avatarInfo;
         avatar.personality = Enumerable.Range(1, 5).Select(i => Under<UIImage>(avatar, "Trait " + i)).ToArray();
         Program.Icons(Program.Traits, avatar.personality);
@@ -619,8 +625,9 @@ public static class TownScene
         Object.DestroyImmediate(hq.blackBookButton.gameObject);
         hq.blackBookButton = hq.lobbyController.blackBookButton;
         hq.blackBookButton.onClick.AddListener(hq.BlackBookButtonPressed);
-        // Its shop button, in the lobby's part of the screen (hidden with it while the black book shows), opens the shop.
-        Wire(Child<Image>(hq.lobbyUIRT, "Shop Button").gameObject, hq.ShopButtonPressed);
+        // The lobby's UI is in its part of the screen (hidden while the black book shows); the UI's shop button opens the shop.
+        hq.lobbyController.lobbyUI.transform.SetParent(hq.lobbyUIRT, false);
+        Wire(Child<Image>(hq.lobbyController.lobbyUI.transform, "Shop Button").gameObject, hq.ShopButtonPressed);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
         NewApplicationsScreen book = hq.blackBookScreen.newApplications;
         UIApplicationsItem letter = EngineHost.CreatePrefab("Application Letter", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIApplicationsItem)).GetComponent<UIApplicationsItem>();
