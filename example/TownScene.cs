@@ -587,6 +587,14 @@ public static class TownScene
         {
             part.transform.SetParent(online.enableDisableParentRT, false);
         }
+        // The overview's texts, pictures and that panel sit in the overview, the result's text and picture in the result panel;
+        // the page shows one at a time.
+        foreach (Component part in new Component[] { online.onlineStatusText, online.onlineIDText, online.avatarDataText, online.avatarDataImage, online.friendsDataText, online.friendsDataImage, online.enableDisableParentRT })
+        {
+            part.transform.SetParent(online.overviewParentRT, false);
+        }
+        online.resultText.transform.SetParent(online.resultParentRT, false);
+        online.resultImage.transform.SetParent(online.resultParentRT, false);
         online.enableOnlineButton.onClick.AddListener(online.EnableOnlineButtonPressed);
         online.disableOnlineButton.onClick.AddListener(online.DisableOnlineButtonPressed);
         online.backButton.onClick.AddListener(online.BackButtonClicked);
