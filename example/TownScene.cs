@@ -389,6 +389,12 @@ public static class TownScene
         // applicants show their gender and job stars.
         Program.Icons(Program.Column("progression", 10), town.progressionScreen.unlockScreen.uiSpriteCollection);
         Program.Icons(Program.Locations, town.progressionScreen.unlockScreen.buildingSpriteCollection);
+        // An unlock's type, name and picture are in its panel, which the places' page hides.
+        ProgressionUnlockScreen unlock = town.progressionScreen.unlockScreen;
+        foreach (Component part in new Component[] { unlock.generalUnlockTypeText, unlock.generalUnlockItemText, unlock.generalUnlockImage })
+        {
+            part.transform.SetParent(unlock.generalUnlockRT, false);
+        }
         foreach (FullKitty kitty in town.progressionScreen.GetComponentsInChildren<FullKitty>(true))
         {
             WeeklyScenes.KittyArt(kitty);
