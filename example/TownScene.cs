@@ -292,11 +292,12 @@ public static class TownScene
         clock.timeSkipOverlay.gameObject.SetActive(false);
         tutorials.fastForwardButton.onClick.AddListener(clock.FastforwardButtonPressed);
         // The main button's pictures (an event's, a result's) are in it, the fast forward's (unlocked, blocked) in
-        // that; the full-screen fast forward stop button, which the game never shows, is hidden.
+        // that, the play button's icon in the play button; the full-screen fast forward stop button, which the game never shows, is hidden.
         clock.mainButtonAppointmentImage.transform.SetParent(clock.eventButton.transform, false);
         clock.mainButtonKittyboxImage.transform.SetParent(clock.eventButton.transform, false);
         clock.fastForwardButtonImage.transform.SetParent(clock.fastForwardButton.transform, false);
         clock.fastForwardButtonBlockedImage.transform.SetParent(clock.fastForwardButton.transform, false);
+        clock.playButtonIconImage.transform.SetParent(clock.playButton.transform, false);
         clock.fullscreenFastForwardStopButton.gameObject.SetActive(false);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
         // The buttons that its invite tutorials highlight are kitty's directory entry and the two invite buttons (the private
