@@ -620,6 +620,15 @@ public static class TownScene
         Child<Button>(lobby.friendLeaderboardScreen.loginParentRT, "Login Button").onClick.AddListener(lobby.friendLeaderboardScreen.LoginButtonClicked);
         // The friends leaderboard shows its table until a friend is picked for the comparison.
         lobby.friendLeaderboardScreen.friendLeaderboard.friendComparisonParentRT.gameObject.SetActive(false);
+        // Its checking text sits in its downloading panel, its error in its error panel and its other account button (which
+        // logs in again) in the panel of an online ID already in use; its error panel's OK and its back button close it.
+        OnlineFriendLeaderboardScreen leaderboard = lobby.friendLeaderboardScreen;
+        leaderboard.downloadingText.transform.SetParent(leaderboard.downloadingParentRT, false);
+        leaderboard.errorText.transform.SetParent(leaderboard.errorParentRT, false);
+        leaderboard.useOtherAccountButton.transform.SetParent(leaderboard.alreadyUsedParentRT, false);
+        leaderboard.useOtherAccountButton.onClick.AddListener(leaderboard.AlreadyUsedChangeAccountButtonClicked);
+        Child<Button>(leaderboard.errorParentRT, "Error OK").onClick.AddListener(leaderboard.ErrorOKButtonClicked);
+        Child<Button>(leaderboard, "Back Button").onClick.AddListener(leaderboard.BackButtonClicked);
         // The tap-to-continue button (hidden until a salesman's line shows it) moves the salesman's talk on; his offer's bubble
         // (hidden until he makes it) holds a button for each number of bottles, with its price on it, and one that turns the
         // offer down.
