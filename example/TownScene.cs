@@ -677,7 +677,7 @@ public static class TownScene
         blackBook.refreshButton.onClick.AddListener(blackBook.RefreshBlackBook);
         blackBook.backButton.onClick.AddListener(blackBook.BackButtonClicked);
         // Its online page's two imports; the matchmaker import's import, OK (after a failure), choose and cancel buttons; the
-        // friend import's log-in button.
+        // friend import's log-in button and its error panel's OK.
         Child<Button>(blackBook.onlineRT, "Matchmaker Import").onClick.AddListener(blackBook.ShowMatchmakerImportScreen);
         Child<Button>(blackBook.onlineRT, "Friend Import").onClick.AddListener(blackBook.ShowFriendImportScreen);
         MatchmakerImportScreen import = blackBook.matchmakerImportScreen;
@@ -686,6 +686,7 @@ public static class TownScene
         Child<Button>(import.importedParentRT, "Choose Import").onClick.AddListener(import.ChooseImportButtonClicked);
         Child<Button>(import.importedParentRT, "Cancel Import").onClick.AddListener(import.CancelImportButtonClicked);
         Child<Button>(blackBook.friendImportScreen.loginParentRT, "Login Button").onClick.AddListener(blackBook.friendImportScreen.LoginButtonClicked);
+        Child<Button>(blackBook.friendImportScreen.errorParentRT, "Error OK").onClick.AddListener(blackBook.friendImportScreen.ErrorOKButtonClicked);
     }
 
     // The shop screen: its front page's buttons (houses, places, utilities, the gift shop), each opening its page, and its
