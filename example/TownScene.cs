@@ -279,10 +279,16 @@ public static class TownScene
         clock.shopButton.onClick.AddListener(clock.KittyShopButtonPressed);
         Program.Icons(new[] { "fast_forward_icon", "play_icon" }, clock.advanceTimeIconImage);
         // The couple comparison's move-in button moves the chosen couple in (or opens the estate agency to build a house),
-        // its back button (shown once a couple lives in town) goes back; the move-in screen's cancel button, shown while a
-        // house is picked, goes back.
+        // its back button (shown once a couple lives in town) goes back, its up and down buttons (in its scroll object, shown
+        // while more than one couple waits, each where a waiting couple is before or after) step through the waiting couples;
+        // the move-in screen's cancel button, shown while a house is picked, goes back.
         town.coupleComparisonScreen.moveInButton.onClick.AddListener(town.coupleComparisonScreen.MoveInButtonPressed);
         town.coupleComparisonScreen.backButton.AddComponent<Button>().onClick.AddListener(town.coupleComparisonScreen.BackButtonClicked);
+        Transform scroll = Field<GameObject>(town.coupleComparisonScreen, "scrollCoupleObject").transform;
+        Field<GameObject>(town.coupleComparisonScreen, "scrollCoupleUpButton").transform.SetParent(scroll, false);
+        Field<GameObject>(town.coupleComparisonScreen, "scrollCoupleDownButton").transform.SetParent(scroll, false);
+        Wire(Field<GameObject>(town.coupleComparisonScreen, "scrollCoupleUpButton"), town.coupleComparisonScreen.ScrollCoupleUp);
+        Wire(Field<GameObject>(town.coupleComparisonScreen, "scrollCoupleDownButton"), town.coupleComparisonScreen.ScrollCoupleDown);
         town.moveInScreen.cancelMoveInButton.onClick.AddListener(town.moveInScreen.CancelMoveInPressed);
         // The clock's main button (Kitty Towers, or the alert that blocks the clock) and its play button; the time skip's
         // overlay, hidden until a skip shows it, is a button that hurries it on or, at its end, goes on.
