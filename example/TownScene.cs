@@ -718,6 +718,8 @@ public static class TownScene
         Button utilities = Child<Image>(shop.frontpageRT, "Utilities Button").gameObject.AddComponent<Button>();
         utilities.onClick.AddListener(shop.UtilitiesButtonPressed);
         shop.newUtilitiesIconRT.SetParent(utilities.transform, false);
+        // Its advertising agency's button opens the types to browse (an unlocked one its page), back returns to the front page.
+        Child<Image>(shop.frontpageRT, "Advertising Button").gameObject.AddComponent<Button>().onClick.AddListener(shop.BuyStereotypeAdvertPressed);
         shop.backButton.AddComponent<Image>();
         shop.backButton.AddComponent<Button>().onClick.AddListener(shop.BackButtonPressed);
         shop.buildingPopUp.buyButton.onClick.AddListener(shop.buildingPopUp.OnBuildButtonPressed);
