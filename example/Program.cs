@@ -407,6 +407,8 @@ public static class Program
             websites.confirmButton.transform.SetParent(shop.stereotypeSubpage.transform, false);
             websites.confirmButton.name = "Confirm Website";
             Icons(Types, websites.buyTypeIcon, shop.stereotypeSubpage.typeIcon);
+            // The type page's own buy button, which the game never shows or reads (a type is bought from the list), is hidden.
+            shop.stereotypeSubpage.buyButton.gameObject.SetActive(false);
             websites.confirmButton.AddComponent<Button>().onClick.AddListener(websites.ConfirmPurchase);
             // The buy screen (hidden until a locked website is picked) holds its background and the buy bubble, the bubble the
             // website's icon, name and compatibility and its yes and no.
