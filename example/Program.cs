@@ -160,6 +160,9 @@ public static class Program
             TownScene.Wire(Child(pause.pauseScreen, "Next Tip"), pause.NextTip);
             TownScene.Wire(Child(pause.pauseScreen, "Tip Category Up"), pause.ChangeTipCategoryUp);
             TownScene.Wire(Child(pause.pauseScreen, "Tip Category Down"), pause.ChangeTipCategoryDown);
+            // While the pause menu shows, it is an image the screen's size under its own screens that takes every tap.
+            pause.gameObject.AddComponent<Image>();
+            ((RectTransform)pause.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             // A tap anywhere behind kitty's message (its background button, shown while the message waits for one) reads on.
             top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
             TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
