@@ -239,12 +239,14 @@ public static class TownScene
         }
         town.buildHouseScreen.confirmHouseButton = town.buildLocationScreen.confirmHouseButton = town.abandonedBuildingScreen.confirmBuildButton = confirm;
         town.buildHouseScreen.cancelHouseButton = town.buildLocationScreen.cancelHouseButton = town.abandonedBuildingScreen.cancelBuildButton = cancel;
-        // The abandoned building screen's choices (demolish, the landmark place, a house) and its cancel, in its content
-        // (hidden while the new building is placed on the old one's tiles).
+        // The abandoned building screen's choices (demolish, the landmark place, a house), each holding its cost, and its
+        // cancel, in its content (hidden while the new building is placed on the old one's tiles).
         AbandonedBuildingScreen abandoned = town.abandonedBuildingScreen;
-        foreach (UIChoiceButton choice in new[] { abandoned.demolishButton, abandoned.convertToPOIButton, abandoned.convertToHouseButton })
+        foreach ((UIChoiceButton choice, TMPro.TextMeshProUGUI cost) in new[] { (abandoned.demolishButton, abandoned.demolishCostText),
+            (abandoned.convertToPOIButton, abandoned.poiCostText), (abandoned.convertToHouseButton, abandoned.houseCostText) })
         {
             choice.transform.SetParent(abandoned.content.transform, false);
+            cost.transform.SetParent(choice.transform, false);
         }
         Wire(abandoned.demolishButton.gameObject, abandoned.DemolishButtonPressed);
         Wire(abandoned.convertToPOIButton.gameObject, abandoned.ConvertToPOIButtonPressed);
