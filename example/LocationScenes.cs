@@ -285,7 +285,6 @@ public static class LocationScenes
         // The town inspection: its story, and its own date picker for the next inspection, with its schedule page as the
         // town's.
         root.townInspectionController.storyName = "town inspection";
-        root.townInspectionController.schedulePicker = Under<SceneSchedulePickerHandler>(root.townInspectionController, "schedulePicker");
         UIScheduleDatePicker picker = root.townInspectionController.schedulePicker.scheduleDatePicker;
         picker.gameObject.SetActive(false);   // hidden until its story node shows it
         TownScene.SchedulePage(picker.uiSchedulePage);

@@ -963,9 +963,10 @@ public static class TownScene
     // A date picker's confirmation panel and other character's header are its children (the filler gives a RectTransform
     // field the owner's own, as the picker takes its own with GetComponent); the panel, shown once an hour is chosen,
     // holds that hour's date and description, the buttons that confirm it or choose again, and the picker a button that
-    // cancels.
+    // cancels. Its content, hidden while the panel asks, is its schedule page (the day buttons and the slots).
     public static void DatePicker(UIScheduleDatePicker picker)
     {
+        picker.content = picker.uiSchedulePage.gameObject;
         picker.confirmDateRT = Child<Image>(picker, "Confirm Date").rectTransform;
         picker.otherCharacterHeaderRT = Child<Image>(picker, "Other Character Header").rectTransform;
         picker.dateText.transform.SetParent(picker.confirmDateRT, false);
