@@ -695,6 +695,32 @@ public static class TownScene
         Child<Button>(import.importedParentRT, "Cancel Import").onClick.AddListener(import.CancelImportButtonClicked);
         Child<Button>(blackBook.friendImportScreen.loginParentRT, "Login Button").onClick.AddListener(blackBook.friendImportScreen.LoginButtonClicked);
         Child<Button>(blackBook.friendImportScreen.errorParentRT, "Error OK").onClick.AddListener(blackBook.friendImportScreen.ErrorOKButtonClicked);
+        // The friend import's checking text sits in its downloading panel, its error in its error panel and its other account
+        // button (which logs in again) in the panel of an online ID already in use. Its setup panel holds the choose button and
+        // the two sides, each with its figure, bio and bio tabs; the candidate's up and down buttons and number sit together on
+        // the right side (the comparison shows or hides them as one).
+        FriendImportScreen friends = blackBook.friendImportScreen;
+        friends.downloadingText.transform.SetParent(friends.downloadingParentRT, false);
+        friends.errorText.transform.SetParent(friends.errorParentRT, false);
+        friends.useOtherAccountButton.transform.SetParent(friends.alreadyUsedParentRT, false);
+        friends.useOtherAccountButton.onClick.AddListener(friends.AlreadyUsedChangeAccountButtonClicked);
+        RectTransform arrows = Child<RectTransform>(friends.rightCharacterParentRT, "Candidate Arrows");
+        foreach (Component part in new Component[] { friends.currentCharacterUpButton, friends.currentCharacterDownButton, friends.currentCharacterNumberText })
+        {
+            part.transform.SetParent(arrows, false);
+        }
+        foreach (Component part in new Component[] { friends.leftCharacterVisuals, friends.leftCharacterBio, friends.leftCharacterBioTabs })
+        {
+            part.transform.SetParent(friends.leftCharacterParentRT, false);
+        }
+        foreach (Component part in new Component[] { friends.rightCharacterVisuals, friends.rightCharacterBio, friends.rightCharacterBioTabs })
+        {
+            part.transform.SetParent(friends.rightCharacterParentRT, false);
+        }
+        foreach (Component part in new Component[] { friends.leftCharacterParentRT, friends.rightCharacterParentRT, friends.chooseButton })
+        {
+            part.transform.SetParent(friends.setupParentRT, false);
+        }
     }
 
     // The shop screen: its front page's buttons (houses, places, utilities, the gift shop), each opening its page, and its
