@@ -603,6 +603,12 @@ public static class TownScene
         // platform's achievements.
         Child<Image>(avatar.mainInfoGameObject.transform, "Online Button").gameObject.AddComponent<Button>().onClick.AddListener(avatar.OnlineButtonClicked);
         Wire(Child<Image>(avatar.mainInfoGameObject.transform, "Achievements Button").gameObject, avatar.AchievementsButtonClicked);
+        // All the avatar info but its online page (figure, bio, stats, confirm panels, close button) is its main info, which
+        // the online page hides and its back shows again.
+        foreach (Transform part in avatar.transform.Cast<Transform>().Where(t => t != avatar.mainInfoGameObject.transform && t != avatar.onlineOverview.transform).ToArray())
+        {
+            part.SetParent(avatar.mainInfoGameObject.transform, false);
+        }
         UIOnlineOverview online = avatar.onlineOverview;
         Program.Icons(Program.Ticks.Append("Question"), online.avatarDataImage, online.friendsDataImage, online.resultImage);
         foreach (Component part in new Component[] { online.enableOnlineButton, online.disableOnlineButton, online.enableDisableInfoText })
