@@ -615,9 +615,9 @@ public static class TownScene
         {
             part.transform.SetParent(online.enableDisableParentRT, false);
         }
-        // The overview's texts, pictures and that panel sit in the overview, the result's text and picture in the result panel;
-        // the page shows one at a time.
-        foreach (Component part in new Component[] { online.onlineStatusText, online.onlineIDText, online.avatarDataText, online.avatarDataImage, online.friendsDataText, online.friendsDataImage, online.enableDisableParentRT })
+        // The overview's texts, pictures, usage toggle (read by its back button) and that panel sit in the overview, the
+        // result's text and picture in the result panel; the page shows one at a time.
+        foreach (Component part in new Component[] { online.onlineStatusText, online.onlineIDText, online.avatarDataText, online.avatarDataImage, online.friendsDataText, online.friendsDataImage, online.enableDisableParentRT, online.shareUsageDataToggle })
         {
             part.transform.SetParent(online.overviewParentRT, false);
         }
