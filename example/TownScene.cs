@@ -552,8 +552,9 @@ public static class TownScene
         Wire(Child<Image>(lobby.newVillagePopupRT, "Start New Village").gameObject, lobby.StartNewVillage);
         Wire(Child<Image>(lobby.newVillagePopupRT, "Cancel New Village").gameObject, lobby.CancelNewVillage);
         // Its own buttons and name badge sit in its UI, which it hides while the player info, the avatar info or the friends
-        // leaderboard shows.
-        foreach (Component part in new Component[] { lobby.backButton.transform, lobby.playerInfoButton.transform, lobby.blackBookButton, lobby.friendsLeaderboardButton, lobby.newVillageButton.transform.parent, lobby.nameBadgeParent })
+        // leaderboard shows; its deselect button lets the chosen client go.
+        lobby.deselectClientButton.onClick.AddListener(() => lobby.ClientChosen(-1));
+        foreach (Component part in new Component[] { lobby.backButton.transform, lobby.playerInfoButton.transform, lobby.blackBookButton, lobby.friendsLeaderboardButton, lobby.newVillageButton.transform.parent, lobby.nameBadgeParent, lobby.deselectClientButton })
         {
             part.transform.SetParent(lobby.lobbyUI.transform, false);
         }
