@@ -123,5 +123,22 @@ namespace Game.Tests
             Assert.Equal(far, town.BuildLocation);
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void TheMapTakesNoTapUnderThePauseMenu()
+        {
+            // The pause menu covers the screen: a tap on the starter house under it opens nothing (the map's input asks
+            // the event system whether the pointer is over the UI); resumed, the same tap opens the house's pop-up.
+            Building house = GameWorld.GameState.map.buildings.ToList().First(b => b.couple == couple);
+            Program.Run("click kittyPauseButton");
+            Program.Run("tile " + house.gridPositionX + " " + house.gridPositionY);
+            Program.Wait(1f);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<UILocationPopup>());
+            Program.Run("click Resume Button");
+            Program.Run("tile " + house.gridPositionX + " " + house.gridPositionY);
+            Program.Wait(1f);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<UILocationPopup>());
+            Assert.Empty(exceptions);
+        }
     }
 }

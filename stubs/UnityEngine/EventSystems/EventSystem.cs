@@ -1,6 +1,6 @@
 // Stand-in for Unity UI's event system (UnityEngine.EventSystems): EventSystem. The enabled one is
 // current; it holds the selected object and tells the old and new one of a change of selection.
-// Nothing raycasts here, so no pointer is ever over a UI object.
+// A pointer is over a UI object where a full-screen graphic that takes raycasts covers it (IsPointerOverGameObject).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -79,13 +79,49 @@ namespace UnityEngine.EventSystems
             return behaviour == null || behaviour.isActiveAndEnabled;
         }
 
+        // Whether the pointer is over a UI object, which Unity's raycast finds at its place. The scene files' layout
+        // isn't here: many graphics keep a default size at 0 0 or the screen's middle, where counting them would block
+        // the map's taps and drags. So, as the host's click judges what is topmost, only a graphic that holds the whole
+        // screen counts: an active one that takes raycasts, its rect the screen's size, under no canvas group that lets
+        // raycasts through (the pause menu, the time skip's overlay, the website shop's inputCover); the pointer
+        // anywhere on the screen is over it.
         public bool IsPointerOverGameObject()
         {
-            return false;
+            return CoveredAt(Input.mousePosition);
         }
 
         public bool IsPointerOverGameObject(int pointerId)
         {
+            foreach (Touch touch in Input.touches)
+            {
+                if (touch.fingerId == pointerId)
+                {
+                    return CoveredAt(touch.position);
+                }
+            }
+            return CoveredAt(Input.mousePosition);
+        }
+
+        static bool CoveredAt(Vector2 at)
+        {
+            if (at.x < 0f || at.y < 0f || at.x >= Screen.width || at.y >= Screen.height)
+            {
+                return false;
+            }
+            foreach (UI.Graphic graphic in FindObjectsOfType<UI.Graphic>())
+            {
+                Rect rect = graphic.rectTransform.rect;
+                bool target = graphic.isActiveAndEnabled && graphic.raycastTarget && rect.width >= Screen.width && rect.height >= Screen.height;
+                for (Transform t = graphic.transform; target && t != null; t = t.parent)
+                {
+                    CanvasGroup group = t.GetComponent<CanvasGroup>();
+                    target = group == null || !group.enabled || group.blocksRaycasts;
+                }
+                if (target)
+                {
+                    return true;
+                }
+            }
             return false;
         }
 
