@@ -758,6 +758,12 @@ public static class TownScene
         shop.backButton.AddComponent<Image>();
         shop.backButton.AddComponent<Button>().onClick.AddListener(shop.BackButtonPressed);
         shop.buildingPopUp.buyButton.onClick.AddListener(shop.buildingPopUp.OnBuildButtonPressed);
+        // Its locked parts (a locked building's): why, and a star for each type (its icon) whose residents unlock the place; the
+        // buy button's price is an unlocked one's.
+        BuildingPopUp popUp = shop.buildingPopUp;
+        popUp.lockedDescription.transform.SetParent(popUp.lockedItems.transform, false);
+        popUp.compatibilityStars = Program.Types.Select(icon => { Image star = Child<Image>(popUp.lockedItems.transform, "Compatibility Star"); star.sprite = new Sprite { name = icon }; return star; }).ToArray();
+        popUp.buyCostText.transform.SetParent(popUp.buyButtonUnlockedItems.transform, false);
         shop.utilityPopUp.buyButton.onClick.AddListener(shop.utilityPopUp.BuyButtonPressed);
         Program.Icons(new[] { "build_road_icon", "expand_borders_icon", "gift_icon", "neutral", "occupation" }, shop.utilityPopUp.itemImage);
         shop.utilityPopUp.gameObject.SetActive(false);
@@ -780,6 +786,8 @@ public static class TownScene
         town.buildingShopScreen = agency;
         agency.shopItemPrefab.button.name = "Shop Item Button";
         agency.shopItemPrefab.button.onClick.AddListener(agency.shopItemPrefab.Selected);
+        // A locked house or place can be pressed too: its pop-up tells how it unlocks.
+        agency.shopItemPrefab.interactableWhenLocked = true;
         Wire(agency.sortAlphabeticalButton.gameObject, agency.SortAlphabetical);
         Wire(agency.sortCostButton.gameObject, agency.SortCost);
         Wire(agency.sortSizeButton.gameObject, agency.SortSize);
