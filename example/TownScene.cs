@@ -728,6 +728,15 @@ public static class TownScene
         {
             part.transform.SetParent(friends.setupParentRT, false);
         }
+        // The matchmaker import's pages hold their parts (it shows one at a time): the details its two fields, the importing
+        // its downloading and failed panels (the failed one its message), the imported couple its names, info and two figures.
+        foreach ((Component part, Transform page) in new (Component, Transform)[] { (import.usernameInputField, import.detailsParentRT),
+            (import.codeInputField, import.detailsParentRT), (import.importDownloadingRT, import.importingParentRT), (import.importFailedRT, import.importingParentRT),
+            (import.errorMessageText, import.importFailedRT), (import.namesText, import.importedParentRT), (import.importInfoText, import.importedParentRT),
+            (import.visuals1, import.importedParentRT), (import.visuals2, import.importedParentRT) })
+        {
+            part.transform.SetParent(page, false);
+        }
     }
 
     // The shop screen: its front page's buttons (houses, places, utilities, the gift shop), each opening its page, and its
