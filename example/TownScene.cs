@@ -597,6 +597,13 @@ public static class TownScene
         info.weeklyMissionsListPrefab.items = Program.Items<UIWeeklyMissionsItem>(info.weeklyMissionsListPrefab, "Mission", 3, null);
         // The rent list's row shows its house's picture.
         Program.Icons(Program.Locations, Field<UIImage>(Field<UIIncomeEntry>(info.incomeScreen, "incomePrefab"), "houseImage"));
+        // Its tips sit in its tip object and each resident's name and portrait in that resident's object, which a place's row hides.
+        UIIncomeEntry income = Field<UIIncomeEntry>(info.incomeScreen, "incomePrefab");
+        foreach ((string part, GameObject group) in new[] { ("tip1Text", income.tipObject), ("tip2Text", income.tipObject), ("character1NameText", income.character1Object),
+            ("character1Visuals", income.character1Object), ("character2NameText", income.character2Object), ("character2Visuals", income.character2Object) })
+        {
+            Field<Component>(income, part).transform.SetParent(group.transform, false);
+        }
         // Its leaderboard button opens the friends leaderboard.
         lobby.friendsLeaderboardButton.onClick.AddListener(lobby.ShowFriendsLeaderboard);
         // The avatar info's online button opens the online page, whose enable and disable buttons (with their note) sit in
