@@ -163,8 +163,10 @@ public static class Program
             // While the pause menu shows, it is an image the screen's size under its own screens that takes every tap.
             pause.gameObject.AddComponent<Image>();
             ((RectTransform)pause.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-            // A tap anywhere behind kitty's message (its background button, shown while the message waits for one) reads on.
+            // A tap anywhere behind kitty's message (its background button, an image the screen's size shown while the message
+            // waits for one) reads on.
             top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
+            ((RectTransform)top.kittyMessage.backgroundButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
             AddVocalTools(title);
             // The landing page is one button: a tap anywhere on it ("Click to continue") starts the title screen.

@@ -81,6 +81,8 @@ namespace Game.Tests
             // earlier plan gives way to the new one (its removal emptied that hour, which the booking then cleared).
             ToOffice(client);
             Pick("friends");
+            Program.Run("click backgroundButton");
+            Program.Wait(1f);
             Program.Run("click Tab 2 1");
             BookTheFirstActivityTomorrowAt18();
             Assert.Equal(18, Assert.Single(client.State.plannedActivities).hour);

@@ -73,6 +73,8 @@ namespace Game.Tests
             UIOfficeInformationOverlay overlay = office.characterInterviewController.informationOverlay;
             Func<bool[]> shown = () => new[] { overlay.timeline.gameObject.activeInHierarchy, overlay.characterBio.gameObject.activeInHierarchy };
             Assert.Equal(new[] { false, false }, shown());
+            Program.Run("click backgroundButton");
+            Program.Wait(1f);
             foreach ((string tab, bool[] pages) in new[] { ("kittybookTabButton", new[] { true, false }), ("bioTabButton", new[] { false, true }), ("closePopupButton", new[] { false, false }) })
             {
                 Program.Run("click " + tab);

@@ -172,8 +172,9 @@ namespace Game.Tests
             state.player.progression.PlayerReachedNewLevel(state, 2);
             state.AddCoins(500, false);
             Program.Run("call KittyvilleSceneRoot.Flow KittyTowersWithBlackBook");
-            Program.Wait(1f);
+            Program.Wait(2f);
             Program.Run("click backgroundButton");
+            Program.Wait(1f);
             Program.Run("click Application Letter");
             Program.Run("call CoupleComparisonScreen.MoveInButtonPressed");
             Program.Wait(1f);

@@ -37,6 +37,8 @@ namespace Game.Tests
             // The clock holds at his visit; its event button opens the lobby, where he gives a free bottle and goes.
             Program.Run("click eventButton");
             Program.Wait(3f);
+            Program.Run("click backgroundButton");
+            Program.Wait(1f);
             TalkToTheSalesman(4);
             Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
             Assert.True(state.metSalesman);

@@ -60,6 +60,7 @@ namespace Game.Tests
         {
             if (UnityEngine.Object.FindObjectOfType<TopKittyMessage>() != null)
             {
+                Program.Wait(1f);
                 Program.Run("call TopKittyMessage.ContinueButtonPressed");
                 Program.Wait(1f);
             }
