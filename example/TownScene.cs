@@ -308,6 +308,9 @@ public static class TownScene
         clock.playButtonIconImage.transform.SetParent(clock.playButton.transform, false);
         clock.fullscreenFastForwardStopButton.gameObject.SetActive(false);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
+        // While a tutorial shows, its overlay is an image the screen's size over the town's screens that takes every tap but its button's.
+        tutorials.tutorialController.gameObject.AddComponent<Image>();
+        ((RectTransform)tutorials.tutorialController.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         // The buttons that its invite tutorials highlight are kitty's directory entry and the two invite buttons (the private
         // messages' and the profile's, each holding its label), each inviting the client to the office; the messages' results
         // button (shown in place of the invite while a resident's unanswered level change holds the clock) shows its result.
