@@ -414,6 +414,12 @@ public static class Program
             Icons(Types, websites.buyTypeIcon, shop.stereotypeSubpage.typeIcon);
             // The type page's own buy button, which the game never shows or reads (a type is bought from the list), is hidden.
             shop.stereotypeSubpage.buyButton.gameObject.SetActive(false);
+            // The type page's compatibility row: its own type's icon on the first background, tinted as the others by the website's
+            // colour, then each type's (its own hidden) scored against it.
+            StereotypeSubpage page = shop.stereotypeSubpage;
+            page.typeIcon.transform.SetParent(Child(page.gameObject, "Type Icon Background", typeof(Image)).transform, false);
+            page.iconBackgrounds = CompatibilityRow(Child(page.gameObject, "Compatibility Row"), out page.compatibilityIcons).Prepend(page.typeIcon.transform.parent.GetComponent<Image>()).ToArray();
+            page.scoreColors = ScoreColors;
             websites.confirmButton.AddComponent<Button>().onClick.AddListener(websites.ConfirmPurchase);
             // The buy screen (hidden until a locked website is picked) holds its background and the buy bubble, the bubble the
             // website's icon, name and compatibility and its yes and no.
@@ -609,6 +615,17 @@ public static class Program
     // The pictures that the code shows by name (UIImage.ChangeSprite looks the name up in the image's sprite collection):
     // blank ones of those names join each image's collection (its own, or its scene's, which several images share).
     public static void Icons(IEnumerable<string> names, params UIImage[] images) => Icons(names, images.Select(image => image.collection).ToArray());
+
+    // A compatibility row (a building's pop-up, the type page): each type's icon on a background, which the row tints by the
+    // type's score (scoreColors, red to green) and puts first the better it scores, holding a face for the score.
+    public static Image[] CompatibilityRow(GameObject row, out UIImage[] faces)
+    {
+        Image[] backgrounds = Types.Select(icon => { Image background = Child(row, "Icon Background", typeof(Image)).GetComponent<Image>(); background.sprite = new Sprite { name = icon }; return background; }).ToArray();
+        faces = backgrounds.Select(background => Items<UIImage>(background, "Compatibility Icon", 1, null)[0]).ToArray();
+        Icons(Moods, faces);
+        return backgrounds;
+    }
+    public static readonly Color[] ScoreColors = Enumerable.Range(0, 5).Select(score => Color.Lerp(Color.red, Color.green, score / 4f)).ToArray();
 
     // The same for the collections that the code looks its pictures up in itself.
     public static void Icons(IEnumerable<string> names, params SpriteCollection[] collections)

@@ -783,6 +783,9 @@ public static class TownScene
         popUp.lockedDescription.transform.SetParent(popUp.lockedItems.transform, false);
         popUp.compatibilityStars = Program.Types.Select(icon => { Image star = Child<Image>(popUp.lockedItems.transform, "Compatibility Star"); star.sprite = new Sprite { name = icon }; return star; }).ToArray();
         popUp.buyCostText.transform.SetParent(popUp.buyButtonUnlockedItems.transform, false);
+        // Its compatibility grid (a place's; the house flow hides it).
+        popUp.iconBackgrounds = Program.CompatibilityRow(popUp.gridLayout.gameObject, out popUp.compatibilityIcons);
+        popUp.scoreColors = Program.ScoreColors;
         // Its opening times are a place's: the house flow hides their object.
         popUp.openingTimesText.transform.SetParent(popUp.openingTimesObject.transform, false);
         shop.utilityPopUp.buyButton.onClick.AddListener(shop.utilityPopUp.BuyButtonPressed);
