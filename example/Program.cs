@@ -431,6 +431,9 @@ public static class Program
             {
                 part.transform.SetParent(websites.buyBubble.transform, false);
             }
+            // Its compatibility row is the type page's, its colours best first.
+            websites.buyCompatibility.iconBackgrounds = CompatibilityRow(websites.buyCompatibility.gameObject, out websites.buyCompatibility.compatibilityIcons);
+            websites.buyCompatibility.backgroundColors = ScoreColors.Reverse().ToArray();
             Child(websites.buyBubble, "Buy Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnConfirmPurchase);
             Child(websites.buyBubble, "Cancel Website", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(websites.OnCancelPurchase);
             // The choice buttons' backgrounds (the avatar's screens').
@@ -616,7 +619,7 @@ public static class Program
     // blank ones of those names join each image's collection (its own, or its scene's, which several images share).
     public static void Icons(IEnumerable<string> names, params UIImage[] images) => Icons(names, images.Select(image => image.collection).ToArray());
 
-    // A compatibility row (a building's pop-up, the type page): each type's icon on a background, which the row tints by the
+    // A compatibility row (a building's pop-up, the type page, a website's buy bubble): each type's icon on a background, which the row tints by the
     // type's score (scoreColors, red to green) and puts first the better it scores, holding a face for the score.
     public static Image[] CompatibilityRow(GameObject row, out UIImage[] faces)
     {
