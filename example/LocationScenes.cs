@@ -316,6 +316,7 @@ public static class LocationScenes
         SceneScenarioHandler scenario = conversation.conversationTools.gameObject.AddComponent<SceneScenarioHandler>();
         scenario.scenarioScoringBar = root.commonUI.scenarioScoringBar;
         Program.Icons(new[] { "point_red", "point_orange" }, scenario.scenarioScoringBar.penaltyPipObject);
+        ScoringBar(scenario.scenarioScoringBar);
         scenario.wheelOfDestiny = root.commonUI.wheelOfFortune;
         scenario.loveScoreController = love;
         Under<ScenePinballMachineHandler>(root, "Pinball");
@@ -510,6 +511,31 @@ public static class LocationScenes
         wheel.backButton.onClick.AddListener(wheel.BackButtonPressed);
         wheel.cheatButton.onClick.AddListener(wheel.CheatButtonPressed);
         wheel.cheatCostText.transform.SetParent(wheel.cheatButton.transform, false);
+    }
+
+    // The scenario's progress bar: its colour for each round's result (and for a round still to come), a row of twelve
+    // segments and one of six in its background, each a picture that its round's result tints.
+    static void ScoringBar(UIScenarioScoringBar bar)
+    {
+        bar.fabulousColor = new Color(1f, 0.4f, 0.8f);
+        bar.goodColor = new Color(0.3f, 0.8f, 0.3f);
+        bar.averageColor = new Color(1f, 0.9f, 0.2f);
+        bar.poorColor = new Color(1f, 0.6f, 0.2f);
+        bar.badColor = new Color(0.9f, 0.2f, 0.2f);
+        bar.emptyColor = Color.gray;
+        bar.itemArrayTwelveSegments = BarSegments(bar, 12);
+        bar.itemArraySixSegments = BarSegments(bar, 6);
+    }
+
+    static UIScenarioScoringBarItem[] BarSegments(UIScenarioScoringBar bar, int count)
+    {
+        GameObject row = Child(bar.backgroundRT.gameObject, count + " Segments");
+        return Enumerable.Range(1, count).Select(i =>
+        {
+            UIScenarioScoringBarItem item = Under<UIScenarioScoringBarItem>(row.transform, "Segment " + i);
+            item.image.sprite = new Sprite { name = "progress_segment" };
+            return item;
+        }).ToArray();
     }
 
     // Segment n turned clockwise by n - 1/2 segments (-15, -45, ... degrees on the twelve, -30, -90, ... on the six):

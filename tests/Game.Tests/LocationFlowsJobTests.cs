@@ -51,6 +51,24 @@ namespace Game.Tests
                     }
                 }
             }
+            // The wheel of destiny, once its intro lets it be swung: pressed at its middle, pulled out and swung round a
+            // quarter turn; once it stops, the player goes on from its result.
+            WheelOfFortune wheel = UnityEngine.Object.FindObjectOfType<WheelOfFortune>();
+            if (wheel != null && (wheel.wheel.enabled || wheel.continueButton.gameObject.activeSelf))
+            {
+                gamesPlayed.Add("wheel");
+                if (wheel.continueButton.gameObject.activeSelf)
+                {
+                    Program.Run("click continueButton");
+                    return true;
+                }
+                Program.Run("press wheel");
+                Program.Run("drag 960 700");
+                Program.Run("drag 1073 653");
+                Program.Run("drag 1120 540");
+                Program.Run("release");
+                return true;
+            }
             DreamsGame dreams = UnityEngine.Object.FindObjectOfType<DreamsGame>();
             if (dreams != null && dreams.uiParentRT.gameObject.activeInHierarchy && dreams.confirmButton.gameObject.activeInHierarchy)
             {
@@ -118,6 +136,7 @@ namespace Game.Tests
             PlayUntil("Kittyville", PlayMiniGames);
 
             Assert.Contains("vows", gamesPlayed);
+            Assert.Contains("wheel", gamesPlayed);
             Assert.Equal(1, gameState.stats.GetIntStatValue(StatStrings.totalMarriages));
             Assert.Empty(exceptions);
         }
