@@ -654,10 +654,12 @@ public static class TownScene
         leaderboard.useOtherAccountButton.onClick.AddListener(leaderboard.AlreadyUsedChangeAccountButtonClicked);
         Child<Button>(leaderboard.errorParentRT, "Error OK").onClick.AddListener(leaderboard.ErrorOKButtonClicked);
         Child<Button>(leaderboard, "Back Button").onClick.AddListener(leaderboard.BackButtonClicked);
-        // The tap-to-continue button (hidden until a salesman's line shows it) moves the salesman's talk on; his offer's bubble
-        // (hidden until he makes it) holds a button for each number of bottles, with its price on it, and one that turns the
-        // offer down.
+        // The tap-to-continue button (hidden until a salesman's line shows it, then an image the screen's size that takes a tap
+        // anywhere) moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a button for each number
+        // of bottles, with its price on it, and one that turns the offer down.
         lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
+        lobby.tapToContinueButton.gameObject.AddComponent<Image>();
+        ((RectTransform)lobby.tapToContinueButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         lobby.tapToContinueButton.gameObject.SetActive(false);
         // Its conversation's next button shows only for a line that waits for it, which the lobby's talk never has.
         lobby.conversationTools.nextButton.gameObject.SetActive(false);
@@ -683,6 +685,8 @@ public static class TownScene
         hq.blackBookButton.onClick.AddListener(hq.BlackBookButtonPressed);
         // The lobby's UI is in its part of the screen (hidden while the black book shows); the UI's shop button opens the shop.
         hq.lobbyController.lobbyUI.transform.SetParent(hq.lobbyUIRT, false);
+        // The salesman's tap-to-continue is drawn over the lobby's UI, so a tap anywhere, on its buttons too, moves his talk on.
+        hq.lobbyController.tapToContinueButton.transform.SetParent(hq.transform, false);
         Wire(Child<Image>(hq.lobbyController.lobbyUI.transform, "Shop Button").gameObject, hq.ShopButtonPressed);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
         NewApplicationsScreen book = hq.blackBookScreen.newApplications;
