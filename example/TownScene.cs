@@ -658,6 +658,8 @@ public static class TownScene
         // anywhere) moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a button for each number
         // of bottles, with its price on it, and one that turns the offer down.
         lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
+        // His love juice counter sits in its frame (which pulses as a bottle is added) in the love juice panel, shown while he sells it.
+        lobby.loveJuiceAmountUI.transform.SetParent(Child<RectTransform>(lobby.loveJuiceUI.transform, "Love Juice Count"), false);
         lobby.tapToContinueButton.gameObject.AddComponent<Image>();
         ((RectTransform)lobby.tapToContinueButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         lobby.tapToContinueButton.gameObject.SetActive(false);
