@@ -421,6 +421,11 @@ public static class TownScene
         shop.tabControl.gameObject.AddComponent<HorizontalLayoutGroup>();
         shop.tabControl.buttons = Enumerable.Range(0, 4).Select(rarity => Child<Image>(shop.tabControl, "Tab " + rarity).gameObject.AddComponent<Button>()).ToArray();
         GiftShopList(shop.itemsPage);
+        // The list page's strip, sort buttons and rarity pips are in its main layout, which the details page hides.
+        foreach (Component part in new Component[] { shop.tabControl, shop.alphabetSortButton, shop.raritySortButton, shop.amountSortButton, shop.locationSortButton, shop.rarity1Pip, shop.rarity2Pip, shop.rarity3Pip })
+        {
+            part.transform.SetParent(shop.mainLayoutRT, false);
+        }
         shop.detailsPage.buyButton.onClick.AddListener(shop.detailsPage.BuyButtonPressed);
         shop.detailsPage.sellOneButton.onClick.AddListener(shop.detailsPage.SellOneButtonPressed);
         shop.detailsPage.sellTenButton.onClick.AddListener(shop.detailsPage.SellTenButtonPressed);
