@@ -355,6 +355,13 @@ public static class TownScene
         {
             GiftShop(shop);
         }
+        // A residents permit (the player info's, the house shop's, the level-up's): a stamp for each couple the permit's levels
+        // allow (one to eight, progression's maxCouples), each with its lock.
+        foreach (UIResidentsPermit permit in root.GetComponentsInChildren<UIResidentsPermit>(true))
+        {
+            permit.stampImageArray = Program.Items<Image>(permit, "Stamp", 8, stamp => { stamp.sprite = new Sprite { name = "stamp" }; Child<Image>(stamp, "Lock").sprite = new Sprite { name = "lock" }; });
+            permit.lockImageArray = permit.stampImageArray.Select(stamp => stamp.transform.GetChild(0).GetComponent<Image>()).ToArray();
+        }
         // The help screen's list: four entries, each a button (its backing pink or grey) that takes its event to its
         // location, and a compare button.
         town.helpCharacterScreen.entryArray = Program.Items<HelpCharacterScreenItem>(town.helpCharacterScreen, "Help Entry", 4, entry =>
