@@ -1044,14 +1044,7 @@ public static class Program
         return drawn.Skip(drawn.IndexOf(go) + 1).LastOrDefault(o =>
         {
             Graphic graphic = o.GetComponent<Graphic>();
-            Rect rect = graphic == null ? new Rect() : graphic.rectTransform.rect;
-            bool target = graphic != null && graphic.isActiveAndEnabled && graphic.raycastTarget && rect.width >= Screen.width && rect.height >= Screen.height;
-            for (Transform t = o.transform; target && t != null; t = t.parent)
-            {
-                CanvasGroup group = t.GetComponent<CanvasGroup>();
-                target = group == null || !group.enabled || group.blocksRaycasts;   // a canvas group may let raycasts through
-            }
-            return target;
+            return graphic != null && EventSystem.CoversScreen(graphic);
         }) ?? go;
     }
 

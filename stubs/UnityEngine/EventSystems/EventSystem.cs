@@ -110,19 +110,26 @@ namespace UnityEngine.EventSystems
             }
             foreach (UI.Graphic graphic in FindObjectsOfType<UI.Graphic>())
             {
-                Rect rect = graphic.rectTransform.rect;
-                bool target = graphic.isActiveAndEnabled && graphic.raycastTarget && rect.width >= Screen.width && rect.height >= Screen.height;
-                for (Transform t = graphic.transform; target && t != null; t = t.parent)
-                {
-                    CanvasGroup group = t.GetComponent<CanvasGroup>();
-                    target = group == null || !group.enabled || group.blocksRaycasts;
-                }
-                if (target)
+                if (CoversScreen(graphic))
                 {
                     return true;
                 }
             }
             return false;
+        }
+
+        // A graphic that holds the whole screen and takes its taps: active, taking raycasts, its rect the screen's size,
+        // under no canvas group that lets raycasts through. The host's click judges what is topmost by it too.
+        public static bool CoversScreen(UI.Graphic graphic)
+        {
+            Rect rect = graphic.rectTransform.rect;
+            bool target = graphic.isActiveAndEnabled && graphic.raycastTarget && rect.width >= Screen.width && rect.height >= Screen.height;
+            for (Transform t = graphic.transform; target && t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                target = group == null || !group.enabled || group.blocksRaycasts;
+            }
+            return target;
         }
 
         void OnEnable()
