@@ -670,11 +670,11 @@ public static class TownScene
         // anywhere) moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a button for each number
         // of bottles, with its price on it, and one that turns the offer down.
         lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
-        // His love juice counter sits in its frame (which pulses as a bottle is added) in the love juice panel, shown while he sells it.
-        lobby.loveJuiceAmountUI.transform.SetParent(Child<RectTransform>(lobby.loveJuiceUI.transform, "Love Juice Count"), false);
         lobby.tapToContinueButton.gameObject.AddComponent<Image>();
         ((RectTransform)lobby.tapToContinueButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         lobby.tapToContinueButton.gameObject.SetActive(false);
+        // His love juice counter sits in its frame (which pulses as a bottle is added) in the love juice panel, shown while he sells it.
+        lobby.loveJuiceAmountUI.transform.SetParent(Child<RectTransform>(lobby.loveJuiceUI.transform, "Love Juice Count"), false);
         // Its conversation's next button shows only for a line that waits for it, which the lobby's talk never has.
         lobby.conversationTools.nextButton.gameObject.SetActive(false);
         UIChoiceButton[] offers = { lobby.buyOne, lobby.buyTwo, lobby.buyThree, lobby.buyFour };
