@@ -9,14 +9,16 @@
 //   click <object name> [n]             a pointer click on the active object of that name (a Button's onClick, a
 //                                       map object's scene button), or on the n-th of them (0-based, hierarchy order);
 //                                       a full-screen panel drawn over it takes the tap instead
-//   tile <x> <y>                        a tap on the town map's tile at grid x,y, through the engine's input
-//   press <object name> [n] | <x> <y>   the pointer held down on that object (the n-th of that name) or at that screen
-//                                       position, through the engine's input and event system
+//   tile <x> <y>                        a tap on the town map's tile at grid x,y, through the engine's input; a
+//                                       full-screen panel drawn over the map takes the tap instead
+//   press <object name> [n] | <x> <y>   the pointer held down on that object (the n-th of that name), through the
+//                                       engine's input and event system (a full-screen panel drawn over it takes the
+//                                       press instead), or at that screen position, through the engine's input only
 //   drag <x> <y>                        the pointer (held or not) moved to that screen position, a step a frame
 //   release                             the held pointer let go
 //   call <Component>.<Method> [args]    the public handler a scene's button calls, on the active component
 //   type <object name> <text>           a player's typing into the active text field of that name
-//   wait <game seconds>                 runs the frame loop
+//   wait <game seconds>                 runs the frame loop (while the game's time is stopped, that many seconds)
 // Input is read after the first second of frames; with no input, the program runs DefaultSeconds of game time.
 using System;
 using System.Collections.Generic;
@@ -741,11 +743,14 @@ public static class Program
         }
     }
 
+    // Frames until that much game time passes; while the game's time is stopped (Time.timeScale 0, the pause menu), that
+    // many seconds of frames.
     public static void Wait(float gameSeconds)
     {
         float end = Time.time + gameSeconds;
+        float stoppedEnd = Time.unscaledTime + gameSeconds;
         int frames = (int)(gameSeconds / FrameTime) * 100 + 100;
-        while (Time.time < end && frames-- > 0)
+        while ((Time.timeScale > 0f ? Time.time < end : Time.unscaledTime < stoppedEnd) && frames-- > 0)
         {
             EngineHost.Step(FrameTime);
         }
@@ -856,13 +861,10 @@ public static class Program
             return;
         }
         // the tap goes to what the raycast finds topmost where the object shows
-        GameObject hit = Raycast(go);
-        GameObject taker = Handler<IPointerClickHandler>(hit);
-        if (hit != go && (taker == null || taker != Handler<IPointerClickHandler>(go)))
+        GameObject hit = Cover(go);
+        if (hit != null)
         {
-            Console.WriteLine(go.name + " is covered by " + hit.name);
-            Send<IPointerClickHandler>(hit, h => h.OnPointerClick(new PointerEventData(EventSystem.current)));
-            EngineHost.Step(FrameTime);
+            TapCover(go.name, hit);
             return;
         }
         PointerEventData data = new PointerEventData(EventSystem.current);
@@ -877,9 +879,26 @@ public static class Program
         EngineHost.Step(FrameTime);
     }
 
+    // The full-screen panel drawn over the object (with none, over the town map, which is drawn under all) that takes a
+    // tap there instead of it, or null.
+    static GameObject Cover(GameObject go)
+    {
+        GameObject hit = Raycast(go);
+        GameObject taker = Handler<IPointerClickHandler>(hit);
+        return hit != go && (taker == null || taker != Handler<IPointerClickHandler>(go)) ? hit : null;
+    }
+
+    // A tap on what a panel covers goes to the panel, and the host says so.
+    static void TapCover(string what, GameObject cover)
+    {
+        Console.WriteLine(what + " is covered by " + cover.name);
+        Send<IPointerClickHandler>(cover, h => h.OnPointerClick(new PointerEventData(EventSystem.current)));
+        EngineHost.Step(FrameTime);
+    }
+
     // A tap on the town map's tile at grid x,y: the pointer moves over the middle of the tile, where the town camera shows
     // it (the map's iso conversion, then the camera's projection), is pressed and let go, a frame each, as the engine's
-    // input reports them to the game.
+    // input reports them to the game; under a full-screen panel the map ignores it and the panel takes the tap.
     public static void Tile(string text)
     {
         string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -902,12 +921,17 @@ public static class Program
             Console.WriteLine("Tile " + x + "," + y + " is off the screen");
             return;
         }
+        GameObject cover = Cover(null);
         EngineHost.SetMousePosition(point);
         EngineHost.Step(FrameTime);
         EngineHost.SetMouseButton(0, true);
         EngineHost.Step(FrameTime);
         EngineHost.SetMouseButton(0, false);
         EngineHost.Step(FrameTime);
+        if (cover != null)
+        {
+            TapCover("Tile " + x + "," + y, cover);
+        }
     }
 
     // The pointer held down by press until release, as the event system keeps it: its event data, the object that took
@@ -921,7 +945,8 @@ public static class Program
 
     // The pointer pressed on an object (where the screen shows it) or at a screen position, and held: the engine's input
     // reports the button down and the event system hands the press to the first object up from the object that takes
-    // presses (or clicks); at a position, only the engine's input has it (as the town map reads it).
+    // presses (or clicks), or, under a full-screen panel, from the panel, as a click's tap; at a position, only the
+    // engine's input has it (as the town map reads it).
     public static void Press(string text)
     {
         if (s_Pointer != null)
@@ -939,6 +964,12 @@ public static class Program
             return;
         }
         Vector2 at = point ? new Vector2(x, y) : ScreenPoint(go);
+        GameObject cover = point ? null : Cover(go);
+        if (cover != null)
+        {
+            Console.WriteLine(go.name + " is covered by " + cover.name);
+            go = cover;
+        }
         EngineHost.SetMousePosition(at);
         EngineHost.SetMouseButton(0, true);
         s_Pointer = new PointerEventData(EventSystem.current) { position = at, pressPosition = at, pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = at } };

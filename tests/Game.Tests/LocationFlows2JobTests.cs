@@ -91,6 +91,11 @@ namespace Game.Tests
             {
                 machine.continueButton.onClick.Invoke();
             }
+            else if (Top.Instance.Kitty.backgroundButton.gameObject.activeInHierarchy)
+            {
+                // Kitty's message over the machine is tapped away first, as a player must.
+                Program.Run("click backgroundButton");
+            }
             else if (machine.lever.GetComponent<Collider>().enabled && machine.GetRemainingSpins() > 0)
             {
                 // After a spin the first reel's fruit is held; the lever, where the screen shows it, is pulled down.
