@@ -107,6 +107,11 @@ public static class MiniGamePrefabs
             lid.triggers[0].callback.AddListener(game.OnJarPressed);
             lid.triggers[1].callback.AddListener(game.OnJarReleased);
             TownScene.Wire(Child(go, "Jar Reset"), game.ResetButtonPressed);
+            // While a number's result shows and once the game ends, an image the screen's size over the whole game takes every
+            // tap.
+            game.inputCover.AddComponent<Image>();
+            ((RectTransform)game.inputCover.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            game.inputCover.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(JarOpener));
         // Hidden insects: for each difficulty a room of furniture (each piece covering its two resting spots, the
         // table with its decoration) and the insects (a collider, the animated sprite, a health bar); the backdrop,
@@ -187,6 +192,10 @@ public static class MiniGamePrefabs
                 game.jarTopAnimation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
             }
             game.cheatButtonPrefab.AddComponent<Button>();
+            // Once the jar is full, an image the screen's size over the whole game takes every tap.
+            game.inputCover.AddComponent<Image>();
+            ((RectTransform)game.inputCover.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            game.inputCover.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(SmoothieMaker));
         // The cups game: three cups in the cups' group (each a picture and a button that picks its cup), the intro's
         // button, the cheat button.
@@ -332,6 +341,12 @@ public static class MiniGamePrefabs
             Child(game.ratingBox, "Rating Yes", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.YesRatingPressed);
             Child(game.ratingBox, "Rating No", typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(game.NoRatingPressed);
             game.cheatButtonPrefab.AddComponent<Button>();
+            // Until the intro's tutorial is read and once the wires are done, an image the screen's size over the whole game
+            // takes every tap; the rating box (shown with it at the end) lies over it.
+            game.blockInput.AddComponent<Image>();
+            ((RectTransform)game.blockInput.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            game.blockInput.transform.SetAsLastSibling();
+            game.ratingBox.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(RotateNFix));
         // ID the type: the line-up, a figure for each of up to five characters, each a button that picks it.
         EngineHost.RegisterPrefab("ID The Type Game", go =>

@@ -342,9 +342,12 @@ public static class TownScene
         overview.salonButton.onClick.AddListener(overview.InviteToSalonButtonPressed);
         overview.inviteToOfficeText.transform.SetParent(overview.inviteToOfficeButton.transform, false);
         overview.inviteToSalonText.transform.SetParent(overview.salonButton.transform, false);
-        // The progression screen's fullscreen button (shown while kitty's intro message waits for a tap) reads on.
+        // The progression screen's fullscreen button (shown while kitty's intro message waits for a tap) reads on: an image the
+        // screen's size that takes a tap anywhere.
         ProgressionScreen progression = root.GetComponentInChildren<ProgressionScreen>(true);
         progression.fullscreenButton.onClick.AddListener(progression.FullscreenButtonPressed);
+        progression.fullscreenButton.gameObject.AddComponent<Image>();
+        ((RectTransform)progression.fullscreenButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         // Its weekly missions panel holds the week's list of three missions.
         progression.weeklyMissionsList.transform.SetParent(progression.weeklyMissionsParentRT, false);
         progression.weeklyMissionsList.items = Program.Items<UIWeeklyMissionsItem>(progression.weeklyMissionsList, "Mission", 3, null);
