@@ -82,6 +82,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnAbandonedBuildingMadeAPlacePaysItsRentAtMidnight()
+        {
+            GameState state = GameWorld.GameState;
+            state.AddCoins(1000, false);
+            Program.Run("call UIGameClock.KittyShopButtonPressed");
+            Program.Run("call ShopScreen.UtilitiesButtonPressed");
+            Program.Run("call UtilitiesShop.ExpandMapButtonPressed");
+            Program.Run("call ItemPopUp.BuyButtonPressed");
+            for (int second = 0; second < 30 && town.CurrentScreenFlow == KittyvilleSceneFlow.ExpandMap; second++)
+            {
+                Program.Wait(1f);
+            }
+
+            // Convert to a place and the confirm build the abandoned mansion; the clock's skip runs through the night.
+            Tap(ObstacleAt(o => o.isBuilding && state.map.IsPositionInBounds(o.GetComponent<IsoTools.IsoObject>().tilePositionXY)));
+            Program.Run("click convertToPOIButton");
+            town.abandonedBuildingScreen.confirmBuildButton.onClick.Invoke();
+            Program.Wait(2f);
+            Building mansion = Assert.Single(state.map.buildings.ToList(), b => b.spreadsheetKey == LocationHelper.abandonedMansion);
+            DateTime start = GameWorld.GameTime.CurrentDateTime;
+            Program.Run("call UIGameClock.SkipTimeButtonPressed");
+            Program.Wait(15f);
+            Program.Run("call UIGameClock.SkipTimeButtonPressed");
+            Program.Wait(15f);
+
+            Assert.Equal(start.Date.AddDays(1), GameWorld.GameTime.CurrentDateTime.Date);
+            RentalIncome rent = state.gameSimulation.lastRentalIncome;
+            Assert.NotNull(rent);
+            Assert.Contains(rent.incomes, income => income.buildingKey == mansion.townKey && income.GetRent() > 0);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void TheGiftShopIsBoughtAndAGiftSoldInIt()
         {
             GameState state = GameWorld.GameState;
