@@ -83,11 +83,13 @@ public static class TownScene
         UILocationPopup popup = root.GetComponentInChildren<KittyvilleMapOverlay>(true).uiLocationPopup;
         SetField(popup, "characterEntryPrefab", EngineHost.CreatePrefab("Location Popup Character", typeof(RectTransform), typeof(UILocationPopupCharacter)));
         SetField(popup, "sharedActivityPrefab", EngineHost.CreatePrefab("Location Popup Shared Activity", typeof(RectTransform), typeof(UILocationPopupSharedActivity)));
-        // Each resident's entry in them is a button that opens that resident (UILocationPopupCharacter.Pressed).
+        // Each resident's entry in them is a button that opens that resident (UILocationPopupCharacter.Pressed); its
+        // alert's "!" is in the alert, which ShowResolveProblemAlert shows or hides.
         UILocationPopupSharedActivity shared = Field<GameObject>(popup, "sharedActivityPrefab").GetComponent<UILocationPopupSharedActivity>();
         foreach (UILocationPopupCharacter resident in new[] { Field<GameObject>(popup, "characterEntryPrefab").GetComponent<UILocationPopupCharacter>(), shared.characterPopup1, shared.characterPopup2 })
         {
             resident.gameObject.AddComponent<Button>().onClick.AddListener(resident.Pressed);
+            resident.alertExclamationImage.transform.SetParent(resident.alertImage.transform, false);
         }
         Program.MoodFaces(Field<GameObject>(popup, "characterEntryPrefab"), shared.gameObject);
         // Its buttons: move the couple or the place, upgrade, kick, info, demolish, and the empty house's applicants.
@@ -252,7 +254,9 @@ public static class TownScene
         Wire(abandoned.convertToPOIButton.gameObject, abandoned.ConvertToPOIButtonPressed);
         Wire(abandoned.convertToHouseButton.gameObject, abandoned.ConvertToHouseButtonPressed);
         Wire(Child<Image>(abandoned.content.transform, "Cancel Abandoned Button").gameObject, abandoned.CancelButtonClicked);
-        // The demolish screen's confirm and cancel.
+        // The demolish screen's cost and refund, each in its panel (shown or hidden), and its confirm and cancel.
+        town.demolishBuildingScreen.demolishCostText.transform.SetParent(town.demolishBuildingScreen.demolishCostParentGO.transform, false);
+        town.demolishBuildingScreen.coinRefundText.transform.SetParent(town.demolishBuildingScreen.coinRefundParentGO.transform, false);
         Wire(Child<Image>(town.demolishBuildingScreen, "Confirm Demolish").gameObject, town.demolishBuildingScreen.ConfirmButtonClicked);
         Wire(Child<Image>(town.demolishBuildingScreen, "Cancel Demolish").gameObject, town.demolishBuildingScreen.CancelButtonClicked);
         // The question box's confirm and cancel (a house's upgrade: "Upgrade", "Cancel").
