@@ -82,6 +82,16 @@ public static class MiniGamePrefabs
             game.buttonTilePrefab = tile;
             game.cheatButton.AddComponent<Button>().onClick.AddListener(game.CheatButtonPressed);
             LocationScenes.Clips(Child(go, "Show", typeof(AnimationPlayer)).GetComponent<AnimationPlayer>(), "Treasure Hunt Show");
+            // The game draws on a canvas of its own through the location's camera (which the controller points it at), under
+            // the conversation, whose next button reads the partner's clues on between the rounds.
+            Canvas canvas = go.AddComponent<Canvas>();
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            canvas.sortingOrder = -1;
+            // Until a round starts (while the partner gives a clue) and once the itch is scratched, an image the screen's size
+            // over the whole game takes every tap.
+            game.blockInput.AddComponent<Image>();
+            ((RectTransform)game.blockInput.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            game.blockInput.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(TreasureHunt));
         // The jar opener: the jar's show clip, a light for each of up to five numbers (its slot, its glow, its result),
         // the sound window's cover, the cheat button, the reset button (back to the first number).

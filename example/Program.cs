@@ -1067,16 +1067,29 @@ public static class Program
     }
 
     // What the engine's raycast finds topmost where the screen shows an object: the last raycast target drawn after it
-    // (later in the hierarchy) that covers it, or the object itself. The scene files' layout isn't here, so a graphic
-    // covers another only where its rect holds the whole screen (a full-screen panel).
+    // (on a root canvas of a higher sorting order, or of the same and later in the hierarchy) that covers it, or the
+    // object itself. The scene files' layout isn't here, so a graphic covers another only where its rect holds the whole
+    // screen (a full-screen panel).
     static GameObject Raycast(GameObject go)
     {
-        List<GameObject> drawn = Hierarchy().ToList();
+        List<GameObject> drawn = Hierarchy().OrderBy(SortingOrder).ToList();
         return drawn.Skip(drawn.IndexOf(go) + 1).LastOrDefault(o =>
         {
             Graphic graphic = o.GetComponent<Graphic>();
             return graphic != null && EventSystem.CoversScreen(graphic);
         }) ?? go;
+    }
+
+    // The sorting order of the root canvas (the outermost) that an object is drawn on, 0 on none; canvases draw by it.
+    static int SortingOrder(GameObject go)
+    {
+        int order = 0;
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            Canvas canvas = t.GetComponent<Canvas>();
+            order = canvas != null ? canvas.sortingOrder : order;
+        }
+        return order;
     }
 
     // The first object from this one up that has an enabled handler of that kind.

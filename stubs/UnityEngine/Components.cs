@@ -163,6 +163,7 @@ namespace UnityEngine
     {
         public Camera worldCamera { get; set; }
         public RenderMode renderMode { get; set; }
+        public int sortingOrder { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour
