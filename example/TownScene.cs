@@ -788,9 +788,10 @@ public static class TownScene
         {
             front.transform.SetParent(shop.frontpageRT, false);
         }
-        // The front page and the header are the shop's web page, which the gift shop hides.
+        // The front page, the header and the back button are the shop's web page, which the gift shop hides (it has its own back).
         shop.frontpageRT.SetParent(shop.webpageRT, false);
         shop.shopHeaderText.transform.SetParent(shop.webpageRT, false);
+        shop.backButton.transform.SetParent(shop.webpageRT, false);
         shop.houseShopButton.onClick.AddListener(shop.BuildHousePressed);
         shop.buildLocationButton.onClick.AddListener(shop.BuildPlaceOfInterestPressed);
         shop.giftShopButton.onClick.AddListener(shop.GiftShopButtonPressed);
