@@ -116,6 +116,7 @@ public class ShopScreen : KittyvilleScreenBase
 	}
 	public void SetupForBuildingShop()
 	{
+		Show();
 		SceneToolbox.SetActive(buildingPopUp.gameObject, false);
 		SceneToolbox.SetActive(stereotypeShop.gameObject, false);
 		stereotypeSubpage.Hide();
