@@ -84,12 +84,18 @@ public static class TownScene
         SetField(popup, "characterEntryPrefab", EngineHost.CreatePrefab("Location Popup Character", typeof(RectTransform), typeof(UILocationPopupCharacter)));
         SetField(popup, "sharedActivityPrefab", EngineHost.CreatePrefab("Location Popup Shared Activity", typeof(RectTransform), typeof(UILocationPopupSharedActivity)));
         // Each resident's entry in them is a button that opens that resident (UILocationPopupCharacter.Pressed); its
-        // alert's "!" is in the alert, which ShowResolveProblemAlert shows or hides.
+        // alert's "!" is in the alert, which ShowResolveProblemAlert shows or hides and tints (minor yellow, major red), and
+        // its backing is white at home, grey away.
         UILocationPopupSharedActivity shared = Field<GameObject>(popup, "sharedActivityPrefab").GetComponent<UILocationPopupSharedActivity>();
         foreach (UILocationPopupCharacter resident in new[] { Field<GameObject>(popup, "characterEntryPrefab").GetComponent<UILocationPopupCharacter>(), shared.characterPopup1, shared.characterPopup2 })
         {
             resident.gameObject.AddComponent<Button>().onClick.AddListener(resident.Pressed);
             resident.alertExclamationImage.transform.SetParent(resident.alertImage.transform, false);
+            resident.minorAlertColor = Color.yellow;
+            resident.majorAlertColor = Color.red;
+            resident.majorAlertBackingColor = Color.red;
+            resident.atLocationColor = Color.white;
+            resident.awayFromLocationColor = Color.grey;
         }
         Program.MoodFaces(Field<GameObject>(popup, "characterEntryPrefab"), shared.gameObject);
         // Its buttons: move the couple or the place, upgrade, kick, info, demolish, and the empty house's applicants.
