@@ -553,7 +553,8 @@ public static class TownScene
         strikes.strikes = Enumerable.Range(1, 3).Select(i => Under<Image>(strikes, "Strike " + i)).ToArray();
     }
 
-    // Kitty Towers' lobby (the town's, the office's): three client slots, each a button that chooses its client, with the
+    // Kitty Towers' lobby (the town's, the office's): three client slots in its UI (hidden with it while the player info, the
+    // avatar info, the friends leaderboard or the black book shows), each a button that chooses its client, with the
     // spot its speech bubble takes; its one speech bubble, which its conversation speaks through; the character that
     // stands in a slot (a character's rig, its animator and animation); the new-village button in its own panel, shown
     // or hidden, which opens kitty's question, and her pop-up's buttons that start a new town or keep this one; the
@@ -564,7 +565,7 @@ public static class TownScene
         for (int i = 0; i < lobby.clientGameObjects.Length; i++)
         {
             int client = i;
-            Button slot = Child<Button>(lobby, "Client " + (i + 1));
+            Button slot = Child<Button>(lobby.lobbyUI.transform, "Client " + (i + 1));
             slot.gameObject.AddComponent<Image>();
             slot.onClick.AddListener(() => lobby.ClientChosen(client));
             new GameObject("Speech Bubble Position").transform.SetParent(slot.transform, false);
