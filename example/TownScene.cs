@@ -580,10 +580,11 @@ public static class TownScene
         lobby.newVillageButton.onClick.AddListener(lobby.NewVillageKittyMessage);
         Wire(Child<Image>(lobby.newVillagePopupRT, "Start New Village").gameObject, lobby.StartNewVillage);
         Wire(Child<Image>(lobby.newVillagePopupRT, "Cancel New Village").gameObject, lobby.CancelNewVillage);
-        // Its own buttons and name badge sit in its UI, which it hides while the player info, the avatar info or the friends
-        // leaderboard shows; its deselect button lets the chosen client go.
+        // Its own buttons, name badge, chosen client's speech bubble and office button sit in its UI, which it hides while the
+        // player info, the avatar info or the friends leaderboard shows (the black book hides it too); its deselect button
+        // lets the chosen client go.
         lobby.deselectClientButton.onClick.AddListener(() => lobby.ClientChosen(-1));
-        foreach (Component part in new Component[] { lobby.backButton.transform, lobby.playerInfoButton.transform, lobby.blackBookButton, lobby.friendsLeaderboardButton, lobby.newVillageButton.transform.parent, lobby.nameBadgeParent, lobby.deselectClientButton })
+        foreach (Component part in new Component[] { lobby.backButton.transform, lobby.playerInfoButton.transform, lobby.blackBookButton, lobby.friendsLeaderboardButton, lobby.newVillageButton.transform.parent, lobby.nameBadgeParent, lobby.deselectClientButton, lobby.speechBubble, lobby.toHotseatButton.transform })
         {
             part.transform.SetParent(lobby.lobbyUI.transform, false);
         }
