@@ -947,9 +947,13 @@ public static class TownScene
         KittyvilleGrassOverlay shade = EngineHost.CreateSceneObject("Grass Overlay", typeof(MeshFilter), typeof(KittyvilleGrassOverlay)).GetComponent<KittyvilleGrassOverlay>();
         shade.transform.SetParent(ground.transform, false);
         shade.isoWorld = town.isoWorld;
+        // Each obstacle's collider (which its scene button's taps hit) is its footprint's diamond from its corner, as a
+        // building's: a tile for a rock, a tree or a bush, two by two for the abandoned building.
         ground.obstaclePrefabs = new[] { "Rock", "Tree", "Bush", "Abandoned Building" }.Select(name =>
         {
-            GameObject obstacle = EngineHost.CreatePrefab(name, typeof(IsoTools.IsoObject), typeof(SceneButton), typeof(KittyvilleObstacle));
+            GameObject obstacle = EngineHost.CreatePrefab(name, typeof(IsoTools.IsoObject), typeof(PolygonCollider2D), typeof(SceneButton), typeof(KittyvilleObstacle));
+            float size = name == "Abandoned Building" ? 2f : 1f;
+            obstacle.GetComponent<PolygonCollider2D>().points = new[] { Vector2.zero, new Vector2(0.5f, 0.25f) * size, new Vector2(0f, 0.5f) * size, new Vector2(-0.5f, 0.25f) * size };
             GameObject art = new GameObject("Art", typeof(SpriteRenderer));
             art.GetComponent<SpriteRenderer>().sprite = new Sprite { name = name };
             art.transform.SetParent(obstacle.transform, false);
