@@ -39,8 +39,7 @@ public static class MiniGamePrefabs
             }
             game.fullscreenButton.onClick.AddListener(game.IntroButtonPressed);
             // While the pipes move, an image the screen's size over the whole game takes every tap.
-            game.blockInput.AddComponent<Image>();
-            ((RectTransform)game.blockInput.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            Program.ScreenCover(game.blockInput);
             game.blockInput.transform.SetAsLastSibling();
             // The intro's button (shown with the blocker, it starts the pipes) lies over it.
             game.fullscreenButton.transform.SetAsLastSibling();
@@ -89,8 +88,7 @@ public static class MiniGamePrefabs
             canvas.sortingOrder = -1;
             // Until a round starts (while the partner gives a clue) and once the itch is scratched, an image the screen's size
             // over the whole game takes every tap.
-            game.blockInput.AddComponent<Image>();
-            ((RectTransform)game.blockInput.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            Program.ScreenCover(game.blockInput);
             game.blockInput.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(TreasureHunt));
         // The jar opener: the jar's show clip, a light for each of up to five numbers (its slot, its glow, its result),
@@ -119,8 +117,7 @@ public static class MiniGamePrefabs
             TownScene.Wire(Child(go, "Jar Reset"), game.ResetButtonPressed);
             // While a number's result shows and once the game ends, an image the screen's size over the whole game takes every
             // tap.
-            game.inputCover.AddComponent<Image>();
-            ((RectTransform)game.inputCover.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            Program.ScreenCover(game.inputCover);
             game.inputCover.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(JarOpener));
         // Hidden insects: for each difficulty a room of furniture (each piece covering its two resting spots, the
@@ -203,8 +200,7 @@ public static class MiniGamePrefabs
             }
             game.cheatButtonPrefab.AddComponent<Button>();
             // Once the jar is full, an image the screen's size over the whole game takes every tap.
-            game.inputCover.AddComponent<Image>();
-            ((RectTransform)game.inputCover.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            Program.ScreenCover(game.inputCover);
             game.inputCover.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(SmoothieMaker));
         // The cups game: three cups in the cups' group (each a picture and a button that picks its cup), the intro's
@@ -353,8 +349,7 @@ public static class MiniGamePrefabs
             game.cheatButtonPrefab.AddComponent<Button>();
             // Until the intro's tutorial is read and once the wires are done, an image the screen's size over the whole game
             // takes every tap; the rating box (shown with it at the end) lies over it.
-            game.blockInput.AddComponent<Image>();
-            ((RectTransform)game.blockInput.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            Program.ScreenCover(game.blockInput);
             game.blockInput.transform.SetAsLastSibling();
             game.ratingBox.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(RotateNFix));

@@ -163,8 +163,7 @@ public static class Program
             TownScene.Wire(Child(pause.pauseScreen, "Tip Category Up"), pause.ChangeTipCategoryUp);
             TownScene.Wire(Child(pause.pauseScreen, "Tip Category Down"), pause.ChangeTipCategoryDown);
             // While the pause menu shows, it is an image the screen's size under its own screens that takes every tap.
-            pause.gameObject.AddComponent<Image>();
-            ((RectTransform)pause.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            ScreenCover(pause.gameObject);
             // A tap anywhere behind kitty's message (its background button, an image the screen's size shown while the message
             // waits for one) reads on.
             top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
@@ -403,8 +402,7 @@ public static class Program
                 item.GetComponent<Button>().onClick.AddListener(item.Pressed);
             }
             // While a bought website's unlock runs, an image the screen's size over the shop takes every tap.
-            websites.inputCover.AddComponent<Image>();
-            ((RectTransform)websites.inputCover.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            ScreenCover(websites.inputCover);
             websites.inputCover.transform.SetAsLastSibling();
             // Its back button is the shop screen's (hidden while a website must be chosen, and once confirm replaces it).
             ShopScreen shop = websites.GetComponentInParent<ShopScreen>();
@@ -652,6 +650,13 @@ public static class Program
     // A part's own picture, under it (the filler gives a picture field the scene's one picture when there is only one, so
     // kitty's faces had the loading screen's relationship picture).
     public static UIImage Own(UIImage image, Component part, string name) => image.transform.parent == part.transform ? image : Items<UIImage>(part, name, 1, null)[0];
+
+    // A part made a full-screen cover: an image the screen's size, which takes every tap where it shows.
+    public static void ScreenCover(GameObject cover)
+    {
+        cover.AddComponent<Image>();
+        ((RectTransform)cover.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+    }
 
     // Kitty's face (a message's, the quiz's): a picture of its own, showing her faces by name (five of each mood, her silly
     // one, none).

@@ -319,8 +319,7 @@ public static class TownScene
         clock.fullscreenFastForwardStopButton.gameObject.SetActive(false);
         tutorials.tutorialController.tutorialButton.onClick.AddListener(tutorials.tutorialController.TutorialButtonPressed);
         // While a tutorial shows, its overlay is an image the screen's size over the town's screens that takes every tap but its button's.
-        tutorials.tutorialController.gameObject.AddComponent<Image>();
-        ((RectTransform)tutorials.tutorialController.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+        Program.ScreenCover(tutorials.tutorialController.gameObject);
         // The buttons that its invite tutorials highlight are kitty's directory entry and the two invite buttons (the private
         // messages' and the profile's, each holding its label), each inviting the client to the office; the messages' results
         // button (shown in place of the invite while a resident's unanswered level change holds the clock) shows its result.
@@ -356,8 +355,7 @@ public static class TownScene
         // screen's size that takes a tap anywhere.
         ProgressionScreen progression = root.GetComponentInChildren<ProgressionScreen>(true);
         progression.fullscreenButton.onClick.AddListener(progression.FullscreenButtonPressed);
-        progression.fullscreenButton.gameObject.AddComponent<Image>();
-        ((RectTransform)progression.fullscreenButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+        Program.ScreenCover(progression.fullscreenButton.gameObject);
         // Its weekly missions panel holds the week's list of three missions.
         progression.weeklyMissionsList.transform.SetParent(progression.weeklyMissionsParentRT, false);
         progression.weeklyMissionsList.items = Program.Items<UIWeeklyMissionsItem>(progression.weeklyMissionsList, "Mission", 3, null);
@@ -411,8 +409,7 @@ public static class TownScene
         Field<Transform>(feed, "clockMessageRegion").GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 80f);
         // The time skip's overlay hides the whole town: its button is an image the screen's size, drawn over the town's
         // other UI.
-        clock.timeSkipOverlay.mainButton.gameObject.AddComponent<Image>();
-        ((RectTransform)clock.timeSkipOverlay.mainButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+        Program.ScreenCover(clock.timeSkipOverlay.mainButton.gameObject);
         clock.timeSkipOverlay.transform.SetParent(town.uiKittyvilleOverlay.transform, false);
         // The residents' moods on the town's profile pictures and activities; the profile's case file's pictures.
         Program.MoodFaces(root);
@@ -685,8 +682,7 @@ public static class TownScene
         // anywhere) moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a button for each number
         // of bottles, with its price on it, and one that turns the offer down.
         lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
-        lobby.tapToContinueButton.gameObject.AddComponent<Image>();
-        ((RectTransform)lobby.tapToContinueButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+        Program.ScreenCover(lobby.tapToContinueButton.gameObject);
         lobby.tapToContinueButton.gameObject.SetActive(false);
         // His love juice counter sits in its frame (which pulses as a bottle is added) in the love juice panel, shown while he sells it.
         lobby.loveJuiceAmountUI.transform.SetParent(Child<RectTransform>(lobby.loveJuiceUI.transform, "Love Juice Count"), false);
@@ -952,8 +948,8 @@ public static class TownScene
         ground.obstaclePrefabs = new[] { "Rock", "Tree", "Bush", "Abandoned Building" }.Select(name =>
         {
             GameObject obstacle = EngineHost.CreatePrefab(name, typeof(IsoTools.IsoObject), typeof(PolygonCollider2D), typeof(SceneButton), typeof(KittyvilleObstacle));
-            float size = name == "Abandoned Building" ? 2f : 1f;
-            obstacle.GetComponent<PolygonCollider2D>().points = new[] { Vector2.zero, new Vector2(0.5f, 0.25f) * size, new Vector2(0f, 0.5f) * size, new Vector2(-0.5f, 0.25f) * size };
+            int size = name == "Abandoned Building" ? 2 : 1;
+            obstacle.GetComponent<PolygonCollider2D>().points = Diamond(size, size);
             GameObject art = new GameObject("Art", typeof(SpriteRenderer));
             art.GetComponent<SpriteRenderer>().sprite = new Sprite { name = name };
             art.transform.SetParent(obstacle.transform, false);
@@ -1038,7 +1034,7 @@ public static class TownScene
     // A building's views' size on the map, from its houses/places row: the south-west and north-east views stand on its
     // width and height, the south-east and north-west views (its front on the other side) on them turned a quarter. Each
     // view's collider (the building's polygon, which its scene button's taps hit) is its footprint's diamond from the
-    // building's corner, where the map puts it: a tile is 0.5 wide and 0.25 high on the screen (the town's iso world).
+    // building's corner, where the map puts it.
     public static void Footprint(KittyvilleBuilding building, string key)
     {
         SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable(key.StartsWith("#house") ? "houses" : "places");
@@ -1048,9 +1044,15 @@ public static class TownScene
             bool turned = view == building.facingSE || view == building.facingNW;
             view.sizeX = view.footprintX = turned ? height : width;
             view.sizeY = view.footprintY = turned ? width : height;
-            Vector2 alongX = new Vector2(0.5f, 0.25f) * view.footprintX, alongY = new Vector2(-0.5f, 0.25f) * view.footprintY;
-            view.colliderPoints = new[] { Vector2.zero, alongX, alongX + alongY, alongY };
+            view.colliderPoints = Diamond(view.footprintX, view.footprintY);
         }
+    }
+
+    // A footprint's diamond on the map from its corner: a tile is 0.5 wide and 0.25 high on the screen (the town's iso world).
+    static Vector2[] Diamond(int width, int height)
+    {
+        Vector2 alongX = new Vector2(0.5f, 0.25f) * width, alongY = new Vector2(-0.5f, 0.25f) * height;
+        return new[] { Vector2.zero, alongX, alongX + alongY, alongY };
     }
 
     // A part of a screen that is a button (an image that takes taps) running a handler.
