@@ -197,9 +197,10 @@ public static class TownScene
         {
             SchedulePage(page);
         }
+        // The town's picker (the booking screen's) has the screen's back (scheduleBackButtonGO) and no cancel of its own.
         foreach (UIScheduleDatePicker picker in root.GetComponentsInChildren<UIScheduleDatePicker>(true))
         {
-            DatePicker(picker);
+            DatePicker(picker, false);
         }
         // The booking screen's job header (shown for a job interview) holds the job's three stars.
         town.scheduleEventScreen.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform, "Job Star " + star)).ToArray();
@@ -1068,8 +1069,9 @@ public static class TownScene
     // A date picker's confirmation panel and other character's header are its children (the filler gives a RectTransform
     // field the owner's own, as the picker takes its own with GetComponent); the panel, shown once an hour is chosen,
     // holds that hour's date and description, the buttons that confirm it or choose again, and the picker a button that
-    // cancels. Its content, hidden while the panel asks, is its schedule page (the day buttons and the slots).
-    public static void DatePicker(UIScheduleDatePicker picker)
+    // cancels (unless its screen has a back of its own). Its content, hidden while the panel asks, is its schedule page (the
+    // day buttons and the slots).
+    public static void DatePicker(UIScheduleDatePicker picker, bool cancelButton = true)
     {
         picker.content = picker.uiSchedulePage.gameObject;
         picker.confirmDateRT = Child<Image>(picker, "Confirm Date").rectTransform;
@@ -1078,7 +1080,10 @@ public static class TownScene
         picker.dateDescriptionText.transform.SetParent(picker.confirmDateRT, false);
         Wire(Child<Image>(picker.confirmDateRT, "Confirm Date Button").gameObject, picker.ConfirmDate);
         Wire(Child<Image>(picker.confirmDateRT, "Cancel Date Button").gameObject, picker.CancelDate);
-        Wire(Child<Image>(picker, "Cancel Button").gameObject, picker.CancelPressed);
+        if (cancelButton)
+        {
+            Wire(Child<Image>(picker, "Cancel Button").gameObject, picker.CancelPressed);
+        }
     }
 
     // A character's figure (its rig, animator and animation) under a parent.
