@@ -167,7 +167,7 @@ public static class Program
             // A tap anywhere behind kitty's message (its background button, an image the screen's size shown while the message
             // waits for one) reads on.
             top.kittyMessage.backgroundButton.onClick.AddListener(top.kittyMessage.ContinueButtonPressed);
-            ((RectTransform)top.kittyMessage.backgroundButton.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            Stretch(top.kittyMessage.backgroundButton.transform);
             TitleSceneRoot title = EngineHost.CreateSceneObject<TitleSceneRoot>("Title Scene Root");
             AddVocalTools(title);
             // The landing page is one button: a tap anywhere on it ("Click to continue") starts the title screen.
@@ -655,7 +655,20 @@ public static class Program
     public static void ScreenCover(GameObject cover)
     {
         cover.AddComponent<Image>();
-        ((RectTransform)cover.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+        Stretch(cover.transform);
+    }
+
+    // A part the screen's size whatever size the player picks, as the engine's full-screen panels stretch with their canvas:
+    // it and the UI parts it lies in (a mini-game, kitty's message) are anchored at their parent's corners, up to the canvas
+    // or root they hang from, which measures the screen as it is now.
+    public static void Stretch(Transform part)
+    {
+        for (RectTransform rect = part as RectTransform; rect != null; rect = rect.parent as RectTransform)
+        {
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
+        }
     }
 
     // Kitty's face (a message's, the quiz's): a picture of its own, showing her faces by name (five of each mood, her silly
