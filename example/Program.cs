@@ -401,7 +401,9 @@ public static class Program
                 item.name = "Website " + item.stereoType;
                 item.GetComponent<Button>().onClick.AddListener(item.Pressed);
             }
-            // While a bought website's unlock runs, an image the screen's size over the shop takes every tap.
+            // The buy screen shows over the websites; while a bought website's unlock runs, an image the screen's size over the shop
+            // (and over the buy screen as it shrinks away) takes every tap.
+            websites.buyScreen.transform.SetAsLastSibling();
             ScreenCover(websites.inputCover);
             websites.inputCover.transform.SetAsLastSibling();
             // Its back button is the shop screen's (hidden while a website must be chosen, and once confirm replaces it).
@@ -427,6 +429,8 @@ public static class Program
             {
                 part.transform.SetParent(websites.buyScreen.transform, false);
             }
+            // Its background is the screen's dark backdrop, the screen's size: it takes every tap until the buy screen hides.
+            Stretch(websites.buyBackground.transform);
             foreach (Component part in new Component[] { websites.buyTypeIcon, websites.buyTypeText, websites.buyCompatibility })
             {
                 part.transform.SetParent(websites.buyBubble.transform, false);
