@@ -41,7 +41,8 @@ public static class MiniGamePrefabs
             // While the pipes move, an image the screen's size over the whole game takes every tap.
             Program.ScreenCover(game.blockInput);
             game.blockInput.transform.SetAsLastSibling();
-            // The intro's button (shown with the blocker, it starts the pipes) lies over it.
+            // The intro's button (shown with the blocker), an image the screen's size over it: a tap anywhere starts the pipes.
+            Program.ScreenCover(game.fullscreenButton.gameObject);
             game.fullscreenButton.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(PipeProblems));
         // The phone lock: the phone's show clip, its four signal bars, four digit boxes each with its digit.
