@@ -793,6 +793,9 @@ public static class TownScene
         {
             front.transform.SetParent(shop.frontpageRT, false);
         }
+        // The houses' and the gift shop's lock pictures (shown while their buttons are locked) are on their buttons.
+        shop.houseShopLockedImage.transform.SetParent(shop.houseShopButton.transform, false);
+        shop.giftShopLockedImage.transform.SetParent(shop.giftShopButton.transform, false);
         // The front page, the header and the back button are the shop's web page, which the gift shop hides (it has its own back).
         shop.frontpageRT.SetParent(shop.webpageRT, false);
         shop.shopHeaderText.transform.SetParent(shop.webpageRT, false);
