@@ -285,7 +285,7 @@ public static class MiniGamePrefabs
             CustomerFeedbackEnvelope envelope = game.envelopePrefab;
             envelope.name = "Envelope";
             envelope.gameObject.AddComponent<Image>();
-            envelope.gameObject.AddComponent<Button>().onClick.AddListener(envelope.Selected);
+            envelope.GetComponent<Button>().onClick.AddListener(envelope.Selected);
             envelope.envelopeFrontImage.gameObject.AddComponent<UISpritePivot>();
             envelope.envelopeFrontImage.collection.sprites = Sprites("open_envelope_top", "closed_envelope");
             envelope.emoticonImage.collection.sprites = Sprites("happy_1", "angry_1");
