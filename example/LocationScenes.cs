@@ -598,6 +598,9 @@ public static class LocationScenes
                 Program.Icons(Enumerable.Range(1, 4).Select(paper => "paper0" + paper), card.GetComponent<WeddingVowsGameItem>().paperImage);
                 return card.GetComponent<WeddingVowsGameItem>();
             }).ToArray();
+            // That button's image is the screen's size, over the cards: a tap anywhere turns them over.
+            Program.Stretch(game.fullscreenButton.transform);
+            game.fullscreenButton.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(WeddingVowsGame));
         EngineHost.RegisterPrefab("Dreams Game", DreamsGamePrefab, typeof(RectTransform), typeof(DreamsGame));
         EngineHost.RegisterPrefab("Gift Reveal", GiftRevealPrefab, typeof(GiftReveal));

@@ -219,6 +219,9 @@ public static class MiniGamePrefabs
                 game.cupsRTArray[i].GetComponent<Button>().onClick.AddListener(cupPressed[i]);
             }
             game.fullscreenButton.onClick.AddListener(game.IntroButtonPressed);
+            // The intro's button (its image the screen's size, over the cups): a tap anywhere starts the game.
+            Program.Stretch(game.fullscreenButton.transform);
+            game.fullscreenButton.transform.SetAsLastSibling();
             game.cheatButtonPrefab.AddComponent<Button>();
         }, typeof(RectTransform), typeof(ShellGame));
         // Hypnotherapy (mastermind): six symbols to pick from, three places for the current guess and three for the
