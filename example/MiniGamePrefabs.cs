@@ -42,7 +42,7 @@ public static class MiniGamePrefabs
             Program.ScreenCover(game.blockInput);
             game.blockInput.transform.SetAsLastSibling();
             // The intro's button (shown with the blocker), an image the screen's size over it: a tap anywhere starts the pipes.
-            Program.ScreenCover(game.fullscreenButton.gameObject);
+            Program.Stretch(game.fullscreenButton.transform);
             game.fullscreenButton.transform.SetAsLastSibling();
         }, typeof(RectTransform), typeof(PipeProblems));
         // The phone lock: the phone's show clip, its four signal bars, four digit boxes each with its digit.

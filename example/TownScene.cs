@@ -356,7 +356,7 @@ public static class TownScene
         // screen's size that takes a tap anywhere.
         ProgressionScreen progression = root.GetComponentInChildren<ProgressionScreen>(true);
         progression.fullscreenButton.onClick.AddListener(progression.FullscreenButtonPressed);
-        Program.ScreenCover(progression.fullscreenButton.gameObject);
+        Program.Stretch(progression.fullscreenButton.transform);
         // Its weekly missions panel holds the week's list of three missions.
         progression.weeklyMissionsList.transform.SetParent(progression.weeklyMissionsParentRT, false);
         progression.weeklyMissionsList.items = Program.Items<UIWeeklyMissionsItem>(progression.weeklyMissionsList, "Mission", 3, null);
@@ -410,7 +410,7 @@ public static class TownScene
         Field<Transform>(feed, "clockMessageRegion").GetComponent<RectTransform>().sizeDelta = new Vector2(320f, 80f);
         // The time skip's overlay hides the whole town: its button is an image the screen's size, drawn over the town's
         // other UI.
-        Program.ScreenCover(clock.timeSkipOverlay.mainButton.gameObject);
+        Program.Stretch(clock.timeSkipOverlay.mainButton.transform);
         clock.timeSkipOverlay.transform.SetParent(town.uiKittyvilleOverlay.transform, false);
         // The residents' moods on the town's profile pictures and activities; the profile's case file's pictures.
         Program.MoodFaces(root);
@@ -683,7 +683,7 @@ public static class TownScene
         // anywhere) moves the salesman's talk on; his offer's bubble (hidden until he makes it) holds a button for each number
         // of bottles, with its price on it, and one that turns the offer down.
         lobby.tapToContinueButton.onClick.AddListener(lobby.TapToContinueButtonPressed);
-        Program.ScreenCover(lobby.tapToContinueButton.gameObject);
+        Program.Stretch(lobby.tapToContinueButton.transform);
         lobby.tapToContinueButton.gameObject.SetActive(false);
         // His love juice counter sits in its frame (which pulses as a bottle is added) in the love juice panel, shown while he sells it.
         lobby.loveJuiceAmountUI.transform.SetParent(Child<RectTransform>(lobby.loveJuiceUI.transform, "Love Juice Count"), false);
