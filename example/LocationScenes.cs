@@ -210,6 +210,7 @@ public static class LocationScenes
         gift.rarityStarArray = Enumerable.Range(1, 3).Select(i => Child(gift.rarityParentRT.gameObject, "Star " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         gift.rayImageArray = Enumerable.Range(1, 4).Select(i => Child(gift.boxOpenParentRT.gameObject, "Ray " + i, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()).ToArray();
         gift.fullscreenButton.name = "Gift Unlock Button";
+        Program.Stretch(gift.fullscreenButton.transform);
         TownScene.GiftPicture(gift.giftItemPivot);
         gift.fullscreenButton.onClick.AddListener(gift.FullscreenButtonPressed);
     }

@@ -26,8 +26,9 @@ public static class WeeklyScenes
             {
                 line.AddComponent<TMPro.TextMeshProUGUI>();
             }
-            // The tap to continue, shown once the credits end, goes on from them.
-            root.tapToContinue.gameObject.AddComponent<UnityEngine.UI.Image>();
+            // The tap to continue, shown once the credits end, goes on from them: an image the screen's size over them, so a tap anywhere.
+            Program.ScreenCover(root.tapToContinue.gameObject);
+            root.tapToContinue.SetAsLastSibling();
             root.tapToContinue.gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(root.ContinuePressed);
             // The figure that steps in beside the credits: a character's rig, its animator and animation.
             GameObject figure = EngineHost.CreateSceneObject("Credits Character", typeof(CharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation));
@@ -72,8 +73,9 @@ public static class WeeklyScenes
             {
                 Program.Face(message.kittyFace);
             }
-            // and its gift's box, as a gift found at a place.
+            // and its gift's box, as a gift found at a place, drawn over the results.
             LocationScenes.GiftUnlockPrefab(giftUnlock.giftUnlock.gameObject);
+            giftUnlock.giftUnlock.transform.SetAsLastSibling();
             results.resultsBoard.itemPrefab.gameObject.AddComponent<RectTransform>();
             // The board's figures (coins, rep, xp) each show their value.
             foreach (GameObject info in new[] { results.resultsBoard.coinsInfoPrefab, results.resultsBoard.repInfoPrefab, results.resultsBoard.xpInfoPrefab })
@@ -91,9 +93,10 @@ public static class WeeklyScenes
             Clips(results.resultsTotals, "resultsTotalsAnimateIn", "resultsTotalsAnimateAboveCard");
             Clips(results.resultsBoard, "resultsBoardAnimateIn", "resultsBoardAnimateOut");
             Clips(results.nameBadge, "namebadgeAnimateIn");
-            // Its continue button, and the tap that reads kitty's messages on.
+            // Its continue button, and the tap that reads kitty's messages on (the screen's size, so a tap anywhere).
             results.continueButton.onClick.AddListener(results.ContinueButtonPressed);
             results.tapToContinueButton.onClick.AddListener(results.TapToContinueButtonPressed);
+            Program.Stretch(results.tapToContinueButton.transform);
             EngineHost.CreateSceneObject<EventSystem>("EventSystem");
         });
     }
