@@ -189,6 +189,9 @@ public static class OfficeScene
             {
                 TownScene.DatePicker(picker);
             }
+            // The interview's header box ("Engagement", the activity, ...), which a topic fills before its date picker, is a part
+            // of that picker and shows with it.
+            root.characterInterviewController.infoMessageBox.transform.SetParent(root.characterInterviewController.scheduleDatePicker.transform, false);
             // The office's own lobby, shown after an interview while other clients wait, is built as the town's, with its
             // own conversation (it puts its clients in the conversation's slots) and the salesman's own offer; its player
             // badge as the town's badges.

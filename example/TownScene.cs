@@ -1071,7 +1071,8 @@ public static class TownScene
 
     // A date picker's confirmation panel and other character's header are its children (the filler gives a RectTransform
     // field the owner's own, as the picker takes its own with GetComponent); the panel, shown once an hour is chosen,
-    // holds that hour's date and description, the buttons that confirm it or choose again, and the picker a button that
+    // holds that hour's date and description, the buttons that confirm it or choose again, the header the other
+    // character's name and picture (hidden with it when there is none), and the picker a button that
     // cancels (unless its screen has a back of its own). Its content, hidden while the panel asks, is its schedule page (the
     // day buttons and the slots).
     public static void DatePicker(UIScheduleDatePicker picker, bool cancelButton = true)
@@ -1081,6 +1082,8 @@ public static class TownScene
         picker.otherCharacterHeaderRT = Child<Image>(picker, "Other Character Header").rectTransform;
         picker.dateText.transform.SetParent(picker.confirmDateRT, false);
         picker.dateDescriptionText.transform.SetParent(picker.confirmDateRT, false);
+        picker.otherCharacterName.transform.SetParent(picker.otherCharacterHeaderRT, false);
+        picker.otherCharacterPortrait.transform.SetParent(picker.otherCharacterHeaderRT, false);
         Wire(Child<Image>(picker.confirmDateRT, "Confirm Date Button").gameObject, picker.ConfirmDate);
         Wire(Child<Image>(picker.confirmDateRT, "Cancel Date Button").gameObject, picker.CancelDate);
         if (cancelButton)
