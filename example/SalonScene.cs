@@ -1,9 +1,9 @@
 // The host's part for the "Salon" scene (loaded additively over the salon's conversation): the scene data that its
 // scene file would hold and that the filler can't guess (EngineHost.RegisterScene). Its camera; the client in the
-// chair and the mannequin, each a character's rig; the partner's bio; the styles screen's three looks with their
-// prices and info labels and its ten type buttons; the colourist's colour buttons; the confirm screen's figure; the
-// screens' buttons (the stylists' unlocks with kitty's question, the stylists, the colourist, the exit, the types, the
-// looks, the colours, the confirms).
+// chair and the mannequin, each a character's rig; the partner's bio in its layout; the styles screen's three looks with
+// their prices and info labels and its ten type buttons; the colourist's colour buttons; the confirm screen's figure; the
+// screens' buttons (the stylists' unlocks with kitty's question, the stylists and their hints, the colourist, the exit,
+// the types and the current type's, the looks, the colours, the confirms).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -34,6 +34,9 @@ public static class SalonScene
             salon.bioTypeReveal = salon.bioPartnerBio.bioTypeReveal;
             UIBioTabs tabs = bio.GetComponent<UIBioTabs>();
             tabs.tabControl.buttons = Enumerable.Range(1, 5).Select(i => Under(tabs.tabControl, "Tab " + i, typeof(Button)).GetComponent<Button>()).ToArray();
+            // The partner's figure, love meter and bio lie in the bio layout, which the home screen shows and the others hide.
+            foreach (Component part in new Component[] { salon.bioPartnerVisuals, salon.bioRelationshipBar, salon.bioPartnerBio })
+                part.transform.SetParent(salon.bioLayout.transform, false);
             // The home screen's stylist unlocks (each with its price) ask kitty's question, whose Unlock and Cancel buy the
             // stylist or go back; its exit leaves the salon.
             TownScene.Wire(salon.hairStyleButton.unlockButton, salon.UnlockHairstyleFunction);
@@ -58,6 +61,10 @@ public static class SalonScene
             salon.facialButtonImageArray = new[] { salon.facialImage };
             Program.Icons(new[] { "facialhair_icon", "makeup_icon" }, salon.facialImage);
             salon.outfitButton.button.onClick.AddListener(salon.ShowClothesStyleOptions);
+            // A hired stylist's hint asks kitty which types its style suits.
+            TownScene.Wire(salon.hairStyleButton.hintButton, salon.HairstyleAdvice);
+            TownScene.Wire(salon.facialButton.hintButton, salon.FacialStyleAdvice);
+            TownScene.Wire(salon.outfitButton.hintButton, salon.ClothesStyleAdvice);
             // The colourist has no unlock: its button on the home screen opens its colours.
             TownScene.Wire(Under(salon.homeScreenRT, "Colourist"), salon.ShowHairColourOptions);
 
@@ -67,6 +74,11 @@ public static class SalonScene
             styles.stereotypeGridRT = (RectTransform)Under(styles, "Type Grid").transform;
             styles.confirmButton.transform.SetParent(styles.stereotypeGridRT, false);
             Program.Icons(Program.Types, styles.currentStereotypeImage);
+            // The current type's button (its type's picture, or a question mark until one is confirmed) opens the type grid again.
+            GameObject typeButton = Under(styles, "Type Button");
+            styles.currentStereotypeImage.transform.SetParent(typeButton.transform, false);
+            styles.currentStereotypeQuestionImage.transform.SetParent(typeButton.transform, false);
+            TownScene.Wire(typeButton, styles.ShowChangeStereotypeUI);
             styles.characterVisualsArray = Enumerable.Range(1, 3).Select(i =>
             {
                 UICharacterVisuals look = Under(styles.mainRT, "Look " + i, typeof(UICharacterVisuals), typeof(CharacterAnimator), typeof(CharacterAnimation)).GetComponent<UICharacterVisuals>();
