@@ -506,6 +506,9 @@ public static class Program
         loading.sequenceIcons = Parts<Image>(loading.clientDetailsScreen.transform, "Sequence Icon", 6);
         loading.progressHearts = Parts<Image>(loading.clientDetailsScreen.transform, "Progress Heart", 3).Select(heart => heart.gameObject).ToArray();
         loading.mainWindow.cover.gameObject.AddComponent<Image>();
+        // Its panels (the plain loading's and the camera sequence's), shown while a scene loads, cover the screen.
+        ScreenCover(loading.backgroundCanvasGroup.gameObject);
+        ScreenCover(loading.cameraLoadingScreen.gameObject);
         loading.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
         Icons(Relationships, loading.relationshipLevelImage);
         // Its profile pictures' moods are pictures of their own (they had its relationship picture, and set it to a mood).
