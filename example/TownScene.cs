@@ -709,11 +709,12 @@ public static class TownScene
         Object.DestroyImmediate(hq.blackBookButton.gameObject);
         hq.blackBookButton = hq.lobbyController.blackBookButton;
         hq.blackBookButton.onClick.AddListener(hq.BlackBookButtonPressed);
-        // The lobby's UI is in its part of the screen (hidden while the black book shows); the UI's shop button opens the shop.
+        // The lobby's UI is in its part of the screen (hidden while the black book shows); the shop button, in the UI's back
+        // button, opens the shop (the salesman's visit hides it with the lobby's ways out, until he walks out).
         hq.lobbyController.lobbyUI.transform.SetParent(hq.lobbyUIRT, false);
         // The salesman's tap-to-continue is drawn over the lobby's UI, so a tap anywhere, on its buttons too, moves his talk on.
         hq.lobbyController.tapToContinueButton.transform.SetParent(hq.transform, false);
-        Wire(Child<Image>(hq.lobbyController.lobbyUI.transform, "Shop Button").gameObject, hq.ShopButtonPressed);
+        Wire(Child<Image>(hq.lobbyController.backButton.transform, "Shop Button").gameObject, hq.ShopButtonPressed);
         // The black book's letter: a button that opens it, showing the couple's figures and up to three stars each.
         NewApplicationsScreen book = hq.blackBookScreen.newApplications;
         UIApplicationsItem letter = EngineHost.CreatePrefab("Application Letter", typeof(RectTransform), typeof(Image), typeof(Button), typeof(UIApplicationsItem)).GetComponent<UIApplicationsItem>();
