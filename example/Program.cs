@@ -490,7 +490,7 @@ public static class Program
         { "True Love Scene Layout", typeof(LocationLevelUpLayout) }, { "Audio/House Ambient Audio 1", typeof(AudioSource) },
     };
 
-    // The loading screen, a UI screen (the location snapshot's frame): the camera sequence's figure with its image layers,
+    // The loading screen, a UI screen: the camera sequence's figure with its image layers,
     // its three console lines (each text in its in-progress or complete part), six sequence icons and three progress
     // hearts, its camera image (a UI element); the main window's cover image; the friends list's row template.
     static void Loading(LoadingScreen loading)
@@ -509,6 +509,18 @@ public static class Program
         // Its panels (the plain loading's and the camera sequence's), shown while a scene loads, cover the screen.
         ScreenCover(loading.backgroundCanvasGroup.gameObject);
         ScreenCover(loading.cameraLoadingScreen.gameObject);
+        // LoadScene and StartLoad show one of them: the camera sequence's card, windows, console lines and camera image lie in
+        // its panel (ShowCharacterScreen fills them), kitty's tip and the day and night hearts in the plain loading's.
+        foreach (Component part in new Component[] { loading.characterParent, loading.partnerParent, loading.clientDetails, loading.cameraImage, loading.clientDetailsScreen.transform,
+            loading.clientName, loading.partnerName, loading.friendsList, loading.mainWindow, loading.locationText, loading.locationImage, loading.noFriendsAlert.transform,
+            loading.relationshipLevelText, loading.relationshipLevelImage, loading.audioGraph, loading.clientProfilePic, loading.partnerProfilePic })
+        {
+            part.transform.SetParent(loading.cameraLoadingScreen.transform, false);
+        }
+        foreach (Component part in new Component[] { loading.kittyMessage, loading.daySceneObject.transform, loading.nightSceneObject.transform })
+        {
+            part.transform.SetParent(loading.backgroundCanvasGroup.transform, false);
+        }
         loading.friendsList.friendItemPrefab = EngineHost.CreatePrefab("Friend Item", typeof(RectTransform), typeof(UIFriendsListItem));
         Icons(Relationships, loading.relationshipLevelImage);
         // Its profile pictures' moods are pictures of their own (they had its relationship picture, and set it to a mood).
