@@ -929,14 +929,15 @@ public static class TownScene
         separator.transform.SetParent(strip.transform, false);
     }
 
-    // The town's ground (KittyvilleGrassGen, found by its type) on the town's iso world: the fence templates, tiles with
+    // The town's ground (KittyvilleGrassGen, found by its type) on the map beside the town's buildings (the iso world it
+    // places by is the camera's, which pans): the fence templates, tiles with
     // their art (three looks for each of the two slopes), that it lays along the map's edges; the shade over the land
     // outside the town; the obstacles on that land, each with its blank picture: three small ones (a rock, a tree, a
     // bush) and the abandoned building (2 by 2 tiles), which can become the abandoned mansion or a mansion.
     static void Ground(KittyvilleSceneRoot town)
     {
         KittyvilleGrassGen ground = EngineHost.CreateSceneObject<KittyvilleGrassGen>("Ground");
-        ground.transform.SetParent(town.isoWorld.transform, false);
+        ground.transform.SetParent(town.kittyvilleController.transform, false);
         ground.isoWorld = town.isoWorld;
         foreach (GameObject fence in new[] { ground.fenceSW, ground.fenceNW, ground.fenceNE, ground.fenceSE })
         {
