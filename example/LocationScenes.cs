@@ -348,6 +348,9 @@ public static class LocationScenes
         objects.coupleVisuals = Enumerable.Range(1, 6).Select(i => PictureFigure(objects.chooseCoupleRT, "Couple Figure " + i)).ToArray();
         Program.Icons(Program.Ticks, objects.characterButtonIcons.Concat(objects.coupleButtonIcons).ToArray());
         Program.ChoiceButtonBackgrounds(go);
+        // While a pick's result shows, an image the screen's size over the picks takes every tap.
+        Program.ScreenCover(objects.characterInputCover.gameObject);
+        Program.ScreenCover(objects.coupleInputCover.gameObject);
     }
 
     // A choice button that picks the index'th.
