@@ -81,6 +81,9 @@ public class KittyvilleSceneTutorials : MonoBehaviour
         }
         else if (ToolBox.StringCompare(actionName, "clickKittyBox"))
         {
+            // A first problem may come before the Kitty box tutorial, so the box it points at is unlocked here too.
+            GameWorld.GameState.player.progression.kittyBoxUnlocked = true;
+            sceneRoot.uiKittyvilleOverlay.socialTimeline.Populate();
             tutorialController.SetupButton(kittyBoxButton);
         }
         else if (ToolBox.StringCompare(actionName, "clickKittyBoxFirstPM"))
@@ -103,9 +106,6 @@ public class KittyvilleSceneTutorials : MonoBehaviour
             GameWorld.GameState.client = newestMessageCharacter;
             GameWorld.GameState.otherCharacter = newestMessageCharacter == firstCouple.character1 ? firstCouple.character2 : firstCouple.character1;
 
-            // A first problem may come before the Kitty box tutorial, so the box it points at is unlocked here too.
-            GameWorld.GameState.player.progression.kittyBoxUnlocked = true;
-            sceneRoot.uiKittyvilleOverlay.socialTimeline.Populate();
             tutorialController.SetupButton(kittyBoxButton);
         }
         else if (ToolBox.StringCompare(actionName, "clickFirstPM"))
