@@ -498,6 +498,8 @@ public static class TownScene
     {
         advert.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(advert, "Job Star " + star)).ToArray();
         advert.applyForJobButton.onClick.AddListener(advert.JobButtonClicked);
+        // The apply button's label lies in it, so it hides with the button once applications close.
+        advert.applyForJobButtonText.transform.SetParent(advert.applyForJobButton.transform, false);
         // Its timeline is the feed it sits in, which Populate sets; the advert holds no feed of its own.
         Object.DestroyImmediate(advert.socialTimeline.gameObject);
         Program.Icons(Program.Locations, advert.locationImage);
