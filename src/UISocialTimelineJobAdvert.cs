@@ -204,6 +204,7 @@ public class UISocialTimelineJobAdvert : UISocialTimelineEntry
         // open.
         if( otherCharacterApplied == true && isApplicationClosed == false )
         {
+            SceneToolbox.SetActive(applyForJobButton.gameObject, true);
             applyForJobButton.interactable = false;
             applyForJobButtonText.text = GameText.GetString("#jobAdAppliedButtonText");
         }
