@@ -204,6 +204,9 @@ public static class TownScene
         }
         // The booking screen's job header (shown for a job interview) holds the job's three stars.
         town.scheduleEventScreen.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform, "Job Star " + star)).ToArray();
+        // The job's name and VIP label lie in that header too, so they hide with it on other bookings.
+        Field<Component>(town.scheduleEventScreen, "jobNameText").transform.SetParent(Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform, false);
+        town.scheduleEventScreen.vipText.transform.SetParent(Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform, false);
         Program.Icons(Program.Stars, Field<SpriteCollection>(town.scheduleEventScreen, "commonUISpriteCollection"));
         // A car pulling away puffs smoke (a particle system).
         root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.smokePFXPrefab.AddComponent<ParticleSystem>();
