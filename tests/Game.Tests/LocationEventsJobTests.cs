@@ -271,6 +271,9 @@ namespace Game.Tests
             Program.Wait(3f);
             UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[Now.Hour].Button.onClick.Invoke();
             Program.Run("call UIScheduleDatePicker.ConfirmDate");
+            // Kitty's "Booked!" waits for the next button, which hides it and ends her visit.
+            Program.Wait(3f);
+            Program.Run("call ConversationTools.NextButtonPressed");
             Program.Wait(10f);
             PlannedEvent inspection = Assert.Single(state.plannedEvents, e => e.eventType == PlannedEventType.TownInspection);
             Assert.Equal(Now.Date.AddHours(Now.Hour), inspection.specificDate);
