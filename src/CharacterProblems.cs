@@ -12,9 +12,6 @@ public class CharacterProblems
     public bool hasReportedWorrying;
     public int numberOfTimesWorriedToday;
 
-    [FullSerializer.fsProperty]
-    private int nextProblemId = 1;
-
     public CharacterProblems()
     {
     }
@@ -45,7 +42,7 @@ public class CharacterProblems
         }
 
         problem = new CharacterProblem();
-        problem.problemId = nextProblemId++;
+        problem.problemId = GameWorld.GameState.GenerateID();
         problem.problemOpinion = opinion;
         problem.problemStatus = ProblemStatus.Undiscovered;
         problem.problemStartDate = dateTime;

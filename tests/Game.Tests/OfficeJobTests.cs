@@ -83,6 +83,8 @@ namespace Game.Tests
         public void AWonCompromiseAddsTheAdviceToTheCaseFileAndTheTalkGoesOn()
         {
             Character client = ClientWithHouseProblemPressedInOffice(c => { });
+            // The draw that lays the meter's scoring zones about the middle of each sweep.
+            UnityEngine.Random.InitState(1);
             Pick("compromise");
             Program.Run("click Choice 1");
             UnityEngine.UI.Button stop = UnityEngine.Object.FindObjectOfType<CompromiseGame>().GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == "Stop Button");
