@@ -203,10 +203,11 @@ public static class TownScene
             DatePicker(picker, false);
         }
         // The booking screen's job header (shown for a job interview) holds the job's three stars.
-        town.scheduleEventScreen.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform, "Job Star " + star)).ToArray();
+        Transform jobHeader = Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform;
+        town.scheduleEventScreen.jobStarImageArray = Enumerable.Range(1, 3).Select(star => Child<Image>(jobHeader, "Job Star " + star)).ToArray();
         // The job's name and VIP label lie in that header too, so they hide with it on other bookings.
-        Field<Component>(town.scheduleEventScreen, "jobNameText").transform.SetParent(Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform, false);
-        town.scheduleEventScreen.vipText.transform.SetParent(Field<GameObject>(town.scheduleEventScreen, "jobHeader").transform, false);
+        Field<Component>(town.scheduleEventScreen, "jobNameText").transform.SetParent(jobHeader, false);
+        town.scheduleEventScreen.vipText.transform.SetParent(jobHeader, false);
         Program.Icons(Program.Stars, Field<SpriteCollection>(town.scheduleEventScreen, "commonUISpriteCollection"));
         // A car pulling away puffs smoke (a particle system).
         root.GetComponentInChildren<KittyvilleTraffic>(true).carPrefab.smokePFXPrefab.AddComponent<ParticleSystem>();
