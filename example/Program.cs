@@ -213,8 +213,12 @@ public static class Program
                 .SelectMany(table => SpreadsheetDatabase.Instance.GetTable(table).arrayData.Skip(1))
                 .Select(row => new KittyvilleBuildingPrefabPair { key = row[0], prefab = EngineHost.CreatePrefab(row[0],
                     typeof(KittyvilleBuilding), typeof(PolygonCollider2D), typeof(SceneButton)).GetComponent<KittyvilleBuilding>() }).ToArray();
-            // The town's buildings stand beside the build area, whose overlay is hidden outside build mode.
+            // The town's buildings and roads stand beside the build area, whose overlay is hidden outside build mode; the area
+            // reads the roads back from the road builder's parent, where they are laid.
             area.housesParent.transform.SetParent(area.transform.parent, false);
+            UnityEngine.Object.DestroyImmediate(area.roadsParent);
+            area.roadsParent = area.roadBuilder.roadsParent;
+            area.roadsParent.transform.SetParent(area.transform.parent, false);
             // The map's move-in effect (a serialized private field) is a particle system.
             KittyvilleMapOverlay overlay = root.GetComponentInChildren<KittyvilleMapOverlay>(true);
             ((GameObject)typeof(KittyvilleMapOverlay).GetField("moveInPFX", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(overlay))

@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// The pool of one prefab. Instances handed out are active; returned ones are switched off and
-/// wait in the free list for the next Instantiate. Every instance carries a PooledObject that
-/// points back here, so PooledObject.Destroy and ObjectPool.Destroy return it to this pool.
+/// The pool of one prefab. Instances handed out are active; returned ones are switched off, leave
+/// their parent (which then holds only what is in use) and wait in the free list for the next
+/// Instantiate. Every instance carries a PooledObject that points back here, so
+/// PooledObject.Destroy and ObjectPool.Destroy return it to this pool.
 /// </summary>
 public class GameObjectPool
 {
@@ -94,6 +95,7 @@ public class GameObjectPool
         }
 
         go.SetActive(false);
+        go.transform.SetParent(null, false);
         freeObjects.Add(go);
     }
 
@@ -108,6 +110,7 @@ public class GameObjectPool
             if (go != null)
             {
                 go.SetActive(false);
+                go.transform.SetParent(null, false);
                 freeObjects.Add(go);
             }
         }
