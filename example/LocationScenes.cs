@@ -702,7 +702,8 @@ public static class LocationScenes
         }
         machine.wheelSpun = new bool[3];
         machine.buttonSelected = new int[3];
-        machine.wheelStopInterval = new[] { 1f, 0.5f, 0.5f };
+        // A lone reel (and reel 1) runs 11 cells, no whole turn of its 4 to 6 topics (a first interval of 1 ran 12).
+        machine.wheelStopInterval = new[] { 0.9f, 0.5f, 0.5f };
         machine.wheelStartVelocity = 10f;
         // Its continue button (after the result) and its paid extra spin (its price on it).
         machine.continueButton.onClick.AddListener(machine.ContinueButtonPressed);
