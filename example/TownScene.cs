@@ -1170,6 +1170,11 @@ public static class TownScene
         timeline.timelineEventPrefab = EngineHost.CreatePrefab("Timeline Event", typeof(RectTransform), typeof(UISocialTimelineEvent));
         timeline.timelineJobAdvertPrefab = JobAdvert(EngineHost.CreatePrefab("Timeline Job Advert", typeof(RectTransform), typeof(UISocialTimelineJobAdvert)).GetComponent<UISocialTimelineJobAdvert>()).gameObject;
         timeline.timelineLocationPostPrefab = EngineHost.CreatePrefab("Timeline Location Post", typeof(RectTransform), typeof(UISocialTimelineLocationPost));
+        // Its rows are its scroll view's content, in the view's viewport: the view scrolls them, and a post's picture looks
+        // for the view above it (the filler had given the view an empty content of its own, beside the rows).
+        Object.DestroyImmediate(timeline.scrollRect.content.gameObject);
+        timeline.scrollViewContentRT.SetParent(timeline.scrollRect.viewport, false);
+        timeline.scrollRect.content = timeline.scrollViewContentRT;
         // A post's picture: its placeholder in the post, and the dish picture it shows; a parent's comment's picture.
         timeline.GetComponent<UISocialTimelinePicturePrefabs>().pictureContentPrefab = EngineHost.CreatePrefab("Timeline Picture", typeof(RectTransform), typeof(LayoutElement), typeof(UITimelinePictureContent));
         timeline.GetComponent<UISocialTimelinePicturePrefabs>().foodPicturePrefab = EngineHost.CreatePrefab("Timeline Food Picture", typeof(RectTransform), typeof(UITimelineFoodPicture));
