@@ -1119,18 +1119,18 @@ public class KittyvilleBuildArea : MonoBehaviour {
         // secondary orientations are fallbacks where facings can have more orientations that depend on their counterparts
         // from the matching primary orientation
         if (building.DoesBuildingContainFacingDefinition(MapFacing.NorthEast)) {
-            CheckForValidOrientation (building, MapFacing.NorthEast, tilePositionX, tilePositionY, new Vector2(1, 0), 
+            CheckForValidOrientation (building, MapFacing.NorthEast, tilePositionX, tilePositionY, new Vector2(building.facingNE.sizeX, 0), 
             new Vector2(building.facingNE.sizeX, building.facingNE.sizeY), adjacentRoadTiles, new Vector2(0, 1));
         } else {
-            CheckForValidOrientation (building, MapFacing.SouthWest, tilePositionX, tilePositionY, new Vector2(1, 0), 
+            CheckForValidOrientation (building, MapFacing.SouthWest, tilePositionX, tilePositionY, new Vector2(building.facingSW.sizeX, 0), 
             new Vector2(building.facingSW.sizeX, building.facingSW.sizeY), adjacentRoadTiles, new Vector2(0, 1));
         }
 
         if (building.DoesBuildingContainFacingDefinition(MapFacing.NorthWest)) {
-            CheckForValidOrientation (building, MapFacing.NorthWest, tilePositionX, tilePositionY, new Vector2(0, 1), 
+            CheckForValidOrientation (building, MapFacing.NorthWest, tilePositionX, tilePositionY, new Vector2(0, building.facingNW.sizeY), 
             new Vector2(building.facingNW.sizeX, building.facingNW.sizeY), adjacentRoadTiles, new Vector2(1, 0));
         } else {
-            CheckForValidOrientation (building, MapFacing.SouthEast, tilePositionX, tilePositionY, new Vector2(0, 1), 
+            CheckForValidOrientation (building, MapFacing.SouthEast, tilePositionX, tilePositionY, new Vector2(0, building.facingSE.sizeY), 
             new Vector2(building.facingSE.sizeX, building.facingSE.sizeY), adjacentRoadTiles, new Vector2(1, 0));
         }
     }
