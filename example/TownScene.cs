@@ -270,6 +270,13 @@ public static class TownScene
         town.demolishBuildingScreen.coinRefundText.transform.SetParent(town.demolishBuildingScreen.coinRefundParentGO.transform, false);
         Wire(Child<Image>(town.demolishBuildingScreen, "Confirm Demolish").gameObject, town.demolishBuildingScreen.ConfirmButtonClicked);
         Wire(Child<Image>(town.demolishBuildingScreen, "Cancel Demolish").gameObject, town.demolishBuildingScreen.CancelButtonClicked);
+        // Its lists' rows (the bookings', the workers', the friends' plans): each a template, hidden, in its list (the list
+        // shown or hidden), whose copies go beside it; a worker's row has only its first picture.
+        DemolishBuildingScreen demolish = town.demolishBuildingScreen;
+        demolish.plannedEventPrefab = Under<UIPlannedEvent>(demolish.eventsParent.transform, "Planned Event").gameObject;
+        demolish.workersPrefab = Under<UIPlannedEvent>(demolish.workParent.transform, "Worker").gameObject;
+        demolish.workersPrefab.GetComponent<UIPlannedEvent>().characterPic2.gameObject.SetActive(false);
+        demolish.friendsPrefab = Under<UIPlannedEvent>(demolish.friendsParent.transform, "Friends Plan").gameObject;
         // The question box's confirm and cancel (a house's upgrade: "Upgrade", "Cancel").
         Wire(Child<Image>(town.questionBoxScreen, "Confirm Question").gameObject, town.questionBoxScreen.ConfirmButtonClicked);
         Wire(Child<Image>(town.questionBoxScreen, "Cancel Question").gameObject, town.questionBoxScreen.CancelButtonClicked);
