@@ -1045,7 +1045,7 @@ public class KittyvilleBuildArea : MonoBehaviour {
 			validOrientationList.AddRange(bestOrientationList);
 
 			if (validOrientationList.Count > 0) {
-				orientationIndex = Mathf.Max(orientationIndex, 0);
+				orientationIndex = Mathf.Clamp(orientationIndex, 0, validOrientationList.Count - 1);
 			    kittyvilleBuilding.UpdateFacing(validOrientationList[orientationIndex]);
 			} 
 		}
