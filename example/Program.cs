@@ -531,6 +531,7 @@ public static class Program
         loading.clientProfilePic.emoticonImage = Own(loading.clientProfilePic.emoticonImage, loading.clientProfilePic, "emoticonImage");
         loading.partnerProfilePic.emoticonImage = Own(loading.partnerProfilePic.emoticonImage, loading.partnerProfilePic, "emoticonImage");
         MoodFaces(loading.friendsList.friendItemPrefab);
+        PartnerLines(loading.friendsList.friendItemPrefab.GetComponent<UIFriendsListItem>());
     }
 
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
@@ -665,6 +666,13 @@ public static class Program
     // The residents' moods, which the profile pictures and activities under these parts show by name.
     public static void MoodFaces(params GameObject[] parts) => Icons(Moods, parts.SelectMany(part => part.GetComponentsInChildren<UIProfilePicture>(true)
         .Select(picture => picture.emoticonImage).Concat(part.GetComponentsInChildren<UICharacterActivity>(true).Select(activity => activity.emoticonImage))).ToArray());
+
+    // A friend row's mention and invite lines lie in its kittyfeed info, which Populate shows only on a partner's row.
+    public static void PartnerLines(UIFriendsListItem row)
+    {
+        row.mentionsText.transform.SetParent(row.kittyfeedInfoRT, false);
+        row.sharedActivitesText.transform.SetParent(row.kittyfeedInfoRT, false);
+    }
 
     // The backgrounds that the choice buttons under these parts show by name (normal, disabled, chosen, wrong).
     public static void ChoiceButtonBackgrounds(params GameObject[] parts) => Icons(ChoiceButtons, parts.SelectMany(part => part.GetComponentsInChildren<UIChoiceButton>(true))

@@ -536,6 +536,7 @@ public static class TownScene
         row.filterButton.onClick.AddListener(row.CombineButtonPressed);
         Program.Icons(new[] { "background", "background_green" }, row.uiSpriteCollection);
         Wire(Child<Image>(row, "Compare Button").gameObject, profile ? row.CompareButtonPressed : row.CompareDelegatePressed);
+        Program.PartnerLines(row);
     }
 
     // A contacts page's partner row stands in the partner's part and its empty-list line in the list's (each shown on its
