@@ -532,6 +532,7 @@ public static class Program
         loading.partnerProfilePic.emoticonImage = Own(loading.partnerProfilePic.emoticonImage, loading.partnerProfilePic, "emoticonImage");
         MoodFaces(loading.friendsList.friendItemPrefab);
         PartnerLines(loading.friendsList.friendItemPrefab.GetComponent<UIFriendsListItem>());
+        NoFilter(loading.friendsList.friendItemPrefab.GetComponent<UIFriendsListItem>());
     }
 
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).
@@ -672,6 +673,13 @@ public static class Program
     {
         row.mentionsText.transform.SetParent(row.kittyfeedInfoRT, false);
         row.sharedActivitesText.transform.SetParent(row.kittyfeedInfoRT, false);
+    }
+
+    // A friend row outside a profile has no filter (there is no timeline to narrow).
+    public static void NoFilter(UIFriendsListItem row)
+    {
+        UnityEngine.Object.DestroyImmediate(row.filterButton.gameObject);
+        UnityEngine.Object.DestroyImmediate(row.filterButtonText.gameObject);
     }
 
     // The backgrounds that the choice buttons under these parts show by name (normal, disabled, chosen, wrong).

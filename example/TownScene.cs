@@ -527,13 +527,21 @@ public static class TownScene
         return row.gameObject;
     }
 
-    // A friend row's buttons: its selection; its filter, which filters the contacts' plans by that friend (its background
-    // green while it does); its compare, which shows the friend beside the client (in a profile by the profile itself, in a
-    // picker by the picker).
+    // A friend row's buttons: its selection; its filter, which narrows a profile's timeline to that friend (its background
+    // green and its label "Filtered" while it does), so only a profile's rows have one; its compare, which shows the friend
+    // beside the client (in a profile by the profile itself, in a picker by the picker).
     static void FriendRowButtons(UIFriendsListItem row, UnityEngine.Events.UnityAction select, bool profile)
     {
         row.selectionButton.onClick.AddListener(select);
-        row.filterButton.onClick.AddListener(row.CombineButtonPressed);
+        if (profile)
+        {
+            row.filterButton.onClick.AddListener(row.CombineButtonPressed);
+            row.filterButtonText.text = "Filter";
+        }
+        else
+        {
+            Program.NoFilter(row);
+        }
         Program.Icons(new[] { "background", "background_green" }, row.uiSpriteCollection);
         Wire(Child<Image>(row, "Compare Button").gameObject, profile ? row.CompareButtonPressed : row.CompareDelegatePressed);
         Program.PartnerLines(row);
