@@ -531,8 +531,9 @@ public static class Program
         loading.clientProfilePic.emoticonImage = Own(loading.clientProfilePic.emoticonImage, loading.clientProfilePic, "emoticonImage");
         loading.partnerProfilePic.emoticonImage = Own(loading.partnerProfilePic.emoticonImage, loading.partnerProfilePic, "emoticonImage");
         MoodFaces(loading.friendsList.friendItemPrefab);
-        PartnerLines(loading.friendsList.friendItemPrefab.GetComponent<UIFriendsListItem>());
-        NoFilter(loading.friendsList.friendItemPrefab.GetComponent<UIFriendsListItem>());
+        UIFriendsListItem friendRow = loading.friendsList.friendItemPrefab.GetComponent<UIFriendsListItem>();
+        PartnerLines(friendRow);
+        NoFilter(friendRow);
     }
 
     // Every scene root holds the scene's voices (SceneRoot.VocalTools looks for them among its children).

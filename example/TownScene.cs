@@ -537,12 +537,12 @@ public static class TownScene
         {
             row.filterButton.onClick.AddListener(row.CombineButtonPressed);
             row.filterButtonText.text = "Filter";
+            Program.Icons(new[] { "background", "background_green" }, row.uiSpriteCollection);
         }
         else
         {
             Program.NoFilter(row);
         }
-        Program.Icons(new[] { "background", "background_green" }, row.uiSpriteCollection);
         Wire(Child<Image>(row, "Compare Button").gameObject, profile ? row.CompareButtonPressed : row.CompareDelegatePressed);
         Program.PartnerLines(row);
     }
