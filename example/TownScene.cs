@@ -912,6 +912,8 @@ public static class TownScene
         profile.characterPartnerBioTabs.transform.SetParent(profile.characterCompareRT, false);
         profile.hidePartnerButton.onClick.AddListener(profile.HideComparisonButtonPressed);
         Wire(profile.showScheduleButton, profile.ShowComparedScheduledButtonPressed);
+        // The filtered friend's picture is in the frame that the timeline's filter shows and hides.
+        profile.combinedWithCharacterImage.transform.SetParent(profile.timelineCombinedWithRT, false);
         // Its up and down buttons (shown where there is a resident before or after) step through the residents.
         Wire(Field<GameObject>(profile, "scrollCharacterUpButton"), profile.ScrollCharacterUp);
         Wire(Field<GameObject>(profile, "scrollCharacterDownButton"), profile.ScrollCharacterDown);
