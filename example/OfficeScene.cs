@@ -177,7 +177,8 @@ public static class OfficeScene
                 EngineHost.CreatePrefab("Friend Activity Item", typeof(RectTransform), typeof(UIFriendScheduleActivityItem)).GetComponent<UIFriendScheduleActivityItem>();
             UIFriendScheduleActivityItem activity = root.characterInterviewController.scheduleActivityController.friendScheduleActivityItemPrefab;
             Program.MoodFaces(activity.gameObject);
-            // Its place's picture, or the appointment's icon.
+            // Its place's picture, in a frame of its own that the item shows and hides, or the appointment's icon.
+            activity.buildingImage.transform.SetParent(Under<RectTransform>(activity, "Building Frame"), false);
             Program.Icons(Program.Locations, activity.uiBuildingSpriteCollection);
             Program.Icons(new[] { "appointment_icon" }, activity.uiSpriteCollection);
             // The date picker: its schedule page, its confirmation panel (with its buttons) and other character's header as the town's.
