@@ -50,7 +50,7 @@ public class AchievementManager
         Top.Instance.achievementPopup.ShowAchievement(achievementKey);
 
         // check if player has completed all the achievements up to that point, if so award the player with the final achievement
-        if (!IsUnlocked("#achievement31") && GameWorld.GameState.player.achievements.AmountUnlocked == numberOfAchievements - 1)
+        if (!IsUnlocked("#achievement31") && GameWorld.GameState.player.achievements.AmountUnlocked == numberOfAchievements)
         {
             GameWorld.GameState.player.achievements.UnlockAchievement("#achievement31");
         }

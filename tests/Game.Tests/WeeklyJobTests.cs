@@ -219,5 +219,23 @@ namespace Game.Tests
             Assert.Equal(coins + reward, GameWorld.GameState.player.coins);
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void TheFinalAchievementWaitsForTheLastOrdinaryOne()
+        {
+            NewGameFromConfig(SundayConfig);
+            Achievements achievements = GameWorld.GameState.player.achievements;
+
+            // 29 of the 30 ordinary achievements.
+            for (int i = 1; i < 30; i++)
+            {
+                achievements.UnlockAchievement("#achievement" + i.ToString("00"));
+            }
+            Assert.False(achievements.IsUnlocked("#achievement31"));
+
+            achievements.UnlockAchievement("#achievement30");
+            Assert.True(achievements.IsUnlocked("#achievement31"));
+            Assert.Empty(exceptions);
+        }
     }
 }
