@@ -55,8 +55,16 @@ public class AchievementsTestingItem : MonoBehaviour
         SceneToolbox.SetActive(progressText.gameObject, hasProgress);
 
         //Attach callback
+        GameWorld.GameState.player.achievements.onAchievementUnlocked -= OnAchievementUnlocked;
+        GameWorld.GameState.player.achievements.onAchievementProgressChanged -= OnAchievementUpdated;
         GameWorld.GameState.player.achievements.onAchievementUnlocked += OnAchievementUnlocked;
         GameWorld.GameState.player.achievements.onAchievementProgressChanged += OnAchievementUpdated;
+    }
+
+    private void OnDestroy()
+    {
+        GameWorld.GameState.player.achievements.onAchievementUnlocked -= OnAchievementUnlocked;
+        GameWorld.GameState.player.achievements.onAchievementProgressChanged -= OnAchievementUpdated;
     }
 
     public void ProgressDownButton()
