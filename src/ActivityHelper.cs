@@ -241,7 +241,7 @@ public static class ActivityHelper
             text = text.Replace("@activity_pp", string.IsNullOrEmpty(associatedKey) ?
                 ActivityHelper.GetActivityString(activityKey, true) : InterestOccupationHelper.GetActiveInterestString(associatedKey, true));
         }
-        else if (text.Contains("@activity"))
+        if (text.Contains("@activity"))
         {
             text = text.Replace("@activity", string.IsNullOrEmpty(associatedKey) ?
                 ActivityHelper.GetActivityString(activityKey, true) : InterestOccupationHelper.GetActiveInterestString(associatedKey, true));
