@@ -539,6 +539,7 @@ public class BuildLocationScreen : KittyvilleScreenBase
     void OnCharacterTextureSpritesAdded()
     {
         isCharacterTextureGenerating = false;
+        Top.Instance.spriteMaker.SpritesAddedEvent -= OnCharacterTextureSpritesAdded;
     }
 
 #region Getters
