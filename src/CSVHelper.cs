@@ -101,7 +101,7 @@ public static class CSVHelper
 			char currentChar = line[index];
 
 			// if you have a starter, you just need to ignore commas
-			if (currentChar == '"')
+			if (currentChar == '"' && !hasStarter)
 			{
 				hasStarter = true;
 				index++;
@@ -117,6 +117,10 @@ public static class CSVHelper
 					// A leading comma yields an empty first field.
 					workingSplitList.Add(string.Empty);
 					index++;
+					if (index < line.Length && line[index] == ',')
+					{
+						workingSplitList.Add(string.Empty);
+					}
 				}
 				else
 				{

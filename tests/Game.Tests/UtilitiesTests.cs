@@ -55,6 +55,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEmptyQuotedCsvFieldKeepsTheFieldsAfterIt()
+        {
+            string[][] rows = CSVHelper.LoadCSVFileAs2DArray("key,Name,Notes\n#a,\"\",x\n");
+
+            Assert.Equal(new[] { "#a", "", "x" }, rows[1]);
+        }
+
+        [Fact]
         public void AfterGameSecondsRunsAfterThatMuchGameTimeAndNotBefore()
         {
             EngineHost.Reset();
