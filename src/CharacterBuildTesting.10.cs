@@ -503,8 +503,7 @@ public partial class CharacterBuildTesting : MonoBehaviour
 
     /// <summary>
     /// Picks a guilty pleasure that differs from all three hobbies and the other two guilty
-    /// pleasures. Only selectedGuiltyPleasure and the button label change here, and no key is
-    /// written to the personality.
+    /// pleasures, then writes its key to the first guilty pleasure slot of the personality.
     /// </summary>
     public void RandomiseGuilty1()
     {
@@ -532,6 +531,14 @@ public partial class CharacterBuildTesting : MonoBehaviour
             {
                 guiltyButton.GetComponentInParent<Text>().text = FirstCharToUpper(interestData.arrayData[selectedGuiltyPleasure][3]);
             }
+        }
+        if (selectedGuiltyPleasure < 10)
+        {
+            character.Personality.guiltyPleasures[0] = "#interestName0" + selectedGuiltyPleasure.ToString();
+        }
+        else
+        {
+            character.Personality.guiltyPleasures[0] = "#interestName" + selectedGuiltyPleasure.ToString();
         }
         characterVisuals.character = character;
         characterVisuals.GenerateCharacter();
@@ -563,6 +570,14 @@ public partial class CharacterBuildTesting : MonoBehaviour
                 guilty2Button.GetComponentInParent<Text>().text = FirstCharToUpper(interestData.arrayData[selectedGuiltyPleasure2][3]);
             }
         }
+        if (selectedGuiltyPleasure2 < 10)
+        {
+            character.Personality.guiltyPleasures[1] = "#interestName0" + selectedGuiltyPleasure2.ToString();
+        }
+        else
+        {
+            character.Personality.guiltyPleasures[1] = "#interestName" + selectedGuiltyPleasure2.ToString();
+        }
         characterVisuals.character = character;
         characterVisuals.GenerateCharacter();
         bio.Populate(character);
@@ -592,6 +607,14 @@ public partial class CharacterBuildTesting : MonoBehaviour
             {
                 guilty3Button.GetComponentInParent<Text>().text = FirstCharToUpper(interestData.arrayData[selectedGuiltyPleasure3][3]);
             }
+        }
+        if (selectedGuiltyPleasure3 < 10)
+        {
+            character.Personality.guiltyPleasures[2] = "#interestName0" + selectedGuiltyPleasure3.ToString();
+        }
+        else
+        {
+            character.Personality.guiltyPleasures[2] = "#interestName" + selectedGuiltyPleasure3.ToString();
         }
         characterVisuals.character = character;
         characterVisuals.GenerateCharacter();
