@@ -247,6 +247,9 @@ public partial class CharacterBuildTesting : MonoBehaviour
 		Button hobby3 = hobby3Button2.GetComponent<Button>();
 		hobby3.onClick.AddListener(RetractSelectedHobby3);
 
+		Button guilty = guiltyButton2.GetComponent<Button>();
+		guilty.onClick.AddListener(RetractSelectedGuiltyPleasure);
+
 		Button guilty2 = guilty2Button2.GetComponent<Button>();
 		guilty2.onClick.AddListener(RetractSelectedGuiltyPleasure2);
 
