@@ -235,6 +235,7 @@ public partial class CharacterBuildTesting : MonoBehaviour {
 
         updatedCharacter.birthdayDay = character.birthdayDay;
         updatedCharacter.birthdayMonth = character.birthdayMonth;
+        CharacterPersonalityHelper.SetHoroscopeNumber(updatedCharacter);
 
 
         // Keys are zero-padded to two digits, so index 7 becomes "#goodHabitName07" and index 12
