@@ -651,6 +651,9 @@ public partial class CharacterBuildTesting : MonoBehaviour
 
 			selectedOccupation = int.Parse(character.Occupation.occupationKey.Substring(8));
 
+			selectedGoodHabit = SpreadsheetDatabase.Instance.GetTable("good_habits").GetRowIndexWithColumnValue("Name", character.Personality.goodHabit);
+			selectedBadHabit = SpreadsheetDatabase.Instance.GetTable("bad_habits").GetRowIndexWithColumnValue("Name", character.Personality.badHabit);
+
 			characterVisuals.character = character;
 			characterVisuals.GenerateCharacter();
 			bio.Populate(character);
@@ -698,9 +701,16 @@ public partial class CharacterBuildTesting : MonoBehaviour
 		exportCharacter.birthdayDay = character.birthdayDay;
 		exportCharacter.birthdayMonth = character.birthdayMonth;
 
+		exportCharacter.firstName = character.firstName;
+		exportCharacter.lastName = character.lastName;
+
 		exportCharacter.Personality.guiltyPleasures[0] = character.Personality.guiltyPleasures[0];
 		exportCharacter.Personality.guiltyPleasures[1] = character.Personality.guiltyPleasures[1];
 		exportCharacter.Personality.guiltyPleasures[2] = character.Personality.guiltyPleasures[2];
+
+		exportCharacter.Personality.hobbies[0] = character.Personality.hobbies[0];
+		exportCharacter.Personality.hobbies[1] = character.Personality.hobbies[1];
+		exportCharacter.Personality.hobbies[2] = character.Personality.hobbies[2];
 
 		// Column 1 of the selected row holds the habit key. selectedGoodHabit and selectedBadHabit
 		// must be valid row indices.
@@ -998,6 +1008,7 @@ public partial class CharacterBuildTesting : MonoBehaviour
 			}
 		}
 
+		RefreshOuterType(character.outerTypeNumber, character.innerTypeNumber);
 		UpdateGenderedItems();
 
 		characterVisuals.character = character;
@@ -1060,9 +1071,6 @@ public partial class CharacterBuildTesting : MonoBehaviour
 				break;
 		}
 
-		// RefreshInnerType replaces the current character, so the collision check below reads the
-		// rebuilt one.
-		RefreshInnerType(character.innerTypeNumber);
 
 		// When inner lands on outer, inner is moved one further step and relabelled. For example,
 		// outer 6 and inner going to 6 ends with inner at 7.
@@ -1118,6 +1126,10 @@ public partial class CharacterBuildTesting : MonoBehaviour
 					break;
 			}
 		}
+
+		// RefreshInnerType replaces the current character and receives the inner type after any
+		// collision bump, so it rebuilds for the final value.
+		RefreshInnerType(character.innerTypeNumber);
 
 		characterVisuals.character = character;
 		characterVisuals.GenerateCharacter();
