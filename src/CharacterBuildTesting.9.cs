@@ -282,7 +282,6 @@ public partial class CharacterBuildTesting : MonoBehaviour
 		{
 			// Gives 0 to 9; the ten values map to the labels in the switch below.
 			character.innerTypeNumber = Random.Range (0, 10);			
-			RefreshInnerType(character.innerTypeNumber);
 
 			// The outer type is not moved here, so the inner type always steps past it and wraps
 			// from 9 to 0. For example, outer 3 with a roll of 3 gives inner 4.
@@ -294,6 +293,7 @@ public partial class CharacterBuildTesting : MonoBehaviour
 					character.innerTypeNumber = 0;
 				}
 			}
+			RefreshInnerType(character.innerTypeNumber);
 
 			if (Page1.activeInHierarchy)
 			{		
@@ -569,6 +569,7 @@ public partial class CharacterBuildTesting : MonoBehaviour
 			// Gives months 1 to 12. Each case below also sets the day limit used by
 			// RandomiseBirthday, with February allowing 29.
 			this.character.birthdayMonth = Random.Range (1, 13);
+			maxDaysInCurrentMonth = character.birthdayMonth == 2 ? 29 : (character.birthdayMonth == 4 || character.birthdayMonth == 6 || character.birthdayMonth == 9 || character.birthdayMonth == 11) ? 30 : 31;
 			if (Page1.activeInHierarchy)
 			{
 				switch (character.birthdayMonth)
