@@ -173,6 +173,11 @@ public static class CharacterInformationRevealHelper
             }
         }
 
+        if(category == CharacterInfoCategory.Horoscope)
+        {
+            return character.Personality.horoscopeBeliefRevealed;
+        }
+
         return true;
     }
 
