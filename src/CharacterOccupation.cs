@@ -172,11 +172,10 @@ public class CharacterOccupation
         {
             string shiftsValue = row.GetValueFromColumn("Shifts");
 
-            // Jobs without a Shifts column always work day shifts, though no rota is built for
-            // them here.
+            // Jobs without a Shifts column always work day shifts.
             if (string.IsNullOrEmpty(shiftsValue))
             {
-                this.shiftType = OccupationShiftType.Day;
+                SetShift(OccupationShiftType.Day);
             }
             else
             {
