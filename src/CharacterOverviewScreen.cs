@@ -718,6 +718,8 @@ public class CharacterOverviewScreen : KittyvilleScreenBase
             {
                 // Starts a pulse that Hide cancels. Every refresh calls this again while help is
                 // available.
+                LeanTween.cancel(helpButton.gameObject);
+                helpButton.transform.localScale = Vector3.one;
                 LTDescr d = LeanTween.scale(helpButton.gameObject, new Vector3(1.1f, 1.1f, 1.0f), 0.5f);
                 d.setEase(LeanTweenType.easeInExpo);
                 d.setLoopPingPong();
