@@ -391,7 +391,7 @@ public class CharacterPersonalityHelper
 			if((object)character == (object)GameWorld.GameState.kitty)
 			{
 				SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("colour_clothes_male");
-				CharacterAppearance.StringToColor(table.arrayData[19][1]);
+				return CharacterAppearance.StringToColor(table.arrayData[19][1]);
 			}
 
 			return Color.white;
