@@ -126,16 +126,12 @@ public class CharacterTesting : MonoBehaviour
 
         // Dynamic
         dropDown.ClearOptions();
-        // Reads the folder from disk under Application.dataPath, so the list depends on that
-        // folder being present at runtime.
-        string path = Application.dataPath + "/Resources/Data/CharacterDefinitions/";
+        // Lists the text assets under Resources, so the list works in the editor and in builds.
+        TextAsset[] textAssets = Resources.LoadAll<TextAsset>("Data/CharacterDefinitions");
 
-        var info = new DirectoryInfo(path);
-
-        foreach (var fileInfo in info.GetFiles("*.json"))
+        foreach (TextAsset textAsset in textAssets)
         {
-            string fileName = Path.GetFileNameWithoutExtension(fileInfo.FullName);
-            fileNameList.Add(fileName);
+            fileNameList.Add(textAsset.name);
         }
         // Sorted by name, so the dropdown order does not depend on the file system.
         fileNameList.Sort((a, b) => a.CompareTo(b));
@@ -146,5 +142,6 @@ public class CharacterTesting : MonoBehaviour
 
         // Defaults to the first entry in alphabetical order.
         dropDown.value = 0;
+        dropDown.RefreshShownValue();
     }
 }

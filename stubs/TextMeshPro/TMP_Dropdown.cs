@@ -45,6 +45,11 @@ namespace TMPro
             }
         }
 
+        // the stand-in draws no caption, so there is nothing to refresh
+        public void RefreshShownValue()
+        {
+        }
+
         public void ClearOptions()
         {
             m_Options.Clear();

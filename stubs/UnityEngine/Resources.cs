@@ -113,6 +113,24 @@ namespace UnityEngine
             return asset;
         }
 
+        // the text assets in the folder at the path (only text assets are there headless)
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            string dir = Path.Combine(Root, path.Replace('\\', '/'));
+            System.Collections.Generic.List<T> found = new System.Collections.Generic.List<T>();
+            if (Directory.Exists(dir) && typeof(T).IsAssignableFrom(typeof(TextAsset)))
+            {
+                foreach (string f in Directory.GetFiles(dir))
+                {
+                    if (!f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase))
+                    {
+                        found.Add((T)Load(Path.Combine(path, Path.GetFileNameWithoutExtension(f)), typeof(T)));
+                    }
+                }
+            }
+            return found.ToArray();
+        }
+
         public static ResourceRequest LoadAsync(string path)
         {
             return LoadAsync(path, typeof(Object));
