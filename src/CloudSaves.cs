@@ -148,7 +148,10 @@ public class CloudSaves
 		{
 			platform.SavedGame.OpenWithAutomaticConflictResolution(filename, DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseUnmerged, (SavedGameRequestStatus status, ISavedGameMetadata gameMetadata) =>
 			{
-				platform.SavedGame.Delete(gameMetadata);
+				if(status == SavedGameRequestStatus.Success)
+				{
+					platform.SavedGame.Delete(gameMetadata);
+				}
 			});
 		}
 	}
