@@ -65,7 +65,13 @@ public abstract class CompromiseFlowBase
         AddRandomOptionsToAdviceList(characterFollowingAdvice);
 
         //randomise the list of advice
-        adviceList.Sort(RandomAdviceSort);
+        for (int i = adviceList.size - 1; i > 0; i--)
+        {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            Advice temp = adviceList[i];
+            adviceList[i] = adviceList[j];
+            adviceList[j] = temp;
+        }
 
         return adviceList;
     }
