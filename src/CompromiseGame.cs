@@ -236,9 +236,9 @@ public class CompromiseGame : MonoBehaviour {
 		float animationTime = 1.6f;
 		
 		//animate faster, based on scale per round
-		if(roundNumber == 2) {
+		if(roundNumber == 1) {
 			animationTime = 1.5f;
-		} else if(roundNumber == 3) {
+		} else if(roundNumber == 2) {
 			animationTime = 1.4f;
 		}
 
