@@ -62,6 +62,8 @@ public class CoupleComparisonScreen : KittyvilleScreenBase
 		bioLeft.Populate(couple.character1);
 		bioRight.Populate(couple.character2);
 		
+		bioTabsLeft.TabChangedEvent -= OnBioTabChanged;
+		bioTabsRight.TabChangedEvent -= OnBioTabChanged;
 		bioTabsLeft.TabChangedEvent += OnBioTabChanged;
 		bioTabsRight.TabChangedEvent += OnBioTabChanged;
 
@@ -178,9 +180,8 @@ public class CoupleComparisonScreen : KittyvilleScreenBase
 
 	public override void Hide()
 	{
-		// Unsubscribing here pairs with the += in Populate; without it every Populate call,
-		// including each scroll between couples, would add another handler and OnBioTabChanged
-		// would run several times per tab change.
+		// Unsubscribing here pairs with the += in Populate, so no handler stays attached while
+		// the screen is hidden.
 		bioTabsLeft.TabChangedEvent -= OnBioTabChanged;
 		bioTabsRight.TabChangedEvent -= OnBioTabChanged;
 		
