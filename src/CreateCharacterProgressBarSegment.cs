@@ -104,10 +104,15 @@ public class CreateCharacterProgressBarSegment : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike the other setters this never runs Awake, so it relies on the tweens already existing.
+    /// Like the other setters this runs Awake first if it has not run yet.
     /// </summary>
     public void SetComplete()
     {
+        if (!init)
+        {
+            Awake();
+        }
+
         SetBackgroundColor(ToolBox.MakeColorRGB(250, 141, 255));
 
         // With 4, lights at index 0 to 2 are fully lit and index 3 pulses; any beyond are hidden.
