@@ -116,8 +116,6 @@ public class CreateScreenChoice : MonoBehaviour
     public void GenerateButton()
     {
         Generate();
-
-        createFlow.GenerateCharacterSFX();
     }
 
     /// <summary>
