@@ -29,9 +29,9 @@ public class CreateScreenInnerType : MonoBehaviour
 
         DefaultButtons();
 
-        // On a repeat visit the previous inner choice is restored and Next is shown at once; on
-        // first setup Next stays hidden until a button is pressed.
-        if(GameWorld.GameState.player.progression.hasCompletedInitialSetup)
+        // On a repeat visit the previous inner choice is restored and Next is shown at once, unless
+        // it now equals the outer type; otherwise Next stays hidden until a button is pressed.
+        if(GameWorld.GameState.player.progression.hasCompletedInitialSetup && innerTypeNumber != outerTypeNumber)
         {
 			stereotypeButtons[innerTypeNumber].SetActivated(true);
 			SceneToolbox.SetActive(stereotypeButtons[innerTypeNumber].transform.Find("tick").gameObject, true);
