@@ -58,6 +58,7 @@ public class CreditsBackground : MonoBehaviour
 		// The welcome sign starts moving 5 game seconds after DoOutro is called.
 		CoroutineUtils.AfterGameSecondsCoroutine(5.0f, () =>
 		{
+			SceneToolbox.SetActive(welcomeSignGO.gameObject, true);
 			this.enabled = true;
 			animateWelcomeSign = true;
 		});
