@@ -179,12 +179,13 @@ public class DBAccess
         
         BetterList<DBNode> usedNodes = new BetterList<DBNode>();
 
-        // One object is overwritten for each node, so fields missing from a node's JSON keep the
-        // previous node's values.
+        // A fresh object is made for each node, so fields missing from a node's JSON keep their
+        // defaults.
         DBJobAdvertData jobAdvertData = new DBJobAdvertData();
 
         for (int i = 0; i < nodes.Count; i++)
         {
+            jobAdvertData = new DBJobAdvertData();
             JsonUtility.FromJsonOverwrite(nodes[i].Data, jobAdvertData);
             
             // Test if this node should be deleted
