@@ -182,7 +182,7 @@ public class DBTesting : MonoBehaviour
 
     void PrintInformationRevealEvent(DBNode eventNode, DBEdge edge, DBAccess dbAccess)
     {
-        DBNode toNode = GetNodeFromList(edge.Origin, dbAccess.nodes);
+        DBNode toNode = GetNodeFromList(edge.Destination, dbAccess.nodes);
         DBInformationRevealEventData data = JsonUtility.FromJson<DBInformationRevealEventData>(eventNode.Data);
         Debug.Log(string.Format("Event! {0}\nUser {1} revealed {2} to User {3}", edge.Timestamp, data.revealingCharacterID, data.infoRevealed, toNode.Data));
     }
