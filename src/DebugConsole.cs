@@ -46,7 +46,7 @@ public class DebugConsole : AutoSingletonBehaviour<DebugConsole> {
             // each Unity log more than once.
             Application.logMessageReceived += instance.LogCallback;
         } else {
-            Application.logMessageReceived += null;
+            Application.logMessageReceived -= instance.LogCallback;
         }
     }
 
