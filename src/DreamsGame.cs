@@ -272,7 +272,7 @@ public class DreamsGame :  MonoBehaviour
     private RoundGoal GetNewRoundGoal()
     {
         // Builds every goal, then removes the ones that repeat too soon. If all are removed,
-        // goalList is empty and Random.Range returns 0 on an empty list.
+        // every goal except the one played last round is offered again.
         BetterList<RoundGoal> goalList = new BetterList<RoundGoal>();
 
         int goalsCount = (int) RoundGoal.LastToTop + 1;
@@ -337,6 +337,15 @@ public class DreamsGame :  MonoBehaviour
 
             RemoveGoalIfChosenRecently(goalList, RoundGoal.TimesAppeared);
             RemoveGoalIfChosenRecently(goalList, RoundGoal.DidntAppear);
+        }
+
+        if (goalList.Count == 0)
+        {
+            for (int i = 0; i < goalsCount; ++i)
+            {
+                if ((RoundGoal)i != RoundGoal.BackgroundColor && HasGoalAppearedInLastRounds(1, (RoundGoal)i) == false)
+                    goalList.Add((RoundGoal)i);
+            }
         }
 
         int goalIndex = Random.Range(0, goalList.Count);
