@@ -81,8 +81,10 @@ public static class EmoticonHelper {
         for (int count = 0; i >= 0 && count < 100; count++) {
             i = text.IndexOf("@:", i, StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0) {
-                // A "@:" in the last two characters of the text would make Substring throw.
-                emoticons.Add(text.Substring(i, 3));
+                // A "@:" in the last two characters of the text is not a full marker and is skipped.
+                if (i + 3 <= text.Length) {
+                    emoticons.Add(text.Substring(i, 3));
+                }
                 i++;
             }
         }
