@@ -29,6 +29,8 @@ public class FPSCounter : MonoBehaviour
 			fps = frameCount / dt;
 			frameCount = 0;
 			dt -= 1.0f / updateRate;
+			if (dt > 1.0f / updateRate)
+				dt = 0.0f;
 			fpsText.text = fps.ToString("F0");
 			fpsText.color = GetColorForFPS(fps);
 		}
