@@ -69,7 +69,9 @@ public class Fader : MonoBehaviour
 
 	public void Fade( float targetAlpha, float time )
 	{
+		blockDisable = true;
 		SceneToolbox.SetActive( gameObject, true );
+		blockDisable = false;
 		this.targetAlpha = targetAlpha;
 		this.time = time;
 
@@ -77,6 +79,15 @@ public class Fader : MonoBehaviour
 		// Speed is alpha per second. For example, going from 0 to 1 over 0.5 s gives a speed of 2.
 		// A time of 0 makes the speed infinite or NaN.
 		speed = Mathf.Abs( difference / this.time );
+
+		// Already at the target: Update will not step, so finish the fade here.
+		if( Mathf.Approximately( currentAlpha, this.targetAlpha ) )
+		{
+			if( Mathf.Approximately( this.targetAlpha, 0 ) )
+				SceneToolbox.SetActive( gameObject, false );
+			if( onFadeComplete != null )
+				onFadeComplete();
+		}
 	}
 
 	void Update () 
