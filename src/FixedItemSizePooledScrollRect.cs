@@ -90,7 +90,7 @@ public class FixedItemSizePooledScrollRect : ScrollRect
                 }
             }
 
-            lastIndex = index;
+            lastIndex = index - 1;
 
             UpdateDummyLayoutElements();
 
@@ -99,8 +99,7 @@ public class FixedItemSizePooledScrollRect : ScrollRect
     }
 
     /// <summary>
-    /// The return value of OnRemoveItem is ignored here, so these rows are never destroyed even
-    /// when it returns false.
+    /// Rows for which OnRemoveItem returns false are destroyed here.
     /// </summary>
     public void ResetItems()
     {
@@ -109,7 +108,10 @@ public class FixedItemSizePooledScrollRect : ScrollRect
 
         foreach (var pair in indexToObjectDict)
         {
-            OnRemoveItem(pair.Value);
+            if (!OnRemoveItem(pair.Value))
+            {
+                Destroy(pair.Value);
+            }
         }
 
         indexToObjectDict.Clear();
