@@ -56,7 +56,7 @@ public class FoodChatSubController : MonoBehaviour
 
         // Loops until a dish fits. Since correctFoodKey is never cleared here, a second call keeps
         // the previous dish and skips the search.
-        while (string.IsNullOrEmpty(this.correctFoodKey))
+        while (string.IsNullOrEmpty(this.correctFoodKey) && nationalitiesWithoutCatAccount.Count > 0)
         {
             int nationalityChoice = UnityEngine.Random.Range(0, nationalitiesWithoutCatAccount.Count);
             int nationalityIndex = nationalitiesWithoutCatAccount[nationalityChoice];
