@@ -505,6 +505,13 @@ public class FriendImportScreen : MonoBehaviour
 				}
 				
 				UpdatePartnerCharactersForCharacter(player.avatarCharacter);
+				
+				// None of the existing singles suit this friend, so make compatible candidates.
+				if(partnerCharacters.Count == 0)
+				{
+					GeneratePartnerCharacters();
+					UpdatePartnerCharactersForCharacter(player.avatarCharacter);
+				}
 			}
 			
 			ShowComparison();
@@ -732,6 +739,11 @@ public class FriendImportScreen : MonoBehaviour
 					int countB = stereotypeCountList[(int)b];
 					return countA.CompareTo(countB);
 				});
+			}
+			else
+			{
+				// Keeps stereotypeCountList indexed by stereotype number.
+				stereotypeCountList.Add(0);
 			}
 		}
 		
