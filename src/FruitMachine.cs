@@ -168,9 +168,6 @@ public class FruitMachine : MonoBehaviour {
             lever.Reset ();
         }
         jackpotTopics.Clear ();
-        if ( mode == FruitMachineMode.FunTimes ) {
-            UpdateGameUI ();
-        }
         wheelClass[0].Reset ();
         wheelClass[1].Reset ();
         wheelClass[2].Reset ();
@@ -180,6 +177,9 @@ public class FruitMachine : MonoBehaviour {
         // Restores the starting spins and nudges chosen in SetGameDifficulty for a fresh round.
         gameSpinsRemaining = gameStartingSpins;
         gameNudgesRemaining = gameStartingNudges;
+        if ( mode == FruitMachineMode.FunTimes ) {
+            UpdateGameUI ();
+        }
 
         StartCoroutine ( ShowStartKitty ( 0 ) );
     }
@@ -715,7 +715,7 @@ public class FruitMachine : MonoBehaviour {
 
                 // A jackpot needs the match on the first spin, with no extra spin bought. Buying a
                 // spin hides the cheat button, and that rules the jackpot out.
-                bool jackpot = gameSpinsRemaining == gameStartingSpins && cheatButton.IsActive();
+                bool jackpot = gameSpinsRemaining == gameStartingSpins - 1 && cheatButton.IsActive();
 
                 if ( success ) {
                     gameSuccess = true;
