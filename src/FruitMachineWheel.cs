@@ -505,14 +505,14 @@ public class FruitMachineWheel : MonoBehaviour {
         {
             SceneToolbox.SetActive(item.fruitSprite.gameObject, true);
             //Set the fruit to the index of the Topic on the list of available Topics
-            int index = iconNumber % fruitImageNameArray.Length;
+            int index = iconNumber;
 
             string topic = this.iconArray[index];
             int x = System.Array.FindIndex(this.topicArray, findTopicName => {
                 return ToolBox.StringCompare(findTopicName, topic);
             });
 
-            item.fruitSprite.ChangeSprite(fruitImageNameArray[x]); //Converse topic index to the image of the same index
+            item.fruitSprite.ChangeSprite(fruitImageNameArray[x % fruitImageNameArray.Length]); //Converse topic index to the image of the same index
 
             item.fruitSprite.SetNativeSize();
 
