@@ -229,10 +229,10 @@ public class GameConfigLoader
                 player.UpdateXP(requiredXPIncrease);
                 currentXPTotal = requiredLevelXP;
 
-                // The fraction is taken against currentLevelIndex + 1, so for 2.5 the pass for
-                // level 1 gives 0.5, which adds half the XP gap between rows 1 and 2. Later passes
+                // The fraction is taken against currentLevelIndex, so for 2.5 the pass for
+                // level 2 gives 0.5, which adds half the XP gap between rows 2 and 3. Earlier passes
                 // give a value outside (0, 1) and add nothing.
-                float remainingFractionalLevel = level - (currentLevelIndex + 1);
+                float remainingFractionalLevel = level - currentLevelIndex;
                 if (remainingFractionalLevel > 0f && remainingFractionalLevel < 1f)
                 {
                     requiredLevelXP = int.Parse(levelsTable.arrayData[i + 1][3]);
@@ -351,9 +351,8 @@ public class GameConfigLoader
                 SetupCharacter(gameState, coupleData.AsDictionary["character2"], character2);
             }
 
-            // When only one character is given, the other is random. When both or neither are
-            // given, the branch builds a couple through CreateCharacters, but that couple is not
-            // assigned to character1 or character2.
+            // When only one character is given, the other is random. When both are given, they
+            // are used as they are. When neither is given, CreateCharacters builds the couple.
             if (character1 != null && character2 == null)
             {
                 character2 = Character.Create();
@@ -364,11 +363,13 @@ public class GameConfigLoader
                 character1 = Character.Create();
                 character1.NewRandomCharacter(false);
             }
-            else
+            else if (character1 == null && character2 == null)
             {
                 int compatabilityLevel = GetAsInt(coupleData, "compatibility_level");
                 CreateCharacters createCharacters = new CreateCharacters();
-                createCharacters.MakeCoupleWithCompatibility(gameState, compatabilityLevel);
+                CharacterCouple madeCouple = createCharacters.MakeCoupleWithCompatibility(gameState, compatabilityLevel);
+                character1 = madeCouple.character1;
+                character2 = madeCouple.character2;
             }
 
             // Love scores are saved before partnering and level-ups and restored at the end, so

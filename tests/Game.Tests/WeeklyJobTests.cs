@@ -91,6 +91,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AConfigCoupleWithNeitherCharacterGivenIsMadeAndMovesIn()
+        {
+            NewGameFromConfig(SundayConfig.Replace("{\"character1\":{},\"character2\":{},", "{\"compatibility_level\":2,"));
+            Assert.Equal(1, GameWorld.GameState.couples.size);
+            Assert.NotNull(GameWorld.GameState.couples[0].character1);
+            Assert.NotNull(GameWorld.GameState.couples[0].character2);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void AConfigPlayerAtAFractionalLevelGetsTheXPOfThatFraction()
+        {
+            NewGameFromConfig(SundayConfig.Replace("\"level\":2", "\"level\":2.5"));
+            Player player = GameWorld.GameState.player;
+            Assert.Equal(player.GetLevelXP(2) + (player.GetLevelXP(3) - player.GetLevelXP(2)) / 2, player.xpTotal);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void AWeeksGiftOfEachRarityComesFromAPlaceTheTownHas()
         {
             // A town whose only place is the restaurant, the first place the shop offers: the gift that one, two or three
