@@ -151,14 +151,14 @@ public class GameDebug : MonoBehaviour
     }
 
     /// <summary>
-    /// showDebugOverlay resets to false here although its field and Init default are true.
+    /// showDebugOverlay resets to true here, matching its field and Init default.
     /// startingBonusCoinAmount and locationKey are left unchanged.
     /// </summary>
     public void ResetToDefaults()
     {
         enableTutorials = true;
         enableBlockingFollowUpMessages = true;
-        showDebugOverlay = false;
+        showDebugOverlay = true;
         showSafeFrame = false;
         enableSFX = true;
         enableMusic = true;
