@@ -345,7 +345,7 @@ public class GameSimulation
         {
             PlannedEvent plannedEvent = gameState.plannedEvents[plannedEventIndex];
             if (plannedEvent.specificDate.Date == gameState.gameTime.CurrentDateTime.Date &&
-                plannedEvent.specificDate.Hour == gameState.gameTime.CurrentHour)
+                plannedEvent.specificDate.Hour == hour)
             {
                 if (blockingEvent == null || plannedEvent.specificDate < blockingEvent.specificDate)
                     blockingEvent = plannedEvent;
