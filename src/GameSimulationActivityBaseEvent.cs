@@ -200,15 +200,18 @@ public abstract class GameSimulationActivityBaseEvent : GameSimulationEventBase
 
                 // The proposal is always the first planned event of the day, so when removing the proposal we should remove the
                 // planned event confirming the meet the parents night
-                ScheduleActivity earlierActivity = firstSchedule.GetScheduleActivityForHour(plannedProposalEvent.specificDate.Hour - 1);
+                // (for a proposal at midnight, hour 23 of the day before, while that day is in the schedule)
+                DateTime makeoverTime = plannedProposalEvent.specificDate.AddHours(-1);
+                ScheduleDay makeoverSchedule = character1.schedule.GetDayByDate(makeoverTime.Date);
+                ScheduleActivity earlierActivity = makeoverSchedule != null ? makeoverSchedule.GetScheduleActivityForHour(makeoverTime.Hour) : null;
 
                 if (earlierActivity != null && earlierActivity.scheduleType == ScheduleActivityType.PlannedEvent)
                 {
                     // The salon event must belong to character1 and sit exactly one hour before
-                    // the proposal on the same date. Only then is it removed with its activity.
+                    // the proposal. Only then is it removed with its activity.
                     PlannedEvent parentsNightEvent = ToolBox.Find(GameWorld.GameState.plannedEvents, delegate (PlannedEvent pe)
                     {
-                        if (pe.eventType == PlannedEventType.EventSalon && pe.clientCharacterID == character1.GetCharacterID() && pe.specificDate.Date == plannedProposalEvent.specificDate.Date && pe.specificDate.Hour == plannedProposalEvent.specificDate.Hour - 1)
+                        if (pe.eventType == PlannedEventType.EventSalon && pe.clientCharacterID == character1.GetCharacterID() && pe.specificDate.Date == makeoverTime.Date && pe.specificDate.Hour == makeoverTime.Hour)
                         {
                             return true;
                         }
@@ -219,7 +222,7 @@ public abstract class GameSimulationActivityBaseEvent : GameSimulationEventBase
                     if (parentsNightEvent != null)
                     {
                         GameWorld.GameState.plannedEvents.Remove(parentsNightEvent);
-                        firstSchedule.RemoveActivity(earlierActivity);
+                        makeoverSchedule.RemoveActivity(earlierActivity);
                     }
                 }
 
@@ -813,9 +816,14 @@ public abstract class GameSimulationActivityBaseEvent : GameSimulationEventBase
                     // same sign as the poster's.
                     if (interaction.activityJudgement.score == 3 || interaction.activityJudgement.score == -3)
                     {
-                        int activityResponseScore = ActivityHelper.ScoreActivity(commentingCharacter, originalPostCharacter.activity);
+                        ScheduleActivity judgedActivity = commentingCharacter.schedule.Today.GetScheduleActivityForHour(dateTime.Hour);
 
-                        commentBuilder.SetCommenterDoesAgreeWithActivityScore(Mathf.Sign(activityResponseScore) == Mathf.Sign(interaction.activityJudgement.score));
+                        if (judgedActivity != null)
+                        {
+                            int activityResponseScore = ActivityHelper.ScoreActivity(commentingCharacter, judgedActivity);
+
+                            commentBuilder.SetCommenterDoesAgreeWithActivityScore(Mathf.Sign(activityResponseScore) == Mathf.Sign(interaction.activityJudgement.score));
+                        }
                     }
                 }
             }
