@@ -131,17 +131,16 @@ public class GameSimulationController : MonoBehaviour
                 {
                     CharacterCouple couple = GameWorld.GameState.couples[i];
                     var schActivity = couple.character1.schedule.Today.GetScheduleActivityForHour(this.gameState.gameTime.CurrentHour);
-                    // Both parts of this condition can never be true together, so as written
-                    // hasWorkersThisHour stays false.
-                    if (schActivity.scheduleType == ScheduleActivityType.NoActivity
+                    // A character counts as a worker when their activity this hour is work.
+                    if (schActivity.scheduleType != ScheduleActivityType.NoActivity
                         && schActivity.scheduleType == ScheduleActivityType.Work)
                     {
                         hasWorkersThisHour = true;
                         break;
                     }
 
-                    schActivity = couple.character1.schedule.Today.GetScheduleActivityForHour(this.gameState.gameTime.CurrentHour);
-                    if (schActivity.scheduleType == ScheduleActivityType.NoActivity
+                    schActivity = couple.character2.schedule.Today.GetScheduleActivityForHour(this.gameState.gameTime.CurrentHour);
+                    if (schActivity.scheduleType != ScheduleActivityType.NoActivity
                         && schActivity.scheduleType == ScheduleActivityType.Work)
                     {
                         hasWorkersThisHour = true;
