@@ -44,7 +44,7 @@ public class GameSimulationSharedActivityEvent : GameSimulationActivityBaseEvent
                         // A refused intimacy ends the event early. Shared-activity scoring, the
                         // judgements and the debug output for the hour all stop here, and the
                         // refusal path writes its own debug line.
-                        if (!DoPartnersWantToBeIntimate(activityResults.character1, activityResults.character2))
+                        if (!DoPartnersWantToBeIntimate(activityResults.character2, activityResults.character1))
                         {
                             return;
                         }
