@@ -139,9 +139,9 @@ public class GameTime
             // Crossed midnight boundary
             internalDate = new DateTime(currentDateTime.Year, currentDateTime.Month, currentDateTime.Day);
 
-            // The seconds counter restarts at 0 on the new date, and HourChanged reports the new
-            // hour.
-            seconds = 0f;
+            // The seconds counter carries over the time past midnight on the new date, and
+            // HourChanged reports the new hour.
+            seconds = (float)currentDateTime.TimeOfDay.TotalSeconds;
 
             if (HourChanged != null)
             {

@@ -103,5 +103,20 @@ namespace Game.Tests
             Time.timeScale = 1f;
             EngineHost.Reset();
         }
+
+        [Fact]
+        public void TheGameClockRunsOnPastMidnightWithoutJumpingBack()
+        {
+            GameTime gameTime = new GameTime();
+            gameTime.Init(23);
+            gameTime.Update(3590f);
+            // 23:59:50 plus 20 seconds is 00:00:10 on the next day.
+            gameTime.Update(20f);
+            System.DateTime afterMidnight = gameTime.CurrentDateTime;
+            Assert.Equal(10, afterMidnight.Second);
+
+            gameTime.Update(5f);
+            Assert.Equal(afterMidnight.AddSeconds(5), gameTime.CurrentDateTime);
+        }
     }
 }
