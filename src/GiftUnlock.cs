@@ -89,6 +89,9 @@ public class GiftUnlock : MonoBehaviour
         MasterAudio.PlaySoundAndForget("gift_appear");
 
         // Give them a prompt to exit
+        if (clickToContinueObject != null)
+            Destroy(clickToContinueObject.gameObject);
+
         GameObject ctc = Instantiate(clickToContinuePrefab.gameObject, fullscreenButton.transform);
 
         clickToContinueObject = ctc.GetComponent<UIClickToContinue>();
