@@ -134,8 +134,8 @@ public class HelpCharacterScreen : KittyvilleScreenBase
 	}
 
 	/// <summary>
-	/// Fills one entryArray slot per event and hides the rest; more events than slots would index
-	/// past entryArray.
+	/// Fills one entryArray slot per event and hides the rest; events beyond the last slot are
+	/// not shown.
 	/// </summary>
 	void ShowChoices()
 	{
@@ -155,7 +155,7 @@ public class HelpCharacterScreen : KittyvilleScreenBase
 
 		// character and otherCharacter are overwritten on each pass, so once the loop ends they
 		// hold the last event's pair, which ShowComparisonButtonClicked then uses.
-		for (i = 0; i < events.size; i++)
+		for (i = 0; i < events.size && i < entryArray.Length; i++)
 		{
 			HelpEvent _HelpEvent = events[i];
 
