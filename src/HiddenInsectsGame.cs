@@ -461,14 +461,13 @@ public class HiddenInsectsGame : MonoBehaviour {
 
 							//To make sure the bug doesnt target the same node it already was
 							int currentBug;
+							int nodeToTarget;
 							do
 							{
 								currentBug = UnityEngine.Random.Range(0, numberOfObstacles);
+								nodeToTarget = UnityEngine.Random.Range(0,2);
 							}
-							while(bugTarget[i] == obstacle[currentBug].transform.localPosition);
-
-							int nodeToTarget;
-							nodeToTarget = UnityEngine.Random.Range(0,2);
+							while(bug[i].transform.localPosition == obstacleNodes[currentBug * 2 + nodeToTarget]);
 
 							bugTarget[i] = obstacleNodes[currentBug * 2 + nodeToTarget];
 
@@ -617,7 +616,8 @@ public class HiddenInsectsGame : MonoBehaviour {
 
 			if (bugHealth[index] <= 0)
 			{
-				currentMovingBugs -= 1;
+				if(!bugWaiting[index])
+					currentMovingBugs -= 1;
 				Debug.Log("Bug " + index + " Killed.");
 				// Moved to the first sibling so a dead bug draws under the ones still alive.
 				bug[index].transform.SetAsFirstSibling();
@@ -628,7 +628,8 @@ public class HiddenInsectsGame : MonoBehaviour {
 				insectAnim.SetBool("dead", true);
 
                 MasterAudio.PlaySoundAndForget("bugs_critter_pop");
-                bugMoveSoundArray[index].ActingVariation.Stop();
+                if(bugMoveSoundArray[index] != null)
+                    bugMoveSoundArray[index].ActingVariation.Stop();
                 bugMoveSoundArray[index] = null;
 
                 CheckForVictory();
