@@ -68,7 +68,7 @@ public class HypnotherapyController : MonoBehaviour
 	/// </summary>
 	public void Populate()
 	{
-		mastermind = GetComponentInChildren<Mastermind>();
+		mastermind = GetComponentInChildren<Mastermind>(true);
 		if(mastermind == null)
 			mastermind = SceneToolbox.LoadDynamicSceneObject<Mastermind>("Mastermind Game",gameObject,mainCamera);
 		// Kept hidden until the story shows it.
@@ -77,12 +77,13 @@ public class HypnotherapyController : MonoBehaviour
 		otherCharacter = GameWorld.GameState.GetCharacterByID(hypnotherapyEvent.otherCharacterID);
 		relationship = otherCharacter.Relationships.GetRelationshipWithCharacter(GameWorld.GameState.client.GetCharacterID());
 		BetterList<CharacterProblem> characterProblems = otherCharacter.Relationships.problems.problemList;
+		targetProblem = null;
 		//find specified habit
 		for(int i = 0; i < characterProblems.size; i++)
 		{
 			CharacterProblem characterProblem = characterProblems[i];
 			// Takes the first bad-habit problem the other character holds about the client;
-			// targetProblem stays as before if none match, which the outcome nodes check for.
+			// targetProblem stays null if none match, which the outcome nodes check for.
 			if(characterProblem.problemOpinion.targetCharacterID == GameWorld.GameState.client.GetCharacterID() && characterProblem.problemOpinion.opinionType == OpinionType.BadHabit)
 			{
 				targetProblem = characterProblem;
@@ -143,8 +144,9 @@ public class HypnotherapyController : MonoBehaviour
 			MiniGameHelper.SetCharacterAsClient();
 			int difficulty = MiniGameHelper.GetDifficulty();
 			mastermind.Populate(difficulty);
-			// Subscribes on every "Start Hypnotherapy" node, so reaching that node twice would
-			// advance the story twice per guess.
+			// The Mastermind is reused from one session to the next, so the handler is taken off
+			// before it is added; a guess advances the story once.
+			mastermind.onGuessSubmitted -= OnGuessSubmitted;
 			mastermind.onGuessSubmitted += OnGuessSubmitted;
 			context.GoToDefaultOutput(nodeData);
 		}
