@@ -19,7 +19,7 @@ public class Impression : MonoBehaviour
 	{
 		SceneToolbox.SetActive(this.gameObject, true);
 
-		this.impressionValue = mood;
+		this.impressionValue = Mathf.Clamp(mood, -2, 2);
 
 		UpdateImpressionValue(mood);
 
