@@ -156,10 +156,9 @@ public class IntegerMathNodeHandler
     // Misc ops
     void AbsHandler(StoryContext context, fsData nodeData, fsData inputData)
     {
-        // The input is narrowed to int before taking the absolute value, so values outside the int
-        // range do not keep their magnitude.
-        int value = (int)inputData.AsDictionary["in"].AsInt64;
-        int abs = Mathf.Abs( value );
+        // The input is read as a 64-bit value and its absolute value is taken at full width.
+        long value = inputData.AsDictionary["in"].AsInt64;
+        long abs = Math.Abs( value );
 
         StoryVariableHelper.MakeNodeOutputVariable( nodeData, "out", StoryVariableHelper.intString, new fsData(abs) );
         context.PopCallStack();
