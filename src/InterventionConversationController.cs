@@ -298,7 +298,7 @@ public class InterventionConversationController : LocationConversationController
 			
             // This is set again after the success because the new advice may have used the
             // partner's last compromise slot.
-            currentStoryContext.SetVariable("friendCanCompromise", GameWorld.GameState.otherCharacter.GetAvailableCompromiseSlots() > 0);
+            currentStoryContext.SetVariable("partnerCanCompromise", GameWorld.GameState.otherCharacter.GetAvailableCompromiseSlots() > 0);
         }
 
         // The result is stored for the "Last Compromise Success" node. A failure leaves the
