@@ -25,6 +25,7 @@ public class ItemPopUp : MonoBehaviour
         Show();
         itemLabel.text = name;
         buyCostText.text = cost.ToString();
+        buyButton.interactable = canBuy;
         itemImage.ChangeSprite(image);
         ((Graphic)itemImage).SetNativeSize();
         itemDescription.text = ReplaceSymbolsInDescription(description);
