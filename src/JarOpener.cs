@@ -130,6 +130,8 @@ public class JarOpener : MonoBehaviour
     {
         int direction = ((UnityEngine.Random.value > 0.5f) ? (-1) : 1);
         int i;
+        requiredSequence.Clear();
+        enteredSequence.Clear();
         for (i = 0; i < difficulty + 2; i++)
         {
             requiredSequence.Add(GetUnusedNumber());
@@ -193,6 +195,8 @@ public class JarOpener : MonoBehaviour
         MasterAudio.PlaySound("safecracker_game_appear");
 
         lives = 3;
+        hasCheated = false;
+        SceneToolbox.SetActive(this.jackpotFill.gameObject, true);
         livesLost = 0;
         timer = gameTimeLength;
         currentIndex = 0;
@@ -271,6 +275,16 @@ public class JarOpener : MonoBehaviour
             SceneToolbox.SetActive(inputCover, true);
             isDragging = false;
             hasCompleted = true;
+            if (openingLoopSound != null)
+            {
+                openingLoopSound.ActingVariation.Stop();
+                openingLoopSound = null;
+            }
+            if (openingSFXCoroutine != null)
+            {
+                StopCoroutine(openingSFXCoroutine);
+                openingSFXCoroutine = null;
+            }
             StartCoroutine(GameFinished(success));
         }
     }
@@ -281,7 +295,7 @@ public class JarOpener : MonoBehaviour
 
         // Jackpot when at least jackpotTimeFactor of the time is left unused by the elapsed part,
         // e.g. length 30 and factor 0.75: jackpot while timer >= 7.5.
-        bool jackpotWin = timer >= (gameTimeLength * (1f - jackpotTimeFactor));
+        bool jackpotWin = !hasCheated && timer >= (gameTimeLength * (1f - jackpotTimeFactor));
 
         if (completed)
         {
@@ -420,8 +434,11 @@ public class JarOpener : MonoBehaviour
             {
                 // openingLoopSound is still null if the hold ends before pauseBeforeOpeningSFX has
                 // passed.
-                openingLoopSound.ActingVariation.Stop();
-                openingLoopSound = null;
+                if (openingLoopSound != null)
+                {
+                    openingLoopSound.ActingVariation.Stop();
+                    openingLoopSound = null;
+                }
                 selectionTimerFill.fillAmount = 1f;
 
                 SaveNumber();

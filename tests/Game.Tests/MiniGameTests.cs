@@ -170,5 +170,20 @@ namespace Game.Tests
 
             Assert.Equal(new List<bool> { false }, results);
         }
+
+        // ---- Jar opener ----
+
+        [Fact]
+        public void JarOpenerPlayedAgainAsksForAsManyNumbersAsItsDifficultyGives()
+        {
+            EngineHost.Reset();
+            JarOpener game = EngineHost.CreateSceneObject<JarOpener>("Jar Opener Game");
+
+            // As MiniGamesTestingScene.TestJarOpener starts each game on the same jar: difficulty 1 gives three numbers.
+            game.Init(1);
+            string secondSequence = game.Init(1);
+
+            Assert.Equal(3, secondSequence.Split(',').Length);
+        }
     }
 }
