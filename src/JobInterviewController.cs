@@ -728,7 +728,7 @@ public class JobInterviewController : LocationConversationController
         PlannedActivity plannedActivity = new PlannedActivity();
 
         // Adds 2 to the day enum, giving two days ahead.
-        plannedActivity.dayOfWeek = (DayOfWeek)GameWorld.GameTime.CurrentDateTime.DayOfWeek + 2;
+        plannedActivity.dayOfWeek = (DayOfWeek)(((int)GameWorld.GameTime.CurrentDateTime.DayOfWeek + 2) % 7);
         plannedActivity.hour = 22;
         plannedActivity.clientCharacterID = couple.character1.GetCharacterID();
         plannedActivity.otherCharacterID = couple.character2.GetCharacterID();
