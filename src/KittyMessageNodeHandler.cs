@@ -150,8 +150,8 @@ public class KittyMessageNodeHandler
 
         bool seenMessage = GameWorld.GameState.player.tutorial.HasSeenMessage( key );
 
-        // This writes whether the message has already been seen to an output named "show".
-        StoryVariableHelper.MakeNodeOutputVariable( nodeData, "show", StoryVariableHelper.boolString, new fsData(seenMessage) );
+        // This writes whether the message has not been seen yet to an output named "show".
+        StoryVariableHelper.MakeNodeOutputVariable( nodeData, "show", StoryVariableHelper.boolString, new fsData(!seenMessage) );
 
         if ( !autoAdvance )
         {
