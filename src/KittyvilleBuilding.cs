@@ -151,11 +151,11 @@ public class KittyvilleBuilding : MonoBehaviour
 
         if (IsoObject != null)
         {
-            // Adds back the old definition's offset to recover the base tile position before the
+            // Removes the old definition's offset to recover the base tile position before the
             // new offset is applied. For example, tile 5 with an old offset of 0.5 and a new
-            // offset of 1 gives a position of 6.5 plus the new offset.
-            IsoObject.tilePositionX += oldDefinition.offsetX;
-            IsoObject.tilePositionY += oldDefinition.offsetY;
+            // offset of 1 gives a position of 5 plus the new offset.
+            IsoObject.tilePositionX -= oldDefinition.offsetX;
+            IsoObject.tilePositionY -= oldDefinition.offsetY;
 
             float posX = IsoObject.tilePositionX;
             float posY = IsoObject.tilePositionY;
@@ -177,7 +177,10 @@ public class KittyvilleBuilding : MonoBehaviour
             && oldDefinition.nightParent.activeSelf)
         {
             SceneToolbox.SetActive(oldDefinition.nightParent,false);
-            SetNightLightsOn(true);
+            if (newDefinition.nightParent != null)
+            {
+                SceneToolbox.SetActive(newDefinition.nightParent, true);
+            }
         }
 
         if (oldDefinition.objectsParent != null)
