@@ -229,7 +229,7 @@ public class KittyvilleCar : MonoBehaviour {
 			offset.y = offsetDistance;
 		} else if (facing == MapFacing.NorthEast && nextFacing == MapFacing.NorthWest) {
 			offset.x = -offsetDistance;
-		} else if (facing == MapFacing.NorthWest && nextFacing == MapFacing.SouthEast) {
+		} else if (facing == MapFacing.NorthWest && nextFacing == MapFacing.SouthWest) {
 			offset.y = -offsetDistance;
 		}
 
@@ -437,7 +437,8 @@ public class KittyvilleCar : MonoBehaviour {
 					} else {
 						finish = true;
 
-						curPosition = destination;
+						currentRouteIndex = movementPath.size - 1;
+						curPosition = movementPath [currentRouteIndex];
 
 						timer = pauseBeforeAndAfterTravel;
 
