@@ -118,17 +118,17 @@ public class KittyvilleController : MonoBehaviour
 			if(maxViewportPoint.x < 0.95f)
 			{
 				viewportLeft = maxViewportPoint.x;
-				// Example: a panel ending at 0.3 gives left 0.3 and right 0.7.
-				viewportRight = 1.0f - maxViewportPoint.x;
+				// Example: a panel ending at 0.3 gives left 0.3 and right 1.
+				viewportRight = 1.0f;
 			}
 			else
 			{
 				viewportRight = minViewportPoint.x;
 			}
 
-			// Example: left 0.3 and right 0.7 give a centre x of 0.2; with no panel the centre is
+			// Example: left 0.3 and right 1 give a centre x of 0.65; with no panel the centre is
 			// 0.5.
-			mapCameraViewportCenter = new Vector3((viewportRight - viewportLeft) / 2f, 0.5f);		
+			mapCameraViewportCenter = new Vector3((viewportRight + viewportLeft) / 2f, 0.5f);		
 			
 			input.cameraInput.viewportLeft = viewportLeft;
 			input.cameraInput.viewportRight = viewportRight;	
