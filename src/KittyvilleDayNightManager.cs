@@ -96,10 +96,10 @@ public class KittyvilleDayNightManager : MonoBehaviour
 			}
 			else
 			{
-				// Both activities are read from character1 at the same hour, so activity and
-				// activity2 always hold the same schedule entry.
+				// Each partner's activity is read at the same hour, activity from character1 and
+				// activity2 from character2.
 				ScheduleActivity activity = kittyvilleBuilding.building.couple.character1.schedule.Today.GetScheduleActivityForHour(currentHour);
-				ScheduleActivity activity2 = kittyvilleBuilding.building.couple.character1.schedule.Today.GetScheduleActivityForHour(currentHour);
+				ScheduleActivity activity2 = kittyvilleBuilding.building.couple.character2.schedule.Today.GetScheduleActivityForHour(currentHour);
 				
 				if(activity != null && activity2 != null)
 				{
