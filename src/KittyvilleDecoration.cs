@@ -9,10 +9,11 @@ public class KittyvilleDecoration : MonoBehaviour {
 	
 	[SerializeField] GameObject[] nightTimeParents;
 	/// <summary>
-	/// Only one lights change runs at a time; other requests are dropped while it waits, not
+	/// Only one lights request runs at a time; other requests are dropped while it waits, not
 	/// queued.
 	/// </summary>
 	bool isChanging = false;
+	int runningChanges = 0;
 	
 	[HideInInspector]
 	public IsoObject isoObject;
@@ -38,9 +39,12 @@ public class KittyvilleDecoration : MonoBehaviour {
 	}
 	
 	public void SetNightLightsOn(bool lightsOn, bool instantlyTurnOff) {
+		bool wasChanging = isChanging;
 		for (int i = 0; i < nightTimeParents.Length; i++) {
+			isChanging = wasChanging;
 			SetNightLightsOn(lightsOn, instantlyTurnOff, nightTimeParents[i]);
 		}
+		isChanging = wasChanging || runningChanges > 0;
 	}
 
 	public void SetNightLightsOn(bool lightsOn, bool instantlyTurnOff, GameObject nightTimeParent) {
@@ -52,6 +56,7 @@ public class KittyvilleDecoration : MonoBehaviour {
 			}
 			else if (!isChanging) {
 				isChanging = true;
+				runningChanges++;
 				// The delay lies between 0 and 30 game-time seconds, so lights on one street come
 				// on at staggered moments.
 				StartCoroutine(TurnOnSequence(nightTimeParent, lightsOn, UnityEngine.Random.Range(0f, 0.1f) * 300));
@@ -68,7 +73,8 @@ public class KittyvilleDecoration : MonoBehaviour {
 		}
 		
 		SceneToolbox.SetActive(nightTimeParent, lightsOn);
-		isChanging = false;
+		runningChanges--;
+		isChanging = runningChanges > 0;
 	}
 	
 	/// <summary>
