@@ -59,7 +59,7 @@ public class KittyvilleFlyingCoinBonus : MonoBehaviour
 
 	private void Update ()
 	{
-		if (moveTween != null) {
+		if (moveTween != null && coll2D.enabled) {
 			// A flight is dropped as missed once the simulation pauses or advances; paused is only
 			// set by Pause, so this usually applies.
 			if (controller.IsPaused || controller.isAdvancing) {

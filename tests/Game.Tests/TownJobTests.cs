@@ -140,5 +140,21 @@ namespace Game.Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<UILocationPopup>());
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void AFlyingCoinCaughtJustBeforeThePauseMenuKeepsItsStreak()
+        {
+            // The coin flies across the map and is tapped; the pause menu opens while its caught coin still rises.
+            GameState state = GameWorld.GameState;
+            KittyvilleFlyingCoinBonus coin = UnityEngine.Object.FindObjectOfType<KittyvilleFlyingCoinBonusManager>().coinBonus;
+            state.flyingBonusStreak = 0;
+            coin.StartMove(new Vector3(-5f, 0f, 0f), new Vector3(5f, 0f, 0f));
+            coin.GetComponent<SceneButton>().Pressed();
+            Program.Run("click kittyPauseButton");
+            Program.Wait(0.5f);
+
+            Assert.Equal(1, state.flyingBonusStreak);
+            Assert.Empty(exceptions);
+        }
     }
 }
