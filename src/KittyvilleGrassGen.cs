@@ -31,6 +31,7 @@ public class KittyvilleGrassGen : MonoBehaviour
 
 	private BetterList<IsoObject> obstacles = new BetterList<IsoObject>();
 	private BetterList<IsoObject> newObstacleList = new BetterList<IsoObject>();
+	private HashSet<SceneButton> wiredObstacleButtons = new HashSet<SceneButton>();
 
 	private SpriteRenderer[] detailRenderers;
 	private BetterList<IntVector2> validDetailPositions = new BetterList<IntVector2>();
@@ -243,10 +244,13 @@ public class KittyvilleGrassGen : MonoBehaviour
 				gameObject = ObjectPool.Instantiate(this.obstaclePrefabs[index].gameObject);
 				SceneToolbox.SetParent(gameObject, base.gameObject, false);
 				SceneButton sceneButton = gameObject.GetComponent<SceneButton>();
-				sceneButton.OnClick += () =>
+				if (this.wiredObstacleButtons.Add(sceneButton))
 				{
-					sceneRoot.kittyvilleInput.OnObstacleSelected(sceneButton.gameObject);
-				};
+					sceneButton.OnClick += () =>
+					{
+						sceneRoot.kittyvilleInput.OnObstacleSelected(sceneButton.gameObject);
+					};
+				}
 			}
 			
 			IsoObject component = gameObject.GetComponent<IsoObject>();
