@@ -28,7 +28,10 @@ public class KittyvilleGrassOverlay : MonoBehaviour
         if(mesh != null)
         {
             // Drops the previous mesh so repeated generation does not leak meshes.
-            Destroy(mesh);
+            if(Application.isPlaying)
+                Destroy(mesh);
+            else
+                DestroyImmediate(mesh);
         }
 
         Bounds outerBounds = testOuterBounds;
