@@ -191,7 +191,7 @@ public class KittyvilleRoadBuilder : MonoBehaviour {
 			}
 
 			if (decoration.type == GameMap.Decoration.DecorationType.StreetLights || keepGoing) {
-				GetOrCreateDecoration (decoration.position, decoration.seed, decoration.adjacentRoads, decoration.type, decorationDetails.kittyvilleStreetLightsPrefab, ref updatedDecorations);
+				GetOrCreateDecoration (decoration.position, decoration.seed, decoration.adjacentRoads, GameMap.Decoration.DecorationType.StreetLights, decorationDetails.kittyvilleStreetLightsPrefab, ref updatedDecorations);
 			}
 
 			if (decoration.type == GameMap.Decoration.DecorationType.Manhole) {
