@@ -154,9 +154,9 @@ public class KittyvilleRockCoinBonus : MonoBehaviour {
 	}
 	
 	void OnRockBonusButtonClick() {
-		// A tap while the cat is hidden or hopping away is ignored, because HideCat only
-		// deactivates it when its tween completes.
-		if(catGO.activeSelf) {
+		// A tap while the cat is hidden, or once today's bonus is paid, is ignored; HideCat only
+		// deactivates the cat when its tween completes.
+		if(catGO.activeSelf && !GameWorld.GameState.hasMapRockBonusToday) {
 			GameWorld.GameState.map.RockCoinBonusCollected();
 			StatHelper.UpdateTownStat(GameWorld.GameState, StatStrings.strokedTheCat);
 			StartCoroutine(AfterClickedCoroutine());

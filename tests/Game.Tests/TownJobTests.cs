@@ -156,5 +156,27 @@ namespace Game.Tests
             Assert.Equal(1, state.flyingBonusStreak);
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void TheRockCatTappedTwiceQuicklyPaysItsBonusOnce()
+        {
+            // The cat sits by the rock; two quick taps (the second while it hops away) pay the day's bonus once.
+            GameState state = GameWorld.GameState;
+            KittyvilleRockCoinBonus rock = UnityEngine.Object.FindObjectOfType<KittyvilleRockCoinBonus>();
+            state.hasMapRockBonusToday = false;
+            SceneToolbox.SetActive(rock.catGO, true);
+            uint coins = state.player.coins;
+            SceneButton cat = rock.catGO.GetComponent<SceneButton>();
+            cat.Pressed();
+            cat.Released();
+            cat.Pressed();
+            cat.Released();
+            Program.Wait(2f);
+
+            uint bonus = uint.Parse(SpreadsheetDatabase.Instance.GetTable("rewards").GetValue("#mapRockCoinBonus", "Value"));
+            Assert.Equal(coins + bonus, state.player.coins);
+            Assert.True(state.hasMapRockBonusToday);
+            Assert.Empty(exceptions);
+        }
     }
 }
