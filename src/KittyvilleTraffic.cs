@@ -142,7 +142,7 @@ public class KittyvilleTraffic : MonoBehaviour
                 float timeDelta = Time.deltaTime;
                 // While paused, cars still run their update with a zero delta so positions hold
                 // but state stays current.
-                if (sceneRoot.gameSimulationController.IsPaused == true)
+                if (sceneRoot != null && sceneRoot.gameSimulationController.IsPaused == true)
                 {
                     timeDelta = 0;
                 }
