@@ -36,9 +36,10 @@ public class LoadingScreenWindow : MonoBehaviour
                 });
                 LeanTween.alpha(cover, 0.0f, 0.25f).setDelay(0.25f);
             }
-            else if (windowBackground != null)
+            else
             {
-                windowBackground.enabled = true;
+                SceneToolbox.SetActive(contents, true);
+                if (windowBackground != null) windowBackground.enabled = true;
             }
             LeanTween.scale(this.gameObject, Vector3.one, scaleTime).setEase(LeanTweenType.easeOutBack);
         }
