@@ -376,14 +376,11 @@ public class LobbyController : MonoBehaviour
     }
 
     /// <summary>
-    /// One-time setup. Later calls return at once, so the love juice price is fixed when the lobby
-    /// is first populated, even if the player's loveJuiceLevel rises afterwards.
+    /// The love juice price and its labels are refreshed on every call, so a rise in the player's
+    /// loveJuiceLevel applies at the next populate. The rest is one-time setup.
     /// </summary>
     void Init()
     {
-        if (inited)
-            return;
-
         // A loveJuiceLevel of 1 or more switches to the reduced price.
         if (GameWorld.GameState.player.progression.loveJuiceLevel >= 1)
             loveJuiceCost = (int)PriceHelper.GetPrice("#cost_love_juice_reduced");
@@ -396,6 +393,10 @@ public class LobbyController : MonoBehaviour
         buyTwoCostText.text = (loveJuiceCost * 2).ToString();
         buyThreeCostText.text = (loveJuiceCost * 3).ToString();
         buyFourCostText.text = (loveJuiceCost * 4).ToString();
+
+        if (inited)
+            return;
+
         oldClientPos = clientGameObjects[0].transform.localPosition;
         // The conversation slots are rebuilt in the same order as the client slots, so index i
         // means the same character in clients, the slot objects and conversationTools.
@@ -1064,7 +1065,8 @@ public class LobbyController : MonoBehaviour
             SceneToolbox.SetActive(loveJuiceUI, false);
             endInitalSalesmanSetup = false;
             speechBubble.Hide();
-            ConversationCharacter convCharacter = clientConversationCharacters[0];
+            int salesmanIndex = currentClientIndex;
+            ConversationCharacter convCharacter = clientConversationCharacters[salesmanIndex];
 
             convCharacter.Anim.Player.Play
             (
@@ -1072,7 +1074,7 @@ public class LobbyController : MonoBehaviour
                 AnimationDirection.Forward,
                 (clipName) =>
                 {
-                    AfterSalesmanWalkedOut(convCharacter, 0);
+                    AfterSalesmanWalkedOut(convCharacter, salesmanIndex);
                     BackToMap();
                 }
             );
@@ -1082,10 +1084,12 @@ public class LobbyController : MonoBehaviour
         {
             // A repeat visit ends differently: the screen fades to black, the salesman's player
             // event is removed and the lobby is rebuilt. The player stays here.
+            endSalesmanDialogue = false;
             GameWorld.GameState.salesmanVisitDay = UnityEngine.Random.Range(3, 6);
             GameWorld.GameState.salesmanVisitedThisWeek = true;
             speechBubble.Hide();
-            ConversationCharacter convCharacter = clientConversationCharacters[0];
+            int salesmanIndex = currentClientIndex;
+            ConversationCharacter convCharacter = clientConversationCharacters[salesmanIndex];
 
             convCharacter.Anim.Player.Play
             (
@@ -1108,7 +1112,7 @@ public class LobbyController : MonoBehaviour
                             if (clients[i] == salesmanCharacter)
                                 SceneToolbox.SetActive(clientGameObjects[i], false);
                         }
-                        AfterSalesmanWalkedOut(convCharacter, 0);
+                        AfterSalesmanWalkedOut(convCharacter, salesmanIndex);
                         // This runs after AfterSalesmanWalkedOut has cleared salesmanCharacter, so
                         // the rebuilt list finds no salesman unless another visit is still active.
                         UpdateClientsInLobby();

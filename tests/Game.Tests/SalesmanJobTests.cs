@@ -70,5 +70,38 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("backButton"));
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void LoveJuiceIsSoldAtTheReducedPriceOnceItsLevelRisesAfterTheLobbyWasShown()
+        {
+            // The lobby is shown at the full price; the love juice level then rises, and on his day two bottles cost 30 each.
+            GameState state = GameWorld.GameState;
+            Program.Run("call UIGameClock.KittyTowersButtonPressed");
+            Program.Wait(3f);
+            Program.Run("click backgroundButton");
+            Program.Wait(1f);
+            Program.Run("click backButton");
+            Program.Wait(3f);
+            state.player.progression.loveJuiceLevel = 1;
+            state.metSalesman = true;
+            state.player.coins = 500;
+            state.salesmanVisitedThisWeek = false;
+            state.salesmanVisitDay = DateHelper.DayOfWeekAsInt(GameWorld.GameTime.CurrentDateTime);
+            for (int i = 0; i < 120 && state.gameSimulation.playerEventList.size == 0; i++)
+            {
+                Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                Program.Wait(1f);
+            }
+            Program.Run("call UIGameClock.KittyTowersButtonPressed");
+            Program.Wait(3f);
+            Program.Run("click backgroundButton");
+            Program.Wait(1f);
+            TalkToTheSalesman(2);
+            Program.Run("click buyTwo");
+            Program.Wait(1f);
+
+            Assert.Equal(440u, state.player.coins);
+            Assert.Empty(exceptions);
+        }
     }
 }
