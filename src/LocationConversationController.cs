@@ -280,7 +280,7 @@ public abstract class LocationConversationController : MonoBehaviour
             ScheduleActivity invitorProposalActivity = invitorScheduleDay.GetScheduleActivityForHour(plannedProposalEvent.specificDate.Hour);
             // The activity is removed only when the slot still holds a planned event; otherwise
             // the event is dropped from the list but schedules are left untouched.
-            if (invitorProposalActivity.scheduleType != ScheduleActivityType.PlannedEvent) {
+            if (invitorProposalActivity == null || invitorProposalActivity.scheduleType != ScheduleActivityType.PlannedEvent) {
                 UnityEngine.Debug.LogError("Trying to remove a planned proposal but the activity at the event time is not correct.");
             } else {
                 invitorScheduleDay.RemoveActivity(invitorProposalActivity); // should remove it because each day has new instances of character
@@ -292,14 +292,17 @@ public abstract class LocationConversationController : MonoBehaviour
 
 
                 // try to find a salon event which was there to allow the event to allow the proposal to happen.
-                ScheduleActivity salonActivity = invitorScheduleDay.GetScheduleActivityForHour(plannedProposalEvent.specificDate.Hour - 1);
+                // (for a proposal at midnight, hour 23 of the day before, while that day is in the schedule)
+                DateTime salonTime = plannedProposalEvent.specificDate.AddHours(-1);
+                ScheduleDay salonScheduleDay = character1.schedule.GetDayByDate(salonTime.Date);
+                ScheduleActivity salonActivity = salonScheduleDay != null ? salonScheduleDay.GetScheduleActivityForHour(salonTime.Hour) : null;
                 if (salonActivity != null && salonActivity.scheduleType == ScheduleActivityType.PlannedEvent) {
 
                     PlannedEvent salonEvent = ToolBox.Find<PlannedEvent>(GameWorld.GameState.plannedEvents, pe => {
                         if (pe.eventType == PlannedEventType.EventSalon
                             && pe.clientCharacterID == character1.GetCharacterID()
-                            && pe.specificDate.Date == plannedProposalEvent.specificDate.Date
-                            && pe.specificDate.Hour == plannedProposalEvent.specificDate.Hour - 1
+                            && pe.specificDate.Date == salonTime.Date
+                            && pe.specificDate.Hour == salonTime.Hour
                         ) {
                             return true;
                         }
@@ -308,7 +311,7 @@ public abstract class LocationConversationController : MonoBehaviour
 
                     if ( salonEvent != null ) {
                         GameWorld.GameState.plannedEvents.Remove(salonEvent);
-                        invitorScheduleDay.RemoveActivity(salonActivity);
+                        salonScheduleDay.RemoveActivity(salonActivity);
                     }
                 }
                 
@@ -340,8 +343,8 @@ public abstract class LocationConversationController : MonoBehaviour
         Character client = GameWorld.GameState.client;
         Character other = GameWorld.GameState.otherCharacter;
         // Both directions of the relationship get the same timestamp; nothing is stamped without a
-        // companion or when it has no relationships.
-        if (client != null && other != null && other.Relationships != null){
+        // companion or when either has no relationships.
+        if (client != null && other != null && client.Relationships != null && other.Relationships != null){
             CharacterRelationship clientRelationship = client.Relationships.GetRelationshipWithCharacter(other.GetCharacterID());
             CharacterRelationship otherRelationship = other.Relationships.GetRelationshipWithCharacter(client.GetCharacterID());
             clientRelationship.lastSignificantTimeTogether = GameWorld.GameTime.CurrentDateTime;
