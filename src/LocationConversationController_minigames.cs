@@ -13,6 +13,7 @@ public class OpenLockController : PartnerPanicConversationController
 	private string correctAnswer = string.Empty;
 	private int attemptsRemaining = 3;
 	private BetterList<IntVector2> usedClues = new BetterList<IntVector2>();
+	private Dictionary<int, string> roundClues = new Dictionary<int, string>();
 
 	public override void Init()
 	{
@@ -202,12 +203,10 @@ public class OpenLockController : PartnerPanicConversationController
 	private string GetClueForCurrentNumber(int parts)
 	{
 		// A round that already has a clue repeats it. usedClues also gains one entry per PLUS or
-		// MINUS step, so with more than one part its indices run ahead of the round number and
-		// this check is passed sooner than one clue per round.
-		if(usedClues.size > round)
+		// MINUS step, so the clue built for each round is kept separately by round number.
+		if(roundClues.ContainsKey(round))
 		{
-			IntVector2 used = usedClues[round];
-			return hints[used.x][used.y];
+			return roundClues[round];
 		}
 
 		int combo = combination[round];
@@ -225,10 +224,14 @@ public class OpenLockController : PartnerPanicConversationController
 			
 			if(parts > 2)
 			{
-				// for 3 or more parts,fiddle with the middle digit to make it easier to reach the correct answer
-				int min = Mathf.Max(possibleCorrectAnswer[0]-9, possibleCorrectAnswer[parts-1]-9);
-				int max = Mathf.Min(possibleCorrectAnswer[0]+9, possibleCorrectAnswer[parts-1]+9);
-				possibleCorrectAnswer[1] = UnityEngine.Random.Range(min, max+1);
+				// for 3 or more parts,fiddle with the middle digits to make it easier to reach the correct answer
+				for(int m = 1; m < parts-1; m++)
+				{
+					int stepsLeft = parts-1-m;
+					int min = Mathf.Max(possibleCorrectAnswer[m-1]-9, possibleCorrectAnswer[parts-1]-9*stepsLeft);
+					int max = Mathf.Min(possibleCorrectAnswer[m-1]+9, possibleCorrectAnswer[parts-1]+9*stepsLeft);
+					possibleCorrectAnswer[m] = UnityEngine.Random.Range(min, max+1);
+				}
 			}
 		}
 		
@@ -294,6 +297,7 @@ public class OpenLockController : PartnerPanicConversationController
 		// character.
 		hintChars[0] = Char.ToUpper(hintChars[0]);
 		hintResult = new string(hintChars);
+		roundClues[round] = hintResult;
 		
 		return hintResult;
 	}
