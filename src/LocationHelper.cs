@@ -235,13 +235,13 @@ public static class LocationHelper
         for (int i = 0; i < GameWorld.GameState.couples.size; i++)
         {
             ScheduleActivity coupleOneActivity = GameWorld.GameState.couples[i].character1.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
-            if (ToolBox.StringCompare(coupleOneActivity.location, key))
+            if (coupleOneActivity != null && ToolBox.StringCompare(coupleOneActivity.location, key))
             {
                 listToUpdate.Add(GameWorld.GameState.couples[i].character1);
             }
 
             ScheduleActivity coupleTwoActivity = GameWorld.GameState.couples[i].character2.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
-            if (ToolBox.StringCompare(coupleTwoActivity.location, key))
+            if (coupleTwoActivity != null && ToolBox.StringCompare(coupleTwoActivity.location, key))
             {
                 listToUpdate.Add(GameWorld.GameState.couples[i].character2);
             }
@@ -258,7 +258,11 @@ public static class LocationHelper
             return GetHouseBuildingForCharacter(character);
         }
 
-        // If scheduleActivity is null this still reads its location.
+        // A missing activity for the hour gives no building.
+        if (scheduleActivity == null)
+        {
+            return null;
+        }
         return GetLocationFromTownKey(scheduleActivity.location);        
     }
 
@@ -440,15 +444,15 @@ public static class LocationHelper
 
             // Closing before opening means the hours run past midnight. Example: open 20, close 2.
             // At hour 22 the close becomes 26, so 22 falls in 20 to 26 and is open. At hour 1 the
-            // open becomes -4, so 1 falls in -4 to 2 and is open. At exactly hour 12 neither bound
-            // moves, so it is closed.
+            // open becomes -4, so 1 falls in -4 to 2 and is open. At hour 12 the close becomes
+            // 26, so it is closed.
             if (closeTime < openTime)
             {
-                if (hourToCheck > 12)
+                if (hourToCheck >= closeTime)
                 {
                     closeTime += 24;
                 }
-                else if (hourToCheck < 12)
+                else
                 {
                     openTime -= 24;
                 }
@@ -520,6 +524,10 @@ public static class LocationHelper
         // places use the places table directly.
         if (locationKey.Contains(homeString))
         {
+            if (building == null)
+            {
+                return null;
+            }
             SpreadsheetTable housesTable = SpreadsheetDatabase.Instance.GetTable("houses");
             SpreadsheetTableRow housesRow = housesTable.GetRowByKey(building.spreadsheetKey);
             return housesRow.GetValueFromColumnIndex(2);
