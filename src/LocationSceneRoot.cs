@@ -91,6 +91,7 @@ public class LocationSceneRoot : SceneRoot {
 		// Cleared first, so a flow with no matching case leaves no controller from an earlier
 		// load, and SceneBegin does nothing.
 		conversationController = null;
+		scenarioSupportsCatBonus = false;
 
 		LocationSceneFlow locationFlow = (LocationSceneFlow)flow;
 		this.flow = locationFlow;
