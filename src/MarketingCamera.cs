@@ -34,6 +34,7 @@ public class MarketingCamera : MonoBehaviour {
                 this.transform.rotation = Camera.main.transform.rotation;
 
                 GetComponent<Camera>().fieldOfView = Camera.main.fieldOfView;
+                GetComponent<Camera>().orthographicSize = Camera.main.orthographicSize;
                 GetComponent<Camera>().nearClipPlane = Camera.main.nearClipPlane;
                 GetComponent<Camera>().farClipPlane = Camera.main.farClipPlane;
                 GetComponent<Camera>().cullingMask = Camera.main.cullingMask;
@@ -84,7 +85,7 @@ public class MarketingCamera : MonoBehaviour {
             if(Input.GetMouseButton(1)) {
                 // The right mouse button rotates and the middle button pans.
                 this.transform.Rotate(Vector3.up, _mouseSensitivity * Input.GetAxis("Mouse X"));
-                this.transform.Rotate(this.transform.right, -_mouseSensitivity * Input.GetAxis("Mouse Y"));
+                this.transform.Rotate(this.transform.right, -_mouseSensitivity * Input.GetAxis("Mouse Y"), Space.World);
             }
 
             // Move

@@ -312,6 +312,22 @@ namespace UnityEngine
         {
             localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
         }
+
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self)
+            {
+                Rotate(axis, angle);
+                return;
+            }
+            rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
+    }
+
+    public enum Space
+    {
+        World = 0,
+        Self = 1
     }
 
     public sealed class RectTransform : Transform
