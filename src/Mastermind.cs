@@ -115,6 +115,9 @@ public class Mastermind : MonoBehaviour
         BetterList<MastermindItem> possibilities = new BetterList<MastermindItem>();
         possibilities.AddRange(possibleItems);
 
+        choices.Clear();
+        correctSequence.Clear();
+
         // Removing each pick from the working copy keeps the chosen symbols unique.
         for (int i = 0; i < choicesToUse; i++)
         {
@@ -369,7 +372,9 @@ public class Mastermind : MonoBehaviour
         //remove any background graphics present on last guess
         if (previousGuesses[itemIndex] != null)
         {
+            previousGuesses[itemIndex].onIconChanged -= OnIconChanged;
             LeanTween.scale(previousGuesses[itemIndex].gameObject, SceneToolbox.UIVec3Zero(), 0.15f);
+            Destroy(previousGuesses[itemIndex].gameObject, 0.15f);
             LeanTween.scale(lastGuessBackgrounds[itemIndex].gameObject, SceneToolbox.UIVec3Zero(), 0.1f);
         }
 
