@@ -227,6 +227,8 @@ public class MatchmakerImportScreen : MonoBehaviour
                 importInfoText.text = GameText.Hardcoded(string.Format("Matched by<br><b><size=130%>{0}</size></b><br>at<br><b><size=130%>{1}</size></b>",
                     onlineCoupleInfo.username,
                     onlineCoupleInfo.GetDateVenueName()));
+
+                errorMessage = null;
             }
             else
             {
@@ -234,8 +236,8 @@ public class MatchmakerImportScreen : MonoBehaviour
             }
         }
 
-        // On success, errorMessage still holds the default text, so this block hides the
-        // downloading view and shows the failed view under the imported subpage.
+        // On success, errorMessage has been cleared, so this block only hides the downloading
+        // view and shows the failed view when the import failed.
         if (!string.IsNullOrEmpty(errorMessage))
         {
             // import failed ... 
