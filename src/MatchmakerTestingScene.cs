@@ -162,8 +162,9 @@ public class MatchmakerTestingScene : MonoBehaviour
 		// check for an error
 		if (webInterface.IsError)
 		{
-			// Cleared so a stale couple can't be deleted after a failed download.
+			// Cleared, with its delete button, so a stale couple can't be deleted after a failed download.
 			onlineCoupleInfo = null;
+			SceneToolbox.SetActive(deleteOnlineButton.gameObject, false);
 			ShowError();
 			Debug.LogError("Error: " + webInterface.Error);
 			return;
@@ -172,12 +173,14 @@ public class MatchmakerTestingScene : MonoBehaviour
 		// we don't care about the status code, we've already checked for for success response
 
 		var text = webInterface.Text;
-		// Assigned before parsing, so a failed parse leaves a non-null but unfilled record in
-		// place.
+		// Assigned before parsing; a failed parse clears it again and hides the delete button, so
+		// an unfilled record can't be deleted.
 		onlineCoupleInfo = new OnlineMatchmakerCoupleInfo();
 		var success = onlineCoupleInfo.CreateFromJSON(text);
 		if(!success)
 		{
+			onlineCoupleInfo = null;
+			SceneToolbox.SetActive(deleteOnlineButton.gameObject, false);
 			ShowError();
 			Debug.LogError("Failed to import data");
 			return;
