@@ -128,8 +128,9 @@ public class MiniGamesTestingScene : MonoBehaviour
 		// If loading failed, the field is still null and this call throws after the error is
 		// logged.
 		pinballMachine.Populate(miniGameDifficulty);
-		// Added with += each launch, so without a scene reload the handler is attached again every
-		// time and fires once per launch.
+		// Removed before adding, so the handler stays attached once even when the game is reused
+		// without a scene reload.
+		pinballMachine.onGameComplete -= OnPinballGameComplete;
 		pinballMachine.onGameComplete += OnPinballGameComplete;
 	}
 
@@ -357,7 +358,7 @@ public class MiniGamesTestingScene : MonoBehaviour
 
 		pipeProblemsGame.Populate(gridWidthHeight, 1);
 		pipeProblemsGame.onIntroComplete = OnPipeGameIntroComplete;
-		// Added with += on each launch, like the pinball handler.
+		// Added with += on each launch; the scene is reloaded after this game.
 		pipeProblemsGame.onGameComplete += OnPipeProblemsGameComplete;
 	}
 
@@ -628,7 +629,7 @@ public class MiniGamesTestingScene : MonoBehaviour
 				}
 			}
 
-			if (foundWrong)
+			if (foundWrong && roundsRemaining > 1)
 			{
 				// prepare for the next round
 				roundsRemaining--;
