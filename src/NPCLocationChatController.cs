@@ -217,14 +217,25 @@ public class NPCLocationChatController : LocationConversationController {
 		}
 		// Else - no gifts found for this location
 		if (rarity > 0) {
-			// Returns the key in column 0 of the first matching row, so the sheet order decides
-			// which gift is given.
+			// Returns the key in column 0 of a random matching row, preferring gifts the player
+			// does not own yet.
+			BetterList<int> candidates = new BetterList<int> ();
+			BetterList<int> unowned = new BetterList<int> ();
 			for (int i = 0; i < validLocations.Count; ++i) {
 				int row = validLocations [i];
 				int gemRarity = int.Parse (gift.arrayData [row] [rarityColumn]);
 				if (gemRarity == rarity) {
-					return gift.arrayData [row] [0];
+					candidates.Add (row);
+					if (GameWorld.GameState.player.gifts.ownedGiftsDict.ContainsKey (gift.arrayData [row] [0]) == false) {
+						unowned.Add (row);
+					}
 				}
+			}
+			if (unowned.Count > 0) {
+				candidates = unowned;
+			}
+			if (candidates.Count > 0) {
+				return gift.arrayData [candidates [UnityEngine.Random.Range (0, candidates.Count)]] [0];
 			}
 
 			// Couldn't find a gift with the required rarity?
