@@ -53,6 +53,10 @@ public class OfficeTVScreen : MonoBehaviour
 	{
 		// Range(0, 8) yields 0 to 7, so num is 1 to 8.
 		int num = UnityEngine.Random.Range(0, 8) + 1;
+		if (screensAlreadyShown.Count >= numberOfScreens)
+		{
+			screensAlreadyShown.Clear();
+		}
 		while (screensAlreadyShown.Contains(num))
 		{
 			num = UnityEngine.Random.Range(0, 8) + 1;
