@@ -197,6 +197,17 @@ public class OnlineMatchmakerCoupleInfo
             }
         }
 
+        if (validInnerTypes.size == 0)
+        {
+            for (int i = 0; i < 10; ++i)
+            {
+                if (i != character.outerTypeNumber)
+                {
+                    validInnerTypes.Add(i);
+                }
+            }
+        }
+
         // With int arguments Random.Range excludes the upper bound, so any list index can be
         // picked.
         character.innerTypeNumber = validInnerTypes[Random.Range(0, validInnerTypes.Count)];
