@@ -63,6 +63,7 @@ public class OnlinePlayer
             return true;
         }
 
+        avatarCharacter = null;
         return false;
     }
 
