@@ -53,7 +53,7 @@ public class OpinionViewerDebug : MonoBehaviour
         if (characterList.size > 0)
         {
             currentCharacterIndex--;
-            if (currentCharacterIndex < 0)
+            if (currentCharacterIndex < 0 || currentCharacterIndex > characterList.size - 1)
             {
                 currentCharacterIndex = characterList.size - 1;
             }
