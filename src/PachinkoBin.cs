@@ -48,9 +48,10 @@ public class PachinkoBin : MonoBehaviour
             Vector3 worldPosition = frontImagesArray[i].transform.position;
 
             Vector3 parentScale = frontImagesArray[i].transform.parent.localScale;
+            Vector3 binScale = this.transform.localScale;
 
-            Vector3 scale = new Vector3(parentScale.x * frontImagesArray[i].transform.localScale.x,
-                parentScale.y * frontImagesArray[i].transform.localScale.y,
+            Vector3 scale = new Vector3(parentScale.x * frontImagesArray[i].transform.localScale.x / binScale.x,
+                parentScale.y * frontImagesArray[i].transform.localScale.y / binScale.y,
                 1);
 
             SceneToolbox.SetParent(frontImagesArray[i], this.gameObject);
