@@ -17,6 +17,7 @@ public class PachinkoBonusCoin : MonoBehaviour
     public void Spawn(Vector3 position)
     {
         SceneToolbox.SetActive(gameObject, true);
+        GetComponent<CanvasGroup>().alpha = 1f;
 
         transform.position = position;
         float endPos = gameObject.transform.localPosition.y + 60;
