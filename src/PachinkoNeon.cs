@@ -16,6 +16,8 @@ public class PachinkoNeon : MonoBehaviour
     {
         // Also stops the frame animation from the last game, so restarting never runs two blink
         // loops on the frame.
+        StopAnimatingDropNeon();
+        StopAnimatingCheatNeon();
         StopAllCoroutines();
         dropCoroutine = null;
         cheatCoroutine = null;
