@@ -124,7 +124,8 @@ public class PairsGame : MonoBehaviour
     /// </summary>
     public void Reset()
     {
-        isFirstGuess = true;
+        // When the items were left offscreen, the next round has to bring them back.
+        isFirstGuess = itemsCanvasGroup.gameObject.activeSelf;
 
         successfulMatch = false;
         firstItemPressed = null;
