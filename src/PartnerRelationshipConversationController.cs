@@ -195,6 +195,7 @@ public class PartnerRelationshipConversationController : MonoBehaviour
 	private void OnSchedulePickerCancel()
 	{
 		firstTimeShowingSchedulePicker = true;
+		ParentController.scheduleDatePicker.uiSchedulePage.uiSchedule.onScheduleSlotClicked -= OnScheduleSlotClickedDuringTutorial;
 	}
 
 	private void OnSchedulePickerCustomSetup(string setupId, string locationKey, UIScheduleDatePicker datePicker)
@@ -229,9 +230,11 @@ public class PartnerRelationshipConversationController : MonoBehaviour
 			}
 		}
 		// While no engagement has happened yet, slot clicks are checked against the first-week
-		// rule. The handler is removed only when a date is chosen.
+		// rule. It is attached once, even when the page is rebuilt, and removed when a date is chosen
+		// or the picker is cancelled.
 		if (GameWorld.GameState.stats.GetIntStatValue(StatStrings.totalEngagements, null) == 0)
 		{
+			datePicker.uiSchedulePage.uiSchedule.onScheduleSlotClicked -= OnScheduleSlotClickedDuringTutorial;
 			datePicker.uiSchedulePage.uiSchedule.onScheduleSlotClicked += OnScheduleSlotClickedDuringTutorial;
 		}
 		firstTimeShowingSchedulePicker = false;

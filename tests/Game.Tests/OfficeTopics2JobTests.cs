@@ -124,6 +124,31 @@ namespace Game.Tests
             Assert.Empty(exceptions);
         }
         [Fact]
+        public void ACancelledProposalPickerLeavesNoFirstWeekCheckOnTheSchedule()
+        {
+            Character client = NewGameWithClient();
+            Character partner = GameWorld.GameState.GetCharacterByID(client.Relationships.partnerID);
+            RelationshipThresholdMessage message = new RelationshipThresholdMessage();
+            message.Create(client, partner, true, GameWorld.GameTime.CurrentDateTime);
+            PrivateMessageInbox inbox = GameWorld.GameState.privateMessageInbox;
+            inbox.AddMessageToThread(inbox.GetThreadForCharacter(client.GetCharacterID()), message);
+            ToOffice(client);
+            Pick("proposal");
+            // The client's home, the day after tomorrow, then the picker is cancelled.
+            Program.Run("call UILocationPickerItem.Selected");
+            Program.Wait(3f);
+            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 2");
+            UISchedule schedule = UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule;
+            Func<int> checks = () => (schedule.onScheduleSlotClicked?.GetInvocationList() ?? new Delegate[0]).Count(d => d.Method.Name == "OnScheduleSlotClickedDuringTutorial");
+            Assert.Equal(1, checks());
+            Program.Run("call UIScheduleDatePicker.CancelPressed");
+            Program.Wait(3f);
+
+            Assert.Equal(0, checks());
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void ASaveIsBookedAtHomeFromTheFallingOutMessage()
         {
             Character client = NewGameWithClient();
