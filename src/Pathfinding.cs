@@ -209,7 +209,7 @@ public class RoadPlanner
                 float costToGetToNode = GetCostToGetToNode(alreadyOpedRoadPlanNode, parent, direction);
                 float costToGetToDestination = GetCostToDestination(mapNode.position);
 
-                float newCost = costToGetToNode + costToGetToDestination;
+                float newCost = mapNode.isRoad ? costToGetToNode : costToGetToNode + costToGetToDestination;
 
                 if (newCost < alreadyOpedRoadPlanNode.cost)
                 {
