@@ -262,6 +262,8 @@ public class PhotofitGame : MonoBehaviour {
 		// categories were added.
 		categoryList.Sort(SortCategories);
 		
+		appearanceChangeOptionList.Clear();
+		correctAppearanceNumbersList.Clear();
 		for(int i = 0;i < categoryList.Count;i++) {
 			int correctNum = 0;
 			appearanceChangeOptionList.Add(SetupCategory(character, categoryList[i], out correctNum));
@@ -408,10 +410,12 @@ public class PhotofitGame : MonoBehaviour {
 		// make purchase
 		if(Top.Instance.TryToMakePurchase(cheatCost)) {
 			SceneToolbox.SetActive(cheatButtonObject.gameObject, false);
+			int[] previousAppearanceNums = new int[appearanceChangeOptionList.Count];
 			for(int i = 0; i < appearanceChangeOptionList.Count; i++) {
 				// store current value
 				int optionIndex = uiCategoryArray[i].GetOptionIndex();
 				int currentAppearanceNum = appearanceChangeOptionList[i][optionIndex].appearanceNumber;
+				previousAppearanceNums[i] = currentAppearanceNum;
 				// get options
 				var options = appearanceChangeOptionList[i];
 				int correctOptionIndex = 0;
@@ -452,6 +456,14 @@ public class PhotofitGame : MonoBehaviour {
 			// Re-run so that after the shrink to two options, only one category can still start on
 			// its answer.
 			CheckForMultipleOptionOneCorrect();
+			for(int i = 0; i < appearanceChangeOptionList.Count; i++) {
+				for(int j = 0; j < appearanceChangeOptionList[i].Length; j++) {
+					if(appearanceChangeOptionList[i][j].appearanceNumber == previousAppearanceNums[i]) {
+						uiCategoryArray[i].SetOptionIndex(j);
+						break;
+					}
+				}
+			}
 			ApplyOptionsToCharacter();
 		}
 	}
