@@ -109,14 +109,16 @@ public class PinballMachine : MonoBehaviour
         SpreadsheetTableRow positiveMessages = table.GetRowByKey("positive");
         SpreadsheetTableRow negativeMessages = table.GetRowByKey("negative");
 
+        possiblePositiveMessages.Clear();
+        possibleNegativeMessages.Clear();
+
         // Row 0 is skipped. Every row whose first cell contains "positive" or "negative" adds one
         // line from the voice column.
         for ( int i = 1; i < table.arrayData.Length; i++ )
         {
             if (table.arrayData[i][0].Contains("positive"))
             {//positive message
-                // Messages are appended and never cleared here, so each Populate call adds another
-                // full set on top of the lines still left from earlier rounds.
+                // The lists are cleared above, so each Populate call starts from one full set.
                 possiblePositiveMessages.Add(table.arrayData[i][voiceColumn]);
             }
             else if (table.arrayData[i][0].Contains("negative"))
