@@ -185,8 +185,8 @@ public class PinballTarget : MonoBehaviour
 			// Switch to non hit target.
 			if(!UsingArrowLights)
 			{
-				SceneToolbox.SetActive(litObject, true);
-				SceneToolbox.SetActive(unlitObject, false);
+				SceneToolbox.SetActive(litObject, false);
+				SceneToolbox.SetActive(unlitObject, true);
 			}
 			else
 			{
