@@ -71,6 +71,9 @@ public class PipeProblems : MonoBehaviour
 	private int sectionStartIndex;
 	private bool correctSectionChosen;
 	private bool hasCreatedButtons;
+	private Vector3[] choiceParentPositions;
+	private Vector3[] choiceParentScales;
+	private List<RotateTile> edgeTiles = new List<RotateTile>();
 
 	private Dictionary<IntVector2, GameMap.MapNode> nodes = new Dictionary<IntVector2, GameMap.MapNode>();
 	private Dictionary<IntVector2, Button> buttons = new Dictionary<IntVector2, Button>();
@@ -167,6 +170,7 @@ public class PipeProblems : MonoBehaviour
 
 		this.pipeSectionsCount = pipeSections;
 		this.movesTaken = 0;
+		hasCreatedButtons = false;
 
 		CreatePath();
 		CreateTilesForPath( redPath );
@@ -339,8 +343,30 @@ public class PipeProblems : MonoBehaviour
 		// as the copy added when the correct button is built.
 		chosenPaths.Add( GetPathForSection( true, sectionStartIndex ) );
 
+		if( choiceParentPositions == null )
+		{
+			choiceParentPositions = new Vector3[3];
+			choiceParentScales = new Vector3[3];
+			for( int i = 0; i < 3; i++ )
+			{
+				choiceParentPositions[i] = buttonPipeParents[i].transform.localPosition;
+				choiceParentScales[i] = buttonPipeParents[i].transform.localScale;
+			}
+		}
+
 		for( int i = 0; i < 3; i++ )
 		{
+			foreach( RotateTile oldTile in buttonPipeParents[i].GetComponentsInChildren<RotateTile>( true ) )
+			{
+				Destroy( oldTile.gameObject );
+			}
+			buttonPipeParents[i].transform.localPosition = choiceParentPositions[i];
+			buttonPipeParents[i].transform.localScale = choiceParentScales[i];
+			SceneToolbox.SetActive( buttonPipeParents[i], true );
+			pipeButtons[i].interactable = true;
+			pipeButtons[i].GetComponent<CanvasGroup>().alpha = 1f;
+			pipeButtons[i].image.GetComponent<CanvasGroup>().alpha = 1f;
+
 			CreateSectionPossibility( i == correctChoiceIndex, sectionStartIndex, buttonPipeParents[i] );
 
 			// Sections of 2 pieces use the larger scale and 4 pieces the smaller; for example 3
@@ -859,12 +885,28 @@ public class PipeProblems : MonoBehaviour
 		emptyTiles = 0;
 		for( int y = 0; y < gridHeight; y++ )
 		{
+			for( int x = 0; x < gridWidth; x++ )
+			{
+				if( redWires[x, y] != null )
+				{
+					Destroy( redWires[x, y].gameObject );
+				}
+			}
+		}
+		for( int i = 0; i < edgeTiles.Count; i++ )
+		{
+			Destroy( edgeTiles[i].gameObject );
+		}
+		edgeTiles.Clear();
+		for( int y = 0; y < gridHeight; y++ )
+		{
 			RotateTile tilePrefab = emptyTilePrefab;
 			if( y == path[0].y )
 			{
 				tilePrefab = endPointPrefab;
 			}
 			RotateTile edgeTile = Instantiate( tilePrefab, startPointGrid );
+			edgeTiles.Add( edgeTile );
 			
 			edgeTile.SetSkin( skin );
 			edgeTile.transform.localScale = Vector3.one;
@@ -873,6 +915,8 @@ public class PipeProblems : MonoBehaviour
 			{
 				RotateTile tile = null;
 				IntVector2 curPos = new IntVector2( x, y );
+				buttons[curPos].interactable = true;
+				buttons[curPos].GetComponent<RotateTile>().canBeMoved = true;
 				IntVector2 prevPos = path[0];
 				IntVector2 nextPos = path[path.size - 1];
 
@@ -987,6 +1031,7 @@ public class PipeProblems : MonoBehaviour
 			}
 
 			edgeTile = Instantiate( tilePrefab, endPointGrid );
+			edgeTiles.Add( edgeTile );
 			if( tilePrefab != emptyTilePrefab )
 			{
 				edgeTile.Rotate( 2, false, -1 );

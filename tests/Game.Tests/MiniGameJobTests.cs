@@ -544,6 +544,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APipeProblemPlayedAgainShowsOnlyTheNewGamesBoardAndSections()
+        {
+            // The pipe game kept for a later game, as PipeProblemsController finds it among its children.
+            PipeProblems pipes = SceneToolbox.LoadDynamicSceneObject("Pipe Problems Game", new GameObject("Pipes Parent")).GetComponent<PipeProblems>();
+            pipes.Populate(2, 1);
+            pipes.StartNewRound();
+            Program.Wait(1f);
+            pipes.Populate(3, 1);
+            pipes.StartNewRound();
+            Program.Wait(1f);
+
+            Assert.Equal(PipeProblems.gridWidth * PipeProblems.gridHeight, pipes.grid.GetComponentsInChildren<RotateTile>(true).Length);
+            Assert.Equal(PipeProblems.gridHeight, pipes.startPointGrid.GetComponentsInChildren<RotateTile>(true).Length);
+            Assert.All(pipes.buttonPipeParents, parent => Assert.Equal(3, parent.GetComponentsInChildren<RotateTile>(true).Length));
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void FeedbackCardsAreSortedByFollowingEachGoodCardThroughTheShuffle()
         {
             NPCPanic("npc panic - customer feedback");
