@@ -17,8 +17,8 @@ public class PlacesGameTextImporter : SpreadsheetDatabaseGameTextImporter {
     protected override void ProcessRow(SpreadsheetDatabase database, SpreadsheetTable table, string key, string[] row) {
         database.AddGameText(key, row[1]);
 
-        // A missing header leaves -1, which passes this check and then indexes row[-1], throwing.
-        if (npcOccupationColumn < row.Length) {
+        // A missing header leaves -1, which this check skips so no occupation text is added.
+        if (npcOccupationColumn >= 0 && npcOccupationColumn < row.Length) {
             database.AddGameText(key + "_occupation", row[npcOccupationColumn]);
         }
     }
