@@ -21,20 +21,22 @@ public class PlayRandomAnimationClip : MonoBehaviour {
 
 	private void PlayNextAnimation() {
 		int clipsToCheck = 0;
+		int totalWeight = 0;
 		for (int i = 0; i < states.Count; i++) {
 			if (i < clipProbabilities.Length) {
 				clipsToCheck++;
+				totalWeight += clipProbabilities[i];
 			}
 		}
-		// The roll covers the clip count, not the sum of weights, e.g. weights {2,1} with 3 clips
-		// pick clip 0 for rolls 0-1 and clip 1 for roll 2.
-		int randomClip = UnityEngine.Random.Range(0, states.Count);
+		// The roll covers the sum of weights, e.g. weights {2,1} pick clip 0 for rolls 0-1
+		// and clip 1 for roll 2.
+		int randomClip = UnityEngine.Random.Range(0, totalWeight);
 
 		int thisClip = 0;
 		int clipIndex = 0;
 		int finalInt = 0;
 		// Falls back to clip 0 when the roll passes every checked weight.
-		while (thisClip < clipsToCheck) {
+		while (clipIndex < clipsToCheck) {
 			if (randomClip < thisClip + clipProbabilities[clipIndex]) {
 				finalInt = clipIndex;
 				break;
