@@ -302,9 +302,9 @@ public class Player{
 
     public bool HasCustomName()
     {
-        // This checks the resolved names, which include the avatar fallback, so it is true
-        // whenever the avatar has any name.
-        return !string.IsNullOrEmpty(firstName) || !string.IsNullOrEmpty(lastName);
+        // This checks only the custom names, not the avatar fallback, so an avatar name alone
+        // does not make it true.
+        return !string.IsNullOrEmpty(customFirstName) || !string.IsNullOrEmpty(customLastName);
     }
 
     public string GetDisplayName()
