@@ -715,9 +715,9 @@ public class ProblemGameController : MonoBehaviour
     {
         previousQuestionUsedDataset = true;
         string chosenOption = (string)bubble.chosenButton.tag;
-        // The check is against "location", while setup uses "locations". So a location answer also
-        // gets a "choice" variable.
-        if (!ToolBox.StringCompare(dataset, "location"))
+        // The check is against "locations", the same name setup uses. So a location answer gets no
+        // "choice" variable.
+        if (!ToolBox.StringCompare(dataset, "locations"))
         {
             string choiceString = GameText.GetString(chosenOption);
             StoryVariableHelper.MakeNodeOutputVariable(nodeData, "choice", "string", new fsData(choiceString));
