@@ -35,7 +35,7 @@ public class ProblemGameDataTracking
 
         // Reuses the old flag array when the length matches, so the reset loop below is what
         // clears earlier guesses.
-        if (guessedAlready.Length != dataset.Length)
+        if (guessedAlready == null || guessedAlready.Length != dataset.Length)
         {
             guessedAlready = new bool[dataset.Length];
         }
