@@ -119,8 +119,8 @@ public class Progression
                 {
                     int unlockValue = -1;
                     int unlockPointNum = -1;
-                    int.TryParse(unlockPoint, out unlockValue);
-                    int.TryParse(point, out unlockPointNum);
+                    if (!int.TryParse(unlockPoint, out unlockValue)) unlockValue = -1;
+                    if (!int.TryParse(point, out unlockPointNum)) unlockPointNum = -1;
 
                     if (unlockValue >= 0 && unlockPointNum >= 0)
                     {
