@@ -415,7 +415,7 @@ public class ProgressionScreen : KittyvilleScreenBase
 		 {
 			if(Top.Instance.isDebug && GameDebug.skipTypeUnlocking) 
 			{
-				StereoType skip = progression.unlockedSterotypes[0];
+				StereoType skip = progression.unlockedSterotypes.Count > 0 ? progression.unlockedSterotypes[0] : (StereoType)UnityEngine.Random.Range(0, 10);
 				int skipInt = (int)skip;
 				
 				// Retries random values 0 to 9 until one is not yet unlocked, giving up after 1000
@@ -602,8 +602,9 @@ public class ProgressionScreen : KittyvilleScreenBase
 		{
 			if(nextProgressionFlow.StartsWith("#"))
 			{
-				this.StartKittyMessage(nextProgressionFlow);
+				String next = nextProgressionFlow;
 				nextProgressionFlow = string.Empty;
+				this.StartKittyMessage(next);
 			}
 			else
 			{
