@@ -173,6 +173,7 @@ public class RelationshipUpdateScreen : KittyvilleScreenBase
         // The total XP is recorded before UpdateXP, so the name badge can animate from the old
         // total to the old total plus xpToAdd.
         previousXP = GameWorld.GameState.player.xpTotal;
+        xpToAdd = 0;
 
         CharacterRelationshipUpdater relationshipUpdater = new CharacterRelationshipUpdater();
 
@@ -262,8 +263,8 @@ public class RelationshipUpdateScreen : KittyvilleScreenBase
             break;
         }
 
-        // xpToAdd is never reset between calls to Populate, so it only changes through
-        // SetLevelUpXPBonus.
+        // xpToAdd is reset to 0 before the switch on every call, so it is non-zero only when
+        // SetLevelUpXPBonus has run for this result.
         GameWorld.GameState.player.UpdateXP(xpToAdd);
         GameWorld.GameState.stats.UpdateStat(StatStrings.promotionPoints, xpToAdd, StatStrings.currentWeekGroupName);
     }
