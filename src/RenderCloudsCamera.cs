@@ -194,5 +194,20 @@ public class RenderCloudsCamera : PostEffectsBase
             RenderTexture.ReleaseTemporary(clouds);
             RenderTexture.ReleaseTemporary(temp);
         }
+
+        if(renderMat != null)
+        {
+            Destroy(renderMat);
+        }
+
+        if(shadowMat != null)
+        {
+            Destroy(shadowMat);
+        }
+
+        if(cloudsMat != null)
+        {
+            Destroy(cloudsMat);
+        }
     }
 }
