@@ -294,6 +294,9 @@ public class RotateNFix : MonoBehaviour
 	{
 		this.difficulty = difficulty;
 		Init();
+		difficultyText.text = difficulty + string.Empty;
+		seed = (int)DateTime.Now.Ticks;
+		UnityEngine.Random.InitState(seed);
 		SceneToolbox.SetActive(base.gameObject, true);
 		cheatCost = PriceHelper.GetPrice("#cheat_rotate_n_fix");
 		LoadObjects();
@@ -302,6 +305,7 @@ public class RotateNFix : MonoBehaviour
 		kittyUI.explicitPosition = TopKittyMessage.TopCenterPosition;
 		kittyUI.explicitPosition.y = 264f;
 		SceneToolbox.SetActive(cheatButtonObject, false);
+		hasCheated = false;
 		this.allowedMoves = allowedMoves;
 		this.changes = changes;
 		movesTaken = 0;
@@ -771,6 +775,22 @@ public class RotateNFix : MonoBehaviour
 	private void CreateTilesForPath(BetterList<IntVector2> path)
 	{
 		emptyTiles = 0;
+		foreach (Transform cap in startPointGrid)
+		{
+			UnityEngine.Object.Destroy(cap.gameObject);
+		}
+		foreach (Transform cap in endPointGrid)
+		{
+			UnityEngine.Object.Destroy(cap.gameObject);
+		}
+		foreach (RotateTile oldTile in redWires)
+		{
+			if (oldTile != null)
+			{
+				oldTile.transform.SetParent(null, worldPositionStays: false);
+				UnityEngine.Object.Destroy(oldTile.gameObject);
+			}
+		}
 		int cornerCount = 0;
 		// Range(0, 3) gives 0–2. Non-path tiles use this base rotation, or one more with a 50%
 		// chance, mod 4.
@@ -790,6 +810,8 @@ public class RotateNFix : MonoBehaviour
 			{
 				RotateTile tile = null;
 				IntVector2 pos = new IntVector2(j, i);
+				buttons[pos].interactable = buttonTilePrefab.GetComponent<Button>().interactable;
+				buttons[pos].GetComponent<RotateTile>().canBeMoved = buttonTilePrefab.canBeMoved;
 				// For the first and last path cells, the off-grid endpoint entries act as
 				// neighbours.
 				IntVector2 previous = path[0];
