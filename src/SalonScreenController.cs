@@ -148,11 +148,11 @@ public class SalonScreenController : MonoBehaviour
 
         UpdateCharacterVisuals(false);
 
-        // Costs reset on every Populate, but appearanceChanged does not, so remove buttons can
-        // carry over from an earlier visit.
+        // Costs and appearanceChanged reset on every Populate, so remove buttons start hidden.
         for (int index = 0; index < outfitCosts.Length; index++)
         {
             outfitCosts[index] = 0;
+            appearanceChanged[index] = false;
         }
 
         // Display the other character
@@ -416,10 +416,11 @@ public class SalonScreenController : MonoBehaviour
     //*********************************************************************************
     public void UpdateCharacterVisuals(bool playHappyAnimation)
     {
-        clientVisuals.character = client;
-        clientVisuals.GenerateCharacter();
+        CharacterVisuals visuals = (isPlanningEvent == false) ? clientVisuals : mannequinVisuals;
+        visuals.character = client;
+        visuals.GenerateCharacter();
 
-        ConversationCharacter conversationCharacter = clientVisuals.GetComponent<ConversationCharacter>();
+        ConversationCharacter conversationCharacter = visuals.GetComponent<ConversationCharacter>();
 
         if (isPlanningEvent == false)
         {
@@ -433,7 +434,7 @@ public class SalonScreenController : MonoBehaviour
         else
         {
             // Planning mode draws a still mannequin, so the happy animation is never played there.
-            clientVisuals.MakeMannequin();
+            visuals.MakeMannequin();
             conversationCharacter.Animator.SetAnimate(false);
         }
     }
