@@ -171,7 +171,7 @@ public class SaveFileFixerScene : MonoBehaviour
 
             if (Directory.Exists(directory))
             {
-                string path = directory + "\\" + exportField.text + ".txt";
+                string path = Path.Combine(directory, exportField.text + ".txt");
                 return path;
             }
         }
