@@ -23,8 +23,11 @@ public static class SaveHelper
         fsSerializer serializer = new fsSerializer();
 
         fsData fsData;
-        // The serialize result is not checked. Whatever fsData holds is written out.
-        serializer.TrySerialize(saveData, out fsData);
+        // The save file is only written when serialization succeeds.
+        if (serializer.TrySerialize(saveData, out fsData).Failed)
+        {
+            return;
+        }
 
         string fullPath = GetFullPath(fileName);
         // Strings are gathered into a string store before binary printing. LoadGame and
@@ -66,7 +69,11 @@ public static class SaveHelper
         {
             byte[] fileData = File.ReadAllBytes(fullPath);
             fsData = fsBinaryParser.Parse(fileData);
-            fsData = fsDataStringStore.ConvertFromStringStore(fsData);
+            fsData converted = fsDataStringStore.ConvertFromStringStore(fsData);
+            if (!converted.IsNull)
+            {
+                fsData = converted;
+            }
         }
         catch
         {
@@ -122,7 +129,11 @@ public static class SaveHelper
         try
         {
             fsData = fsBinaryParser.Parse(binaryDataArray);
-            fsData = fsDataStringStore.ConvertFromStringStore(fsData);
+            fsData converted = fsDataStringStore.ConvertFromStringStore(fsData);
+            if (!converted.IsNull)
+            {
+                fsData = converted;
+            }
         }
         catch (System.Exception ex)
         {

@@ -63,6 +63,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BinarySaveWithoutStringStoreLoads()
+        {
+            GameView view = new GameView();
+            view.largeTextSize = 31;
+            fsData data;
+            Assert.True(new fsSerializer().TrySerialize(new SaveData { gameView = view }, out data).Succeeded);
+
+            SaveData loaded;
+            Assert.True(SaveHelper.LoadBinaryData(fsBinaryPrinter.ToBinary(data), out loaded));
+            Assert.Equal(31, loaded.gameView.largeTextSize);
+        }
+
+        [Fact]
         public void AfterGameSecondsRunsAfterThatMuchGameTimeAndNotBefore()
         {
             EngineHost.Reset();
