@@ -18,8 +18,8 @@ public class SceneClock : MonoBehaviour {
 		float hourHandAngle = (Mathf.Repeat((float)hours, 12f) / 12f) * -360;
 		float minuteHandAngle = (minutes / 60f) * -360;
 
-		SetHand(bigHandTransform, hourHandAngle);
-		SetHand(littleHandTransform, minuteHandAngle);
+		SetHand(bigHandTransform, minuteHandAngle);
+		SetHand(littleHandTransform, hourHandAngle);
 	}
 
 	private void SetHand(Transform handTransform, float angle) {
