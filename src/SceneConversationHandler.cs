@@ -181,9 +181,11 @@ public class SceneConversationHandler : SceneNodeHandler
 
 		// The context has to be read before the calling fields are cleared. Clearing them is also
 		// what allows another Play Story node to start.
-		callingStoryContext.GoToDefaultOutput(callingNodeData);
+		StoryContext storyContext = callingStoryContext;
+		fsData nodeData = callingNodeData;
 		callingStoryContext = null;
 		callingNodeData = null;
+		storyContext.GoToDefaultOutput(nodeData);
 	}
 
 
@@ -970,6 +972,12 @@ public class SceneConversationHandler : SceneNodeHandler
 		bool faceLeft = dataData.AsDictionary["faceLeft"].AsBool;
 		float dir = faceLeft ? -1 : 1;
 
+		if (convCharacter == null) {
+			context.LogError("The character named " + characterName + " has not been assigned to the scene.", false);
+			context.GoToDefaultOutput(nodeData);
+			return;
+		}
+
 		// Body flip
 		convCharacter.transform.localScale = new Vector3(Mathf.Abs(convCharacter.transform.localScale.x) * dir, convCharacter.transform.localScale.y, convCharacter.transform.localScale.z);
 
@@ -993,6 +1001,12 @@ public class SceneConversationHandler : SceneNodeHandler
 
 		bool faceLeft = dataData.AsDictionary["faceLeft"].AsBool;
 		float dir = faceLeft ? -1 : 1;
+
+		if (convCharacter == null) {
+			context.LogError("The character named " + characterName + " has not been assigned to the scene.", false);
+			context.GoToDefaultOutput(nodeData);
+			return;
+		}
 
 		Vector3 convCharacterScale = convCharacter.transform.localScale;
 		// The head scale is local to a body that may already be flipped. The direction is inverted
