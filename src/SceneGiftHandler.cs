@@ -102,6 +102,10 @@ public class SceneGiftHandler : SceneNodeHandler
     private void HideGiftHandler(StoryContext context, fsData nodeData, fsData inputData)
     {
         // Hiding moves on at once and does not wait for any animation.
+        if (giftReveal != null)
+        {
+            SceneToolbox.SetActive(giftReveal.gameObject, false);
+        }
         context.GoToDefaultOutput(nodeData);
     }
 
