@@ -55,6 +55,7 @@ public class ScenePinballMachineHandler : SceneNodeHandler
 
         // Each call adds another subscription to the same instance, so repeated runs would fire
         // OnGameComplete several times unless UnhookHandlers removes them.
+        UnhookHandlers();
         pinballMachine.onGameComplete += OnGameComplete;
     }
 
