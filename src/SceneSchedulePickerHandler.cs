@@ -49,6 +49,7 @@ public class SceneSchedulePickerHandler : SceneNodeHandler
 		// Skip the screen if we couldn't find the character
 		if (character == null)
 		{
+			currentStoryContext.GoToNamedOutput(currentNodeData, "cancel");
 			return;
 		}
 
