@@ -238,8 +238,8 @@ public class Schedule
                 int endTime = startTime + visitingCharActivity.duration;
                 if (endTime >= 24)
                 {
-                    visitingCharDay = GetDayByDate(visitingCharDay.date.AddDays(1));
-                    if (visitingCharDay == null)
+                    ScheduleDay nextDay = GetDayByDate(visitingCharDay.date.AddDays(1));
+                    if (nextDay == null)
                     {
                         // Past the last scheduled day the loop stops with the activity still of
                         // the matched type, and that activity's start is returned.
@@ -247,6 +247,7 @@ public class Schedule
                     }
                     else
                     {
+                        visitingCharDay = nextDay;
                         endTime -= 24;
                     }
                 }
