@@ -324,9 +324,8 @@ public class ScheduleActivityController : MonoBehaviour
 
         if (ToolBox.StringCompare(dataset, "activities"))
         {
-            // Reads only the first revealed flag, so the client's guilty-pleasure array must hold
-            // at least one entry here.
-            if (GameWorld.GameState.client.Personality.guiltyPleasureRevealed[0])
+            // Offered when any guilty pleasure of the client has been revealed.
+            if (Array.Exists(GameWorld.GameState.client.Personality.guiltyPleasureRevealed, revealed => revealed))
             {
                 UIChoiceButton newButton = bubble.ShowButton(buttonIndex++, GameText.Hardcoded("actually let's choose a guilty pleasure instead"));
                 newButton.tag = "switch";
@@ -511,11 +510,12 @@ public class ScheduleActivityController : MonoBehaviour
 		plannedActivity.dayOfWeek = dateTime.DayOfWeek;
 		plannedActivity.hour = dateTime.Hour;
 		client.State.plannedActivities.Add(plannedActivity);
-		// An activity slot of null is only logged here, but the next steps read activity.location.
+		// An activity slot of null is logged, and the event creation stops here.
 		ScheduleActivity activity = GameWorld.GameState.gameSimulation.SchedulePlanner.PutPlannedActivityOnSchedule(existingPlansDay, plannedActivity);
 		if (activity == null)
 		{
 			Debug.LogError("Didn't place shared activity on schedule in office");
+			return;
 		}
 
 		// add planned event if this activity hasn't succeeded with the character before
