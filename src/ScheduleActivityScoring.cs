@@ -138,8 +138,9 @@ public class ScheduleActivityScoring
                 ++adviceIndex;
 
                 // Is it a different activity category advice
-                if ((advice.activityCategory == ActivityCategoryAdvice.ActivityCategory.Active && activityInfo.activityType == ScheduleActivityType.Active) ||
-                    (advice.activityCategory == ActivityCategoryAdvice.ActivityCategory.Relaxed && activityInfo.activityType == ScheduleActivityType.Relaxing))
+                if (((advice.activityCategory == ActivityCategoryAdvice.ActivityCategory.Active && activityInfo.activityType == ScheduleActivityType.Active) ||
+                    (advice.activityCategory == ActivityCategoryAdvice.ActivityCategory.Relaxed && activityInfo.activityType == ScheduleActivityType.Relaxing)) &&
+                    advice.targetCharacterID == relationship.characterID)
                 {
                     // Need to organise with this character?
                     if (advice.rule == ActivityCategoryAdvice.ActivityAdviceRule.OrganiseWithTargetCharacter)
@@ -363,9 +364,9 @@ public class ScheduleActivityScoring
                 return;
             }
 
-            // hoursApart can be negative when that activity lies before this hour. A negative
-            // value makes the penalty larger than 400 (e.g. -2 gives 10*50 = 500).
-            int hoursApart = nextInterestActivity.startTime - hour;
+            // hoursApart is the absolute gap, so an activity before or after this hour is
+            // penalised the same way.
+            int hoursApart = Mathf.Abs(nextInterestActivity.startTime - hour);
             if (hoursApart < 8)
             {
                 info.score -= (8 - hoursApart) * 50;
