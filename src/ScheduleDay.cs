@@ -151,9 +151,8 @@ public class ScheduleDay {
 
 	public bool IsLastHourOfCurrentActivity(int hour) {
 		ScheduleActivity currenttActivity = GetScheduleActivityForHour(hour);
-		// This uses the stored start, which is in the previous day's frame for a carried-over
-		// activity.
-		return currenttActivity != null && (currenttActivity.startTime + currenttActivity.duration - 1 == hour);
+		// This uses the start in this day's frame, so a carried-over activity is handled too.
+		return currenttActivity != null && (GetActivityStartTime(currenttActivity) + currenttActivity.duration - 1 == hour);
 	}
 
 	public bool IsScheduleEmptyAtHour(int hour) {
@@ -419,7 +418,7 @@ public class ScheduleDay {
 				int activityStartTime = GetActivityStartTime(activity);
 				int duration = activity.duration;
 				if (activity.otherCharacterIDs.size > 0) {
-					RemoveAndResolveActivity(activity, activityStartTime);
+					RemoveAndResolveActivity(activity, startTime);
 				}
 				// The next hour is worked out before removal, from values read beforehand, because
 				// the removal may set the duration to zero.
