@@ -96,6 +96,8 @@ public class ScheduleEventScreen : KittyvilleScreenBase
             datePicker.DisableTimeslotsForOfficeAppointments();
         }
 
+        SetupInfoMessageBoxForSchedule();
+
         // Only a salon booking sets associatedEvent, so later days and hours after the couple's
         // event are blocked.
         if(associatedEvent != null)
@@ -114,7 +116,6 @@ public class ScheduleEventScreen : KittyvilleScreenBase
         else
             datePicker.GetComponent<RectTransform>().anchoredPosition = new Vector3(0, 0, 0);
 
-        SetupInfoMessageBoxForSchedule();
         SceneToolbox.SetActive(scheduleBackButtonGO, true);
 
         // In these two tutorials the back button is hidden and a slot check is added, so the
@@ -184,11 +185,15 @@ public class ScheduleEventScreen : KittyvilleScreenBase
                 associatedEvent = plannedEvent;
                 string infoMessage = string.Empty;
                 int hour = plannedEvent.specificDate.Hour;
-                // Converts to a 12-hour clock: 15 shows as 3pm. Hour 0 shows as 0am, and 12 stays
+                // Converts to a 12-hour clock: 15 shows as 3pm. Hour 0 shows as 12am, and 12 stays
                 // 12pm.
                 if(hour > 12)
                 {
                     hour -= 12;
+                }
+                else if(hour == 0)
+                {
+                    hour = 12;
                 }
                 if(GameWorld.GameState.client.Relationships.PartnerRelationship.level == (int)PartnerRelationshipLevel.engaged)
                 {
@@ -205,10 +210,11 @@ public class ScheduleEventScreen : KittyvilleScreenBase
                 }
                 infoMessageBox.AddItem(GameText.Hardcoded(infoMessage), "Question");
 
-                ScheduleDay day = GameWorld.GameState.client.schedule.GetDayByDate(plannedEvent.specificDate.Date);
+                DateTime makeoverTime = plannedEvent.specificDate.AddHours(-1);
+                ScheduleDay day = GameWorld.GameState.client.schedule.GetDayByDate(makeoverTime.Date);
                 // The makeover slot is the hour before the event; an event at 18:00 checks hour
-                // 17. An event at midnight asks for hour -1.
-                ScheduleActivity scheduleActivity = day.GetScheduleActivityForHour(plannedEvent.specificDate.Hour - 1);
+                // 17. An event at midnight checks hour 23 of the day before.
+                ScheduleActivity scheduleActivity = day.GetScheduleActivityForHour(makeoverTime.Hour);
 
                 if (ScheduleHelper.IsImmutableActivity(scheduleActivity, day))
                 {
@@ -295,11 +301,12 @@ public class ScheduleEventScreen : KittyvilleScreenBase
         }
         else if(plannedEvent.eventType == PlannedEventType.Salon && associatedEvent != null)
         {
-            if(dateTime.Date == associatedEvent.specificDate.Date)
+            DateTime makeoverTime = associatedEvent.specificDate.AddHours(-1);
+            if(dateTime.Date == makeoverTime.Date)
             {
-                // Only a salon exactly one hour before the couple's event, on the same date,
-                // becomes an EventSalon makeover.
-                if(dateTime.Hour == associatedEvent.specificDate.Hour-1)
+                // Only a salon exactly one hour before the couple's event becomes an EventSalon
+                // makeover; for an event at midnight that is hour 23 of the day before.
+                if(dateTime.Hour == makeoverTime.Hour)
                 {
                     plannedEvent.eventType = PlannedEventType.EventSalon;
                 }
@@ -339,6 +346,7 @@ public class ScheduleEventScreen : KittyvilleScreenBase
     /* This static functions are used to schedule events from different parts of the UI, when associated Character and/or location are known */
     public static void ScheduleSalonAppointment(Character character)
     {
+        associatedEvent = null;
         GameWorld.GameState.client = character;
         eventTypeToSchedule = PlannedEventType.Salon;
         locationKeyForScheduledEvent = LocationHelper.salon;
@@ -507,7 +515,11 @@ public class ScheduleEventScreen : KittyvilleScreenBase
         }
 
         DateTime pickedDate = this.datePicker.uiSchedulePage.CurrentDate;
-        // If no day qualifies, availableDay stays null here.
+        // If no day qualifies, the pick is left as it is.
+        if (availableDay == null)
+        {
+            return;
+        }
         DateTime availableDate = availableDay.date;
 
         /// create an available DateTime but at end of day as a margin of error
