@@ -66,8 +66,8 @@ public static class ScheduleHelper {
 		// week's shift array.
 		int dayIndex = DateHelper.DayOfWeekAsInt(dayOfWeek) - 1;
 		OccupationShiftType character1Shift = character.Occupation.shiftsForWeek[dayIndex];
-		// A partner is required here; a character without one is not handled.
-		OccupationShiftType character2Shift = partner.Occupation.shiftsForWeek[dayIndex];
+		// A character without a partner is treated as if the partner's shift were None.
+		OccupationShiftType character2Shift = partner != null ? partner.Occupation.shiftsForWeek[dayIndex] : OccupationShiftType.None;
 		// When the shifts match, or one of them is Any, or they are Early and Night in either
 		// order, chores go in a free hour after sleep or anywhere in the day; other pairs use
 		// fixed windows.
