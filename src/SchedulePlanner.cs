@@ -640,8 +640,8 @@ public class SchedulePlanner
     // Go from 12am until hour and get all the currently scheduled activities
     private void UpdateAllLocationScoresForHoursSpentDuringDay(Character character, int hour, ScheduleDay day)
     {
-        // Walks activity by activity from midnight, jumping to each activity's end. It stops at
-        // the first empty hour, so activities after a gap are not counted.
+        // Walks activity by activity from midnight, jumping to each activity's end. Empty hours
+        // are stepped over one at a time, so activities after a gap are still counted.
         int currentHour = 0;
         while (currentHour < hour)
         {
@@ -656,7 +656,7 @@ public class SchedulePlanner
             }
             else
             {
-                break;
+                currentHour++;
             }
         }
     }
@@ -784,7 +784,7 @@ public class SchedulePlanner
                         ScheduleDay dayAfter = character.schedule.GetDayAfter(scheduleDay);
                         if (dayAfter != null)
                         {
-                            sleepActivity = scheduleDay.GetActivityByType(ScheduleActivityType.Sleep);
+                            sleepActivity = dayAfter.GetActivityByType(ScheduleActivityType.Sleep);
                         }
                     }
 
