@@ -269,6 +269,10 @@ public class ScheduleTesting : MonoBehaviour
             //Manually cancelled
 
             ScheduleActivity activity = character.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
+            if (activity == null)
+            {
+                return;
+            }
             // The hour just after the current activity ends. For an activity starting at 9 that
             // lasts 3 hours, this is 12.
             int activityEnd = character.schedule.Today.GetActivityStartTime(activity) + activity.duration;
@@ -410,7 +414,7 @@ public class ScheduleTesting : MonoBehaviour
         {
             ScheduleDay day = GetCharacterByIndex().schedule.GetDayByNumber(tabIndex);
             ChangeDay(day);
-            yesterdayButton.interactable = (tabIndex == 0) && (character.schedule.Yesterday != null);
+            yesterdayButton.interactable = (tabIndex == 0) && (GetCharacterByIndex().schedule.Yesterday != null);
         }
       
     }
