@@ -264,10 +264,12 @@ public class ScheduleUpdater {
 					if (day.IsScheduleEmptyAtHour(hour)) {
 						ScheduleActivity activity = schedulePlanner.PlanActivityForHour(workingCharacterList[ii], day, hour);
 						
-						// A planned activity may start before this hour; planning repeats until
-						// one starts exactly at this hour. This never ends if the planner cannot
-						// return one that does.
-						while (activity.startTime != hour) {
+						// A planned activity may start before this hour; planning repeats while
+						// the hour is still empty and the planner returns a new activity that does
+						// not start at this hour.
+						ScheduleActivity previousActivity = null;
+						while (activity.startTime != hour && activity != previousActivity && day.IsScheduleEmptyAtHour(hour)) {
+							previousActivity = activity;
 							activity = schedulePlanner.PlanActivityForHour(workingCharacterList[ii], day, hour);
 						}
 					}
