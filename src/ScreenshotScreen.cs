@@ -10,6 +10,9 @@ public class ScreenshotScreen : MonoBehaviour
 
     const int maxHeight = 400;
 
+    Texture2D screenshotTexture;
+    Sprite screenshotSprite;
+
     public void Populate()
     {
         SceneToolbox.SetActive(saveButton.gameObject, false);
@@ -32,8 +35,13 @@ public class ScreenshotScreen : MonoBehaviour
 
         Rect sourceRect = new Rect(0, 0, Screen.width, Screen.height);
 
+        pictureFrameSprite.sprite = null;
+        if (screenshotSprite != null) Destroy(screenshotSprite);
+        if (screenshotTexture != null) Destroy(screenshotTexture);
+
         // The texture is sized to the full screen so the whole back buffer fits at offset zero.
         Texture2D tex = new Texture2D(Screen.width, Screen.height);
+        screenshotTexture = tex;
 
         tex.ReadPixels(sourceRect, 0, 0);
 
@@ -52,6 +60,9 @@ public class ScreenshotScreen : MonoBehaviour
         }
         tex.SetPixels(pix);
         tex.Apply();
+
+        screenshotSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+        pictureFrameSprite.sprite = screenshotSprite;
         
         // The save and share buttons stay hidden until the texture is ready, so they cannot act on
         // an unfinished capture.

@@ -51,7 +51,7 @@ namespace UnityEngine
         }
 
         // pivot given normalized (0..1), kept in pixels as Unity's Sprite.pivot is
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             Sprite s = new Sprite();
             s.m_Created = true;
