@@ -54,8 +54,10 @@ public class SelectAquaintenceScreen : MonoBehaviour
 
         characterBio.Populate(client);
 
-        // Handlers are added on every Populate call and never removed here, so each repeat call
-        // adds one more subscription to both tab controls.
+        // Handlers are removed before being added on every Populate call, so each tab control
+        // holds a single subscription.
+        characterBioTabs.TabChangedEvent -= OnBioTabChanged;
+        characterPartnerBioTabs.TabChangedEvent -= OnBioTabChanged;
         characterBioTabs.TabChangedEvent += OnBioTabChanged;
         characterPartnerBioTabs.TabChangedEvent += OnBioTabChanged;
 
