@@ -38,8 +38,8 @@ public class SelectContactScreen : MonoBehaviour
     [SerializeField] private GameObject scrollCharactersObject;
     private int currentCharacterIndex = 0;
     /// <summary>
-    /// Rebuilt from the game-state client's relationships, not from the character passed to
-    /// Populate, so for any other character the scroll list and the tabs can differ.
+    /// Rebuilt from the relationships of the character passed to Populate, so the scroll list
+    /// follows the tabs.
     /// </summary>
     private BetterList<Character> friendsListForCurrentPage = new BetterList<Character>();
 
@@ -57,8 +57,10 @@ public class SelectContactScreen : MonoBehaviour
         this.character = character;
         characterBio.Populate(character);
 
-        // Added on each Populate and never removed here, so repeat calls stack handlers on both
-        // tab strips.
+        // Removed and re-added on each Populate, so repeat calls keep one handler on each
+        // tab strip.
+        characterBioTabs.TabChangedEvent -= OnBioTabChanged;
+        characterPartnerBioTabs.TabChangedEvent -= OnBioTabChanged;
         characterBioTabs.TabChangedEvent += OnBioTabChanged;
         characterPartnerBioTabs.TabChangedEvent += OnBioTabChanged;
 
@@ -272,7 +274,7 @@ public class SelectContactScreen : MonoBehaviour
     void OnContactsTabChanged(UIContactsPage.ContactsPageType pageType)
     {
         friendsListForCurrentPage.Clear();
-        BetterList<CharacterRelationship> relationships = GameWorld.GameState.client.Relationships.GetListOfRelationships();
+        BetterList<CharacterRelationship> relationships = character.Relationships.GetListOfRelationships();
 
         for (int i = 0; i < relationships.Count; i++)
         {
