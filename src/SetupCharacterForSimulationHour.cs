@@ -166,7 +166,7 @@ public class SetupCharacterForSimulationHour
 	/// </summary>
 	void CheckSolvedProblems(GameState gameState, Character character, System.DateTime dateTime)
 	{
-		for(int i = 0; i < character.Relationships.problems.problemList.size; i++)
+		for(int i = character.Relationships.problems.problemList.size - 1; i >= 0; i--)
 		{
 			CharacterProblem problem = character.Relationships.problems.problemList[i];
 			if(!problem.isProblem)

@@ -133,6 +133,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EveryProblemSolvedInTheSameHourIsRemovedThatHour()
+        {
+            GameState gameState = NewGame();
+            CharacterCouple couple = MakeCouple(gameState, 0);
+            gameState.MoveCoupleIntoBuilding(couple, StarterHouse(gameState));
+            Character client = couple.character1;
+            DateTime now = gameState.gameTime.CurrentDateTime;
+            CharacterProblems problems = client.Relationships.problems;
+
+            CharacterOpinion domestic = client.Relationships.PartnerRelationship.opinions.UpdateOpinion(client, "domestic", OpinionType.Chores, -10f, now);
+            CharacterOpinion cooking = client.Relationships.PartnerRelationship.opinions.UpdateOpinion(client, "cooking", OpinionType.Chores, -10f, now);
+            problems.AddNewProblem(domestic, client.Relationships.loveScore, 0, now).problemStatus = ProblemStatus.SharedWithPlayer;
+            problems.AddNewProblem(cooking, client.Relationships.loveScore, 0, now).problemStatus = ProblemStatus.SharedWithPlayer;
+            Assert.Equal(2, problems.problemList.size);
+
+            // Both opinions recover before the same simulated hour.
+            domestic.LogValueChange(12f, now);
+            cooking.LogValueChange(12f, now);
+            new SetupCharacterForSimulationHour().Setup(gameState, client, now.Hour, new BetterList<Character>());
+
+            Assert.Equal(0, problems.problemList.size);
+        }
+
+        [Fact]
         public void AdviceGivenIsTrackedInTheCharactersAdviceTracking()
         {
             GameState gameState = NewGame();
