@@ -70,6 +70,7 @@ public class ShellGame : MonoBehaviour {
         // exactly three cups.
         ballCupIndex = Random.Range( 0, 3 );
         ballImage.rectTransform.anchoredPosition = new Vector2( cupsRTArray[ballCupIndex].anchoredPosition.x, -6 );
+        SceneToolbox.SetActive( ballImage.gameObject, true );
         // Drawn last so the ball shows in front of the cups before it is hidden.
         ballImage.rectTransform.SetAsLastSibling();
 
