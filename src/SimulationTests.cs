@@ -558,10 +558,10 @@ public class SimulationTests : MonoBehaviour
 		// Integer division, so the averages are truncated.
 		output.AppendFormat("Average score is {0}", scoreTotal / testCount);
 		output.AppendLine();
-		// Throws DivideByZeroException if every score fell into just one of the two groups.
-		output.AppendFormat("{0} characters scored the other positive. (Avg. score of {1})", betterMatches, betterScoreTotal / betterMatches);
+		// A group that no score fell into shows an average of 0.
+		output.AppendFormat("{0} characters scored the other positive. (Avg. score of {1})", betterMatches, (betterMatches > 0) ? betterScoreTotal / betterMatches : 0);
 		output.AppendLine();
-		output.AppendFormat("{0} characters scored the other negative. (Avg. score of {1})", worseMatches, worseScoreTotal / worseMatches);
+		output.AppendFormat("{0} characters scored the other negative. (Avg. score of {1})", worseMatches, (worseMatches > 0) ? worseScoreTotal / worseMatches : 0);
 		output.AppendLine();
 		// The max and min come from the last couple scored; they are assumed to be the same for
 		// every couple.
