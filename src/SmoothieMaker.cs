@@ -69,6 +69,7 @@ public class SmoothieMaker : MonoBehaviour {
     
     SceneToolbox.SetActive(gameObject, true);
 
+    Reset();
     cheatCost = PriceHelper.GetPrice("#cheat_smoothie_maker");
     bonusCoins = RewardHelper.GetReward("#smoothieJackpotBonus", MiniGameHelper.GetDifficulty());
 
