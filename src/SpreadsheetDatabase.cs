@@ -111,6 +111,11 @@ public class SpreadsheetDatabase {
     public void AddGameText(string key, string text) {
         // Overwrites, so a later table or importer wins when keys repeat.
         gameText[key] = text;
+
+        if (gameTextStats != null && text != null) {
+            gameTextStats.lineCount++;
+            gameTextStats.wordCount += text.Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries).Length;
+        }
     }
 
     void CreateNewTableFromFile(string tableName, string filepath) {
