@@ -354,9 +354,11 @@ public class SpriteMaker : MonoBehaviour
 		
 			for(int i = 0; i < rArray.Length; i++)
 			{
-				// Each child's rect is local to its own RectTransform and is passed to
-				// WorldToScreenPoint without conversion.
-				Rect rect = rArray[i].rect;
+				// Each child's corners are taken in world space before being passed to
+				// WorldToScreenPoint.
+				Vector3[] corners = new Vector3[4];
+				rArray[i].GetWorldCorners(corners);
+				Rect rect = Rect.MinMaxRect(corners[0].x, corners[0].y, corners[2].x, corners[2].y);
 					
 				if(rect.min.x < bottomLeft.x) bottomLeft.x = rect.min.x;
 				if(rect.min.x > topRight.x) topRight.x = rect.min.x;
@@ -375,8 +377,23 @@ public class SpriteMaker : MonoBehaviour
 		
 		Rect rectToReturn = new Rect(bottomLeftPx.x, bottomLeftPx.y, topRightPx.x - bottomLeftPx.x, topRightPx.y - bottomLeftPx.y);
 
-		// The crop is clamped only vertically. Example: y of -12 becomes 0 and the height shrinks
-		// by 12.
+		// The crop is clamped to the render texture on both axes. Example: y of -12 becomes 0 and
+		// the height shrinks by 12.
+		if(rectToReturn.x < 0)
+		{
+			int diff = (int)Mathf.Abs(rectToReturn.x);
+
+			rectToReturn.x = 0;
+			rectToReturn.width -= diff;
+		}
+
+		if(rectToReturn.xMax > currentRTex.width)
+		{
+			int diff = (int)rectToReturn.xMax - currentRTex.width;
+
+			rectToReturn.width -= diff;
+		}
+
 		if(rectToReturn.y < 0)
 		{
 			int diff = (int)Mathf.Abs(rectToReturn.y);

@@ -124,6 +124,11 @@ namespace UnityEngine
             m_Height = height;
         }
 
+        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
+        {
+            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
+        }
+
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
         {
         }
