@@ -115,9 +115,9 @@ public class SpriteParticleSystem : MonoBehaviour
 			//spawn code
 			if(particlesSpawned < particlesToSpawn)
 			{
-				// delta already includes playbackSpeed, so the spawn timer scales by the square of
+				// delta already includes playbackSpeed, so the spawn timer scales linearly with
 				// it.
-				particleSpawnTimer += delta * playbackSpeed;
+				particleSpawnTimer += delta;
 
 				if(particleSpawnTimer > particleSpawnInterval)
 				{
@@ -185,7 +185,10 @@ public class SpriteParticleSystem : MonoBehaviour
 		//reset lifetimes
 		for(int i = 0; i < pSprites.size; i++)
 		{
-			pLifetime[i] = 0;
+			if(i < pLifetime.Length)
+			{
+				pLifetime[i] = 0;
+			}
 			SceneToolbox.SetActive(pSprites[i].gameObject, false);
 		}
 	}
