@@ -176,15 +176,21 @@ public class StatusTestingSubjectItem : MonoBehaviour
                     if (ToolBox.StringCompare(tag, "interest-do") ||
                         ToolBox.StringCompare(tag, "interest-research"))
                     {
-                        // This branch and the eating branch use detailRegionRT without the null
+                        // This branch and the eating branch use detailRegionRT with the same null
                         // check used below.
-                        SceneToolbox.SetActive(detailRegionRT.gameObject, true);
+                        if (detailRegionRT != null)
+                        {
+                            SceneToolbox.SetActive(detailRegionRT.gameObject, true);
+                        }
                         detailPlaceholderText.text = "Enter #interestNameXX";
                         detailHeaderText.text = "Interest Key";
                     }
                     else if (ToolBox.StringCompare(tag, "eating"))
                     {
-                        SceneToolbox.SetActive(detailRegionRT.gameObject, true);
+                        if (detailRegionRT != null)
+                        {
+                            SceneToolbox.SetActive(detailRegionRT.gameObject, true);
+                        }
                         detailPlaceholderText.text = "e.g. British01";
                         detailHeaderText.text = "Food Key";
                     }
@@ -223,8 +229,13 @@ public class StatusTestingSubjectItem : MonoBehaviour
                     // Enum.Parse throws on an unknown name, and the catch treats that as an
                     // invalid key.
                     CharacterInfoCategory category = (CharacterInfoCategory)Enum.Parse(typeof(CharacterInfoCategory), newKey);
+                    if (!Enum.IsDefined(typeof(CharacterInfoCategory), category))
+                    {
+                        throw new ArgumentException(newKey);
+                    }
                     contentText.text = category.ToString();
                     scoringData.subject = contentText.text;
+                    currentItemNumber = (int)category;
                     updateContent = true;
                 }
                 catch
