@@ -409,7 +409,7 @@ public class StatusUpdateBuilder
     /// <summary>
     /// Writes one part for a category named in the template and sets score to that category's
     /// score. It returns false and sets score to 0 when the category is not in use, so the part is
-    /// skipped. The part text is read at its first and last character, so it must not be empty.
+    /// skipped. A part text that is empty after resolving is skipped in the same way.
     /// </summary>
     private bool WriteSubjectPartAndReturnScore(StringBuilder sb, string subject, string partText, ref int score, int previousScore)
     {
@@ -513,6 +513,12 @@ public class StatusUpdateBuilder
             if (!showSymbols)
             {
                 text = ReplaceConjunctions(text, previousScore, scoringData.score);
+            }
+
+            if (string.IsNullOrEmpty(text))
+            {
+                score = 0;
+                return false;
             }
 
             bool isEmptyStringBuilder = (sb.Length == 0);
