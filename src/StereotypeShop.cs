@@ -66,6 +66,7 @@ public class StereotypeShop : MonoBehaviour
 		}
 
 		SceneToolbox.SetActive(outline.gameObject, false);
+		LeanTween.cancel(outline.gameObject);
 		outline.color = outlineColor1;
 		// Ping-pongs the outline colour forever; the tween runs even while the outline is
 		// inactive.
