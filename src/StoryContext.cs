@@ -79,6 +79,7 @@ public class StoryContext
 		resourcesData = dataBase.AsDictionary["resources"];
 		variablesData = dataBase.AsDictionary["variables"];
 
+		sortedVariablesList.Clear();
 		sortedVariablesList.AddRange(variablesData.AsList);
 		// Sorts longest name first so a short name that prefixes a longer one cannot replace part
 		// of it. With "Partner" and "PartnerPet", "@PartnerPet" is replaced before "@Partner" is
@@ -438,7 +439,7 @@ public class StoryContext
         else if (valueData.IsInt64 && value is int)
             valueData.Set((long)((int)value));
         else if (valueData.IsDouble && (value is float || value is double))
-            valueData.Set((double)value);
+            valueData.Set(Convert.ToDouble(value));
         else
         {
             Debug.Log(string.Format("Tried to set value of variable {0} to {1}, which is the incorrect type ({2} expected).", variableData.AsDictionary["name"].AsString, value.ToString(), variableData.AsDictionary["value"].Type));
