@@ -147,12 +147,17 @@ public class StoryTestingFrontpage : MonoBehaviour
         {
             string key = "storyTestingStory" + i;
 
-            // An empty slot passes along an empty name, so the slots below it are written as empty
-            // strings.
+            // An empty slot takes the name and ends the shift, so the slots below it keep their
+            // entries.
             string newStoryName = string.Empty; // default to nothing in key if it turns out to be the last story
             if (PlayerPrefs.HasKey(key))
             {
                 newStoryName = PlayerPrefs.GetString(key);
+            }
+            else
+            {
+                PlayerPrefs.SetString(key, storyName);
+                break;
             }
 
             PlayerPrefs.SetString(key, storyName);
