@@ -241,7 +241,7 @@ public class StoryTestingScene : MonoBehaviour
             // There are flow outputs, which we can't deal with, so will have to ask the player what we should go to next
             storyOutputPopup.Setup("Prototype", prototypeData.AsString, context, nodeData);
         }
-        else if (nextPrototypeNodeOutputIndex > 0)
+        else if (nextPrototypeNodeOutputIndex == currentOutputNr)
         {
             // Reset current prototype index
             nextPrototypeNodeOutputIndex = 0;
@@ -277,7 +277,7 @@ public class StoryTestingScene : MonoBehaviour
             storyContext = context;
             // switch to 'swap input for output value' mode for prototype node so we can get the value needed for the output given
             fsData outputVariableData = StoryVariableHelper.MakeNodeOutputVariable(nodeData, varName, varType, varData);
-            setValuePopup.Setup("Prototype (" + prototypeData + ")", "Set an output value for the prototype node output named " + varName, outputVariableData, context, nodeData);
+            setValuePopup.Setup("Prototype (" + prototypeData.AsString + ")", "Set an output value for the prototype node output named " + varName, outputVariableData, context, nodeData);
 
             // Setup the next output value to go to in case of 'continue'
             nextPrototypeNodeOutputIndex++;
