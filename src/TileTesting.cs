@@ -126,17 +126,17 @@ public class TileTesting : MonoBehaviour
             roadPosition.y -= (int)(1 * Mathf.Sign(roadPosition.y));
         }
 
-        // Ten tiles running outward in the sign of the building's position; with the forced values
-        // they run in +x from extents.x - 1.
+        // Ten tiles running inward against the sign of the building's position; with the forced values
+        // they run in -x from extents.x - 1.
         for (int i = 0; i < 10; i++)
         {
             if (isX)
             {
-                path.Add(new IntVector2(roadPosition.x + i * Mathf.Sign(randomPosition.x), (float)roadPosition.y));
+                path.Add(new IntVector2(roadPosition.x - i * Mathf.Sign(randomPosition.x), (float)roadPosition.y));
             }
             else
             {
-                path.Add(new IntVector2((float)roadPosition.x, roadPosition.y + i * Mathf.Sign(randomPosition.y)));
+                path.Add(new IntVector2((float)roadPosition.x, roadPosition.y - i * Mathf.Sign(randomPosition.y)));
             }
             
         }
@@ -291,9 +291,9 @@ public class TileTesting : MonoBehaviour
             bool isX = true;
 
             Debug.Log(roadConnectionEdge);
-            // A road offset with no y, or with x smaller than y, is mapped to the left or right
+            // A road offset with no y, or with x larger than y, is mapped to the left or right
             // side; otherwise to the bottom or top side.
-            if (Mathf.Abs(roadConnectionEdge.x) < Mathf.Abs(roadConnectionEdge.y) || roadConnectionEdge.y == 0)
+            if (Mathf.Abs(roadConnectionEdge.x) > Mathf.Abs(roadConnectionEdge.y) || roadConnectionEdge.y == 0)
             {
 
                 
