@@ -497,12 +497,14 @@ public static class ToolBox
                 int delimiterLocation = delimitedString.IndexOf(delimiter, index, (length - index), StringComparison.OrdinalIgnoreCase);
                 if (delimiterLocation > -1)
                 {
-                    if (String.CompareOrdinal(delimitedString, index, searchValue, 0, (delimiterLocation - index)) == 0)
+                    // Compared over the token's length, so "home" also matches a house key such as
+                    // "home12"; an empty token matches nothing.
+                    if ((delimiterLocation > index) && String.CompareOrdinal(delimitedString, index, searchValue, 0, (delimiterLocation - index)) == 0)
                     {
                         return true;
                     }
 
-                    index = delimiterLocation + 1;
+                    index = delimiterLocation + delimiter.Length;
                 }
                 else
                 {

@@ -76,6 +76,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DelimitedStringContainsSkipsEmptyTokens()
+        {
+            // "home" in an activity's Location column matches a house key such as "home12".
+            Assert.True(ToolBox.DelimitedStringContains("home,#location016", ",", "home12"));
+            Assert.False(ToolBox.DelimitedStringContains("home,,#location016", ",", "#location028"));
+        }
+
+        [Fact]
         public void AfterGameSecondsRunsAfterThatMuchGameTimeAndNotBefore()
         {
             EngineHost.Reset();
