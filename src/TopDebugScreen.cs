@@ -179,6 +179,9 @@ public class TopDebugScreen : MonoBehaviour
     {
         HideAll();
 
+        // The overlay may have stopped the global time scale, so it is restored before leaving.
+        Time.timeScale = 1.0f;
+
         // HideAll leaves showingDebug false, so a scene load does not start with the overlay
         // flagged as shown.
         SceneManager.LoadScene("MiniGamesTesting");
@@ -187,6 +190,9 @@ public class TopDebugScreen : MonoBehaviour
     public void TestAchievementsPressed()
     {
         HideAll();
+
+        // The overlay may have stopped the global time scale, so it is restored before leaving.
+        Time.timeScale = 1.0f;
 
         // The game world and a new game are set up before the scene loads, since that scene reads
         // game state.
@@ -221,6 +227,8 @@ public class TopDebugScreen : MonoBehaviour
         currentScreenRT = mainMenuRT;
 
         SceneToolbox.SetActive(mainMenuRT.gameObject, true);
+
+        showingDebug = true;
     }
 
     public void ShowMessage(string message)
