@@ -112,7 +112,7 @@ public class TopOnline : MonoBehaviour
     {
         for (int i = 0; i < playerList.Count; i++)
         {
-            if (playerList[i].pictureTexture == null)
+            if (playerList[i].pictureTexture == null || playerList[i].pictureTexture == noOnlinePictureTexture)
             {
                 playerList[i].pictureTexture = LoadPictureForPlatformID(playerList[i].onlineServiceID);
             }
@@ -174,7 +174,7 @@ public class TopOnline : MonoBehaviour
 						    }
 						
 						    // Don't get over 200 friends
-						    if (friendDict.Count > 200)
+						    if (friendDict.Count >= 200)
 						    { break; }
 					    }		
 					
@@ -243,7 +243,7 @@ public class TopOnline : MonoBehaviour
 									    }
 								    }
                                     // Don't get over 200 friends
-                                    if (friendDict.Count > 200)
+                                    if (friendDict.Count >= 200)
                                     { break; }
                 			    }
                 			    catch
@@ -259,6 +259,10 @@ public class TopOnline : MonoBehaviour
 					
 					    onFriendDictUpdated();
 				    });	
+			}
+			else
+			{
+				if (callback != null) { callback(playerList); }
 			}
 		}
 		else 
