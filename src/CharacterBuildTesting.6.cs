@@ -52,15 +52,12 @@ public partial class CharacterBuildTesting : MonoBehaviour
                 innerTypeButton.GetComponentInParent<Text>().text = ("Hipster");
                 break;
         }
-        RefreshInnerType(character.innerTypeNumber);
 
         // The inner type is kept different from the outer type. If the step lands on the outer
         // type, it moves back one more, wrapping 0 to 9 again. Because only one extra step is
         // taken, this relies on the two values differing before the call.
         if (character.outerTypeNumber == character.innerTypeNumber)
         {
-            // This extra step only updates the label. RefreshInnerType was already called with the
-            // value that matched the outer type and is not called again here.
             character.innerTypeNumber--;
             if (character.innerTypeNumber < 0)
             {
@@ -100,6 +97,10 @@ public partial class CharacterBuildTesting : MonoBehaviour
                     break;
             }
         }
+
+        // RefreshInnerType receives the inner type after any collision step, so it rebuilds for
+        // the final value.
+        RefreshInnerType(character.innerTypeNumber);
 
         // The visuals hold their own reference to the character, so it is assigned again before
         // GenerateCharacter, and the profile text is refilled after every change.
