@@ -275,17 +275,23 @@ public class JarOpener : MonoBehaviour
             SceneToolbox.SetActive(inputCover, true);
             isDragging = false;
             hasCompleted = true;
-            if (openingLoopSound != null)
-            {
-                openingLoopSound.ActingVariation.Stop();
-                openingLoopSound = null;
-            }
-            if (openingSFXCoroutine != null)
-            {
-                StopCoroutine(openingSFXCoroutine);
-                openingSFXCoroutine = null;
-            }
+            StopOpeningSounds();
             StartCoroutine(GameFinished(success));
+        }
+    }
+
+    void StopOpeningSounds()
+    {
+        if (openingLoopSound != null)
+        {
+            openingLoopSound.ActingVariation.Stop();
+            openingLoopSound = null;
+        }
+
+        if (openingSFXCoroutine != null)
+        {
+            StopCoroutine(openingSFXCoroutine);
+            openingSFXCoroutine = null;
         }
     }
 
@@ -446,17 +452,7 @@ public class JarOpener : MonoBehaviour
         }
         else
         {
-            if (openingLoopSound != null)
-            {
-                openingLoopSound.ActingVariation.Stop();
-                openingLoopSound = null;
-            }
-
-            if (openingSFXCoroutine != null)
-            {
-                StopCoroutine(openingSFXCoroutine);
-                openingSFXCoroutine = null;
-            }
+            StopOpeningSounds();
         }
 
         float progress = Mathf.Clamp01(selectionTimer / selectionTime);
