@@ -96,21 +96,28 @@ namespace Game.Tests
                 c.schedule.GetDayByDate(GameWorld.GameTime.CurrentDateTime.Date.AddDays(days)).GetScheduleActivityForHour(hour).otherCharacterIDs.size == 0));
         }
 
-        [Fact]
-        public void AProposalIsBookedAtHomeFromTheRelationshipMessage()
+        // The partner relationship message asks for a proposal; in the office it is picked, at the client's home (the
+        // picker's first place), and the picker turns to the day after tomorrow.
+        private static RelationshipThresholdMessage ProposalPickerForTheDayAfterTomorrow(Character client, Character partner)
         {
-            Character client = NewGameWithClient();
-            Character partner = GameWorld.GameState.GetCharacterByID(client.Relationships.partnerID);
             RelationshipThresholdMessage message = new RelationshipThresholdMessage();
             message.Create(client, partner, true, GameWorld.GameTime.CurrentDateTime);
             PrivateMessageInbox inbox = GameWorld.GameState.privateMessageInbox;
             inbox.AddMessageToThread(inbox.GetThreadForCharacter(client.GetCharacterID()), message);
             ToOffice(client);
             Pick("proposal");
-            // The client's home (the picker's first place), then the day after tomorrow.
             Program.Run("call UILocationPickerItem.Selected");
             Program.Wait(3f);
             Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 2");
+            return message;
+        }
+
+        [Fact]
+        public void AProposalIsBookedAtHomeFromTheRelationshipMessage()
+        {
+            Character client = NewGameWithClient();
+            Character partner = GameWorld.GameState.GetCharacterByID(client.Relationships.partnerID);
+            RelationshipThresholdMessage message = ProposalPickerForTheDayAfterTomorrow(client, partner);
             int hour = HourAlone(2, client, partner);
             UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule.slots[hour].Button.onClick.Invoke();
             Program.Run("call UIScheduleDatePicker.ConfirmDate");
@@ -128,16 +135,8 @@ namespace Game.Tests
         {
             Character client = NewGameWithClient();
             Character partner = GameWorld.GameState.GetCharacterByID(client.Relationships.partnerID);
-            RelationshipThresholdMessage message = new RelationshipThresholdMessage();
-            message.Create(client, partner, true, GameWorld.GameTime.CurrentDateTime);
-            PrivateMessageInbox inbox = GameWorld.GameState.privateMessageInbox;
-            inbox.AddMessageToThread(inbox.GetThreadForCharacter(client.GetCharacterID()), message);
-            ToOffice(client);
-            Pick("proposal");
-            // The client's home, the day after tomorrow, then the picker is cancelled.
-            Program.Run("call UILocationPickerItem.Selected");
-            Program.Wait(3f);
-            Program.Run("call UISchedulePage.ChangeScheduleDayButtonPressed 2");
+            ProposalPickerForTheDayAfterTomorrow(client, partner);
+            // The picker is cancelled.
             UISchedule schedule = UnityEngine.Object.FindObjectOfType<UIScheduleDatePicker>().uiSchedulePage.uiSchedule;
             Func<int> checks = () => (schedule.onScheduleSlotClicked?.GetInvocationList() ?? new Delegate[0]).Count(d => d.Method.Name == "OnScheduleSlotClickedDuringTutorial");
             Assert.Equal(1, checks());

@@ -21,6 +21,21 @@ namespace Game.Tests
             Program.Wait(3f);
         }
 
+        // His day comes: the next hour queues his visit, and Kitty Towers opens from the clock.
+        private static void ToHisDay()
+        {
+            GameState state = GameWorld.GameState;
+            state.salesmanVisitedThisWeek = false;
+            state.salesmanVisitDay = DateHelper.DayOfWeekAsInt(GameWorld.GameTime.CurrentDateTime);
+            for (int i = 0; i < 120 && state.gameSimulation.playerEventList.size == 0; i++)
+            {
+                Program.Run("call TopKittyMessage.ContinueButtonPressed");
+                Program.Wait(1f);
+            }
+            Program.Run("call UIGameClock.KittyTowersButtonPressed");
+            Program.Wait(3f);
+        }
+
         [Fact]
         public void TheSalesmanVisitsOnceLovePotionIsUnlockedAndSellsLoveJuice()
         {
@@ -46,15 +61,7 @@ namespace Game.Tests
 
             // His day comes: the next hour queues his visit. Two bottles are bought at 60 each, and he leaves the lobby.
             state.player.coins = 500;
-            state.salesmanVisitedThisWeek = false;
-            state.salesmanVisitDay = DateHelper.DayOfWeekAsInt(GameWorld.GameTime.CurrentDateTime);
-            for (int i = 0; i < 120 && state.gameSimulation.playerEventList.size == 0; i++)
-            {
-                Program.Run("call TopKittyMessage.ContinueButtonPressed");
-                Program.Wait(1f);
-            }
-            Program.Run("call UIGameClock.KittyTowersButtonPressed");
-            Program.Wait(3f);
+            ToHisDay();
             TalkToTheSalesman(2);
             // The four-bottle offer, and so its price, is for a later love-juice level.
             Assert.Null(GameObject.Find("buyFourCostText"));
@@ -85,15 +92,7 @@ namespace Game.Tests
             state.player.progression.loveJuiceLevel = 1;
             state.metSalesman = true;
             state.player.coins = 500;
-            state.salesmanVisitedThisWeek = false;
-            state.salesmanVisitDay = DateHelper.DayOfWeekAsInt(GameWorld.GameTime.CurrentDateTime);
-            for (int i = 0; i < 120 && state.gameSimulation.playerEventList.size == 0; i++)
-            {
-                Program.Run("call TopKittyMessage.ContinueButtonPressed");
-                Program.Wait(1f);
-            }
-            Program.Run("call UIGameClock.KittyTowersButtonPressed");
-            Program.Wait(3f);
+            ToHisDay();
             Program.Run("click backgroundButton");
             Program.Wait(1f);
             TalkToTheSalesman(2);
