@@ -8,7 +8,7 @@ public class TopQuickDebugMenu : MonoBehaviour
 
     public void SaveGame()
     {
-        // Saves under a different name from the one LoadGame reads.
+        // Saves under the same name that LoadGame reads.
         SaveHelper.SaveGame("GameA_ManualSave", false);
     }
 
@@ -24,7 +24,7 @@ public class TopQuickDebugMenu : MonoBehaviour
 
     void LoadGame(bool autoSave)
     {
-        string saveFilename = autoSave ? SaveHelper.autoSaveFilename : "GameA";
+        string saveFilename = autoSave ? SaveHelper.autoSaveFilename : "GameA_ManualSave";
 
         SaveData data;
 
