@@ -529,10 +529,10 @@ public class TownInspectionControllerResidentsHandler : TownInspectionController
 		// in as a decoy.
 		if (remainingCharacters.Count < 2)
 			remainingCharacters = workingCharacterList;
-		// This sorts by problems rather than job changes, so easy and hard mode choose from the
-		// problem ordering.
+		// This sorts by job changes, so easy and hard mode choose from the job change
+		// ordering.
 		remainingCharacters.Sort (delegate(Character a, Character b) {
-			return a.History.problems.CompareTo (b.History.problems);
+			return a.History.occupationChanges.CompareTo (b.History.occupationChanges);
 		});
 		
 		if (hardMode)
