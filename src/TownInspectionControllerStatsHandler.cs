@@ -15,8 +15,7 @@ public class TownInspectionControllerStatsHandler : TownInspectionControllerBase
     private string[] buttonTags = new string[3];
 
     /// <summary>
-    /// Filled in Init and read when a place question is shown; entries are added on each Init and
-    /// never cleared here.
+    /// Filled in Init and read when a place question is shown; cleared and refilled on each Init.
     /// </summary>
     private BetterList<StringIntPair> mostPopularPOIList = new BetterList<StringIntPair>();
     private BetterList<StringIntPair> mostPopularWeddingPOIList = new BetterList<StringIntPair>();
@@ -38,6 +37,8 @@ public class TownInspectionControllerStatsHandler : TownInspectionControllerBase
         topics.Add("engagements");
 
         // EXTRACT UNIQUE PLACESOFINTEREST STATS FROM DATABASE
+        mostPopularPOIList.Clear();
+        mostPopularWeddingPOIList.Clear();
         SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("places");
         // Starts at 1 to skip the table's first row; column 0 of each later row names a place,
         // used both as a stat prefix and as a text key.
