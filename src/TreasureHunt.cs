@@ -271,9 +271,9 @@ public class TreasureHunt : MonoBehaviour
             yield return new WaitForSeconds(1.5f);
         }
 
-        // Only a win can reach this with one move, since a loss needs movesTaken to reach
-        // allowedMoves. With one allowed move, though, a first-click miss also lands here.
-        if (movesTaken == 1)
+        // Only a win on the first click earns the bonus; with one allowed move a first-click miss
+        // also has movesTaken at 1, so completed is checked too.
+        if (completed && movesTaken == 1)
         {
             MasterAudio.PlaySoundAndForget("gui_love_handle_win_jackpot");
 
