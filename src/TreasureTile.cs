@@ -53,7 +53,7 @@ public class TreasureTile : RotateTile
         saturation *= 0.9f;
         val *= 0.9f;
 
-        detailImage.color = color;
+        detailImage.color = ToolBox.HSVToColor(hue, saturation, val);
         frameImage.color = backgroundColor;
     }
 
