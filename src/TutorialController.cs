@@ -60,8 +60,9 @@ public class TutorialController : MonoBehaviour {
 		// The click is passed on to the real button after the overlay hides itself.
 		this.currentButton.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
 
-		// wasKittyMessageOpen is never reset, so every later press also calls Continue.
+		// wasKittyMessageOpen is reset once the paused kitty message has been continued.
 		if (wasKittyMessageOpen) {
+			wasKittyMessageOpen = false;
 			Top.Instance.Kitty.Continue();
 		}
 	}
