@@ -64,9 +64,9 @@ public class UIAccuracyMeter : MonoBehaviour {
     // Cancels any running tween so a new value never fights an older one.
     LeanTween.cancel(scrollbar.gameObject);
     if (!instant) {
-      // Tweens from scrollbar.value, which is already squared, while targeting the unsquared
-      // value, so the start point of the animation is off the curve.
-      LeanTween.value(scrollbar.gameObject, scrollbar.value, value, 1f)
+      // scrollbar.value is already squared, so the tween starts from its root to match
+      // the unsquared target value.
+      LeanTween.value(scrollbar.gameObject, Mathf.Pow(scrollbar.value, 1f / exponent), value, 1f)
         .setEase(LeanTweenType.easeOutQuad)
         .setOnUpdate((float val) => {
           scrollbar.value = Mathf.Pow(val, exponent);
