@@ -444,6 +444,7 @@ public class UIBio : MonoBehaviour
             else
             {
                 //Check for 'my' picture
+                friendProfileRawImage.texture = null;
                 BetterList<OnlinePlayer> playerList = Top.Instance.Online.GetCurrentPlayerList();
                 for (int i = 0; i < playerList.Count; ++i)
                 {
@@ -454,8 +455,8 @@ public class UIBio : MonoBehaviour
                     }
                 }
 
-                // Falls back to the placeholder texture when no player matched; a texture left
-                // over from an earlier character would skip this fallback.
+                // Falls back to the placeholder texture when no player matched; the texture is
+                // cleared before the search, so only a matched player's picture skips this fallback.
                 if (friendProfileRawImage.texture == null)
                 {
                     friendProfileRawImage.texture = Top.Instance.Online.noOnlinePictureTexture;
