@@ -64,6 +64,7 @@ public class UIBioPopupKeepOnscreen : MonoBehaviour
             // A hidden popup (alpha 0) drops any extra padding, so it is laid out from scratch the
             // next time it appears.
             ResetLayout();
+            lastWidth = float.NaN;
         }
     }
 
