@@ -176,6 +176,7 @@ public class UIButtonStateController : MonoBehaviour, IPointerDownHandler, IPoin
         {
             // Also makes a disabled button interactable again.
             button.interactable = true;
+            wasInteractable = true;
             UpdateState(UIButtonBaseState.Highlighted);
         }
     }
