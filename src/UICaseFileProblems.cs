@@ -129,11 +129,11 @@ public class UICaseFileProblems : MonoBehaviour
                 scrollRect.verticalNormalizedPosition = 1f;
                 // StartCoroutine fails on an inactive object, so the header alignment is skipped
                 // when hidden.
-                if (gameObject.activeSelf)
+                if (gameObject.activeInHierarchy)
                 {
                     StartCoroutine(SetSeverityHeaderPosition());
                 }
-                solvedProblemsHeader.transform.SetAsFirstSibling();
+                solvedProblemsHeader.transform.SetAsLastSibling();
                 this.solvedProblemsRT.SetAsLastSibling();
             }
             else
@@ -243,9 +243,9 @@ public class UICaseFileProblems : MonoBehaviour
             SceneToolbox.SetParent(item.gameObject, parent, false);
             SceneToolbox.SetActive(item.gameObject, true);
             Character targetCharacter = GameWorld.GameState.GetCharacterByID(problem.problemOpinion.targetCharacterID);
-            // The passed description is always replaced; the target character must exist or this
-            // throws.
-            problemDescription = ProblemHelper.GetProblemDisplayText(problem.problemOpinion, targetCharacter.genderNumber == 0);
+            // The passed description is always replaced; a missing target character counts as not
+            // gender 0.
+            problemDescription = ProblemHelper.GetProblemDisplayText(problem.problemOpinion, targetCharacter != null && targetCharacter.genderNumber == 0);
             item.PopulateDiscovered(problemDescription, GetDateTimeString(problem.problemOpinion), GetProblemSprite(problem), problem, itemIndex, solved);
             UICaseFileProblemItemButton button = item.GetComponent<UICaseFileProblemItemButton>();
             if (button != null)
