@@ -98,6 +98,7 @@ public class UICharacterExpressionTesting : MonoBehaviour
         RenderTexture.active = rendText;
 
         byte[] bytes = cameraTexture.EncodeToPNG();
+        Destroy(cameraTexture);
 
         if (exportFilePath != null)
         {
@@ -121,9 +122,9 @@ public class UICharacterExpressionTesting : MonoBehaviour
         {
             if (exportFileName != null)
             {
-                System.IO.File.WriteAllBytes(Application.persistentDataPath + exportFileName.text + ".png", bytes);
+                System.IO.File.WriteAllBytes(Application.persistentDataPath + "/" + exportFileName.text + ".png", bytes);
                
-                Debug.Log("Exported to: " + Application.persistentDataPath + exportFileName.text + ".png");
+                Debug.Log("Exported to: " + Application.persistentDataPath + "/" + exportFileName.text + ".png");
             }
             else
             {
