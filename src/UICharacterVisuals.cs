@@ -245,9 +245,11 @@ public class UICharacterVisuals: CharacterVisualsBase {
                 // Sets the rect's pivot to the sprite's own pivot, given as a fraction of its
                 // size, so each layer lines up. Example: a pivot of (50, 100) on a 100×200 sprite
                 // gives (0.5, 0.5).
-                Vector2 center = array[ii].sprite.pivot;
-                Vector2 locatePivot = new Vector2((float)(center.x / array[ii].sprite.textureRect.width), (float)(array[ii].sprite.pivot.y / array[ii].sprite.textureRect.height));
-                array[ii].rectTransform.pivot = locatePivot;
+                if (array[ii].sprite != null) {
+                    Vector2 center = array[ii].sprite.pivot;
+                    Vector2 locatePivot = new Vector2((float)(center.x / array[ii].sprite.textureRect.width), (float)(array[ii].sprite.pivot.y / array[ii].sprite.textureRect.height));
+                    array[ii].rectTransform.pivot = locatePivot;
+                }
 
             }
         }
