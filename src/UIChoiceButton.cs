@@ -95,7 +95,7 @@ public class UIChoiceButton : MonoBehaviour
     public void SetActivated(bool activated)
     {
         isActivated = activated;
-        if (activated)
+        if (activated && selectionEnabled)
         {
             backgroundImage.sprite = uiSpriteCollection.GetSpriteByName(activatedImage);
         }
