@@ -70,7 +70,7 @@ public class UICurrentAdviceItem : MonoBehaviour
         if (Mathf.Approximately(time, 0f))
             group.alpha = alpha;
         else
-            LeanTween.alpha(group.gameObject, alpha, time).setEase(LeanTweenType.easeOutBack);
+            LeanTween.alphaCanvas(group, alpha, time).setEase(LeanTweenType.easeOutBack);
     }
 
 }
