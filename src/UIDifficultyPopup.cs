@@ -112,6 +112,7 @@ public class UIDifficultyPopup : MonoBehaviour
         // Cancelling here drops a pending completion from an earlier move, so OnMoveInComplete
         // cannot fire twice.
         LeanTween.cancel(popupCanvasGroup.gameObject);
+        popupCanvasGroup.transform.localScale = Vector3.one;
 
         RectTransform popupRT = popupCanvasGroup.GetComponent<RectTransform>();
         if (animate == true)
@@ -136,6 +137,8 @@ public class UIDifficultyPopup : MonoBehaviour
             // onDisappeared is not raised.
             popupCanvasGroup.alpha = 1.0f;
             popupRT.anchoredPosition = Vector2.zero;
+            if (screenPosition != ScreenPosition.Center)
+                popupRT.anchoredPosition = new Vector2(230f * animScreenDir, 0.0f);
         }
     }
 
