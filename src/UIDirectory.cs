@@ -75,6 +75,17 @@ public class UIDirectory : MonoBehaviour
             bool sortAscending = currentSortAscending;
             ChangeSortButton(currentSortType);
             SetCurrentSortAscending(sortAscending);
+            if (currentSortButton != null)
+            {
+                if (GameWorld.GameView.DirectorySortAscending)
+                {
+                    currentSortButton.SetSortAscending();
+                }
+                else
+                {
+                    currentSortButton.SetSortDescending();
+                }
+            }
         }
 
         if (currentSortType != 3)
