@@ -360,11 +360,10 @@ public class UIGameClock : MonoBehaviour
         }
 
         RefreshPlayButtons();
-        // Hours to 05:00 next morning: (24 - hour) whole hours back to midnight, plus 5, plus the
-        // rest of the current hour as a fraction. At 14:20 that is 10 + 5 + 40/60 = 15.67 hours.
-        // Minutes are counted twice here, once as CurrentHour's own minutes and once in the
-        // fraction, so the landing time is 05:00 plus the starting minutes rounded past the hour.
-        StartCoroutine(SkipTimeSequence(24 - GameWorld.GameTime.CurrentHour + 5 + (60 - GameWorld.GameTime.CurrentDateTime.Minute) / 60.0f, false));
+        // Hours to 05:00 next morning: (23 - hour) whole hours after the current one up to midnight,
+        // plus 5, plus the rest of the current hour as a fraction. At 14:20 that is
+        // 9 + 5 + 40/60 = 14.67 hours, landing on 05:00.
+        StartCoroutine(SkipTimeSequence(23 - GameWorld.GameTime.CurrentHour + 5 + (60 - GameWorld.GameTime.CurrentDateTime.Minute) / 60.0f, false));
     }
 
     public void EndOfDaySequence(bool endOfWeek)

@@ -30,6 +30,8 @@ namespace Game.Tests
             Program.Wait(15f);
 
             Assert.Equal(start.Date.AddDays(1), GameWorld.GameTime.CurrentDateTime.Date);
+            // The night's skip ends at 05:00.
+            Assert.Equal(5, GameWorld.GameTime.CurrentHour);
             Assert.Same(couple, state.couples[0]);
             foreach (Character character in new[] { couple.character1, couple.character2 })
             {
