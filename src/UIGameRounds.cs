@@ -18,9 +18,9 @@ public class UIGameRounds : MonoBehaviour
 
         if(currentRound > roundsToShow)
         {
-            // Over-large values become roundsToShow - 1. For example, roundsToShow 5 and
-            // currentRound 7 give 4.
-            currentRound = roundsToShow - 1;
+            // Over-large values become roundsToShow. For example, roundsToShow 5 and
+            // currentRound 7 give 5.
+            currentRound = roundsToShow;
         }
 
         for(int i = 0; i < lightsArray.Length; ++i)
