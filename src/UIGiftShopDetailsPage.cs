@@ -106,6 +106,7 @@ public class UIGiftShopDetailsPage : MonoBehaviour {
 				// otherwise only selling is offered.
 				if (giftInfo.amount > 0 && !viewOnly) {
 					//this item is currently gifted so we can give it to a kitty
+					buyButton.interactable = true;
 					SceneToolbox.SetActive(buyButton.gameObject, true);
 					SceneToolbox.SetActive(chooseParentRT.gameObject, true);
 
