@@ -92,9 +92,10 @@ public class UIGiftShopItemsPage : MonoBehaviour {
 			}
 		}
 
-		// Location is the default order; with updateSorting true, repeating the same sort flips
-		// its direction.
-		UpdateSorting(Sorting.Location, false, updateSorting);
+		// Location is the default order; with updateSorting true, the current sort and its
+		// direction are kept.
+		bool keepSorting = updateSorting && sorting != Sorting.None;
+		UpdateSorting(keepSorting ? sorting : Sorting.Location, false, false);
 	}
 
 	//returns null if info is nonexistent or mismatched rarity
