@@ -107,7 +107,7 @@ public class UILiveFeed : MonoBehaviour {
 	private void Update()
 	{
 		delayBeforeFeedUpdate -= Time.deltaTime * timeScale;
-		Mathf.Clamp(delayBeforeFeedUpdate, 0, Mathf.Infinity);
+		delayBeforeFeedUpdate = Mathf.Clamp(delayBeforeFeedUpdate, 0, Mathf.Infinity);
 
 		if (shouldUpdateFeed)
 		{
