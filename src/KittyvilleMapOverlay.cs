@@ -154,6 +154,7 @@ public class KittyvilleMapOverlay : MonoBehaviour
     {
         for(int i = 0; i < uiLocationIndicators.size; i++)
         {
+            uiLocationIndicators[i].StopBuilderRefresh();
             ObjectPool.Destroy(uiLocationIndicators[i].gameObject);
         }
 
@@ -166,6 +167,7 @@ public class KittyvilleMapOverlay : MonoBehaviour
         {
             if(uiLocationIndicators[i].building == building)
             {
+                uiLocationIndicators[i].StopBuilderRefresh();
                 ObjectPool.Destroy(uiLocationIndicators[i].gameObject);
                 // Stopping after removal keeps the loop from skipping the shifted next item.
                 uiLocationIndicators.RemoveAt(i);

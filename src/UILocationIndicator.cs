@@ -28,6 +28,7 @@ public class UILocationIndicator : MonoBehaviour
     public SpriteCollection uiSpriteCollection;
 
     private bool showMajorAlert, showMinorAlert;
+    private Coroutine builderRefresh;
     private int numberOfCharactersTravellingOnMap;
 
     public void Populate(Building building, Vector3 spawnPosition) 
@@ -38,6 +39,7 @@ public class UILocationIndicator : MonoBehaviour
         // Stops any pending UpdateUIAtTime coroutine from an earlier building before this one
         // schedules its own.
         StopAllCoroutines();
+        StopBuilderRefresh();
         UpdateUI(building);
     }
 
@@ -317,7 +319,16 @@ public class UILocationIndicator : MonoBehaviour
                     else 
                     {
                         //**  event happens later this hour - fire a Coroutine to update when it starts
-                        StartCoroutine(UpdateUIAtTime(plannedEvent.specificDate));
+                        if (gameObject.activeInHierarchy)
+                        {
+                            StartCoroutine(UpdateUIAtTime(plannedEvent.specificDate));
+                        }
+                        else
+                        {
+                            // A hidden indicator cannot run coroutines, so the builder waits for it.
+                            StopBuilderRefresh();
+                            builderRefresh = builder.StartCoroutine(UpdateUIAtTime(plannedEvent.specificDate));
+                        }
                     }
                 }
             }
@@ -428,6 +439,19 @@ public class UILocationIndicator : MonoBehaviour
         UpdateUI(building);
     }
     
+    /// <summary>
+    /// Stops the refresh that the builder runs for a hidden indicator, when the indicator is
+    /// reused or returned to the pool.
+    /// </summary>
+    public void StopBuilderRefresh()
+    {
+        if (builderRefresh != null)
+        {
+            builder.StopCoroutine(builderRefresh);
+            builderRefresh = null;
+        }
+    }
+
     private void HideAllUI() 
     {
         SceneToolbox.SetActive(majorEventIconRT.gameObject, false);
