@@ -101,6 +101,11 @@ public class UILocationPopupCharacter : MonoBehaviour
 
         // Only a major alert animates: colour and scale ping-pong from 0.9 to 1.025; a minor alert
         // just shows the colour.
+        if (!majorAlert)
+        {
+            alertImage.color = backColor;
+            alertImage.rectTransform.localScale = scaleEndValue;
+        }
         if (majorAlert)
         {
             LTDescr tween = LeanTween.color(alertImage.rectTransform, backColor, duration);
