@@ -51,13 +51,13 @@ public class UIOverlayCharacterChanger : MonoBehaviour
 
     private void ChangeCharacter(Character character)
     {
-        // Pressing the already-selected button does nothing and sends no notification.
+        // Pressing the already-selected button only refreshes the buttons and sends no notification.
+        character1ButtonImage.sprite = character == this.character1 ? selectedButtonSprite : regularButtonSprite;
+        character2ButtonImage.sprite = character == this.character2 ? selectedButtonSprite : regularButtonSprite;
+        
         if (character != currentCharacter)
         {
             currentCharacter = character;
-            
-            character1ButtonImage.sprite = currentCharacter == this.character1 ? selectedButtonSprite : regularButtonSprite;
-            character2ButtonImage.sprite = currentCharacter == this.character2 ? selectedButtonSprite : regularButtonSprite;
             
             if (CharacterSelectedDelegate != null)
             {
