@@ -61,7 +61,7 @@ public class UIPrivateMessages : MonoBehaviour {
             SceneToolbox.SetActive(profilePic.gameObject, true);
             profilePic.Populate(characterID);
 
-            SceneToolbox.SetActive(inviteToOfficeButton.gameObject, GameWorld.GameState.player.progression.inviteUnlocked);
+            SceneToolbox.SetActive(inviteToOfficeButton.gameObject, GameWorld.GameState.player.progression.inviteUnlocked && inviteToOfficeButton.gameObject.activeSelf);
         }
     }
 

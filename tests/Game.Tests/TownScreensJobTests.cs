@@ -118,6 +118,8 @@ namespace Game.Tests
             Program.Run("click eventButton");
             Assert.True(town.uiKittyvilleOverlay.socialTimeline.gameObject.activeInHierarchy);
             UnityEngine.Object.FindObjectsOfType<UIDirectoryItem>().First(e => e.CharacterID == couple.character1.GetCharacterID()).privateMessageButton.onClick.Invoke();
+            // Its messages show the Results button in place of the invite one.
+            Assert.False(UnityEngine.Object.FindObjectOfType<UIPrivateMessages>().inviteToOfficeButton.gameObject.activeSelf);
             Program.Run("click resultsButton");
             Assert.False(GameWorld.GameState.privateMessageInbox.DoesInboxContainBlockingMessage());
             Assert.Empty(exceptions);
