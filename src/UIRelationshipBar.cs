@@ -35,6 +35,7 @@ public class UIRelationshipBar : MonoBehaviour {
 		{
 			// The portrait is not built yet, so the bar listens for new sprites and unsubscribes
 			// once the portrait shows up.
+			Top.Instance.spriteMaker.SpritesAddedEvent -= SpritesAddedEvent;
 			Top.Instance.spriteMaker.SpritesAddedEvent += SpritesAddedEvent;
 		}
 	}
@@ -66,6 +67,14 @@ public class UIRelationshipBar : MonoBehaviour {
 	void OnEnable()
 	{
 		SpritesAddedEvent();
+	}
+
+	void OnDestroy()
+	{
+		if (Top.Instance != null)
+		{
+			Top.Instance.spriteMaker.SpritesAddedEvent -= SpritesAddedEvent;
+		}
 	}
 
 	private void SpritesAddedEvent() 
