@@ -517,7 +517,7 @@ public class UIRelationshipDebug : MonoBehaviour
                 if (i > 0)
                 {
                     extraNextChange = relationship.changes[i-1];
-                    if (extraPrevChange == null)
+                    if (extraPrevChange == null && dataTooltips.Count == 0)
                         extraPrevChange = extraNextChange;
                 }
                 else
