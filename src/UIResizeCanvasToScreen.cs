@@ -37,7 +37,7 @@ public class UIResizeCanvasToScreen : MonoBehaviour
     {
         // Outside play mode the size is recomputed every frame, so edits in the editor are picked
         // up straight away.
-        if (renderCamera.pixelWidth != screenWidth || renderCamera.pixelHeight != screenHeight || !Application.isPlaying)
+        if (renderCamera == null || renderCamera.pixelWidth != screenWidth || renderCamera.pixelHeight != screenHeight || !Application.isPlaying)
         {
             // Fetched once together; the component is expected to sit on the canvas object.
             if (canvas == null && canvasRT == null)
@@ -46,8 +46,8 @@ public class UIResizeCanvasToScreen : MonoBehaviour
                 canvasRT = GetComponent<RectTransform>();
             }
             
-            screenWidth = renderCamera.pixelWidth;
-            screenHeight = renderCamera.pixelHeight;
+            screenWidth = renderCamera != null ? renderCamera.pixelWidth : Screen.width;
+            screenHeight = renderCamera != null ? renderCamera.pixelHeight : Screen.height;
 
             float scaleFactorFromOrtho = 0.01f;
             if (renderCamera != null)
