@@ -84,7 +84,6 @@ public class UIRoadPopup : MonoBehaviour
 		if (base.gameObject.activeSelf && !IsPointerOverUI())
 		{
 			Hide();
-			MasterAudio.PlaySoundAndForget("gui_back_generic");
 		}
 	}
 
