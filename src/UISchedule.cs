@@ -150,7 +150,7 @@ public class UISchedule : MonoBehaviour
 
 				//Check if ui item is an event in the past - show it as completed
 				bool isPastEvent = ((scheduleDay.date < GameWorld.GameTime.CurrentDateTime.Date)
-					|| (scheduleDay.date == GameWorld.GameTime.CurrentDateTime.Date && activityStartTime + duration <= GameWorld.GameTime.CurrentHour));
+					|| (scheduleDay.date == GameWorld.GameTime.CurrentDateTime.Date && startTime + duration <= GameWorld.GameTime.CurrentHour));
 
 				UIScheduleItem item = ObjectPool.Instantiate(itemPrefab.gameObject).GetComponent<UIScheduleItem>();
 				item.prefab = itemPrefab;
@@ -296,7 +296,7 @@ public class UISchedule : MonoBehaviour
 								{
 									//Fast-forward t to the original length of this activity
 									//Since these are currently known distinct activities
-									t1 = startSlot + activity.duration;
+									t1 = activity.duration;
 								}
 							}
 						}
@@ -447,7 +447,7 @@ public class UISchedule : MonoBehaviour
 					string closedText = GameText.Hardcoded(string.Format("{0} is closed", GameText.GetString(locationBuilding.spreadsheetKey)));
 					for (int i = 0; i < 24; i++)
 					{
-						if (i < startTime || i >= endTime)
+						if ((i < startTime && i + 24 >= endTime) || i >= endTime)
 						{
 							DisableItemAtHour(i, closedText, false);
 						}
