@@ -135,9 +135,9 @@ public class UIScheduleDatePicker : MonoBehaviour {
             }
         }
         foreach(KeyValuePair<int,int> eachOfficeDate in officeDates) {
-            // An hour is disabled only when exactly three office events share it; counts above
-            // three leave the slot enabled, so changing the cap means changing this comparison.
-            if (eachOfficeDate.Value == 3) {
+            // An hour is disabled when three or more office events share it, so changing the cap
+            // means changing this comparison.
+            if (eachOfficeDate.Value >= 3) {
                 uiSchedulePage.uiSchedule.DisableItemAtHour(eachOfficeDate.Key, GameText.Hardcoded("Too many office appointments"), true);
             }
         }
