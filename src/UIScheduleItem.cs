@@ -65,8 +65,11 @@ public class UIScheduleItem : MonoBehaviour
         }
         else
         {
-            descriptionText.text = "UNKNOWN";
+            originalDescriptionString = "UNKNOWN";
+            descriptionText.text = originalDescriptionString;
+            descriptionText.color = prefab.descriptionText.color;
             extraDetailsText.text = string.Empty;
+            extraDetailsText.color = prefab.extraDetailsText.color;
         }
 
         image.sprite = sprite;
@@ -111,7 +114,7 @@ public class UIScheduleItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Relies on originalDescriptionString from a prior Populate with a non-null activity.
+    /// Relies on originalDescriptionString from a prior Populate.
     /// </summary>
     public void MakeAvailable(Color buttonColor)
     {
