@@ -59,8 +59,8 @@ public class UISocialTimelineCharacterPost : UISocialTimelinePost
     {
         var charFromId = GameWorld.GameState.GetCharacterByID(characterID);
         // With no timeline set, every resident counts as selectable; otherwise the timeline
-        // filters by database ID. charFromId is dereferenced here without a null check.
-        if (socialTimeline == null || socialTimeline.IsSelectableCharacter(charFromId.GetDatabaseID()))
+        // filters by database ID. A resident that cannot be found is not selectable.
+        if (socialTimeline == null || (charFromId != null && socialTimeline.IsSelectableCharacter(charFromId.GetDatabaseID())))
         {
 
             if (GameWorld.GameState.DoesCharacterLiveInTown(characterID))
