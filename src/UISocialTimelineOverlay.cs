@@ -450,6 +450,8 @@ public class UISocialTimelineOverlay : MonoBehaviour
             {
                 SceneToolbox.SetActive(newPostCount, false);
             }
+
+            previousNewPostCount = 0;
         }
 
         if (currentTab == PopoutTab.None || currentTab == PopoutTab.Directory)
