@@ -44,7 +44,7 @@ public class UISpeechBubble : MonoBehaviour
     }
 
     /// <summary>
-    /// The animate flag is ignored, so the bubble always pops in from scale zero over 0.5 seconds.
+    /// When animate is true the bubble pops in from scale zero over 0.5 seconds; otherwise it appears at full scale.
     /// Any earlier tween is cancelled first.
     /// </summary>
     private void ShowBubble(bool animate)
@@ -52,6 +52,11 @@ public class UISpeechBubble : MonoBehaviour
         SceneToolbox.SetActive(this.gameObject, true);
 
         LeanTween.cancel(this.gameObject);
+        if (!animate)
+        {
+            this.transform.localScale = SceneToolbox.UIVec3One();
+            return;
+        }
         this.transform.localScale = SceneToolbox.UIVec3Zero();
         LTDescr tween = LeanTween.scale(this.gameObject, SceneToolbox.UIVec3One(), 0.5f);
         tween.setEase(LeanTweenType.easeOutBack);
