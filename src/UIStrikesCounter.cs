@@ -88,6 +88,8 @@ public class UIStrikesCounter : MonoBehaviour
             yield return new WaitForSeconds(0.5f);
         }
 
+        lastStrikes = strikes;
+
         yield return new WaitForSeconds(0.5f);
 
         if (onResetComplete != null)
