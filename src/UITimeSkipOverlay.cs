@@ -24,6 +24,7 @@ public class UITimeSkipOverlay : MonoBehaviour
     private bool canSkip;
     private bool skipped;
     private bool waitingForInput;
+    private bool dateAndTimeShown = true;
 
     public bool Skipped
     {
@@ -52,6 +53,7 @@ public class UITimeSkipOverlay : MonoBehaviour
         SceneToolbox.SetActive(clickToContinue.gameObject, false);
         skipped = false;
         waitingForInput = false;
+        dateAndTimeShown = true;
 
         mainCanvasGroup.alpha = 0.0f;
         textCanvasGroup.alpha = 0.0f;
@@ -89,6 +91,8 @@ public class UITimeSkipOverlay : MonoBehaviour
     /// </summary>
     public IEnumerator FadeInMainTextCoroutine(bool showDateAndTime)
     {
+        dateAndTimeShown = showDateAndTime;
+
         if (skipped)
         {
             textCanvasGroup.alpha = 1.0f;
@@ -187,8 +191,8 @@ public class UITimeSkipOverlay : MonoBehaviour
 
             mainCanvasGroup.alpha = 1.0f;
             textCanvasGroup.alpha = 1.0f;
-            faderTimeText.alpha = 1.0f;
-            faderDateText.alpha = 1.0f;
+            faderTimeText.alpha = dateAndTimeShown ? 1.0f : 0.0f;
+            faderDateText.alpha = dateAndTimeShown ? 1.0f : 0.0f;
             // Inspection text that hasn't begun fading in stays hidden, so a skip doesn't reveal
             // text that hasn't been set yet.
             if (inspectionText.alpha != 0.0f)
