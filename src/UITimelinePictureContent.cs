@@ -40,7 +40,8 @@ public class UITimelinePictureContent : MonoBehaviour {
 
         timelinePicture = picture;
         visible = false;
-        // Any pooled picture still referenced is dropped, not returned to the pool.
+        // Any pooled picture still referenced is returned to the pool.
+        MakeVisible(false);
         uiTimelinePictureGO = null;
         scrollRect = GetComponentInParent<ScrollRect>();
     }
