@@ -19,6 +19,7 @@ public class UIWeeklyResultsTotals : MonoBehaviour
     private int totalCoins;
     private int totalGoodRep;
     private int totalBadRep;
+    private int pendingRep;
 
     public void UpdateTotals(int coins, int rep)
     {
@@ -43,6 +44,17 @@ public class UIWeeklyResultsTotals : MonoBehaviour
             totalBadRep += rep;
         }
 
+        // bring a rep label left behind by a stopped update up to date
+        if (pendingRep > 0)
+        {
+            UpdateTotalText(goodRepTotalText, totalGoodRep);
+        }
+        else if (pendingRep < 0)
+        {
+            UpdateTotalText(badRepTotalText, totalBadRep);
+        }
+        pendingRep = rep;
+
         // play the fx as the item is added in
         if (coins != 0)
         {
@@ -53,6 +65,7 @@ public class UIWeeklyResultsTotals : MonoBehaviour
 
         if (rep != 0)
         {
+            pendingRep = 0;
             if (rep > 0)
             {
                 UpdateTotalText(goodRepTotalText, totalGoodRep);
