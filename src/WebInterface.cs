@@ -11,6 +11,7 @@ using UnityEngine.Networking;
 public class WebInterface : MonoBehaviour
 {
 	private UnityWebRequest lastRequest;
+	private UnityWebRequest pendingRequest;
 	private bool inProgress;
 
 	public enum Authentication
@@ -119,6 +120,12 @@ public class WebInterface : MonoBehaviour
 	{
 		StopAllCoroutines();
 
+		if (pendingRequest != null)
+		{
+			pendingRequest.Dispose();
+			pendingRequest = null;
+		}
+
 		if (lastRequest != null)
 		{
 			lastRequest.Dispose();
@@ -135,11 +142,15 @@ public class WebInterface : MonoBehaviour
 		if (lastRequest != null)
 		{
 			lastRequest.Dispose();
+			lastRequest = null;
 		}
 
 		inProgress = true;
+		pendingRequest = request;
 
 		yield return request.Send();
+
+		pendingRequest = null;
 
 		// A 4xx or 5xx status counts as an error even when the transport reports none.
 		if (!string.IsNullOrEmpty(request.error) || request.responseCode >= 400)
@@ -150,7 +161,7 @@ public class WebInterface : MonoBehaviour
 			{
 				Error = request.error;
 			}
-			else if (request.downloadHandler != null)
+			else if (request.downloadHandler != null && !string.IsNullOrEmpty(request.downloadHandler.text))
 			{
 				Error = request.downloadHandler.text;
 			}
@@ -162,6 +173,12 @@ public class WebInterface : MonoBehaviour
 			{
 				Error = "too many requests";
 			}
+			else
+			{
+				Error = "error " + request.responseCode;
+			}
+
+			request.Dispose();
 		}
 		else
 		{
