@@ -71,6 +71,7 @@ public class WeddingVowsGame : MonoBehaviour
             validItemCount = 8;
         }
 
+        this.roundNumber = 0;
         this.validTopicsList.Clear();
         // Topics 0..7 are cast from the enum, so the eight real topics must take those underlying
         // values for this to hold.
