@@ -45,6 +45,7 @@ public class WeeklyResultsCalculator
     public void Calculate(GameState gameState)
     {
         this.gameState = gameState;
+        resultsDict.Clear();
         // Looked up once, then kept for later calls.
         if (weeklyTable == null)
         {
