@@ -204,6 +204,7 @@ public class WeeklyResultsScreen : MonoBehaviour
 			if (column1.Contains(key.Replace("#", string.Empty)) &&
 			    !alreadyUsedComments.Contains(reusableRow.GetValueFromColumnIndex(0)))
 			{
+				alreadyUsedComments.Add(reusableRow.GetValueFromColumnIndex(0));
 				expression = reusableRow.GetValueFromColumn("face");
 
 				// Pick one of three variants. Columns 3, 4 and 5 hold comment a, b and c. The
@@ -898,7 +899,10 @@ public class WeeklyResultsScreen : MonoBehaviour
 				// 4.5 seconds and then fade out the visible ones one by one.
 				if (index % picturesArray.Length == 0 || index == displayList.Count)
 				{
-					SceneToolbox.SetActive(continueButton.gameObject, true);
+					if (!uploadingStatsText.gameObject.activeSelf)
+					{
+						SceneToolbox.SetActive(continueButton.gameObject, true);
+					}
 					yield return new WaitForSeconds(4.5f);
 					
 					for (int i = 0; i < picturesArray.Length; i++)
