@@ -121,8 +121,8 @@ public class WheelOfFortune : MonoBehaviour
 
         Reset();
 
-        // This adds the handler again on every Populate call, so repeated calls fire
-        // CheckWheelPosition once per subscription.
+        // Removes any earlier subscription first so repeated Populate calls keep a single handler.
+        arrow.onMovedPastPeg -= OnArrowMovedPastPeg;
         arrow.onMovedPastPeg += OnArrowMovedPastPeg;
 
         if (definition.wheelType == WheelOfFortuneType.Destiny)
@@ -389,10 +389,10 @@ public class WheelOfFortune : MonoBehaviour
         if (targetSegmentIndex == -1)
             targetSegmentIndex = Random.Range(0, currentSegmentArray.Length);
 
-        // Target angle is the centre of the chosen 30-degree segment: index 2 gives 15 + 60 = 75
-        // degrees. The 30-degree size assumes the twelve-segment wheel; on the six-segment wheel
-        // this lands elsewhere.
-        float target = 15 + 30 * targetSegmentIndex;
+        // Target angle is the centre of the chosen segment: on the 30-degree wheel index 2 gives
+        // 15 + 60 = 75 degrees. The six-segment wheel uses 60-degree segments.
+        float segmentSize = (currentSegmentArray == smallerSegmentArray) ? 60f : 30f;
+        float target = segmentSize / 2f + segmentSize * targetSegmentIndex;
 
         Quaternion rotation = wheel.pivot.transform.localRotation;
         Vector3 currentAngle = rotation.eulerAngles;
