@@ -27,6 +27,7 @@ public class WheelOfFortuneLightsAnimator : MonoBehaviour
 
 	protected Coroutine neonCoroutine;
     protected Coroutine arrowCoroutine;
+    private Coroutine heartsCoroutine;
 
     //=========================================================================================
 
@@ -38,9 +39,10 @@ public class WheelOfFortuneLightsAnimator : MonoBehaviour
 
     private void OnWheelStateChanged(WheelOfFortune.WheelState state)
     {
-        // Only arrowCoroutine is stopped on a state change. The flash coroutines started for
-        // Success are not stored, so they keep running.
+        // arrowCoroutine and heartsCoroutine are stopped on a state change, which also ends the
+        // flash coroutines started for Success.
         SafeStopCoroutine(arrowCoroutine);
+        SafeStopCoroutine(heartsCoroutine);
 
         switch(state)
         {
@@ -75,8 +77,8 @@ public class WheelOfFortuneLightsAnimator : MonoBehaviour
                 PlayRegularNeon();
 
                 TurnOffAllArrows();
-                StartCoroutine(OtherSpritesFlashCoroutine(0.4f));
-                StartCoroutine(HeartsFlashCoroutine(0.4f));
+                arrowCoroutine = StartCoroutine(OtherSpritesFlashCoroutine(0.4f));
+                heartsCoroutine = StartCoroutine(HeartsFlashCoroutine(0.4f));
                 break;
             }
 
