@@ -208,6 +208,8 @@ public class WheelOfFortuneWheel : MonoBehaviour, IPointerDownHandler, IPointerU
 
     private void ResetDragSpeedAndAngularVelPrevFrames()
     {
+        dragSpeed = 0;
+
         for(int i = 0; i < dragSpeedPrevFrames.Length; i++)
         {
             dragSpeedPrevFrames[i] = 0;
