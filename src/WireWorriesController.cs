@@ -28,6 +28,7 @@ public class WireWorriesController : PartnerPanicConversationController
             else
             {
                 Debug.LogError("Failed to load Rotate'n'Fix game.");
+                return;
             }
         }
 
