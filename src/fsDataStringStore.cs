@@ -72,8 +72,9 @@ public static class fsDataStringStore {
                 // we need the keys first, so we can remove as we go
                 BetterList<string> keys = new BetterList<string>();
                 // Keys are copied out first because the dictionary cannot change while it is
-                // enumerated. Coded keys are added in the loop, and the originals are removed only
-                // after it.
+                // enumerated. Coded keys are collected in the loop and added only after the
+                // originals are removed.
+                Dictionary<string, fsData> codedEntries = new Dictionary<string, fsData>();
                 foreach ( KeyValuePair<string, fsData> entry in data.AsDictionary )
                 {
                     keys.Add(entry.Key);
@@ -94,14 +95,16 @@ public static class fsDataStringStore {
                     }
                     // remove the old value, reset the key to the embedded string store index
                     fsData objectData = data.AsDictionary[keys[i]];
-                    data.AsDictionary.Add(embeddedKey, objectData);
+                    codedEntries.Add(embeddedKey, objectData);
                     // Nested values are encoded after re-keying, so codes follow depth-first visit
                     // order.
                     BuildStringStore( objectData, stringStore );
                 }
-                for (int i = 0; i < keys.Count; i++)
+                // Clear rather than remove one by one, so the coded keys keep the original order.
+                data.AsDictionary.Clear();
+                foreach ( KeyValuePair<string, fsData> entry in codedEntries )
                 {
-                    data.AsDictionary.Remove(keys[i]);
+                    data.AsDictionary.Add(entry.Key, entry.Value);
                 }
                 break;
             case fsDataType.Array:
@@ -158,8 +161,10 @@ public static class fsDataStringStore {
             }
             break;
         case fsDataType.Object:
-            // Same copy-keys, add, then remove pattern as the encoder.
+            // Same pattern as the encoder: decoded keys are collected, then added once the coded
+            // keys are cleared.
             BetterList<string> keys = new BetterList<string>();
+            Dictionary<string, fsData> decodedEntries = new Dictionary<string, fsData>();
             foreach ( KeyValuePair<string, fsData> entry in data.AsDictionary )
             {
                 keys.Add(entry.Key);
@@ -173,12 +178,13 @@ public static class fsDataStringStore {
                     key = stringStoreDict[embeddedKey].AsString;
                 }
                 fsData objectData = data.AsDictionary[keys[i]];
-                data.AsDictionary.Add(key, objectData);
+                decodedEntries.Add(key, objectData);
                 UpdateObjectFromStringStore(objectData, stringStoreDict);
             }
-            for (int i = 0; i < keys.Count; i++)
+            data.AsDictionary.Clear();
+            foreach ( KeyValuePair<string, fsData> entry in decodedEntries )
             {
-                data.AsDictionary.Remove(keys[i]);
+                data.AsDictionary.Add(entry.Key, entry.Value);
             }
                 break;
         case fsDataType.Array:
