@@ -44,6 +44,8 @@ public class TownInspectionControllerResidentsHandler : TownInspectionController
 		kittyUI.position = KittyMessageScreenPosition.Explicit;
 		kittyUI.explicitPosition = TopKittyMessage.TopCenterPosition;
 
+		topics.Clear ();
+		previousCouplesList.Clear ();
 		previousCouplesList.AddRange (GameWorld.GameState.oldCouples);
 		topics.Add("previousCouple");
 		topics.Add("notCouple");
