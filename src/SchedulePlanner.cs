@@ -923,8 +923,9 @@ public class SchedulePlanner
             int locationOpeningTime = LocationHelper.GetLocationOpeningTime(decisionData.locationInfo.building.spreadsheetKey);
             int locationClosingTime = LocationHelper.GetLocationClosingTime(decisionData.locationInfo.building.spreadsheetKey);
 
-            // Locations that close after midnight close on the following day
-            if (locationClosingTime < locationOpeningTime)
+            // Locations that close after midnight close on the following day, unless the hour is
+            // already past midnight
+            if (locationClosingTime < locationOpeningTime && hour >= locationClosingTime)
             {
                 locationClosingTime += 24;
             }
