@@ -1,6 +1,5 @@
-// Draft (not in tests/ yet: the game does not compile yet). The game's social database (Database and
-// DBAccess over a real SQLite file): nodes and edges are stored, a time-window query finds them, and
-// the database survives being saved inside an object and loaded again.
+// The game's social database (Database and DBAccess over a real SQLite file): nodes and edges are stored, a
+// time-window query finds them, and the database survives being saved inside an object and loaded again.
 using System;
 using FullSerializer;
 using Xunit;

@@ -1,6 +1,5 @@
-// Draft (not in tests/ yet: the game does not compile yet). A private message thread, one of the
-// game's saved classes, goes through the save path as SaveHelper chains it: fsSerializer, the string
-// store, the binary printer, and back through the binary parser.
+// A private message thread, one of the game's saved classes, goes through the save path as SaveHelper chains it:
+// fsSerializer, the string store, the binary printer, and back through the binary parser.
 using System;
 using FullSerializer;
 using Xunit;

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Issue 10: a new town's start layout is placed on its GameMap through GameState's own
+    /// A new town's start layout is placed on its GameMap through GameState's own
     /// SetupStartBuildings, the map refuses a building on a taken tile, and the map's state comes
     /// back from a save made the way SaveHelper makes it.
     /// Needs the data that GameSimulation.Init reads (SchedulePlanner.Setup: the activities and

@@ -1,6 +1,5 @@
-// Draft (not in tests/ yet: the game does not compile yet). Issue 13: the two mini-games that the
-// location code launches, played through their own handlers on a set seed; the result must reach
-// the callbacks the callers set (PartnerArgumentController, IDTheTypeController).
+// The two mini-games that the location code launches, played through their own handlers on a set seed; the result
+// must reach the callbacks the callers set (PartnerArgumentController, IDTheTypeController).
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

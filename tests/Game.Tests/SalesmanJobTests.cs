@@ -1,4 +1,4 @@
-// The travelling salesman as the program joins him (issue #19), from a game whose intro is done (TownGameTests): the
+// The travelling salesman as the program joins him, from a game whose intro is done (TownGameTests): the
 // love potion's unlock told by the progression screen plans his first visit to Kitty Towers, whose lobby he takes a
 // free bottle to; a later week's visit (GameSimulation queues it on his day) sells love juice at the lobby's price.
 using System.Linq;

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Issue 13: what the jobs rest on. BetterList inside a game object goes through the save's
+    /// What the jobs rest on. BetterList inside a game object goes through the save's
     /// path (FullSerializer, string store, binary) and back; CoroutineUtils' game-time delay runs
     /// its action after that much game time and not before.
     /// </summary>
