@@ -925,35 +925,35 @@ public class CharacterRelationshipUpdater
 		if(!gameState.player.achievements.IsUnlocked("#achievement18"))
 		{
 			// Each pair achievement matches the two outerTypeNumber values in either order.
-			if(((int)couple.character1.outerTypeNumber == 0 && (int)couple.character2.outerTypeNumber == 1) || ((int)couple.character1.outerTypeNumber == 1 && (int)couple.character2.outerTypeNumber == 0) )
+			if((couple.character1.outerTypeNumber == 0 && couple.character2.outerTypeNumber == 1) || (couple.character1.outerTypeNumber == 1 && couple.character2.outerTypeNumber == 0) )
 			{
 				gameState.player.achievements.UnlockAchievement("#achievement18");
 			}
 		}
 		if(!gameState.player.achievements.IsUnlocked("#achievement19"))
 		{
-			if(((int)couple.character1.outerTypeNumber == 9 && (int)couple.character2.outerTypeNumber == 6) || ((int)couple.character1.outerTypeNumber == 6 && (int)couple.character2.outerTypeNumber == 9) )
+			if((couple.character1.outerTypeNumber == 9 && couple.character2.outerTypeNumber == 6) || (couple.character1.outerTypeNumber == 6 && couple.character2.outerTypeNumber == 9) )
 			{
 				gameState.player.achievements.UnlockAchievement("#achievement19");
 			}
 		}
 		if(!gameState.player.achievements.IsUnlocked("#achievement20"))
 		{
-			if(((int)couple.character1.outerTypeNumber == 5 && (int)couple.character2.outerTypeNumber == 4) || ((int)couple.character1.outerTypeNumber == 4 && (int)couple.character2.outerTypeNumber == 5) )
+			if((couple.character1.outerTypeNumber == 5 && couple.character2.outerTypeNumber == 4) || (couple.character1.outerTypeNumber == 4 && couple.character2.outerTypeNumber == 5) )
 			{
 				gameState.player.achievements.UnlockAchievement("#achievement20");
 			}
 		}
 		if(!gameState.player.achievements.IsUnlocked("#achievement21"))
 		{
-			if(((int)couple.character1.outerTypeNumber == 3 && (int)couple.character2.outerTypeNumber == 2) || ((int)couple.character1.outerTypeNumber == 2 && (int)couple.character2.outerTypeNumber == 3) )
+			if((couple.character1.outerTypeNumber == 3 && couple.character2.outerTypeNumber == 2) || (couple.character1.outerTypeNumber == 2 && couple.character2.outerTypeNumber == 3) )
 			{
 				gameState.player.achievements.UnlockAchievement("#achievement21");
 			}
 		}
 		if(!gameState.player.achievements.IsUnlocked("#achievement22"))
 		{
-			if(((int)couple.character1.outerTypeNumber == 7 && (int)couple.character2.outerTypeNumber == 8) || ((int)couple.character1.outerTypeNumber == 8 && (int)couple.character2.outerTypeNumber == 7) )
+			if((couple.character1.outerTypeNumber == 7 && couple.character2.outerTypeNumber == 8) || (couple.character1.outerTypeNumber == 8 && couple.character2.outerTypeNumber == 7) )
 			{
 				gameState.player.achievements.UnlockAchievement("#achievement22");
 			}
