@@ -130,39 +130,39 @@ public class CharacterInterviewController : MonoBehaviour
 		// sub-story.
 		this.currentNodeData = nodeData;
 		this.currentStoryContext = context;
-		string dictionaryString = nodeData.AsDictionary["data"].GetDictionaryString("node name");
-		if (ToolBox.StringCompare(dictionaryString, "Start Problems Convo"))
+		string nodeName = nodeData.AsDictionary["data"].GetDictionaryString("node name");
+		if (ToolBox.StringCompare(nodeName, "Start Problems Convo"))
 		{
 			this.problemsController.Populate();
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Start Come Out Convo"))
+		else if (ToolBox.StringCompare(nodeName, "Start Come Out Convo"))
 		{
 			this.comeOutController.Populate(context, nodeData);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Start Do Hypnotherapy Convo"))
+		else if (ToolBox.StringCompare(nodeName, "Start Do Hypnotherapy Convo"))
 		{
 			this.hypnoController.Populate();
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Start Relationship Convo"))
+		else if (ToolBox.StringCompare(nodeName, "Start Relationship Convo"))
 		{
 			this.partnerRelationshipController.Populate();
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Start Schedule Friends Convo"))
+		else if (ToolBox.StringCompare(nodeName, "Start Schedule Friends Convo"))
 		{
 			this.scheduleActivityController.Populate();
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Start Affair Convo"))
+		else if (ToolBox.StringCompare(nodeName, "Start Affair Convo"))
 		{
 			this.affairsController.Populate(context, nodeData);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Client Office Strikes"))
+		else if (ToolBox.StringCompare(nodeName, "Client Office Strikes"))
 		{
 			StoryVariableHelper.MakeNodeOutputVariable(nodeData, "strikes", StoryVariableHelper.intString, new fsData((long)GameWorld.GameState.client.State.mistakesMadeInProblemGame));
 			// This node only publishes the strike count as an output variable. It returns to the
 			// caller by popping the call stack, not by following an output.
 			context.PopCallStack();
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Add Client Strike"))
+		else if (ToolBox.StringCompare(nodeName, "Add Client Strike"))
 		{
 			// The strike is stored before the animation. The story waits until the counter reports
 			// the strike, plus 0.8 game seconds, before it continues.
@@ -180,38 +180,38 @@ public class CharacterInterviewController : MonoBehaviour
 			};
 			this.strikesCounter.AddStrike();
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Hide Strikes"))
+		else if (ToolBox.StringCompare(nodeName, "Hide Strikes"))
 		{
 			SceneToolbox.SetActive(this.strikesCounter.gameObject, false);
 			context.GoToDefaultOutput(nodeData);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Leave Office"))
+		else if (ToolBox.StringCompare(nodeName, "Leave Office"))
 		{
 			// Exit branches are checked in priority order and the first match wins: pending
 			// hypnotherapy, then the level-up hint, then the problem game hint. Both hints are
 			// skipped when GameDebug.skipInitialStatup is set.
-			bool flag = false;
+			bool outputChosen = false;
 			if (this.hypnoController.NeedsHypnotherapy)
 			{
 				context.GoToNamedOutput(nodeData, "doHypno");
-				flag = true;
+				outputChosen = true;
 			}
 			else if (!GameDebug.skipInitialStatup && GameWorld.GameState.stats.GetIntStatValue(StatStrings.totalCouplesMovedIn, null) == 1 && GameWorld.GameState.plannedEvents.Count == 0 && GameWorld.GameState.couples[0].character1.Relationships.PartnerRelationship.level == 0)
 			{
 				context.GoToNamedOutput(nodeData, "planLevelUp");
-				flag = true;
+				outputChosen = true;
 			}
 			else if (!GameDebug.skipInitialStatup && GameWorld.GameState.client.Relationships.problems.problemList.Count > 0 && !GameWorld.GameState.player.tutorial.HasSeenMessage("#tutProblemGame1"))
 			{
 				context.GoToNamedOutput(nodeData, "problemHelp");
-				flag = true;
+				outputChosen = true;
 			}
-			if (!flag)
+			if (!outputChosen)
 			{
 				context.GoToDefaultOutput(nodeData);
 			}
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Continue After Sub-Story"))
+		else if (ToolBox.StringCompare(nodeName, "Continue After Sub-Story"))
 		{
 			this.ContinueStoryAfterSubStory();
 		}
@@ -233,33 +233,33 @@ public class CharacterInterviewController : MonoBehaviour
 			}
 			else if (ToolBox.StringCompare(choiceOption, "repressed"))
 			{
-				bool flag = false;
+				bool comingOutAvailable = false;
 				// The coming out topic needs a partner level of 2 or more. The inner type must be
 				// revealed to the player but not yet to everyone. There must also be an
 				// InnerTypeNotRevealed problem or personal opinion, and no ComingOut event may
 				// already be planned for this client.
 				if (GameWorld.GameState.client.Relationships.PartnerRelationship.level >= 2 && !GameWorld.GameState.client.Personality.hasRevealedInnerType && GameWorld.GameState.client.Personality.hasRevealedInnerTypeToPlayer)
 				{
-					CharacterProblem problemForOpinionType = GameWorld.GameState.client.Relationships.problems.GetProblemForOpinionType(OpinionType.InnerTypeNotRevealed, false);
-					if (problemForOpinionType != null || (problemForOpinionType == null && GameWorld.GameState.client.Relationships.personalOpinions.Find("personal", OpinionType.InnerTypeNotRevealed) != null))
+					CharacterProblem innerTypeProblem = GameWorld.GameState.client.Relationships.problems.GetProblemForOpinionType(OpinionType.InnerTypeNotRevealed, false);
+					if (innerTypeProblem != null || (innerTypeProblem == null && GameWorld.GameState.client.Relationships.personalOpinions.Find("personal", OpinionType.InnerTypeNotRevealed) != null))
 					{
-						PlannedEvent plannedEvent = null;
+						PlannedEvent comingOutEvent = null;
 						for (int i = 0; i < GameWorld.GameState.plannedEvents.Count; i++)
 						{
-							PlannedEvent plannedEvent2 = GameWorld.GameState.plannedEvents[i];
-							if (plannedEvent2.eventType == PlannedEventType.ComingOut && plannedEvent2.clientCharacterID == GameWorld.GameState.client.GetCharacterID())
+							PlannedEvent plannedEvent = GameWorld.GameState.plannedEvents[i];
+							if (plannedEvent.eventType == PlannedEventType.ComingOut && plannedEvent.clientCharacterID == GameWorld.GameState.client.GetCharacterID())
 							{
-								plannedEvent = plannedEvent2;
+								comingOutEvent = plannedEvent;
 								break;
 							}
 						}
-						if (plannedEvent == null)
+						if (comingOutEvent == null)
 						{
-							flag = true;
+							comingOutAvailable = true;
 						}
 					}
 				}
-				if (!flag)
+				if (!comingOutAvailable)
 				{
 					return ChoiceButtonDisplayType.Hidden;
 				}
@@ -315,17 +315,17 @@ public class CharacterInterviewController : MonoBehaviour
 				{
 					return ChoiceButtonDisplayType.Hidden;
 				}
-				PlannedEvent plannedEvent3 = null;
+				PlannedEvent affairResolutionEvent = null;
 				for (int j = 0; j < GameWorld.GameState.plannedEvents.Count; j++)
 				{
 					// Events are matched on either the client or the affair partner as
 					// clientCharacterID, so a resolution booked from the other side is found too.
 					if (GameWorld.GameState.plannedEvents[j].clientCharacterID == GameWorld.GameState.client.GetCharacterID() || GameWorld.GameState.plannedEvents[j].clientCharacterID == GameWorld.GameState.client.Relationships.affairID)
 					{
-						PlannedEvent plannedEvent4 = GameWorld.GameState.plannedEvents[j];
-						if (plannedEvent4.eventType == PlannedEventType.AffairResolution)
+						PlannedEvent plannedEvent = GameWorld.GameState.plannedEvents[j];
+						if (plannedEvent.eventType == PlannedEventType.AffairResolution)
 						{
-							plannedEvent3 = plannedEvent4;
+							affairResolutionEvent = plannedEvent;
 							break;
 						}
 					}
@@ -333,7 +333,7 @@ public class CharacterInterviewController : MonoBehaviour
 				// Hide the affair topic when a resolution is already booked under the affair
 				// partner's ID. A resolution booked under the client's own ID keeps it visible.
 				// The search stops at the first AffairResolution that matches either character.
-				if (plannedEvent3 != null && plannedEvent3.clientCharacterID != GameWorld.GameState.client.GetCharacterID())
+				if (affairResolutionEvent != null && affairResolutionEvent.clientCharacterID != GameWorld.GameState.client.GetCharacterID())
 				{
 					return ChoiceButtonDisplayType.Hidden;
 				}
@@ -353,17 +353,17 @@ public class CharacterInterviewController : MonoBehaviour
 				// still appears if the client wants to reveal their inner type.
 				if (this.topicCount < 5 && !GameWorld.GameState.client.Relationships.revealedAffair && GameWorld.GameState.client.State.mistakesMadeInProblemGame < 3)
 				{
-					bool flag = false;
-					BetterList<CharacterRelationship> listOfRelationships = GameWorld.GameState.client.Relationships.GetListOfRelationships();
-					for (int k = 0; k < listOfRelationships.Count; k++)
+					bool hasFriend = false;
+					BetterList<CharacterRelationship> relationships = GameWorld.GameState.client.Relationships.GetListOfRelationships();
+					for (int k = 0; k < relationships.Count; k++)
 					{
-						if (listOfRelationships[k].relationshipType == CharacterRelationshipType.Friend && listOfRelationships[k].level > 0)
+						if (relationships[k].relationshipType == CharacterRelationshipType.Friend && relationships[k].level > 0)
 						{
-							flag = true;
+							hasFriend = true;
 							break;
 						}
 					}
-					if (!flag)
+					if (!hasFriend)
 					{
 						return ChoiceButtonDisplayType.Hidden;
 					}
@@ -383,8 +383,8 @@ public class CharacterInterviewController : MonoBehaviour
 
 	public void ShowContactPickerForCharacter(int characterID, bool showAcquaintences, bool showFriends, bool showPartner, Action<Character> characterChosenCallback, Action cancelPressedCallback)
 	{
-		Character characterByID = GameWorld.GameState.GetCharacterByID(characterID);
-		this.contactPicker.Populate(characterByID, showAcquaintences, showFriends, showPartner);
+		Character character = GameWorld.GameState.GetCharacterByID(characterID);
+		this.contactPicker.Populate(character, showAcquaintences, showFriends, showPartner);
 		this.contactPicker.onCancelPressed = cancelPressedCallback;
 		// The picker is hidden before the callback runs, so the callback may reopen or repopulate
 		// it. A null callback only hides the picker.
@@ -414,22 +414,22 @@ public class CharacterInterviewController : MonoBehaviour
 			// Whole-day offset from today to the event date, used as the day index for removal.
 			// For example, today at 23:00 and an event tomorrow at 09:00 gives 1, because only the
 			// dates are compared.
-			int num = (int)(plannedEvent.specificDate.Date - GameWorld.GameTime.CurrentDateTime.Date).TotalDays;
-			ScheduleDay dayByDate = client.schedule.GetDayByDate(plannedEvent.specificDate.Date);
-			ScheduleActivity scheduleActivityForHour = dayByDate.GetScheduleActivityForHour(plannedEvent.specificDate.Hour);
-			dayByDate.RemoveAndResolveActivity(scheduleActivityForHour, plannedEvent.specificDate.Hour);
-			dayByDate.ActivityWasCancelled(scheduleActivityForHour);
+			int dayOffset = (int)(plannedEvent.specificDate.Date - GameWorld.GameTime.CurrentDateTime.Date).TotalDays;
+			ScheduleDay clientDay = client.schedule.GetDayByDate(plannedEvent.specificDate.Date);
+			ScheduleActivity activityAtHour = clientDay.GetScheduleActivityForHour(plannedEvent.specificDate.Hour);
+			clientDay.RemoveAndResolveActivity(activityAtHour, plannedEvent.specificDate.Hour);
+			clientDay.ActivityWasCancelled(activityAtHour);
 			if (character != null)
 			{
-				ScheduleDay dayByDate2 = character.schedule.GetDayByDate(plannedEvent.specificDate.Date);
-				scheduleActivityForHour = dayByDate2.GetScheduleActivityForHour(plannedEvent.specificDate.Hour);
-				dayByDate2.RemoveAndResolveActivity(scheduleActivityForHour, plannedEvent.specificDate.Hour);
-				dayByDate2.ActivityWasCancelled(scheduleActivityForHour);
+				ScheduleDay subjectDay = character.schedule.GetDayByDate(plannedEvent.specificDate.Date);
+				activityAtHour = subjectDay.GetScheduleActivityForHour(plannedEvent.specificDate.Hour);
+				subjectDay.RemoveAndResolveActivity(activityAtHour, plannedEvent.specificDate.Hour);
+				subjectDay.ActivityWasCancelled(activityAtHour);
 			}
-			scheduleUpdater.RemoveActivitiesForCharacterOnDay(client, new ShouldRemoveActivityDelegate(scheduleUpdater.RetainInvitedActivitiesRemovalFunction), num, 0);
+			scheduleUpdater.RemoveActivitiesForCharacterOnDay(client, new ShouldRemoveActivityDelegate(scheduleUpdater.RetainInvitedActivitiesRemovalFunction), dayOffset, 0);
 			if (character != null)
 			{
-				scheduleUpdater.RemoveActivitiesForCharacterOnDay(character, new ShouldRemoveActivityDelegate(scheduleUpdater.RetainInvitedActivitiesRemovalFunction), num, 0);
+				scheduleUpdater.RemoveActivitiesForCharacterOnDay(character, new ShouldRemoveActivityDelegate(scheduleUpdater.RetainInvitedActivitiesRemovalFunction), dayOffset, 0);
 			}
 			GameWorld.GameState.gameSimulation.SchedulePlanner.PutPlannedEventOnSchedule(plannedEvent);
 			scheduleUpdater.FullUpdateForAllCharacters();
@@ -451,16 +451,16 @@ public class CharacterInterviewController : MonoBehaviour
 	/// </summary>
 	private bool CheckIfClientWantsToRevealInnerType()
 	{
-		bool flag = GameWorld.GameState.client.Relationships.personalOpinions.Find("personal", OpinionType.InnerTypeNotRevealed) != null;
-		if (!flag)
+		bool hasInnerTypeConcern = GameWorld.GameState.client.Relationships.personalOpinions.Find("personal", OpinionType.InnerTypeNotRevealed) != null;
+		if (!hasInnerTypeConcern)
 		{
-			CharacterProblem problemForOpinionType = GameWorld.GameState.client.Relationships.problems.GetProblemForOpinionType(OpinionType.InnerTypeNotRevealed, false);
-			if (problemForOpinionType != null && problemForOpinionType.isProblem)
+			CharacterProblem innerTypeProblem = GameWorld.GameState.client.Relationships.problems.GetProblemForOpinionType(OpinionType.InnerTypeNotRevealed, false);
+			if (innerTypeProblem != null && innerTypeProblem.isProblem)
 			{
-				flag = true;
+				hasInnerTypeConcern = true;
 			}
 		}
-		return GameWorld.GameState.client.Relationships.PartnerRelationship.level >= 2 && !GameWorld.GameState.client.Personality.hasRevealedInnerTypeToPlayer && flag;
+		return GameWorld.GameState.client.Relationships.PartnerRelationship.level >= 2 && !GameWorld.GameState.client.Personality.hasRevealedInnerTypeToPlayer && hasInnerTypeConcern;
 	}
 
 	public void HideAll()
@@ -485,14 +485,14 @@ public class CharacterInterviewController : MonoBehaviour
 		// not used, so the fallback always uses GameState.client.
 		for (int i = 0; i < 50; i++)
 		{
-			string randomActivityLocationInTown = LocationHelper.GetRandomActivityLocationInTown(false, true);
-			if (string.IsNullOrEmpty(randomActivityLocationInTown))
+			string locationKey = LocationHelper.GetRandomActivityLocationInTown(false, true);
+			if (string.IsNullOrEmpty(locationKey))
 			{
 				break;
 			}
-			if (LocationHelper.IsLocationOpen(randomActivityLocationInTown, plannedDateTime.Hour))
+			if (LocationHelper.IsLocationOpen(locationKey, plannedDateTime.Hour))
 			{
-				return randomActivityLocationInTown;
+				return locationKey;
 			}
 		}
 		return LocationHelper.GetHouseKeyForCharacter(GameWorld.GameState.client);
@@ -516,12 +516,12 @@ public class CharacterInterviewController : MonoBehaviour
 	/// </summary>
 	private void CreateTestData()
 	{
-		CharacterCreateParameters characterCreateParameters = new CharacterCreateParameters();
-		CharacterCreateParameters characterCreateParameters2 = new CharacterCreateParameters();
-		characterCreateParameters.FullRandom();
-		characterCreateParameters2.FullRandom();
+		CharacterCreateParameters firstParameters = new CharacterCreateParameters();
+		CharacterCreateParameters secondParameters = new CharacterCreateParameters();
+		firstParameters.FullRandom();
+		secondParameters.FullRandom();
 		CharacterCoupleMaker characterCoupleMaker = new CharacterCoupleMaker();
-		CharacterCouple couple = characterCoupleMaker.GetCouple(characterCreateParameters, characterCreateParameters2);
+		CharacterCouple couple = characterCoupleMaker.GetCouple(firstParameters, secondParameters);
 		GameWorld.GameState.client = couple.character1;
 		couple.character1.Personality.RevealInnerType();
 		couple.character1.State.mistakesMadeInProblemGame = 0;
@@ -531,7 +531,7 @@ public class CharacterInterviewController : MonoBehaviour
 		GameWorld.GameState.gameSimulation.NewCoupleAddedToWorld(couple);
 		characterRelationshipUpdater.HandlePartnerLevelUpAttempt(couple.character1, couple.character2, true, GameWorld.GameTime.CurrentDateTime);
 		characterRelationshipUpdater.HandlePartnerLevelUpAttempt(couple.character1, couple.character2, true, GameWorld.GameTime.CurrentDateTime);
-		CharacterRelationship relationshipWithCharacter = couple.character1.Relationships.GetRelationshipWithCharacter(couple.character2.GetCharacterID());
+		CharacterRelationship relationship = couple.character1.Relationships.GetRelationshipWithCharacter(couple.character2.GetCharacterID());
 		couple.character1.Relationships.SetLoveScore(Thresholds.VeryGoodLoveScore() + 5);
 		couple.character2.Relationships.SetLoveScore(Thresholds.BadLoveScore());
 		couple.character2.Relationships.GetRelationshipWithCharacter(couple.character1.GetCharacterID());
@@ -547,16 +547,16 @@ public class CharacterInterviewController : MonoBehaviour
 		couple.character1.Personality.goodHabitRevealed = true;
 		// The same create parameters are reused, and FullRandom was called only once on each, so
 		// these couples may resemble the first.
-		CharacterCouple couple2 = characterCoupleMaker.GetCouple(characterCreateParameters, characterCreateParameters2);
+		CharacterCouple couple2 = characterCoupleMaker.GetCouple(firstParameters, secondParameters);
 		characterRelationshipUpdater.MakePartners(couple2.character1, couple2.character2, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 		GameWorld.GameState.couples.Add(couple2);
 		GameWorld.GameState.gameSimulation.NewCoupleAddedToWorld(couple2);
 		characterRelationshipUpdater.MakeAcquaintances(GameWorld.GameState, couple.character1, couple2.character1, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 		characterRelationshipUpdater.MakeAcquaintances(GameWorld.GameState, couple.character1, couple2.character2, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
-		CharacterRelationship relationshipWithCharacter2 = couple.character1.Relationships.GetRelationshipWithCharacter(couple2.character1.GetCharacterID());
+		CharacterRelationship acquaintanceRelationship = couple.character1.Relationships.GetRelationshipWithCharacter(couple2.character1.GetCharacterID());
 		couple.character2.Personality.guiltyPleasureRevealed[0] = true;
 		couple.character2.Personality.badHabitRevealed = true;
-		CharacterOpinion opinion = OpinionHelper.UpdateJudgementOpinion(couple.character1, couple.character2, relationshipWithCharacter, CharacterInfoCategory.Hairstyle, -10f, GameWorld.GameTime.CurrentDateTime);
+		CharacterOpinion opinion = OpinionHelper.UpdateJudgementOpinion(couple.character1, couple.character2, relationship, CharacterInfoCategory.Hairstyle, -10f, GameWorld.GameTime.CurrentDateTime);
 		CharacterProblem characterProblem = couple.character1.Relationships.problems.AddNewProblem(opinion, couple.character1.Relationships.loveScore, couple.character1.Relationships.GetRelationshipWithCharacter(couple.character2.GetCharacterID()).level, GameWorld.GameTime.CurrentDateTime);
 		characterProblem.problemStatus = ProblemStatus.SharedWithPlayer;
 		opinion = OpinionHelper.UpdateHouseOpinion(couple.character1, LocationHelper.homeString, -10f, GameWorld.GameTime.CurrentDateTime);
@@ -566,11 +566,11 @@ public class CharacterInterviewController : MonoBehaviour
 		characterProblem = couple.character1.Relationships.problems.AddNewProblem(opinion, couple.character1.Relationships.loveScore, couple.character1.Relationships.GetRelationshipWithCharacter(couple.character2.GetCharacterID()).level, GameWorld.GameTime.CurrentDateTime);
 		Building building = GameWorld.GameState.AddBuildingToKittyville(3, 5, new Vector2(1f, 1f), BuildingType.House, "#house001", true);
 		building.couple = couple;
-		PrivateMessageThread threadForCharacter = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(couple.character1.GetCharacterID());
+		PrivateMessageThread thread = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(couple.character1.GetCharacterID());
 		RelationshipThresholdMessage message = new RelationshipThresholdMessage();
 		message.Create(couple.character1, couple.character2, true, GameWorld.GameTime.CurrentDateTime);
-		GameWorld.GameState.privateMessageInbox.AddMessageToThread(threadForCharacter, message);
-		CharacterCouple couple3 = characterCoupleMaker.GetCouple(characterCreateParameters, characterCreateParameters2);
+		GameWorld.GameState.privateMessageInbox.AddMessageToThread(thread, message);
+		CharacterCouple couple3 = characterCoupleMaker.GetCouple(firstParameters, secondParameters);
 		characterRelationshipUpdater.MakePartners(couple3.character1, couple3.character2, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 		GameWorld.GameState.couples.Add(couple3);
 		GameWorld.GameState.gameSimulation.NewCoupleAddedToWorld(couple3);
@@ -581,8 +581,8 @@ public class CharacterInterviewController : MonoBehaviour
 		couple.character1.Relationships.hadAffair = true;
 		couple3.character1.Relationships.hadAffair = true;
 		couple.character1.Relationships.hasAffairGuilt = true;
-		relationshipWithCharacter = couple.character1.Relationships.GetRelationshipWithCharacter(couple3.character2.GetCharacterID());
-		relationshipWithCharacter.successfulScheduledActivities.Add(couple.character1.Personality.hobbies[2]);
+		relationship = couple.character1.Relationships.GetRelationshipWithCharacter(couple3.character2.GetCharacterID());
+		relationship.successfulScheduledActivities.Add(couple.character1.Personality.hobbies[2]);
 		PlannedActivity plannedActivity = new PlannedActivity();
 		plannedActivity.clientCharacterID = couple.character1.GetCharacterID();
 		plannedActivity.otherCharacterID = couple2.character1.GetCharacterID();
