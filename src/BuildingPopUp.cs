@@ -57,30 +57,30 @@ public class BuildingPopUp : MonoBehaviour
 		SpreadsheetTableRow rowByKey = spreadsheetTable.GetRowByKey(buildingInformation.key);
 		SpreadsheetTableRow row = new SpreadsheetTableRow();
 		// First score column in the row: 5 for the "places" table, 6 for "houses", so icon i reads
-		// column i + num.
-		int num = 5;
-		bool active = false;
+		// column i + firstScoreColumn.
+		int firstScoreColumn = 5;
+		bool isHouseFlow = false;
 		if ((Top.Instance.sceneRoot as KittyvilleSceneRoot).CurrentScreenFlow == KittyvilleSceneFlow.BuildHouse)
 		{
 			spreadsheetTable = SpreadsheetDatabase.Instance.GetTable("houses");
-			num = 6;
-			active = true;
+			firstScoreColumn = 6;
+			isHouseFlow = true;
 			SceneToolbox.SetActive(openingTimesObject, false);
 		}
 		else
 		{
 			// Columns 16 and 17 hold the opening and closing hour; int.Parse throws if either cell
 			// is empty or not a whole number.
-			int num2 = int.Parse(rowByKey.GetValueFromColumnIndex(16));
-			int num3 = int.Parse(rowByKey.GetValueFromColumnIndex(17));
+			int openingHour = int.Parse(rowByKey.GetValueFromColumnIndex(16));
+			int closingHour = int.Parse(rowByKey.GetValueFromColumnIndex(17));
 			// The span 0 to 24 is shown as "24 Hours" instead of a clock range.
-			if (num2 == 0 && num3 == 24)
+			if (openingHour == 0 && closingHour == 24)
 			{
 				openingTimesText.text = GameText.Hardcoded("24 Hours");
 			}
 			else
 			{
-				openingTimesText.text = DateHelper.Convert24HourToStandardString(num2) + " - " + DateHelper.Convert24HourToStandardString(num3);
+				openingTimesText.text = DateHelper.Convert24HourToStandardString(openingHour) + " - " + DateHelper.Convert24HourToStandardString(closingHour);
 			}
 			SceneToolbox.SetActive(openingTimesObject, true);
 		}
@@ -105,42 +105,42 @@ public class BuildingPopUp : MonoBehaviour
 		{
 			SceneToolbox.SetActive(rentObject, false);
 		}
-		Dictionary<int, BetterList<GameObject>> dictionary = new Dictionary<int, BetterList<GameObject>>();
-		int num4 = 0;
+		Dictionary<int, BetterList<GameObject>> backgroundsByScore = new Dictionary<int, BetterList<GameObject>>();
+		int positiveScoreCount = 0;
 		// A missing row leaves every icon and background as the previous building left them and
 		// only clears the description.
 		if (spreadsheetTable.TryGetRowByKey(key, ref row))
 		{
 			for (int i = 0; i < compatibilityIcons.Length; i++)
 			{
-				int num5 = int.Parse(row.GetValueFromColumnIndex(i + num));
-				if (num5 > 0)
+				int score = int.Parse(row.GetValueFromColumnIndex(i + firstScoreColumn));
+				if (score > 0)
 				{
-					num4++;
+					positiveScoreCount++;
 				}
-				UpdateScoreIcon(num5, compatibilityIcons[i]);
+				UpdateScoreIcon(score, compatibilityIcons[i]);
 				// Shifts the score from -2..2 into 0..4 to index scoreColors; for example -1
 				// becomes 1 and anything above 2 caps at 4.
-				num5 = Mathf.Clamp(num5 + 2, 0, 4);
-				((Graphic)iconBackgrounds[i]).color = scoreColors[num5];
-				if (!dictionary.ContainsKey(num5))
+				score = Mathf.Clamp(score + 2, 0, 4);
+				iconBackgrounds[i].color = scoreColors[score];
+				if (!backgroundsByScore.ContainsKey(score))
 				{
-					dictionary.Add(num5, new BetterList<GameObject>());
+					backgroundsByScore.Add(score, new BetterList<GameObject>());
 				}
-				dictionary[num5].Add(((Component)iconBackgrounds[i]).gameObject);
+				backgroundsByScore[score].Add(iconBackgrounds[i].gameObject);
 			}
 			// Buckets are visited from 0 upward and each item is moved to the front, so the
 			// highest score ends up first in the grid; for example buckets 1 then 4 leave the 4s
 			// ahead of the 1s.
 			for (int j = 0; j < 5; j++)
 			{
-				if (dictionary.ContainsKey(j))
+				if (backgroundsByScore.ContainsKey(j))
 				{
-					BetterList<GameObject> betterList2 = dictionary[j];
-					for (int k = 0; k < betterList2.size; k++)
+					BetterList<GameObject> backgrounds = backgroundsByScore[j];
+					for (int k = 0; k < backgrounds.size; k++)
 					{
-						GameObject gameObject = betterList2[k];
-						gameObject.transform.SetAsFirstSibling();
+						GameObject background = backgrounds[k];
+						background.transform.SetAsFirstSibling();
 					}
 				}
 			}
@@ -151,8 +151,8 @@ public class BuildingPopUp : MonoBehaviour
 			buildingDescription.text = string.Empty;
 		}
 		// The compatibility grid is hidden in the house flow.
-		SceneToolbox.SetActive(((Component)gridLayout).gameObject, !active);
-		Vector2 vector = (Top.Instance.sceneRoot as KittyvilleSceneRoot).kittyvilleBuilder.buildArea.SetPreviewBuilding(key);
+		SceneToolbox.SetActive(gridLayout.gameObject, !isHouseFlow);
+		Vector2 footprint = (Top.Instance.sceneRoot as KittyvilleSceneRoot).kittyvilleBuilder.buildArea.SetPreviewBuilding(key);
 		// A temporary 512x512 texture is taken on every call and released in OnDisable; Populate
 		// running twice without a disable in between leaves the first one held.
 		previewCamera.targetTexture = RenderTexture.GetTemporary(512, 512, 1);
@@ -161,12 +161,12 @@ public class BuildingPopUp : MonoBehaviour
 		previewImage.texture = renderTexture;
 		// The footprint from SetPreviewBuilding picks the framing: 1x2 uses medium, 2x2 uses max,
 		// and every other size uses min.
-		if (Mathf.Approximately(vector.x, 1f) && Mathf.Approximately(vector.y, 2f))
+		if (Mathf.Approximately(footprint.x, 1f) && Mathf.Approximately(footprint.y, 2f))
 		{
 			previewCamera.orthographicSize = mediumZoom;
 			previewCamera.transform.localPosition = mediumPosition;
 		}
-		else if (Mathf.Approximately(vector.x, 2f) && Mathf.Approximately(vector.y, 2f))
+		else if (Mathf.Approximately(footprint.x, 2f) && Mathf.Approximately(footprint.y, 2f))
 		{
 			previewCamera.orthographicSize = maxZoom;
 			previewCamera.transform.localPosition = maxPosition;
@@ -176,18 +176,18 @@ public class BuildingPopUp : MonoBehaviour
 			previewCamera.orthographicSize = minZoom;
 			previewCamera.transform.localPosition = minPosition;
 		}
-		bool flag = true;
+		bool isUnlocked = true;
 		// No unlockValue means unlocked; otherwise both the level unlock and the building unlock
 		// must hold.
 		if (buildingInformation.unlockValue != null)
 		{
-			flag = (GameWorld.GameState.player.progression.IsUnlocked(buildingInformation.unlockValue) && GameWorld.GameState.player.progression.IsBuildingUnlocked(buildingInformation.key));
+			isUnlocked = (GameWorld.GameState.player.progression.IsUnlocked(buildingInformation.unlockValue) && GameWorld.GameState.player.progression.IsBuildingUnlocked(buildingInformation.key));
 		}
-		SceneToolbox.SetActive(unlockedItems, flag);
-		SceneToolbox.SetActive(lockedItems, !flag);
-		SceneToolbox.SetActive(buyButtonLockedItems, (!flag) ? canBuy : false);
-		SceneToolbox.SetActive(buyButtonUnlockedItems, flag && canBuy);
-		if (!flag)
+		SceneToolbox.SetActive(unlockedItems, isUnlocked);
+		SceneToolbox.SetActive(lockedItems, !isUnlocked);
+		SceneToolbox.SetActive(buyButtonLockedItems, !isUnlocked ? canBuy : false);
+		SceneToolbox.SetActive(buyButtonUnlockedItems, isUnlocked && canBuy);
+		if (!isUnlocked)
 		{
 			if (!GameWorld.GameState.player.progression.IsUnlocked(buildingInformation.unlockValue))
 			{
@@ -200,19 +200,19 @@ public class BuildingPopUp : MonoBehaviour
 				rowByKey = spreadsheetTable.GetRowByKey(buildingInformation.key);
 				// Reads columns 2 to 11 of "poi_unlocks"; a positive value lights the matching
 				// star, so compatibilityStars needs at least 10 entries.
-				for (int num6 = 0; num6 < 10; num6++)
+				for (int starIndex = 0; starIndex < 10; starIndex++)
 				{
-					int num7 = int.Parse(rowByKey.GetValueFromColumnIndex(num6 + 2));
-					if (num7 > 0)
+					int starValue = int.Parse(rowByKey.GetValueFromColumnIndex(starIndex + 2));
+					if (starValue > 0)
 					{
-						SceneToolbox.SetActive(compatibilityStars[num6].gameObject, true);
+						SceneToolbox.SetActive(compatibilityStars[starIndex].gameObject, true);
 					}
 				}
 			}
 		}
 		if (canBuy)
 		{
-			if (flag)
+			if (isUnlocked)
 			{
 				buyButton.interactable = true;
 				buyChoiceButton.SetButtonEnabled(true);
