@@ -51,11 +51,11 @@ public class ComingOutController : LocationConversationController
 	{
 		this.currentStoryContext = context;
 		this.currentNodeData = nodeData;
-		string dictionaryString = nodeData.AsDictionary["data"].GetDictionaryString("node name");
+		string nodeName = nodeData.AsDictionary["data"].GetDictionaryString("node name");
 		// Unhandled nodes fall through to a manual output chooser.
 		if (!this.ComingOutPrototypeHandler(this.client, this.otherCharacter, context, nodeData, inputData))
 		{
-			this.conversationHandler.chooseStoryOutput.Setup("Prototype", dictionaryString, context, nodeData);
+			this.conversationHandler.chooseStoryOutput.Setup("Prototype", nodeName, context, nodeData);
 		}
 	}
 
@@ -65,47 +65,47 @@ public class ComingOutController : LocationConversationController
 	/// </summary>
 	public bool ComingOutPrototypeHandler(Character client, Character otherCharacter, StoryContext context, fsData nodeData, fsData inputData)
 	{
-		string dictionaryString = nodeData.AsDictionary["data"].GetDictionaryString("node name");
+		string nodeName = nodeData.AsDictionary["data"].GetDictionaryString("node name");
 		bool result = false;
-		if (ToolBox.StringCompare(dictionaryString, "Score Inner Type"))
+		if (ToolBox.StringCompare(nodeName, "Score Inner Type"))
 		{
-			int num = 0;
+			int score = 0;
 			// The score is taken against the other character's outer type. If their inner type is
 			// already revealed, the better of the two scores is used. The story must have an
 			// output named for every possible score.
-			int stereotypeScore = CharacterPersonalityHelper.GetStereotypeScore(otherCharacter.outerTypeNumber, client.innerTypeNumber);
+			int outerTypeScore = CharacterPersonalityHelper.GetStereotypeScore(otherCharacter.outerTypeNumber, client.innerTypeNumber);
 			if (otherCharacter.Personality.hasRevealedInnerTypeToPlayer)
 			{
-				int stereotypeScore2 = CharacterPersonalityHelper.GetStereotypeScore(otherCharacter.innerTypeNumber, client.innerTypeNumber);
-				num = Mathf.Max(stereotypeScore2, stereotypeScore);
+				int innerTypeScore = CharacterPersonalityHelper.GetStereotypeScore(otherCharacter.innerTypeNumber, client.innerTypeNumber);
+				score = Mathf.Max(innerTypeScore, outerTypeScore);
 			}
 			else
 			{
-				num = stereotypeScore;
+				score = outerTypeScore;
 			}
-			context.GoToNamedOutput(nodeData, num.ToString());
+			context.GoToNamedOutput(nodeData, score.ToString());
 			result = true;
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Reveal Inner Type"))
+		else if (ToolBox.StringCompare(nodeName, "Reveal Inner Type"))
 		{
 			client.Personality.RevealInnerType();
 			GameWorld.GameState.weeklyProgress.comingOut.Add(new WeeklyProgressCharacter(client.GetCharacterID(), client.Occupation.successLevel));
 			// The argument true triggers a schedule refresh for future coming-out events removed
 			// here.
 			ComingOutController.RemoveComingOutEventsForClient(client, true);
-			CharacterProblem problemForOpinionType = client.Relationships.problems.GetProblemForOpinionType(OpinionType.InnerTypeNotRevealed, false);
-			if (problemForOpinionType != null)
+			CharacterProblem innerTypeProblem = client.Relationships.problems.GetProblemForOpinionType(OpinionType.InnerTypeNotRevealed, false);
+			if (innerTypeProblem != null)
 			{
 				SceneLoveScoreController loveScoreController = this.sceneRoot.commonUI.loveScoreController;
-				SceneCharacterLoveScoreItems itemsForCharacterIdentifier = loveScoreController.GetItemsForCharacterIdentifier("client");
+				SceneCharacterLoveScoreItems clientItems = loveScoreController.GetItemsForCharacterIdentifier("client");
 				// When a problem exists, the story advances only after the pip-removal animation
 				// finishes, in OnRemoveProblemPip. Without a problem, it advances immediately.
-				itemsForCharacterIdentifier.loveMeter.onAnimateProblemPipComplete = new Action<UIMoodRelationshipBar>(this.OnRemoveProblemPip);
-				itemsForCharacterIdentifier.loveMeter.AnimateProblemPipRemoval(problemForOpinionType);
-				problemForOpinionType.problemOpinion.Reset();
+				clientItems.loveMeter.onAnimateProblemPipComplete = new Action<UIMoodRelationshipBar>(this.OnRemoveProblemPip);
+				clientItems.loveMeter.AnimateProblemPipRemoval(innerTypeProblem);
+				innerTypeProblem.problemOpinion.Reset();
 				// The problem is removed before ProblemSolved is reported.
-				client.Relationships.problems.RemoveProblem(problemForOpinionType, true);
-				GameWorld.GameState.ProblemSolved(client, problemForOpinionType, GameWorld.GameTime.CurrentDateTime);
+				client.Relationships.problems.RemoveProblem(innerTypeProblem, true);
+				GameWorld.GameState.ProblemSolved(client, innerTypeProblem, GameWorld.GameTime.CurrentDateTime);
 			}
 			else
 			{
@@ -113,14 +113,14 @@ public class ComingOutController : LocationConversationController
 			}
 			result = true;
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Make Enemies"))
+		else if (ToolBox.StringCompare(nodeName, "Make Enemies"))
 		{
 			CharacterRelationshipUpdater characterRelationshipUpdater = new CharacterRelationshipUpdater();
 			characterRelationshipUpdater.MakeEnemies(GameWorld.GameState, client, otherCharacter, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 			context.GoToDefaultOutput(nodeData);
 			result = true;
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Save Relationship"))
+		else if (ToolBox.StringCompare(nodeName, "Save Relationship"))
 		{
 			StatHelper.UpdateWeeklyMissionStat(GameWorld.GameState, StatStrings.enemyRelationshipsAvoided);
 			context.GoToDefaultOutput(nodeData);
@@ -139,13 +139,13 @@ public class ComingOutController : LocationConversationController
 	protected override void OnStoryEnded(StoryContext context)
 	{
 		base.OnStoryEnded(context);
-		CharacterProblem problemForOpinionType = this.client.Relationships.problems.GetProblemForOpinionType(OpinionType.InnerTypeNotRevealed, false);
-		if (problemForOpinionType != null)
+		CharacterProblem innerTypeProblem = this.client.Relationships.problems.GetProblemForOpinionType(OpinionType.InnerTypeNotRevealed, false);
+		if (innerTypeProblem != null)
 		{
 			Character character = GameWorld.GameState.client;
 			// The partner level is read through partnerID. This assumes the client has a
 			// relationship entry for that ID.
-			problemForOpinionType.ActionTaken(CharacterProblem.ProblemActionType.ComingOutPassed, character.Relationships.loveScore, character.Relationships.GetRelationshipWithCharacter(character.Relationships.partnerID).level, GameWorld.GameTime.CurrentDateTime);
+			innerTypeProblem.ActionTaken(CharacterProblem.ProblemActionType.ComingOutPassed, character.Relationships.loveScore, character.Relationships.GetRelationshipWithCharacter(character.Relationships.partnerID).level, GameWorld.GameTime.CurrentDateTime);
 		}
 		// The argument false means remaining coming-out events are removed without refreshing
 		// schedules.
@@ -162,7 +162,7 @@ public class ComingOutController : LocationConversationController
 	/// </summary>
 	private static void RemoveComingOutEventsForClient(Character client, bool didComeOut)
 	{
-		BetterList<Character> betterList = new BetterList<Character>();
+		BetterList<Character> charactersToReschedule = new BetterList<Character>();
 		for (int i = GameWorld.GameState.plannedEvents.size - 1; i >= 0; i--)
 		{
 			PlannedEvent plannedEvent = GameWorld.GameState.plannedEvents[i];
@@ -171,27 +171,27 @@ public class ComingOutController : LocationConversationController
 				GameWorld.GameState.plannedEvents.RemoveAt(i);
 				if (plannedEvent.specificDate.Date > GameWorld.GameTime.CurrentDateTime.Date || (plannedEvent.specificDate.Date == GameWorld.GameTime.CurrentDateTime.Date && plannedEvent.specificDate.Hour > GameWorld.GameTime.CurrentHour))
 				{
-					Character characterByID = GameWorld.GameState.GetCharacterByID(plannedEvent.otherCharacterID);
-					ScheduleDay dayByDate = client.schedule.GetDayByDate(plannedEvent.specificDate.Date);
-					ScheduleActivity scheduleActivityForHour = dayByDate.GetScheduleActivityForHour(plannedEvent.specificDate.Hour);
-					dayByDate.RemoveAndResolveActivity(scheduleActivityForHour, GameWorld.GameTime.CurrentHour);
+					Character invitee = GameWorld.GameState.GetCharacterByID(plannedEvent.otherCharacterID);
+					ScheduleDay eventDay = client.schedule.GetDayByDate(plannedEvent.specificDate.Date);
+					ScheduleActivity activityAtHour = eventDay.GetScheduleActivityForHour(plannedEvent.specificDate.Hour);
+					eventDay.RemoveAndResolveActivity(activityAtHour, GameWorld.GameTime.CurrentHour);
 					if (didComeOut)
 					{
-						if (!betterList.Contains(client))
+						if (!charactersToReschedule.Contains(client))
 						{
-							betterList.Add(client);
+							charactersToReschedule.Add(client);
 						}
-						if (!betterList.Contains(characterByID))
+						if (!charactersToReschedule.Contains(invitee))
 						{
-							betterList.Add(characterByID);
+							charactersToReschedule.Add(invitee);
 						}
 					}
 				}
 			}
 		}
-		if (betterList.Count > 0)
+		if (charactersToReschedule.Count > 0)
 		{
-			GameWorld.GameState.gameSimulation.ScheduleUpdater.FullUpdateForCharacters(betterList);
+			GameWorld.GameState.gameSimulation.ScheduleUpdater.FullUpdateForCharacters(charactersToReschedule);
 		}
 	}
 
@@ -199,18 +199,18 @@ public class ComingOutController : LocationConversationController
 	{
 		// Builds two couples in separate houses, with the client an acquaintance of the other
 		// couple's first member.
-		CharacterCreateParameters characterCreateParameters = new CharacterCreateParameters();
-		CharacterCreateParameters characterCreateParameters2 = new CharacterCreateParameters();
-		characterCreateParameters.FullRandom();
-		characterCreateParameters2.FullRandom();
+		CharacterCreateParameters firstParameters = new CharacterCreateParameters();
+		CharacterCreateParameters secondParameters = new CharacterCreateParameters();
+		firstParameters.FullRandom();
+		secondParameters.FullRandom();
 		CharacterCoupleMaker characterCoupleMaker = new CharacterCoupleMaker();
-		CharacterCouple couple = characterCoupleMaker.GetCouple(characterCreateParameters, characterCreateParameters2);
+		CharacterCouple couple = characterCoupleMaker.GetCouple(firstParameters, secondParameters);
 		GameWorld.GameState.client = couple.character1;
 		CharacterRelationshipUpdater characterRelationshipUpdater = new CharacterRelationshipUpdater();
 		characterRelationshipUpdater.MakePartners(couple.character1, couple.character2, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 		Building building = GameWorld.GameState.AddBuildingToKittyville(3, 3, new Vector2(1f, 1f), BuildingType.House, "#house001", true);
 		GameWorld.GameState.MoveCoupleIntoBuilding(couple, building);
-		CharacterCouple couple2 = characterCoupleMaker.GetCouple(characterCreateParameters, characterCreateParameters2);
+		CharacterCouple couple2 = characterCoupleMaker.GetCouple(firstParameters, secondParameters);
 		characterRelationshipUpdater.MakePartners(couple2.character1, couple2.character2, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 		building = GameWorld.GameState.AddBuildingToKittyville(13, 13, new Vector2(1f, 1f), BuildingType.House, "#house001", true);
 		GameWorld.GameState.MoveCoupleIntoBuilding(couple2, building);
