@@ -35,10 +35,10 @@ public class AffairConversationController : LocationConversationController
 		this.pachinkoGame = base.GetComponentInChildren<PachinkoGame>(true);
 		if (this.pachinkoGame == null)
 		{
-			GameObject gameObject = base.LoadDynamicSceneObject("Pachinko Machine");
-			if (gameObject != null)
+			GameObject pachinkoObject = base.LoadDynamicSceneObject("Pachinko Machine");
+			if (pachinkoObject != null)
 			{
-				this.pachinkoGame = gameObject.GetComponent<PachinkoGame>();
+				this.pachinkoGame = pachinkoObject.GetComponent<PachinkoGame>();
 			}
 			else
 			{
@@ -55,10 +55,10 @@ public class AffairConversationController : LocationConversationController
 		this.thinIceGame = base.GetComponentInChildren<ThinIceGame>(true);
 		if (this.thinIceGame == null)
 		{
-			GameObject gameObject2 = base.LoadDynamicSceneObject("Thin Ice Game");
-			if (gameObject2 != null)
+			GameObject thinIceObject = base.LoadDynamicSceneObject("Thin Ice Game");
+			if (thinIceObject != null)
 			{
-				this.thinIceGame = gameObject2.GetComponent<ThinIceGame>();
+				this.thinIceGame = thinIceObject.GetComponent<ThinIceGame>();
 			}
 			else
 			{
@@ -87,29 +87,27 @@ public class AffairConversationController : LocationConversationController
 	{
 		// Every prototype node keeps its name under data / "node name". Names not matched here go
 		// to the base handler.
-		fsData dictionary = nodeData.AsDictionary["data"];
-		string dictionaryString = dictionary.GetDictionaryString("node name");
+		string nodeName = nodeData.AsDictionary["data"].GetDictionaryString("node name");
 		// The context and node are stored because the mini-game callbacks arrive later and must
 		// advance the same node.
 		this.currentStoryContext = context;
 		this.currentNodeData = nodeData;
-		if (ToolBox.StringCompare(dictionaryString, "Start Pachinko"))
+		if (ToolBox.StringCompare(nodeName, "Start Pachinko"))
 		{
 			// The second argument is fixed at 5 for this scene. The story loops through "Next
 			// Pachinko Round" and "Is Pachinko Finished" until the game reports that it is
 			// finished.
 			this.pachinkoGame.Populate(this.difficultyLevel, 5);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Next Pachinko Round"))
+		else if (ToolBox.StringCompare(nodeName, "Next Pachinko Round"))
 		{
 			this.pachinkoGame.NewRound(true);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Is Pachinko Finished"))
+		else if (ToolBox.StringCompare(nodeName, "Is Pachinko Finished"))
 		{
 			// This node branches on its named "yes" and "no" outputs instead of the default
 			// output.
-			bool isGameFinished = this.pachinkoGame.IsGameFinished;
-			if (isGameFinished)
+			if (this.pachinkoGame.IsGameFinished)
 			{
 				context.GoToNamedOutput(nodeData, "yes");
 			}
@@ -118,11 +116,11 @@ public class AffairConversationController : LocationConversationController
 				context.GoToNamedOutput(nodeData, "no");
 			}
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Thin Ice Game"))
+		else if (ToolBox.StringCompare(nodeName, "Thin Ice Game"))
 		{
 			this.thinIceGame.Populate(this.difficultyLevel);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "New Couple Success"))
+		else if (ToolBox.StringCompare(nodeName, "New Couple Success"))
 		{
 			// Only the two successful outcomes count toward the town stat and record a mini-game
 			// play. The failing outcomes record nothing.
@@ -133,21 +131,21 @@ public class AffairConversationController : LocationConversationController
 			// pair enemies.
 			this.UpdateOutcomeAndContinueFlow(context, nodeData, false, false);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "New Couple Fail"))
+		else if (ToolBox.StringCompare(nodeName, "New Couple Fail"))
 		{
 			this.UpdateOutcomeAndContinueFlow(context, nodeData, true, false);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "New Couple Enemies"))
+		else if (ToolBox.StringCompare(nodeName, "New Couple Enemies"))
 		{
 			this.UpdateOutcomeAndContinueFlow(context, nodeData, true, true);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Good Break Up"))
+		else if (ToolBox.StringCompare(nodeName, "Good Break Up"))
 		{
 			StatHelper.UpdateTownStat(GameWorld.GameState, StatStrings.successfulAffairResolutions);
 			GameWorld.GameState.player.miniGameTracking.AddMiniGame(GameWorld.GameState, "thinIce", MiniGameHelper.GetDifficulty());
 			this.UpdateOutcomeAndContinueFlow(context, nodeData, true, false);
 		}
-		else if (ToolBox.StringCompare(dictionaryString, "Bad Break Up"))
+		else if (ToolBox.StringCompare(nodeName, "Bad Break Up"))
 		{
 			this.UpdateOutcomeAndContinueFlow(context, nodeData, true, true);
 		}
@@ -217,33 +215,33 @@ public class AffairConversationController : LocationConversationController
 			characterRelationshipUpdater.RemoveAffair(GameWorld.GameState, client, otherCharacter, GameWorld.GameTime.CurrentDateTime);
 			if (this.breakUp)
 			{
-				CharacterRelationship relationshipWithCharacter = client.Relationships.GetRelationshipWithCharacter(otherCharacter.GetCharacterID());
-				CharacterRelationship relationshipWithCharacter2 = otherCharacter.Relationships.GetRelationshipWithCharacter(client.GetCharacterID());
+				CharacterRelationship clientRelationship = client.Relationships.GetRelationshipWithCharacter(otherCharacter.GetCharacterID());
+				CharacterRelationship otherRelationship = otherCharacter.Relationships.GetRelationshipWithCharacter(client.GetCharacterID());
 				// A break-up sets the relationship level to 0 on both sides so the pair stays
 				// symmetric.
-				relationshipWithCharacter.level = 0;
-				relationshipWithCharacter2.level = 0;
+				clientRelationship.level = 0;
+				otherRelationship.level = 0;
 			}
 		}
 		// The affair opinion and any problem linked to it are resolved as advice followed. The
 		// lookup below also catches an affair problem found only by opinion type, which may be the
 		// same problem again.
-		CharacterOpinion characterOpinion = client.Relationships.personalOpinions.Find("personal", OpinionType.Affair);
-		if (characterOpinion != null)
+		CharacterOpinion affairOpinion = client.Relationships.personalOpinions.Find("personal", OpinionType.Affair);
+		if (affairOpinion != null)
 		{
-			characterOpinion.Reset();
-			characterOpinion.lastUpdated = GameWorld.GameTime.CurrentDateTime;
-			CharacterProblem problemForOpinion = client.Relationships.problems.GetProblemForOpinion(characterOpinion);
-			if (problemForOpinion != null)
+			affairOpinion.Reset();
+			affairOpinion.lastUpdated = GameWorld.GameTime.CurrentDateTime;
+			CharacterProblem affairOpinionProblem = client.Relationships.problems.GetProblemForOpinion(affairOpinion);
+			if (affairOpinionProblem != null)
 			{
-				problemForOpinion.ActionTaken(CharacterProblem.ProblemActionType.AdviceFollowed, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime);
+				affairOpinionProblem.ActionTaken(CharacterProblem.ProblemActionType.AdviceFollowed, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime);
 			}
 		}
-		CharacterProblem problemForOpinionType = client.Relationships.problems.GetProblemForOpinionType(OpinionType.Affair, false);
-		if (problemForOpinionType != null)
+		CharacterProblem affairProblem = client.Relationships.problems.GetProblemForOpinionType(OpinionType.Affair, false);
+		if (affairProblem != null)
 		{
-			problemForOpinionType.problemOpinion.Reset();
-			problemForOpinionType.ActionTaken(CharacterProblem.ProblemActionType.AdviceFollowed, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime);
+			affairProblem.problemOpinion.Reset();
+			affairProblem.ActionTaken(CharacterProblem.ProblemActionType.AdviceFollowed, client.Relationships.loveScore, client.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime);
 		}
 		// The loop runs backwards so that RemoveAt does not skip entries. It removes
 		// affair-resolution events in either direction between the pair.
@@ -306,15 +304,15 @@ public class AffairConversationController : LocationConversationController
 	private void RemoveActiveMessagesAboutPartner(Character character)
 	{
 		int partnerID = character.Relationships.partnerID;
-		PrivateMessageThread threadForCharacter = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(character.GetCharacterID());
-		for (int i = threadForCharacter.messages.Count - 1; i >= 0; i--)
+		PrivateMessageThread thread = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(character.GetCharacterID());
+		for (int i = thread.messages.Count - 1; i >= 0; i--)
 		{
-			if (threadForCharacter.messages[i] is RelationshipThresholdMessage)
+			if (thread.messages[i] is RelationshipThresholdMessage)
 			{
-				RelationshipThresholdMessage relationshipThresholdMessage = threadForCharacter.messages[i] as RelationshipThresholdMessage;
+				RelationshipThresholdMessage relationshipThresholdMessage = thread.messages[i] as RelationshipThresholdMessage;
 				if (relationshipThresholdMessage.actionState != ActionMessageState.Finished)
 				{
-					threadForCharacter.messages.RemoveAt(i);
+					thread.messages.RemoveAt(i);
 				}
 			}
 		}
@@ -326,12 +324,12 @@ public class AffairConversationController : LocationConversationController
 	/// </summary>
 	protected override void CreateTestData()
 	{
-		CharacterCreateParameters characterCreateParameters = new CharacterCreateParameters();
-		CharacterCreateParameters characterCreateParameters2 = new CharacterCreateParameters();
-		characterCreateParameters.FullRandom();
-		characterCreateParameters2.FullRandom();
+		CharacterCreateParameters firstParameters = new CharacterCreateParameters();
+		CharacterCreateParameters secondParameters = new CharacterCreateParameters();
+		firstParameters.FullRandom();
+		secondParameters.FullRandom();
 		CharacterCoupleMaker characterCoupleMaker = new CharacterCoupleMaker();
-		CharacterCouple couple = characterCoupleMaker.GetCouple(characterCreateParameters, characterCreateParameters2);
+		CharacterCouple couple = characterCoupleMaker.GetCouple(firstParameters, secondParameters);
 		CharacterRelationshipUpdater characterRelationshipUpdater = new CharacterRelationshipUpdater();
 		characterRelationshipUpdater.MakePartners(couple.character1, couple.character2, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 		Building building = GameWorld.GameState.AddBuildingToKittyville(3, 5, new Vector2(1f, 1f), BuildingType.House, "#house001", true);
@@ -340,7 +338,7 @@ public class AffairConversationController : LocationConversationController
 		string locationKey = GameDebug.locationKey;
 		GameWorld.GameState.AddBuildingToKittyville(-3, -3, Vector2.one, BuildingType.PlaceOfInterest, locationKey, true);
 		// The same creation parameters are reused for the second couple.
-		CharacterCouple couple2 = characterCoupleMaker.GetCouple(characterCreateParameters, characterCreateParameters2);
+		CharacterCouple couple2 = characterCoupleMaker.GetCouple(firstParameters, secondParameters);
 		characterRelationshipUpdater.MakePartners(couple2.character1, couple2.character2, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 		Building building2 = GameWorld.GameState.AddBuildingToKittyville(3, 5, new Vector2(1f, 1f), BuildingType.House, "#house001", true);
 		GameWorld.GameState.MoveCoupleIntoBuilding(couple2, building2);
