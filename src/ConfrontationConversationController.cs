@@ -28,11 +28,11 @@ public class ConfrontationConversationController : LocationConversationControlle
 		base.Init();
 		Character client = GameWorld.GameState.client;
 		Character otherCharacter = GameWorld.GameState.otherCharacter;
-		ScheduleActivity scheduleActivityForHour = otherCharacter.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
-		this.locationKey = scheduleActivityForHour.location;
-		int num = LocationHelper.ScoreLocationForCharacter(otherCharacter, scheduleActivityForHour.location);
+		ScheduleActivity currentActivity = otherCharacter.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
+		this.locationKey = currentActivity.location;
+		int locationScore = LocationHelper.ScoreLocationForCharacter(otherCharacter, currentActivity.location);
 		// A location score of zero or more counts as the character liking the location.
-		this.candidateLikesLocation = (num >= 0);
+		this.candidateLikesLocation = (locationScore >= 0);
 		Building building = GameWorld.GameState.GetBuilding(this.locationKey);
 		// A missing building, meaning a home that is not a registered building, or group quarters
 		// is treated as a house. It counts as the invited character's house only when that
@@ -55,17 +55,17 @@ public class ConfrontationConversationController : LocationConversationControlle
 
 	protected override void PrototypeNodeHandler(StoryContext context, fsData nodeData, fsData inputData)
 	{
-		string dictionaryString = nodeData.AsDictionary["data"].GetDictionaryString("node name");
-		if (ToolBox.StringCompare(dictionaryString, "Setup Confrontation Game"))
+		string nodeName = nodeData.AsDictionary["data"].GetDictionaryString("node name");
+		if (ToolBox.StringCompare(nodeName, "Setup Confrontation Game"))
 		{
 			MiniGameHelper.SetCharacterAsOtherCharacter();
 			int difficulty = MiniGameHelper.GetDifficulty();
 			this.confrontationGame.Populate(difficulty);
 			context.GoToDefaultOutput(nodeData);
 		}
-		else if (!this.confrontationGame.HandlePrototypeNode(context, nodeData, inputData, dictionaryString))
+		else if (!this.confrontationGame.HandlePrototypeNode(context, nodeData, inputData, nodeName))
 		{
-			this.conversationHandler.chooseStoryOutput.Setup("Prototype", dictionaryString, context, nodeData);
+			this.conversationHandler.chooseStoryOutput.Setup("Prototype", nodeName, context, nodeData);
 		}
 	}
 
@@ -116,73 +116,73 @@ public class ConfrontationConversationController : LocationConversationControlle
 	{
 		if (character.Relationships.affairID != 0)
 		{
-			Character characterByID = GameWorld.GameState.GetCharacterByID(character.Relationships.affairID);
-			PlannedEvent plannedEvent = null;
-			if (characterByID != null)
+			Character affairPartner = GameWorld.GameState.GetCharacterByID(character.Relationships.affairID);
+			PlannedEvent resolutionEvent = null;
+			if (affairPartner != null)
 			{
 				for (int i = GameWorld.GameState.plannedEvents.size - 1; i >= 0; i--)
 				{
-					PlannedEvent plannedEvent2 = GameWorld.GameState.plannedEvents[i];
-					if (plannedEvent2.eventType == PlannedEventType.AffairResolution)
+					PlannedEvent plannedEvent = GameWorld.GameState.plannedEvents[i];
+					if (plannedEvent.eventType == PlannedEventType.AffairResolution)
 					{
-						if (plannedEvent2.clientCharacterID == character.GetCharacterID())
+						if (plannedEvent.clientCharacterID == character.GetCharacterID())
 						{
-							if (plannedEvent2.otherCharacterID == character.Relationships.affairID)
+							if (plannedEvent.otherCharacterID == character.Relationships.affairID)
 							{
-								plannedEvent = GameWorld.GameState.plannedEvents[i];
+								resolutionEvent = GameWorld.GameState.plannedEvents[i];
 								GameWorld.GameState.plannedEvents.RemoveAt(i);
 							}
 						}
-						else if (plannedEvent2.clientCharacterID == character.Relationships.affairID && plannedEvent2.otherCharacterID == character.GetCharacterID())
+						else if (plannedEvent.clientCharacterID == character.Relationships.affairID && plannedEvent.otherCharacterID == character.GetCharacterID())
 						{
-							plannedEvent = GameWorld.GameState.plannedEvents[i];
+							resolutionEvent = GameWorld.GameState.plannedEvents[i];
 							GameWorld.GameState.plannedEvents.RemoveAt(i);
 						}
 					}
 				}
-				if (plannedEvent != null)
+				if (resolutionEvent != null)
 				{
-					ScheduleDay dayByDate = character.schedule.GetDayByDate(plannedEvent.specificDate.Date);
-					ScheduleActivity scheduleActivityForHour = dayByDate.GetScheduleActivityForHour(plannedEvent.specificDate.Hour);
-					dayByDate.RemoveAndResolveActivity(scheduleActivityForHour, plannedEvent.specificDate.Hour);
+					ScheduleDay eventDay = character.schedule.GetDayByDate(resolutionEvent.specificDate.Date);
+					ScheduleActivity eventActivity = eventDay.GetScheduleActivityForHour(resolutionEvent.specificDate.Hour);
+					eventDay.RemoveAndResolveActivity(eventActivity, resolutionEvent.specificDate.Hour);
 					GameWorld.GameState.gameSimulation.ScheduleUpdater.FullUpdateForCharacter(character);
-					GameWorld.GameState.gameSimulation.ScheduleUpdater.FullUpdateForCharacter(characterByID);
+					GameWorld.GameState.gameSimulation.ScheduleUpdater.FullUpdateForCharacter(affairPartner);
 				}
 				this.UpdateAffairProblemStatus(character);
-				this.UpdateAffairProblemStatus(characterByID);
+				this.UpdateAffairProblemStatus(affairPartner);
 				CharacterRelationshipUpdater characterRelationshipUpdater = new CharacterRelationshipUpdater();
-				characterRelationshipUpdater.MakeEnemies(GameWorld.GameState, character, characterByID, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
+				characterRelationshipUpdater.MakeEnemies(GameWorld.GameState, character, affairPartner, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 			}
 		}
 	}
 
 	private void UpdateAffairProblemStatus(Character character)
 	{
-		CharacterOpinion characterOpinion = character.Relationships.personalOpinions.Find("personal", OpinionType.Affair);
-		CharacterProblem characterProblem = null;
-		if (characterOpinion != null)
+		CharacterOpinion affairOpinion = character.Relationships.personalOpinions.Find("personal", OpinionType.Affair);
+		CharacterProblem affairProblem = null;
+		if (affairOpinion != null)
 		{
-			characterOpinion.Reset();
-			characterOpinion.lastUpdated = GameWorld.GameTime.CurrentDateTime;
-			characterProblem = character.Relationships.problems.GetProblemForOpinion(characterOpinion);
+			affairOpinion.Reset();
+			affairOpinion.lastUpdated = GameWorld.GameTime.CurrentDateTime;
+			affairProblem = character.Relationships.problems.GetProblemForOpinion(affairOpinion);
 		}
 		// Falls back to a type lookup when no opinion exists or the opinion has no linked problem.
-		if (characterProblem == null)
+		if (affairProblem == null)
 		{
-			characterProblem = character.Relationships.problems.GetProblemForOpinionType(OpinionType.Affair, false);
+			affairProblem = character.Relationships.problems.GetProblemForOpinionType(OpinionType.Affair, false);
 		}
-		if (characterProblem != null)
+		if (affairProblem != null)
 		{
-			characterProblem.problemOpinion.Reset();
+			affairProblem.problemOpinion.Reset();
 			// Undiscovered or disappeared problems are reset silently. Others are recorded as
 			// inaction and produce a feedback message.
-			if (characterProblem.problemStatus != ProblemStatus.Undiscovered && characterProblem.problemStatus != ProblemStatus.Disappeared)
+			if (affairProblem.problemStatus != ProblemStatus.Undiscovered && affairProblem.problemStatus != ProblemStatus.Disappeared)
 			{
-				characterProblem.ActionTaken(CharacterProblem.ProblemActionType.Inaction, character.Relationships.loveScore, character.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime);
+				affairProblem.ActionTaken(CharacterProblem.ProblemActionType.Inaction, character.Relationships.loveScore, character.Relationships.PartnerRelationship.level, GameWorld.GameTime.CurrentDateTime);
 				ProblemFeedbackMessage problemFeedbackMessage = new ProblemFeedbackMessage();
-				problemFeedbackMessage.Create(character, GameWorld.GameTime.CurrentDateTime, characterProblem, false);
-				PrivateMessageThread threadForCharacter = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(character.GetCharacterID());
-				GameWorld.GameState.privateMessageInbox.AddMessageToThread(threadForCharacter, problemFeedbackMessage);
+				problemFeedbackMessage.Create(character, GameWorld.GameTime.CurrentDateTime, affairProblem, false);
+				PrivateMessageThread thread = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(character.GetCharacterID());
+				GameWorld.GameState.privateMessageInbox.AddMessageToThread(thread, problemFeedbackMessage);
 			}
 		}
 	}
@@ -220,36 +220,36 @@ public class ConfrontationConversationController : LocationConversationControlle
 
 	private void UpdateMessagesAndEventsForCharacters()
 	{
-		int characterID = GameWorld.GameState.client.GetCharacterID();
-		int characterID2 = GameWorld.GameState.otherCharacter.GetCharacterID();
+		int clientID = GameWorld.GameState.client.GetCharacterID();
+		int otherID = GameWorld.GameState.otherCharacter.GetCharacterID();
 		// Pending relationship-down events between the pair, in either direction, are dropped.
 		for (int i = GameWorld.GameState.plannedEvents.size - 1; i >= 0; i--)
 		{
 			PlannedEvent plannedEvent = GameWorld.GameState.plannedEvents[i];
 			if (plannedEvent.eventType == PlannedEventType.RelationshipDown)
 			{
-				if (plannedEvent.clientCharacterID == characterID)
+				if (plannedEvent.clientCharacterID == clientID)
 				{
-					if (plannedEvent.otherCharacterID == characterID2)
+					if (plannedEvent.otherCharacterID == otherID)
 					{
 						GameWorld.GameState.plannedEvents.RemoveAt(i);
 					}
 				}
-				else if (plannedEvent.clientCharacterID == characterID2 && plannedEvent.otherCharacterID == characterID)
+				else if (plannedEvent.clientCharacterID == otherID && plannedEvent.otherCharacterID == clientID)
 				{
 					GameWorld.GameState.plannedEvents.RemoveAt(i);
 				}
 			}
 		}
-		PrivateMessageThread threadForCharacter = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(characterID);
+		PrivateMessageThread clientThread = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(clientID);
 		// Marks the client's threshold messages about the other character as Finished. They are
 		// not removed.
-		for (int j = 0; j < threadForCharacter.messages.size; j++)
+		for (int j = 0; j < clientThread.messages.size; j++)
 		{
-			if (threadForCharacter.messages[j] is RelationshipThresholdMessage)
+			if (clientThread.messages[j] is RelationshipThresholdMessage)
 			{
-				RelationshipThresholdMessage relationshipThresholdMessage = threadForCharacter.messages[j] as RelationshipThresholdMessage;
-				if (relationshipThresholdMessage.subjectCharacterID == characterID2)
+				RelationshipThresholdMessage relationshipThresholdMessage = clientThread.messages[j] as RelationshipThresholdMessage;
+				if (relationshipThresholdMessage.subjectCharacterID == otherID)
 				{
 					relationshipThresholdMessage.actionState = ActionMessageState.Finished;
 				}
@@ -268,12 +268,12 @@ public class ConfrontationConversationController : LocationConversationControlle
 	/// </summary>
 	protected override void CreateTestData()
 	{
-		CharacterCreateParameters characterCreateParameters = new CharacterCreateParameters();
-		CharacterCreateParameters characterCreateParameters2 = new CharacterCreateParameters();
-		characterCreateParameters.FullRandom();
-		characterCreateParameters2.FullRandom();
+		CharacterCreateParameters firstParameters = new CharacterCreateParameters();
+		CharacterCreateParameters secondParameters = new CharacterCreateParameters();
+		firstParameters.FullRandom();
+		secondParameters.FullRandom();
 		CharacterCoupleMaker characterCoupleMaker = new CharacterCoupleMaker();
-		CharacterCouple couple = characterCoupleMaker.GetCouple(characterCreateParameters, characterCreateParameters2);
+		CharacterCouple couple = characterCoupleMaker.GetCouple(firstParameters, secondParameters);
 		GameWorld.GameState.client = couple.character1;
 		GameWorld.GameState.otherCharacter = couple.character2;
 		CharacterRelationshipUpdater characterRelationshipUpdater = new CharacterRelationshipUpdater();
