@@ -220,61 +220,61 @@ public abstract class CharacterVisualsBase : MonoBehaviour
         {
 
             //load assets' data
-            string ebshspriteName, eysdspriteName;
+            string blusherColorName, eyeshadowColorName;
 
-            string lpssprName;
+            string lipsColorName;
 
             SpreadsheetTable makeupTable = CharacterAppearance.GetSpreadsheetTableForCharacterAssets(AssetCategory.Makeup, character);
             // Makeup columns 2, 3 and 4 hold "r/g/b/a" strings or "null", not sprite names; "null"
             // gives a fully transparent colour.
-            ebshspriteName = makeupTable.arrayData[currentAppearance.make_up][2];
-            eysdspriteName = makeupTable.arrayData[currentAppearance.make_up][3];
-            lpssprName = makeupTable.arrayData[currentAppearance.make_up][4];
+            blusherColorName = makeupTable.arrayData[currentAppearance.make_up][2];
+            eyeshadowColorName = makeupTable.arrayData[currentAppearance.make_up][3];
+            lipsColorName = makeupTable.arrayData[currentAppearance.make_up][4];
 
-            if (eysdspriteName == "null")
+            if (eyeshadowColorName == "null")
             {
                 eyeshadowColor = ToolBox.MakeColorRGBA(0, 0, 0, 0);
             }
             else
             {
                 string[] color2;
-                color2 = eysdspriteName.Split('/');
+                color2 = eyeshadowColorName.Split('/');
                 eyeshadowColor = ToolBox.MakeColorRGBA(int.Parse(color2[0]), int.Parse(color2[1]), int.Parse(color2[2]), int.Parse(color2[3]));
             }
 
-            if (ebshspriteName == "null")
+            if (blusherColorName == "null")
             {
                 blusherColor = ToolBox.MakeColorRGBA(0, 0, 0, 0);
             }
             else
             {
                 string[] color2;
-                color2 = ebshspriteName.Split('/');
+                color2 = blusherColorName.Split('/');
                 blusherColor = ToolBox.MakeColorRGBA(int.Parse(color2[0]), int.Parse(color2[1]), int.Parse(color2[2]), int.Parse(color2[3]));
             }
 
             Color lipsColor = Color.white;
 
 
-            if (lpssprName == "null")
+            if (lipsColorName == "null")
             {
                 string[] color2;
-                SpreadsheetTable skinColor2Table = CharacterAppearance.GetSpreadsheetTableForCharacterAssets(AssetCategory.LipsColour, character);
+                SpreadsheetTable lipsColorTable = CharacterAppearance.GetSpreadsheetTableForCharacterAssets(AssetCategory.LipsColour, character);
                 // With no lip colour the lips use the skin index in the lips table, without the
                 // alien offset. The alpha argument is 1f here, unlike the integer alpha used
                 // elsewhere.
-                color2 = skinColor2Table.arrayData[currentAppearance.colour_skin][1].Split('/');
+                color2 = lipsColorTable.arrayData[currentAppearance.colour_skin][1].Split('/');
                 lipsColor = ToolBox.MakeColorRGBAf(int.Parse(color2[0]), int.Parse(color2[1]), int.Parse(color2[2]), 1f);
             }
             else
             {
                 string[] color2;
-                color2 = lpssprName.Split('/');
+                color2 = lipsColorName.Split('/');
                 lipsColor = ToolBox.MakeColorRGBA(int.Parse(color2[0]), int.Parse(color2[1]), int.Parse(color2[2]), int.Parse(color2[3]));
             }
 
             //MAKE MAKEUP
-            SetMakeupAssets(!ToolBox.StringCompare(ebshspriteName, "null"), !ToolBox.StringCompare(eysdspriteName, "null"), blusherColor, eyeshadowColor, lipsColor);
+            SetMakeupAssets(!ToolBox.StringCompare(blusherColorName, "null"), !ToolBox.StringCompare(eyeshadowColorName, "null"), blusherColor, eyeshadowColor, lipsColor);
         }
     }
 
@@ -328,12 +328,12 @@ public abstract class CharacterVisualsBase : MonoBehaviour
 
         Color accessoryBodyColor = Color.white;
 
-        string clothingOuterColorName1;
+        string accessoryColorName;
         string[] color2;
         if (accessoryBodySpriteName != "null")
         {
-            clothingOuterColorName1 = clothesInnerColorTable.arrayData[currentAppearance.colour_clothes_accessory][1];
-            color2 = clothingOuterColorName1.Split('/');
+            accessoryColorName = clothesInnerColorTable.arrayData[currentAppearance.colour_clothes_accessory][1];
+            color2 = accessoryColorName.Split('/');
             accessoryBodyColor = ToolBox.MakeColorRGB(int.Parse(color2[0]), int.Parse(color2[1]), int.Parse(color2[2]));
         }
 
