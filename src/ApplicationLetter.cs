@@ -26,7 +26,7 @@ public class ApplicationLetter : CharacterLetter {
         if(couplesMovedIn > 0) {
             // Counted from midnight of the send day. For example, sent Monday 15:00 with 3 days,
             // it expires at Thursday 00:00.
-            letterExpiryDate = letterSendDateTime.Date.AddDays((double)daysUntilExpiry);
+            letterExpiryDate = letterSendDateTime.Date.AddDays(daysUntilExpiry);
         }
     }
 
