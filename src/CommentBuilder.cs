@@ -95,7 +95,7 @@ public class CommentBuilder
                 // Halving maps the activity score onto the weighted range the emoticon helper
                 // expects, e.g. a score of 3 becomes 1.5 and gives the double happy marker, -1
                 // becomes -0.5 and gives the unhappy one.
-                emoticonStringBuilder.Append(EmoticonHelper.GetEmoticonForWeightedPostScore((float)activityScore / 2f));
+                emoticonStringBuilder.Append(EmoticonHelper.GetEmoticonForWeightedPostScore(activityScore / 2f));
             }
         }
 
@@ -112,7 +112,7 @@ public class CommentBuilder
 
             //Emoticons
             if (judgementScore != 0) {
-                emoticonStringBuilder.Append(EmoticonHelper.GetEmoticonForWeightedPostScore((float)judgementScore / 2f));
+                emoticonStringBuilder.Append(EmoticonHelper.GetEmoticonForWeightedPostScore(judgementScore / 2f));
             }
         }
         
