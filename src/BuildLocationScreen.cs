@@ -137,7 +137,7 @@ public class BuildLocationScreen : KittyvilleScreenBase
                     // A move costs 75% of the building's listed price, truncated by the cast to
                     // uint. For example, a price of 200 gives 150, and 201 gives 150.75, which
                     // becomes 150.
-                    currentCost = (uint)((float)PriceHelper.GetPrice(specificBuildingKey + PriceHelper.COST_SUFFIX_STR) * moveCostMultiplier);
+                    currentCost = (uint)(PriceHelper.GetPrice(specificBuildingKey + PriceHelper.COST_SUFFIX_STR) * moveCostMultiplier);
                     StartBuildMode(MakeBuildingInformationFromKey(BuildLocationScreen.specificBuildingKey, placesTable));
                     costText.text = currentCost.ToString();
 
