@@ -20,8 +20,8 @@ public class CommonLocationUI : MonoBehaviour
     public TextMeshProUGUI date;
     public GameObject dateBacking;
     private System.DateTime dateTime;
-    private LTDescr moveTween;
-    private LTDescr moveTween2;
+    private LTDescr backingFadeTween;
+    private LTDescr dateFadeTween;
     private float fadeTime = 1.2f;
 
     public void Init()
@@ -117,29 +117,29 @@ public class CommonLocationUI : MonoBehaviour
     {
         yield return new WaitForSeconds(4.0f);
 
-        moveTween = LeanTween.value(dateBacking, dateBacking.GetComponent<Image>().color, new Color(0.15f, 0.02f, 0.25f, 0.5f), fadeTime).setOnUpdate((Color val) =>
+        backingFadeTween = LeanTween.value(dateBacking, dateBacking.GetComponent<Image>().color, new Color(0.15f, 0.02f, 0.25f, 0.5f), fadeTime).setOnUpdate((Color val) =>
         {
             dateBacking.GetComponent<Image>().color = val;
         });
 
-        moveTween2 = LeanTween.value(date.gameObject, date.color, new Color(1f, 1f, 1f, 0.7f), fadeTime).setOnUpdate((Color val) =>
+        dateFadeTween = LeanTween.value(date.gameObject, date.color, new Color(1f, 1f, 1f, 0.7f), fadeTime).setOnUpdate((Color val) =>
         {
             date.color = val;
         });
         // Waits for the dim tween's duration before the hold starts.
-        yield return new WaitForSeconds(moveTween.time);
+        yield return new WaitForSeconds(backingFadeTween.time);
         yield return new WaitForSeconds(3f);
 
-        moveTween = LeanTween.value(dateBacking, dateBacking.GetComponent<Image>().color, new Color(0.15f, 0.02f, 0.25f, 0f), fadeTime).setOnUpdate((Color val) =>
+        backingFadeTween = LeanTween.value(dateBacking, dateBacking.GetComponent<Image>().color, new Color(0.15f, 0.02f, 0.25f, 0f), fadeTime).setOnUpdate((Color val) =>
         {
             dateBacking.GetComponent<Image>().color = val;
         });
 
-        moveTween2 = LeanTween.value(date.gameObject, date.color, new Color(1f, 1f, 1f, 0f), fadeTime).setOnUpdate((Color val) =>
+        dateFadeTween = LeanTween.value(date.gameObject, date.color, new Color(1f, 1f, 1f, 0f), fadeTime).setOnUpdate((Color val) =>
         {
             date.color = val;
         });
-        yield return new WaitForSeconds(moveTween.time);
+        yield return new WaitForSeconds(backingFadeTween.time);
 
         // Hidden only after the fade so it does not pop out mid-tween.
         SceneToolbox.SetActive(dateTimeObject, false);
