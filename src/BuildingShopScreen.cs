@@ -403,8 +403,8 @@ public class BuildingShopScreen : MonoBehaviour
 		// if no item was found, create one
 		if (result == null)
 		{
-			GameObject gameObj = Instantiate(shopItemPrefab.gameObject) as GameObject;
-			result = gameObj.GetComponent<UIBuildingShopItem>();
+			GameObject itemObject = Instantiate(shopItemPrefab.gameObject);
+			result = itemObject.GetComponent<UIBuildingShopItem>();
 			buildingItemPool.Add(result);
 		}
 
