@@ -61,13 +61,13 @@ public class CharacterPictureMaker : MonoBehaviour
 		// moves under it so it follows the instance.
 		if (characterPortraitInstance == null)
 		{
-			GameObject tmp = GameObject.Instantiate(characterPortraitPrefab.gameObject);
-			tmp.SetParent(characterParentGO, false);
-			tmp.SetActive(true);
-			tmp.transform.localPosition = Vector3.zero;
-			tmp.transform.localScale = Vector3.one;
-			characterPortraitInstance = tmp.GetComponent<CharacterVisuals>();
-			cropRect.gameObject.SetParent(tmp, false);
+			GameObject portraitObject = GameObject.Instantiate(characterPortraitPrefab.gameObject);
+			portraitObject.SetParent(characterParentGO, false);
+			portraitObject.SetActive(true);
+			portraitObject.transform.localPosition = Vector3.zero;
+			portraitObject.transform.localScale = Vector3.one;
+			characterPortraitInstance = portraitObject.GetComponent<CharacterVisuals>();
+			cropRect.gameObject.SetParent(portraitObject, false);
 		}
 
 
