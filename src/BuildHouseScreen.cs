@@ -110,9 +110,9 @@ public class BuildHouseScreen : KittyvilleScreenBase
 
     private void ShowKittySelectSpaceMessage()
     {
-		KittyMessageUI huge = KittyMessageUI.MakeHUD();
-		huge.position = KittyMessageScreenPosition.TopCenter;
-		Top.Instance.Kitty.ShowTitle("#kittyUIBuildMessage01", huge, TopKittyMessage.MessageType.UI, true);
+		KittyMessageUI hud = KittyMessageUI.MakeHUD();
+		hud.position = KittyMessageScreenPosition.TopCenter;
+		Top.Instance.Kitty.ShowTitle("#kittyUIBuildMessage01", hud, TopKittyMessage.MessageType.UI, true);
 	}
 
 	private void OnBuildHouseTutorialFinished()
