@@ -382,8 +382,8 @@ public class CompromiseGame : MonoBehaviour {
 				GameWorld.GameState.AddCoins(this.bonusCoins, true);
 				
 				if (Top.Instance.Kitty != null) {
-					string unusedIcon = KittyUIHelper.GetKittyFaceForUIKey(key);
-					Top.Instance.Kitty.ShowTitle(key, coinString, unusedIcon, this.kittyUI, true);
+					string kittyFace = KittyUIHelper.GetKittyFaceForUIKey(key);
+					Top.Instance.Kitty.ShowTitle(key, coinString, kittyFace, this.kittyUI, true);
 				}
 				
 				yield return new WaitForSeconds(2.0f);
