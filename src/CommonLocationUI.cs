@@ -47,23 +47,23 @@ public class CommonLocationUI : MonoBehaviour
     {
         date.text = dateTime.ToString("HH:mm");
         date.text = date.text + " - ";
-        string st;
+        string daySuffix;
         string month = string.Empty;
 
         // The 1st, 2nd and 3rd of each ten get their own suffixes; the 11th to the 13th take "TH".
         switch (dateTime.Day / 10 == 1 ? 0 : dateTime.Day % 10)
         {
             case 1:
-                st = "ST";
+                daySuffix = "ST";
                 break;
             case 2:
-                st = "ND";
+                daySuffix = "ND";
                 break;
             case 3:
-                st = "RD";
+                daySuffix = "RD";
                 break;
             default:
-                st = "TH";
+                daySuffix = "TH";
                 break;
         }
         switch (dateTime.Month)
@@ -106,7 +106,7 @@ public class CommonLocationUI : MonoBehaviour
                 break;
         }
         // Example: "09:30 - MONDAY 1ST MARCH".
-        date.text += dateTime.DayOfWeek.ToString().ToUpper() + " " + dateTime.Day + st + " " + month;
+        date.text += dateTime.DayOfWeek.ToString().ToUpper() + " " + dateTime.Day + daySuffix + " " + month;
     }
 
     /// <summary>
