@@ -249,8 +249,8 @@ public class CharacterVisuals : CharacterVisualsBase
                 float depthSkin = 0f;
                 if (skinSprites[0] != null)
                 {
-                    Vector3 tempvec = skinSprites[0].transform.position;
-                    depthSkin = tempvec.z;
+                    Vector3 skinPosition = skinSprites[0].transform.position;
+                    depthSkin = skinPosition.z;
                 }
 
                 // Lower z comes first; under "skin" the accessory sits closest to the skin at
