@@ -720,9 +720,9 @@ public class CharacterOverviewScreen : KittyvilleScreenBase
                 // available.
                 LeanTween.cancel(helpButton.gameObject);
                 helpButton.transform.localScale = Vector3.one;
-                LTDescr d = LeanTween.scale(helpButton.gameObject, new Vector3(1.1f, 1.1f, 1.0f), 0.5f);
-                d.setEase(LeanTweenType.easeInExpo);
-                d.setLoopPingPong();
+                LTDescr pulseTween = LeanTween.scale(helpButton.gameObject, new Vector3(1.1f, 1.1f, 1.0f), 0.5f);
+                pulseTween.setEase(LeanTweenType.easeInExpo);
+                pulseTween.setLoopPingPong();
 
                 if(!GameWorld.GameState.player.tutorial.HasSeenMessage("#tutorial18"))
                 {
