@@ -157,8 +157,7 @@ public class ConfrontationGame : MonoBehaviour
 
         // The button tag holds the answer text written in SetupNextQuestionUI. Matching goes by
         // that text, not by button position.
-        string faceKey = (string)bubble.chosenButton.tag;
-        chosenAnswer = faceKey;
+        chosenAnswer = (string)bubble.chosenButton.tag;
 
         if ( ToolBox.StringCompare( chosenAnswer, currentCorrectButtonAnswer ) )
         {
