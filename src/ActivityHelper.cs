@@ -46,8 +46,7 @@ public static class ActivityHelper
                 }
 
             case ScheduleActivityType.Interest:
-                int score = characterScoring.ScoreInterest(character, associatedKey, false);
-                return score;
+                return characterScoring.ScoreInterest(character, associatedKey, false);
 
             // Intimate and Spicy are never negative. The pRom flag only decides whether the
             // character gets 2 or 1.
