@@ -435,8 +435,7 @@ public class CharacterCompatibility
             {
                 if (percentCompatibility >= int.Parse(table.arrayData[i][0]))
                 {
-                    int result = i - 6;
-                    return result;
+                    return i - 6;
                 }
             }
         }
@@ -447,8 +446,7 @@ public class CharacterCompatibility
             {
                 if (percentCompatibility <= int.Parse(table.arrayData[i][0]))
                 {
-                    int result = i - 6;
-                    return result;
+                    return i - 6;
                 }
             }
         }
