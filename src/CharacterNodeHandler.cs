@@ -665,8 +665,7 @@ public class CharacterNodeHandler
 
         // An ID with no matching character returns null without logging, so the calling handler
         // stops silently.
-        Character character = GameWorld.GameState.GetCharacterByID(charId);
-        return character;
+        return GameWorld.GameState.GetCharacterByID(charId);
     }
 
     /// <summary>
