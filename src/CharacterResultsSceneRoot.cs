@@ -184,9 +184,9 @@ public class CharacterResultsSceneRoot : SceneRoot
 
 				// Only the first root with LoadedSceneRoot is used; its parents are reparented
 				// before the loaded scene is unloaded so they survive it.
-				foreach (GameObject gameObject in rootObjects)
+				foreach (GameObject rootObject in rootObjects)
 				{
-					LoadedSceneRoot loadedRoot = gameObject.GetComponent<LoadedSceneRoot>();
+					LoadedSceneRoot loadedRoot = rootObject.GetComponent<LoadedSceneRoot>();
 					if (loadedRoot != null)
 					{
 						if (loadedRoot.backgroundParentGO != null)
