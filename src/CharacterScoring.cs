@@ -227,7 +227,7 @@ public class CharacterScoring
 
         if (judgeElement == otherElement)
         {
-            return 2;
+            return MaxScore;
         }
 
         if (judgeElement % 2 == otherElement % 2)
