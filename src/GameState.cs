@@ -224,7 +224,7 @@ public class GameState
 
             // The bounds are taken after map.Init and before any building is added, so they
             // describe the empty map.
-            Bounds b = map.GetBounds();
+            Bounds mapBounds = map.GetBounds();
 
             // HQ
             IntVector2 kittyHQCoords = new IntVector2(0, 0);
@@ -243,7 +243,7 @@ public class GameState
                 poiOnHorizontal = true;
 
                 // On right
-                placeOfInterestGridCoords.x = (int)b.max.x + 1;
+                placeOfInterestGridCoords.x = (int)mapBounds.max.x + 1;
                 if (UnityEngine.Random.value > 0.5f)
                 {
                     placeOfInterestGridCoords.y = -1;
@@ -257,7 +257,7 @@ public class GameState
             {
                 // Vertical puts it one row past the top bound, in column -1 or column 2, just
                 // outside the HQ columns 0 and 1.
-                placeOfInterestGridCoords.y = (int)b.max.y + 1;
+                placeOfInterestGridCoords.y = (int)mapBounds.max.y + 1;
                 if (UnityEngine.Random.value > 0.5f)
                 {
                     // On left
@@ -453,31 +453,31 @@ public class GameState
                 // above has to leave at least one candidate, or indexing the empty list throws.
                 IntVector2 closestNode = houseConnectionNodes[0];
                 
-                Building b1 = AddBuildingToKittyville(closestNode.x, closestNode.y, new Vector2(1, 1), BuildingType.House, "#house001", false);
+                Building starterHouse = AddBuildingToKittyville(closestNode.x, closestNode.y, new Vector2(1, 1), BuildingType.House, "#house001", false);
 
                 // Points the house at its neighbouring road. The checks run in order, so if more
                 // than one axis differs, the y checks win.
-                IntVector2 diff2 = map.GetClosestAvailableMapNodeToPoint(b1.position, true) - b1.position;
+                IntVector2 roadOffset = map.GetClosestAvailableMapNodeToPoint(starterHouse.position, true) - starterHouse.position;
 
-                if (diff2.x > 0)
+                if (roadOffset.x > 0)
                 {
                     // road is off to the east
-                    b1.facing = MapFacing.NorthEast;
+                    starterHouse.facing = MapFacing.NorthEast;
                 }
-                if (diff2.x < 0)
+                if (roadOffset.x < 0)
                 {
                     // road is off to the west
-                    b1.facing = MapFacing.SouthWest;
+                    starterHouse.facing = MapFacing.SouthWest;
                 }
-                if (diff2.y > 0)
+                if (roadOffset.y > 0)
                 {
                     // road is off to north
-                    b1.facing = MapFacing.NorthWest;
+                    starterHouse.facing = MapFacing.NorthWest;
                 }
-                if (diff2.y < 0)
+                if (roadOffset.y < 0)
                 {
                     // road is off to south
-                    b1.facing = MapFacing.SouthEast;
+                    starterHouse.facing = MapFacing.SouthEast;
                 }
             }
 
@@ -897,14 +897,14 @@ public class GameState
             }
 
             // Any existing interior for the building is replaced, never kept.
-            HouseInterior hi = GetHouseInterior(building.townKey);
-            if (hi != null)
+            HouseInterior houseInterior = GetHouseInterior(building.townKey);
+            if (houseInterior != null)
             {
-                houseInteriors.Remove(hi);
+                houseInteriors.Remove(houseInterior);
             }
 
-            hi = HouseInteriorCreator.CreateInterior(building.townKey, (StereoType)couple.character1.outerTypeNumber, (StereoType)couple.character2.outerTypeNumber);
-            houseInteriors.Add(hi);
+            houseInterior = HouseInteriorCreator.CreateInterior(building.townKey, (StereoType)couple.character1.outerTypeNumber, (StereoType)couple.character2.outerTypeNumber);
+            houseInteriors.Add(houseInterior);
         }
 
         /// <summary>
@@ -1268,8 +1268,8 @@ public class GameState
                         {
                             // For JobInterview events, data has to hold a boxed int job ID, or
                             // this cast throws.
-                            int i_jobId = (int)plannedEvents[j].data;
-                            if(i_jobId == potentialJobs[i].id)
+                            int jobId = (int)plannedEvents[j].data;
+                            if(jobId == potentialJobs[i].id)
                             {
                                 doRemove = false;
                                 break;
