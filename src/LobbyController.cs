@@ -1318,8 +1318,8 @@ public class LobbyController : MonoBehaviour
         updater.MakePartners(couple1.character1, couple1.character2, GameWorld.GameTime.CurrentDateTime,
             ActivityHelper.characterScoring);
 
-        CharacterRelationship relationship12 = couple1.character1.Relationships.GetRelationshipWithCharacter(couple1.character2.GetCharacterID());
-        CharacterRelationship relationship21 = couple1.character2.Relationships.GetRelationshipWithCharacter(couple1.character1.GetCharacterID());
+        CharacterRelationship clientToPartner = couple1.character1.Relationships.GetRelationshipWithCharacter(couple1.character2.GetCharacterID());
+        CharacterRelationship partnerToClient = couple1.character2.Relationships.GetRelationshipWithCharacter(couple1.character1.GetCharacterID());
 
         GameWorld.GameState.couples.Add(couple1);
 
@@ -1357,16 +1357,16 @@ public class LobbyController : MonoBehaviour
         couple1.character1.Personality.goodHabitRevealed = true;
 
         CharacterOpinion opinion = OpinionHelper.UpdateJudgementOpinion(couple1.character1, couple1.character2,
-            relationship12, CharacterInfoCategory.BadHabit, -100f, GameWorld.GameTime.CurrentDateTime);
+            clientToPartner, CharacterInfoCategory.BadHabit, -100f, GameWorld.GameTime.CurrentDateTime);
 
-        CharacterProblem problem1 = couple1.character1.Relationships.problems.AddNewProblem(opinion,
+        CharacterProblem badHabitProblem = couple1.character1.Relationships.problems.AddNewProblem(opinion,
             couple1.character1.Relationships.loveScore, 0, GameWorld.GameTime.CurrentDateTime);
-        problem1.problemStatus = ProblemStatus.SharedWithPlayer;
+        badHabitProblem.problemStatus = ProblemStatus.SharedWithPlayer;
 
         couple1.character2.Personality.guiltyPleasureRevealed[0] = true;
 
         opinion = OpinionHelper.UpdateJudgementOpinion(couple1.character1, couple1.character2,
-            relationship12, CharacterInfoCategory.GuiltyPleasure1, -10f, GameWorld.GameTime.CurrentDateTime);
+            clientToPartner, CharacterInfoCategory.GuiltyPleasure1, -10f, GameWorld.GameTime.CurrentDateTime);
 
         couple1.character2.Personality.badHabitRevealed = true;
         couple1.character2.Personality.goodHabitRevealed = true;
@@ -1384,10 +1384,10 @@ public class LobbyController : MonoBehaviour
         updater.MakeAcquaintances(GameWorld.GameState, couple1.character1, couple2.character2,
             GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 
-        CharacterRelationship relationship11 = couple1.character1.Relationships.GetRelationshipWithCharacter(couple2.character1.GetCharacterID());
+        CharacterRelationship clientToNeighbour = couple1.character1.Relationships.GetRelationshipWithCharacter(couple2.character1.GetCharacterID());
 
         opinion = OpinionHelper.UpdateJudgementOpinion(couple1.character1, couple2.character1,
-            relationship11, CharacterInfoCategory.Hairstyle, -1f, GameWorld.GameTime.CurrentDateTime);
+            clientToNeighbour, CharacterInfoCategory.Hairstyle, -1f, GameWorld.GameTime.CurrentDateTime);
 
         CharacterCouple couple3 = coupleMaker.GetCouple(param1, param2);
         updater.MakePartners(couple3.character1, couple3.character2, GameWorld.GameTime.CurrentDateTime,
@@ -1400,8 +1400,8 @@ public class LobbyController : MonoBehaviour
         updater.MakeFriends(GameWorld.GameState, couple1.character1, couple3.character2,
             GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring); ;
 
-        relationship11 = couple1.character1.Relationships.GetRelationshipWithCharacter(couple3.character2.GetCharacterID());
-        relationship11.successfulScheduledActivities.Add(couple1.character1.Personality.hobbies[2]);
+        clientToNeighbour = couple1.character1.Relationships.GetRelationshipWithCharacter(couple3.character2.GetCharacterID());
+        clientToNeighbour.successfulScheduledActivities.Add(couple1.character1.Personality.hobbies[2]);
 
         // lunches 
 
