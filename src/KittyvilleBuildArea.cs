@@ -408,12 +408,12 @@ public class KittyvilleBuildArea : MonoBehaviour {
             BetterList<IntVector2> occupiedPositions = new BetterList<IntVector2>();
             for (int i = 0; i < allIsoObjects.size; i++)
             {
-                IsoObject obj = allIsoObjects[i];
-                for (int x = 0; x < Mathf.Round(obj.sizeX); x++)
+                IsoObject isoObject = allIsoObjects[i];
+                for (int x = 0; x < Mathf.Round(isoObject.sizeX); x++)
                 {
-                    for (int y = 0; y < Mathf.Round(obj.sizeY); y++)
+                    for (int y = 0; y < Mathf.Round(isoObject.sizeY); y++)
                     {
-                        occupiedPositions.Add(new IntVector2(obj.tilePositionX + x, obj.tilePositionY + y));
+                        occupiedPositions.Add(new IntVector2(isoObject.tilePositionX + x, isoObject.tilePositionY + y));
                     }
                 }
             }
@@ -464,9 +464,9 @@ public class KittyvilleBuildArea : MonoBehaviour {
         } else {
 			for (int i = 0; i < buildingSize.x; i++) {
 	            for (int j = 0; j < buildingSize.y; j++) {
-	                IntVector2 vec = new IntVector2(posX - i, posY - j);
-	                if (potentialBuildLocations.Contains(vec)) {
-	                    possiblePositions.Add(vec);
+	                IntVector2 origin = new IntVector2(posX - i, posY - j);
+	                if (potentialBuildLocations.Contains(origin)) {
+	                    possiblePositions.Add(origin);
 	                }
 	            }
         	}
@@ -534,8 +534,8 @@ public class KittyvilleBuildArea : MonoBehaviour {
         BetterList<IntVector2> possibleLocations = GetPotentialBuildPositions(currentPrefabPair.prefab, posX, posY);
 
         for (int i = 0; i < possibleLocations.size; i++) {
-            IntVector2 vec = possibleLocations[i];
-            if (vec.x == posX) {
+            IntVector2 location = possibleLocations[i];
+            if (location.x == posX) {
                 if (possibleLocations[i].y == posY) {
                     return true;
                 }
@@ -562,28 +562,28 @@ public class KittyvilleBuildArea : MonoBehaviour {
     /// </summary>
     bool CanBuildingBePlacedHere (KittyvilleBuilding building, BetterList<IsoObject> objectsList, int posX, int posY, bool useFootprint = true) {
         if ((GameWorld.GameState.map.IsTileAvailable (new IntVector2 (posX, posY), false) == true) && IsTileUsed (objectsList, posX, posY) == false) {
-            Vector2 s = Vector2.zero;
-            Vector2 f = Vector2.zero;
+            Vector2 size = Vector2.zero;
+            Vector2 footprint = Vector2.zero;
 
             if (debug) {
                 Debug.Log("checking building " + building.name);
                 Debug.Log("checking south west");
             }
 
-            f = (Vector2)building.GetBuildingFootprintFromFacing(MapFacing.SouthWest);
+            footprint = building.GetBuildingFootprintFromFacing(MapFacing.SouthWest);
             if (!useFootprint) {
-                s = (Vector2)building.GetBuildingSizeFromFacing(MapFacing.SouthWest);
+                size = building.GetBuildingSizeFromFacing(MapFacing.SouthWest);
             } else {
-                s = f;
+                size = footprint;
             }
 
             if (debug) {
                 Debug.Log("using footprint: " + useFootprint);
-                Debug.Log("footprint: " + f);
-                Debug.Log("size: " + s);
+                Debug.Log("footprint: " + footprint);
+                Debug.Log("size: " + size);
             }
 
-            if (CanBuildingBePlacedHere (objectsList, posX, posY, (int)s.x, (int)s.y, (int)f.x, (int)f.y)) {
+            if (CanBuildingBePlacedHere (objectsList, posX, posY, (int)size.x, (int)size.y, (int)footprint.x, (int)footprint.y)) {
                 return true;
             }
 
@@ -592,14 +592,14 @@ public class KittyvilleBuildArea : MonoBehaviour {
                     Debug.Log("checking south east");
                 }
 
-                f = (Vector2)building.GetBuildingFootprintFromFacing(MapFacing.SouthEast);
+                footprint = building.GetBuildingFootprintFromFacing(MapFacing.SouthEast);
                 if (!useFootprint) {
-	                s = building.GetBuildingSizeFromFacing(MapFacing.SouthEast);
+	                size = building.GetBuildingSizeFromFacing(MapFacing.SouthEast);
 	            } else {
-	                s = f;
+	                size = footprint;
 	            }
 
-                if (CanBuildingBePlacedHere (objectsList, posX, posY, (int)s.x, (int)s.y, (int)f.x, (int)f.y)) {
+                if (CanBuildingBePlacedHere (objectsList, posX, posY, (int)size.x, (int)size.y, (int)footprint.x, (int)footprint.y)) {
                     return true;
                 }
             }
@@ -609,14 +609,14 @@ public class KittyvilleBuildArea : MonoBehaviour {
                     Debug.Log("checking north west");
                 }
 
-                f = (Vector2)building.GetBuildingFootprintFromFacing(MapFacing.NorthWest);
+                footprint = building.GetBuildingFootprintFromFacing(MapFacing.NorthWest);
                 if (!useFootprint) {
-	                s = building.GetBuildingSizeFromFacing(MapFacing.NorthWest);
+	                size = building.GetBuildingSizeFromFacing(MapFacing.NorthWest);
 	            } else {
-	                s = f;
+	                size = footprint;
 	            }
 
-                if (CanBuildingBePlacedHere (objectsList, posX, posY, (int)s.x, (int)s.y, (int)f.x, (int)f.y)) {
+                if (CanBuildingBePlacedHere (objectsList, posX, posY, (int)size.x, (int)size.y, (int)footprint.x, (int)footprint.y)) {
                     return true;
                 }
             }
@@ -626,14 +626,14 @@ public class KittyvilleBuildArea : MonoBehaviour {
                     Debug.Log("checking north east");
                 }
 
-                f = (Vector2)building.GetBuildingFootprintFromFacing(MapFacing.NorthEast);
+                footprint = building.GetBuildingFootprintFromFacing(MapFacing.NorthEast);
                 if (!useFootprint) {
-	                s = building.GetBuildingSizeFromFacing(MapFacing.NorthEast);
+	                size = building.GetBuildingSizeFromFacing(MapFacing.NorthEast);
 	            } else {
-	                s = f;
+	                size = footprint;
 	            }
 
-                if (CanBuildingBePlacedHere (objectsList, posX, posY, (int)s.x, (int)s.y, (int)f.x, (int)f.y)) {
+                if (CanBuildingBePlacedHere (objectsList, posX, posY, (int)size.x, (int)size.y, (int)footprint.x, (int)footprint.y)) {
                     return true;
                 }
             }
