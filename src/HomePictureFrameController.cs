@@ -48,7 +48,7 @@ public class HomePictureFrameController : MonoBehaviour {
 	public void ActivateSinglePortrait() {
 		SceneToolbox.SetActive(singlePortrait, true);
 		Character partnerCharacter = null;
-		var client1 = true;
+		var clientIsCharacter1 = true;
 		// Takes the client's partner from the last couple that contains the client. If none is
 		// found, partnerCharacter stays null and the partner lookups below throw.
 		for (int i = 0; i < GameWorld.GameState.couples.size; i++) {
@@ -57,15 +57,15 @@ public class HomePictureFrameController : MonoBehaviour {
 			}
 			else if (GameWorld.GameState.couples[i].character2 == GameWorld.GameState.client) {
 				partnerCharacter = GameWorld.GameState.couples[i].character1;
-				client1 = false;
+				clientIsCharacter1 = false;
 			}
 		}
 
 		HomeCouplePictureData pictureData = null;
 		// A saved picture may be stored under either partner's id. The slot order is kept so the
 		// layout stays the same whoever is the client.
-		var hasDataFor1 = GameWorld.GameState.couplePictures.TryGetValue(GameWorld.GameState.client.GetCharacterID(), out pictureData);
-		if (hasDataFor1) {
+		var hasClientPicture = GameWorld.GameState.couplePictures.TryGetValue(GameWorld.GameState.client.GetCharacterID(), out pictureData);
+		if (hasClientPicture) {
 			SetupCharacter(GameWorld.GameState.client, client, pictureData.expression1, pictureData.appearance1, false);
 			SetupCharacter(partnerCharacter, partner, pictureData.expression2, pictureData.appearance2, pictureData.flipped);
 			zoomParent.transform.localScale = new Vector3(pictureData.zoomLevel, pictureData.zoomLevel, 1);
@@ -80,13 +80,13 @@ public class HomePictureFrameController : MonoBehaviour {
 			// 9, a 30% chance to mirror the partner.
 			var zoomLevel = UnityEngine.Random.Range(1.0f, 1.4f);
 			var flipped = false;
-			var flip = UnityEngine.Random.Range(0, 10);
-			if (flip >= 7) {
+			var flipRoll = UnityEngine.Random.Range(0, 10);
+			if (flipRoll >= 7) {
 				flipped = true;
 			}
 			var characterID = 0;
 			CharacterAppearance appearance1, appearance2;
-			if (client1) {
+			if (clientIsCharacter1) {
 				// Appearances are deep-copied so the portrait keeps today's look after later
 				// makeovers.
 				appearance1 = (CharacterAppearance)Cloner.DeepCopy(GameWorld.GameState.client.Appearance);
@@ -101,7 +101,7 @@ public class HomePictureFrameController : MonoBehaviour {
 			var newPictureData = new HomeCouplePictureData("ecstatic player", "ecstatic player", appearance1, appearance2, zoomLevel, flipped);
 			// Saved under the slot-1 character's id, matching the lookups above.
 			GameWorld.GameState.couplePictures.Add(characterID, newPictureData);
-			if (client1) {
+			if (clientIsCharacter1) {
 				SetupCharacter(GameWorld.GameState.client, client, newPictureData.expression1, newPictureData.appearance1, false);
 				SetupCharacter(partnerCharacter, partner, newPictureData.expression2, newPictureData.appearance2, newPictureData.flipped);
 			}
@@ -118,20 +118,20 @@ public class HomePictureFrameController : MonoBehaviour {
 	public void ActivateDualPortrait() {
 		SceneToolbox.SetActive(dualPortrait, true);
 		Character partner = null;
-		var client1 = true;
+		var clientIsCharacter1 = true;
 		for (int i = 0; i < GameWorld.GameState.couples.size; i++) {
 			if (GameWorld.GameState.couples[i].character1 == GameWorld.GameState.client) {
 				partner = GameWorld.GameState.couples[i].character2;
 			}
 			else if (GameWorld.GameState.couples[i].character2 == GameWorld.GameState.client) {
 				partner = GameWorld.GameState.couples[i].character1;
-				client1 = false;
+				clientIsCharacter1 = false;
 			}
 		}
 
 		HomeCouplePictureData pictureData = null;
-		var hasDataFor1 = GameWorld.GameState.couplePictures.TryGetValue(GameWorld.GameState.client.GetCharacterID(), out pictureData);
-		if (hasDataFor1) {
+		var hasClientPicture = GameWorld.GameState.couplePictures.TryGetValue(GameWorld.GameState.client.GetCharacterID(), out pictureData);
+		if (hasClientPicture) {
 			SetupCharacter(GameWorld.GameState.client, client2, pictureData.expression1, pictureData.appearance1, false);
 			SetupCharacter(partner, partner2, pictureData.expression2, pictureData.appearance2, false);
 			clientZoom.transform.localScale = new Vector3(pictureData.zoomLevel, pictureData.zoomLevel, 1);
@@ -147,7 +147,7 @@ public class HomePictureFrameController : MonoBehaviour {
 			var zoomLevel = UnityEngine.Random.Range(1.0f, 1.4f);
 			CharacterAppearance appearance1, appearance2;
 			var characterID = 0;
-			if (client1) {
+			if (clientIsCharacter1) {
 				appearance1 = (CharacterAppearance)Cloner.DeepCopy(GameWorld.GameState.client.Appearance);
 				appearance2 = (CharacterAppearance)Cloner.DeepCopy(partner.Appearance);
 				characterID = GameWorld.GameState.client.GetCharacterID();
@@ -161,7 +161,7 @@ public class HomePictureFrameController : MonoBehaviour {
 			// single portrait.
 			var newPictureData = new HomeCouplePictureData("ecstatic player", "ecstatic player", appearance1, appearance2, zoomLevel, false);
 			GameWorld.GameState.couplePictures.Add(characterID, newPictureData);
-			if (client1) {
+			if (clientIsCharacter1) {
 				SetupCharacter(GameWorld.GameState.client, client2, newPictureData.expression1, newPictureData.appearance1, false);
 				SetupCharacter(partner, partner2, newPictureData.expression2, newPictureData.appearance2, false);
 			}
@@ -204,12 +204,12 @@ public class HomePictureFrameController : MonoBehaviour {
 	/// current one and removes the temporary entry.
 	/// </summary>
 	public void SetupCharacter(Character character, GameObject UICharacter, string expression, CharacterAppearance appearance, bool flip) {
-		string temp = character.Appearances.CurrentName;
+		string previousAppearanceName = character.Appearances.CurrentName;
 		character.Appearances.AddAppearance("picture", appearance);
 		character.Appearances.SetCurrentAppearance("picture");
 		UICharacter.GetComponent<UICharacterVisuals>().character = character;
 		UICharacter.GetComponent<UICharacterVisuals>().GenerateCharacter();
-		character.Appearances.SetCurrentAppearance(temp);
+		character.Appearances.SetCurrentAppearance(previousAppearanceName);
 		character.Appearances.RemoveAppearance("picture");
 		UICharacter.GetComponent<CharacterAnimator>().ChangeExpression(expression);
 		if (flip) {
