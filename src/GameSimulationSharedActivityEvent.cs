@@ -408,8 +408,8 @@ public class GameSimulationSharedActivityEvent : GameSimulationActivityBaseEvent
             {
                 // Schedules the guilt 10 to 29 minutes later, since the integer Random.Range
                 // excludes its maximum.
-                float randomRange = (int)(UnityEngine.Random.Range(10, 30) * GameTime.SECONDS_PER_MINUTE);
-                DateTime newDateTime = dateTime.AddSeconds(randomRange);
+                float guiltDelaySeconds = (int)(UnityEngine.Random.Range(10, 30) * GameTime.SECONDS_PER_MINUTE);
+                DateTime newDateTime = dateTime.AddSeconds(guiltDelaySeconds);
                 GameSimulationAffairGuiltEvent newAffairGuiltEvent = new GameSimulationAffairGuiltEvent(newDateTime, guiltyCharacter.GetCharacterID(), guiltyAfterTimeWithPartner);
                 gameState.gameSimulation.AddSimulationEvent(newAffairGuiltEvent);
                 guiltyCharacter.State.numberOfGuiltyAffairUpdatesToday++;
