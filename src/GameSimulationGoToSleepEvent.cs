@@ -16,17 +16,17 @@ public class GameSimulationGoToSleepEvent : GameSimulationEventBase
     /// </summary>
     public override void ProcessEvent(GameState gameState)
     {
-        Character characterByID = gameState.GetCharacterByID(this.sleepingCharacterID);
-        if (characterByID != null && gameState.DoesCharacterLiveInTown(this.sleepingCharacterID))
+        Character character = gameState.GetCharacterByID(this.sleepingCharacterID);
+        if (character != null && gameState.DoesCharacterLiveInTown(this.sleepingCharacterID))
         {
             // The sleep status is always posted with a neutral score of zero.
             int score = 0;
             SocialMediaPostingCriteria socialMediaPostingCriteria = new SocialMediaPostingCriteria();
             socialMediaPostingCriteria.Add("before");
-            GameTools.socialMediaPosting.PostSleepStatus(characterByID, this.dateTime, socialMediaPostingCriteria, score);
+            GameTools.socialMediaPosting.PostSleepStatus(character, this.dateTime, socialMediaPostingCriteria, score);
             // Recording the post time lets later logic tell that this bedtime was already
             // announced.
-            characterByID.State.timelineTracking.lastSleepPostTime = this.dateTime;
+            character.State.timelineTracking.lastSleepPostTime = this.dateTime;
         }
     }
 }
