@@ -16,23 +16,23 @@ public class GameSimulationInteractionActivityEvent : GameSimulationSoloActivity
         this.activityResults.character2.character = gameState.GetCharacterByID(this.otherCharacterID);
         if (this.activityResults.character1.character != null && this.activityResults.character2.character != null)
         {
-            bool flag = gameState.DoesCharacterLiveInTown(this.characterID);
-            bool flag2 = gameState.DoesCharacterLiveInTown(this.otherCharacterID);
-            if (flag && flag2)
+            bool character1LivesInTown = gameState.DoesCharacterLiveInTown(this.characterID);
+            bool character2LivesInTown = gameState.DoesCharacterLiveInTown(this.otherCharacterID);
+            if (character1LivesInTown && character2LivesInTown)
             {
                 // Partner status is captured before any scoring so that later steps use the
                 // relationship as it stood at the start of the hour.
-                bool flag3 = this.activityResults.character1.character.Relationships.partnerID == this.activityResults.character2.character.GetCharacterID();
+                bool arePartners = this.activityResults.character1.character.Relationships.partnerID == this.activityResults.character2.character.GetCharacterID();
                 this.activityResults.character1.activity = this.activityResults.character1.character.schedule.Today.GetScheduleActivityForHour(this.dateTime.Hour);
                 this.activityResults.character2.activity = this.activityResults.character2.character.schedule.Today.GetScheduleActivityForHour(this.dateTime.Hour);
                 // Love scores taken before the interaction are the baselines that
                 // HandleLoveScoreUpdate compares against at the end.
-                int loveScore = this.activityResults.character1.character.Relationships.loveScore;
-                int loveScore2 = this.activityResults.character2.character.Relationships.loveScore;
+                int character1LoveScore = this.activityResults.character1.character.Relationships.loveScore;
+                int character2LoveScore = this.activityResults.character2.character.Relationships.loveScore;
                 this.DoInteraction(gameState, this.activityResults.character1, this.activityResults.character2);
                 // Between non-partners at relationship level 0, only character1 judges; this
                 // overrides whatever the caller set in bothCharactersShouldJudge.
-                if (!flag3 && this.activityResults.character1.character.Relationships.GetRelationshipWithCharacter(this.activityResults.character2.character.GetCharacterID()).level == 0)
+                if (!arePartners && this.activityResults.character1.character.Relationships.GetRelationshipWithCharacter(this.activityResults.character2.character.GetCharacterID()).level == 0)
                 {
                     this.bothCharactersShouldJudge = false;
                 }
@@ -42,18 +42,18 @@ public class GameSimulationInteractionActivityEvent : GameSimulationSoloActivity
                 }
                 this.HandleSoloActivity(this.activityResults.character1);
                 this.HandleSoloActivity(this.activityResults.character2);
-                if (!flag3)
+                if (!arePartners)
                 {
                     this.LookToMakeFriends(gameState, this.activityResults.character1.character, this.activityResults.character2.character);
                 }
                 // Stays 0 unless the pair are partners after the interaction, so threshold checks
                 // for non-partners get a zero love score.
-                int num = 0;
-                int num2 = 0;
+                int character1PartnerLoveScore = 0;
+                int character2PartnerLoveScore = 0;
                 if (this.activityResults.character1.character.Relationships.partnerID == this.activityResults.character2.character.GetCharacterID())
                 {
-                    num = this.activityResults.character1.character.Relationships.loveScore;
-                    num2 = this.activityResults.character2.character.Relationships.loveScore;
+                    character1PartnerLoveScore = this.activityResults.character1.character.Relationships.loveScore;
+                    character2PartnerLoveScore = this.activityResults.character2.character.Relationships.loveScore;
                 }
                 this.HandlePostInteraction(this.activityResults.character1, this.activityResults.character2, true);
                 this.HandlePostInteraction(this.activityResults.character2, this.activityResults.character1, true);
@@ -65,16 +65,16 @@ public class GameSimulationInteractionActivityEvent : GameSimulationSoloActivity
                 {
                     GameSimulationScoring.SoloActivityUpdate(this.activityResults.character2.character, this.activityResults.character2.activity, this.dateTime);
                 }
-                base.CheckRelationshipThresholds(gameState, this.activityResults.character1.character, num);
-                base.CheckRelationshipThresholds(gameState, this.activityResults.character2.character, num2);
+                base.CheckRelationshipThresholds(gameState, this.activityResults.character1.character, character1PartnerLoveScore);
+                base.CheckRelationshipThresholds(gameState, this.activityResults.character2.character, character2PartnerLoveScore);
                 // The affair check runs only for non-partners who are at level 1 after the
                 // friendship and threshold updates above.
-                if (!flag3 && this.activityResults.character1.character.Relationships.GetRelationshipWithCharacter(this.activityResults.character2.character.GetCharacterID()).level == 1)
+                if (!arePartners && this.activityResults.character1.character.Relationships.GetRelationshipWithCharacter(this.activityResults.character2.character.GetCharacterID()).level == 1)
                 {
                     this.CheckForNewAffair(this.activityResults.character1.character, this.activityResults.character2.character, gameState);
                 }
-                this.HandleLoveScoreUpdate(gameState, this.activityResults.character1, loveScore);
-                this.HandleLoveScoreUpdate(gameState, this.activityResults.character2, loveScore2);
+                this.HandleLoveScoreUpdate(gameState, this.activityResults.character1, character1LoveScore);
+                this.HandleLoveScoreUpdate(gameState, this.activityResults.character2, character2LoveScore);
                 this.DoRegularSocialTimelineUpdate(gameState, this.activityResults.character1, null, false);
                 this.DoRegularSocialTimelineUpdate(gameState, this.activityResults.character2, null, false);
                 // Once the partner has judged, character2's last appearance change is cleared so
@@ -85,14 +85,14 @@ public class GameSimulationInteractionActivityEvent : GameSimulationSoloActivity
                 }
                 SimulationDebug.WriteInteractionResultsForHour(this.activityResults, this.dateTime.Hour);
             }
-            else if (flag || flag2)
+            else if (character1LivesInTown || character2LivesInTown)
             {
                 // Exactly one of the two lives in town here; the solo event is built and run at
                 // once for that character.
-                GameSimulationEventBase gameSimulationEventBase = new GameSimulationSoloActivityEvent();
-                (gameSimulationEventBase as GameSimulationSoloActivityEvent).characterID = ((!flag) ? this.activityResults.character2.character.GetCharacterID() : this.activityResults.character1.character.GetCharacterID());
-                gameSimulationEventBase.dateTime = this.dateTime;
-                gameSimulationEventBase.ProcessEvent(gameState);
+                GameSimulationEventBase soloEvent = new GameSimulationSoloActivityEvent();
+                (soloEvent as GameSimulationSoloActivityEvent).characterID = (!character1LivesInTown ? this.activityResults.character2.character.GetCharacterID() : this.activityResults.character1.character.GetCharacterID());
+                soloEvent.dateTime = this.dateTime;
+                soloEvent.ProcessEvent(gameState);
             }
         }
     }
