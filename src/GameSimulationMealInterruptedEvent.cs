@@ -16,13 +16,13 @@ public class GameSimulationMealInterruptedEvent : GameSimulationEventBase
 
     public override void ProcessEvent(GameState gameState)
     {
-        Character characterByID = gameState.GetCharacterByID(this.characterID);
-        if (characterByID != null && gameState.DoesCharacterLiveInTown(this.characterID))
+        Character character = gameState.GetCharacterByID(this.characterID);
+        if (character != null && gameState.DoesCharacterLiveInTown(this.characterID))
         {
-            OpinionHelper.UpdateMissedMealsOpinion(characterByID, this.score, this.dateTime);
+            OpinionHelper.UpdateMissedMealsOpinion(character, this.score, this.dateTime);
             SocialMediaPostingCriteria socialMediaPostingCriteria = new SocialMediaPostingCriteria();
             socialMediaPostingCriteria.Add("skipped_meals");
-            GameTools.socialMediaPosting.PostSkippedMealStatus(characterByID, this.dateTime, socialMediaPostingCriteria, this.score);
+            GameTools.socialMediaPosting.PostSkippedMealStatus(character, this.dateTime, socialMediaPostingCriteria, this.score);
         }
     }
 }
