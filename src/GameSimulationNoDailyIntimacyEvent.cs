@@ -12,25 +12,25 @@ public class GameSimulationNoDailyIntimacyEvent : GameSimulationEventBase
 
     public override void ProcessEvent(GameState gameState)
     {
-        Character characterByID = gameState.GetCharacterByID(this.concernedCharacterID);
-        if (characterByID != null && gameState.DoesCharacterLiveInTown(this.concernedCharacterID))
+        Character character = gameState.GetCharacterByID(this.concernedCharacterID);
+        if (character != null && gameState.DoesCharacterLiveInTown(this.concernedCharacterID))
         {
             // Without a partner nothing is scored or posted.
-            Character characterByID2 = GameWorld.GameState.GetCharacterByID(characterByID.Relationships.partnerID);
-            if (characterByID2 != null)
+            Character partner = GameWorld.GameState.GetCharacterByID(character.Relationships.partnerID);
+            if (partner != null)
             {
-                GameSimulationScoring.IntimacySkippedUpdate(characterByID, characterByID2, this.dateTime);
-                PartnerRelationship partnerRelationship = characterByID.Relationships.PartnerRelationship;
+                GameSimulationScoring.IntimacySkippedUpdate(character, partner, this.dateTime);
+                PartnerRelationship partnerRelationship = character.Relationships.PartnerRelationship;
                 // The problem update and post run only if a domestic Intimacy opinion already
                 // exists; the skip itself is scored either way.
                 CharacterOpinion characterOpinion = partnerRelationship.opinions.Find("domestic", OpinionType.Intimacy);
                 if (characterOpinion != null)
                 {
-                    GameSimulationScoring.IntimacyProblemUpdate(characterByID, characterByID2, this.dateTime);
-                    string detailedRelationshipStr = CharacterRelationshipHelper.GetRelationshipDescriptionForLevel(partnerRelationship.relationshipType, partnerRelationship.level, characterByID.speechVoice, (Gender)characterByID2.genderNumber);
+                    GameSimulationScoring.IntimacyProblemUpdate(character, partner, this.dateTime);
+                    string detailedRelationshipStr = CharacterRelationshipHelper.GetRelationshipDescriptionForLevel(partnerRelationship.relationshipType, partnerRelationship.level, character.speechVoice, (Gender)partner.genderNumber);
                     SocialMediaPostingCriteria socialMediaPostingCriteria = new SocialMediaPostingCriteria();
                     socialMediaPostingCriteria.Add("no-intimacy");
-                    int num = GameTools.socialMediaPosting.PostIntimacyStatus(characterByID, this.dateTime, socialMediaPostingCriteria, -1, delegate(string text)
+                    int postIndex = GameTools.socialMediaPosting.PostIntimacyStatus(character, this.dateTime, socialMediaPostingCriteria, -1, delegate(string text)
                     {
                         // With no relationship description, the placeholder falls back to the
                         // plain tag, so the token never reaches the post.
@@ -46,9 +46,9 @@ public class GameSimulationNoDailyIntimacyEvent : GameSimulationEventBase
                     });
                     // The partner is tagged only when the post succeeded, meaning the index is not
                     // -1.
-                    if (num > -1)
+                    if (postIndex > -1)
                     {
-                        GameTools.socialMediaPosting.TagCharacterInPost(characterByID2, this.dateTime, num);
+                        GameTools.socialMediaPosting.TagCharacterInPost(partner, this.dateTime, postIndex);
                     }
                 }
             }
