@@ -60,141 +60,141 @@ public class GameSimulationPostJobAdEvent : GameSimulationActivityBaseEvent
         // Each pass removes one candidate, so the loop ends after at most one try per building.
         while (GameSimulationPostJobAdEvent.potentialLocations.Count > 0)
         {
-            string text = GameSimulationPostJobAdEvent.potentialLocations[UnityEngine.Random.Range(0, GameSimulationPostJobAdEvent.potentialLocations.size)];
-            GameSimulationPostJobAdEvent.potentialLocations.Remove(text);
-            string text2 = text;
-            Building building = GameWorld.GameState.map.GetBuilding(text);
+            string townKey = GameSimulationPostJobAdEvent.potentialLocations[UnityEngine.Random.Range(0, GameSimulationPostJobAdEvent.potentialLocations.size)];
+            GameSimulationPostJobAdEvent.potentialLocations.Remove(townKey);
+            string locationSpreadsheetKey = townKey;
+            Building building = GameWorld.GameState.map.GetBuilding(townKey);
             if (building != null)
             {
-                text2 = building.spreadsheetKey;
+                locationSpreadsheetKey = building.spreadsheetKey;
             }
-            string text3 = text2;
-            int num = 0;
+            string offeredLocationKey = locationSpreadsheetKey;
+            int randomPlaceChance = 0;
             // As candidates run out, the chance of swapping in a random place from the table
             // rises: 50% with 2 or fewer left, 15% with 3-4 left, and none above that.
             if (GameSimulationPostJobAdEvent.potentialLocations.Count <= 2)
             {
-                num = 50;
+                randomPlaceChance = 50;
             }
             else if (GameSimulationPostJobAdEvent.potentialLocations.Count <= 4)
             {
-                num = 15;
+                randomPlaceChance = 15;
             }
-            if (ToolBox.ProbabilityCheck(num, 100))
+            if (ToolBox.ProbabilityCheck(randomPlaceChance, 100))
             {
                 SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("places");
                 // Row 0 is skipped as the table header. The retry loop rejects reserved keys and
                 // remaining candidates; if every row is rejected, it never ends.
-                text3 = table.arrayData[UnityEngine.Random.Range(1, table.arrayData.Length)][0];
-                while (text3 == LocationHelper.kittyTowers || text3 == LocationHelper.outOfTownLocationKey || GameSimulationPostJobAdEvent.potentialLocations.Contains(text3))
+                offeredLocationKey = table.arrayData[UnityEngine.Random.Range(1, table.arrayData.Length)][0];
+                while (offeredLocationKey == LocationHelper.kittyTowers || offeredLocationKey == LocationHelper.outOfTownLocationKey || GameSimulationPostJobAdEvent.potentialLocations.Contains(offeredLocationKey))
                 {
-                    text3 = table.arrayData[UnityEngine.Random.Range(1, table.arrayData.Length)][0];
+                    offeredLocationKey = table.arrayData[UnityEngine.Random.Range(1, table.arrayData.Length)][0];
                 }
                 // Clearing building marks the job as not tied to a specific town building.
                 building = null;
             }
-            BetterList<string> potentialOccupationsAtLocation = InterestOccupationHelper.GetPotentialOccupationsAtLocation(text3);
+            BetterList<string> potentialOccupationsAtLocation = InterestOccupationHelper.GetPotentialOccupationsAtLocation(offeredLocationKey);
             for (int j = 0; j < GameSimulationPostJobAdEvent.characterSuccessLevelArray.Length; j++)
             {
                 GameSimulationPostJobAdEvent.characterSuccessLevelArray[j] = 0;
             }
-            bool flag = false;
-            bool flag2 = false;
+            bool hasMale = false;
+            bool hasFemale = false;
             for (int k = 0; k < GameWorld.GameState.couples.size; k++)
             {
                 CharacterCouple characterCouple = GameWorld.GameState.couples[k];
                 // Assumes successLevel is 1-4; any other value would index outside the array.
                 GameSimulationPostJobAdEvent.characterSuccessLevelArray[characterCouple.character1.Occupation.successLevel - 1]++;
                 GameSimulationPostJobAdEvent.characterSuccessLevelArray[characterCouple.character2.Occupation.successLevel - 1]++;
-                flag |= (characterCouple.character1.genderNumber == 0);
-                flag |= (characterCouple.character2.genderNumber == 0);
-                flag2 |= (characterCouple.character1.genderNumber == 1);
-                flag2 |= (characterCouple.character2.genderNumber == 1);
+                hasMale |= (characterCouple.character1.genderNumber == 0);
+                hasMale |= (characterCouple.character2.genderNumber == 0);
+                hasFemale |= (characterCouple.character1.genderNumber == 1);
+                hasFemale |= (characterCouple.character2.genderNumber == 1);
             }
             // Upper success cap set by unlocked house tiers; each locked tier also clears its
             // level and those above.
-            int num2 = 4;
+            int successLevelCap = 4;
             Progression progression = GameWorld.GameState.player.progression;
             if (!progression.IsUnlocked("house tier 2"))
             {
                 GameSimulationPostJobAdEvent.characterSuccessLevelArray[1] = 0;
                 GameSimulationPostJobAdEvent.characterSuccessLevelArray[2] = 0;
                 GameSimulationPostJobAdEvent.characterSuccessLevelArray[3] = 0;
-                num2 = 1;
+                successLevelCap = 1;
             }
             else if (!progression.IsUnlocked("house tier 3"))
             {
                 GameSimulationPostJobAdEvent.characterSuccessLevelArray[2] = 0;
                 GameSimulationPostJobAdEvent.characterSuccessLevelArray[3] = 0;
-                num2 = 2;
+                successLevelCap = 2;
             }
             else if (!progression.IsUnlocked("house tier 4"))
             {
                 GameSimulationPostJobAdEvent.characterSuccessLevelArray[3] = 0;
-                num2 = 3;
+                successLevelCap = 3;
             }
-            bool flag3 = false;
-            int num3 = 2147483647;
-            int num4 = -2147483648;
+            bool foundLowestLevel = false;
+            int minSuccessLevel = int.MaxValue;
+            int maxSuccessLevel = int.MinValue;
             // Minimum level: the lowest populated level if it holds more than half of the count
             // above it, otherwise one level higher. Maximum level: one above the highest populated
-            // level, capped by num2. Example: counts [3,4,0,0] give 3 > 4/2, so min 1, and max
+            // level, capped by successLevelCap. Example: counts [3,4,0,0] give 3 > 4/2, so min 1, and max
             // min(2+1, cap).
             for (int k = 0; k < GameSimulationPostJobAdEvent.characterSuccessLevelArray.Length; k++)
             {
                 if (GameSimulationPostJobAdEvent.characterSuccessLevelArray[k] > 0)
                 {
-                    if (!flag3)
+                    if (!foundLowestLevel)
                     {
-                        int num5 = 0;
+                        int countAbove = 0;
                         for (int l = k + 1; l < GameSimulationPostJobAdEvent.characterSuccessLevelArray.Length; l++)
                         {
-                            num5 += GameSimulationPostJobAdEvent.characterSuccessLevelArray[l];
+                            countAbove += GameSimulationPostJobAdEvent.characterSuccessLevelArray[l];
                         }
-                        if (GameSimulationPostJobAdEvent.characterSuccessLevelArray[k] > num5 / 2)
+                        if (GameSimulationPostJobAdEvent.characterSuccessLevelArray[k] > countAbove / 2)
                         {
-                            num3 = k + 1;
+                            minSuccessLevel = k + 1;
                         }
                         else
                         {
-                            num3 = k + 2;
+                            minSuccessLevel = k + 2;
                         }
-                        flag3 = true;
+                        foundLowestLevel = true;
                     }
-                    num4 = k + 1;
+                    maxSuccessLevel = k + 1;
                 }
             }
-            num4 = Mathf.Min(num4 + 1, num2);
-            SpreadsheetTable table2 = SpreadsheetDatabase.Instance.GetTable("occupations");
-            int columnIndexByName = table2.GetColumnIndexByName("Rarity");
-            int columnIndexByName2 = table2.GetColumnIndexByName("Success");
-            int columnIndexByName3 = table2.GetColumnIndexByName("Male");
-            int columnIndexByName4 = table2.GetColumnIndexByName("Female");
-            int columnIndexByName5 = table2.GetColumnIndexByName("Location");
-            int columnIndexByName6 = table2.GetColumnIndexByName("Primary Location");
+            maxSuccessLevel = Mathf.Min(maxSuccessLevel + 1, successLevelCap);
+            SpreadsheetTable occupationsTable = SpreadsheetDatabase.Instance.GetTable("occupations");
+            int rarityColumn = occupationsTable.GetColumnIndexByName("Rarity");
+            int successColumn = occupationsTable.GetColumnIndexByName("Success");
+            int maleColumn = occupationsTable.GetColumnIndexByName("Male");
+            int femaleColumn = occupationsTable.GetColumnIndexByName("Female");
+            int locationColumn = occupationsTable.GetColumnIndexByName("Location");
+            int primaryLocationColumn = occupationsTable.GetColumnIndexByName("Primary Location");
             for (int j = 0; j < potentialOccupationsAtLocation.size; j++)
             {
-                SpreadsheetTableRow rowByKey = table2.GetRowByKey(potentialOccupationsAtLocation[j]);
-                int num6 = int.Parse(rowByKey.GetValueFromColumnIndex(columnIndexByName));
-                int num7 = int.Parse(rowByKey.GetValueFromColumnIndex(columnIndexByName2));
+                SpreadsheetTableRow rowByKey = occupationsTable.GetRowByKey(potentialOccupationsAtLocation[j]);
+                int rarity = int.Parse(rowByKey.GetValueFromColumnIndex(rarityColumn));
+                int occupationSuccessLevel = int.Parse(rowByKey.GetValueFromColumnIndex(successColumn));
                 // Columns 15 and 16 are read by fixed index rather than through the Male/Female
                 // indices looked up above.
-                int num8 = int.Parse(rowByKey.GetValueFromColumnIndex(15));
-                int num9 = int.Parse(rowByKey.GetValueFromColumnIndex(16));
+                int maleAllowed = int.Parse(rowByKey.GetValueFromColumnIndex(15));
+                int femaleAllowed = int.Parse(rowByKey.GetValueFromColumnIndex(16));
                 // A gender-restricted occupation is kept only if some couple member has the gender
                 // it allows.
-                if (num8 != 0 || flag2)
+                if (maleAllowed != 0 || hasFemale)
                 {
-                    if (num9 != 0 || flag)
+                    if (femaleAllowed != 0 || hasMale)
                     {
-                        if (num7 >= num3 && num7 <= num4)
+                        if (occupationSuccessLevel >= minSuccessLevel && occupationSuccessLevel <= maxSuccessLevel)
                         {
                             if (building != null)
                             {
                                 string[] rowArrayData = rowByKey.GetRowArrayData();
                                 // For specific buildings, occupations with a primary location are
                                 // dropped unless one of their locations exists in the world.
-                                if (rowArrayData.Length > columnIndexByName6 && !string.IsNullOrEmpty(rowArrayData[columnIndexByName6]) && !LocationHelper.DoesAnyLocationInStringExistInGameWorld(rowByKey.GetValueFromColumnIndex(columnIndexByName5)))
+                                if (rowArrayData.Length > primaryLocationColumn && !string.IsNullOrEmpty(rowArrayData[primaryLocationColumn]) && !LocationHelper.DoesAnyLocationInStringExistInGameWorld(rowByKey.GetValueFromColumnIndex(locationColumn)))
                                 {
                                     continue;
                                 }
@@ -202,7 +202,7 @@ public class GameSimulationPostJobAdEvent : GameSimulationActivityBaseEvent
                             GameSimulationPostJobAdEvent.potentialOccupations.Add(potentialOccupationsAtLocation[j]);
                             // Level-4 occupations are added twice, doubling their chance of being
                             // picked.
-                            if (num7 == 4)
+                            if (occupationSuccessLevel == 4)
                             {
                                 GameSimulationPostJobAdEvent.potentialOccupations.Add(potentialOccupationsAtLocation[j]);
                             }
@@ -212,26 +212,26 @@ public class GameSimulationPostJobAdEvent : GameSimulationActivityBaseEvent
             }
             if (GameSimulationPostJobAdEvent.potentialOccupations.size == 0)
             {
-                Debug.LogWarning("No potential occupations at " + text2);
+                Debug.LogWarning("No potential occupations at " + locationSpreadsheetKey);
             }
             else
             {
                 int index = UnityEngine.Random.Range(0, GameSimulationPostJobAdEvent.potentialOccupations.size);
-                string text4 = GameSimulationPostJobAdEvent.potentialOccupations[index];
+                string occupationKey = GameSimulationPostJobAdEvent.potentialOccupations[index];
                 this.job = new Job();
                 this.job.id = GameWorld.GameState.GenerateID();
-                this.job.canMalesApply = (int.Parse(table2.GetValue(text4, "Male")) != 0);
-                this.job.canFemalesApply = (int.Parse(table2.GetValue(text4, "Female")) != 0);
+                this.job.canMalesApply = (int.Parse(occupationsTable.GetValue(occupationKey, "Male")) != 0);
+                this.job.canFemalesApply = (int.Parse(occupationsTable.GetValue(occupationKey, "Female")) != 0);
                 this.job.createdDate = this.dateTime;
                 this.job.activeTimeInDays = 3f;
-                this.job.occupationKey = text4;
-                string value = table2.GetValue(text4, "Shifts");
-                string[] array = value.Split(new char[]{','});
-                int num10 = UnityEngine.Random.Range(0, array.Length);
-                this.job.shift = array[num10];
+                this.job.occupationKey = occupationKey;
+                string shifts = occupationsTable.GetValue(occupationKey, "Shifts");
+                string[] shiftOptions = shifts.Split(new char[]{','});
+                int shiftIndex = UnityEngine.Random.Range(0, shiftOptions.Length);
+                this.job.shift = shiftOptions[shiftIndex];
                 if (building != null)
                 {
-                    this.job.locationTownKey = text;
+                    this.job.locationTownKey = townKey;
                     this.job.locationSpreadsheetKey = building.spreadsheetKey;
                     this.job.isSpecificLocation = true;
                 }
