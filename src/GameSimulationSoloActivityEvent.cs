@@ -36,14 +36,14 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
     }
 
     /// <summary>
-    /// Fills currentActivityTracking with a location score and an activity score. The flag decides
+    /// Fills currentActivityTracking with a location score and an activity score. scoreLocation decides
     /// whether the location is scored at all.
     /// </summary>
     protected void HandleSoloActivity(GameSimulationActivityBaseEvent.ActivityCharacterInfo eventCharacter)
     {
         if (eventCharacter.character.schedule.Today.IsLastHourOfCurrentActivity(this.dateTime.Hour))
         {
-            bool flag = true;
+            bool scoreLocation = true;
             ScheduleActivityType scheduleType = eventCharacter.activity.scheduleType;
             if (scheduleType == ScheduleActivityType.Eating)
             {
@@ -62,10 +62,10 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
             // Home locations are not scored by default. The exception is free time with no
             // cancelled plan behind it, when the town house opinion is missing or more than 48
             // hours old.
-            bool flag2 = eventCharacter.activity.IsLocationAtHome();
-            if (flag2)
+            bool isAtHome = eventCharacter.activity.IsLocationAtHome();
+            if (isAtHome)
             {
-                flag = false;
+                scoreLocation = false;
                 if (eventCharacter.activity.scheduleType == ScheduleActivityType.FreeTime)
                 {
                     int activityStartTime = eventCharacter.character.schedule.Today.GetActivityStartTime(eventCharacter.activity);
@@ -75,16 +75,16 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
                         CharacterOpinion characterOpinion = eventCharacter.character.Relationships.personalOpinions.Find("town", OpinionType.House);
                         if (characterOpinion == null || (GameWorld.GameTime.CurrentDateTime - characterOpinion.lastUpdated).TotalHours > 48.0)
                         {
-                            flag = true;
+                            scoreLocation = true;
                         }
                     }
                 }
             }
             else if (eventCharacter.character.State.locationsScoredToday.Contains(eventCharacter.activity.location) == true)
             {
-                flag = false;
+                scoreLocation = false;
             }
-            if (flag)
+            if (scoreLocation)
             {
                 eventCharacter.character.State.currentActivityTracking.locationScore = LocationHelper.ScoreLocationForCharacter(eventCharacter.character, eventCharacter.activity.location);
             }
@@ -96,7 +96,7 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
             // Solo free time at home with no judgement is counted. From the third such activity in
             // a day the activity score is forced to -1. For example, counts 1 and 2 keep their
             // score and count 3 gets -1.
-            if (eventCharacter.activity.scheduleType == ScheduleActivityType.FreeTime && flag2 && (eventCharacter.interaction == null || !eventCharacter.interaction.HasAnyJudgement()))
+            if (eventCharacter.activity.scheduleType == ScheduleActivityType.FreeTime && isAtHome && (eventCharacter.interaction == null || !eventCharacter.interaction.HasAnyJudgement()))
             {
                 eventCharacter.character.State.numberOfSoloFreeTimeActivitiesToday++;
                 if (eventCharacter.character.State.numberOfSoloFreeTimeActivitiesToday > 2)
@@ -114,12 +114,12 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
     /// </summary>
     private bool DoTimelineUpdate(GameState gameState)
     {
-        int num = -1;
+        int postIndex = -1;
         if (this.characterInfo.character != null)
         {
             if (this.characterInfo.activity.scheduleType == ScheduleActivityType.Chores)
             {
-                num = this.MakeChoresPost(this.characterInfo);
+                postIndex = this.MakeChoresPost(this.characterInfo);
             }
             else if (this.characterInfo.activity.scheduleType == ScheduleActivityType.Worrying)
             {
@@ -166,14 +166,14 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
                     {
                         statusKey = cancelledScheduleActivityForHour.activityKey;
                         associatedKey = cancelledScheduleActivityForHour.associatedKey;
-                        int num2 = ActivityHelper.ScoreActivity(this.characterInfo.character, cancelledScheduleActivityForHour);
-                        if (num2 == 0)
+                        int cancelledActivityScore = ActivityHelper.ScoreActivity(this.characterInfo.character, cancelledScheduleActivityForHour);
+                        if (cancelledActivityScore == 0)
                         {
                             socialMediaPostingCriteria.Add("no_activity");
                         }
                     }
                     // Worrying posts always pass a fixed score of -2.
-                    num = GameTools.socialMediaPosting.PostWorryingStatus(this.characterInfo.character, this.dateTime, socialMediaPostingCriteria, -2, statusKey, associatedKey);
+                    postIndex = GameTools.socialMediaPosting.PostWorryingStatus(this.characterInfo.character, this.dateTime, socialMediaPostingCriteria, -2, statusKey, associatedKey);
                     this.characterInfo.character.Relationships.problems.numberOfTimesWorriedToday++;
                 }
             }
@@ -182,7 +182,7 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
                 base.DoRegularSocialTimelineUpdate(gameState, this.characterInfo, null, false);
             }
         }
-        return num > -1;
+        return postIndex > -1;
     }
     
     /// <summary>
@@ -194,21 +194,21 @@ public class GameSimulationSoloActivityEvent : GameSimulationActivityBaseEvent
     {
         SocialMediaPostingCriteria socialMediaPostingCriteria = new SocialMediaPostingCriteria();
         socialMediaPostingCriteria.Add((!eventCharacter.character.Personality.pControl) ? "carefree" : "controlling");
-        int result = GameTools.socialMediaPosting.PostChoresStatus(eventCharacter.character, this.dateTime, socialMediaPostingCriteria, eventCharacter.character.State.currentActivityTracking.activityScore, eventCharacter.activity.associatedKey);
+        int postIndex = GameTools.socialMediaPosting.PostChoresStatus(eventCharacter.character, this.dateTime, socialMediaPostingCriteria, eventCharacter.character.State.currentActivityTracking.activityScore, eventCharacter.activity.associatedKey);
         // The partner is looked up without a null check, so this path expects partnerID to resolve
         // to a character.
-        Character characterByID = GameWorld.GameState.GetCharacterByID(eventCharacter.character.Relationships.partnerID);
-        PartnerRelationship partnerRelationship = characterByID.Relationships.PartnerRelationship;
+        Character partner = GameWorld.GameState.GetCharacterByID(eventCharacter.character.Relationships.partnerID);
+        PartnerRelationship partnerRelationship = partner.Relationships.PartnerRelationship;
         CharacterOpinion characterOpinion = partnerRelationship.opinions.Find("domestic", OpinionType.Chores);
-        CharacterProblem problemForOpinionType = characterByID.Relationships.problems.GetProblemForOpinionType(OpinionType.Chores, false);
+        CharacterProblem problemForOpinionType = partner.Relationships.problems.GetProblemForOpinionType(OpinionType.Chores, false);
         if ((characterOpinion != null && characterOpinion.value <= characterOpinion.threshold) || problemForOpinionType != null)
         {
-            float min = UnityEngine.Random.Range(10f, 12f);
-            SocialMediaPostingCriteria socialMediaPostingCriteria2 = new SocialMediaPostingCriteria();
-            socialMediaPostingCriteria2.Add("comment");
-            GameTools.socialMediaPosting.PostChoresComment(characterByID, result, this.dateTime + TimeSpan.FromMinutes((double)min), socialMediaPostingCriteria2, 1);
-            GameSimulationScoring.ChoresProblemUpdate(characterByID, eventCharacter.character, 1, this.dateTime);
+            float commentDelayMinutes = UnityEngine.Random.Range(10f, 12f);
+            SocialMediaPostingCriteria commentCriteria = new SocialMediaPostingCriteria();
+            commentCriteria.Add("comment");
+            GameTools.socialMediaPosting.PostChoresComment(partner, postIndex, this.dateTime + TimeSpan.FromMinutes(commentDelayMinutes), commentCriteria, 1);
+            GameSimulationScoring.ChoresProblemUpdate(partner, eventCharacter.character, 1, this.dateTime);
         }
-        return result;
+        return postIndex;
     }
 }
