@@ -16,12 +16,12 @@ public class GameSimulationWakeUpEvent : GameSimulationEventBase
 
     public override void ProcessEvent(GameState gameState)
     {
-        Character characterByID = gameState.GetCharacterByID(this.wakeUpCharacterID);
-        if (characterByID != null && gameState.DoesCharacterLiveInTown(this.wakeUpCharacterID))
+        Character character = gameState.GetCharacterByID(this.wakeUpCharacterID);
+        if (character != null && gameState.DoesCharacterLiveInTown(this.wakeUpCharacterID))
         {
             SocialMediaPostingCriteria socialMediaPostingCriteria = new SocialMediaPostingCriteria();
             socialMediaPostingCriteria.Add("no_work");
-            GameTools.socialMediaPosting.PostStartOfDayStatus(characterByID, this.dateTime, socialMediaPostingCriteria);
+            GameTools.socialMediaPosting.PostStartOfDayStatus(character, this.dateTime, socialMediaPostingCriteria);
         }
     }
 }
