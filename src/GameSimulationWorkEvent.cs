@@ -17,26 +17,26 @@ public class GameSimulationWorkEvent : GameSimulationEventBase
     /// </summary>
     public override void ProcessEvent(GameState gameState)
     {
-        Character characterByID = gameState.GetCharacterByID(this.workCharacterID);
-        if (characterByID != null && gameState.DoesCharacterLiveInTown(this.workCharacterID))
+        Character character = gameState.GetCharacterByID(this.workCharacterID);
+        if (character != null && gameState.DoesCharacterLiveInTown(this.workCharacterID))
         {
             CharacterScoring characterScoring = ActivityHelper.characterScoring;
-            int num = characterScoring.ScoreOccupation(characterByID, characterByID);
-            int num2 = this.GetBadWorkdayThreshold(num, characterByID.Occupation.successLevel);
+            int jobScore = characterScoring.ScoreOccupation(character, character);
+            int badDayThreshold = this.GetBadWorkdayThreshold(jobScore, character.Occupation.successLevel);
             // Characters in the first couple never get a bad workday.
-            if (gameState.IsCharacterInFirstCouple(characterByID))
+            if (gameState.IsCharacterInFirstCouple(character))
             {
-                num2 = 0;
+                badDayThreshold = 0;
             }
-            int num3 = 100 - this.GetGoodWorkdayThreshold(num, characterByID.Occupation.successLevel);
-            int num4 = UnityEngine.Random.Range(0, 100);
-            if (num4 < num2)
+            int goodDayThreshold = 100 - this.GetGoodWorkdayThreshold(jobScore, character.Occupation.successLevel);
+            int roll = UnityEngine.Random.Range(0, 100);
+            if (roll < badDayThreshold)
             {
-                this.HandleWorkDayUpdate(characterByID, num, true);
+                this.HandleWorkDayUpdate(character, jobScore, true);
             }
-            else if (num4 >= num3)
+            else if (roll >= goodDayThreshold)
             {
-                this.HandleWorkDayUpdate(characterByID, num, false);
+                this.HandleWorkDayUpdate(character, jobScore, false);
             }
         }
     }
@@ -45,12 +45,12 @@ public class GameSimulationWorkEvent : GameSimulationEventBase
     {
         // The workday score is ±1, or ±2 when the strong-scoring roll succeeds. A negative value
         // means a bad day.
-        int num = (!Probabilities.ScoreWorkdayStrongly()) ? 1 : 2;
+        int workdayScore = !Probabilities.ScoreWorkdayStrongly() ? 1 : 2;
         if (isBadDay)
         {
-            num *= -1;
+            workdayScore *= -1;
         }
-        character.State.currentActivityTracking.activityScore = num;
+        character.State.currentActivityTracking.activityScore = workdayScore;
         GameSimulationScoring.WorkUpdate(character, this.dateTime);
         SocialMediaPostingCriteria socialMediaPostingCriteria = new SocialMediaPostingCriteria();
         // Job scores outside -2 to 3 add no criterion.
@@ -73,10 +73,10 @@ public class GameSimulationWorkEvent : GameSimulationEventBase
                 socialMediaPostingCriteria.Add("loves_job");
                 break;
         }
-        int num2 = GameTools.socialMediaPosting.PostWorkStatus(character, this.dateTime, socialMediaPostingCriteria, num);
-        if (num2 > -1)
+        int postIndex = GameTools.socialMediaPosting.PostWorkStatus(character, this.dateTime, socialMediaPostingCriteria, workdayScore);
+        if (postIndex > -1)
         {
-            SimulationDebug.WriteSocialPostForHour(character, this.dateTime.Hour, num2);
+            SimulationDebug.WriteSocialPostForHour(character, this.dateTime.Hour, postIndex);
         }
     }
 
@@ -88,18 +88,18 @@ public class GameSimulationWorkEvent : GameSimulationEventBase
     private int GetWorkdayThreshold(int jobScore, int characterSuccessLevel, int startColumn)
     {
         SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("workday_scoring");
-        int num = -1;
+        int rowIndex = -1;
         for (int i = 1; i < table.arrayData.Length; i++)
         {
             if (int.Parse(table.arrayData[i][0]) == jobScore)
             {
-                num = i;
+                rowIndex = i;
                 break;
             }
         }
-        if (num >= 0)
+        if (rowIndex >= 0)
         {
-            return int.Parse(table.arrayData[num][startColumn + (characterSuccessLevel - 1) * 2]);
+            return int.Parse(table.arrayData[rowIndex][startColumn + (characterSuccessLevel - 1) * 2]);
         }
         return 0;
     }
