@@ -13,7 +13,7 @@ public class HappyEverAfterConversationController : RelationshipLevelUpConversat
 
 	public override void Init() {
 		base.Init();
-		var p = GameWorld.GameState.otherCharacter;
+		var partner = GameWorld.GameState.otherCharacter;
 		// Looks for an inactive child first and only loads the dynamic scene object if there is
 		// none. If both fail, dreamsGame stays null and the next line throws.
 		dreamsGame = GetComponentInChildren<DreamsGame>(true);
@@ -29,14 +29,14 @@ public class HappyEverAfterConversationController : RelationshipLevelUpConversat
 		// again.
 		SceneToolbox.SetActive(dreamsGame.gameObject, false);
 
-		var schedule = p.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
+		var schedule = partner.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
 		var location = schedule.location;
-		var b = GameWorld.GameState.GetBuilding(location);
+		var building = GameWorld.GameState.GetBuilding(location);
 		// No building found for the scheduled location is treated the same as being at a house.
-		if (b == null || b.buildingType == BuildingType.House) {
+		if (building == null || building.buildingType == BuildingType.House) {
 			isLocationPartnersHouse = true;
 		}
-		var score = LocationHelper.ScoreLocationForCharacter(p, location);
+		var score = LocationHelper.ScoreLocationForCharacter(partner, location);
 		// A score of zero counts as the partner liking the location.
 		locationBonus = score >= 0;
 
@@ -86,15 +86,15 @@ public class HappyEverAfterConversationController : RelationshipLevelUpConversat
 			var cid = inputData.AsDictionary["character"].AsString;
 			// The input character id must be an integer string; int.Parse throws otherwise. An
 			// unknown id gives false.
-			var i = int.Parse(cid);
-			var c = GameWorld.GameState.GetCharacterByID(i);
-			var b = false;
-			if (c != null) {
+			var characterID = int.Parse(cid);
+			var character = GameWorld.GameState.GetCharacterByID(characterID);
+			var isBioRevealed = false;
+			if (character != null) {
 				// The bio counts as revealed only when inner type, horoscope belief and
 				// personality are all revealed.
-				b = c.Personality.hasRevealedInnerType && c.Personality.horoscopeBeliefRevealed && c.Personality.IsPersonalityRevealed();
+				isBioRevealed = character.Personality.hasRevealedInnerType && character.Personality.horoscopeBeliefRevealed && character.Personality.IsPersonalityRevealed();
 			}
-			StoryVariableHelper.MakeNodeOutputVariable(nodeData, "out", StoryVariableHelper.boolString, new FullSerializer.fsData(b));
+			StoryVariableHelper.MakeNodeOutputVariable(nodeData, "out", StoryVariableHelper.boolString, new FullSerializer.fsData(isBioRevealed));
 			context.PopCallStack();
 		}
 		else {
@@ -215,49 +215,49 @@ public class HappyEverAfterConversationController : RelationshipLevelUpConversat
 
 		var problemRelationship = couple.character1.Relationships.GetRelationshipWithCharacter(couple.character2.GetCharacterID());
 
-		var opinion1 = OpinionHelper.UpdateJudgementOpinion(couple.character1, couple.character2, problemRelationship, CharacterInfoCategory.Horoscope, -40, GameWorld.GameTime.CurrentDateTime);
-		CharacterProblem p1 =
-			couple.character1.Relationships.problems.AddNewProblem(opinion1,
+		var horoscopeOpinion = OpinionHelper.UpdateJudgementOpinion(couple.character1, couple.character2, problemRelationship, CharacterInfoCategory.Horoscope, -40, GameWorld.GameTime.CurrentDateTime);
+		CharacterProblem horoscopeProblem =
+			couple.character1.Relationships.problems.AddNewProblem(horoscopeOpinion,
 				couple.character1.Relationships.loveScore, problemRelationship.level, GameWorld.GameTime.CurrentDateTime);
-		p1.problemStatus = ProblemStatus.SharedWithPlayer;
+		horoscopeProblem.problemStatus = ProblemStatus.SharedWithPlayer;
 
 		couple.character2.Relationships.UpdateLoveScore(60);
-		var opinion2 = OpinionHelper.UpdateJudgementOpinion(couple.character1, couple.character2, problemRelationship, CharacterInfoCategory.BadHabit, -100, GameWorld.GameTime.CurrentDateTime);
-		CharacterProblem p2 =
-			couple.character1.Relationships.problems.AddNewProblem(opinion2,
+		var badHabitOpinion = OpinionHelper.UpdateJudgementOpinion(couple.character1, couple.character2, problemRelationship, CharacterInfoCategory.BadHabit, -100, GameWorld.GameTime.CurrentDateTime);
+		CharacterProblem badHabitProblem =
+			couple.character1.Relationships.problems.AddNewProblem(badHabitOpinion,
 				couple.character1.Relationships.loveScore, problemRelationship.level, GameWorld.GameTime.CurrentDateTime);
-		p2.problemOpinion.LogValueChange(-16, GameWorld.GameTime.CurrentDateTime);
-		p2.problemStatus = ProblemStatus.SharedWithPlayer;
+		badHabitProblem.problemOpinion.LogValueChange(-16, GameWorld.GameTime.CurrentDateTime);
+		badHabitProblem.problemStatus = ProblemStatus.SharedWithPlayer;
 		couple.character1.Personality.badHabitRevealed = true;
 		couple.character1.Personality.goodHabitRevealed = true;
 		couple.character2.Personality.badHabitRevealed = true;
 		couple.character2.Personality.goodHabitRevealed = true;
-		p2.ActionTaken(CharacterProblem.ProblemActionType.AdviceFollowed, -16, 1, GameWorld.GameTime.CurrentDateTime);
+		badHabitProblem.ActionTaken(CharacterProblem.ProblemActionType.AdviceFollowed, -16, 1, GameWorld.GameTime.CurrentDateTime);
 
-		var opinion3 = OpinionHelper.UpdateWorkOpinion(couple.character1, -60, GameWorld.GameTime.CurrentDateTime);
-		CharacterProblem p3 =
-			couple.character1.Relationships.problems.AddNewProblem(opinion3,
+		var clientWorkOpinion = OpinionHelper.UpdateWorkOpinion(couple.character1, -60, GameWorld.GameTime.CurrentDateTime);
+		CharacterProblem clientWorkProblem =
+			couple.character1.Relationships.problems.AddNewProblem(clientWorkOpinion,
 				couple.character1.Relationships.loveScore, problemRelationship.level, GameWorld.GameTime.CurrentDateTime);
-		p3.problemStatus = ProblemStatus.SharedWithPlayer;
+		clientWorkProblem.problemStatus = ProblemStatus.SharedWithPlayer;
 
-		var opinion4 = OpinionHelper.UpdateChoresOpinion(couple.character1, couple.character2, problemRelationship, -50, GameWorld.GameTime.CurrentDateTime);
-		CharacterProblem p4 =
-			couple.character1.Relationships.problems.AddNewProblem(opinion4,
+		var clientChoresOpinion = OpinionHelper.UpdateChoresOpinion(couple.character1, couple.character2, problemRelationship, -50, GameWorld.GameTime.CurrentDateTime);
+		CharacterProblem clientChoresProblem =
+			couple.character1.Relationships.problems.AddNewProblem(clientChoresOpinion,
 				couple.character1.Relationships.loveScore, problemRelationship.level, GameWorld.GameTime.CurrentDateTime);
-		p4.problemStatus = ProblemStatus.SharedWithPlayer;
+		clientChoresProblem.problemStatus = ProblemStatus.SharedWithPlayer;
 
-		var opinion5 = OpinionHelper.UpdateWorkOpinion(couple.character2, -60, GameWorld.GameTime.CurrentDateTime);
-		CharacterProblem p5 =
-			couple.character2.Relationships.problems.AddNewProblem(opinion5,
+		var partnerWorkOpinion = OpinionHelper.UpdateWorkOpinion(couple.character2, -60, GameWorld.GameTime.CurrentDateTime);
+		CharacterProblem partnerWorkProblem =
+			couple.character2.Relationships.problems.AddNewProblem(partnerWorkOpinion,
 				couple.character2.Relationships.loveScore, problemRelationship.level, GameWorld.GameTime.CurrentDateTime);
-		p5.problemStatus = ProblemStatus.SharedWithPlayer;
+		partnerWorkProblem.problemStatus = ProblemStatus.SharedWithPlayer;
 
-		var opinion6 = OpinionHelper.UpdateChoresOpinion(couple.character2, couple.character1, problemRelationship, -50, GameWorld.GameTime.CurrentDateTime);
-		CharacterProblem p6 =
-			couple.character2.Relationships.problems.AddNewProblem(opinion6,
+		var partnerChoresOpinion = OpinionHelper.UpdateChoresOpinion(couple.character2, couple.character1, problemRelationship, -50, GameWorld.GameTime.CurrentDateTime);
+		CharacterProblem partnerChoresProblem =
+			couple.character2.Relationships.problems.AddNewProblem(partnerChoresOpinion,
 				couple.character2.Relationships.loveScore, problemRelationship.level, GameWorld.GameTime.CurrentDateTime);
-		p6.problemStatus = ProblemStatus.SharedWithPlayer;
-		p6.ActionTaken(CharacterProblem.ProblemActionType.SpeakWithOtherCharacter, 1, 1, GameWorld.GameTime.CurrentDateTime);
+		partnerChoresProblem.problemStatus = ProblemStatus.SharedWithPlayer;
+		partnerChoresProblem.ActionTaken(CharacterProblem.ProblemActionType.SpeakWithOtherCharacter, 1, 1, GameWorld.GameTime.CurrentDateTime);
 
 		CreateTestDataAffair(relationshipUpdater, coupleMaker, couple, p1p, p2p);
 		GameDebug.SetMiniGameDifficulty();
