@@ -55,30 +55,30 @@ public static class HouseInteriorCreator {
 			// Column 5 of the design row lists its allowed colour keys, separated by commas.
 			string colorArrayFromSpreadsheet = reusableSpreadsheetRow.GetValueFromColumnIndex(5);
 			string[] allColorArray = colorArrayFromSpreadsheet.Split (',');
-			int rowIndex2 = tableObjectPartDefinition.colorNumber1;
+			int secondColorRow = tableObjectPartDefinition.colorNumber1;
 
 			// The loop repeats until it draws a colour row other than colorNumber1. It only ends
 			// if column 5 holds at least one such colour.
-			while (rowIndex2 == tableObjectPartDefinition.colorNumber1) {
+			while (secondColorRow == tableObjectPartDefinition.colorNumber1) {
 
 				string token = allColorArray[UnityEngine.Random.Range(0, allColorArray.Length)];
-				rowIndex2 = houseInteriorColoursTable.GetRowIndexByKey (token);
+				secondColorRow = houseInteriorColoursTable.GetRowIndexByKey (token);
 			}
 
-			int rowIndex3 = tableObjectPartDefinition.colorNumber1;
+			int thirdColorRow = tableObjectPartDefinition.colorNumber1;
 			// The third colour must differ from both earlier colours, so column 5 needs three
 			// distinct colour rows.
-			while (rowIndex3 == tableObjectPartDefinition.colorNumber1 || rowIndex3 == rowIndex2) {
+			while (thirdColorRow == tableObjectPartDefinition.colorNumber1 || thirdColorRow == secondColorRow) {
 
 				string token = allColorArray[UnityEngine.Random.Range(0, allColorArray.Length)];
-				rowIndex3 = houseInteriorColoursTable.GetRowIndexByKey (token);
+				thirdColorRow = houseInteriorColoursTable.GetRowIndexByKey (token);
 			}
 
 			HouseInteriorPartDefinition secondTableObjectPartDefinition = new HouseInteriorPartDefinition ();
 			secondTableObjectPartDefinition.identifier = "table object 2";
 			secondTableObjectPartDefinition.key = tableObjectPartDefinition.key;
-			secondTableObjectPartDefinition.colorNumber1 = rowIndex2;
-			secondTableObjectPartDefinition.colorNumber2 = rowIndex3;
+			secondTableObjectPartDefinition.colorNumber1 = secondColorRow;
+			secondTableObjectPartDefinition.colorNumber2 = thirdColorRow;
 			returnInterior.definitionList.Add (secondTableObjectPartDefinition);		  	
 		} //end poker face scene extra table decoration
 		
