@@ -12,12 +12,12 @@ public class InstantiateEffect : MonoBehaviour
 		// instance.
 		if(effectInstance == null)
 		{
-			GameObject go = GameObject.Instantiate(effect, transform) as GameObject;
+			GameObject instance = GameObject.Instantiate(effect, transform) as GameObject;
 			// Resets position, rotation and scale so the effect sits exactly at the parent.
-			go.transform.localPosition = Vector3.zero;
-			go.transform.localScale = Vector3.one;
-			go.transform.localRotation = Quaternion.identity;
-			effectInstance = go;
+			instance.transform.localPosition = Vector3.zero;
+			instance.transform.localScale = Vector3.one;
+			instance.transform.localRotation = Quaternion.identity;
+			effectInstance = instance;
 		}
 	}
 }
