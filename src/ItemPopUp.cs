@@ -51,7 +51,7 @@ public class ItemPopUp : MonoBehaviour
         string text = itemLabel.text;
         if (text != null)
         {
-            Dictionary<string, int> obj = new Dictionary<string, int>(7)
+            Dictionary<string, int> buttonIndexByLabel = new Dictionary<string, int>(7)
             {
                 { "Salon", 0 },
                 { "Road", 1 },
@@ -61,10 +61,10 @@ public class ItemPopUp : MonoBehaviour
                 { "Mood Filters", 5 },
                 { "Job Filters", 6 }
             };
-            int valueOrDefault;
-            if (obj.TryGetValue(text, out valueOrDefault))
+            int buttonIndex;
+            if (buttonIndexByLabel.TryGetValue(text, out buttonIndex))
             {
-                switch (valueOrDefault)
+                switch (buttonIndex)
                 {
                     case 0:
                         BuildSalonButtonPressed();
