@@ -147,16 +147,16 @@ public class JobInterviewController : LocationConversationController
         }
         else if (ToolBox.StringCompare(nodeName, "Choose New Output"))
         {
-            List<fsData> list = nodeData.AsDictionary["outputs"].AsList;
+            List<fsData> outputs = nodeData.AsDictionary["outputs"].AsList;
             BetterList<string> availableOutputs = new BetterList<string>();
          
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < outputs.Count; i++)
             {
-                fsData obj = list[i];
+                fsData output = outputs[i];
 
-                if (obj.AsDictionary["type"].AsString == "flow")
+                if (output.AsDictionary["type"].AsString == "flow")
                 {
-                    string key = obj.AsDictionary["name"].AsString;
+                    string key = output.AsDictionary["name"].AsString;
 
                     // Outputs are remembered per category, so a question used in one category can
                     // still come up under a different category.
