@@ -43,9 +43,9 @@ public class KittyTowersMapManager : MonoBehaviour {
 		// The prefab must be a Resources asset named after the level.
 		string prefabString = "KittyTowers Level " + level;
 		
-		GameObject go = Resources.Load(prefabString) as GameObject;
+		GameObject prefab = Resources.Load(prefabString) as GameObject;
 		
-		return go.GetComponent<KittyvilleBuilding>();
+		return prefab.GetComponent<KittyvilleBuilding>();
 	}
 	
 	public void PlayUnlockAnimationForLevel(int level) {
