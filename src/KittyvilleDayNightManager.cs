@@ -96,14 +96,14 @@ public class KittyvilleDayNightManager : MonoBehaviour
 			}
 			else
 			{
-				// Each partner's activity is read at the same hour, activity from character1 and
-				// activity2 from character2.
-				ScheduleActivity activity = kittyvilleBuilding.building.couple.character1.schedule.Today.GetScheduleActivityForHour(currentHour);
-				ScheduleActivity activity2 = kittyvilleBuilding.building.couple.character2.schedule.Today.GetScheduleActivityForHour(currentHour);
+				// Each partner's activity is read at the same hour, character1Activity from character1 and
+				// character2Activity from character2.
+				ScheduleActivity character1Activity = kittyvilleBuilding.building.couple.character1.schedule.Today.GetScheduleActivityForHour(currentHour);
+				ScheduleActivity character2Activity = kittyvilleBuilding.building.couple.character2.schedule.Today.GetScheduleActivityForHour(currentHour);
 				
-				if(activity != null && activity2 != null)
+				if(character1Activity != null && character2Activity != null)
 				{
-					buildingTurnOn = activity.scheduleType != ScheduleActivityType.HomeTime && activity2.scheduleType != ScheduleActivityType.Sleep;
+					buildingTurnOn = character1Activity.scheduleType != ScheduleActivityType.HomeTime && character2Activity.scheduleType != ScheduleActivityType.Sleep;
 				}	
 			}
 		}
@@ -117,8 +117,8 @@ public class KittyvilleDayNightManager : MonoBehaviour
 	/// </summary>
 	private void CheckDayNightState()
 	{
-		float currentHour = (float)GameWorld.GameTime.CurrentHour;
-		currentHour += (float)GameWorld.GameTime.CurrentDateTime.Minute / 60f;
+		float currentHour = GameWorld.GameTime.CurrentHour;
+		currentHour += GameWorld.GameTime.CurrentDateTime.Minute / 60f;
 
 		if(currentHour >= sunriseEndHour && currentHour < sunsetStartHour)
 		{
@@ -144,8 +144,8 @@ public class KittyvilleDayNightManager : MonoBehaviour
 	/// </summary>
 	private void UpdateDayNight()
 	{
-		float currentHour = (float)GameWorld.GameTime.CurrentHour;
-		currentHour += (float)GameWorld.GameTime.CurrentDateTime.Minute / 60f;
+		float currentHour = GameWorld.GameTime.CurrentHour;
+		currentHour += GameWorld.GameTime.CurrentDateTime.Minute / 60f;
 		
 		// Tested from the latest boundary down, so each branch only needs its lower bound;
 		// anything below sunriseStartHour falls to Night.
