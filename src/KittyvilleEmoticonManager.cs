@@ -53,16 +53,16 @@ public class KittyvilleEmoticonManager : MonoBehaviour
         // so a busy building holds back every later notification until its icon finishes.
         if (queuedNotifications.size > 0)
         {
-			KittyvilleEmoticonManager.EmoticonNotification tempStruct = this.queuedNotifications[0];
+			KittyvilleEmoticonManager.EmoticonNotification notification = this.queuedNotifications[0];
 
-			if(!this.IsBuildingShowingNotification(tempStruct.townKey))
+			if(!this.IsBuildingShowingNotification(notification.townKey))
 			{
 				KittyvilleEmoticon emoticon = ObjectPool.Instantiate (emoticonPrefab.gameObject, this.transform).GetComponent<KittyvilleEmoticon>();
 				emoticon.GetComponent<ScaleWithCamera>().sceneCamera = overlayCamera;
 				
 				// Assumes the town key resolves to a building that has a scene object; a missing
 				// one would throw on the position read.
-				KittyvilleBuilding kittyvilleBuilding = sceneRoot.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(GameWorld.GameState.GetBuilding(tempStruct.townKey));
+				KittyvilleBuilding kittyvilleBuilding = sceneRoot.kittyvilleBuilder.FindKittyvilleBuildingForBuilding(GameWorld.GameState.GetBuilding(notification.townKey));
 				
 				Vector3 pos = kittyvilleBuilding.transform.position;
 				if(kittyvilleBuilding.uiTransform != null)
@@ -71,7 +71,7 @@ public class KittyvilleEmoticonManager : MonoBehaviour
 				}
 				// Populate sets the emoticon's townKey, which IsBuildingShowingNotification relies
 				// on to keep one icon per building.
-				emoticon.Populate(tempStruct);
+				emoticon.Populate(notification);
 				emoticon.transform.position = pos;
 				
 				emoticon.onAnimationComplete = OnEmoticonComplete;
