@@ -76,7 +76,7 @@ public class KittyvilleGrassGen : MonoBehaviour
 		{
 			// Obstacles are matched by rounded grid position, so each tile reuses at most the
 			// first existing obstacle found there.
-			if (Mathf.Approximately(this.obstacles[i].position.x, (float)pos.x) && Mathf.Approximately((float)this.obstacles[i].position.y, (float)pos.y))
+			if (Mathf.Approximately(this.obstacles[i].position.x, pos.x) && Mathf.Approximately((float)this.obstacles[i].position.y, pos.y))
 			{
 				return this.obstacles[i].gameObject;
 			}
@@ -97,8 +97,8 @@ public class KittyvilleGrassGen : MonoBehaviour
 
 			for(int i = 0; i < this.detailRenderers.Length; i++)
 			{
-				IsoObject obj = this.detailRenderers[i].GetComponent<IsoObject>();
-				this.validDetailPositions.Add(new IntVector2(obj.positionX, obj.positionY));
+				IsoObject isoObject = this.detailRenderers[i].GetComponent<IsoObject>();
+				this.validDetailPositions.Add(new IntVector2(isoObject.positionX, isoObject.positionY));
 			}
 		}
 	}
@@ -127,14 +127,14 @@ public class KittyvilleGrassGen : MonoBehaviour
 				IsoObject isoObjectFence = null;
 				// Sprite variant 0 to 2 chosen from the tile coordinates, so the same tile always
 				// gets the same variant on rebuild.
-				int randomIndex = Mathf.Abs((int)(ix ^ jx) % 3);
+				int randomIndex = Mathf.Abs((ix ^ jx) % 3);
 				Sprite[] sprites = this.fenceSESprite;
 				if (ix == min.x)
 				{
 					isoObjectFence = ObjectPool.Instantiate(this.fenceSW, base.transform).GetComponent<IsoObject>();
 					// Each edge piece is offset a quarter tile outward, with the height sign
 					// flipped on the far edges.
-					isoObjectFence.tilePosition = new Vector3((float)ix - 0.25f, (float)jx, fenceHeight);
+					isoObjectFence.tilePosition = new Vector3(ix - 0.25f, jx, fenceHeight);
 					this.fencePieces.Add(new KeyValuePair<IntVector2, IsoObject>(new IntVector2(ix, jx), isoObjectFence));
 					sprites = this.fenceSWSprite;
 					isoObjectFence.GetComponentInChildren<SpriteRenderer>().sprite = sprites[randomIndex];
@@ -144,7 +144,7 @@ public class KittyvilleGrassGen : MonoBehaviour
 				if (ix == max.x)
 				{
 					isoObjectFence = ObjectPool.Instantiate(this.fenceNE, base.transform).GetComponent<IsoObject>();
-					isoObjectFence.tilePosition = new Vector3((float)ix + 0.25f, (float)jx, -fenceHeight);
+					isoObjectFence.tilePosition = new Vector3(ix + 0.25f, jx, -fenceHeight);
 					this.fencePieces.Add(new KeyValuePair<IntVector2, IsoObject>(new IntVector2(ix, jx), isoObjectFence));
 					sprites = this.fenceSWSprite;
 					isoObjectFence.GetComponentInChildren<SpriteRenderer>().sprite = sprites[randomIndex];
@@ -152,7 +152,7 @@ public class KittyvilleGrassGen : MonoBehaviour
 				if (jx == min.y)
 				{
 					isoObjectFence = ObjectPool.Instantiate(this.fenceSE, base.transform).GetComponent<IsoObject>();
-					isoObjectFence.tilePosition = new Vector3((float)ix, (float)jx - 0.25f, fenceHeight);
+					isoObjectFence.tilePosition = new Vector3(ix, jx - 0.25f, fenceHeight);
 					this.fencePieces.Add(new KeyValuePair<IntVector2, IsoObject>(new IntVector2(ix, jx), isoObjectFence));
 					sprites = this.fenceSESprite;
 					isoObjectFence.GetComponentInChildren<SpriteRenderer>().sprite = sprites[randomIndex];
@@ -161,7 +161,7 @@ public class KittyvilleGrassGen : MonoBehaviour
 				{
 					isoObjectFence = ObjectPool.Instantiate(this.fenceNW, base.transform).GetComponent<IsoObject>();
 
-					isoObjectFence.tilePosition = new Vector3((float)ix, (float)jx + 0.25f, -fenceHeight);
+					isoObjectFence.tilePosition = new Vector3(ix, jx + 0.25f, -fenceHeight);
 					this.fencePieces.Add(new KeyValuePair<IntVector2, IsoObject>(new IntVector2(ix, jx), isoObjectFence));
 					sprites = this.fenceSESprite;
 					isoObjectFence.GetComponentInChildren<SpriteRenderer>().sprite = sprites[randomIndex];
@@ -238,12 +238,12 @@ public class KittyvilleGrassGen : MonoBehaviour
 		{
 			Vector2 screenPos = map.obstacles[y].position;
 			int index = map.obstacles[y].index;
-			GameObject gameObject = this.GetObstacle(new IntVector2((int)screenPos.x, (int)screenPos.y));
-			if (gameObject == null)
+			GameObject obstacleObject = this.GetObstacle(new IntVector2((int)screenPos.x, (int)screenPos.y));
+			if (obstacleObject == null)
 			{
-				gameObject = ObjectPool.Instantiate(this.obstaclePrefabs[index].gameObject);
-				SceneToolbox.SetParent(gameObject, base.gameObject, false);
-				SceneButton sceneButton = gameObject.GetComponent<SceneButton>();
+				obstacleObject = ObjectPool.Instantiate(this.obstaclePrefabs[index].gameObject);
+				SceneToolbox.SetParent(obstacleObject, base.gameObject, false);
+				SceneButton sceneButton = obstacleObject.GetComponent<SceneButton>();
 				if (this.wiredObstacleButtons.Add(sceneButton))
 				{
 					sceneButton.OnClick += () =>
@@ -253,26 +253,26 @@ public class KittyvilleGrassGen : MonoBehaviour
 				}
 			}
 			
-			IsoObject component = gameObject.GetComponent<IsoObject>();
-			component.positionX = (int)screenPos.x;
-			component.positionY = (int)screenPos.y;
-			SpriteRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<SpriteRenderer>();
+			IsoObject isoObject = obstacleObject.GetComponent<IsoObject>();
+			isoObject.positionX = (int)screenPos.x;
+			isoObject.positionY = (int)screenPos.y;
+			SpriteRenderer[] spriteRenderers = obstacleObject.GetComponentsInChildren<SpriteRenderer>();
 
 			bool isInBounds = map.IsPositionInBounds(screenPos);
 
-			for(int i = 0; i < componentsInChildren.Length; i++)
+			for(int i = 0; i < spriteRenderers.Length; i++)
 			{
 				if(isInBounds)
 				{
-					componentsInChildren[i].color = Color.white;
+					spriteRenderers[i].color = Color.white;
 				}
 				else
 				{
-					componentsInChildren[i].color = new Color(0.8f, 0.8f, 0.8f, 1f);
+					spriteRenderers[i].color = new Color(0.8f, 0.8f, 0.8f, 1f);
 				}
 			}
 
-			this.newObstacleList.Add(component);
+			this.newObstacleList.Add(isoObject);
 		}
 		
 		for (int z = 0; z < this.newObstacleList.size; z++)
@@ -408,30 +408,30 @@ public class KittyvilleGrassGen : MonoBehaviour
 		{
 			for (int j = 0; j < this.avoidObjectParents[i].transform.childCount; j++)
 			{
-				IsoObject obj = this.avoidObjectParents[i].transform.GetChild(j).GetComponent<IsoObject>();
-				if (obj != null)
+				IsoObject isoObject = this.avoidObjectParents[i].transform.GetChild(j).GetComponent<IsoObject>();
+				if (isoObject != null)
 				{
-					avoidObjects.Add(obj);
+					avoidObjects.Add(isoObject);
 				}
 			}
 		}
 
 		// Generate the object.
-		BetterList<IsoObject> betterList = new BetterList<IsoObject>();
-		int p = this.hollowMiddleX / 2;
-		int q = this.hollowMiddleY / 2;
-		int numRoadSprites = Random.Range(2, 5);
-		int numRoadSprites2 = Random.Range(2, 5);
+		BetterList<IsoObject> grassIsoObjects = new BetterList<IsoObject>();
+		int hollowHalfWidth = this.hollowMiddleX / 2;
+		int hollowHalfHeight = this.hollowMiddleY / 2;
+		int columnStep = Random.Range(2, 5);
+		int rowStep = Random.Range(2, 5);
 
 		for (int k = this.minX; k < this.maxX; k++)
 		{
 			for (int l = this.minY; l < this.maxY; l++)
 			{
-				bool flag = true;
+				bool placeGrass = true;
 				
-				// Skips the hollow middle, e.g. hollowMiddleX 10 gives p 5 and excludes k from -5
+				// Skips the hollow middle, e.g. hollowMiddleX 10 gives hollowHalfWidth 5 and excludes k from -5
 				// to 4.
-				if (k > -p - 1 && k < p && l > -q - 1 && l < q)
+				if (k > -hollowHalfWidth - 1 && k < hollowHalfWidth && l > -hollowHalfHeight - 1 && l < hollowHalfHeight)
 				{
 					continue;
 				}
@@ -441,14 +441,14 @@ public class KittyvilleGrassGen : MonoBehaviour
 					// In the outer band only tiles whose row or column hits the random step are
 					// kept, and the steps are re-rolled after each kept tile, giving sparse
 					// irregular lines.
-					if(k % numRoadSprites != 0 && l % numRoadSprites2 != 0)
+					if(k % columnStep != 0 && l % rowStep != 0)
 					{
 						continue;
 					}
 					else
 					{
-						numRoadSprites = Random.Range(2, 5);
-						numRoadSprites2 = Random.Range(2, 5);
+						columnStep = Random.Range(2, 5);
+						rowStep = Random.Range(2, 5);
 					}
 				}
 
@@ -457,27 +457,27 @@ public class KittyvilleGrassGen : MonoBehaviour
 				{
 					if (avoidObjects[i].tilePositionX == k && avoidObjects[i].tilePositionY == l)
 					{
-						flag = false;
+						placeGrass = false;
 						break;
 					}
 				}
 
 				// Spawn a grass prefab.
-				if(flag)
+				if(placeGrass)
 				{
-					GameObject gameObject = (GameObject)Object.Instantiate(this.grassPrefab.gameObject);
-					gameObject.SetActive(true);
-					SceneToolbox.SetParent(gameObject, this.grassParent, false);
-					IsoObject component = gameObject.GetComponent<IsoObject>();
-					component.tilePositionX = k;
-					component.tilePositionY = l;
-					betterList.Add(component);
+					GameObject grassObject = Object.Instantiate(this.grassPrefab.gameObject);
+					grassObject.SetActive(true);
+					SceneToolbox.SetParent(grassObject, this.grassParent, false);
+					IsoObject isoObject = grassObject.GetComponent<IsoObject>();
+					isoObject.tilePositionX = k;
+					isoObject.tilePositionY = l;
+					grassIsoObjects.Add(isoObject);
 					
 					// About one in fifteen grass tiles gets a random alternate sprite when any are
 					// set.
 					if(ToolBox.ProbabilityCheck(1,15) && alternateGrassSprites.Length > 0)
 					{
-						SpriteRenderer renderer = gameObject.GetComponent<SpriteRenderer>();
+						SpriteRenderer renderer = grassObject.GetComponent<SpriteRenderer>();
 						int randomIndex = Random.Range(0, alternateGrassSprites.Length);
 						renderer.sprite = alternateGrassSprites[randomIndex];
 					}
@@ -488,9 +488,9 @@ public class KittyvilleGrassGen : MonoBehaviour
 		// Remove all iso object components.
 		if (removeISOComponents)
 		{
-			for (int i = 0; i < betterList.size; i++)
+			for (int i = 0; i < grassIsoObjects.size; i++)
 			{
-				Object.DestroyImmediate(betterList[i]);
+				Object.DestroyImmediate(grassIsoObjects[i]);
 			}
 		}
 	}
