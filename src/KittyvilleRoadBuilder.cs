@@ -44,15 +44,15 @@ public class KittyvilleRoadBuilder : MonoBehaviour {
 		// Tiles placed under oldRoadTilesParent are turned into pooled road tiles and registered
 		// as a road in the map, then that parent is hidden.
 		if (oldRoadTilesParent != null) {
-			var list = new BetterList<IntVector2>();
+			var oldRoadNodes = new BetterList<IntVector2>();
 			for (var i = 0; i < oldRoadTilesParent.transform.childCount; i++) {
 				var tile = oldRoadTilesParent.transform.GetChild (i).GetComponent<IsoTools.IsoObject> ();
 				if (tile != null) {
 					AddRoadTile (new IntVector2((int)tile.tilePositionX, (int)tile.tilePositionY));
-					list.Add (new IntVector2((int)tile.tilePositionX, (int)tile.tilePositionY));
+					oldRoadNodes.Add (new IntVector2((int)tile.tilePositionX, (int)tile.tilePositionY));
 				}
 			}
-			GameWorld.GameState.map.CreateRoad (list, true);
+			GameWorld.GameState.map.CreateRoad (oldRoadNodes, true);
 
 			RefreshRoadTiles ();
 
