@@ -147,10 +147,10 @@ public class KittyvilleRockCoinBonus : MonoBehaviour {
 		isoObject.position = GameWorld.GameState.map.rockCoinBonusPosition;
 		
 		// force correct depth
-		Vector3 v3 = transform.position;
+		Vector3 position = transform.position;
 		// Fixed depth of -5 keeps the rock in front whatever z the iso position gives.
-		v3.z = -5f;
-		transform.position = v3;
+		position.z = -5f;
+		transform.position = position;
 	}
 	
 	void OnRockBonusButtonClick() {
