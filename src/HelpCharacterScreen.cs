@@ -468,7 +468,7 @@ public class HelpCharacterScreen : KittyvilleScreenBase
 			SceneToolbox.SetActive(SceneRoot.mapOverlay.gameObject, false);
 
 			// At 0.3 scale a 1920x1080 camera gives a 576x324 texture.
-			RenderTexture renderTex = RenderTexture.GetTemporary((int)((float)camera.pixelWidth * 0.3f), (int)((float)camera.pixelHeight * 0.3f), 1);
+			RenderTexture renderTex = RenderTexture.GetTemporary((int)(camera.pixelWidth * 0.3f), (int)(camera.pixelHeight * 0.3f), 1);
 
 			camera.targetTexture = renderTex;
 
