@@ -46,7 +46,7 @@ public class KittyPauseButton : MonoBehaviour
             int coinsAdded = (int)(total - lastTotal);
             // Roughly one second per 100 coins, held between 0.2 and 0.8: 30 coins take 0.3 s and
             // 500 take 0.8 s. Any drop in coins gives a negative count and so 0.2 s.
-            float tweenTime = Mathf.Clamp(((float)coinsAdded / 100f), .2f, .8f);
+            float tweenTime = Mathf.Clamp((coinsAdded / 100f), .2f, .8f);
 
             var lt = LeanTween.value(this.gameObject, (float)lastTotal, (float)total, tweenTime);
             lt.setOnUpdate((float value) =>
