@@ -82,8 +82,7 @@ public class GenericPool<T> : GenericObjectPool<T> where T : MonoBehaviour {
     /// </summary>
     public static GenericPool<T> CreatePool( T prefab, int numPoolItems = 10 ) {
         // The constructor is private, so this is the only way to create a pool.
-        GenericPool<T> genericPool = new GenericPool<T>( prefab, numPoolItems );
-        return genericPool;
+        return new GenericPool<T>( prefab, numPoolItems );
     }
 
 
