@@ -362,8 +362,7 @@ public class KittyvilleBuilding : MonoBehaviour
 
     private float GetMinDistanceBetweenBuildings(KittyvilleBuilding buildingOne, KittyvilleBuilding buildingTwo)
     {
-        float value = GameWorld.GameState.map.GetRoadDistanceBetweenBuildings(buildingOne.building, buildingTwo.building);
-        return value;
+        return GameWorld.GameState.map.GetRoadDistanceBetweenBuildings(buildingOne.building, buildingTwo.building);
     }
 
     /// <summary>
