@@ -40,29 +40,29 @@ public class NameBadgeAnimation : MonoBehaviour
 		// Only the target is clamped, so a current value outside 0 to 100 still tweens from where
 		// it is.
 		targetReputation = Mathf.Clamp(targetReputation, 0, 100);
-		float single = 0.5f;
-		float single1 = 1.5f;
-		float single2 = (float)(targetReputation - currentReputation);
+		float minDuration = 0.5f;
+		float maxDuration = 1.5f;
+		float reputationChange = targetReputation - currentReputation;
 		// The duration scales at 0.01 s per point and is bounded to 0.5 to 1.5 s. A 30-point gain
 		// takes 0.5 s and a 120-point gain takes 1.5 s. Decreases give a negative value and clamp
 		// to 0.5 s.
-		float single3 = Mathf.Clamp(single2 * 0.01f, single, single1);
-		LTDescr lTDescr = LeanTween.value(base.gameObject, (float)currentReputation, (float)targetReputation, single3);
-		lTDescr.setOnUpdate(new Action<float>(UpdateReputation));
-		lTDescr.setOnComplete(new Action(FinishReputationUpdate));
-		Vector3 vector3 = new Vector3(1.2f, 1.2f, 1f);
-		float single4 = single3 / 2f;
+		float duration = Mathf.Clamp(reputationChange * 0.01f, minDuration, maxDuration);
+		LTDescr valueTween = LeanTween.value(base.gameObject, currentReputation, targetReputation, duration);
+		valueTween.setOnUpdate(new Action<float>(UpdateReputation));
+		valueTween.setOnComplete(new Action(FinishReputationUpdate));
+		Vector3 pulseScale = new Vector3(1.2f, 1.2f, 1f);
+		float pulseLegDuration = duration / 2f;
 		// Half the duration per leg, ping-ponged twice, makes the pulse roughly span the value
 		// tween.
-		LTDescr lTDescr1 = LeanTween.scale(nameBadge.repArrowPivotRT.parent.gameObject, vector3, single4);
-		lTDescr1.setLoopPingPong();
-		lTDescr1.setRepeat(2);
+		LTDescr pulseTween = LeanTween.scale(nameBadge.repArrowPivotRT.parent.gameObject, pulseScale, pulseLegDuration);
+		pulseTween.setLoopPingPong();
+		pulseTween.setRepeat(2);
 		MasterAudio.PlaySoundAndForget("rewards_reward_bulge", 1f, null, 0f, null);
 	}
 
 	public void AnimateXP(int currentXP, int targetXP)
 	{
-		currentXPTotal = (float)currentXP;
+		currentXPTotal = currentXP;
 		this.targetXP = targetXP;
 		AnimateXPImpl();
 	}
@@ -81,25 +81,25 @@ public class NameBadgeAnimation : MonoBehaviour
 			previousLevelXP = GameWorld.GameState.player.GetLevelXP(currentLevelFromXP);
 		}
 		// This caps the tween at the next threshold so the bar never overfills.
-		float single = (float)(targetXP <= nextLevelXP ? targetXP : nextLevelXP);
-		float single1 = 1.2f;
-		float single2 = (single - (float)previousLevelXP) / (float)(nextLevelXP - previousLevelXP);
-		float single3 = single1;
+		float cappedTargetXP = targetXP <= nextLevelXP ? targetXP : nextLevelXP;
+		float defaultDuration = 1.2f;
+		float targetFraction = (cappedTargetXP - previousLevelXP) / (nextLevelXP - previousLevelXP);
+		float duration = defaultDuration;
 		// Targets near either end of the bar use a shorter 0.5 s tween instead of 1.2 s.
-		if (single2 < 0.1f || single2 > 0.9f)
+		if (targetFraction < 0.1f || targetFraction > 0.9f)
 		{
-			single3 = 0.5f;
+			duration = 0.5f;
 		}
-		LTDescr lTDescr = LeanTween.value(base.gameObject, currentXPTotal, single, single3);
-		lTDescr.setOnUpdate(new Action<float>(UpdateXP));
-		lTDescr.setOnComplete(new Action(FinishXPUpdate));
-		Vector3 vector3 = new Vector3(1f, 1.25f, 1f);
-		float single4 = 0.25f;
-		LTDescr lTDescr1 = LeanTween.scale(nameBadge.xpSlider.gameObject, vector3, single4);
-		lTDescr1.setLoopPingPong();
+		LTDescr valueTween = LeanTween.value(base.gameObject, currentXPTotal, cappedTargetXP, duration);
+		valueTween.setOnUpdate(new Action<float>(UpdateXP));
+		valueTween.setOnComplete(new Action(FinishXPUpdate));
+		Vector3 pulseScale = new Vector3(1f, 1.25f, 1f);
+		float pulseDuration = 0.25f;
+		LTDescr pulseTween = LeanTween.scale(nameBadge.xpSlider.gameObject, pulseScale, pulseDuration);
+		pulseTween.setLoopPingPong();
 		// The number of 0.25 s pulses fills the tween time. For example, 1.2 / 0.25 gives 4
 		// repeats.
-		lTDescr1.setRepeat((int)(single3 / single4));
+		pulseTween.setRepeat((int)(duration / pulseDuration));
 		MasterAudio.PlaySoundAndForget("rewards_promotion_up", 1f, null, 0f, null);
 	}
 
@@ -132,24 +132,24 @@ public class NameBadgeAnimation : MonoBehaviour
 		{
 			LevelChangedDelegate(currentLevelFromXP);
 		}
-		Vector3 vector3 = new Vector3(1.2f, 1.2f, 1f);
-		float single = 0.35f;
-		LTDescr lTDescr = LeanTween.scale(nameBadge.levelNumberText.transform.parent.gameObject, vector3, single);
-		lTDescr.setLoopPingPong();
-		lTDescr.setRepeat(2);
+		Vector3 pulseScale = new Vector3(1.2f, 1.2f, 1f);
+		float pulseLegDuration = 0.35f;
+		LTDescr pulseTween = LeanTween.scale(nameBadge.levelNumberText.transform.parent.gameObject, pulseScale, pulseLegDuration);
+		pulseTween.setLoopPingPong();
+		pulseTween.setRepeat(2);
 		MasterAudio.PlaySoundAndForget("rewards_reputation_up", 1f, null, 0f, null);
 		// Waits for the level-number pulse (two 0.35 s legs), then animates the next level's
 		// segment.
-		CoroutineUtils.AfterGameSecondsCoroutine(single * 2f, new Action(AnimateXPImpl));
+		CoroutineUtils.AfterGameSecondsCoroutine(pulseLegDuration * 2f, new Action(AnimateXPImpl));
 	}
 
 	public LTDescr TweenAlpha(float from, float to, float time)
 	{
 		// Sets the start alpha immediately so the first frame doesn't show the old value.
 		UpdateAlpha(from);
-		LTDescr lTDescr = LeanTween.value(base.gameObject, from, to, time);
-		lTDescr.setOnUpdate(new Action<float>(UpdateAlpha));
-		return lTDescr;
+		LTDescr alphaTween = LeanTween.value(base.gameObject, from, to, time);
+		alphaTween.setOnUpdate(new Action<float>(UpdateAlpha));
+		return alphaTween;
 	}
 
 	public void UpdateAlpha(float alpha)
