@@ -42,23 +42,23 @@ public class NameBadge : MonoBehaviour
 
 	public void Populate(Player player)
 	{
-		GameObject gameObject;
+		GameObject visualsObject;
 		this.player = player;
 		// The avatar is instantiated only once and reused, so repeated Populate calls rebuild the
 		// character rather than stacking copies.
 		if (characterVisuals == null)
 		{
-			gameObject = UnityEngine.Object.Instantiate<GameObject>(characterVisualsPrefab.gameObject);
-			SceneToolbox.SetParent(gameObject, characterParentRT.gameObject, false);
-			SceneToolbox.SetActive(gameObject, true);
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			characterVisuals = gameObject.GetComponent<UICharacterVisuals>();
+			visualsObject = UnityEngine.Object.Instantiate<GameObject>(characterVisualsPrefab.gameObject);
+			SceneToolbox.SetParent(visualsObject, characterParentRT.gameObject, false);
+			SceneToolbox.SetActive(visualsObject, true);
+			visualsObject.transform.localPosition = Vector3.zero;
+			visualsObject.transform.localScale = Vector3.one;
+			characterVisuals = visualsObject.GetComponent<UICharacterVisuals>();
 		}
 		characterVisuals.character = player.avatar;
 		characterVisuals.GenerateCharacter();
-		CharacterAnimator component = characterVisuals.GetComponent<CharacterAnimator>();
-		component.LookAtPlayer();
+		CharacterAnimator characterAnimator = characterVisuals.GetComponent<CharacterAnimator>();
+		characterAnimator.LookAtPlayer();
 		// Zero completed games means no prestige star. Otherwise the ordinal count is shown, e.g.
 		// 2 gives the "2nd" form.
 		if (player.gameCompletedCount == 0)
@@ -69,9 +69,7 @@ public class NameBadge : MonoBehaviour
 		else
 		{
 			SceneToolbox.SetActive(prestigeStar.gameObject, true);
-			TextMeshProUGUI textMeshProUGUI = loveCoachText;
-			object[] objArray = new object[] { ToolBox.GetNumberAsOrdinal(player.gameCompletedCount) };
-			textMeshProUGUI.text = GameText.Hardcoded(string.Format("{0} PRESTIGE LOVE COACH", objArray));
+			loveCoachText.text = GameText.Hardcoded(string.Format("{0} PRESTIGE LOVE COACH", new object[] { ToolBox.GetNumberAsOrdinal(player.gameCompletedCount) }));
 		}
 		playerNameText.text = player.GetDisplayName();
 		Refresh();
@@ -94,8 +92,8 @@ public class NameBadge : MonoBehaviour
 		{
 			levelXP = player.GetLevelXP(displayLevel);
 		}
-		int num = player.GetLevelXP(displayLevel + 1);
-		UpdateXPBar(player.xpTotal, levelXP, num);
+		int nextLevelXP = player.GetLevelXP(displayLevel + 1);
+		UpdateXPBar(player.xpTotal, levelXP, nextLevelXP);
 		UpdateReputationMeter(player.reputationTotal);
 		UpdateLevel(displayLevel);
 		UpdateReputationLevel(reputationLevelFromTotal);
@@ -115,8 +113,8 @@ public class NameBadge : MonoBehaviour
 	{
 		// This is the fraction of the way from the previous to the next threshold. For example,
 		// 150 XP between 100 and 300 gives 0.25. Equal thresholds divide by zero.
-		float single = (xpTotal - (float)previousXPThreshold) / (float)(nextXPThreshold - previousXPThreshold);
-		xpSlider.value = single;
+		float fillFraction = (xpTotal - previousXPThreshold) / (nextXPThreshold - previousXPThreshold);
+		xpSlider.value = fillFraction;
 	}
 
 	public void UpdateReputationLevel(int reputationLevel)
@@ -129,8 +127,8 @@ public class NameBadge : MonoBehaviour
 	{
 		// Reputation is assumed to run 0 to 100 and maps to 0 to -180 degrees, so 50 points the
 		// arrow straight up at -90.
-		float single = reputationTotal / 100f;
-		repArrowPivotRT.rotation = Quaternion.Euler(0f, 0f, -180f * single);
+		float meterFraction = reputationTotal / 100f;
+		repArrowPivotRT.rotation = Quaternion.Euler(0f, 0f, -180f * meterFraction);
 	}
 
 	private void UpdateForInvalidPlayer()
