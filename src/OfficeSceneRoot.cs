@@ -127,18 +127,18 @@ public class OfficeSceneRoot : SceneRoot
 			ambientOfficeRainSound = null;
 		}
 		lobbyController.UpdateClientsInLobby();
-		bool flag = false;
+		bool otherClientsInLobby = false;
 		for (int i = 0; i < lobbyController.clients.size; i++)
 		{
 			if (lobbyController.clients[i] != GameWorld.GameState.client)
 			{
-				flag = true;
+				otherClientsInLobby = true;
 			}
 		}
 		// Recorded before client is cleared, since the client reference is lost on the next line.
 		lobbyController.lastChosenCharacter = GameWorld.GameState.client;
 		GameWorld.GameState.client = null;
-		if (flag)
+		if (otherClientsInLobby)
 		{
 			Top.Instance.fader.SetColor(new Color(0f, 0f, 0f, 0f));
 			Top.Instance.fader.Fade(1f, 0.25f);
@@ -163,11 +163,11 @@ public class OfficeSceneRoot : SceneRoot
 	/// </summary>
 	private void ShowScene(int scene)
 	{
-		bool flag = true;
+		bool startOfficeAmbience = true;
 		switch (scene)
 		{
 		case 0:
-			flag = false;
+			startOfficeAmbience = false;
 			characterInterviewController.Hide();
 			lobbyController.Populate();
 			break;
@@ -193,7 +193,7 @@ public class OfficeSceneRoot : SceneRoot
 		}
 		// Must be set after the switch so the first call still sees -1.
 		currentScene = scene;
-		if (flag)
+		if (startOfficeAmbience)
 		{
 			officeRainVisualsController.Populate(characterInterviewController.gameObject);
 			PlayOfficeMusic();
@@ -222,13 +222,13 @@ public class OfficeSceneRoot : SceneRoot
 			ambientOfficeSound.ActingVariation.Stop();
 			ambientOfficeSound = null;
 		}
-		float num = 1f;
+		float officeVolume = 1f;
 		if (ambientOfficeRainSound != null)
 		{
 			float groupVolume = MasterAudio.GetGroupVolume("amb_rain_interior_layer");
-			num = Mathf.Max(1f - groupVolume, 0.5f);
+			officeVolume = Mathf.Max(1f - groupVolume, 0.5f);
 		}
-		ambientOfficeSound = MasterAudio.PlaySound("amb_kitty_towers_office", num);
+		ambientOfficeSound = MasterAudio.PlaySound("amb_kitty_towers_office", officeVolume);
 	}
 
 	/// <summary>
@@ -266,20 +266,20 @@ public class OfficeSceneRoot : SceneRoot
 
 	private void SetDayNightAssets(GameObject go, bool useNightAssets)
 	{
-		DayNightSprite[] componentsInChildren = go.GetComponentsInChildren<DayNightSprite>();
-		for (int num = 0; num < componentsInChildren.Length; num++)
+		DayNightSprite[] dayNightSprites = go.GetComponentsInChildren<DayNightSprite>();
+		for (int i = 0; i < dayNightSprites.Length; i++)
 		{
 			if (useNightAssets)
 			{
-				componentsInChildren[num].SetAsNightSprite();
+				dayNightSprites[i].SetAsNightSprite();
 			}
 			else
 			{
-				componentsInChildren[num].SetAsDaySprite();
+				dayNightSprites[i].SetAsDaySprite();
 			}
 		}
-		DayNightObject[] componentsInChildren2 = go.GetComponentsInChildren<DayNightObject>();
-		foreach (DayNightObject dayNightObject in componentsInChildren2)
+		DayNightObject[] dayNightObjects = go.GetComponentsInChildren<DayNightObject>();
+		foreach (DayNightObject dayNightObject in dayNightObjects)
 		{
 			// Objects marked for the other time of day are destroyed, not hidden, so the choice
 			// made at load cannot be reversed later in the scene.
