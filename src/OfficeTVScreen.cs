@@ -51,20 +51,20 @@ public class OfficeTVScreen : MonoBehaviour
 
 	private void ShowRandomScreen()
 	{
-		// Range(0, 8) yields 0 to 7, so num is 1 to 8.
-		int num = UnityEngine.Random.Range(0, 8) + 1;
+		// Range(0, numberOfScreens) yields 0 to 7, so screenNumber is 1 to 8.
+		int screenNumber = UnityEngine.Random.Range(0, numberOfScreens) + 1;
 		if (screensAlreadyShown.Count >= numberOfScreens)
 		{
 			screensAlreadyShown.Clear();
 		}
-		while (screensAlreadyShown.Contains(num))
+		while (screensAlreadyShown.Contains(screenNumber))
 		{
-			num = UnityEngine.Random.Range(0, 8) + 1;
+			screenNumber = UnityEngine.Random.Range(0, numberOfScreens) + 1;
 		}
-		string name = "screen" + num;
+		string name = "screen" + screenNumber;
 		screenSprite.sprite = screenSpriteCollection.GetSpriteByName(name);
 		screenSprite.color = Color.white;
-		screensAlreadyShown.Add(num);
+		screensAlreadyShown.Add(screenNumber);
 	}
 
 	private void OnDisable()
