@@ -75,8 +75,8 @@ public class PartnerRelationshipConversationController : MonoBehaviour
 		ParentController.schedulePickerHandler.onCustomSetup = OnSchedulePickerCustomSetup;
 		firstTimeShowingSchedulePicker = true;
 		ParentController.informationOverlay.Populate(GameWorld.GameState.client);
-		Character characterByID = GameWorld.GameState.GetCharacterByID(partnerRelThresholdMessage.subjectCharacterID);
-		ParentController.informationOverlay.characterChanger.Populate(GameWorld.GameState.client, characterByID);
+		Character partner = GameWorld.GameState.GetCharacterByID(partnerRelThresholdMessage.subjectCharacterID);
+		ParentController.informationOverlay.characterChanger.Populate(GameWorld.GameState.client, partner);
 		string text = string.Empty;
 		if (isLevelUpMessage)
 		{
@@ -113,8 +113,7 @@ public class PartnerRelationshipConversationController : MonoBehaviour
 		// Looks for an event the partner already booked with this client, with the two roles
 		// reversed.
 		PlannedEvent plannedEvent = ToolBox.Find(GameWorld.GameState.plannedEvents, (PlannedEvent ev) => ev.clientCharacterID == otherCharacter.GetCharacterID() && ev.otherCharacterID == client.GetCharacterID() && (ev.eventType == PlannedEventType.RelationshipDown || ev.eventType == PlannedEventType.RelationshipUp));
-		bool flag = plannedEvent != null;
-		storyContext.SetVariable("partnerAlreadyPlannedEvent", flag);
+		storyContext.SetVariable("partnerAlreadyPlannedEvent", plannedEvent != null);
 		storyContext.SetVariable("salonExists", GameWorld.GameState.GetBuilding(LocationHelper.salon) != null);
 	}
 
@@ -137,8 +136,8 @@ public class PartnerRelationshipConversationController : MonoBehaviour
 				context.GoToNamedOutput(nodeData, "tomorrow");
 				return;
 			}
-			int num = DateHelper.DayOfWeekAsInt(dateTime);
-			context.SetVariable("plannedDate", GameText.GetString($"#days{num}"));
+			int dayOfWeek = DateHelper.DayOfWeekAsInt(dateTime);
+			context.SetVariable("plannedDate", GameText.GetString($"#days{dayOfWeek}"));
 			context.GoToNamedOutput(nodeData, "other");
 		}
 		else if (ToolBox.StringCompare(dictionaryString, "Create Salon and Event"))
@@ -158,9 +157,9 @@ public class PartnerRelationshipConversationController : MonoBehaviour
 		}
 		else if (ToolBox.StringCompare(dictionaryString, "Create Event"))
 		{
-			DateTime dateTime2 = DateTime.FromBinary(inputData.AsDictionary["datetime"].AsInt64);
-			string text = inputData.AsDictionary["location"].AsString;
-			CreateEvent(dateTime2, text);
+			DateTime eventDate = DateTime.FromBinary(inputData.AsDictionary["datetime"].AsInt64);
+			string locationKey = inputData.AsDictionary["location"].AsString;
+			CreateEvent(eventDate, locationKey);
 			context.GoToDefaultOutput(nodeData);
 		}
 	}
@@ -263,8 +262,8 @@ public class PartnerRelationshipConversationController : MonoBehaviour
 		// Rejects a date more than 6 days after the game's start date.
 		if ((currentDate - GameWorld.GameState.gameTimeStartTime.Date).TotalDays > 6.0)
 		{
-			string text = "#kittyScheduleProposalDateWrong";
-			Top.Instance.Kitty.ShowMessage(text, GameText.GetString(text), KittyUIHelper.GetKittyFaceForMessageKey(text), KittyMessageUI.MakeDefault());
+			string messageKey = "#kittyScheduleProposalDateWrong";
+			Top.Instance.Kitty.ShowMessage(messageKey, GameText.GetString(messageKey), KittyUIHelper.GetKittyFaceForMessageKey(messageKey), KittyMessageUI.MakeDefault());
 			ParentController.scheduleDatePicker.CancelDate();
 		}
 	}
