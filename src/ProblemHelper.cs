@@ -51,24 +51,24 @@ public static class ProblemHelper
         ProblemsTable.TryGetRowByKey(key, ref reusableRow);
         string messageRule = reusableRow.GetValueFromColumnIndex(2); //MessageText
 
-        string str = string.Empty;
+        string messageText = string.Empty;
 
         if (string.IsNullOrEmpty(messageRule))
         {
             key += "_display";
-            str = GameText.GetString(key);
+            messageText = GameText.GetString(key);
         }
         else if (messageRule.Contains("["))
         {
-            str = ProcessMessageRule(messageRule, key, opinion);
+            messageText = ProcessMessageRule(messageRule, key, opinion);
         }
         else
         {
             key += "_message";
-            str = GameText.GetString(key);
+            messageText = GameText.GetString(key);
         }
 
-        return ReplaceProblemTextSymbols(str, opinion);
+        return ReplaceProblemTextSymbols(messageText, opinion);
     }
 
     public static string GetProblemSpreadsheetKey(CharacterOpinion problemOpinion, bool isProblemSubjectMale)
@@ -223,11 +223,11 @@ public static class ProblemHelper
                 {
                     Character character = GameWorld.GameState.GetCharacterByID(problemOpinion.targetCharacterID);
                     string associatedString = problemOpinion.associatedString;
-                    Character characterByID = GameWorld.GameState.GetCharacterByID(int.Parse(associatedString));
-                    if (characterByID != null)
+                    Character subject = GameWorld.GameState.GetCharacterByID(int.Parse(associatedString));
+                    if (subject != null)
                     {
-                        text = text.Replace("@subjectName", characterByID.GetDisplayName());
-                        text = text.Replace("@subjectFirstName", characterByID.firstName);
+                        text = text.Replace("@subjectName", subject.GetDisplayName());
+                        text = text.Replace("@subjectFirstName", subject.firstName);
                     }
                     break;
                 }
@@ -241,7 +241,7 @@ public static class ProblemHelper
 
         if (character == compromisingCharacter)
         {
-            Character compromisingCharacter2 = character;
+            Character adviceTargetCharacter = character;
 
             switch (opinion.opinionType)
             {
@@ -269,34 +269,34 @@ public static class ProblemHelper
                     {
                         adviceForProblem = GetAdviceForJudgementOpinion(opinion, character);
                     }
-                    compromisingCharacter2 = GameWorld.GameState.GetCharacterByID(opinion.targetCharacterID);
+                    adviceTargetCharacter = GameWorld.GameState.GetCharacterByID(opinion.targetCharacterID);
                     break;
                 case OpinionType.Intimacy:
                     {
-                        ActivityCategoryAdvice advice2 = new ActivityCategoryAdvice();
+                        ActivityCategoryAdvice intimacyAdvice = new ActivityCategoryAdvice();
                         if (character.Personality.pRom)
                         {
-                            advice2.activityCategory = ActivityCategoryAdvice.ActivityCategory.Romantic;
+                            intimacyAdvice.activityCategory = ActivityCategoryAdvice.ActivityCategory.Romantic;
                         }
                         else
                         {
-                            advice2.activityCategory = ActivityCategoryAdvice.ActivityCategory.Spicy;
+                            intimacyAdvice.activityCategory = ActivityCategoryAdvice.ActivityCategory.Spicy;
                         }
-                        advice2.rule = ActivityAdviceBase.ActivityAdviceRule.DoMore;
-                        adviceForProblem = advice2;
-                        compromisingCharacter2 = GameWorld.GameState.GetCharacterByID(opinion.targetCharacterID);
+                        intimacyAdvice.rule = ActivityAdviceBase.ActivityAdviceRule.DoMore;
+                        adviceForProblem = intimacyAdvice;
+                        adviceTargetCharacter = GameWorld.GameState.GetCharacterByID(opinion.targetCharacterID);
                         break;
                     }
                 case OpinionType.Location:
                     {
-                        LocationAdvice advice3 = new LocationAdvice();
-                        advice3.locationKey = opinion.associatedString;
-                        adviceForProblem = advice3;
+                        LocationAdvice locationAdvice = new LocationAdvice();
+                        locationAdvice.locationKey = opinion.associatedString;
+                        adviceForProblem = locationAdvice;
                         break;
                     }
                 case OpinionType.Chores:
                     adviceForProblem = new ChoresAdvice();
-                    compromisingCharacter2 = GameWorld.GameState.GetCharacterByID(opinion.targetCharacterID);
+                    adviceTargetCharacter = GameWorld.GameState.GetCharacterByID(opinion.targetCharacterID);
                     break;
                 case OpinionType.House:
                     adviceForProblem = new HouseAdvice();
@@ -318,7 +318,7 @@ public static class ProblemHelper
             }
             if (adviceForProblem != null)
             {
-                InitAdvice(ref adviceForProblem, compromisingCharacter2);
+                InitAdvice(ref adviceForProblem, adviceTargetCharacter);
             }
             return adviceForProblem;
         }
@@ -358,8 +358,7 @@ public static class ProblemHelper
                 adviceForProblem = advice;
                 break;
             case OpinionType.SharedMeals:
-                FoodAdvice advice4 = new FoodAdvice();
-                adviceForProblem = advice4;
+                adviceForProblem = new FoodAdvice();
                 break;
     
         }
@@ -378,8 +377,8 @@ public static class ProblemHelper
         if (advice.activityCategory != ActivityCategoryAdvice.ActivityCategory.Unknown)
         {
             advice.rule = rule;
-            Advice o = advice;
-            InitAdvice(ref o, character);
+            Advice adviceToInit = advice;
+            InitAdvice(ref adviceToInit, character);
             return advice;
         }
         return null;
@@ -425,9 +424,9 @@ public static class ProblemHelper
         {
             advice.startDate = GameWorld.GameTime.CurrentDateTime;
             SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("rewards");
-            int num = Convert.ToInt32(table.GetValue("#baseCompromiseLength", "Value"));
+            int compromiseLengthDays = Convert.ToInt32(table.GetValue("#baseCompromiseLength", "Value"));
             DateTime startDate = advice.startDate;
-            TimeSpan span = TimeSpan.FromDays((double)num);
+            TimeSpan span = TimeSpan.FromDays((double)compromiseLengthDays);
             advice.endDate = startDate + span;
             advice.targetCharacterID = character.GetCharacterID();
         }
@@ -440,12 +439,12 @@ public static class ProblemHelper
     {
         if (!string.IsNullOrEmpty(ruleStr) && (ruleStr.Length > 2))
         {
-            string str = ruleStr.Substring(1, ruleStr.Length - 2);
-            if (ToolBox.StringCompare(str, "simple"))
+            string ruleName = ruleStr.Substring(1, ruleStr.Length - 2);
+            if (ToolBox.StringCompare(ruleName, "simple"))
             {
                 return "@character " + GameText.GetString(key + "_display");
             }
-            if (ToolBox.StringCompare(str, "simplePossessive"))
+            if (ToolBox.StringCompare(ruleName, "simplePossessive"))
             {
                 return ("@character's " + GameText.GetString(key + "_display"));
             }
