@@ -872,8 +872,8 @@ public class PartnerChatController : LocationConversationController
         param.FullRandom();
         param2.FullRandom();
 
-        CharacterCoupleMaker couple = new CharacterCoupleMaker();
-        CharacterCouple newCouple = couple.GetCouple(param, param2);
+        CharacterCoupleMaker coupleMaker = new CharacterCoupleMaker();
+        CharacterCouple newCouple = coupleMaker.GetCouple(param, param2);
         GameWorld.GameState.client = newCouple.character1;
         GameWorld.GameState.otherCharacter = newCouple.character2;
 
@@ -887,7 +887,7 @@ public class PartnerChatController : LocationConversationController
 
 
         // Make another couple that will surely move in together in the next couple of hours.. handy!
-        CharacterCouple newCouple2 = couple.GetCouple(param, param2);
+        CharacterCouple newCouple2 = coupleMaker.GetCouple(param, param2);
         relationshipUpdater.MakePartners(newCouple2.character1, newCouple2.character2, GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
         GameWorld.GameState.couples.Add(newCouple2);
         GameWorld.GameState.gameSimulation.NewCoupleAddedToWorld(newCouple2);
