@@ -55,8 +55,8 @@ public class PlayerInfoScreen : MonoBehaviour
 		// above the other tabs and the chosen tab is drawn on top of everything.
 		CoroutineUtils.OnNextFrameCoroutine(delegate
 		{
-			HorizontalLayoutGroup component = tabControl.GetComponent<HorizontalLayoutGroup>();
-			component.enabled = false;
+			HorizontalLayoutGroup layoutGroup = tabControl.GetComponent<HorizontalLayoutGroup>();
+			layoutGroup.enabled = false;
 			for (int i = 0; i < tabControl.buttons.Length; i++)
 			{
 				if (i != tabIndex)
