@@ -87,11 +87,11 @@ public class Phone : MonoBehaviour {
 			SceneToolbox.SetActive(boxes[i], i < desiredSeries.Length);
 		}
 
-		string str = string.Empty;
+		string seriesText = string.Empty;
 		for (int i = 0; i < desiredSeries.Length; i++) {
-			str += desiredSeries[i];
+			seriesText += desiredSeries[i];
 		}
-		Debug.Log(str);
+		Debug.Log(seriesText);
 		enteredNumbers = new int[desiredSeries.Length];
 
 		SceneToolbox.SetActive(phoneScreen.gameObject, false);
@@ -267,7 +267,7 @@ public class Phone : MonoBehaviour {
 	/// the result.
 	/// </summary>
 	private void FillPhoneScreen() {
-		string str = string.Empty;
+		string screenText = string.Empty;
 		for (int i = 0; i < digits.Length; i++) {
 			if (i < currentDigit) {
 				digits[i].text = enteredNumbers[i] + "";
@@ -276,7 +276,7 @@ public class Phone : MonoBehaviour {
 				digits[i].text = string.Empty;
 			}
 		}
-		phoneScreen.text = str;
+		phoneScreen.text = screenText;
 		phoneScreen.color = Color.white;
 	}
 
