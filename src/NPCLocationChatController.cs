@@ -28,9 +28,9 @@ public class NPCLocationChatController : LocationConversationController {
 			if (currentController.playerCanEarnGift) {
 				giftUnlock = GetComponentInChildren<GiftUnlock> ();
 				if (giftUnlock == null) {
-					GameObject obj = LoadDynamicSceneObject ("Gift Unlock");
-					if (obj != null) {
-						giftUnlock = obj.GetComponent<GiftUnlock> ();
+					GameObject giftUnlockObject = LoadDynamicSceneObject ("Gift Unlock");
+					if (giftUnlockObject != null) {
+						giftUnlock = giftUnlockObject.GetComponent<GiftUnlock> ();
 					} else {
 						Debug.LogError ("Failed to load gift unlock.");
 					}
