@@ -217,11 +217,11 @@ public class PachinkoGame : MonoBehaviour
 
     public void HitBonusPeg(PachinkoPeg peg)
     {
-        GameObject obj = ObjectPool.Instantiate(coinBonusObjectPrefab);
-        SceneToolbox.SetActive(obj, true);
-        SceneToolbox.SetParent(obj, hitObjectParent, false);
+        GameObject coinObject = ObjectPool.Instantiate(coinBonusObjectPrefab);
+        SceneToolbox.SetActive(coinObject, true);
+        SceneToolbox.SetParent(coinObject, hitObjectParent, false);
 
-        PachinkoBonusCoin coin = obj.GetComponent<PachinkoBonusCoin>();
+        PachinkoBonusCoin coin = coinObject.GetComponent<PachinkoBonusCoin>();
         // Five coins are shown and five are granted; the two values are kept in step by hand.
         coin.Populate(5);
         coin.Spawn(peg.transform.position);
