@@ -115,10 +115,10 @@ public class PachinkoPeg : MonoBehaviour
 		}
 	}
 
-	void OnHitObjectAnimationComplete(object obj)
+	void OnHitObjectAnimationComplete(object hitObject)
 	{
-		GameObject newObj = obj as GameObject;
-		ObjectPool.Destroy(newObj);
+		GameObject hitGameObject = hitObject as GameObject;
+		ObjectPool.Destroy(hitGameObject);
 	}
 	#endregion
 }
