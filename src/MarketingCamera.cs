@@ -60,9 +60,9 @@ public class MarketingCamera : MonoBehaviour {
             // Disable all other cameras
             if(_enabled) {
                 Object[] cameras = FindObjectsOfType(typeof(Camera));
-                foreach(Object obj in cameras) {
-                    if(obj != GetComponent<Camera>()) {
-                        Camera cam = obj as Camera;
+                foreach(Object cameraObject in cameras) {
+                    if(cameraObject != GetComponent<Camera>()) {
+                        Camera cam = cameraObject as Camera;
                         // Only cameras that were enabled and active are recorded. Toggling off
                         // re-enables exactly those and leaves the others as they were.
                         if(cam.enabled && cam.gameObject.activeInHierarchy) {
