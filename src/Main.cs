@@ -489,20 +489,20 @@ public class Top : MonoBehaviour
 	{
 		// Values are rounded to two decimals so they match the rounded screen ratio exactly, e.g.
 		// 16/9 gives 1.78.
-		aspectRatioLookupDict.Add(global::AspectRatio.ThreeByTwo,  (float)Math.Round(((double)3.0/(double)2.0), 2));
-		aspectRatioLookupDict.Add(global::AspectRatio.FourByThree,  (float)Math.Round(((double)4.0/(double)3.0), 2));
-		aspectRatioLookupDict.Add(global::AspectRatio.SixteenByNine,  (float)Math.Round(((double)16.0/(double)9.0), 2));
-		aspectRatioLookupDict.Add(global::AspectRatio.SixteenByTen,  (float)Math.Round(((double)16.0/(double)10.0), 2));
-		aspectRatioLookupDict.Add(global::AspectRatio.FiveByFour,  (float)Math.Round(((double)5.0/(double)4.0), 2));
-		aspectRatioLookupDict.Add(global::AspectRatio.SixtyFourByFourtyFive,  (float)Math.Round(((double)64.0/(double)45.0), 2));
-		aspectRatioLookupDict.Add(global::AspectRatio.EighteenPointFiveByNine,  (float)Math.Round(((double)18.5/(double)9.0), 2));
+		aspectRatioLookupDict.Add(global::AspectRatio.ThreeByTwo,  (float)Math.Round((3.0/2.0), 2));
+		aspectRatioLookupDict.Add(global::AspectRatio.FourByThree,  (float)Math.Round((4.0/3.0), 2));
+		aspectRatioLookupDict.Add(global::AspectRatio.SixteenByNine,  (float)Math.Round((16.0/9.0), 2));
+		aspectRatioLookupDict.Add(global::AspectRatio.SixteenByTen,  (float)Math.Round((16.0/10.0), 2));
+		aspectRatioLookupDict.Add(global::AspectRatio.FiveByFour,  (float)Math.Round((5.0/4.0), 2));
+		aspectRatioLookupDict.Add(global::AspectRatio.SixtyFourByFourtyFive,  (float)Math.Round((64.0/45.0), 2));
+		aspectRatioLookupDict.Add(global::AspectRatio.EighteenPointFiveByNine,  (float)Math.Round((18.5/9.0), 2));
 	}
 	
 	AspectRatio GetAspectRatio(float width, float height, out float ratio)
 	{
 		// The width and height arguments are ignored; Screen is read directly. A ratio that isn't
 		// in the table returns Unknown.
-		ratio = (float)Math.Round((double)((float)Screen.width/(float)Screen.height), 2);
+		ratio = (float)Math.Round((float)Screen.width/(float)Screen.height, 2);
 
 		foreach(KeyValuePair<AspectRatio, float> item in aspectRatioLookupDict)
 		{
@@ -541,7 +541,7 @@ public class Top : MonoBehaviour
 			
 			if (showClearCamera)
 			{
-				screenRatio = (float)Math.Round((double)((float)Screen.width/(float)Screen.height), 2);
+				screenRatio = (float)Math.Round((float)Screen.width/(float)Screen.height, 2);
 				float diff = screenRatio - maxAspect;
 				// The view rect is narrowed to 16:9 and centred. On an 18.5:9 screen the ratio is
 				// 2.06, diff 0.28, ratio about 0.136, so x is 0.068 and width 0.864.
