@@ -1,8 +1,8 @@
 using UnityEngine;
 
 public static class MathHelper {
-    public const float Pi = (float) Mathf.PI;
-    public const float HalfPi = (float) Mathf.PI / 2;
+    public const float Pi = Mathf.PI;
+    public const float HalfPi = Mathf.PI / 2;
 
     /// <summary>
     /// Linear interpolation
