@@ -463,7 +463,7 @@ public class PipeProblems : MonoBehaviour
 			}
 		}
 
-		sectionCenter /= (float)pipeSectionsCount;
+		sectionCenter /= pipeSectionsCount;
 
 		firstPipePosition = grid.TransformPoint( firstPipePosition );
 		firstPipePosition = buttonPipeParents[choice].transform.parent.InverseTransformPoint( firstPipePosition );
@@ -780,7 +780,7 @@ public class PipeProblems : MonoBehaviour
 		// at a glance; the tween in TestSectionSequence turns it back to zero.
 		parent.transform.localRotation = Quaternion.Euler( 0, 0, 45 + 90 * UnityEngine.Random.Range( 0, 4 ) );
 
-		pos /= (float)pipeSectionsCount;
+		pos /= pipeSectionsCount;
 
 		Vector3 newCenter = Vector3.zero;
 		Vector3 oldPosition = tiles[0].transform.localPosition;
@@ -793,7 +793,7 @@ public class PipeProblems : MonoBehaviour
 			newCenter += tiles[i].transform.localPosition;
 		}
 
-		newCenter /= (float)pipeSectionsCount;
+		newCenter /= pipeSectionsCount;
 
 		newCenter = parent.transform.TransformVector( newCenter ); //change coordinate systems
 		newCenter = parent.transform.parent.InverseTransformVector( newCenter );
