@@ -269,15 +269,15 @@ public class OpenLockController : PartnerPanicConversationController
 			hintsForNumber = hints[difference];
 			int index = 0;
 			usedHint = new IntVector2();
-			int g = 0;
+			int hintTries = 0;
 			do
 			{
 				index = UnityEngine.Random.Range(0, hintsForNumber.Count);
 				phrase = hintsForNumber[index];
 				usedHint = new IntVector2(difference, index);
-				g++;
+				hintTries++;
 			}
-			while(usedClues.Contains(usedHint) && g < 50); // try to get a new hint if it's already been used
+			while(usedClues.Contains(usedHint) && hintTries < 50); // try to get a new hint if it's already been used
 			
 			usedClues.Add(usedHint);
 			phrases.Add(phrase);
