@@ -120,8 +120,7 @@ public static class LocationHelper
         }
 
         string houseKey = GetHouseKeyForCharacter(character);
-        bool result = ToolBox.StringCompare(houseKey, location);
-        return result;
+        return ToolBox.StringCompare(houseKey, location);
     }
 
     public static string GetLocationNameFromKey(string key)
