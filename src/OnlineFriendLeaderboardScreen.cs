@@ -75,8 +75,8 @@ public class OnlineFriendLeaderboardScreen : MonoBehaviour
 		// screen.
 		if (!this.friendLeaderboard.ShowingFriendComparison)
 		{
-			LobbyController componentInParent = base.GetComponentInParent<LobbyController>();
-			componentInParent.CloseFriendsLeaderboard();
+			LobbyController lobbyController = base.GetComponentInParent<LobbyController>();
+			lobbyController.CloseFriendsLeaderboard();
 			return;
 		}
 		this.friendLeaderboard.ShowHighscoreTable();
