@@ -87,24 +87,24 @@ public class DemolishBuildingScreen : KittyvilleScreenBase
 	private void PopulateEvents()
 	{
 		ObjectPool.ResetPool(plannedEventPrefab);
-		BetterList<PlannedEvent> betterList = new BetterList<PlannedEvent>();
+		BetterList<PlannedEvent> eventsAtBuilding = new BetterList<PlannedEvent>();
 		for (int i = 0; i < GameWorld.GameState.plannedEvents.size; i++)
 		{
 			PlannedEvent plannedEvent = GameWorld.GameState.plannedEvents[i];
 			// Only events held at this building's town key are listed.
 			if (plannedEvent.locationKey == GameWorld.GameState.currentBuilding.townKey)
 			{
-				betterList.Add(plannedEvent);
+				eventsAtBuilding.Add(plannedEvent);
 			}
 		}
-		SceneToolbox.SetActive(eventsParent, betterList.size > 0);
-		for (int j = 0; j < betterList.size; j++)
+		SceneToolbox.SetActive(eventsParent, eventsAtBuilding.size > 0);
+		for (int j = 0; j < eventsAtBuilding.size; j++)
 		{
-			GameObject obj = ObjectPool.Instantiate(plannedEventPrefab, plannedEventPrefab.transform.parent);
-			UIPlannedEvent component = obj.GetComponent<UIPlannedEvent>();
-			PlannedEvent plannedEvent2 = betterList[j];
+			GameObject entryObject = ObjectPool.Instantiate(plannedEventPrefab, plannedEventPrefab.transform.parent);
+			UIPlannedEvent entry = entryObject.GetComponent<UIPlannedEvent>();
+			PlannedEvent shownEvent = eventsAtBuilding[j];
 			string text = string.Empty;
-			switch (plannedEvent2.eventType)
+			switch (shownEvent.eventType)
 			{
 			case PlannedEventType.RelationshipUp:
 				text = GameText.GetString("#demolishBuildingRelationshipUp");
@@ -122,49 +122,49 @@ public class DemolishBuildingScreen : KittyvilleScreenBase
 				text = GameText.GetString("#demolishBuildingJobInterview");
 				break;
 			}
-			text = text.Replace("@characterName", GameWorld.GameState.GetCharacterByID(plannedEvent2.clientCharacterID).firstName);
-			Character characterByID = GameWorld.GameState.GetCharacterByID(plannedEvent2.otherCharacterID);
+			text = text.Replace("@characterName", GameWorld.GameState.GetCharacterByID(shownEvent.clientCharacterID).firstName);
+			Character otherCharacter = GameWorld.GameState.GetCharacterByID(shownEvent.otherCharacterID);
 			// The second portrait is shown only when the event has a resolvable other character.
-			if (characterByID != null)
+			if (otherCharacter != null)
 			{
-				text = text.Replace("@otherCharacterName", characterByID.firstName);
-				component.characterPic2.Populate(plannedEvent2.otherCharacterID);
-				SceneToolbox.SetActive(component.characterPic2.gameObject, true);
+				text = text.Replace("@otherCharacterName", otherCharacter.firstName);
+				entry.characterPic2.Populate(shownEvent.otherCharacterID);
+				SceneToolbox.SetActive(entry.characterPic2.gameObject, true);
 			}
 			else
 			{
-				SceneToolbox.SetActive(component.characterPic2.gameObject, false);
+				SceneToolbox.SetActive(entry.characterPic2.gameObject, false);
 			}
-			component.text.text = text;
-			component.characterPic1.Populate(plannedEvent2.clientCharacterID);
+			entry.text.text = text;
+			entry.characterPic1.Populate(shownEvent.clientCharacterID);
 		}
 	}
 
 	private void PopulateWorkers()
 	{
 		ObjectPool.ResetPool(workersPrefab);
-		BetterList<Character> betterList = new BetterList<Character>();
+		BetterList<Character> workers = new BetterList<Character>();
 		BetterList<CharacterCouple> couples = GameWorld.GameState.couples;
 		for (int i = 0; i < couples.size; i++)
 		{
 			// Both partners of each couple are checked; only couples are scanned for workers.
 			if (couples[i].character1.Occupation.locationType == OccupationLocationType.Fixed && ToolBox.StringCompare(couples[i].character1.Occupation.location, GameWorld.GameState.currentBuilding.townKey))
 			{
-				betterList.Add(couples[i].character1);
+				workers.Add(couples[i].character1);
 			}
 			if (couples[i].character2.Occupation.locationType == OccupationLocationType.Fixed && ToolBox.StringCompare(couples[i].character2.Occupation.location, GameWorld.GameState.currentBuilding.townKey))
 			{
-				betterList.Add(couples[i].character2);
+				workers.Add(couples[i].character2);
 			}
 		}
-		SceneToolbox.SetActive(workParent, betterList.size > 0);
-		for (int j = 0; j < betterList.size; j++)
+		SceneToolbox.SetActive(workParent, workers.size > 0);
+		for (int j = 0; j < workers.size; j++)
 		{
-			Character character = betterList[j];
-			GameObject obj = ObjectPool.Instantiate(workersPrefab, workersPrefab.transform.parent);
-			UIPlannedEvent component = obj.GetComponent<UIPlannedEvent>();
-			component.text.text = character.GetDisplayName();
-			component.characterPic1.Populate(character.GetCharacterID());
+			Character character = workers[j];
+			GameObject entryObject = ObjectPool.Instantiate(workersPrefab, workersPrefab.transform.parent);
+			UIPlannedEvent entry = entryObject.GetComponent<UIPlannedEvent>();
+			entry.text.text = character.GetDisplayName();
+			entry.characterPic1.Populate(character.GetCharacterID());
 		}
 	}
 
@@ -174,14 +174,14 @@ public class DemolishBuildingScreen : KittyvilleScreenBase
 		BetterList<PlannedActivity> listOfPlannedActivitiesThatHaveNoLocation = ActivityHelper.GetListOfPlannedActivitiesThatHaveNoLocation(GameWorld.GameState.currentBuilding.townKey);
 		// Walks backward so RemoveAt does not skip the next entry. Activities already covered by a
 		// MakeFriends event are dropped, so they are not listed twice.
-		for (int num = listOfPlannedActivitiesThatHaveNoLocation.size - 1; num >= 0; num--)
+		for (int activityIndex = listOfPlannedActivitiesThatHaveNoLocation.size - 1; activityIndex >= 0; activityIndex--)
 		{
 			for (int i = 0; i < GameWorld.GameState.plannedEvents.size; i++)
 			{
 				PlannedEvent plannedEvent = GameWorld.GameState.plannedEvents[i];
-				if (plannedEvent.eventType == PlannedEventType.MakeFriends && plannedEvent.clientCharacterID == listOfPlannedActivitiesThatHaveNoLocation[num].clientCharacterID && plannedEvent.otherCharacterID == listOfPlannedActivitiesThatHaveNoLocation[num].otherCharacterID)
+				if (plannedEvent.eventType == PlannedEventType.MakeFriends && plannedEvent.clientCharacterID == listOfPlannedActivitiesThatHaveNoLocation[activityIndex].clientCharacterID && plannedEvent.otherCharacterID == listOfPlannedActivitiesThatHaveNoLocation[activityIndex].otherCharacterID)
 				{
-					listOfPlannedActivitiesThatHaveNoLocation.RemoveAt(num);
+					listOfPlannedActivitiesThatHaveNoLocation.RemoveAt(activityIndex);
 					break;
 				}
 			}
@@ -189,15 +189,15 @@ public class DemolishBuildingScreen : KittyvilleScreenBase
 		SceneToolbox.SetActive(friendsParent, listOfPlannedActivitiesThatHaveNoLocation.size > 0);
 		for (int j = 0; j < listOfPlannedActivitiesThatHaveNoLocation.size; j++)
 		{
-			GameObject obj = ObjectPool.Instantiate(friendsPrefab, friendsPrefab.transform.parent);
-			UIPlannedEvent component = obj.GetComponent<UIPlannedEvent>();
-			Character characterByID = GameWorld.GameState.GetCharacterByID(listOfPlannedActivitiesThatHaveNoLocation[j].clientCharacterID);
-			Character characterByID2 = GameWorld.GameState.GetCharacterByID(listOfPlannedActivitiesThatHaveNoLocation[j].otherCharacterID);
-			string text = (listOfPlannedActivitiesThatHaveNoLocation[j].activityType != ScheduleActivityType.Interest) ? ActivityHelper.GetActivityString(listOfPlannedActivitiesThatHaveNoLocation[j].activityKey, true) : InterestOccupationHelper.GetActiveInterestString(listOfPlannedActivitiesThatHaveNoLocation[j].associatedKey, true);
-			string text2 = GameText.Hardcoded(string.Format("{0} and {1} will stop {2}", characterByID.firstName, characterByID2.firstName, text));
-			component.text.text = text2;
-			component.characterPic1.Populate(listOfPlannedActivitiesThatHaveNoLocation[j].clientCharacterID);
-			component.characterPic2.Populate(listOfPlannedActivitiesThatHaveNoLocation[j].otherCharacterID);
+			GameObject entryObject = ObjectPool.Instantiate(friendsPrefab, friendsPrefab.transform.parent);
+			UIPlannedEvent entry = entryObject.GetComponent<UIPlannedEvent>();
+			Character client = GameWorld.GameState.GetCharacterByID(listOfPlannedActivitiesThatHaveNoLocation[j].clientCharacterID);
+			Character otherCharacter = GameWorld.GameState.GetCharacterByID(listOfPlannedActivitiesThatHaveNoLocation[j].otherCharacterID);
+			string activityText = (listOfPlannedActivitiesThatHaveNoLocation[j].activityType != ScheduleActivityType.Interest) ? ActivityHelper.GetActivityString(listOfPlannedActivitiesThatHaveNoLocation[j].activityKey, true) : InterestOccupationHelper.GetActiveInterestString(listOfPlannedActivitiesThatHaveNoLocation[j].associatedKey, true);
+			string stopMessage = GameText.Hardcoded(string.Format("{0} and {1} will stop {2}", client.firstName, otherCharacter.firstName, activityText));
+			entry.text.text = stopMessage;
+			entry.characterPic1.Populate(listOfPlannedActivitiesThatHaveNoLocation[j].clientCharacterID);
+			entry.characterPic2.Populate(listOfPlannedActivitiesThatHaveNoLocation[j].otherCharacterID);
 		}
 	}
 
