@@ -70,17 +70,16 @@ public class CountPlacesOfInterestUsageController : MonoBehaviour
 		// counted once per row it appears in.
 		if (!ToolBox.StringCompare(strData, "n/a"))
 		{
-			string seperatedString = strData;
-			string[] array = ToolBox.GetArrayFromCommaSeperatedString(seperatedString);
-			for (int i = 0; i < array.Length; i++)
+			string[] placeNames = ToolBox.GetArrayFromCommaSeperatedString(strData);
+			for (int i = 0; i < placeNames.Length; i++)
 			{
 				// Lookup is a linear scan, so counting is quadratic in the number of distinct
 				// places; fine for a debug screen.
-				PlaceOfInterestDebugInfo info = GetInfo(array[i]);
+				PlaceOfInterestDebugInfo info = GetInfo(placeNames[i]);
 				if (info == null)
 				{
 					info = new PlaceOfInterestDebugInfo();
-					info.name = array[i];
+					info.name = placeNames[i];
 					placesList.Add(info);
 				}
 				// Only the counter matching the source table is bumped, so one place can collect
@@ -115,13 +114,13 @@ public class CountPlacesOfInterestUsageController : MonoBehaviour
 
 	void AddItem(PlaceOfInterestDebugInfo info)
 	{
-		GameObject obj = (GameObject)Instantiate(itemPrefab.gameObject);
-		CountPlaceOfInterestItem item = obj.GetComponent<CountPlaceOfInterestItem>();
+		GameObject itemObject = Instantiate(itemPrefab.gameObject);
+		CountPlaceOfInterestItem item = itemObject.GetComponent<CountPlaceOfInterestItem>();
 		item.Populate(info);
 		// Parenting happens after Populate, with the final argument false passed through to
 		// SceneToolbox.SetParent.
-		SceneToolbox.SetParent(obj, scrollRect.content.gameObject, false);
-		SceneToolbox.SetActive(obj, true);
+		SceneToolbox.SetParent(itemObject, scrollRect.content.gameObject, false);
+		SceneToolbox.SetActive(itemObject, true);
 	}
 	enum SpreadsheetType
 	{
