@@ -18,9 +18,9 @@ public class CustomerFeedbackController : NPCPanicConversationController {
 
 		customerFeedbackGame = GetComponentInChildren<CustomerFeedbackGame> ();
 		if (customerFeedbackGame == null) {
-			GameObject obj = LoadDynamicSceneObject ("Customer Feedback Game");
-			if (obj != null) {
-				customerFeedbackGame = obj.GetComponent<CustomerFeedbackGame> ();
+			GameObject loadedGame = LoadDynamicSceneObject ("Customer Feedback Game");
+			if (loadedGame != null) {
+				customerFeedbackGame = loadedGame.GetComponent<CustomerFeedbackGame> ();
 			} else {
 				Debug.LogError ("Failed to load customer feedback game.");
 			}
