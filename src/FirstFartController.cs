@@ -14,9 +14,9 @@ public class FirstFartController : PartnerPanicConversationController {
 	{
 		base.Init ();
 
-		GameObject obj = LoadDynamicSceneObject ("Shell Game");
-		if (obj != null) {
-			shellGame = obj.GetComponent<ShellGame> ();
+		GameObject loadedGame = LoadDynamicSceneObject ("Shell Game");
+		if (loadedGame != null) {
+			shellGame = loadedGame.GetComponent<ShellGame> ();
 			SceneToolbox.SetActive (shellGame.gameObject, false);
 			shellGame.onRoundComplete = OnGameRoundComplete;
 		} else {
