@@ -152,8 +152,8 @@ public class CreditsController : MonoBehaviour
 			// block before it.
 			float distanceToNextCredit = defaultDistanceBetweenCredits;
 			if (itemData.AsDictionary.ContainsKey ("distanceToLast")) {
-				fsData val = itemData.AsDictionary ["distanceToLast"];
-				distanceToNextCredit = GetNumberAsFloat (val);
+				fsData distanceData = itemData.AsDictionary ["distanceToLast"];
+				distanceToNextCredit = GetNumberAsFloat (distanceData);
 			}
 
 			StartCoroutine (StartItem (scrollItemGO, distanceToNextCredit));
