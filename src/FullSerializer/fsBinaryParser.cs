@@ -28,8 +28,8 @@ namespace FullSerializer {
                     break;
                 case BinaryTypes.Boolean:
                     // Any nonzero byte reads as true.
-                    byte b = _reader.ReadByte();
-                    data = new fsData( b != 0 ? true : false );
+                    byte boolByte = _reader.ReadByte();
+                    data = new fsData( boolByte != 0 ? true : false );
                     break;
                 case BinaryTypes.Double:
                     data = new fsData( _reader.ReadDouble() );
