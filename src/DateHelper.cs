@@ -57,8 +57,7 @@ public static class DateHelper {
         if (convertedTime == 0) {
             convertedTime = 12;
         }
-        string hourString = convertedTime.ToString() + (hour % 24 < 12 ? "am" : "pm");
-        return hourString;
+        return convertedTime.ToString() + (hour % 24 < 12 ? "am" : "pm");
     }
     public static int Convert24HourToStandard(int hour) {
         int convertedTime = hour % 12;
@@ -69,8 +68,7 @@ public static class DateHelper {
         return convertedTime;
     }
     public static string Convert24HourToAMPM(int hour) {
-        string ampm = hour < 12 ? "am" : "pm";
-        return ampm;
+        return hour < 12 ? "am" : "pm";
     }
 
     public static DateTime GetRandomDateTimeInNextHour(DateTime currentDateTime, float minMinute, float maxMinute) {
@@ -88,11 +86,11 @@ public static class DateHelper {
         }
 
         // Generate a random time between these two bounds
-        float randomMinutes = (UnityEngine.Random.Range(minMinute, maxMinute) * GameTime.SECONDS_PER_MINUTE);
+        float randomSeconds = (UnityEngine.Random.Range(minMinute, maxMinute) * GameTime.SECONDS_PER_MINUTE);
         // The cast drops any fractional seconds.
-        int randomMinutesInt = (int) randomMinutes;
+        int wholeRandomSeconds = (int) randomSeconds;
 
-        DateTime randomTimeWithinNextHour = currentDateTime.AddSeconds(randomMinutesInt);
+        DateTime randomTimeWithinNextHour = currentDateTime.AddSeconds(wholeRandomSeconds);
 
         return randomTimeWithinNextHour;
     }
