@@ -23,8 +23,7 @@ public class DummySocialPlatform : ISocialPlatform
     {
         UnityEngine.Debug.Log("Dummy Social: Create Achievement");
 
-        DummyAchievement achievement = new DummyAchievement();
-        return achievement;
+        return new DummyAchievement();
     }
 
     /// <summary>
