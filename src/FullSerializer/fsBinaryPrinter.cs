@@ -67,8 +67,7 @@ namespace FullSerializer {
             using (BinaryWriter writer = new BinaryWriter(memoryStream))
             {
                 BuildBinary(data, writer);
-                byte[] bytes = memoryStream.ToArray();
-                return bytes;
+                return memoryStream.ToArray();
             }
         }
     }
