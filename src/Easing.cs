@@ -115,15 +115,15 @@ public class Easing {
     private static class Sine {
         public static float EaseIn(float s) {
             // A shifted quarter sine that starts slow, mapping 0 to 0 and 1 to 1.
-            return Mathf.Sin(s * (float) MathHelper.HalfPi - (float) MathHelper.HalfPi) + 1;
+            return Mathf.Sin(s * MathHelper.HalfPi - MathHelper.HalfPi) + 1;
         }
 
         public static float EaseOut(float s) {
-            return Mathf.Sin(s * (float) MathHelper.HalfPi);
+            return Mathf.Sin(s * MathHelper.HalfPi);
         }
 
         public static float EaseInOut(float s) {
-            return (Mathf.Sin(s * (float) MathHelper.Pi - (float) MathHelper.HalfPi) + 1) / 2;
+            return (Mathf.Sin(s * MathHelper.Pi - MathHelper.HalfPi) + 1) / 2;
         }
     }
 
