@@ -151,10 +151,10 @@ public class GameConfigLoader
 
         // The key is "days_elapsed", and the value is passed to AddDays, so it counts days. Zero
         // or a missing key leaves the clock where it is and keeps startFromBeginning.
-        float secondsElapsed = GetAsFloat(gameData, "days_elapsed");
-        if (secondsElapsed > 0)
+        float daysElapsed = GetAsFloat(gameData, "days_elapsed");
+        if (daysElapsed > 0)
         {
-            targetGameDateTime = gameState.gameTime.CurrentDateTime.AddDays((double)secondsElapsed);
+            targetGameDateTime = gameState.gameTime.CurrentDateTime.AddDays(daysElapsed);
             startFromBeginning = false;
         }
         
