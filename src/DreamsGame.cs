@@ -400,8 +400,8 @@ public class DreamsGame :  MonoBehaviour
     {
         // There is always one more cloud than the round's topic count, e.g. 3 topics gives 4
         // clouds.
-        int numberOfCorrectCloudTopics = maxNumberOfRoundTopics + 1;
-        float avgCloudsPerTopic = (float) numberOfCorrectCloudTopics / (float) roundTopicList.Count;
+        int numberOfClouds = maxNumberOfRoundTopics + 1;
+        float avgCloudsPerTopic = (float) numberOfClouds / roundTopicList.Count;
         // Example: 4 clouds over 3 topics gives an average of 1.33, which rounds to 1, plus 1
         // makes 2 correct clouds. The incorrect topics are each capped at floor(1.33) = 1, so the
         // correct topic appears most.
@@ -425,7 +425,7 @@ public class DreamsGame :  MonoBehaviour
         // With 4 clouds and 3 topics this caps each wrong topic at 1, and that cap is what keeps
         // the correct topic ahead. Once a topic reaches the cap it is taken out of the draw.
         int maxCountPerTopic = Mathf.FloorToInt(avgCloudsPerTopic);
-        while (spawnedCloudList.Count < numberOfCorrectCloudTopics)
+        while (spawnedCloudList.Count < numberOfClouds)
         {
             PairsGameTopic topic = incorrectTopics[Random.Range(0, incorrectTopics.Count)];
 
@@ -586,7 +586,7 @@ public class DreamsGame :  MonoBehaviour
     {
         int numberOfClouds = maxNumberOfRoundTopics + 1;
         // Example: 4 clouds over 3 topics gives a cap of ceil(1.33) = 2 clouds per topic.
-        int numberOfCorrectCloudTopics = Mathf.CeilToInt((float) numberOfClouds / (float) roundTopicList.Count);
+        int maxCountPerTopic = Mathf.CeilToInt((float) numberOfClouds / roundTopicList.Count);
 
         BetterList<PairsGameTopic> availableTopics = new BetterList<PairsGameTopic>();
         for(int i = 0; i < roundTopicList.Count; ++i)
@@ -609,7 +609,7 @@ public class DreamsGame :  MonoBehaviour
                     ++topicCount;
             }
 
-            if (topicCount >= numberOfCorrectCloudTopics)
+            if (topicCount >= maxCountPerTopic)
             {
                 availableTopics.Remove(topic);
             }
