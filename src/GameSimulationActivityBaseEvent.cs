@@ -949,7 +949,7 @@ public abstract class GameSimulationActivityBaseEvent : GameSimulationEventBase
                 {
                     // Half the cancelled score picks the emoticon. For example, a score of 3 is
                     // looked up as 1.5.
-                    string emoticon = EmoticonHelper.GetEmoticonForWeightedPostScore((float)score * 0.5f);
+                    string emoticon = EmoticonHelper.GetEmoticonForWeightedPostScore(score * 0.5f);
                     postPrefix += emoticon;
                 }
                 else
