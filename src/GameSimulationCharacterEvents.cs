@@ -118,8 +118,7 @@ public class GameSimulationChoresCancelledByPlayerEvent : GameSimulationEventBas
         {
             criteria.Add("event");
         }
-        var spostPosting = GameTools.socialMediaPosting;
-        int postId = spostPosting.PostCancelledChoresStatus(
+        int postId = GameTools.socialMediaPosting.PostCancelledChoresStatus(
             character, this.dateTime, criteria, (string text) => {
                 // "@activity_pp" is replaced first because "@activity" is a prefix of it and would
                 // otherwise consume it.
