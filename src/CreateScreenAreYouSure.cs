@@ -59,7 +59,7 @@ public class CreateScreenAreYouSure : MonoBehaviour
 
         characterName.text = characterBody.character.firstName + " " + characterBody.character.lastName;
 
-        if(characterBody.character.genderNumber == 0)
+        if(characterBody.character.genderNumber == (int)Gender.Male)
         {
             genderSprite.ChangeSprite("male");
         }
