@@ -34,9 +34,9 @@ public class CreateScreenClothes : MonoBehaviour
 
         // Gender 0 reads the male tables and any other value reads the female ones. The tables are
         // picked once per Populate, so a gender change needs another Populate.
-        innerClothingTable = characterBody.character.genderNumber == 0 ? SpreadsheetDatabase.Instance.GetTable("clothing_inner_male") : SpreadsheetDatabase.Instance.GetTable("clothing_inner_female");
-        outerClothingTable = characterBody.character.genderNumber == 0 ? SpreadsheetDatabase.Instance.GetTable("clothing_outer_male") : SpreadsheetDatabase.Instance.GetTable("clothing_outer_female");
-        clothesColoursTable = characterBody.character.genderNumber == 0 ? SpreadsheetDatabase.Instance.GetTable("colour_clothes_male") : SpreadsheetDatabase.Instance.GetTable("colour_clothes_female");
+        innerClothingTable = characterBody.character.genderNumber == (int)Gender.Male ? SpreadsheetDatabase.Instance.GetTable("clothing_inner_male") : SpreadsheetDatabase.Instance.GetTable("clothing_inner_female");
+        outerClothingTable = characterBody.character.genderNumber == (int)Gender.Male ? SpreadsheetDatabase.Instance.GetTable("clothing_outer_male") : SpreadsheetDatabase.Instance.GetTable("clothing_outer_female");
+        clothesColoursTable = characterBody.character.genderNumber == (int)Gender.Male ? SpreadsheetDatabase.Instance.GetTable("colour_clothes_male") : SpreadsheetDatabase.Instance.GetTable("colour_clothes_female");
 
         FillCharacter();
     }
