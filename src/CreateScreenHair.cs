@@ -40,8 +40,8 @@ public class CreateScreenHair : MonoBehaviour {
 
         // Both tables follow the character's gender: 0 uses the male tables, anything else the
         // female ones.
-        hairstylesTable = characterBody.character.genderNumber == 0 ? SpreadsheetDatabase.Instance.GetTable("hairstyles_male") : SpreadsheetDatabase.Instance.GetTable("hairstyles_female");
-        hairColoursTable = characterBody.character.genderNumber == 0 ? SpreadsheetDatabase.Instance.GetTable("colour_hair_male") : SpreadsheetDatabase.Instance.GetTable("colour_hair_female");
+        hairstylesTable = characterBody.character.genderNumber == (int)Gender.Male ? SpreadsheetDatabase.Instance.GetTable("hairstyles_male") : SpreadsheetDatabase.Instance.GetTable("hairstyles_female");
+        hairColoursTable = characterBody.character.genderNumber == (int)Gender.Male ? SpreadsheetDatabase.Instance.GetTable("colour_hair_male") : SpreadsheetDatabase.Instance.GetTable("colour_hair_female");
 
         // Column 5 of a hairstyle row holds "short" or "long"; any value other than "short" is
         // treated as long.
@@ -115,7 +115,7 @@ public class CreateScreenHair : MonoBehaviour {
         characterBody.character.Appearance.hairstyle++;
 
         // MALE
-        if(characterBody.character.genderNumber == 0)
+        if(characterBody.character.genderNumber == (int)Gender.Male)
         {
             if (characterBody.character.Appearance.hairstyle >= hairstylesTable.arrayData.Length)
             {
@@ -162,7 +162,7 @@ public class CreateScreenHair : MonoBehaviour {
     {
         characterBody.character.Appearance.hairstyle--;
         // MALE
-        if (characterBody.character.genderNumber == 0)
+        if (characterBody.character.genderNumber == (int)Gender.Male)
         {
             if (characterBody.character.Appearance.hairstyle < 1)
             {
@@ -213,7 +213,7 @@ public class CreateScreenHair : MonoBehaviour {
         }
 
         // MALE
-        if (characterBody.character.genderNumber == 0)
+        if (characterBody.character.genderNumber == (int)Gender.Male)
         {
             // Columns from 4 on hold one flag per stereotype; a value below 1 means the colour is
             // not offered to that stereotype and is skipped.
@@ -250,7 +250,7 @@ public class CreateScreenHair : MonoBehaviour {
             characterBody.character.Appearance.colour_hair = hairColoursTable.arrayData.Length - 1;
         }
 
-        if (characterBody.character.genderNumber == 0)
+        if (characterBody.character.genderNumber == (int)Gender.Male)
         {
             if (int.Parse(hairColoursTable.arrayData[characterBody.character.Appearance.colour_hair][4 + createFlow.screenStereotype.stereotypeNumber]) < 1)
             {
