@@ -37,16 +37,16 @@ public class CreateScreenHeadDecor : MonoBehaviour {
 
         characterBody.character = createFlow.playerCharacter;
 
-        glassesTable = characterBody.character.genderNumber == 0 ? SpreadsheetDatabase.Instance.GetTable("glasses_male") : SpreadsheetDatabase.Instance.GetTable("glasses_female");
-        clothesColoursTable = characterBody.character.genderNumber == 0 ? SpreadsheetDatabase.Instance.GetTable("colour_clothes_male") : SpreadsheetDatabase.Instance.GetTable("colour_clothes_female");
-        earringsTable = characterBody.character.genderNumber == 0 ? SpreadsheetDatabase.Instance.GetTable("earrings_male") : SpreadsheetDatabase.Instance.GetTable("earrings_female");
+        glassesTable = characterBody.character.genderNumber == (int)Gender.Male ? SpreadsheetDatabase.Instance.GetTable("glasses_male") : SpreadsheetDatabase.Instance.GetTable("glasses_female");
+        clothesColoursTable = characterBody.character.genderNumber == (int)Gender.Male ? SpreadsheetDatabase.Instance.GetTable("colour_clothes_male") : SpreadsheetDatabase.Instance.GetTable("colour_clothes_female");
+        earringsTable = characterBody.character.genderNumber == (int)Gender.Male ? SpreadsheetDatabase.Instance.GetTable("earrings_male") : SpreadsheetDatabase.Instance.GetTable("earrings_female");
         // The facial slot uses the facial hair table for gender 0 and the make-up table otherwise,
         // with a different rule column offset further down.
-        facialTable = characterBody.character.genderNumber == 0 ? SpreadsheetDatabase.Instance.GetTable("facial_hair") : SpreadsheetDatabase.Instance.GetTable("make_up");
+        facialTable = characterBody.character.genderNumber == (int)Gender.Male ? SpreadsheetDatabase.Instance.GetTable("facial_hair") : SpreadsheetDatabase.Instance.GetTable("make_up");
 
         FillCharacter();
 
-        if (characterBody.character.genderNumber == 0)
+        if (characterBody.character.genderNumber == (int)Gender.Male)
         {
             facialLabel.text = GameText.GetString("#facialhair");
         }
@@ -305,7 +305,7 @@ public class CreateScreenHeadDecor : MonoBehaviour {
 
     public void FacialUp()
     {
-        if(characterBody.character.genderNumber == 0)
+        if(characterBody.character.genderNumber == (int)Gender.Male)
         {
             characterBody.character.Appearance.facial_hair++;
 
@@ -351,7 +351,7 @@ public class CreateScreenHeadDecor : MonoBehaviour {
 
     public void FacialDown()
     {
-        if (characterBody.character.genderNumber == 0)
+        if (characterBody.character.genderNumber == (int)Gender.Male)
         {
             characterBody.character.Appearance.facial_hair--;
 
