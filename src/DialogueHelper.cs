@@ -76,9 +76,9 @@ public static class DialogueHelper
         if ( voiceNumber == 2 ) {
             // If the current speaking character is the Earthy Surfer
 
-            sb.Replace( "@hisher", ( targetCharacter.genderNumber != 0 ) ? GameText.GetString("#herPronounEarthy") : GameText.GetString("#hisPronounEarthy") );
-            sb.Replace( "@himher", ( targetCharacter.genderNumber != 0 ) ? GameText.GetString("#herPronounEarthy") : GameText.GetString("#himPronounEarthy") );
-            sb.Replace( "@heshe", ( targetCharacter.genderNumber != 0 ) ? GameText.GetString("#shePronoun") : GameText.GetString("#hePronounEarthy") );
+            sb.Replace( "@hisher", ( targetCharacter.genderNumber != (int)Gender.Male ) ? GameText.GetString("#herPronounEarthy") : GameText.GetString("#hisPronounEarthy") );
+            sb.Replace( "@himher", ( targetCharacter.genderNumber != (int)Gender.Male ) ? GameText.GetString("#herPronounEarthy") : GameText.GetString("#himPronounEarthy") );
+            sb.Replace( "@heshe", ( targetCharacter.genderNumber != (int)Gender.Male ) ? GameText.GetString("#shePronoun") : GameText.GetString("#hePronounEarthy") );
         }
         
         // For voice 2 with alwaysIncludeNormalVoiceType set, the regular pass is a fallback for
@@ -86,9 +86,9 @@ public static class DialogueHelper
         if ( voiceNumber != 2 || alwaysIncludeNormalVoiceType == true )
         {
             // Regular voice replacements
-            sb.Replace( "@hisher", ( targetCharacter.genderNumber != 0 ) ? GameText.GetString("#herPronoun") : GameText.GetString("#hisPronoun") );
-            sb.Replace( "@himher", ( targetCharacter.genderNumber != 0 ) ? GameText.GetString("#herPronoun") : GameText.GetString("#himPronoun") );
-            sb.Replace( "@heshe", ( targetCharacter.genderNumber != 0 ) ? GameText.GetString("#shePronoun") : GameText.GetString("#hePronoun") );
+            sb.Replace( "@hisher", ( targetCharacter.genderNumber != (int)Gender.Male ) ? GameText.GetString("#herPronoun") : GameText.GetString("#hisPronoun") );
+            sb.Replace( "@himher", ( targetCharacter.genderNumber != (int)Gender.Male ) ? GameText.GetString("#herPronoun") : GameText.GetString("#himPronoun") );
+            sb.Replace( "@heshe", ( targetCharacter.genderNumber != (int)Gender.Male ) ? GameText.GetString("#shePronoun") : GameText.GetString("#hePronoun") );
         }
     }
 
