@@ -352,8 +352,8 @@ public abstract class GameSimulationActivityBaseEvent : GameSimulationEventBase
             {
                 // Each side must be attracted to the other's gender. Gender 1 is treated as women
                 // and 0 as men, as the LikesGender checks pair them.
-                bool firstCharacterButch = (character1.GetLikesGender() == LikesGender.Women && character2.genderNumber == 1) || (character1.GetLikesGender() == LikesGender.Men && character2.genderNumber == 0) || character1.GetLikesGender() == LikesGender.Both;
-                bool secondCharacterButch = (character2.GetLikesGender() == LikesGender.Women && character1.genderNumber == 1) || (character2.GetLikesGender() == LikesGender.Men && character1.genderNumber == 0) || character2.GetLikesGender() == LikesGender.Both;
+                bool firstCharacterButch = (character1.GetLikesGender() == LikesGender.Women && character2.genderNumber == (int)Gender.Female) || (character1.GetLikesGender() == LikesGender.Men && character2.genderNumber == (int)Gender.Male) || character1.GetLikesGender() == LikesGender.Both;
+                bool secondCharacterButch = (character2.GetLikesGender() == LikesGender.Women && character1.genderNumber == (int)Gender.Female) || (character2.GetLikesGender() == LikesGender.Men && character1.genderNumber == (int)Gender.Male) || character2.GetLikesGender() == LikesGender.Both;
                 bool charactersAreGenderCompatibleForAffair = firstCharacterButch && secondCharacterButch;
 
                 if (charactersAreGenderCompatibleForAffair)
