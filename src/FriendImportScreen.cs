@@ -814,13 +814,13 @@ public class FriendImportScreen : MonoBehaviour
 	private LikesGender GetLikesGender(int genderNumber, int sexualityNumber)
 	{
 		// Bisexual.
-		if(sexualityNumber == 2)
+		if(sexualityNumber == (int)Sexuality.Bisexual)
 		{
 			return LikesGender.Both;
 		}
 		
 		// Same as gender.
-		if((genderNumber == 0 && sexualityNumber == 0) || (genderNumber == 1 && sexualityNumber == 1))
+		if((genderNumber == (int)Gender.Male && sexualityNumber == (int)Sexuality.Straight) || (genderNumber == (int)Gender.Female && sexualityNumber == (int)Sexuality.Gay))
 		{
 			return LikesGender.Women;
 		}
