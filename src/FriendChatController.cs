@@ -207,37 +207,37 @@ public class FriendChatController : LocationConversationController
                 continue;
             }
 
-            CharacterRelationship rel = ToolBox.Find(clientsRelationships, (CharacterRelationship rel1) =>
+            CharacterRelationship clientRelationship = ToolBox.Find(clientsRelationships, (CharacterRelationship rel1) =>
             {
                 return rel1.characterID == friendID;
             });
 
             // Only characters the client also has a relationship with are eligible, so the client
             // knows who is meant.
-            if (rel != null)
+            if (clientRelationship != null)
             {
                 friendsFriendIDs.Add(friendID);
                 weights.Add(3.0f);
             }
         }
 
-        CharacterRelationship rel2 = ToolBox.Find(friendsRelationships, (CharacterRelationship rel1) =>
+        CharacterRelationship friendToClientsPartner = ToolBox.Find(friendsRelationships, (CharacterRelationship rel1) =>
         {
             return rel1.characterID == client.Relationships.partnerID;
         });
 
-        if (rel2 != null)
+        if (friendToClientsPartner != null)
         {
             friendsFriendIDs.Add(client.Relationships.partnerID);
             weights.Add(1.0f);
         }
 
-        CharacterRelationship rel3 = ToolBox.Find(clientsRelationships, (CharacterRelationship rel1) =>
+        CharacterRelationship clientToFriendsPartner = ToolBox.Find(clientsRelationships, (CharacterRelationship rel1) =>
         {
             return rel1.characterID == friend.Relationships.partnerID;
         });
 
-        if (rel3 != null)
+        if (clientToFriendsPartner != null)
         {
             friendsFriendIDs.Add(friend.Relationships.partnerID);
             weights.Add(1.5f);
