@@ -438,11 +438,11 @@ public class CreateCharacters
 		SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("new_couple_compatibility");
 		// Reputation level is used as the column index into the table. Rows 1 to 4 hold the
 		// chances for 5 down to 2 stars, and whatever is left over means 1 star.
-		int rowValueCompatibilityLevel5 = player.GetReputationLevelFromTotal (player.reputationTotal);
-		int probability5Star = int.Parse(table.arrayData[1][rowValueCompatibilityLevel5]);
-		int probability4Star = int.Parse(table.arrayData[2][rowValueCompatibilityLevel5]);
-        int probability3Star = int.Parse(table.arrayData[3][rowValueCompatibilityLevel5]);
-		int probability2Star = int.Parse(table.arrayData[4][rowValueCompatibilityLevel5]);
+		int reputationColumn = player.GetReputationLevelFromTotal (player.reputationTotal);
+		int probability5Star = int.Parse(table.arrayData[1][reputationColumn]);
+		int probability4Star = int.Parse(table.arrayData[2][reputationColumn]);
+        int probability3Star = int.Parse(table.arrayData[3][reputationColumn]);
+		int probability2Star = int.Parse(table.arrayData[4][reputationColumn]);
 
         int random = UnityEngine.Random.Range(0, 100);
 
