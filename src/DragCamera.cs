@@ -160,25 +160,25 @@ public class DragCamera : MonoBehaviour
     {
         // Map bounds are padded, then shrunk in proportion to zoom level. At zoomLevel 2 the size
         // drops by 15.2 x 21.6.
-        Bounds b = GameWorld.GameState.map.GetBounds();
-        b.min += new Vector3(0.25f, -0.25f);
-        b.max += new Vector3(4.5f, 5.25f);
-        b.center += new Vector3(1.0f, 1.0f);
-        b.size -= sizeReduction * zoomCamera.zoomLevel;
+        Bounds mapBounds = GameWorld.GameState.map.GetBounds();
+        mapBounds.min += new Vector3(0.25f, -0.25f);
+        mapBounds.max += new Vector3(4.5f, 5.25f);
+        mapBounds.center += new Vector3(1.0f, 1.0f);
+        mapBounds.size -= sizeReduction * zoomCamera.zoomLevel;
 
         // Clamping a rectangle in iso space gives a diamond on screen.
         Vector3 isoPos = isoWorld.ScreenToIso(position);
-        isoPos.x = Mathf.Clamp(isoPos.x, b.min.x, b.max.x);
-        isoPos.y = Mathf.Clamp(isoPos.y, b.min.y, b.max.y);
+        isoPos.x = Mathf.Clamp(isoPos.x, mapBounds.min.x, mapBounds.max.x);
+        isoPos.y = Mathf.Clamp(isoPos.y, mapBounds.min.y, mapBounds.max.y);
 
         // The returned position always has z = -100.
         Vector3 screenPos = IsoUtils.Vec3ChangeZ(isoWorld.IsoToScreen(isoPos), -100);
 
         // Diamond ground bounds for debug drawing. Convert back to screen space for OnDrawGizmos
-        this.left = IsoUtils.Vec3ChangeZ(isoWorld.IsoToScreen(new Vector3(b.min.x, b.max.y)), transform.position.z);
-        this.right = IsoUtils.Vec3ChangeZ(isoWorld.IsoToScreen(new Vector3(b.max.x, b.min.y)), transform.position.z);
-        this.bottom = IsoUtils.Vec3ChangeZ(isoWorld.IsoToScreen(new Vector3(b.min.x, b.min.y)), transform.position.z);
-        this.top = IsoUtils.Vec3ChangeZ(isoWorld.IsoToScreen(new Vector3(b.max.x, b.max.y)), transform.position.z);
+        this.left = IsoUtils.Vec3ChangeZ(isoWorld.IsoToScreen(new Vector3(mapBounds.min.x, mapBounds.max.y)), transform.position.z);
+        this.right = IsoUtils.Vec3ChangeZ(isoWorld.IsoToScreen(new Vector3(mapBounds.max.x, mapBounds.min.y)), transform.position.z);
+        this.bottom = IsoUtils.Vec3ChangeZ(isoWorld.IsoToScreen(new Vector3(mapBounds.min.x, mapBounds.min.y)), transform.position.z);
+        this.top = IsoUtils.Vec3ChangeZ(isoWorld.IsoToScreen(new Vector3(mapBounds.max.x, mapBounds.max.y)), transform.position.z);
 
         return screenPos;
     }
