@@ -203,20 +203,20 @@ public class CreateScreenGenderSex : MonoBehaviour {
 		SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("colour_eyes");
 		// Column 1 holds the colour as "R/G/B" with 0-255 parts; for example "255/128/0" gives
 		// Color(1, 0.502, 0).
-		string[] colARGB = table.arrayData[likeEyeColour][1].Split("/"[0]);
-		float R = ToolBox.ParseFloat(colARGB[0]) / 255f;
-		float G = ToolBox.ParseFloat(colARGB[1]) / 255f;
-		float B = ToolBox.ParseFloat(colARGB[2]) / 255f;
-		eyeColourSprite.color = new Color(R, G, B);
+		string[] eyeRgb = table.arrayData[likeEyeColour][1].Split("/"[0]);
+		float eyeRed = ToolBox.ParseFloat(eyeRgb[0]) / 255f;
+		float eyeGreen = ToolBox.ParseFloat(eyeRgb[1]) / 255f;
+		float eyeBlue = ToolBox.ParseFloat(eyeRgb[2]) / 255f;
+		eyeColourSprite.color = new Color(eyeRed, eyeGreen, eyeBlue);
 		
 		// UPDATE HAIR
 		hairColourLabel.text = GameText.GetString("#bioPopUpHair").Replace ("@hairColour", GameText.GetString("#hairColour" + likeHairColour));
 		table = SpreadsheetDatabase.Instance.GetTable("colour_hair_female");
-		string[] col2ARGB = table.arrayData[likeHairColour][1].Split("/"[0]);
-		float R1 = ToolBox.ParseFloat(col2ARGB[0]) / 255f;
-		float G1 = ToolBox.ParseFloat(col2ARGB[1]) / 255f;
-		float B1 = ToolBox.ParseFloat(col2ARGB[2]) / 255f;
-		hairColourSprite.color = new Color(R1, G1, B1);
+		string[] hairRgb = table.arrayData[likeHairColour][1].Split("/"[0]);
+		float hairRed = ToolBox.ParseFloat(hairRgb[0]) / 255f;
+		float hairGreen = ToolBox.ParseFloat(hairRgb[1]) / 255f;
+		float hairBlue = ToolBox.ParseFloat(hairRgb[2]) / 255f;
+		hairColourSprite.color = new Color(hairRed, hairGreen, hairBlue);
     }
 
 }
