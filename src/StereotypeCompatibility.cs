@@ -14,7 +14,7 @@ public class StereotypeCompatibility : MonoBehaviour
 	/// </summary>
 	public void Populate(StereoType stereoType)
 	{
-		Dictionary<int, BetterList<GameObject>> dictionary = new Dictionary<int, BetterList<GameObject>>();
+		Dictionary<int, BetterList<GameObject>> backgroundsByBucket = new Dictionary<int, BetterList<GameObject>>();
 		SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("stereotype_preferences_scoring");
 		SpreadsheetTableRow row = new SpreadsheetTableRow();
 		// The row key and the column names are the lowercase enum names, so the enum order must
@@ -31,26 +31,26 @@ public class StereotypeCompatibility : MonoBehaviour
 				{
 					SceneToolbox.SetActive(compatibilityIcons[i].transform.parent.gameObject, true);
 				}
-				int num = int.Parse(row.GetValueFromColumn(((StereoType)i).ToString().ToLower()));
-				UpdateScoreIcon(num, compatibilityIcons[i], i);
+				int score = int.Parse(row.GetValueFromColumn(((StereoType)i).ToString().ToLower()));
+				UpdateScoreIcon(score, compatibilityIcons[i], i);
 				// Maps -2..2 to buckets 0..4 for sorting; as in BuildingPopUp, the best scores end
 				// up first.
-				num = Mathf.Clamp(num + 2, 0, 4);
-				if (!dictionary.ContainsKey(num))
+				score = Mathf.Clamp(score + 2, 0, 4);
+				if (!backgroundsByBucket.ContainsKey(score))
 				{
-					dictionary.Add(num, new BetterList<GameObject>());
+					backgroundsByBucket.Add(score, new BetterList<GameObject>());
 				}
-				dictionary[num].Add(iconBackgrounds[i].gameObject);
+				backgroundsByBucket[score].Add(iconBackgrounds[i].gameObject);
 			}
 			for (int j = 0; j < 5; j++)
 			{
-				if (dictionary.ContainsKey(j))
+				if (backgroundsByBucket.ContainsKey(j))
 				{
-					BetterList<GameObject> betterList = dictionary[j];
-					for (int k = 0; k < betterList.size; k++)
+					BetterList<GameObject> bucketBackgrounds = backgroundsByBucket[j];
+					for (int k = 0; k < bucketBackgrounds.size; k++)
 					{
-						GameObject gameObject = betterList[k];
-						gameObject.transform.SetAsFirstSibling();
+						GameObject background = bucketBackgrounds[k];
+						background.transform.SetAsFirstSibling();
 					}
 				}
 			}
@@ -86,6 +86,6 @@ public class StereotypeCompatibility : MonoBehaviour
 			image.ChangeSprite("angry_2");
 			color = backgroundColors[4];
 		}
-		((Graphic)iconBackgrounds[index]).color = color;
+		iconBackgrounds[index].color = color;
 	}
 }
