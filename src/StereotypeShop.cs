@@ -99,13 +99,13 @@ public class StereotypeShop : MonoBehaviour
 		GameState gameState = GameWorld.GameState;
 		if(!gameState.player.progression.IsStereotypeUnlocked(item.stereoType))
 		{
-			string str;
+			string tipKey;
 			// Type enum values are zero-based but tip keys start at 01, so type 0 gives
 			// "#kittyTipType01".
-			str = string.Format("#kittyTipType{0:00}", ((int)item.stereoType + 1));
+			tipKey = string.Format("#kittyTipType{0:00}", ((int)item.stereoType + 1));
 			string vo = GetVOForType((int)item.stereoType);
 
-			Top.Instance.Kitty.ShowMessage(vo, GameText.GetString(str), "positive", kittyMessageUI);
+			Top.Instance.Kitty.ShowMessage(vo, GameText.GetString(tipKey), "positive", kittyMessageUI);
 
 			Top.Instance.Kitty.SetScale(0.9f);
 			ShowBuyScreen();
