@@ -213,28 +213,28 @@ public class ThinIceGame : MonoBehaviour
         // The logic - One tile per column, except the first column. Plus one tile in a few additional columns, depending on the difficulty. Plus two more tiles on difficulty 3.
 
         // Fill bad tiles in one per column, skipping column 0 since it is adjacent to the starting position.
-        BetterList<int> c1 = new BetterList<int>(); // All the columns
+        BetterList<int> candidateColumns = new BetterList<int>(); // All the columns
         // Column 0 is left out so the first step from the start can never break. Columns 1 to
         // tilesX-1 each get one bad tile in a distinct shuffled row.
         for (int x = 1; x < tilesX; x++)
         {
-            c1.Add(x);
+            candidateColumns.Add(x);
         }
-        BetterList<int> r1 = new BetterList<int>(); // All the rows
+        BetterList<int> candidateRows = new BetterList<int>(); // All the rows
         for (int y = 0; y < tilesY; y++)
         {
-            r1.Add(y);
+            candidateRows.Add(y);
         }
-        ToolBox.Shuffle(c1);
-        ToolBox.Shuffle(r1);
+        ToolBox.Shuffle(candidateColumns);
+        ToolBox.Shuffle(candidateRows);
 
         int x1;
         int y1;
         // Uses tilesX-1 rows, so for 6x6 exactly one row is left over for the next loop.
-        while (c1.Count > 0)
+        while (candidateColumns.Count > 0)
         {
-            x1 = c1.Pop();
-            y1 = r1.Pop();
+            x1 = candidateColumns.Pop();
+            y1 = candidateRows.Pop();
 
             tileArrayGrid[x1, y1].isBadTile = true;
         }
@@ -244,26 +244,26 @@ public class ThinIceGame : MonoBehaviour
         int y2;
         // Every leftover row gets one bad tile in column 2 or higher. Random.Range with ints
         // excludes tilesX.
-        while (r1.Count > 0)
+        while (candidateRows.Count > 0)
         {
             x2 = UnityEngine.Random.Range(2, tilesX);
-            y2 = r1.Pop();
+            y2 = candidateRows.Pop();
 
             tileArrayGrid[x2, y2].isBadTile = true;
         }
 
         // Collect the columns with at most one bad tile
         int i;
-        // c1 is empty at this point after the pops above, so it is reused to hold candidate
+        // candidateColumns is empty at this point after the pops above, so it is reused to hold candidate
         // columns 2 to tilesX-1.
         for (i = 2; i < tilesX; i++)
         {
             if (CountBadTilesInColumn(i) <= 1)
             {
-                c1.Add(i);
+                candidateColumns.Add(i);
             }
         }
-        ToolBox.Shuffle(c1);
+        ToolBox.Shuffle(candidateColumns);
 
         // Add 1 or 3 more bad tiles
         int extraTiles = 1;
@@ -274,13 +274,13 @@ public class ThinIceGame : MonoBehaviour
 
         int colIndex;
         int rowIndex;
-        int r1Count;
+        int randomRowIndex;
         int i1;
         for (i = 0; i < extraTiles; i++)
         {
             // Each extra tile takes a different column from the shuffled candidates.
-            colIndex = c1.Pop();
-            r1.Clear();
+            colIndex = candidateColumns.Pop();
+            candidateRows.Clear();
 
             // Keep only rows with exactly one bad tile, so we don't get a game with too many bad tiles
             for (i1 = 0; i1 < tilesY; i1++)
@@ -289,12 +289,12 @@ public class ThinIceGame : MonoBehaviour
                 // column, so no row gets a third bad tile here.
                 if (CountBadTilesInRow(i1) == 1 && !tileArrayGrid[colIndex, i1].isBadTile) // Exclude row if we already made this column a bad tile
                 {
-                    r1.Add(i1);
+                    candidateRows.Add(i1);
                 }
             }
-            r1Count = UnityEngine.Random.Range(0, r1.Count);
+            randomRowIndex = UnityEngine.Random.Range(0, candidateRows.Count);
 
-            rowIndex = r1[r1Count];
+            rowIndex = candidateRows[randomRowIndex];
 
             tileArrayGrid[colIndex, rowIndex].isBadTile = true;
         }
@@ -303,40 +303,40 @@ public class ThinIceGame : MonoBehaviour
         if (difficulty == 3)
         {
             // First remove all rows with too many bad tiles
-            r1.Clear();
+            candidateRows.Clear();
             for (i1 = 0; i1 < tilesY; i1++)
             {
                 if (CountBadTilesInRow(i1) <= 1)
                 {
-                    r1.Add(i1);
+                    candidateRows.Add(i1);
                 }
             }
-            ToolBox.Shuffle(r1);
+            ToolBox.Shuffle(candidateRows);
 
             int rowNum;
-            int colExtraIndex;
-            int i2;
+            int randomColumnIndex;
+            int column;
             for (i1 = 0; i1 < 2; i1++)
             {
                 // Each of the two extra tiles takes a different row that had at most one bad tile
                 // before this pass.
-                rowNum = r1.Pop();
+                rowNum = candidateRows.Pop();
 
                 // Now remove all columns with too many bad tiles
-                c1.Clear();
-                for (i2 = 2; i2 < tilesX; i2++)
+                candidateColumns.Clear();
+                for (column = 2; column < tilesX; column++)
                 {
                     // Columns already holding three bad tiles are skipped, as is a tile in this
                     // row that is already bad.
-                    if (CountBadTilesInColumn(i2) <= 2 && !tileArrayGrid[i2, rowNum].isBadTile) // Skip tiles that are already bad
+                    if (CountBadTilesInColumn(column) <= 2 && !tileArrayGrid[column, rowNum].isBadTile) // Skip tiles that are already bad
                     {
-                        c1.Add(i2);
+                        candidateColumns.Add(column);
                     }
                 }
 
-                colExtraIndex = UnityEngine.Random.Range(0, c1.Count);
+                randomColumnIndex = UnityEngine.Random.Range(0, candidateColumns.Count);
 
-                colIndex = c1[colExtraIndex];
+                colIndex = candidateColumns[randomColumnIndex];
 
                 tileArrayGrid[colIndex, rowNum].isBadTile = true;
             }
