@@ -331,9 +331,9 @@ public static class ToolBox
                 {
                     for (; j < text.Length; ++j)
                     {
-                        bool cond1 = char.IsLetterOrDigit(text[j]);
+                        bool isLetterOrDigit = char.IsLetterOrDigit(text[j]);
                         // A digit also ends the scan, and it is left unchanged.
-                        if (cond1)
+                        if (isLetterOrDigit)
                         {
                             // If the preceeding character is a replacement symbol, skip replacing
                             // the capital letter using it as a part of a word or something.
@@ -391,8 +391,8 @@ public static class ToolBox
 				{
 					for(; j < sb.Length; ++j)
 					{
-						bool cond1 = char.IsLetterOrDigit(sb[j]);
-						if(cond1)
+						bool isLetterOrDigit = char.IsLetterOrDigit(sb[j]);
+						if(isLetterOrDigit)
 						{
 							// If the preceeding character is a replacement symbol, skip replacing
 							// the capital letter using it as a part of a word or something.
@@ -424,13 +424,13 @@ public static class ToolBox
 	{
 		// num % 100 is the last two digits, so 11, 112 and 213 all get "th". 21 gives "21st", 122
 		// gives "122nd".
-		int hundreds = num % 100;
-		if ((hundreds == 11) || (hundreds == 12) || (hundreds == 13)) 
+		int lastTwoDigits = num % 100;
+		if ((lastTwoDigits == 11) || (lastTwoDigits == 12) || (lastTwoDigits == 13)) 
 		{
 			return num + "th";
 		}
-		int tens = num % 10;
-		switch (tens) 
+		int lastDigit = num % 10;
+		switch (lastDigit) 
 		{
 		default:
 			return num + "th";
