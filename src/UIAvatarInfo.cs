@@ -77,9 +77,9 @@ public class UIAvatarInfo : MonoBehaviour
 		SceneToolbox.SetActive(confirmDeleteParent, false);
 		characterBody.character = character;
 		characterBody.GenerateCharacter();
-		CharacterAnimator component = characterBody.GetComponent<CharacterAnimator>();
-		component.LookAtPlayer();
-		component.ChangeExpression("default player");
+		CharacterAnimator animator = characterBody.GetComponent<CharacterAnimator>();
+		animator.LookAtPlayer();
+		animator.ChangeExpression("default player");
 		characterName.text = characterBody.character.firstName + " " + characterBody.character.lastName;
 		// Gender 0 shows the male icon; any other value shows female.
 		if (characterBody.character.genderNumber == 0)
@@ -91,12 +91,12 @@ public class UIAvatarInfo : MonoBehaviour
 			genderSprite.ChangeSprite("female");
 		}
 		// Cast to int: 0 is male, 1 is female, anything else shows both.
-		int num = (int)characterBody.character.GetLikesGender();
-		if (num == 0)
+		int likesGender = (int)characterBody.character.GetLikesGender();
+		if (likesGender == 0)
 		{
 			sexualitySprite.ChangeSprite("male");
 		}
-		else if (num == 1)
+		else if (likesGender == 1)
 		{
 			sexualitySprite.ChangeSprite("female");
 		}
@@ -130,18 +130,18 @@ public class UIAvatarInfo : MonoBehaviour
 		// gives Color(1, 0.502, 0). A preference outside the table or a row without three parts
 		// throws here.
 		SpreadsheetTable spreadsheetTable = SpreadsheetDatabase.Instance.GetTable("colour_eyes");
-		string[] array = spreadsheetTable.arrayData[characterBody.character.Personality.eyeColourPreference][1].Split("/"[0]);
-		float r = (float)int.Parse(array[0]) / 255f;
-		float g = (float)int.Parse(array[1]) / 255f;
-		float blue = (float)int.Parse(array[2]) / 255f;
+		string[] eyeColourParts = spreadsheetTable.arrayData[characterBody.character.Personality.eyeColourPreference][1].Split("/"[0]);
+		float r = int.Parse(eyeColourParts[0]) / 255f;
+		float g = int.Parse(eyeColourParts[1]) / 255f;
+		float blue = int.Parse(eyeColourParts[2]) / 255f;
 		eyeColourSprite.color = new Color(r, g, blue);
 		// Hair colour is always looked up in the female hair table, whatever the character's
 		// gender.
 		spreadsheetTable = SpreadsheetDatabase.Instance.GetTable("colour_hair_female");
-		string[] array2 = spreadsheetTable.arrayData[characterBody.character.Personality.hairColourPreference][1].Split("/"[0]);
-		float r2 = (float)int.Parse(array2[0]) / 255f;
-		float g2 = (float)int.Parse(array2[1]) / 255f;
-		float blue2 = (float)int.Parse(array2[2]) / 255f;
+		string[] hairColourParts = spreadsheetTable.arrayData[characterBody.character.Personality.hairColourPreference][1].Split("/"[0]);
+		float r2 = int.Parse(hairColourParts[0]) / 255f;
+		float g2 = int.Parse(hairColourParts[1]) / 255f;
+		float blue2 = int.Parse(hairColourParts[2]) / 255f;
 		hairColourSprite.color = new Color(r2, g2, blue2);
 		RefreshXPInfo();
 	}
@@ -343,19 +343,19 @@ public class UIAvatarInfo : MonoBehaviour
 		if (jobTitleText != null)
 		{
 			Player player = GameWorld.GameState.player;
-			int num = player.GetDisplayLevel();
-			int num2 = player.GetReputationLevelFromTotal(player.reputationTotal);
+			int displayLevel = player.GetDisplayLevel();
+			int reputationLevel = player.GetReputationLevelFromTotal(player.reputationTotal);
 			// Below level 2 the bar starts from 0 XP instead of the current level's threshold.
-			int num3 = 0;
-			if (num > 1)
+			int previousXPThreshold = 0;
+			if (displayLevel > 1)
 			{
-				num3 = player.GetLevelXP(num);
+				previousXPThreshold = player.GetLevelXP(displayLevel);
 			}
-			int levelXP = player.GetLevelXP(num + 1);
-			UpdateXPBar(player.xpTotal, num3, levelXP);
+			int nextXPThreshold = player.GetLevelXP(displayLevel + 1);
+			UpdateXPBar(player.xpTotal, previousXPThreshold, nextXPThreshold);
 			UpdateReputationMeter(player.reputationTotal);
-			UpdateLevel(num);
-			UpdateReputationLevel(num2);
+			UpdateLevel(displayLevel);
+			UpdateReputationLevel(reputationLevel);
 		}
 	}
 
@@ -371,7 +371,7 @@ public class UIAvatarInfo : MonoBehaviour
 	{
 		// Fraction of the way between thresholds, e.g. 150 XP between 100 and 300 gives 0.25.
 		// Equal thresholds divide by zero.
-		float value = (xpTotal - (float)previousXPThreshold) / (float)(nextXPThreshold - previousXPThreshold);
+		float value = (xpTotal - previousXPThreshold) / (nextXPThreshold - previousXPThreshold);
 		xpSlider.value = value;
 	}
 
@@ -384,8 +384,8 @@ public class UIAvatarInfo : MonoBehaviour
 	public void UpdateReputationMeter(float reputationTotal)
 	{
 		// Reputation 0-100 swings the arrow from 0 to -180 degrees, e.g. 50 gives -90.
-		float num = reputationTotal / 100f;
-		repArrowPivotRT.rotation = Quaternion.Euler(0f, 0f, -180f * num);
+		float fraction = reputationTotal / 100f;
+		repArrowPivotRT.rotation = Quaternion.Euler(0f, 0f, -180f * fraction);
 	}
 
 	/// <summary>
