@@ -181,7 +181,7 @@ public class UICaseFileProblems : MonoBehaviour
     private bool AddWorstUndiscoveredProblem()
     {
         CharacterProblem worstProblem = null;
-        int num = 0;
+        int hiddenProblemCount = 0;
         for (int i = 0; i < problemList.size; i++)
         {
             if (this.problemList[i].problemStatus == ProblemStatus.Undiscovered
@@ -194,16 +194,16 @@ public class UICaseFileProblems : MonoBehaviour
                 {
                     worstProblem = this.problemList[i];
                 }
-                num++;
+                hiddenProblemCount++;
             }
         }
         if (worstProblem != null)
         {
             string problemsString = string.Empty;
             // With one hidden problem the count is omitted; three gives "3 " plus the plural text.
-            if (num > 1)
+            if (hiddenProblemCount > 1)
             {
-                problemsString = string.Format("{0} {1}", num, GameText.GetString("#problemUndiscoveredPlural"));
+                problemsString = string.Format("{0} {1}", hiddenProblemCount, GameText.GetString("#problemUndiscoveredPlural"));
             }
             else
             {
@@ -266,16 +266,16 @@ public class UICaseFileProblems : MonoBehaviour
             System.DateTime problemDate = ((issueResolveAction == null) ? problem.problemStartDate : issueResolveAction.dateActionTaken);
             System.TimeSpan daysAgo = GameWorld.GameTime.CurrentDateTime - problemDate;
             // Truncates: 1.9 days shows as "Discussed 1 day ago".
-            int num = (int)daysAgo.TotalDays;
-            if (num < 1)
+            int wholeDays = (int)daysAgo.TotalDays;
+            if (wholeDays < 1)
             {
                 return "Discussed today";
             }
-            if (num == 1)
+            if (wholeDays == 1)
             {
                 return "Discussed 1 day ago";
             }
-            return string.Format("Discussed {0} days ago", num);
+            return string.Format("Discussed {0} days ago", wholeDays);
         }
         return string.Empty;
     }
@@ -299,8 +299,8 @@ public class UICaseFileProblems : MonoBehaviour
             {
                 SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("houses");
                 Building houseBuildingForCharacter = LocationHelper.GetHouseBuildingForCharacter(character);
-                string sprite2 = table.GetValue(houseBuildingForCharacter.spreadsheetKey, "Sprite");
-                return uiBuildingSpriteCollection.GetSpriteByName(sprite2);
+                string houseSprite = table.GetValue(houseBuildingForCharacter.spreadsheetKey, "Sprite");
+                return uiBuildingSpriteCollection.GetSpriteByName(houseSprite);
             }
             if (problem.problemOpinion.opinionType == OpinionType.Occupation || problem.problemOpinion.opinionType == OpinionType.Work)
             {
@@ -322,24 +322,24 @@ public class UICaseFileProblems : MonoBehaviour
     {
         Character characterLocal = this.character;
         CharacterOpinion opinionToReturn = null;
-        float num = 0f;
+        float worstValue = 0f;
         for (int i = 0; i < characterLocal.Relationships.personalOpinions.opinionList.size; i++)
         {
             CharacterOpinion characterOpinion = characterLocal.Relationships.personalOpinions.opinionList[i];
-            if (characterOpinion.value < num && characterLocal.Relationships.problems.GetProblemForOpinion(characterOpinion) == null)
+            if (characterOpinion.value < worstValue && characterLocal.Relationships.problems.GetProblemForOpinion(characterOpinion) == null)
             {
                 opinionToReturn = characterOpinion;
-                num = characterOpinion.value;
+                worstValue = characterOpinion.value;
             }
         }
         PartnerRelationship partnerRelationship = characterLocal.Relationships.PartnerRelationship;
         for (int i = 0; i < partnerRelationship.opinions.opinionList.size; i++)
         {
             CharacterOpinion characterOpinion = partnerRelationship.opinions.opinionList[i];
-            if (characterOpinion.value < num && characterLocal.Relationships.problems.GetProblemForOpinion(characterOpinion) == null)
+            if (characterOpinion.value < worstValue && characterLocal.Relationships.problems.GetProblemForOpinion(characterOpinion) == null)
             {
                 opinionToReturn = characterOpinion;
-                num = characterOpinion.value;
+                worstValue = characterOpinion.value;
             }
         }
         return opinionToReturn;
