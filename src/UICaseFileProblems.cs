@@ -30,7 +30,7 @@ public class UICaseFileProblems : MonoBehaviour
     /// <summary>
     /// Sort delegates are cached statically so repeated populates do not allocate a new delegate.
     /// </summary>
-    private static BetterList<CharacterProblem>.CompareFunc dca;
+    private static BetterList<CharacterProblem>.CompareFunc problemComparer;
 
     private BetterList<CharacterProblem> problemList = new BetterList<CharacterProblem>();
     private BetterList<CharacterProblem> solvedProblemList = new BetterList<CharacterProblem>();
@@ -64,11 +64,11 @@ public class UICaseFileProblems : MonoBehaviour
         this.solvedProblemList.Clear();
         this.solvedProblemList.AddRange(characterLocal.Relationships.problems.solvedProblemsList);
         BetterList<CharacterProblem> list = this.problemList;
-        if (dca == null)
+        if (problemComparer == null)
         {
-            dca = new BetterList<CharacterProblem>.CompareFunc(CharacterProblem.CompareUndiscoveredAndSeverity);
+            problemComparer = new BetterList<CharacterProblem>.CompareFunc(CharacterProblem.CompareUndiscoveredAndSeverity);
         }
-        list.Sort(dca);
+        list.Sort(problemComparer);
         ResetPool();
         if (problemList.size > 0 || this.solvedProblemList.size > 0)
         {
