@@ -37,24 +37,24 @@ public class UIGiftItemPivot : MonoBehaviour
         {
             float spriteWidth = sprite.rect.width;
             float spriteHeight = sprite.rect.height;
-            float num = 1f;
-            float num2 = 1f;
+            float scaleX = 1f;
+            float scaleY = 1f;
             // Shrinks but never enlarges, keeping the aspect ratio. For example, a 200x100 sprite
             // in a 100x100 box scales by 0.5; the height check then uses the already reduced
             // height.
             if (spriteWidth > width)
             {
-                float num3 = width / spriteWidth;
-                num = num3;
-                num2 = num3;
+                float widthScale = width / spriteWidth;
+                scaleX = widthScale;
+                scaleY = widthScale;
             }
-            if (spriteHeight * num2 > height)
+            if (spriteHeight * scaleY > height)
             {
-                float num4 = height / spriteHeight;
-                num = num4;
-                num2 = num4;
+                float heightScale = height / spriteHeight;
+                scaleX = heightScale;
+                scaleY = heightScale;
             }
-            giftImage.transform.localScale = new Vector3(num, num2, giftImage.transform.localScale.z);
+            giftImage.transform.localScale = new Vector3(scaleX, scaleY, giftImage.transform.localScale.z);
         }
     }
 }
