@@ -12,33 +12,33 @@ public class UIFriendsListPlannedActivityItem : MonoBehaviour
 
     public void Populate(PlannedActivity activity)
     {
-        int num = DateHelper.DayOfWeekAsInt(activity.dayOfWeek);
-        string @string = GameText.GetString("#daysShort" + num);
+        int dayIndex = DateHelper.DayOfWeekAsInt(activity.dayOfWeek);
+        string dayText = GameText.GetString("#daysShort" + dayIndex);
         // Converts a 24-hour time to 12-hour: hour 0 gives 12am, hour 13 gives 1pm, and hour 12
         // gives 12pm.
-        int num2 = activity.hour % 12;
-        if (num2 == 0)
+        int hour12 = activity.hour % 12;
+        if (hour12 == 0)
         {
-            num2 = 12;
+            hour12 = 12;
         }
-        string text = (!(activity.hour < 12)) ? GameText.Hardcoded(num2 + "pm") : GameText.Hardcoded(num2 + "am");
-        string value = string.Empty;
+        string timeText = !(activity.hour < 12) ? GameText.Hardcoded(hour12 + "pm") : GameText.Hardcoded(hour12 + "am");
+        string activityText = string.Empty;
         if (activity.activityType == ScheduleActivityType.Interest)
         {
-            value = InterestOccupationHelper.GetActiveInterestString(activity.associatedKey, usePresentParticiple: true);
+            activityText = InterestOccupationHelper.GetActiveInterestString(activity.associatedKey, usePresentParticiple: true);
         }
         else
         {
-            value = ActivityHelper.GetActivityString(activity.activityKey, usePresentParticiple: true);
+            activityText = ActivityHelper.GetActivityString(activity.activityKey, usePresentParticiple: true);
         }
         // An hour of -1 yields "-1am", which means no set time, so the time part is left out.
-        if (text != "-1am" && text != "-1pm")
+        if (timeText != "-1am" && timeText != "-1pm")
         {
-            this.text.text = GameText.Hardcoded($"{@string} - {text} - {value}");
+            this.text.text = GameText.Hardcoded($"{dayText} - {timeText} - {activityText}");
         }
         else
         {
-            this.text.text = GameText.Hardcoded($"{@string} - {value}");
+            this.text.text = GameText.Hardcoded($"{dayText} - {activityText}");
         }
         PlannedEvent plannedEventForPlannedActivity = GameWorld.GameState.GetPlannedEventForPlannedActivity(activity);
         // Cancelling is offered only for the current client's own activities that have no planned
