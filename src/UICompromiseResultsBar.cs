@@ -106,19 +106,19 @@ public class UICompromiseResultsBar : MonoBehaviour
 	/// </summary>
 	public int GetRewardAmount(int points)
 	{
-		int num = 0;
+		int rewardAmount = 0;
 		if (points > 2)
 		{
 			if (resultsBar.GetGameResult(points) == GameResult.Great)
 			{
-				num = Convert.ToInt32(rewardsTable.GetValue("#greatCompromiseLengthAddition", "Value"));
+				rewardAmount = Convert.ToInt32(rewardsTable.GetValue("#greatCompromiseLengthAddition", "Value"));
 			}
 			else
 			{
-				num = points - 2;
+				rewardAmount = points - 2;
 			}
 		}
-		return Mathf.Clamp(num, 0, 10);
+		return Mathf.Clamp(rewardAmount, 0, 10);
 	}
 
 	private void HideCompromiseText()
