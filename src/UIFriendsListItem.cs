@@ -44,9 +44,9 @@ public class UIFriendsListItem : MonoBehaviour
         selectionButton.interactable = true;
         selectionButton.image.color = normalColor;
         // Goes backwards because destroying a child shifts the indices of the ones after it.
-        for (int num = additionalInfoRT.childCount - 1; num >= 0; num--)
+        for (int childIndex = additionalInfoRT.childCount - 1; childIndex >= 0; childIndex--)
         {
-            ObjectPool.Destroy(additionalInfoRT.GetChild(num).gameObject);
+            ObjectPool.Destroy(additionalInfoRT.GetChild(childIndex).gameObject);
         }
     }
 
@@ -121,14 +121,14 @@ public class UIFriendsListItem : MonoBehaviour
     /// </summary>
     public void CombineButtonPressed()
     {
-        bool flag = combined;
-        UIFriendsList componentInParent = GetComponentInParent<UIFriendsList>();
-        if (componentInParent != null)
+        bool wasCombined = combined;
+        UIFriendsList friendsList = GetComponentInParent<UIFriendsList>();
+        if (friendsList != null)
         {
-            componentInParent.SetAllFriendButtonsAsNotCombined();
+            friendsList.SetAllFriendButtonsAsNotCombined();
         }
-        UIContactsPage componentInParent2 = GetComponentInParent<UIContactsPage>();
-        if (!flag)
+        UIContactsPage contactsPage = GetComponentInParent<UIContactsPage>();
+        if (!wasCombined)
         {
             combined = true;
             filterButtonText.text = "Filtered";
@@ -139,7 +139,7 @@ public class UIFriendsListItem : MonoBehaviour
             SetAsNotCombined();
         }
         // Passing null tells the contacts page to drop the filter.
-        componentInParent2.FriendItemCombine(combined ? friendCharacter : null);
+        contactsPage.FriendItemCombine(combined ? friendCharacter : null);
     }
 
     public void SetAsNotCombined()
