@@ -94,10 +94,10 @@ public class UIFriendsList : MonoBehaviour
         // equal strengths fall back to first name.
         friendList.Sort(delegate(Character a, Character b)
         {
-            CharacterRelationship relationshipWithCharacter2 = character.Relationships.GetRelationshipWithCharacter(a.GetCharacterID());
-            CharacterRelationship relationshipWithCharacter3 = character.Relationships.GetRelationshipWithCharacter(b.GetCharacterID());
-            int num4 = Mathf.Abs(relationshipWithCharacter3.level).CompareTo(Mathf.Abs(relationshipWithCharacter2.level));
-            return (num4 != 0) ? num4 : a.firstName.CompareTo(b.firstName);
+            CharacterRelationship relationshipA = character.Relationships.GetRelationshipWithCharacter(a.GetCharacterID());
+            CharacterRelationship relationshipB = character.Relationships.GetRelationshipWithCharacter(b.GetCharacterID());
+            int levelComparison = Mathf.Abs(relationshipB.level).CompareTo(Mathf.Abs(relationshipA.level));
+            return (levelComparison != 0) ? levelComparison : a.firstName.CompareTo(b.firstName);
         });
         for (int l = 0; l < friendList.size; l++)
         {
