@@ -134,7 +134,7 @@ public class UIFriendsList : MonoBehaviour
     {
         int characterID = relatedCharacter.GetCharacterID();
         CharacterRelationship relationshipWithCharacter = owningCharacter.Relationships.GetRelationshipWithCharacter(characterID);
-        UIFriendsListItem uIFriendsListItem = AddCharacterItemToList();
+        UIFriendsListItem listItem = AddCharacterItemToList();
         // A level of zero gets the short populate, which leaves the mention and activity texts as
         // they were.
         if (relationshipWithCharacter.level != 0)
@@ -147,21 +147,21 @@ public class UIFriendsList : MonoBehaviour
                 timesMentioned = friendSocialInfoDict[databaseID].timesMentioned;
                 timesSharedActivity = friendSocialInfoDict[databaseID].timesSharedActivity;
             }
-            uIFriendsListItem.Populate(relatedCharacter, relationshipWithCharacter, timesMentioned, timesSharedActivity, owningCharacter);
+            listItem.Populate(relatedCharacter, relationshipWithCharacter, timesMentioned, timesSharedActivity, owningCharacter);
         }
         else
         {
-            uIFriendsListItem.Populate(relatedCharacter, relationshipWithCharacter, owningCharacter);
+            listItem.Populate(relatedCharacter, relationshipWithCharacter, owningCharacter);
         }
         FriendUIInfo item = new FriendUIInfo
         {
             relationship = relationshipWithCharacter,
-            uiItem = uIFriendsListItem
+            uiItem = listItem
         };
         friendUIInfoList.Add(item);
         // Runs after Populate, so a disable reason replaces the relationship title that Populate
         // just wrote.
-        CheckIfItemShouldBeDisabled(uIFriendsListItem, owningCharacter, relatedCharacter);
+        CheckIfItemShouldBeDisabled(listItem, owningCharacter, relatedCharacter);
     }
 
     private void CheckIfItemShouldBeDisabled(UIFriendsListItem item, Character owningCharacter, Character relatedCharacter)
@@ -217,24 +217,24 @@ public class UIFriendsList : MonoBehaviour
 
     private UIFriendsListItem GetItemFromPool()
     {
-        UIFriendsListItem uIFriendsListItem = null;
+        UIFriendsListItem freeItem = null;
         for (int i = 0; i < friendItemPool.size; i++)
         {
             // An inactive row counts as free; a new row is instantiated and kept in the pool only
             // when none is left.
             if (!friendItemPool[i].gameObject.activeSelf)
             {
-                uIFriendsListItem = friendItemPool[i];
+                freeItem = friendItemPool[i];
                 break;
             }
         }
-        if (uIFriendsListItem == null)
+        if (freeItem == null)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(friendItemPrefab);
-            uIFriendsListItem = gameObject.GetComponent<UIFriendsListItem>();
-            friendItemPool.Add(uIFriendsListItem);
+            GameObject itemObject = UnityEngine.Object.Instantiate(friendItemPrefab);
+            freeItem = itemObject.GetComponent<UIFriendsListItem>();
+            friendItemPool.Add(freeItem);
         }
-        return uIFriendsListItem;
+        return freeItem;
     }
 
     private void ResetPool()
