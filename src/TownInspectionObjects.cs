@@ -69,8 +69,8 @@ public class TownInspectionObjects : MonoBehaviour
         for (int i = 0; i < coupleArray.Length; ++i)
         {
             // Each couple uses two consecutive visuals, so couple i maps to visuals 2i and 2i+1.
-            int index2 = i * 2;
-            SetupVisualsForCouple(coupleArray[i], coupleVisuals[index2], coupleVisuals[index2 + 1]);
+            int visualIndex = i * 2;
+            SetupVisualsForCouple(coupleArray[i], coupleVisuals[visualIndex], coupleVisuals[visualIndex + 1]);
             coupleButtons[i].displayText.text = GetStringForCouple(coupleArray[i]);
         }
 
