@@ -53,11 +53,11 @@ public class UIGiftShop : MonoBehaviour
         itemsPage.Populate(tabControl.tabIndex);
         SceneToolbox.SetActive(backButton.gameObject, value: true);
         SetSortButtonsActive(active: true);
-        UIButtonStateController component = tabControl.buttons[tabControl.tabIndex].GetComponent<UIButtonStateController>();
-        if ((bool)component)
+        UIButtonStateController tabButton = tabControl.buttons[tabControl.tabIndex].GetComponent<UIButtonStateController>();
+        if (tabButton)
         {
-            component.Highlight();
-            previousTabButton = component;
+            tabButton.Highlight();
+            previousTabButton = tabButton;
         }
         // Each rarity pip is shown only when at least one gift of that rarity is owned.
         SceneToolbox.SetActive(rarity1Pip.gameObject, itemsPage.NumberOfOneStarGiftsOwned > 0);
