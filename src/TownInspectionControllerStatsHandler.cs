@@ -209,12 +209,12 @@ public class TownInspectionControllerStatsHandler : TownInspectionControllerBase
         if (hardMode)
         {
             const float diffFactor = 0.35f;
-            diff = (int)((float)statValue * diffFactor);
+            diff = (int)(statValue * diffFactor);
         }
         else
         {
             const float diffFactor = 0.7f;
-            diff = (int)((float)statValue * diffFactor);
+            diff = (int)(statValue * diffFactor);
         }
 
         int strikeOut1 = 0;
@@ -367,8 +367,8 @@ public class TownInspectionControllerStatsHandler : TownInspectionControllerBase
         // 6 gives 3 and 0.
         if (!hardMode)
         {
-            int wrong1 = (int)Mathf.Repeat((float)(stock - 3), 9);
-            int wrong2 = (int)Mathf.Repeat((float)(stock + 3), 9);
+            int wrong1 = (int)Mathf.Repeat(stock - 3, 9);
+            int wrong2 = (int)Mathf.Repeat(stock + 3, 9);
 
             buttonTags[1] = wrong1.ToString();
             buttonTags[2] = wrong2.ToString();
