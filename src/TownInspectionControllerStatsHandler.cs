@@ -184,7 +184,7 @@ public class TownInspectionControllerStatsHandler : TownInspectionControllerBase
         this.lastQuestionCorrect = ToolBox.StringCompare(chosenTag, this.correctAnswer);
 
         // reset tag so it can still be clicked
-        bubble.chosenButton.tag = (string)"default";
+        bubble.chosenButton.tag = "default";
     }
 
     #region Dataset specific display methods
@@ -313,7 +313,7 @@ public class TownInspectionControllerStatsHandler : TownInspectionControllerBase
 
         for (int i = 0; i < characterSet.Count; ++i)
         {
-            int type = (int)characterSet[i].outerTypeNumber;
+            int type = characterSet[i].outerTypeNumber;
             typeValues[type]++;
             // Strict greater-than keeps the first type to reach a count on ties.
             if (typeValues[type] > curMax)
@@ -330,11 +330,11 @@ public class TownInspectionControllerStatsHandler : TownInspectionControllerBase
         // picked.
         for (int i = 1; i < buttonTags.Length; )
         {
-            int randomType = (int)UnityEngine.Random.Range(0, 10);
-            string tmpStr = ((StereoType)randomType).ToString();
-            if (!ToolBox.ArrayContains(buttonTags, tmpStr))
+            int randomType = UnityEngine.Random.Range(0, 10);
+            string typeName = ((StereoType)randomType).ToString();
+            if (!ToolBox.ArrayContains(buttonTags, typeName))
             {
-                buttonTags[i] = tmpStr;
+                buttonTags[i] = typeName;
                 ++i;
             }
         }
