@@ -95,11 +95,11 @@ public class TileTesting : MonoBehaviour
         if (Random.value > 0.5f)
         {
             isX=true;
-            randomPosition.x = (int)(mapBounds.extents.x * Mathf.Sign((float)Random.Range(-1, 2)));
+            randomPosition.x = (int)(mapBounds.extents.x * Mathf.Sign(Random.Range(-1, 2)));
         }
         else
         {
-            randomPosition.y = (int)(mapBounds.extents.y * Mathf.Sign((float)Random.Range(-1, 2)));
+            randomPosition.y = (int)(mapBounds.extents.y * Mathf.Sign(Random.Range(-1, 2)));
         }
 
         // Overwrites the random choice above: the out-of-town building always sits at x =
@@ -132,11 +132,11 @@ public class TileTesting : MonoBehaviour
         {
             if (isX)
             {
-                path.Add(new IntVector2(roadPosition.x - i * Mathf.Sign(randomPosition.x), (float)roadPosition.y));
+                path.Add(new IntVector2(roadPosition.x - i * Mathf.Sign(randomPosition.x), roadPosition.y));
             }
             else
             {
-                path.Add(new IntVector2((float)roadPosition.x, roadPosition.y - i * Mathf.Sign(randomPosition.y)));
+                path.Add(new IntVector2(roadPosition.x, roadPosition.y - i * Mathf.Sign(randomPosition.y)));
             }
             
         }
@@ -152,9 +152,9 @@ public class TileTesting : MonoBehaviour
         int xPos = -6;
         int yPos = 5;
 
-        KittyvilleBuilding placeBuilding2 = PlaceBuilding(xPos, yPos, BuildingType.PlaceOfInterest, "#location003");
+        KittyvilleBuilding placeOfInterest = PlaceBuilding(xPos, yPos, BuildingType.PlaceOfInterest, "#location003");
 
-        CreateRoadToBuilding(placeBuilding2);
+        CreateRoadToBuilding(placeOfInterest);
     }
 
     /// <summary>
@@ -368,10 +368,10 @@ public class TileTesting : MonoBehaviour
 
             // Turns planner debug output on only for this one planning call.
             RoadPlanner.debug = true;
-            BetterList<IntVector2> path2 = GameWorld.GameState.map.CreateRoadBetweenPoints(new IntVector2(kittyHQ.gridPositionX, kittyHQ.gridPositionY), buildingPos);
+            BetterList<IntVector2> roadFromHQ = GameWorld.GameState.map.CreateRoadBetweenPoints(new IntVector2(kittyHQ.gridPositionX, kittyHQ.gridPositionY), buildingPos);
             RoadPlanner.debug = false;
 
-            kittyvilleBuilder.CreateRoad(path2);
+            kittyvilleBuilder.CreateRoad(roadFromHQ);
         }
     }
 }
