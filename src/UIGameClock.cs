@@ -886,13 +886,13 @@ public class UIGameClock : MonoBehaviour
             amPmText.text = DateHelper.Convert24HourToAMPM(currentTime.Hour);
 
             // The outer fill tracks minutes within the hour: 45 minutes gives 0.75.
-            float minuteAngle = ((float)currentTime.Minute / 60.0f);
+            float minuteAngle = (currentTime.Minute / 60.0f);
             clockFillImage.fillAmount = minuteAngle;
 
             // The hour ring empties toward midnight: at 18:00 it holds 6/24 = 0.25, at 00:00 it is
             // full.
             int hoursLeftUntilMidnight = 24 - currentTime.Hour;
-            float indicatorAmount = (float)hoursLeftUntilMidnight / 24.0f;
+            float indicatorAmount = hoursLeftUntilMidnight / 24.0f;
             clockHourRingImage.fillAmount = indicatorAmount;
 
             previousDisplayDateTime = currentTime;
