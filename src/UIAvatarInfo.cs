@@ -164,9 +164,9 @@ public class UIAvatarInfo : MonoBehaviour
 	{
 		SceneToolbox.SetActive(bioParent, false);
 		SceneToolbox.SetActive(popupObject, true);
-		CharacterAnimator component = characterBody.GetComponent<CharacterAnimator>();
-		component.LookAtPlayer();
-		component.ChangeExpression("worried player");
+		CharacterAnimator animator = characterBody.GetComponent<CharacterAnimator>();
+		animator.LookAtPlayer();
+		animator.ChangeExpression("worried player");
 	}
 
 	public void ConfirmEdit()
@@ -210,9 +210,9 @@ public class UIAvatarInfo : MonoBehaviour
 	{
 		SceneToolbox.SetActive(bioParent, true);
 		SceneToolbox.SetActive(objectToDisable, false);
-		CharacterAnimator component = characterBody.GetComponent<CharacterAnimator>();
-		component.LookAtPlayer();
-		component.ChangeExpression("default player");
+		CharacterAnimator animator = characterBody.GetComponent<CharacterAnimator>();
+		animator.LookAtPlayer();
+		animator.ChangeExpression("default player");
 	}
 
 	public void OnlineButtonClicked()
@@ -232,50 +232,50 @@ public class UIAvatarInfo : MonoBehaviour
 	/// </summary>
 	private void FillHoroscope(int horoscopeNumber)
 	{
-		string text = string.Empty;
+		string signName = string.Empty;
 		switch (horoscopeNumber)
 		{
 		case 0:
-			text = "Aries";
+			signName = "Aries";
 			break;
 		case 1:
-			text = "Taurus";
+			signName = "Taurus";
 			break;
 		case 2:
-			text = "Gemini";
+			signName = "Gemini";
 			break;
 		case 3:
-			text = "Cancer";
+			signName = "Cancer";
 			break;
 		case 4:
-			text = "Leo";
+			signName = "Leo";
 			break;
 		case 5:
-			text = "Virgo";
+			signName = "Virgo";
 			break;
 		case 6:
-			text = "Libra";
+			signName = "Libra";
 			break;
 		case 7:
-			text = "Scorpio";
+			signName = "Scorpio";
 			break;
 		case 8:
-			text = "Sagittarius";
+			signName = "Sagittarius";
 			break;
 		case 9:
-			text = "Capricorn";
+			signName = "Capricorn";
 			break;
 		case 10:
-			text = "Aquarius";
+			signName = "Aquarius";
 			break;
 		case 11:
-			text = "Pisces";
+			signName = "Pisces";
 			break;
 		default:
 			Debug.LogWarning("error with horoscope number");
 			break;
 		}
-		horoscopeSprite.ChangeSprite(text);
+		horoscopeSprite.ChangeSprite(signName);
 	}
 
 	/// <summary>
