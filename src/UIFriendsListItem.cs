@@ -87,8 +87,8 @@ public class UIFriendsListItem : MonoBehaviour
 
     public void CompareButtonPressed()
     {
-        CharacterOverviewScreen componentInParent = GetComponentInParent<CharacterOverviewScreen>();
-        componentInParent.CompareWithCharacter(friendCharacter);
+        CharacterOverviewScreen overviewScreen = GetComponentInParent<CharacterOverviewScreen>();
+        overviewScreen.CompareWithCharacter(friendCharacter);
     }
 
     public void CompareDelegatePressed()
@@ -109,9 +109,9 @@ public class UIFriendsListItem : MonoBehaviour
 
     public void ViewButtonPressed()
     {
-        CharacterOverviewScreen componentInParent = GetComponentInParent<CharacterOverviewScreen>();
+        CharacterOverviewScreen overviewScreen = GetComponentInParent<CharacterOverviewScreen>();
         GameWorld.GameState.client = friendCharacter;
-        componentInParent.Populate();
+        overviewScreen.Populate();
         MasterAudio.PlaySoundAndForget("gui_generic_select");
     }
 
