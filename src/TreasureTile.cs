@@ -48,12 +48,12 @@ public class TreasureTile : RotateTile
 
         float hue = 0;
         float saturation = 0;
-        float val = 0;
-        ToolBox.RGBToHSV(color.r, color.g, color.b, ref hue, ref saturation, ref val);
+        float brightness = 0;
+        ToolBox.RGBToHSV(color.r, color.g, color.b, ref hue, ref saturation, ref brightness);
         saturation *= 0.9f;
-        val *= 0.9f;
+        brightness *= 0.9f;
 
-        detailImage.color = ToolBox.HSVToColor(hue, saturation, val);
+        detailImage.color = ToolBox.HSVToColor(hue, saturation, brightness);
         frameImage.color = backgroundColor;
     }
 
