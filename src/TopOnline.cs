@@ -511,9 +511,9 @@ public class TopOnline : MonoBehaviour
 								var statsData = valueData.AsDictionary["stats"];
 								foreach (var kvp in statsData.AsDictionary)
 								{
-									var val = 0;
-									if (kvp.Value.IsInt64) { val = (int)kvp.Value.AsInt64; }
-									onlinePlayer.statsDict.Add(kvp.Key, val);
+									var statValue = 0;
+									if (kvp.Value.IsInt64) { statValue = (int)kvp.Value.AsInt64; }
+									onlinePlayer.statsDict.Add(kvp.Key, statValue);
 								}
 							}
 							
