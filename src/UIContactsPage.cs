@@ -182,9 +182,9 @@ public class UIContactsPage : MonoBehaviour
 		// next query overwrites it.
 		for( i = 0; i < database.edges.Count; i++ )
 		{
-			var mentionType = database.edges[i].Destination;
+			var mentionedUserID = database.edges[i].Destination;
 			// Mentions are matched on Destination, shared activities below on Origin.
-			if ( mentionType == partner.GetDatabaseID() )
+			if ( mentionedUserID == partner.GetDatabaseID() )
 			{
 				mentionsCount++;
 			}
@@ -194,8 +194,8 @@ public class UIContactsPage : MonoBehaviour
 
 		for( i = 0; i < database.edges.Count; i++ )
 		{
-			var mentioningUser = database.edges[i].Origin;
-			if ( mentioningUser == partner.GetDatabaseID() )
+			var sharedActivityUserID = database.edges[i].Origin;
+			if ( sharedActivityUserID == partner.GetDatabaseID() )
 			{
 				sharedCount++;
 			}
