@@ -128,11 +128,11 @@ public class StoryTestingScene : MonoBehaviour
             characterRelationshipUpdater.MakePartners(GameWorld.GameState.temporaryCharacters[0], GameWorld.GameState.temporaryCharacters[1],
                         GameWorld.GameTime.CurrentDateTime, ActivityHelper.characterScoring);
 
-            Building b = GameWorld.GameState.AddBuildingToKittyville(2, 2, new Vector2(1, 1), BuildingType.House, "#house001", true);
-            CharacterCouple c = new CharacterCouple();
-            c.character1 = GameWorld.GameState.temporaryCharacters[0];
-            c.character2 = GameWorld.GameState.temporaryCharacters[1];
-            b.couple = c;
+            Building house = GameWorld.GameState.AddBuildingToKittyville(2, 2, new Vector2(1, 1), BuildingType.House, "#house001", true);
+            CharacterCouple couple = new CharacterCouple();
+            couple.character1 = GameWorld.GameState.temporaryCharacters[0];
+            couple.character2 = GameWorld.GameState.temporaryCharacters[1];
+            house.couple = couple;
         }
 
         // Create schedule for all temp chars
