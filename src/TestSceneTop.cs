@@ -15,9 +15,9 @@ public class TestSceneTop : MonoBehaviour
 
         PriceHelper.Init();
 
-        Character c = Character.Create();
-        c.NewRandomCharacter(false);
-        GameWorld.GameState.player.avatar = c;
+        Character avatar = Character.Create();
+        avatar.NewRandomCharacter(false);
+        GameWorld.GameState.player.avatar = avatar;
         GameWorld.GameState.player.avatar.speechVoice = 0;
     }
 }
