@@ -22,8 +22,8 @@ public class StringNodeHandler
         string s = inputData.AsDictionary[ "string" ].AsString;
 
         // Both null and empty strings count as invalid.
-        bool val = !string.IsNullOrEmpty( s );
-        StoryVariableHelper.MakeNodeOutputVariable( nodeData, "valid", StoryVariableHelper.boolString, new fsData( val ) );
+        bool isValid = !string.IsNullOrEmpty( s );
+        StoryVariableHelper.MakeNodeOutputVariable( nodeData, "valid", StoryVariableHelper.boolString, new fsData( isValid ) );
         context.PopCallStack();
     }
 
@@ -32,8 +32,8 @@ public class StringNodeHandler
         string a = inputData.AsDictionary[ "a" ].AsString;
         string b = inputData.AsDictionary[ "b" ].AsString;
 
-        bool val = ToolBox.StringCompare( a, b );
-        StoryVariableHelper.MakeNodeOutputVariable( nodeData, "match", StoryVariableHelper.boolString, new fsData( val ) );
+        bool isMatch = ToolBox.StringCompare( a, b );
+        StoryVariableHelper.MakeNodeOutputVariable( nodeData, "match", StoryVariableHelper.boolString, new fsData( isMatch ) );
         context.PopCallStack();
     }
 
