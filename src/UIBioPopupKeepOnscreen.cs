@@ -37,17 +37,17 @@ public class UIBioPopupKeepOnscreen : MonoBehaviour
             if (lastWidth != layoutGroupRT.rect.width || lastPos != transform.position)
             {
                 Vector3 maxPoint = layoutGroupRT.localToWorldMatrix.MultiplyPoint(layoutGroupRT.rect.max);
-                Vector3 n = parentCanvas.transform.worldToLocalMatrix.MultiplyPoint(maxPoint);
-                RectTransform prt = parentCanvas.GetComponent<RectTransform>();
+                Vector3 canvasMaxPoint = parentCanvas.transform.worldToLocalMatrix.MultiplyPoint(maxPoint);
+                RectTransform canvasRT = parentCanvas.GetComponent<RectTransform>();
                 // The canvas-local origin is at the centre, so half the canvas width is the right
                 // edge; for example, an edge at 560 on a 1000-wide canvas needs 60 + 5 = 65
                 // padding.
-                if (n.x >= prt.rect.width/2)
+                if (canvasMaxPoint.x >= canvasRT.rect.width/2)
                 {
-                    float dif = n.x - prt.rect.width / 2;
-                    RectOffset ro = layoutGroup.padding;
-                    ro.right = (int)(dif + 5);
-                    layoutGroup.padding = ro;
+                    float overflow = canvasMaxPoint.x - canvasRT.rect.width / 2;
+                    RectOffset padding = layoutGroup.padding;
+                    padding.right = (int)(overflow + 5);
+                    layoutGroup.padding = padding;
                     layoutGroup.CalculateLayoutInputHorizontal();
                     layoutGroup.SetLayoutHorizontal();
                 }
@@ -71,11 +71,11 @@ public class UIBioPopupKeepOnscreen : MonoBehaviour
     // ---------------------------------	
     private void ResetLayout()
     {
-        RectOffset ro = layoutGroup.padding;
-        if (ro.right != 0)
+        RectOffset padding = layoutGroup.padding;
+        if (padding.right != 0)
         {
-            ro.right = 0;
-            layoutGroup.padding = ro;
+            padding.right = 0;
+            layoutGroup.padding = padding;
             layoutGroup.CalculateLayoutInputHorizontal();
             layoutGroup.SetLayoutHorizontal();
         }
