@@ -242,11 +242,11 @@ public class UIGiftShopItemsPage : MonoBehaviour {
 
 	int CompareGiftItemShopInfoName(GiftItemShopInfo a, GiftItemShopInfo b) {
 		//unlocked gifts first
-		bool aLocked = !a.locked;
-		bool bLocked = !b.locked;
-		if (aLocked && !bLocked) {
+		bool aUnlocked = !a.locked;
+		bool bUnlocked = !b.locked;
+		if (aUnlocked && !bUnlocked) {
 			return -1;
-		} else if (bLocked && !aLocked) {
+		} else if (bUnlocked && !aUnlocked) {
 			return 1;
 		}
 
@@ -261,11 +261,11 @@ public class UIGiftShopItemsPage : MonoBehaviour {
 
 	int CompareGiftItemShopInfoRarity(GiftItemShopInfo a, GiftItemShopInfo b) {
 		//unlocked gifts first
-		bool aLocked = !a.locked;
-		bool bLocked = !b.locked;
-		if (aLocked && !bLocked) {
+		bool aUnlocked = !a.locked;
+		bool bUnlocked = !b.locked;
+		if (aUnlocked && !bUnlocked) {
 			return -1;
-		} else if (bLocked && !aLocked) {
+		} else if (bUnlocked && !aUnlocked) {
 			return 1;
 		}
 
@@ -278,11 +278,11 @@ public class UIGiftShopItemsPage : MonoBehaviour {
 
 	int CompareGiftItemShopInfoAmount(GiftItemShopInfo a, GiftItemShopInfo b) {
 		//unlocked gifts first
-		bool aLocked = !a.locked;
-		bool bLocked = !b.locked;
-		if (aLocked && !bLocked) {
+		bool aUnlocked = !a.locked;
+		bool bUnlocked = !b.locked;
+		if (aUnlocked && !bUnlocked) {
 			return -1;
-		} else if (bLocked && !aLocked) {
+		} else if (bUnlocked && !aUnlocked) {
 			return 1;
 		}
 
@@ -320,11 +320,11 @@ public class UIGiftShopItemsPage : MonoBehaviour {
 
 	int CompareGiftItemShopInfoLocation(GiftItemShopInfo a, GiftItemShopInfo b) {
 		//unlocked gifts first
-		bool aLocked = !a.locked;
-		bool bLocked = !b.locked;
-		if (aLocked && !bLocked) {
+		bool aUnlocked = !a.locked;
+		bool bUnlocked = !b.locked;
+		if (aUnlocked && !bUnlocked) {
 			return -1;
-		} else if (bLocked && !aLocked) {
+		} else if (bUnlocked && !aUnlocked) {
 			return 1;
 		}
 
