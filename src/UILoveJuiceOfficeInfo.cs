@@ -23,8 +23,8 @@ public class UILoveJuiceOfficeInfo : MonoBehaviour
 
 	public void Hide()
 	{
-		LTDescr lTDescr = LeanTween.scale(base.gameObject, SceneToolbox.UIVec3Zero(), 0.2f);
-		lTDescr.setEase(LeanTweenType.easeInBack);
+		LTDescr tween = LeanTween.scale(base.gameObject, SceneToolbox.UIVec3Zero(), 0.2f);
+		tween.setEase(LeanTweenType.easeInBack);
 	}
 
 	public void Populate()
@@ -34,8 +34,8 @@ public class UILoveJuiceOfficeInfo : MonoBehaviour
 		this.amountText.text = count.ToString();
 		// Starts at zero scale so the show tween grows it into view.
 		base.transform.localScale = SceneToolbox.UIVec3Zero();
-		LTDescr lTDescr = LeanTween.scale(base.gameObject, Vector3.one, 0.25f);
-		lTDescr.setEase(LeanTweenType.easeOutBack);
+		LTDescr tween = LeanTween.scale(base.gameObject, Vector3.one, 0.25f);
+		tween.setEase(LeanTweenType.easeOutBack);
 		SceneToolbox.SetActive(this.animateItem.gameObject, false);
 		// Records the original parent so ResetAnimateItem can return the item after it has been
 		// moved elsewhere.
@@ -56,34 +56,32 @@ public class UILoveJuiceOfficeInfo : MonoBehaviour
 	{
 		int loveJuiceCount = GameWorld.GameState.player.loveJuiceCount;
 		amountText.text = loveJuiceCount.ToString();
-		bool flag = true;
-		Vector3 one = Vector3.one;
-		int num = loveJuiceCount;
-		int num1 = num;
+		bool countChanged = true;
+		Vector3 pulseScale = Vector3.one;
 		// A rise bulges to 1.15 and a fall shrinks to 0.85. No change skips the animation.
-		if (num > count)
+		if (loveJuiceCount > count)
 		{
-			one = new Vector3(1.15f, 1.15f, 1f);
+			pulseScale = new Vector3(1.15f, 1.15f, 1f);
 		}
-		else if (num1 < count)
+		else if (loveJuiceCount < count)
 		{
-			one = new Vector3(0.85f, 0.85f, 1f);
+			pulseScale = new Vector3(0.85f, 0.85f, 1f);
 		}
 		else
 		{
-			flag = false;
+			countChanged = false;
 		}
-		if (flag)
+		if (countChanged)
 		{
-			GameObject gameObject = amountText.transform.parent.gameObject;
+			GameObject counterObject = amountText.transform.parent.gameObject;
 			// Resets scale before cancelling, so an interrupted pulse doesn't leave the counter
 			// mid-size.
-			gameObject.transform.localScale = Vector3.one;
-			LeanTween.cancel(gameObject);
-			LTDescr lTDescr = LeanTween.scale(gameObject, one, 0.2f);
-			lTDescr.setLoopPingPong();
-			lTDescr.setRepeat(2);
-			lTDescr.setEase(LeanTweenType.easeOutCubic);
+			counterObject.transform.localScale = Vector3.one;
+			LeanTween.cancel(counterObject);
+			LTDescr tween = LeanTween.scale(counterObject, pulseScale, 0.2f);
+			tween.setLoopPingPong();
+			tween.setRepeat(2);
+			tween.setEase(LeanTweenType.easeOutCubic);
 			MasterAudio.PlaySoundAndForget("rewards_reward_bulge", 1f, null, 0f, null);
 		}
 		// Stored after comparison so the next call compares against this value.
