@@ -39,19 +39,19 @@ public class UIMiniGameBarUpdater : MonoBehaviour
 	{
 		// A very good score adds 2 points and a good score adds 1; anything lower only waits
 		// before reporting done.
-		int num = 0;
+		int pointsToAdd = 0;
 		if (relationshipScore >= Thresholds.VeryGoodLoveScore())
 		{
-			num = 2;
+			pointsToAdd = 2;
 		}
 		else if (relationshipScore >= Thresholds.GoodLoveScore())
 		{
-			num = 1;
+			pointsToAdd = 1;
 		}
-		if (num > 0)
+		if (pointsToAdd > 0)
 		{
 			Vector3 loveMeterIndicatorPosition = loveScoreItems.loveMeter.GetLoveMeterIndicatorPosition();
-			AnimatePointIntoResultsBar(loveMeterIndicatorPosition, num);
+			AnimatePointIntoResultsBar(loveMeterIndicatorPosition, pointsToAdd);
 		}
 		else
 		{
@@ -62,19 +62,19 @@ public class UIMiniGameBarUpdater : MonoBehaviour
 	public void AnimateMoodScoreUpdate(int moodScore)
 	{
 		loveScoreController.AnimateLoveMeterOnscreen(currentConvCharacter);
-		int num = 0;
+		int pointsToAdd = 0;
 		if (moodScore >= Thresholds.VeryGoodLoveScore())
 		{
-			num = 2;
+			pointsToAdd = 2;
 		}
 		else if (moodScore >= Thresholds.GoodLoveScore())
 		{
-			num = 1;
+			pointsToAdd = 1;
 		}
-		if (num > 0)
+		if (pointsToAdd > 0)
 		{
 			Vector3 loveMeterIndicatorPosition = loveScoreItems.loveMeter.GetLoveMeterIndicatorPosition();
-			AnimatePointIntoResultsBar(loveMeterIndicatorPosition, num);
+			AnimatePointIntoResultsBar(loveMeterIndicatorPosition, pointsToAdd);
 		}
 		else
 		{
@@ -87,8 +87,8 @@ public class UIMiniGameBarUpdater : MonoBehaviour
 		SceneToolbox.SetActive(flyingPointRT.gameObject, true);
 		MasterAudio.PlaySoundAndForget("results_bar_pregame_point");
 		flyingPointRT.transform.position = startPosition;
-		LTDescr lTDescr = LeanTween.move(flyingPointRT.gameObject, resultBar.transform.position, 1f);
-		lTDescr.setEase(LeanTweenType.easeInCubic);
+		LTDescr moveTween = LeanTween.move(flyingPointRT.gameObject, resultBar.transform.position, 1f);
+		moveTween.setEase(LeanTweenType.easeInCubic);
 		flyingPointRT.localScale = SceneToolbox.UIVec3Zero();
 		LeanTween.scale(flyingPointRT.gameObject, SceneToolbox.UIVec3One(), 0.25f);
 		flyingPointRotationPivotRT.rotation = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f, 360f));
@@ -101,12 +101,12 @@ public class UIMiniGameBarUpdater : MonoBehaviour
 		}
 		// One point lands per flight; the method calls itself until all points are added, then
 		// waits 1.25 s before the finished callback.
-		lTDescr.setOnComplete((Action)delegate
+		moveTween.setOnComplete((Action)delegate
 		{
 			SceneToolbox.SetActive(flyingPointRT.gameObject, false);
 			resultBar.UpdatePoints(1);
-			LTDescr lTDescr2 = LeanTween.scale(resultBar.gameObject, new Vector3(0.5f, 0.5f, 1f), 0.75f);
-			lTDescr2.setEase(LeanTweenType.punch);
+			LTDescr punchTween = LeanTween.scale(resultBar.gameObject, new Vector3(0.5f, 0.5f, 1f), 0.75f);
+			punchTween.setEase(LeanTweenType.punch);
 			pointsToAdd--;
 			resultBar.PlaySoundEffectForCurrentPoint();
 			if (pointsToAdd == 0)
