@@ -111,11 +111,11 @@ public class UIMiniGameResultBar : MonoBehaviour
 
 	public void PostGameAnimation(Action animationCompleteDelegate)
 	{
-		LTDescr lTDescr = LeanTween.scale(base.gameObject, new Vector3(1.2f, 1.2f, 1f), 0.25f);
-		lTDescr.setLoopPingPong();
-		lTDescr.setRepeat(2);
-		lTDescr.setDelay(0.25f);
-		lTDescr.setOnComplete(AnimatePostGamePoints);
+		LTDescr tween = LeanTween.scale(base.gameObject, new Vector3(1.2f, 1.2f, 1f), 0.25f);
+		tween.setLoopPingPong();
+		tween.setRepeat(2);
+		tween.setDelay(0.25f);
+		tween.setOnComplete(AnimatePostGamePoints);
 		AnimationCompleteDelegate = animationCompleteDelegate;
 	}
 
@@ -128,12 +128,12 @@ public class UIMiniGameResultBar : MonoBehaviour
 	{
 		// Sound names are zero-padded, e.g. point 3 plays "compromise_light_03"; missing groups
 		// fall back to 07.
-		string text = $"compromise_light_{point:00}";
-		if (!MasterAudio.SoundGroupExists(text))
+		string soundName = $"compromise_light_{point:00}";
+		if (!MasterAudio.SoundGroupExists(soundName))
 		{
-			text = "compromise_light_07";
+			soundName = "compromise_light_07";
 		}
-		MasterAudio.PlaySoundAndForget(text);
+		MasterAudio.PlaySoundAndForget(soundName);
 	}
 
 	private void AddPoints(int amount)
@@ -148,17 +148,17 @@ public class UIMiniGameResultBar : MonoBehaviour
 			Image image = pointImages[currentPoints];
 			image.rectTransform.localScale = Vector3.zero;
 			SceneToolbox.SetActive(image.gameObject, true);
-			LTDescr lTDescr = LeanTween.scale(image.gameObject, Vector3.one, 0.5f);
-			lTDescr.setEase(LeanTweenType.easeOutBack);
+			LTDescr tween = LeanTween.scale(image.gameObject, Vector3.one, 0.5f);
+			tween.setEase(LeanTweenType.easeOutBack);
 			// Pips appear one after another 0.4 s apart; pointNumber is copied so each sound plays
 			// its own number.
-			lTDescr.setDelay((float)i * 0.4f);
+			tween.setDelay(i * 0.4f);
 			int pointNumber = currentPoints + 1;
-			lTDescr.setOnStart(delegate
+			tween.setOnStart(delegate
 			{
 				PlaySoundEffectForPoint(pointNumber);
 			});
-			lTDescr.setOvershoot(2f);
+			tween.setOvershoot(2f);
 			currentPoints++;
 		}
 	}
@@ -171,11 +171,11 @@ public class UIMiniGameResultBar : MonoBehaviour
 			Image image = pointImages[currentPoints];
 			image.rectTransform.localScale = Vector3.one;
 			SceneToolbox.SetActive(image.gameObject, true);
-			LTDescr lTDescr = LeanTween.scale(image.gameObject, Vector3.zero, 0.5f);
-			lTDescr.setEase(LeanTweenType.easeInBack);
-			lTDescr.setDelay((float)i * 0.35f);
-			lTDescr.setOvershoot(2f);
-			lTDescr.setOnStart((Action)delegate
+			LTDescr tween = LeanTween.scale(image.gameObject, Vector3.zero, 0.5f);
+			tween.setEase(LeanTweenType.easeInBack);
+			tween.setDelay(i * 0.35f);
+			tween.setOvershoot(2f);
+			tween.setOnStart((Action)delegate
 			{
 				MasterAudio.PlaySoundAndForget("compromise_light_down");
 			});
@@ -184,29 +184,29 @@ public class UIMiniGameResultBar : MonoBehaviour
 
 	private void AnimatePostGamePoints()
 	{
-		float num = 0f;
+		float totalDelay = 0f;
 		for (int i = 0; i < currentPoints; i++)
 		{
-			float num2 = num;
+			float pipDelay = totalDelay;
 			// Each pip's bulge is 0.01 s shorter than the one before. Example: pip delays of 0,
 			// 0.2, 0.39 s.
-			float num3 = 0.2f - (float)i * 0.01f;
-			num += num3;
+			float bulgeDuration = 0.2f - i * 0.01f;
+			totalDelay += bulgeDuration;
 			Image image = pointImages[i];
-			LTDescr lTDescr = LeanTween.scale(image.gameObject, new Vector3(1.5f, 1.5f, 1f), num3);
-			lTDescr.setLoopPingPong();
-			lTDescr.setRepeat(2);
-			lTDescr.setDelay(num2);
-			MasterAudio.PlaySoundAndForget("rewards_reward_bulge", 1f, 1f, num2);
+			LTDescr tween = LeanTween.scale(image.gameObject, new Vector3(1.5f, 1.5f, 1f), bulgeDuration);
+			tween.setLoopPingPong();
+			tween.setRepeat(2);
+			tween.setDelay(pipDelay);
+			MasterAudio.PlaySoundAndForget("rewards_reward_bulge", 1f, 1f, pipDelay);
 			if (onPipAnimated != null)
 			{
-				onPipAnimated(i, num2);
+				onPipAnimated(i, pipDelay);
 			}
 		}
-		float num4 = 1f;
+		float completionDelay = 1f;
 		// Completion fires 1 s after the last bulge starts, and the callback is cleared so it runs
 		// only once.
-		CoroutineUtils.AfterGameSecondsCoroutine(num + num4, delegate
+		CoroutineUtils.AfterGameSecondsCoroutine(totalDelay + completionDelay, delegate
 		{
 			if (AnimationCompleteDelegate != null)
 			{
