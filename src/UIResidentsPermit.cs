@@ -26,21 +26,21 @@ public class UIResidentsPermit : MonoBehaviour
 	{
 		SceneToolbox.SetActive(base.gameObject, true);
 		Color black = Color.black;
-		Color color = black;
-		color.a = 0.5f;
-		int num = couples;
-		int count = GameWorld.GameState.couples.Count;
-		for (int i = 0; i < (int)this.stampImageArray.Length; i++)
+		Color lockedColor = black;
+		lockedColor.a = 0.5f;
+		int maxCouples = couples;
+		int coupleCount = GameWorld.GameState.couples.Count;
+		for (int i = 0; i < this.stampImageArray.Length; i++)
 		{
 			// lockImageArray must be at least as long as stampImageArray.
-			SceneToolbox.SetActive(this.lockImageArray[i].gameObject, (i >= num ? true : false));
+			SceneToolbox.SetActive(this.lockImageArray[i].gameObject, (i >= maxCouples ? true : false));
 			// The lock check comes first, so a couple count above the limit still shows those
 			// slots as locked.
-			if (i >= num)
+			if (i >= maxCouples)
 			{
-				this.stampImageArray[i].color = color;
+				this.stampImageArray[i].color = lockedColor;
 			}
-			else if (i >= count)
+			else if (i >= coupleCount)
 			{
 				this.stampImageArray[i].color = black;
 			}
@@ -54,21 +54,21 @@ public class UIResidentsPermit : MonoBehaviour
 	public IEnumerator UnlockAnimationCoroutine(int index)
 	{
 		Color black = Color.black;
-		Color color = black;
-		color.a = 0.5f;
+		Color lockedColor = black;
+		lockedColor.a = 0.5f;
 		SceneToolbox.SetActive(this.lockImageArray[index].gameObject, true);
 		Image stamp = this.stampImageArray[index];
-		stamp.color = color;
-		LTDescr lTDescr = LeanTween.scale(stamp.gameObject, new Vector3(1.25f, 1.25f), 0.25f);
+		stamp.color = lockedColor;
+		LTDescr tween = LeanTween.scale(stamp.gameObject, new Vector3(1.25f, 1.25f), 0.25f);
 		MasterAudio.PlaySoundAndForget("new_unlock_popup_small", 1f, null, 0f, null);
 		// Holds the locked look for 0.5 s after the grow finishes, then swaps to the unlocked
 		// look.
-		yield return new WaitForSeconds(lTDescr.time + 0.5f);
+		yield return new WaitForSeconds(tween.time + 0.5f);
 		SceneToolbox.SetActive(this.lockImageArray[index].gameObject, false);
 		stamp.color = black;
 		MasterAudio.PlaySoundAndForget("gui_attributes_change", 1f, null, 0f, null);
 		yield return new WaitForSeconds(1f);
-		lTDescr = LeanTween.scale(stamp.gameObject, new Vector3(1f, 1f), 0.25f);
-		yield return new WaitForSeconds(lTDescr.time);
+		tween = LeanTween.scale(stamp.gameObject, new Vector3(1f, 1f), 0.25f);
+		yield return new WaitForSeconds(tween.time);
 	}
 }
