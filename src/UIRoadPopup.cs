@@ -121,9 +121,9 @@ public class UIRoadPopup : MonoBehaviour
 		if (base.gameObject.activeSelf)
 		{
 			// Only one of the demolish button and the essential-road marker is ever shown.
-			bool flag = GameWorld.GameState.map.CanRemoveRoadTile(position);
-			SceneToolbox.SetActive(demolishButton.gameObject, flag);
-			SceneToolbox.SetActive(essentialRoadObject, !flag);
+			bool canRemoveRoad = GameWorld.GameState.map.CanRemoveRoadTile(position);
+			SceneToolbox.SetActive(demolishButton.gameObject, canRemoveRoad);
+			SceneToolbox.SetActive(essentialRoadObject, !canRemoveRoad);
 		}
 	}
 
