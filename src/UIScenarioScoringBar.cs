@@ -78,8 +78,8 @@ public class UIScenarioScoringBar : MonoBehaviour
 		// target.
 		Vector3 localScale = base.transform.localScale;
 		base.transform.localScale = SceneToolbox.UIVec3Zero();
-		LTDescr lTDescr = LeanTween.scale(base.gameObject, localScale, 0.75f);
-		lTDescr.setEase(LeanTweenType.easeOutElastic);
+		LTDescr tween = LeanTween.scale(base.gameObject, localScale, 0.75f);
+		tween.setEase(LeanTweenType.easeOutElastic);
 	}
 
 	public void AddResult(GameResult gameResult)
@@ -92,18 +92,18 @@ public class UIScenarioScoringBar : MonoBehaviour
 		resultsList.Add(gameResult);
 		Color colorForResult = GetColorForResult(gameResult);
 		string soundEffectNameForResult = GetSoundEffectNameForResult(gameResult);
-		int num = resultsList.Count - 1;
+		int segmentIndex = resultsList.Count - 1;
 		// The result is still added to resultsList when there is no segment left for it; only the
 		// segment update is skipped.
-		if (num >= currentItemArray.Length)
+		if (segmentIndex >= currentItemArray.Length)
 		{
 			Debug.LogError("Too many results added to scenario score bar");
 			return;
 		}
-		currentItemArray[num].Setup(colorForResult);
+		currentItemArray[segmentIndex].Setup(colorForResult);
 		if (animate)
 		{
-			currentItemArray[num].Pulse();
+			currentItemArray[segmentIndex].Pulse();
 			if (!string.IsNullOrEmpty(soundEffectNameForResult))
 			{
 				MasterAudio.PlaySoundAndForget(soundEffectNameForResult);
@@ -117,26 +117,26 @@ public class UIScenarioScoringBar : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int bestIndex = 0;
 		// Starts at 4 and takes the first entry with the lowest enum value. If every value is 4 or
 		// more, index 0 is replaced.
-		int num2 = 4;
+		int bestValue = (int)GameResult.Bad;
 		for (int i = 0; i < resultsList.Count; i++)
 		{
-			int num3 = (int)resultsList[i];
-			if (num3 < num2)
+			int resultValue = (int)resultsList[i];
+			if (resultValue < bestValue)
 			{
-				num = i;
-				num2 = num3;
+				bestIndex = i;
+				bestValue = resultValue;
 			}
 		}
-		resultsList[num] = newResult;
+		resultsList[bestIndex] = newResult;
 		Color colorForResult = GetColorForResult(newResult);
 		string soundEffectNameForResult = GetSoundEffectNameForResult(newResult);
-		currentItemArray[num].Setup(colorForResult);
+		currentItemArray[bestIndex].Setup(colorForResult);
 		if (animate)
 		{
-			currentItemArray[num].Pulse();
+			currentItemArray[bestIndex].Pulse();
 			if (!string.IsNullOrEmpty(soundEffectNameForResult))
 			{
 				MasterAudio.PlaySoundAndForget(soundEffectNameForResult);
@@ -148,9 +148,9 @@ public class UIScenarioScoringBar : MonoBehaviour
 	{
 		// The tally runs only after the bar has moved back to its local origin; the result is
 		// passed through as the tween's completion argument.
-		LTDescr lTDescr = LeanTween.moveLocal(base.gameObject, Vector3.zero, 1.5f);
-		lTDescr.setEase(LeanTweenType.easeOutCirc);
-		lTDescr.setOnComplete(AnimateTally, remainingSegmentsResult);
+		LTDescr tween = LeanTween.moveLocal(base.gameObject, Vector3.zero, 1.5f);
+		tween.setEase(LeanTweenType.easeOutCirc);
+		tween.setOnComplete(AnimateTally, remainingSegmentsResult);
 	}
 
 	private void AnimateTally(object remainingSegmentsResultObj)
@@ -197,18 +197,18 @@ public class UIScenarioScoringBar : MonoBehaviour
 
 	private void AnimateScale()
 	{
-		LTDescr lTDescr = LeanTween.scale(base.gameObject, new Vector3(0.8f, 0.8f, 1f), 0.2f);
-		lTDescr.setOnComplete(AnimateFlash);
+		LTDescr tween = LeanTween.scale(base.gameObject, new Vector3(0.8f, 0.8f, 1f), 0.2f);
+		tween.setOnComplete(AnimateFlash);
 	}
 
 	private void AnimateFlash()
 	{
-		LTDescr lTDescr = LeanTween.scale(base.gameObject, new Vector3(1.25f, 1.25f, 1f), 0.2f);
-		lTDescr.setDelay(0.05f);
+		LTDescr tween = LeanTween.scale(base.gameObject, new Vector3(1.25f, 1.25f, 1f), 0.2f);
+		tween.setDelay(0.05f);
 		SceneToolbox.SetActive(flashImage.gameObject, true);
 		flashImage.rectTransform.localScale = Vector3.zero;
-		LTDescr lTDescr2 = LeanTween.scale(flashImage.gameObject, Vector3.one, 0.35f);
-		lTDescr2.setOnComplete((Action)FadeOutFlash);
+		LTDescr flashTween = LeanTween.scale(flashImage.gameObject, Vector3.one, 0.35f);
+		flashTween.setOnComplete((Action)FadeOutFlash);
 		flashImage.color = new Color(1f, 1f, 1f, 0f);
 		LeanTween.alpha(flashImage.rectTransform, 1f, 0.25f);
 		MasterAudio.PlaySoundAndForget("gui_game_start");
@@ -217,9 +217,9 @@ public class UIScenarioScoringBar : MonoBehaviour
 	private void FadeOutFlash()
 	{
 		SceneToolbox.SetActive(backgroundRT.gameObject, false);
-		LTDescr lTDescr = LeanTween.alpha(flashImage.rectTransform, 0f, 0.25f);
-		lTDescr.setDelay(0.05f);
-		lTDescr.setOnComplete((Action)EndAnimation);
+		LTDescr tween = LeanTween.alpha(flashImage.rectTransform, 0f, 0.25f);
+		tween.setDelay(0.05f);
+		tween.setOnComplete((Action)EndAnimation);
 		// onAnimationComplete fires here, before the flash has faded and the bar is hidden.
 		if (onAnimationComplete != null)
 		{
