@@ -15,8 +15,8 @@ public class UIScenarioScoringBarItem : MonoBehaviour
 	/// </summary>
 	public void Pulse()
 	{
-		LTDescr lTDescr = LeanTween.scale(base.gameObject, new Vector3(1.2f, 1.2f, 1f), 0.2f);
-		lTDescr.setRepeat(2);
-		lTDescr.setLoopPingPong();
+		LTDescr tween = LeanTween.scale(base.gameObject, new Vector3(1.2f, 1.2f, 1f), 0.2f);
+		tween.setRepeat(2);
+		tween.setLoopPingPong();
 	}
 }
