@@ -104,13 +104,13 @@ public class UISimulationDebug : MonoBehaviour
         // refreshes the picker state.
         if (day != null && viewCharacterIndex >= 0 && viewCharacterIndex < day.characters.size)
         {
-            GameObject obj = UnityEngine.Object.Instantiate(characterPrefab.gameObject);
-            UISimulationDebugCharacter component = obj.GetComponent<UISimulationDebugCharacter>();
-            SceneToolbox.SetParent(obj, characterTrackRT.gameObject, false);
-            obj.transform.localScale = Vector3.one;
-            component.Populate(day.characters[viewCharacterIndex].id, day.characters[viewCharacterIndex].name);
-            component.SetupForDateTime(currentDateTime, currentView);
-            characterList.Add(component);
+            GameObject characterObject = UnityEngine.Object.Instantiate(characterPrefab.gameObject);
+            UISimulationDebugCharacter characterUI = characterObject.GetComponent<UISimulationDebugCharacter>();
+            SceneToolbox.SetParent(characterObject, characterTrackRT.gameObject, false);
+            characterObject.transform.localScale = Vector3.one;
+            characterUI.Populate(day.characters[viewCharacterIndex].id, day.characters[viewCharacterIndex].name);
+            characterUI.SetupForDateTime(currentDateTime, currentView);
+            characterList.Add(characterUI);
         }
         UpdateViewCharacterUIState();
     }
@@ -198,8 +198,8 @@ public class UISimulationDebug : MonoBehaviour
 
     public void Close()
     {
-        TopDebugScreen componentInParent = GetComponentInParent<TopDebugScreen>();
-        componentInParent.ReturnToMainMenu();
+        TopDebugScreen topDebugScreen = GetComponentInParent<TopDebugScreen>();
+        topDebugScreen.ReturnToMainMenu();
     }
 
     public void InteractionViewButtonPressed()
@@ -285,12 +285,12 @@ public class UISimulationDebug : MonoBehaviour
         {
             hour = 0;
         }
-        int num = hour + 1;
-        if (num > 23)
+        int nextHour = hour + 1;
+        if (nextHour > 23)
         {
-            num = 0;
+            nextHour = 0;
         }
-        text.text = $"{hour:00}:00-{num:00}:00";
+        text.text = $"{hour:00}:00-{nextHour:00}:00";
         // The date label is refreshed on every call, so it is written three times per update.
         dateText.text = currentDateTime.ToLongDateString();
     }
