@@ -50,16 +50,16 @@ public class UISimulationDebugActivityEntry : MonoBehaviour
             locationText.text = activity.location;
             // Finds the earliest hour of the activity so the card can show how far into it this
             // hour is; hours 14,15,16 viewed at 16 show "HOUR 3".
-            int num = simulationDebugActivityHour.hour;
+            int firstHour = simulationDebugActivityHour.hour;
             for (int j = 0; j < activity.hours.size; j++)
             {
-                if (activity.hours[j].hour < num)
+                if (activity.hours[j].hour < firstHour)
                 {
-                    num = activity.hours[j].hour;
+                    firstHour = activity.hours[j].hour;
                 }
             }
-            int num2 = hour - num + 1;
-            hourText.text = "HOUR " + num2;
+            int hourIntoActivity = hour - firstHour + 1;
+            hourText.text = "HOUR " + hourIntoActivity;
             // An invited character takes priority over the per-hour companion.
             if (!string.IsNullOrEmpty(activity.invitedCharacter))
             {
