@@ -28,12 +28,12 @@ public class UISimulationDebugCharacter : MonoBehaviour
     public void Populate(int characterID, string name)
     {
         // The track is a new instance of the prefab, so each character gets its own row.
-        GameObject obj = UnityEngine.Object.Instantiate(trackRTPrefab.gameObject);
-        SceneToolbox.SetParent(obj, tracksParentRT.gameObject, false);
-        obj.transform.localScale = Vector3.one;
+        GameObject trackObject = UnityEngine.Object.Instantiate(trackRTPrefab.gameObject);
+        SceneToolbox.SetParent(trackObject, tracksParentRT.gameObject, false);
+        trackObject.transform.localScale = Vector3.one;
         SceneToolbox.SetActive(base.gameObject, true);
-        SceneToolbox.SetActive(obj.gameObject, true);
-        mainEntry = obj.GetComponentInChildren<UISimulationDebugActivityEntry>();
+        SceneToolbox.SetActive(trackObject.gameObject, true);
+        mainEntry = trackObject.GetComponentInChildren<UISimulationDebugActivityEntry>();
         // Copies are spaced 250 units apart horizontally, matching one hour per card.
         entryOneEarlier = CreateEntry(-250f);
         entryTwoEarlier = CreateEntry(-500f);
@@ -48,14 +48,14 @@ public class UISimulationDebugCharacter : MonoBehaviour
         // Each card uses the date of its own hour, so the strip crosses midnight into the next or
         // previous day.
         mainEntry.Populate(SimulationDebug.GetActivityForDateTime(characterID, dateTime.Date, dateTime.Hour), dateTime.Hour, detailView);
-        DateTime dateTime2 = dateTime - TimeSpan.FromHours(1.0);
-        entryOneEarlier.Populate(SimulationDebug.GetActivityForDateTime(characterID, dateTime2.Date, dateTime2.Hour), dateTime2.Hour, detailView);
-        DateTime dateTime3 = dateTime - TimeSpan.FromHours(2.0);
-        entryTwoEarlier.Populate(SimulationDebug.GetActivityForDateTime(characterID, dateTime3.Date, dateTime3.Hour), dateTime3.Hour, detailView);
-        DateTime dateTime4 = dateTime + TimeSpan.FromHours(1.0);
-        entryOneLater.Populate(SimulationDebug.GetActivityForDateTime(characterID, dateTime4.Date, dateTime4.Hour), dateTime4.Hour, detailView);
-        DateTime dateTime5 = dateTime + TimeSpan.FromHours(2.0);
-        entryTwoLater.Populate(SimulationDebug.GetActivityForDateTime(characterID, dateTime5.Date, dateTime5.Hour), dateTime5.Hour, detailView);
+        DateTime oneHourEarlier = dateTime - TimeSpan.FromHours(1.0);
+        entryOneEarlier.Populate(SimulationDebug.GetActivityForDateTime(characterID, oneHourEarlier.Date, oneHourEarlier.Hour), oneHourEarlier.Hour, detailView);
+        DateTime twoHoursEarlier = dateTime - TimeSpan.FromHours(2.0);
+        entryTwoEarlier.Populate(SimulationDebug.GetActivityForDateTime(characterID, twoHoursEarlier.Date, twoHoursEarlier.Hour), twoHoursEarlier.Hour, detailView);
+        DateTime oneHourLater = dateTime + TimeSpan.FromHours(1.0);
+        entryOneLater.Populate(SimulationDebug.GetActivityForDateTime(characterID, oneHourLater.Date, oneHourLater.Hour), oneHourLater.Hour, detailView);
+        DateTime twoHoursLater = dateTime + TimeSpan.FromHours(2.0);
+        entryTwoLater.Populate(SimulationDebug.GetActivityForDateTime(characterID, twoHoursLater.Date, twoHoursLater.Hour), twoHoursLater.Hour, detailView);
     }
 
     public void Hide()
@@ -67,9 +67,9 @@ public class UISimulationDebugCharacter : MonoBehaviour
 
     public void Close()
     {
-        UISimulationDebug componentInParent = GetComponentInParent<UISimulationDebug>();
+        UISimulationDebug simulationDebug = GetComponentInParent<UISimulationDebug>();
         // Unregisters first so the screen's character list never holds a destroyed entry.
-        componentInParent.DeleteCharacter(this);
+        simulationDebug.DeleteCharacter(this);
         // The track row is a separate object from this one, so it is destroyed explicitly.
         SceneToolbox.Destroy(mainEntry.transform.parent.gameObject);
         SceneToolbox.Destroy(base.gameObject);
@@ -77,13 +77,13 @@ public class UISimulationDebugCharacter : MonoBehaviour
 
     private UISimulationDebugActivityEntry CreateEntry(float offset)
     {
-        GameObject obj = UnityEngine.Object.Instantiate(mainEntry.gameObject);
-        SceneToolbox.SetParent(obj, mainEntry.transform.parent.gameObject, false);
-        obj.transform.localScale = Vector3.one;
-        UISimulationDebugActivityEntry component = obj.GetComponent<UISimulationDebugActivityEntry>();
-        RectTransform component2 = obj.GetComponent<RectTransform>();
-        RectTransform component3 = mainEntry.GetComponent<RectTransform>();
-        component2.anchoredPosition = new Vector2(component3.anchoredPosition.x + offset, component3.anchoredPosition.y);
-        return component;
+        GameObject entryObject = UnityEngine.Object.Instantiate(mainEntry.gameObject);
+        SceneToolbox.SetParent(entryObject, mainEntry.transform.parent.gameObject, false);
+        entryObject.transform.localScale = Vector3.one;
+        UISimulationDebugActivityEntry entry = entryObject.GetComponent<UISimulationDebugActivityEntry>();
+        RectTransform entryRT = entryObject.GetComponent<RectTransform>();
+        RectTransform mainEntryRT = mainEntry.GetComponent<RectTransform>();
+        entryRT.anchoredPosition = new Vector2(mainEntryRT.anchoredPosition.x + offset, mainEntryRT.anchoredPosition.y);
+        return entry;
     }
 }
