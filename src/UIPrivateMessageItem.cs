@@ -32,10 +32,10 @@ public class UIPrivateMessageItem : MonoBehaviour
         textBackgroundImage.color = regularBackgroundColor;
 
         int daysForCharacterReply = 0;
-        Character c = GameWorld.GameState.GetCharacterByID(message.senderCharacterID);
+        Character sender = GameWorld.GameState.GetCharacterByID(message.senderCharacterID);
         // A sender with no occupation, or one that cannot be found, gets 0 days, so its countdown
         // is always 0.
-        if (c != null && c.Occupation != null)
+        if (sender != null && sender.Occupation != null)
         {
             daysForCharacterReply = Thresholds.DaysUntilFollowingUpRelationshipMessage(GameWorld.GameState.GetCharacterByID(message.senderCharacterID).Occupation.successLevel);
         }
