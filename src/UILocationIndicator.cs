@@ -361,9 +361,9 @@ public class UILocationIndicator : MonoBehaviour
 
         //  pulse the bubbleRT GO
         bubbleRT.localScale = new Vector3(0.9f, 0.9f, 1f);
-        LTDescr descr2 = LeanTween.scale(bubbleRT.gameObject, pulseVec3, flashTime);
-        descr2.setEase(tweenType);
-        descr2.setLoopPingPong();
+        LTDescr pulseDescr = LeanTween.scale(bubbleRT.gameObject, pulseVec3, flashTime);
+        pulseDescr.setEase(tweenType);
+        pulseDescr.setLoopPingPong();
 
         //  setup the eventLevel icon GO
         SceneToolbox.SetActive(majorEventIconRT.gameObject, eventLevel == 2);
@@ -380,9 +380,9 @@ public class UILocationIndicator : MonoBehaviour
 
         //  pulse the eventIconRT
         eventIconRT.localScale = pulseVec3;
-        descr2 = LeanTween.scale(eventIconRT.gameObject, new Vector3(0.8f, 0.8f, 1f), flashTime);
-        descr2.setEase(tweenType);
-        descr2.setLoopPingPong();
+        pulseDescr = LeanTween.scale(eventIconRT.gameObject, new Vector3(0.8f, 0.8f, 1f), flashTime);
+        pulseDescr.setEase(tweenType);
+        pulseDescr.setLoopPingPong();
     }
     
     private void PlayAlertSFX(bool majorEvent, PlannedEvent plannedEvent, PlayerEvent playerEvent) 
