@@ -484,16 +484,16 @@ public class UILocationPopup : MonoBehaviour
             // Rebuilt from the building, then trimmed and extended below before paging.
             charactersAtLocationList = LocationHelper.GetCharactersAtLocation(currentBuilding.building, ref charactersAtLocationList);
             KittyvilleTraffic kittyvilleTraffic = (Top.Instance.sceneRoot as KittyvilleSceneRoot).kittyvilleController.traffic;
-            int range = 0;
+            int characterIndex = 0;
             if (kittyvilleTraffic.areCarsMoving)
             {
                 // Backwards so RemoveAt does not skip the next element; characters still driving
                 // are left out.
-                for (range = charactersAtLocationList.size - 1; range >= 0; range--)
+                for (characterIndex = charactersAtLocationList.size - 1; characterIndex >= 0; characterIndex--)
                 {
-                    if (kittyvilleTraffic.IsCharacterTravelling(charactersAtLocationList[range]))
+                    if (kittyvilleTraffic.IsCharacterTravelling(charactersAtLocationList[characterIndex]))
                     {
-                        charactersAtLocationList.RemoveAt(range);
+                        charactersAtLocationList.RemoveAt(characterIndex);
                     }
                 }
             }
@@ -519,7 +519,7 @@ public class UILocationPopup : MonoBehaviour
             if (charactersAtLocationList.size > 0)
             {
                 // E.g. 9 characters at 4 per page gives ceil(2.25) = 3 pages.
-                int numPages = (int)Mathf.Ceil((float)charactersAtLocationList.size / (float)numEntriesPerPage);
+                int numPages = (int)Mathf.Ceil((float)charactersAtLocationList.size / numEntriesPerPage);
 
                 // Clamps pageIndex into 0..numPages-1 after paging or after the list shrinks.
                 if (pageIndex < 0)
