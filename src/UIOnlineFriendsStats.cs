@@ -14,19 +14,19 @@ public class UIOnlineFriendsStats : MonoBehaviour
 	
     public void Populate(OnlinePlayer yourOnlinePlayer, OnlinePlayer otherOnlinePlayer)
     {
-        int yourValue = 0;
-        int otherValue = 0;
-        yourOnlinePlayer.statsDict.TryGetValue("promotion_points", out yourValue);
-        otherOnlinePlayer.statsDict.TryGetValue("promotion_points", out otherValue);
+        int yourPromotionPoints = 0;
+        int otherPromotionPoints = 0;
+        yourOnlinePlayer.statsDict.TryGetValue("promotion_points", out yourPromotionPoints);
+        otherOnlinePlayer.statsDict.TryGetValue("promotion_points", out otherPromotionPoints);
 
-        SetTextColor(yourPromotionPointsBestText, yourValue, otherPromotionPointsBestText, otherValue);
+        SetTextColor(yourPromotionPointsBestText, yourPromotionPoints, otherPromotionPointsBestText, otherPromotionPoints);
 
-        int yourValue2 = 0;
-        int otherValue2 = 0;
-        yourOnlinePlayer.statsDict.TryGetValue("coins_earned", out yourValue2);
-        otherOnlinePlayer.statsDict.TryGetValue("coins_earned", out otherValue2);
+        int yourCoinsEarned = 0;
+        int otherCoinsEarned = 0;
+        yourOnlinePlayer.statsDict.TryGetValue("coins_earned", out yourCoinsEarned);
+        otherOnlinePlayer.statsDict.TryGetValue("coins_earned", out otherCoinsEarned);
 
-        SetTextColor(yourCoinsEarnedBestText, yourValue2, otherCoinsEarnedBestText, otherValue2);
+        SetTextColor(yourCoinsEarnedBestText, yourCoinsEarned, otherCoinsEarnedBestText, otherCoinsEarned);
     }
 
     /// <summary>
