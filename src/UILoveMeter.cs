@@ -130,8 +130,8 @@ public class UILoveMeter : MonoBehaviour
     {
         // The darkener covers the part of the meter above the score. A normalized score of 0.7
         // leaves it covering 30% of the width.
-        float value1 = 1 - Thresholds.NormalizeLoveScore(newLoveScore);
-        moodBarDarkener.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, moodCategoryBarContainer.rect.width * value1);
+        float coveredFraction = 1 - Thresholds.NormalizeLoveScore(newLoveScore);
+        moodBarDarkener.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, moodCategoryBarContainer.rect.width * coveredFraction);
 
         UpdateProblems();
         if((int)(CharacterRelationships.GetLoveScoreLevel((int)newLoveScore)) >= (int) CharacterLoveLevel.VeryGood)
