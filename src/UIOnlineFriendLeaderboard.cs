@@ -114,13 +114,13 @@ public class UIOnlineFriendLeaderboard : MonoBehaviour
         // the friend, so friends win draws.
         playerList.Sort((OnlinePlayer a, OnlinePlayer b) =>
             {
-                int aInt = 0;
-                int bInt = 0;
-                a.statsDict.TryGetValue(currentStat, out aInt);
-                b.statsDict.TryGetValue(currentStat, out bInt);
+                int aStat = 0;
+                int bStat = 0;
+                a.statsDict.TryGetValue(currentStat, out aStat);
+                b.statsDict.TryGetValue(currentStat, out bStat);
 
-                int val = bInt.CompareTo(aInt);
-                if (val == 0)
+                int comparison = bStat.CompareTo(aStat);
+                if (comparison == 0)
                 {
                     if (a == playerOnlinePlayer)
                     {
@@ -131,7 +131,7 @@ public class UIOnlineFriendLeaderboard : MonoBehaviour
                         return -1;
                     }
                 }
-                return val;
+                return comparison;
             });
 
         for (int i = 0; i < playerList.Count; i++)
