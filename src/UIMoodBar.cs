@@ -81,7 +81,7 @@ public class UIMoodBar : MonoBehaviour
         // Clamped to [VeryBad, Perfect] and mapped to 0..1. With a -100..100 range, a score of 0
         // gives 0.5.
         value = Mathf.Clamp(value, Thresholds.VeryBadLoveScore(), Thresholds.PerfectLoveScore());
-        float normalizedValue = (float)(value - Thresholds.VeryBadLoveScore()) / (float)Thresholds.LoveScoreRange();
+        float normalizedValue = (float)(value - Thresholds.VeryBadLoveScore()) / Thresholds.LoveScoreRange();
 
         // Stops any running tween so an older one can't keep overwriting the value.
         LeanTween.cancel(scrollbar.gameObject);
