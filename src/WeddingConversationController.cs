@@ -24,7 +24,7 @@ public class WeddingConversationController : RelationshipLevelUpConversationCont
         this.MakeOfficiantCharacter();
 
         // The wedding place is read from the partner's schedule entry for the current hour.
-        ScheduleActivity scheduledWedding = character2.schedule.Today.GetScheduleActivityForHour((int)GameWorld.GameTime.CurrentHour);
+        ScheduleActivity scheduledWedding = character2.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
         string locationName = scheduledWedding.location;
         Building location = GameWorld.GameState.GetBuilding(locationName);
         // Weddings with no building found, or in a house, count as the partner's house and are not
@@ -321,9 +321,9 @@ public class WeddingConversationController : RelationshipLevelUpConversationCont
 
         string locationKey = GameDebug.locationKey;
         GameWorld.GameState.AddBuildingToKittyville(5, 5, Vector2.one, BuildingType.PlaceOfInterest, locationKey, true);
-        ScheduleActivity act = couple.character1.schedule.Today.GetScheduleActivityForHour((int)GameWorld.GameTime.CurrentHour);
+        ScheduleActivity act = couple.character1.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
         act.location = locationKey;
-        act = couple.character2.schedule.Today.GetScheduleActivityForHour((int)GameWorld.GameTime.CurrentHour);
+        act = couple.character2.schedule.Today.GetScheduleActivityForHour(GameWorld.GameTime.CurrentHour);
         act.location = locationKey;
 
         this.CreateTestDataAffair(relationshipUpdater, coupleCreator, couple, charParams1, charParams2);
