@@ -98,13 +98,13 @@ public class UtilitiesShop : MonoBehaviour
         }
         else
         {
-            var num = (progression.currentMapLevel + 1).ToString();
+            var nextMapLevel = (progression.currentMapLevel + 1).ToString();
 
             expandMapButton.Populate(PriceHelper.GetPrice("#cost_map_level" + (progression.currentMapLevel + 1)),
                                     progression.maxMapLevel != progression.currentMapLevel,
                                     "maxMapLevel",
-                                    num,
-                                    CheckAndUpdateNewMapSizeUnlock(progression, num)
+                                    nextMapLevel,
+                                    CheckAndUpdateNewMapSizeUnlock(progression, nextMapLevel)
                                     );
         }
 
