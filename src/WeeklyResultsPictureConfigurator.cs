@@ -111,15 +111,13 @@ public class WeeklyResultsPictureConfigurator : MonoBehaviour
     {
         // string.GetHashCode is not promised to be stable across runtimes, so choices can differ
         // between platforms.
-        int hashcode = text.GetHashCode();
-        return hashcode;
+        return text.GetHashCode();
     }
 
     private int MakeHashcodeForCharacter(Character character)
     {
         // use the name in the hashcode as people can have the same name out of a crowd, and the same picture will appear for different people
         string uniqueName = character.firstName[0] + character.lastName;
-        int hashcode = uniqueName.GetHashCode();
-        return hashcode;
+        return uniqueName.GetHashCode();
     }
 }
