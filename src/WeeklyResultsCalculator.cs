@@ -347,8 +347,7 @@ public class WeeklyResultsCalculator
         float value2 = int.Parse(row.GetValueFromColumnIndex(rewardStartColumn + (affluence2 - 1)));
         // Mathf.Round sends .5 to the even number: values 2 and 3 give 2.5, which becomes 2;
         // values 3 and 4 give 3.5, which becomes 4.
-        int average = (int)Mathf.Round((value1 / 2.0f) + (value2 / 2.0f));
-        return average;
+        return (int)Mathf.Round((value1 / 2.0f) + (value2 / 2.0f));
     }
 
     /// <summary>
