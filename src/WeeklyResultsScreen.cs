@@ -760,8 +760,8 @@ public class WeeklyResultsScreen : MonoBehaviour
 		char nextSpreadsheetChar = 'a';
 		if (finalMessageCurrentChar != ' ')
 		{
-			int lastInt = finalMessageCurrentChar;
-			nextSpreadsheetChar = (char) (lastInt + 1);
+			int lastCharCode = finalMessageCurrentChar;
+			nextSpreadsheetChar = (char) (lastCharCode + 1);
 		}
 
 		finalMessageCurrentChar = nextSpreadsheetChar;
@@ -956,9 +956,9 @@ public class WeeklyResultsScreen : MonoBehaviour
 				Character problemChar = GameWorld.GameState.GetCharacterByID(keyValuePair.Key);
 				// The count is stored as 0. Only the character id carries over into the
 				// recalculation.
-				WeeklyProgressCharacter newP = new WeeklyProgressCharacter(keyValuePair.Key, 0);
+				WeeklyProgressCharacter solvedEntry = new WeeklyProgressCharacter(keyValuePair.Key, 0);
 
-				GameWorld.GameState.weeklyProgress.problemsSolved.Add(newP);
+				GameWorld.GameState.weeklyProgress.problemsSolved.Add(solvedEntry);
 			}
 		}
 
