@@ -57,17 +57,17 @@ public class UISocialTimelineCharacterPost : UISocialTimelinePost
 
     public void ShowCharacterActionScreen(int characterID)
     {
-        var charFromId = GameWorld.GameState.GetCharacterByID(characterID);
+        var character = GameWorld.GameState.GetCharacterByID(characterID);
         // With no timeline set, every resident counts as selectable; otherwise the timeline
         // filters by database ID. A resident that cannot be found is not selectable.
-        if (socialTimeline == null || (charFromId != null && socialTimeline.IsSelectableCharacter(charFromId.GetDatabaseID())))
+        if (socialTimeline == null || (character != null && socialTimeline.IsSelectableCharacter(character.GetDatabaseID())))
         {
 
             if (GameWorld.GameState.DoesCharacterLiveInTown(characterID))
             {
                 // The overview screen reads the selected resident from client, so it must be set
                 // before the flow changes.
-                GameWorld.GameState.client = charFromId;
+                GameWorld.GameState.client = character;
 
                 var rootScene = GetComponentInParent<KittyvilleSceneRoot>();
                 if (rootScene != null)
