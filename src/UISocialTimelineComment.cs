@@ -66,10 +66,10 @@ public class UISocialTimelineComment : MonoBehaviour
         this.characterID = characterID;
         this.commentNodeId = commentNodeId;
 
-        Character charFromId = GameWorld.GameState.GetCharacterByID(characterID);
-        if (charFromId != null)
+        Character commenter = GameWorld.GameState.GetCharacterByID(characterID);
+        if (commenter != null)
         {
-            nameText.text = charFromId.GetDisplayName();
+            nameText.text = commenter.GetDisplayName();
         }
         else
         {
@@ -110,13 +110,13 @@ public class UISocialTimelineComment : MonoBehaviour
 
     public void ShowCharacterActionScreen(int characterID)
     {
-        var charFromId = GameWorld.GameState.GetCharacterByID(characterID);
+        var character = GameWorld.GameState.GetCharacterByID(characterID);
         // Unlike the post version, this method requires a live character and a set socialTimeline.
-        if (charFromId != null && socialTimeline.IsSelectableCharacter(charFromId.GetDatabaseID()))
+        if (character != null && socialTimeline.IsSelectableCharacter(character.GetDatabaseID()))
         {
             if (GameWorld.GameState.DoesCharacterLiveInTown(characterID))
             {
-                GameWorld.GameState.client = charFromId;
+                GameWorld.GameState.client = character;
 
                 var rootScene = GetComponentInParent<KittyvilleSceneRoot>();
                 if (rootScene != null)
