@@ -96,12 +96,12 @@ public class UIJobDirectoryItem : UIDirectoryItem
 			// A partner name is appended only for shared activities that are not sleep.
 			if( activity.otherCharacterIDs.size > 0 && activity.scheduleType != ScheduleActivityType.Sleep )
 			{
-				Character character = null;
+				Character otherCharacter = null;
 				// If someone else owns the event, that owner is named. Otherwise the first other
 				// listed character who is not this one is named.
 				if( activity.eventOwnerID != this.character.GetCharacterID() )
 				{
-					character = GameWorld.GameState.GetCharacterByID( activity.eventOwnerID );
+					otherCharacter = GameWorld.GameState.GetCharacterByID( activity.eventOwnerID );
 				}
 				else
 				{
@@ -109,23 +109,23 @@ public class UIJobDirectoryItem : UIDirectoryItem
 					{
 						if( activity.otherCharacterIDs[i] != this.character.GetCharacterID() )
 						{
-							character = GameWorld.GameState.GetCharacterByID( activity.otherCharacterIDs[i] );
+							otherCharacter = GameWorld.GameState.GetCharacterByID( activity.otherCharacterIDs[i] );
 							break;
 						}
 					}
 				}
 
-				if( character != null )
+				if( otherCharacter != null )
 				{
 					if( !string.IsNullOrEmpty( jobNameText.text ) )
 					{
-						jobNameText.text += " with " + character.GetDisplayName();
+						jobNameText.text += " with " + otherCharacter.GetDisplayName();
 					}
 					else
 					{
 						// Capitalised when the activity text is empty, so the line still starts
 						// with a capital.
-						jobNameText.text += "With " + character.GetDisplayName();
+						jobNameText.text += "With " + otherCharacter.GetDisplayName();
 					}
 				}
 			}
