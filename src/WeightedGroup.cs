@@ -35,11 +35,11 @@ public class WeightedGroup<T> where T : System.IComparable
     {
         for (int i = 0; i < elements.Length; i++)
         {
-            float val = 0;
+            float newWeight = 0;
             // Elements missing from the dictionary keep their current weight.
-            if (newWeights.TryGetValue(elements[i], out val))
+            if (newWeights.TryGetValue(elements[i], out newWeight))
             {
-                weights[i] = val;
+                weights[i] = newWeight;
             }
         }
 
