@@ -86,29 +86,29 @@ public class ShopScreen : KittyvilleScreenBase
 	public bool ShowNewIcons()
 	{
 		Progression progression = GameWorld.GameState.player.progression;
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
+		bool hasNewHouses = false;
+		bool hasNewPlaces = false;
+		bool hasNewUtilities = false;
 		for (int i = 0; i < progression.notificationsRequired.newShopUnlockList.Count; i++)
 		{
 			Progression.ShopUnlockData shopUnlockData = progression.notificationsRequired.newShopUnlockList[i];
 			if (shopUnlockData.category == Progression.ShopUnlockData.Category.Houses && GameWorld.GameState.player.progression.maxCouples > 1)
 			{
-				flag = true;
+				hasNewHouses = true;
 			}
 			else if (shopUnlockData.category == Progression.ShopUnlockData.Category.Places)
 			{
-				flag2 = true;
+				hasNewPlaces = true;
 			}
 			else if (shopUnlockData.category == Progression.ShopUnlockData.Category.Utilities)
 			{
-				flag3 = true;
+				hasNewUtilities = true;
 			}
 		}
-		SceneToolbox.SetActive(newHousesIconRT.gameObject, flag);
-		SceneToolbox.SetActive(newLocationsIconRT.gameObject, flag2);
-		SceneToolbox.SetActive(newUtilitiesIconRT.gameObject, flag3);
-		return flag || flag2 || flag3;
+		SceneToolbox.SetActive(newHousesIconRT.gameObject, hasNewHouses);
+		SceneToolbox.SetActive(newLocationsIconRT.gameObject, hasNewPlaces);
+		SceneToolbox.SetActive(newUtilitiesIconRT.gameObject, hasNewUtilities);
+		return hasNewHouses || hasNewPlaces || hasNewUtilities;
 	}
 	private void OnBuyButtonPressed()
 	{
@@ -210,12 +210,12 @@ public class ShopScreen : KittyvilleScreenBase
 		bool canBuy = true;
 		backButtonBehaviour = BackButtonBehaviour.UtilityPopUp;
 		SpreadsheetTable table = SpreadsheetDatabase.Instance.GetTable("progression");
-		SpreadsheetTableRow rowByKey = table.GetRowByKey(descriptionKey);
+		SpreadsheetTableRow descriptionRow = table.GetRowByKey(descriptionKey);
 		string description = string.Empty;
 		// A missing "progression" row gives an empty description; column 8 holds the text.
-		if (rowByKey != null)
+		if (descriptionRow != null)
 		{
-			description = rowByKey.GetValueFromColumnIndex(8);
+			description = descriptionRow.GetValueFromColumnIndex(8);
 		}
 		utilityPopUp.Populate(name, image, description, cost, canBuy, filter);
 	}
