@@ -273,8 +273,7 @@ public class ScheduleDay {
 			ScheduleActivity activity = GetScheduleActivityForHour(i);
 			if (activity != null) {
 				if (activity.eventOwnerID == characterID || activity.otherCharacterIDs.Contains(characterID)) {
-					int startTime = GetActivityStartTime(activity);
-					return startTime;
+					return GetActivityStartTime(activity);
 				}
 			}
 		}
@@ -286,16 +285,16 @@ public class ScheduleDay {
 	}
 
 	public ScheduleActivity GetActivityByType(ScheduleActivityType activityType, int activityIndex) {
-		int num = 0;
+		int matchIndex = 0;
 		int currentHour = 0;
 		while (currentHour < 24) {
 			ScheduleActivity activity = GetScheduleActivityForHour(currentHour);
 			if (activity != null) {
 				if (activity.scheduleType == activityType) {
-					if (num == activityIndex) {
+					if (matchIndex == activityIndex) {
 						return activity;
 					}
-					num++;
+					matchIndex++;
 				}
 				int activityStartTime = GetActivityStartTime(activity);
 				currentHour = activityStartTime + activity.duration;
@@ -367,27 +366,27 @@ public class ScheduleDay {
 	}
 
 	public int GetNumberOfActivityTypeOnSchedule(Character owningCharacter, ScheduleActivityType scheduleType, bool ownerOnly) {
-		int num = 0;
+		int activityCount = 0;
 		for (int i = 0; i < activities.size; i++) {
 			if (activities[i].scheduleType == scheduleType) {
 				if (ownerOnly == false || (ownerOnly == true && activities[i].eventOwnerID == owningCharacter.GetCharacterID())) {
-					num++;
+					activityCount++;
 				}
 			}
 		}
-		return num;
+		return activityCount;
 	}
 
 	public int GetNumberOfHoursOfActivityTypeOnSchedule(Character owningCharacter, ScheduleActivityType scheduleType, bool ownerOnly) {
-		int num = 0;
+		int hourCount = 0;
 		for (int i = 0; i < activities.size; i++) {
 			if (activities[i].scheduleType == scheduleType) {
 				if (ownerOnly == false || (ownerOnly == true && activities[i].eventOwnerID == owningCharacter.GetCharacterID())) {
-					num += activities[i].duration;
+					hourCount += activities[i].duration;
 				}
 			}
 		}
-		return num;
+		return hourCount;
 	}
 	
 	public void ChangeOneLocationInScheduleForAnother(string originalLocation, string newLocation) {
