@@ -285,7 +285,7 @@ public class ProgressionScreen : KittyvilleScreenBase
 				GameWorld.GameState.privateMessageInbox.AddMessageToThread(kittyMessageThread, pm);
 			}
 			
-			string text = "#kittyLevelGeneral";
+			string messageKey = "#kittyLevelGeneral";
 			
 			SpreadsheetTable kittyProgressionTable = SpreadsheetDatabase.Instance.GetTable("kitty_progression");
 			int levelColumnIndex = kittyProgressionTable.GetColumnIndexByName("level");
@@ -301,7 +301,7 @@ public class ProgressionScreen : KittyvilleScreenBase
 					{
 						if(currentLevel == newLevel)
 						{
-							text = kittyProgressionTable.arrayData[i][0];
+							messageKey = kittyProgressionTable.arrayData[i][0];
 							match = true;
 							break;
 						}
@@ -316,7 +316,7 @@ public class ProgressionScreen : KittyvilleScreenBase
 				currentVocalKey = string.Format("#kittyLevelGeneral{0:00}", newLevel);
 			}
 			
-			StartKittyMessage(text); 
+			StartKittyMessage(messageKey); 
 		}
 		else if(this.unlockScreen.HasUnlocks)
 		{
@@ -649,9 +649,9 @@ public class ProgressionScreen : KittyvilleScreenBase
 		}
 	}
 	
-	void StartKittyMessageSpeechAfterTween(object obj)
+	void StartKittyMessageSpeechAfterTween(object keyObject)
 	{
-		String key = obj as String;
+		String key = keyObject as String;
 		this.StartKittyMessageSpeech(key);
 	}
 	
@@ -981,7 +981,7 @@ public class ProgressionScreen : KittyvilleScreenBase
 			// The char ' ' means only the base key has been shown, so the next key is "a".
 			if(currentKeyChar != ' ')
 			{
-				Int32 index = (Int32)currentKeyChar;
+				Int32 index = currentKeyChar;
 				charIndex = (Char)(index + 1);
 			}
 			
