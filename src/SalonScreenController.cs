@@ -188,14 +188,14 @@ public class SalonScreenController : MonoBehaviour
             // Remove any problems
             if (salonEvent != null)
             {
-                Character character2 = GameWorld.GameState.GetCharacterByID(salonEvent.otherCharacterID);
-                if (character2 != null)
+                Character salonEventCharacter = GameWorld.GameState.GetCharacterByID(salonEvent.otherCharacterID);
+                if (salonEventCharacter != null)
                 {
-                    CharacterProblem problem = character2.Relationships.problems.GetProblemByID(this.salonEvent.problemID);
+                    CharacterProblem problem = salonEventCharacter.Relationships.problems.GetProblemByID(this.salonEvent.problemID);
                     if (problem != null)
                     {
-                        CharacterRelationship relationship = character2.Relationships.GetRelationshipWithCharacter(client.GetCharacterID());
-                        problem.ActionTaken(CharacterProblem.ProblemActionType.SalonUsed, character2.Relationships.loveScore, relationship.level, GameWorld.GameTime.CurrentDateTime);
+                        CharacterRelationship relationship = salonEventCharacter.Relationships.GetRelationshipWithCharacter(client.GetCharacterID());
+                        problem.ActionTaken(CharacterProblem.ProblemActionType.SalonUsed, salonEventCharacter.Relationships.loveScore, relationship.level, GameWorld.GameTime.CurrentDateTime);
                     }
                 }
                 // The event is used up as soon as the salon opens, whatever the player then does.
