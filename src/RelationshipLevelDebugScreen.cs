@@ -145,13 +145,13 @@ public class RelationshipLevelDebugScreen : MonoBehaviour
             }
         }
 
-        PrivateMessageThread thread1 = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(message.subjectCharacterID);
+        PrivateMessageThread subjectThread = GameWorld.GameState.privateMessageInbox.GetThreadForCharacter(message.subjectCharacterID);
 
-        for (int i = 0; i < thread1.messages.size; i++)
+        for (int i = 0; i < subjectThread.messages.size; i++)
         {
-            if (thread1.messages[i] is RelationshipThresholdMessage)
+            if (subjectThread.messages[i] is RelationshipThresholdMessage)
             {
-                RelationshipThresholdMessage m = thread1.messages[i] as RelationshipThresholdMessage;
+                RelationshipThresholdMessage m = subjectThread.messages[i] as RelationshipThresholdMessage;
 
                 if (m.subjectCharacterID == message.senderCharacterID)
                 {
