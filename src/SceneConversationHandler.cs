@@ -984,8 +984,8 @@ public class SceneConversationHandler : SceneNodeHandler
 		// If player is leaving the bar, book or home we need to move the character sprite local position offsetX as well
 		if (convCharacter.isForegroundCharacter == false) {
 			Vector3 tempPos = convCharacter.transform.localPosition;
-			float dir2 = dir * -1;
-			tempPos.x = Mathf.Abs(tempPos.x) * dir2;
+			float oppositeDir = dir * -1;
+			tempPos.x = Mathf.Abs(tempPos.x) * oppositeDir;
 			convCharacter.transform.localPosition = tempPos;
 		}
 
