@@ -171,10 +171,10 @@ public class ProgressionUnlockScreen : MonoBehaviour
                     SceneToolbox.SetActive(generalUnlockItemText.gameObject, true);
                     generalUnlockItemText.rectTransform.localScale = SceneToolbox.UIVec3Zero();
 
-                    var tween2 = LeanTween.scale(generalUnlockItemText.gameObject, Vector3.one, 0.35f);
-                    tween2.setEase(LeanTweenType.easeOutBack);
-                    tween2.setDelay(0.15f);
-                    tween2.setOnComplete(() =>
+                    var itemTextTween = LeanTween.scale(generalUnlockItemText.gameObject, Vector3.one, 0.35f);
+                    itemTextTween.setEase(LeanTweenType.easeOutBack);
+                    itemTextTween.setDelay(0.15f);
+                    itemTextTween.setOnComplete(() =>
                         {
                             ProgressionScreen.EnableContinueButton();
                         });
@@ -184,16 +184,16 @@ public class ProgressionUnlockScreen : MonoBehaviour
             // on the rays.
             LeanTween.cancel(generalUnlockRaysRT.gameObject);
             generalUnlockRaysRT.transform.rotation = Quaternion.identity;
-            var tween3 = LeanTween.rotateAround(generalUnlockRaysRT.gameObject, Vector3.forward, 360, 3.0f);
-            tween3.setLoopClamp();
+            var raysTween = LeanTween.rotateAround(generalUnlockRaysRT.gameObject, Vector3.forward, 360, 3.0f);
+            raysTween.setLoopClamp();
 
             for (int i = 0; i < generalUnlockRayImages.Length; i++)
             {
                 LeanTween.cancel(generalUnlockRayImages[i].gameObject);
                 generalUnlockRayImages[i].color = generalUnlockRayImages[i].color.ColorAlpha(1);
                 // A random target alpha and duration per ray keep the pulses out of sync.
-                var tween4 = LeanTween.alpha(generalUnlockRayImages[i].rectTransform, Random.Range(0.25f, 0.6f), Random.Range(0.9f, 1.0f));
-                tween4.setLoopPingPong();
+                var rayFadeTween = LeanTween.alpha(generalUnlockRayImages[i].rectTransform, Random.Range(0.25f, 0.6f), Random.Range(0.9f, 1.0f));
+                rayFadeTween.setLoopPingPong();
             }
 
             MasterAudio.PlaySound("new_unlock_popup_large");
