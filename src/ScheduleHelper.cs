@@ -3,8 +3,7 @@ using UnityEngine;
 
 public static class ScheduleHelper {
 	public static int GetNumberOfCharactersInvolvedInActivity(ScheduleActivity activity, int hour) {
-		int numberOfCharacters = activity.otherCharacterIDs.size + 1;
-		return numberOfCharacters;
+		return activity.otherCharacterIDs.size + 1;
 	}
 
 	public static bool IsImmutableActivity(ScheduleActivity activity, ScheduleDay scheduleDay) {
@@ -35,11 +34,11 @@ public static class ScheduleHelper {
 			maxTime = 24;
 		}
 		while (checkHour < maxTime) {
-			ScheduleActivity activity = character1Day.GetScheduleActivityForHour(checkHour);
-			ScheduleActivity activity2 = character2Day.GetScheduleActivityForHour(checkHour);
+			ScheduleActivity character1Activity = character1Day.GetScheduleActivityForHour(checkHour);
+			ScheduleActivity character2Activity = character2Day.GetScheduleActivityForHour(checkHour);
 			
-			bool character1CanChangeActivity = activity == null || (IsImmutableActivity(activity, character1Day) == false);
-			bool character2CanChangeActivity = activity2 == null || (IsImmutableActivity(activity2, character2Day) == false);
+			bool character1CanChangeActivity = character1Activity == null || (IsImmutableActivity(character1Activity, character1Day) == false);
+			bool character2CanChangeActivity = character2Activity == null || (IsImmutableActivity(character2Activity, character2Day) == false);
 			
 			// One hour where neither character's activity is fixed is enough to return true.
 			if (character1CanChangeActivity == true && character2CanChangeActivity == true) {
@@ -47,9 +46,9 @@ public static class ScheduleHelper {
 			}
 			// The jump follows only the first character's activity; when the first is free, the
 			// search moves on one hour at a time.
-			if (activity != null) {
-				int activityStartTime = character1Day.GetActivityStartTime(activity);
-				checkHour = activityStartTime + activity.duration;
+			if (character1Activity != null) {
+				int activityStartTime = character1Day.GetActivityStartTime(character1Activity);
+				checkHour = activityStartTime + character1Activity.duration;
 			} else {
 				checkHour++;
 			}
@@ -290,8 +289,7 @@ public class ScheduleLocationScoring {
 				visitedActivity = previousDay.GetLastActivityAtLocation(info.building.townKey, MIDNIGHT_TIME);
 			}
 		}
-		int result = ScoreLocationByHowRecentlyVisited(character, scheduleDay, visitedActivity, hour, scoreMultiplier);
-		return result;
+		return ScoreLocationByHowRecentlyVisited(character, scheduleDay, visitedActivity, hour, scoreMultiplier);
 	}
 
 	private int ScoreLocationByHowRecentlyVisited(Character character, ScheduleDay scheduleDay, ScheduleActivity lastActivity, int hour, int scoreMultiplier) {
@@ -361,7 +359,7 @@ public class SchedulePersonScoring {
 				if (lastActivityWithCharacterTime == int.MinValue) {
 					lastActivityWithCharacterTime = yesterday.GetHourOfLastActivityWithCharacter(info.relationship.characterID, MIDNIGHT_TIME);
 					if (lastActivityWithCharacterTime != int.MinValue) {
-							lastActivityWithCharacterTime = lastActivityWithCharacterTime - 24;
+							lastActivityWithCharacterTime = lastActivityWithCharacterTime - DAY_HOURS;
 					}
 				}
 			}
