@@ -52,7 +52,7 @@ public static class RelationshipDebug
 
         for (int i =  0; i < debugCharacter.relationships.size; i++)
         {
-            if((int)debugCharacter.relationships[i].characterID == relationshipSubject.GetCharacterID())
+            if(debugCharacter.relationships[i].characterID == relationshipSubject.GetCharacterID())
             {
                 return debugCharacter.relationships[i];
             }
