@@ -11,7 +11,7 @@ public class SceneClock : MonoBehaviour {
 		TimeSpan gameTime = GameWorld.GameTime.CurrentDateTime - GameWorld.GameTime.CurrentDateTime.Date;
 
 		float hours = (float)gameTime.TotalHours;
-		float minutes = (float)gameTime.Minutes;
+		float minutes = gameTime.Minutes;
 
 		// Angles are negative so the hands turn clockwise; e.g. 15:30 gives hour -195 and minute
 		// -180.
