@@ -56,8 +56,8 @@ public class SimulationTests : MonoBehaviour
 		// checks per character.
 		output += "\n\nAfter checking the interests against 200 characters.";
 		output += "\n(1200 interest checks in total. 6 per character)";
-		output += string.Format("\n\n{0} scores went from a negative score to a positive one because of inner type ({1}%)", negativeToPositiveCount, (((float)negativeToPositiveCount / interestCheckCountFloat) * 100.0f));
-		output += string.Format("\n\nAnother {0} scores became more positive because of inner type ({1}%)", morePositiveCount, (((float)morePositiveCount / interestCheckCountFloat) * 100.0f));
+		output += string.Format("\n\n{0} scores went from a negative score to a positive one because of inner type ({1}%)", negativeToPositiveCount, ((negativeToPositiveCount / interestCheckCountFloat) * 100.0f));
+		output += string.Format("\n\nAnother {0} scores became more positive because of inner type ({1}%)", morePositiveCount, ((morePositiveCount / interestCheckCountFloat) * 100.0f));
 
 		outputText.text = output;
 
@@ -190,11 +190,11 @@ public class SimulationTests : MonoBehaviour
 		output.AppendFormat("Character 1 info ({0}, ({1}/{2})", (couple.character1.Occupation.successLevel != 4) ? couple.character1.Occupation.successLevel + " stars" : "VIP", GameText.GetString("#stereo0" + couple.character1.outerTypeNumber), GameText.GetString("#stereo0" + couple.character1.innerTypeNumber));
 		output.AppendFormat("\nCharacter 2 info ({0}, ({1}/{2})", (couple.character2.Occupation.successLevel != 4) ? couple.character2.Occupation.successLevel + " stars" : "VIP", GameText.GetString("#stereo0" + couple.character2.outerTypeNumber), GameText.GetString("#stereo0" + couple.character2.innerTypeNumber));
 		output.AppendFormat("\n\nAfter Character 1 had {0} random interactions with Character 2\n\n", testCount);
-		output.AppendFormat("+2 score = {0} ({1}%)", great, (float)great / (float)testCount * 100.0f);
-		output.AppendFormat("\n+1 score = {0} ({1}%)", good, (float)good / (float)testCount * 100.0f);
-		output.AppendFormat("\n0 score = {0} ({1}%)", ok, (float)ok / (float)testCount * 100.0f);
-		output.AppendFormat("\n-1 score = {0} ({1}%)", bad, (float)bad / (float)testCount * 100.0f);
-		output.AppendFormat("\n-2 score = {0} ({1}%)", disaster, (float)disaster / (float)testCount * 100.0f);
+		output.AppendFormat("+2 score = {0} ({1}%)", great, (float)great / testCount * 100.0f);
+		output.AppendFormat("\n+1 score = {0} ({1}%)", good, (float)good / testCount * 100.0f);
+		output.AppendFormat("\n0 score = {0} ({1}%)", ok, (float)ok / testCount * 100.0f);
+		output.AppendFormat("\n-1 score = {0} ({1}%)", bad, (float)bad / testCount * 100.0f);
+		output.AppendFormat("\n-2 score = {0} ({1}%)", disaster, (float)disaster / testCount * 100.0f);
 		output.Append("\n");
 
 		for (int i = 0; i < categoryTallys.Count; i++)
@@ -283,11 +283,11 @@ public class SimulationTests : MonoBehaviour
 		output.AppendFormat("Character 1 info ({0}, ({1}/{2})", (couple.character1.Occupation.successLevel != 4) ? couple.character1.Occupation.successLevel + " stars" : "VIP", GameText.GetString("#stereo0" + couple.character1.outerTypeNumber), GameText.GetString("#stereo0" + couple.character1.innerTypeNumber));
 		output.AppendFormat("\nCharacter 2 info ({0}, ({1}/{2})", (couple.character2.Occupation.successLevel != 4) ? couple.character2.Occupation.successLevel + " stars" : "VIP", GameText.GetString("#stereo0" + couple.character2.outerTypeNumber), GameText.GetString("#stereo0" + couple.character2.innerTypeNumber));
 		output.AppendFormat("\n\nBreakdown of all regular interactions character 1 can have with character 2\n\n", testCount);
-		output.AppendFormat("+2 score = {0} ({1}%)", great, (float)great / (float)testCount * 100.0f);
-		output.AppendFormat("\n+1 score = {0} ({1}%)", good, (float)good / (float)testCount * 100.0f);
-		output.AppendFormat("\n0 score = {0} ({1}%)", ok, (float)ok / (float)testCount * 100.0f);
-		output.AppendFormat("\n-1 score = {0} ({1}%)", bad, (float)bad / (float)testCount * 100.0f);
-		output.AppendFormat("\n-2 score = {0} ({1}%)", disaster, (float)disaster / (float)testCount * 100.0f);
+		output.AppendFormat("+2 score = {0} ({1}%)", great, (float)great / testCount * 100.0f);
+		output.AppendFormat("\n+1 score = {0} ({1}%)", good, (float)good / testCount * 100.0f);
+		output.AppendFormat("\n0 score = {0} ({1}%)", ok, (float)ok / testCount * 100.0f);
+		output.AppendFormat("\n-1 score = {0} ({1}%)", bad, (float)bad / testCount * 100.0f);
+		output.AppendFormat("\n-2 score = {0} ({1}%)", disaster, (float)disaster / testCount * 100.0f);
 		output.Append("\n");
 
 		for (int i = 0; i < interactionList.Count; i++)
@@ -565,9 +565,9 @@ public class SimulationTests : MonoBehaviour
 		output.AppendLine();
 		// The max and min come from the last couple scored; they are assumed to be the same for
 		// every couple.
-		output.AppendFormat("Highest individual score is {0}/{1} ({2:F1}%)", betterScoreMax, compatibilityResults.character1Results.maxScore, ((float)betterScoreMax / (float)compatibilityResults.character1Results.maxScore) * 100.0f);
+		output.AppendFormat("Highest individual score is {0}/{1} ({2:F1}%)", betterScoreMax, compatibilityResults.character1Results.maxScore, ((float)betterScoreMax / compatibilityResults.character1Results.maxScore) * 100.0f);
 		output.AppendLine();
-		output.AppendFormat("Lowest individual score is {0}/{1} ({2:F1}%)", worseScoreMax, compatibilityResults.character1Results.minScore, ((float)worseScoreMax / (float)compatibilityResults.character1Results.minScore) * 100.0f);
+		output.AppendFormat("Lowest individual score is {0}/{1} ({2:F1}%)", worseScoreMax, compatibilityResults.character1Results.minScore, ((float)worseScoreMax / compatibilityResults.character1Results.minScore) * 100.0f);
 		output.AppendLine();
 		output.AppendLine();
 
