@@ -85,7 +85,7 @@ static class SocialManager
             
             // For example, current 3 and target 4 report 75. A target of zero gives infinity or
             // NaN.
-            double percentage = ((double)current / (double)target) * 100f;
+            double percentage = ((double)current / target) * 100f;
             Debug.Log(percentage);
             social.ReportProgress(achievementKey, percentage, null);
         }
