@@ -93,7 +93,7 @@ public class RotateNFix : MonoBehaviour
 
 	private uint bonusCoins = 10u;
 
-	private RotateTile[,] redWires = new RotateTile[5, 5];
+	private RotateTile[,] redWires = new RotateTile[gridWidth, gridHeight];
 
 	private BetterList<IntVector2> redPath = new BetterList<IntVector2>();
 
@@ -215,9 +215,9 @@ public class RotateNFix : MonoBehaviour
 		attemptBar = SceneToolbox.LoadDynamicSceneObject("Attempts Bar Vertical", attemptBarParent).GetComponent<AttemptBar>();
 		int buttonCount = 0;
 		// Buttons are keyed (column, row), the same order as redWires[x, y].
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < gridHeight; i++)
 		{
-			for (int j = 0; j < 5; j++)
+			for (int j = 0; j < gridWidth; j++)
 			{
 				RotateTile buttonTile = UnityEngine.Object.Instantiate(buttonTilePrefab, buttonsParent);
 				buttonTile.position = new IntVector2(j, i);
@@ -227,9 +227,9 @@ public class RotateNFix : MonoBehaviour
 				buttons.Add(new IntVector2(j, i), buttonTile.GetComponent<Button>());
 			}
 		}
-		for (int k = 0; k < 5; k++)
+		for (int k = 0; k < gridHeight; k++)
 		{
-			for (int l = 0; l < 5; l++)
+			for (int l = 0; l < gridWidth; l++)
 			{
 				IntVector2 key = new IntVector2(l, k);
 				nodes.Add(key, new GameMap.MapNode(l, k));
@@ -237,9 +237,9 @@ public class RotateNFix : MonoBehaviour
 		}
 		// Links each node to its four neighbours in both directions. Edge nodes keep null links
 		// where the key falls outside the 5×5 grid.
-		for (int m = 0; m < 5; m++)
+		for (int m = 0; m < gridHeight; m++)
 		{
-			for (int n = 0; n < 5; n++)
+			for (int n = 0; n < gridWidth; n++)
 			{
 				IntVector2 nodeKey = new IntVector2(n, m);
 				GameMap.MapNode node = nodes[nodeKey];
@@ -341,9 +341,9 @@ public class RotateNFix : MonoBehaviour
 	/// </summary>
 	private void CreatePath()
 	{
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < gridHeight; i++)
 		{
-			for (int j = 0; j < 5; j++)
+			for (int j = 0; j < gridWidth; j++)
 			{
 				IntVector2 key = new IntVector2(j, i);
 				nodes[key].isUsable = true;
@@ -355,7 +355,7 @@ public class RotateNFix : MonoBehaviour
 		IntVector2 start = end;
 		while (Mathf.Abs(start.y - end.y) < 2)
 		{
-			start = new IntVector2(4, UnityEngine.Random.Range(0, 5));
+			start = new IntVector2(4, UnityEngine.Random.Range(0, gridHeight));
 		}
 		nodes[end].isRoad = true;
 		nodes[start].isRoad = true;
@@ -366,7 +366,7 @@ public class RotateNFix : MonoBehaviour
 		// both route legs have to turn.
 		while ((midPoint - end).magnitude <= 1f || (midPoint - start).magnitude <= 1f || midPoint.y == end.y || midPoint.y == start.y)
 		{
-			midPoint = new IntVector2(UnityEngine.Random.Range(0, 4), UnityEngine.Random.Range(0, 5));
+			midPoint = new IntVector2(UnityEngine.Random.Range(0, 4), UnityEngine.Random.Range(0, gridHeight));
 		}
 		BetterList<IntVector2> path = new BetterList<IntVector2>();
 		roadPlanner.FindBestRouteBetweenPoints(end, midPoint, nodes, ref routeCost, path);
@@ -502,9 +502,9 @@ public class RotateNFix : MonoBehaviour
 	/// </summary>
 	private void RefreshButtonPositions()
 	{
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < gridHeight; i++)
 		{
-			for (int j = 0; j < 5; j++)
+			for (int j = 0; j < gridWidth; j++)
 			{
 				// Every child is detached first so sibling indices are assigned from a clean list.
 				redWires[j, i].transform.SetParent(null, worldPositionStays: true);
@@ -513,12 +513,12 @@ public class RotateNFix : MonoBehaviour
 		}
 		int wireIndex = 0;
 		int buttonIndex = 0;
-		for (int k = 0; k < 5; k++)
+		for (int k = 0; k < gridHeight; k++)
 		{
 			// Wire sibling indices skip a slot before and after each row. Row k gets indices
 			// 7k+1..7k+5, so row 0 uses 1–5 and row 1 uses 8–12.
 			wireIndex++;
-			for (int l = 0; l < 5; l++)
+			for (int l = 0; l < gridWidth; l++)
 			{
 				SceneToolbox.SetParent(redWires[l, k].gameObject, grid.gameObject, worldPositionStays: true);
 				redWires[l, k].transform.SetSiblingIndex(wireIndex);
@@ -560,14 +560,13 @@ public class RotateNFix : MonoBehaviour
 	{
 		for (int i = 0; i < 5000; i++)
 		{
-			IntVector2 candidate = new IntVector2(UnityEngine.Random.Range(0, 5), UnityEngine.Random.Range(0, 5));
+			IntVector2 candidate = new IntVector2(UnityEngine.Random.Range(0, gridWidth), UnityEngine.Random.Range(0, gridHeight));
 			if (!changesList.Contains(candidate) && !redPath.Contains(candidate) && redWires[candidate.x, candidate.y].canBeMoved)
 			{
 				return candidate;
 			}
 		}
-		IntVector2 result = new IntVector2(UnityEngine.Random.Range(0, 5), UnityEngine.Random.Range(0, 5));
-		return result;
+		return new IntVector2(UnityEngine.Random.Range(0, gridWidth), UnityEngine.Random.Range(0, gridHeight));
 	}
 
 	private void SwapTiles(IntVector2 tile1, IntVector2 tile2)
@@ -642,9 +641,9 @@ public class RotateNFix : MonoBehaviour
 	{
 		IntVector2 startPos = redPath[1];
 		RotateTile.ConnectionDirection inputDirection = RotateTile.ConnectionDirection.Left;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < gridHeight; i++)
 		{
-			for (int j = 0; j < 5; j++)
+			for (int j = 0; j < gridWidth; j++)
 			{
 				redWires[j, i].isCorrect = false;
 			}
@@ -654,17 +653,17 @@ public class RotateNFix : MonoBehaviour
 		// correct.
 		if (!connected)
 		{
-			for (int k = 0; k < 5; k++)
+			for (int k = 0; k < gridHeight; k++)
 			{
-				for (int l = 0; l < 5; l++)
+				for (int l = 0; l < gridWidth; l++)
 				{
 					redWires[l, k].isCorrect = false;
 				}
 			}
 		}
-		for (int m = 0; m < 5; m++)
+		for (int m = 0; m < gridHeight; m++)
 		{
-			for (int n = 0; n < 5; n++)
+			for (int n = 0; n < gridWidth; n++)
 			{
 				redWires[n, m].UpdateImage();
 			}
@@ -748,8 +747,8 @@ public class RotateNFix : MonoBehaviour
 			GameWorld.GameState.AddCoins(bonusCoins, true);
 			if (Top.Instance.Kitty != null)
 			{
-				string kittyFaceForUIKey = KittyUIHelper.GetKittyFaceForUIKey(key);
-				Top.Instance.Kitty.ShowTitle(key, coinString, kittyFaceForUIKey, kittyUI, true);
+				string kittyFace = KittyUIHelper.GetKittyFaceForUIKey(key);
+				Top.Instance.Kitty.ShowTitle(key, coinString, kittyFace, kittyUI, true);
 			}
 			yield return new WaitForSeconds(2f);
 			Top.Instance.UpdateCoins(true);
@@ -795,7 +794,7 @@ public class RotateNFix : MonoBehaviour
 		// Range(0, 3) gives 0–2. Non-path tiles use this base rotation, or one more with a 50%
 		// chance, mod 4.
 		int baseRotation = UnityEngine.Random.Range(0, 3);
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < gridHeight; i++)
 		{
 			RotateTile prefab = emptyTilePrefab;
 			if (i == path[0].y)
@@ -806,7 +805,7 @@ public class RotateNFix : MonoBehaviour
 			endPoint.SetSkin(skin);
 			endPoint.transform.localScale = Vector3.one;
 			int blockerCount = 0;
-			for (int j = 0; j < 5; j++)
+			for (int j = 0; j < gridWidth; j++)
 			{
 				RotateTile tile = null;
 				IntVector2 pos = new IntVector2(j, i);
@@ -874,7 +873,7 @@ public class RotateNFix : MonoBehaviour
 						// Until difficulty+2 corners exist, a corner is forced with chance 1 − t,
 						// where t is the cell's row-major index / 25. For example, cell (2, 2) has
 						// index 12, so t = 0.48 and the chance is 0.52.
-						float t = (float)(i * 5 + j) / 25f;
+						float t = (i * gridWidth + j) / 25f;
 						if (UnityEngine.Random.value >= t)
 						{
 							tileType = 4;
@@ -884,7 +883,7 @@ public class RotateNFix : MonoBehaviour
 					{
 						// Until a row has a blocker, one is forced with chance 1 − (column+1)/5.
 						// That is 0.8 in column 0, falling to 0 in column 4.
-						float blockerChance = Mathf.Clamp01((float)(j + 1) / 5f);
+						float blockerChance = Mathf.Clamp01((j + 1) / 5f);
 						if (UnityEngine.Random.value >= blockerChance)
 						{
 							tileType = 7;
@@ -957,7 +956,7 @@ public class RotateNFix : MonoBehaviour
 		{
 			return true;
 		}
-		if (pos.x < 0 || pos.x >= 5 || pos.y < 0 || pos.y >= 5)
+		if (pos.x < 0 || pos.x >= gridWidth || pos.y < 0 || pos.y >= gridHeight)
 		{
 			return false;
 		}
