@@ -171,8 +171,7 @@ public class SaveFileFixerScene : MonoBehaviour
 
             if (Directory.Exists(directory))
             {
-                string path = Path.Combine(directory, exportField.text + ".txt");
-                return path;
+                return Path.Combine(directory, exportField.text + ".txt");
             }
         }
 
