@@ -390,8 +390,7 @@ public class SocialMediaPosting
     {
       // The max is exclusive for ints, so the index runs from 0 to size-1.
       int index = UnityEngine.Random.Range(0, matchingTags.size);
-      string statusUpdateKey = matchingTags[index];
-      return statusUpdateKey;
+      return matchingTags[index];
     }
 
     // No match returns empty, not null.
