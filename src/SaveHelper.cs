@@ -22,9 +22,9 @@ public static class SaveHelper
     {
         fsSerializer serializer = new fsSerializer();
 
-        fsData fsData;
+        fsData serializedData;
         // The save file is only written when serialization succeeds.
-        if (serializer.TrySerialize(saveData, out fsData).Failed)
+        if (serializer.TrySerialize(saveData, out serializedData).Failed)
         {
             return;
         }
@@ -32,8 +32,8 @@ public static class SaveHelper
         string fullPath = GetFullPath(fileName);
         // Strings are gathered into a string store before binary printing. LoadGame and
         // LoadBinaryData reverse this step after parsing.
-        fsData = fsDataStringStore.ConvertToStringStore(fsData);
-        byte[] binaryData = FullSerializer.fsBinaryPrinter.ToBinary(fsData);
+        serializedData = fsDataStringStore.ConvertToStringStore(serializedData);
+        byte[] binaryData = FullSerializer.fsBinaryPrinter.ToBinary(serializedData);
         File.WriteAllBytes(fullPath, binaryData);
 
         if (uploadToCloud)
@@ -61,30 +61,30 @@ public static class SaveHelper
 
         string fullPath = GetFullPath(fileName);
 
-        fsData fsData = null;
+        fsData serializedData = null;
         // Starts as a failure, so a parse exception leaves the method on the JSON fallback path.
         fsResult loadResult = fsResult.Fail("Never had valid data");
 
         try
         {
             byte[] fileData = File.ReadAllBytes(fullPath);
-            fsData = fsBinaryParser.Parse(fileData);
-            fsData converted = fsDataStringStore.ConvertFromStringStore(fsData);
+            serializedData = fsBinaryParser.Parse(fileData);
+            fsData converted = fsDataStringStore.ConvertFromStringStore(serializedData);
             if (!converted.IsNull)
             {
-                fsData = converted;
+                serializedData = converted;
             }
         }
         catch
         {
-            fsData = null;
+            serializedData = null;
         }
 
         saveData = new SaveData();
         fsSerializer serializer = new fsSerializer();
-        if (fsData != null)
+        if (serializedData != null)
         {
-            loadResult = serializer.TryDeserialize<SaveData>(fsData, ref saveData);
+            loadResult = serializer.TryDeserialize<SaveData>(serializedData, ref saveData);
         }
         
         if (loadResult.Succeeded)
@@ -96,17 +96,17 @@ public static class SaveHelper
         try
         {
             string fileAsString = File.ReadAllText(fullPath);
-            fsData = fsJsonParser.Parse(fileAsString);
+            serializedData = fsJsonParser.Parse(fileAsString);
         }
         catch
         {
-            fsData = null;
+            serializedData = null;
         }
 
-        if (fsData != null)
+        if (serializedData != null)
         {
             saveData = new SaveData();
-            loadResult = serializer.TryDeserialize<SaveData>(fsData, ref saveData);
+            loadResult = serializer.TryDeserialize<SaveData>(serializedData, ref saveData);
         }
 
         if (loadResult.Succeeded)
@@ -123,30 +123,30 @@ public static class SaveHelper
     /// </summary>
     public static bool LoadBinaryData(byte[] binaryDataArray, out SaveData saveData)
     {
-        fsData fsData = null;
+        fsData serializedData = null;
         fsResult loadResult = fsResult.Fail("Binary data is invalid");
 
         try
         {
-            fsData = fsBinaryParser.Parse(binaryDataArray);
-            fsData converted = fsDataStringStore.ConvertFromStringStore(fsData);
+            serializedData = fsBinaryParser.Parse(binaryDataArray);
+            fsData converted = fsDataStringStore.ConvertFromStringStore(serializedData);
             if (!converted.IsNull)
             {
-                fsData = converted;
+                serializedData = converted;
             }
         }
         catch (System.Exception ex)
         {
             UnityEngine.Debug.Log(ex.ToString());
 
-            fsData = null;
+            serializedData = null;
         }
 
         saveData = new SaveData();
         fsSerializer serializer = new fsSerializer();
-        if (fsData != null)
+        if (serializedData != null)
         {
-            loadResult = serializer.TryDeserialize<SaveData>(fsData, ref saveData);
+            loadResult = serializer.TryDeserialize<SaveData>(serializedData, ref saveData);
         }
 
         if (loadResult.Succeeded)
