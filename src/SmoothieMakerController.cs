@@ -19,10 +19,10 @@ public class SmoothieMakerController : PartnerPanicConversationController
 		//load if GameObject is not present
 		if(smoothieGame == null)
 		{
-			GameObject gameObject = LoadDynamicSceneObject("Smoothie Maker Game");
-			if(gameObject!=null)
+			GameObject smoothieObject = LoadDynamicSceneObject("Smoothie Maker Game");
+			if(smoothieObject!=null)
 			{
-				smoothieGame = gameObject.GetComponent<SmoothieMaker>();
+				smoothieGame = smoothieObject.GetComponent<SmoothieMaker>();
 			}
 			else
 			{
@@ -40,9 +40,9 @@ public class SmoothieMakerController : PartnerPanicConversationController
 		currentStoryContext = context;
 		currentNodeData = nodeData;
 
-		string name = nodeData.AsDictionary ["data"].GetDictionaryString ("node name");
+		string nodeName = nodeData.AsDictionary ["data"].GetDictionaryString ("node name");
 
-		if (ToolBox.StringCompare(name, "Start Smoothie Game"))
+		if (ToolBox.StringCompare(nodeName, "Start Smoothie Game"))
 		{
 			// The callback is reassigned on every start, so only this controller gets the result.
 			smoothieGame.onGameComplete = new Action<bool, int>(OnGameCompleted);
