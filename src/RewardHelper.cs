@@ -10,15 +10,15 @@ public static class RewardHelper
         int columnIndex = rewardsTable.GetColumnIndexByName("Value");
         for (int i = 1; i < rewardsTable.arrayData.Length; i++)
         {
-            string str = rewardsTable.arrayData[i][0];
-            if (str.StartsWith("#") && str.EndsWith("JackpotBonus"))
+            string rowKey = rewardsTable.arrayData[i][0];
+            if (rowKey.StartsWith("#") && rowKey.EndsWith("JackpotBonus"))
             {
-                string[] strArray2 = rewardsTable.arrayData[i][columnIndex].Split(new char[] { '/' });
-                rewardsCache.Add(str, uint.Parse(strArray2[difficulty - 1]));
+                string[] jackpotValues = rewardsTable.arrayData[i][columnIndex].Split(new char[] { '/' });
+                rewardsCache.Add(rowKey, uint.Parse(jackpotValues[difficulty - 1]));
             }
-            else if (str.StartsWith("#"))
+            else if (rowKey.StartsWith("#"))
             {
-                rewardsCache.Add(str, uint.Parse(rewardsTable.arrayData[i][columnIndex]));
+                rewardsCache.Add(rowKey, uint.Parse(rewardsTable.arrayData[i][columnIndex]));
             }
         }
 
@@ -27,11 +27,11 @@ public static class RewardHelper
             return rewardsCache[key];
         }
 
-        SpreadsheetTableRow rowByKey = rewardsTable.GetRowByKey(key);
-        uint result;
-        if (rowByKey != null && uint.TryParse(rowByKey.GetValueFromColumnIndex(difficulty), out result))
+        SpreadsheetTableRow rewardRow = rewardsTable.GetRowByKey(key);
+        uint reward;
+        if (rewardRow != null && uint.TryParse(rewardRow.GetValueFromColumnIndex(difficulty), out reward))
         {
-            return result;
+            return reward;
         }
 
         Debug.LogWarning("Reward does not exist or is in the wrong format for " + key);
