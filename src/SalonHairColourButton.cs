@@ -22,17 +22,17 @@ public class SalonHairColourButton : MonoBehaviour
     /// </summary>
     public void Populate(int hairColourNumber, Gender gender)
     {
-        SpreadsheetTable t;
+        SpreadsheetTable colourTable;
 
         if (gender == Gender.Male)
-            t = SpreadsheetDatabase.Instance.GetTable("colour_hair_male");
+            colourTable = SpreadsheetDatabase.Instance.GetTable("colour_hair_male");
         else
-            t = SpreadsheetDatabase.Instance.GetTable("colour_hair_female");
+            colourTable = SpreadsheetDatabase.Instance.GetTable("colour_hair_female");
 
-        string[] col = t.arrayData[hairColourNumber][1].Split("/"[0]);
-        float r = ToolBox.ParseFloat(col[0]) / 255;
-        float g = ToolBox.ParseFloat(col[1]) / 255;
-        float b = ToolBox.ParseFloat(col[2]) / 255;
+        string[] rgbParts = colourTable.arrayData[hairColourNumber][1].Split("/"[0]);
+        float r = ToolBox.ParseFloat(rgbParts[0]) / 255;
+        float g = ToolBox.ParseFloat(rgbParts[1]) / 255;
+        float b = ToolBox.ParseFloat(rgbParts[2]) / 255;
 
         hairImage.color = new Color(r, g, b);
 
@@ -46,8 +46,8 @@ public class SalonHairColourButton : MonoBehaviour
     public void ButtonPressed()
     {
         // Needs a SalonColouristScreen above it in the hierarchy to pick up the selection.
-        SalonColouristScreen sb = GetComponentInParent<SalonColouristScreen>();
-        sb.ChangeSelectedColour(colourNumber, this);
+        SalonColouristScreen colouristScreen = GetComponentInParent<SalonColouristScreen>();
+        colouristScreen.ChangeSelectedColour(colourNumber, this);
     }
 
     public void SetSelected(bool selected)
