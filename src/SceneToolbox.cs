@@ -166,13 +166,13 @@ public static class SceneToolbox
     public static GameObject LoadDynamicSceneObject(string name, GameObject parent, Camera camera=null)
     {
         // Load any generic game object from a Resource folder
-        GameObject t = (GameObject)Resources.Load(name);
-        if (t == null)
+        GameObject prefab = (GameObject)Resources.Load(name);
+        if (prefab == null)
         {
             Debug.LogError("Could not load dynamic scene object with name "+name);
             return null;
         }
-        GameObject go = UnityEngine.Object.Instantiate(t) as GameObject;
+        GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
         SceneToolbox.SetParent(go, parent, false);
 
         // First find the canvases
