@@ -108,10 +108,10 @@ public class SalonColouristScreen : MonoBehaviour
         ca.SnapPlayer();
         ca.SetPlayIdleAnimations(false);
 
-        SpreadsheetTable t = SpreadsheetDatabase.Instance.GetTable("colour_hair_male");
+        SpreadsheetTable colourTable = SpreadsheetDatabase.Instance.GetTable("colour_hair_male");
         // The price is always read from the male colour table, even for female characters whose
         // buttons use the female table.
-        coinCost = int.Parse(t.arrayData[hairNumber][t.GetColumnIndexByName("price")]);
+        coinCost = int.Parse(colourTable.arrayData[hairNumber][colourTable.GetColumnIndexByName("price")]);
         coinCostText.text = coinCost.ToString();
     }
 
