@@ -15,9 +15,9 @@ public class RainVisualsController : MonoBehaviour {
 	/// raining.
 	/// </summary>
 	public void Populate(GameObject parentGO) {
-		bool forceRainEventChance = GameWorld.GameState.isRaining;
+		bool isRaining = GameWorld.GameState.isRaining;
 
-		if (forceRainEventChance && !LocationHelper.IsNightTime()) {
+		if (isRaining && !LocationHelper.IsNightTime()) {
 			RainTintSprite[] tintSprites = parentGO.GetComponentsInChildren<RainTintSprite>();
 			for (int i = 0; i < tintSprites.Length; i++) {
 				tintSprites[i].SpriteRenderer.color = GetColorForTintType(tintSprites[i].tintType);
@@ -26,7 +26,7 @@ public class RainVisualsController : MonoBehaviour {
 
 		RainParticleSystem[] rainParticleSystems = parentGO.GetComponentsInChildren<RainParticleSystem>();
 		for (int i = 0; i < rainParticleSystems.Length; i++) {
-			if (!forceRainEventChance) {
+			if (!isRaining) {
 				SceneToolbox.SetActive(rainParticleSystems[i].gameObject, false);
 			}
 		}
