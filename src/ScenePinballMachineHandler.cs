@@ -37,10 +37,10 @@ public class ScenePinballMachineHandler : SceneNodeHandler
         {
             // The machine is loaded only when none exists as a child, so reruns reuse the existing
             // instance.
-            GameObject pinballmachinePrefab = SceneToolbox.LoadDynamicSceneObject("Pinball Machine", gameObject, locationSceneRoot.mainCamera);
-            if (pinballmachinePrefab != null)
+            GameObject pinballMachineObject = SceneToolbox.LoadDynamicSceneObject("Pinball Machine", gameObject, locationSceneRoot.mainCamera);
+            if (pinballMachineObject != null)
             {
-                pinballMachine = pinballmachinePrefab.GetComponent<PinballMachine>();
+                pinballMachine = pinballMachineObject.GetComponent<PinballMachine>();
             }
             else
             {
