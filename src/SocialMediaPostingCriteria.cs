@@ -36,15 +36,15 @@ public class SocialMediaPostingCriteria
       return criteriaList.Count == 0;
     }
 
-    int numberCount = 0;
+    int commaCount = 0;
     for(int i=0; i<criteriaString.Length; i++)
     {
       if(criteriaString[i] == ',')
       {
-        numberCount++;
+        commaCount++;
       }
     }
-    int numTags = numberCount + 1;
+    int numTags = commaCount + 1;
 
     // Check Number of Tags == Size
     if(numTags != criteriaList.Count)
