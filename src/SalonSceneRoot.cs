@@ -74,17 +74,17 @@ public class SalonSceneRoot : SceneRoot
 
         // Hair colour and None map to no topic, so the empty string is searched for and normally
         // nothing is re-added.
-        string getTopicStr = string.Empty;
+        string topic = string.Empty;
         switch (style)
         {
             case AppearanceStyle.Hairstyle:
-                getTopicStr = "hairstyle";
+                topic = "hairstyle";
                 break;
             case AppearanceStyle.Facial:
-                getTopicStr = "facial";
+                topic = "facial";
                 break;
             case AppearanceStyle.Outfit:
-                getTopicStr = "clothes";
+                topic = "clothes";
                 break;
         }
 
@@ -95,7 +95,7 @@ public class SalonSceneRoot : SceneRoot
         salonScreenController.GoToHomeScreen();
 
         // Is there a conversation to be had?
-        if (RemoveDiscussedAppearanceTopic(getTopicStr))
+        if (RemoveDiscussedAppearanceTopic(topic))
         {
             // The processor must be set before ShowMessage so the placeholders are replaced in
             // this message; it is cleared in the finish callback.
@@ -162,11 +162,11 @@ public class SalonSceneRoot : SceneRoot
         // For hair colour or None no key is set, and "@appearance" stays in the text unchanged.
         if (string.IsNullOrEmpty(textKey) == false)
         {
-            string str = GameText.GetString(textKey);
+            string appearanceName = GameText.GetString(textKey);
             // Lower-cased so the name reads naturally inside a sentence, e.g. "Hairstyle" becomes
             // "hairstyle".
-            str = str.ToLowerInvariant();
-            text = text.Replace("@appearance", str);
+            appearanceName = appearanceName.ToLowerInvariant();
+            text = text.Replace("@appearance", appearanceName);
         }
 
         return text;
