@@ -38,8 +38,8 @@ public class ScrollRectTesting : MonoBehaviour
             // it show.
             SceneToolbox.SetActive(prefab, false);
 
-            int i = 120;
-            for (int j = 0; j < i; j++)
+            int itemCount = 120;
+            for (int j = 0; j < itemCount; j++)
             {
                 GameObject go = GameObject.Instantiate(prefab);
                 SceneToolbox.SetActive(go, true);
@@ -53,7 +53,7 @@ public class ScrollRectTesting : MonoBehaviour
             pooledScrollRect.OnAddItem = OnAddItem;
 
             // The pooled view is given the item count only after both callbacks are set.
-            pooledScrollRect.Init(i);           
+            pooledScrollRect.Init(itemCount);           
         }
         else
         {
