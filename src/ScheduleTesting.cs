@@ -463,7 +463,7 @@ public class ScheduleTesting : MonoBehaviour
 
     void AddInfoToDecisionList(int characterID, List<SchedulingInfo> infoList)
     {
-        BetterList<SchedulingInfo> pList = characterSchedulingDecisionDict[characterID];
+        BetterList<SchedulingInfo> decisionList = characterSchedulingDecisionDict[characterID];
 
         for (int i = 0; i < infoList.Count; i++)
         {
@@ -471,11 +471,11 @@ public class ScheduleTesting : MonoBehaviour
             // fields are kept. This needs a public parameterless constructor. Entries that fail to
             // copy are dropped.
             Type concreteType = infoList[i].GetType();
-            object o = Activator.CreateInstance(concreteType);
-            bool didCopy = Cloner.DeepCopy(infoList[i], ref o);
+            object infoCopy = Activator.CreateInstance(concreteType);
+            bool didCopy = Cloner.DeepCopy(infoList[i], ref infoCopy);
             if (didCopy == true)
             {
-                pList.Add(o as SchedulingInfo);
+                decisionList.Add(infoCopy as SchedulingInfo);
             }
         }
     }
