@@ -827,9 +827,9 @@ public class RelationshipUpdateScreen : KittyvilleScreenBase
 
         // animate name badge xp into the next level
         CoroutineUtils.AfterGameSecondsCoroutine(0.75f,() => {
-            int diff = previousXP;
+            int startingXP = previousXP;
 
-            nameBadgeAnim.AnimateXP(diff, diff + xpToAdd );
+            nameBadgeAnim.AnimateXP(startingXP, startingXP + xpToAdd );
             // The delegates are assigned after AnimateXP is called. Any level-change callback
             // fired synchronously inside AnimateXP would therefore go to an earlier delegate.
             nameBadgeAnim.LevelChangedDelegate = LevelChangedDelegate;
