@@ -124,6 +124,7 @@ public class BingoBallsMachine : MonoBehaviour
 		ToolBox.Shuffle(topics);
 
 		hasEggBeenSelected = false;
+		isSucking = false;
 
 		middleButton.interactable = true;
 		LeanTween.scale(middleButton.gameObject, new Vector3(1.15f, 1.15f, 1.0f), 0.3f).setLoopPingPong();

@@ -461,10 +461,33 @@ namespace Game.Tests
             int partnerLove = couple.character2.Relationships.loveScore;
             // The chores ball (taken as in the chat about interests), the lie, then the wheel: the player drags it round
             // and lets go, and goes on from its result.
+            // Once the chores are taken and the drum is put away, a second round as the story's bingo node sets one up:
+            // the drum stays still, with no ball down the chute, until the player presses the middle button.
             bool spun = false;
             bool? won = null;
+            BingoBallsMachine drum = null;
+            int chuteBeforeStart = -1;
+            int chuteAfterStart = 0;
             PlayUntil("Kittyville", () =>
             {
+                drum = UnityEngine.Object.FindObjectOfType<BingoBallsMachine>() ?? drum;
+                if (drum != null && chuteBeforeStart < 0 && !drum.gameObject.activeInHierarchy)
+                {
+                    BetterList<string> topics = new BetterList<string>();
+                    topics.AddRange(new[] { "interests", "food", "horoscopes", "badHabit" });
+                    drum.Populate(topics, null);
+                    Program.Wait(5f);
+                    Assert.True(drum.middleButton.interactable);
+                    chuteBeforeStart = drum.selectedLoveEggsParent.GetComponentsInChildren<BingoBall>().Length;
+                    Program.Run("click middleButton");
+                    for (int i = 0; i < 20 && chuteAfterStart < 3; i++)
+                    {
+                        Program.Wait(1f);
+                        chuteAfterStart = drum.selectedLoveEggsParent.GetComponentsInChildren<BingoBall>().Length;
+                    }
+                    drum.Hide();
+                    return true;
+                }
                 if (TakeBingoBall("chores"))
                 {
                     return true;
@@ -506,6 +529,8 @@ namespace Game.Tests
             Assert.NotNull(won);
             Assert.Equal(won.Value, couple.character2.Relationships.loveScore > partnerLove);
             Assert.Contains("chores", couple.character1.Relationships.PartnerRelationship.topicsDiscussedInChat);
+            Assert.Equal(0, chuteBeforeStart);
+            Assert.Equal(3, chuteAfterStart);
             Assert.Empty(exceptions);
         }
 
