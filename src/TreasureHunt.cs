@@ -68,9 +68,8 @@ public class TreasureHunt : MonoBehaviour
                 currentBoardIndex++;
 
                 buttons.Add(position, buttonTile.GetComponent<Button>());
-                // The treasure flag is fixed here from selectedPosition, so Populate must set
-                // selectedPosition before it calls Init. Once inited, later Populate calls pick a
-                // new position but tiles keep their old flag.
+                // The treasure flag is set here from selectedPosition; Populate sets it again on
+                // every tile for each new game.
                 buttonTile.Init(position == selectedPosition, color, color * darkColor);
                 tiles.Add(buttonTile);
             }
@@ -99,6 +98,12 @@ public class TreasureHunt : MonoBehaviour
         // keys.
         selectedPosition = new IntVector2(UnityEngine.Random.Range(0, gridWidth), UnityEngine.Random.Range(0, gridHeight));
         Init();
+        // A board kept from an earlier game is covered again, with the treasure at the new position.
+        foreach (KeyValuePair<IntVector2, Button> pair in buttons)
+        {
+            pair.Value.interactable = true;
+            pair.Value.GetComponent<TreasureTile>().Init(pair.Key == selectedPosition, color, color * darkColor);
+        }
 
         kittyUI = KittyMessageUI.MakeHUD();
         kittyUI.position = KittyMessageScreenPosition.Explicit;

@@ -154,6 +154,8 @@ namespace Game.Tests
             IntVector2 next = new IntVector2(0, 0);
             string heard = null;
             int scratches = 0;
+            TreasureHunt board = null;
+            bool? wonAgain = null;
             PlayUntil("Kittyville", () =>
             {
                 UISpeechBubble said = Array.Find(UnityEngine.Object.FindObjectsOfType<UISpeechBubble>(), b => b.speechText.text.Contains("across"));
@@ -164,10 +166,32 @@ namespace Game.Tests
                     next = new IntVector2(next.x + int.Parse(numbers[0].Value), next.y + int.Parse(numbers[1].Value));
                 }
                 TreasureHunt game = UnityEngine.Object.FindObjectOfType<TreasureHunt>();
-                if (game == null || game.blockInput.activeSelf)
+                if (game == null && board != null && wonAgain == null)
+                {
+                    // Once the itch is found, a second game on the same back (as the testing scene starts one on the board
+                    // it keeps): the player scratches the first tile again, then where the hint points, and sees the tick.
+                    IntVector2 hint = new IntVector2(0, 0);
+                    wonAgain = false;
+                    board.onRoundComplete = (found, offset) => { hint = offset; board.StartNewRound(); };
+                    board.onGameComplete = found => wonAgain = found;
+                    board.Populate(3);
+                    board.StartNewRound();
+                    Program.Run("click Treasure Tile(Clone) 0");
+                    if (hint != new IntVector2(0, 0))
+                    {
+                        Program.Run("click Treasure Tile(Clone) " + (hint.y * TreasureHunt.gridWidth + hint.x));
+                    }
+                    TreasureTile tile = board.buttonsParent.GetChild(hint.y * TreasureHunt.gridWidth + hint.x).GetComponent<TreasureTile>();
+                    Assert.True(tile.tick.activeSelf && !tile.cross.activeSelf, "the second game's treasure tile shows no tick when scratched");
+                    Program.Wait(5f);
+                    Assert.True(wonAgain, "the second game is not won by scratching where the hint points");
+                    return true;
+                }
+                if (game == null || game.blockInput.activeSelf || wonAgain != null)
                 {
                     return false;
                 }
+                board = game;
                 heard = null;
                 Program.Run("click Treasure Tile(Clone) " + (next.y * TreasureHunt.gridWidth + next.x));
                 scratches++;
