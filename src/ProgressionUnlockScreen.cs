@@ -248,7 +248,7 @@ public class ProgressionUnlockScreen : MonoBehaviour
     {
         int count = 0;
         // Shows at most 4 locations per batch. Any remainder stays queued for a later Continue.
-        // Keys with no places row still count toward the 4, which leaves fewer populated items.
+        // Keys with no places row are dropped and do not count toward the 4.
         while (locationsToUnlock.Count > 0 && count < 4)
         {
             string location = locationsToUnlock[0];
@@ -265,9 +265,9 @@ public class ProgressionUnlockScreen : MonoBehaviour
                 SceneToolbox.SetActive(unlockItem.gameObject, true);
                 SceneToolbox.SetParent(unlockItem.gameObject, locationItemGridRT.gameObject, false);
                 unlockItem.Populate(s, locationText);
-            }
 
-            count++;
+                count++;
+            }
         }
 
         for (int i = 0; i < count; i++)

@@ -206,16 +206,28 @@ namespace Game.Tests
             Assert.Equal(types + 1, player.progression.maxUnlockableStereoTypes);
 
             StereotypeShopItem website = Array.Find(UnityEngine.Object.FindObjectsOfType<StereotypeShopItem>(), item => !player.progression.IsStereotypeUnlocked(item.stereoType));
+            // A place key that the places table lacks is queued ahead of the places that the new type unlocks.
+            ProgressionUnlockScreen unlockScreen = town.progressionScreen.unlockScreen;
+            unlockScreen.AddLocationUnlock("#locationNotInPlaces");
+            List<string> placesBefore = player.progression.unlockedPOIs.ToList();
             Run("click " + website.name, "wait 2", "call StereotypeShop.OnConfirmPurchase", "wait 5", "click Confirm Website", "wait 5");
             Assert.True(player.progression.IsStereotypeUnlocked(website.stereoType));
+            string[] newPlaces = player.progression.unlockedPOIs.Except(placesBefore).Select(key => GameText.GetString(key)).ToArray();
+            Assert.Equal(4, newPlaces.Length);
             Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
             Assert.True(town.progressionScreen.unlockScreen.gameObject.activeInHierarchy);
 
-            // One tap an unlock of the level (progression.csv), then back to the map.
+            // One tap an unlock of the level (progression.csv), then back to the map. The type's four new places fill the
+            // first batch of places, each grown in to full size with its name; the key with no place is left out.
+            string[] firstPlaces = null;
             for (int tap = 0; tap < 10 && town.CurrentScreenFlow != KittyvilleSceneFlow.Kittyville; tap++)
             {
+                string[] shown = unlockScreen.locationItemGridRT.GetComponentsInChildren<ProgressionUnlockItem>()
+                    .Where(item => item.transform.localScale == Vector3.one).Select(item => item.itemText.text).ToArray();
+                firstPlaces = firstPlaces ?? (shown.Length > 0 ? shown : null);
                 Run("call ProgressionScreen.FullscreenButtonPressed", "wait 3");
             }
+            Assert.Equal(newPlaces, firstPlaces);
             Assert.Equal(KittyvilleSceneFlow.Kittyville, town.CurrentScreenFlow);
             Assert.Empty(exceptions);
         }
