@@ -163,10 +163,11 @@ public class LocateTheItemController : PartnerPanicConversationController
                 break;
             }
         }
-        string clue = GetClueFromPrepositionAndObject(cluePrepositions[clueIndex], clueObjects[clueIndex]);
-        print(clue);
         if (clueIndex > -1)
         {
+            string clue = GetClueFromPrepositionAndObject(cluePrepositions[clueIndex], clueObjects[clueIndex]);
+            print(clue);
+
             // correct choice
             choicesArray[0] = clue;
 
