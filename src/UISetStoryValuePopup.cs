@@ -67,12 +67,20 @@ public class UISetStoryValuePopup : MonoBehaviour
         }
         else if (currentValue.IsInt64)
         {
-            // An empty or lone '-' entry makes long.Parse throw.
-            currentValue.Set(long.Parse(inputField.text));
+            // An empty or lone '-' entry is not a number, so the value is kept as it was.
+            long longValue;
+            if (long.TryParse(inputField.text, out longValue))
+            {
+                currentValue.Set(longValue);
+            }
         }
         else if (currentValue.IsDouble)
         {
-            currentValue.Set(ToolBox.ParseDouble(inputField.text));
+            double doubleValue;
+            if (ToolBox.TryParseDouble(inputField.text, out doubleValue))
+            {
+                currentValue.Set(doubleValue);
+            }
         }
 
         SceneToolbox.SetActive(this.gameObject, false);
