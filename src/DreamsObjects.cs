@@ -68,11 +68,12 @@ public class DreamsGameCloudItem : MonoBehaviour {
 	/// the top after it has reported its end.
 	/// </summary>
 	private void OnMovementComplete() {
+		// The cloud must sit under a DreamsGame in the hierarchy, or this lookup finds nothing. It
+		// runs while the cloud is still active, as an inactive object finds no parent component.
+		var dreamsGame = this.GetComponentInParent<DreamsGame>();
 		SceneToolbox.SetActive(this.gameObject, false);
 		this.enabled = false;
 
-		// The cloud must sit under a DreamsGame in the hierarchy, or this lookup finds nothing.
-		var dreamsGame = this.GetComponentInParent<DreamsGame>();
 		dreamsGame.CloudFinishedMovement(this);
 	}
 
