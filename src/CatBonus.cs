@@ -28,8 +28,8 @@ public class CatBonus : MonoBehaviour
         anim = GetComponent<Animation>();
 
         sceneConversationHandler = FindObjectOfType<SceneConversationHandler>();
-        // Hide removes itself from this event, so the cat reacts to only the first conversation
-        // that starts.
+        // Hide and a click each remove Hide from this event, so the cat reacts to only the first
+        // conversation that starts, and not at all once clicked away.
         sceneConversationHandler.conversationTools.onConversationStarted += Hide;
 
         anim.Play("catIdle");
@@ -46,6 +46,7 @@ public class CatBonus : MonoBehaviour
     void OnClicked()
     {
         StopAllCoroutines();
+        sceneConversationHandler.conversationTools.onConversationStarted -= Hide;
 
         SceneToolbox.SetActive(gameObject, false);
 
