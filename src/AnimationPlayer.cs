@@ -271,11 +271,11 @@ public class AnimationPlayer : MonoBehaviour
 			animation = GetComponent<Animation>();
 		}
 
-		// Default alternates: after a Forward play it plays Reverse, and after Reverse it plays
+		// Toggle alternates: after a Forward play it plays Reverse, and after Reverse it plays
 		// Forward.
 		if (playDirection == AnimationDirection.Toggle)
 		{
-			// guess playback direction if default is specified
+			// guess playback direction if toggle is specified
 			playDirection = (lastDirection == AnimationDirection.Forward) ? AnimationDirection.Reverse : AnimationDirection.Forward;
 		}
 		offset = Mathf.Clamp01(offset);
